@@ -1,0 +1,27 @@
+using System;
+using EvviRex.ObjectModel3D;
+
+namespace EvviRex.ObjectEditor {
+    
+	[Serializable]
+	public class AddNightTexture: BatchOperator {
+		public AddNightTexture() {
+		}
+
+		/// <summary>
+		/// The batch operations list shows this label.
+		/// </summary>
+		public override String ToString() {
+			return "Add night texture";
+		}
+		
+		public void Perform(ObjectModel obj, Scenery scen) {
+			// One template instance is shared across every material of the object.
+			MaterialTemplateNightTexture mtnt = new MaterialTemplateNightTexture();
+			
+			foreach (Material mtl in obj.MaterialList) {
+				mtnt.Apply(obj, mtl);
+			}
+		}
+	}
+}

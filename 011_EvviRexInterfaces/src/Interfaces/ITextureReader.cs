@@ -1,0 +1,7 @@
+namespace EvviRex.Interfaces.Interfaces
+{
+    public interface ITextureReader
+    {
+        ITextureImage Read(string filename);
+    }
+}

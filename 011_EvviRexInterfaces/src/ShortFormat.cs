@@ -1,0 +1,71 @@
+namespace EvviRex.Interfaces
+{
+    /// <summary>
+    /// Export and import format identifiers, passed with the export events. Suffixed names are
+    /// variants of one base format, for example the BGL, MDL and X families, so switches over this
+    /// enum need a case for each variant. NONE is an ordinary member in the middle of the list, not
+    /// the first value.
+    /// </summary>
+    public enum ShortFormat
+    {
+        AC3D,
+        API,
+        BGL,
+        BGL_9,
+        BGL_FLATTEN,
+        BGL_GP,
+        BGL_P2,
+        BGL_P4,
+        BGL_P44,
+        BGL_X,
+        BLEND,
+        CFG,
+        DAE,
+        DSF,
+        DXF,
+        FBX,
+        FBX_ASCII,
+        FLT,
+        FSC,
+        GLB,
+        GLTF,
+        KMZ,
+        M3DS,
+        M3MF,
+        MDL,
+        MDL_7,
+        MDL_9,
+        MDL_9_AIRCRAFT,
+        MDL_9_SCENERY,
+        MDL_GLTF,
+        MDL_P2,
+        MDL_P4,
+        MDL_P44,
+        MDL_X,
+        MSFS_PACKAGE,
+        NONE,
+        OBJ,
+        OBJ_ASSIMP,
+        SCA,
+        SCA_GP,
+        SCM,
+        STL,
+        TGI,
+        TSC,
+        TXT_9,
+        TXT_X,
+        X,
+        XML,
+        XML_9,
+        XML_MODEL,
+        XML_MSFS,
+        XML_X,
+        XOBJ,
+        X_9_Scenery,
+        X_9_Aircraft,
+        X_P2,
+        X_P4,
+        X_P44,
+        X_X
+    }
+}

@@ -1,0 +1,10 @@
+namespace EvviRex.Interfaces
+{
+    public interface TransmitEventLogMessage
+    {
+        /// <summary>
+        /// The matching receive side is ReceiveEventLogMessage.OnEventLogMessage.
+        /// </summary>
+        event EventLogMessage EventLogMessage;
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvviRex.Interfaces
+{
+    public interface TransmitExportFinished
+    {
+        event ExportFinished ExportFinished;
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvviRex.Interfaces
+{
+    public interface TransmitExportObject
+    {
+        event ExportObject ExportObject;
+    }
+}

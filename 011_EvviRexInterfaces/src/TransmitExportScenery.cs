@@ -1,0 +1,7 @@
+namespace EvviRex.Interfaces
+{
+    public interface TransmitExportScenery
+    {
+        event ExportScenery ExportScenery;
+    }
+}

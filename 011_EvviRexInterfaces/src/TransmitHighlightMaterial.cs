@@ -1,0 +1,7 @@
+namespace EvviRex.Interfaces
+{
+    public interface TransmitHighlightMaterial
+    {
+        event HighlightMaterial HighlightMaterialChanged;
+    }
+}

@@ -1,0 +1,7 @@
+namespace EvviRex.Interfaces
+{
+    public interface TransmitImportObject
+    {
+        event ImportObject ImportObject;
+    }
+}

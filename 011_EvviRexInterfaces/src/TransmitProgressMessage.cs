@@ -1,0 +1,7 @@
+namespace EvviRex.Interfaces
+{
+    public interface TransmitProgressMessage
+    {
+        event ProgressMessage ProgressMessage;
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Drawing;
+
+namespace EvviRex.Object.Building
+{
+    public class MappingFinderStatistics : MappingFinderUtils
+    {
+        public MappingFinderStatistics(BuildingTexture texture) : base(texture)
+        {
+        }
+        /// <summary>
+        /// Returns a fraction from 0 to 1. Gable modes give only 0 or 1, and modes not listed give
+        /// 0.
+        /// </summary>
+        public double GetMappingXPossiblePercentage(TextureMappingMode mode, float y, float height, float width)
+        {
+            return mode switch
+            {
+                TextureMappingMode.NoPreference => GetMappingPercentageWall(y, width, height),
+                TextureMappingMode.GableWindow => GetMappingPercentageGableSemantics(width, height),
+                TextureMappingMode.GableNoSemantics => GetMappingPercentageGableNoSemantics(width, height),
+                _ => 0.0
+            };
+        }
+        private double GetMappingPercentageWall(float y, float width, float height)
+        {
+            RectangleF zoneRect = new RectangleF(0f, y, width, height);
+            MappingZone mappingZoneX = GetMappingZoneX(zoneRect);
+            mappingZoneX.RestrictTextureSize(width);
+            // Allowed length counts valid left edges, which span at most 1 - width. Example: width
+            // 0.25 and allowed 0.6 gives 0.8.
+            double num = mappingZoneX.GetAllowedLength();
+            double val = 1.0 - width;
+            // A width of 1 or more makes the divisor zero or negative, so the result depends on
+            // IEEE division and then Min clamps it.
+            return Math.Min(1.0, num / val);
+        }
+        private double GetMappingPercentageGableNoSemantics(float width, float height)
+        {
+            MappingFinderGable mappingFinderGable = new MappingFinderGable(Texture);
+            if (!mappingFinderGable.FindMapping(new RequestedMapping(0f, 0f, width, height),
+                    TextureMappingMode.GableNoSemantics, checkValidity: false).Valid)
+            {
+                return 0.0;
+            }
+            return 1.0;
+        }
+        private double GetMappingPercentageGableSemantics(float width, float height)
+        {
+            MappingFinderGable mappingFinderGable = new MappingFinderGable(Texture);
+            if (!mappingFinderGable.FindMapping(new RequestedMapping(0f, 0f, width, height),
+                    TextureMappingMode.GableWindow, checkValidity: false).Valid)
+            {
+                return 0.0;
+            }
+            return 1.0;
+        }
+    }
+}

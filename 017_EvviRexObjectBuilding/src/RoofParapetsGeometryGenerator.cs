@@ -1,0 +1,90 @@
+using EvviRex.Geometry;
+using EvviRex.Utils;
+
+namespace EvviRex.Object.Building
+{
+    public class RoofParapetsGeometryGenerator : GeometryGenerator
+    {
+        public void CreateParapetsRoof(BuildingPolygon building)
+        {
+            LoadTextures(building);
+            CreateParapetsRoof(building,
+                    building.Height, building.ParapetsHeight, building.ParapetsDepth,
+                    building.ParapetsWidth, building.ParapetsWallTextureType);
+        }
+
+        /// <summary>
+        /// With a positive width, the ring between the footprint and its inward buffer becomes the
+        /// parapet top. The outer walls face outward, while the inner walls are flipped to face
+        /// inward and stand wallDepth tall. The roof sits recessed inside them.
+        /// </summary>
+        private void CreateParapetsRoof(Polygon polygon, double baseHeight, double wallHeight, double wallDepth, double wallWidth, BuildingTextureType wallTextureType)
+        {
+            Polygon polygon2 = polygon.Clone();
+            if (wallWidth > 0.0)
+            {
+                // The buffer is inward by wallWidth. With a width of zero or less, the inner walls
+                // and roof reuse a clone of the outline.
+                polygon2 = new BufferPolygon().AddBuffer(polygon, 0.0 - wallWidth);
+                BooleanOperator booleanOperator = new BooleanOperator(polygon, polygon2);
+                foreach (Polygon polygon3 in booleanOperator.AminusB)
+                {
+                    AddRoof(polygon3, baseHeight + wallHeight, wallTextureType);
+                }
+            }
+            AddWalls(polygon, baseHeight, baseHeight + wallHeight, wallTextureType, flip: false);
+            AddWalls(polygon2, baseHeight + wallHeight - wallDepth, baseHeight + wallHeight, wallTextureType, flip: true);
+            AddRoof(polygon2, baseHeight + wallHeight - wallDepth, BuildingTextureType.Roof);
+        }
+        private void AddWalls(Polygon polygon, double heightBottom, double heightTop,
+                BuildingTextureType textureType, bool flip)
+        {
+            // Any type other than Wall uses the roof texture.
+            BuildingTexture texture = (textureType == BuildingTextureType.Wall) ? WallTexture : RoofTexture;
+            Polygon polygon2 = WallGeometryUtils.SplitFootprintByMaximumLength(polygon, texture);
+            for (int i = 0; i < polygon2.NumberOfVertices; i++)
+            {
+                Polygon polygon3 = WallGeometryUtils.ConstructWallPolygon(polygon2.GetEdge(i), heightBottom, heightTop);
+                if (flip)
+                {
+                    polygon3.FlipPolygon();
+                }
+                if (texture != null)
+                {
+                    TextureMapperWall textureMapperWall = new TextureMapperWall([polygon3], texture);
+                    // Parapet walls always map with no semantics, so no windows or doors land on
+                    // them.
+                    textureMapperWall.GenerateTextureMapping(WallGeometryUtils.ToTextureMappingMode(MappingPreference.NoSemantics));
+                }
+                if (textureType == BuildingTextureType.Wall)
+                {
+                    AddWallPolygon(polygon3);
+                }
+                else
+                {
+                    AddRoofPolygon(polygon3);
+                }
+            }
+        }
+
+        private void AddRoof(Polygon polygon, double height, BuildingTextureType textureType)
+        {
+            if (textureType == BuildingTextureType.Roof)
+            {
+                if (RoofTexture != null)
+                {
+                    TextureMapperRoof.MapRoofTexture(polygon, RoofTexture);
+                }
+            }
+            else if (textureType == BuildingTextureType.Wall && WallTexture != null)
+            {
+                TextureMapperRoof.MapRoofTexture(polygon, WallTexture);
+            }
+            foreach (Vector3D vertice in polygon.Vertices)
+            {
+                vertice.Z = height;
+            }
+            AddRoofPolygon(polygon);
+        }
+    }
+}

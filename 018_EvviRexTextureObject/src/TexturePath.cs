@@ -1,0 +1,24 @@
+using EvviRex.Interfaces.Interfaces;
+
+namespace EvviRex.Texture.Object;
+
+public static class TexturePath
+{
+    /// <summary>
+    /// Uses a backslash separator and replaces the extension, so "a\b", "x.png" and DDS give
+    /// "a\b\x.dds".
+    /// </summary>
+    public static string ConstructTexturePath(string folder, string filename, TextureFormatWrite format)
+    {
+        var extension = GetExtension(format);
+        return $"{folder}\\{Path.GetFileNameWithoutExtension(filename)}.{extension}";
+    }
+
+    /// <summary>
+    /// The lowercased format name, except BITMAP, which maps to "bmp".
+    /// </summary>
+    public static string GetExtension(TextureFormatWrite format)
+    {
+        return format == TextureFormatWrite.BITMAP ? "bmp" : format.ToString().ToLower();
+    }
+}

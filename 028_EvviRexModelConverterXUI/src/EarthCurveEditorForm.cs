@@ -1,0 +1,185 @@
+using EvviRex.Interfaces.Events;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
+using EvviRex.Utils;
+using EvviRex.Utils.FS;
+using System;
+using System.Windows.Forms;
+
+namespace EvviRex.ModelConverterX.UI
+{
+    public partial class EarthCurveEditorForm : FormMemory, IReceiveObjectChanged, ITransmitObjectChanged, IReceiveSceneryChanged
+    {
+        private ObjectModel _objectModel = null;
+        private Scenery _scenery = null;
+
+        #region Events
+        public event ObjectChanged ObjectChanged;
+
+        private void RaiseObjectChanged(ObjectChangeLevel level, ObjectModel obj, string changeDescription)
+        {
+            ObjectChanged?.Invoke(level, obj, this, changeDescription);
+        }
+
+        public void OnObjectChanged(ObjectChangeLevel level, object obj, object sender, string changeDescription)
+        {
+            SetObject((ObjectModel)obj);
+        }
+
+        public void OnSceneryChanged(SceneryChangeLevel level, object scenery)
+        {
+            // A value that is not a Scenery leaves _scenery null.
+            _scenery = scenery as Scenery;
+        }
+        #endregion
+
+        public EarthCurveEditorForm(Scenery scenery, ObjectModel objectModel) : base(590, 277)
+        {
+            InitializeComponent();
+
+            // The data sources must be bound before SetObject runs, so that the SelectedItem
+            // assignments find matching items.
+            cmbGeometryMode.DataSource = Enum.GetValues(typeof(ProjectionCorrectionMode));
+            cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.None;
+
+            cmbAttachedObjectMode.DataSource = Enum.GetValues(typeof(ProjectionCorrectionModeAttachedObject));
+            cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionMode.None;
+
+            // Registering lets the form receive object and scenery changes. FormClosing
+            // unregisters it again.
+            EventDistributor.Instance.RegisterComponent(this);
+
+            _scenery = scenery;
+            SetObject(objectModel);
+
+            locationControl1.SetScenery(scenery);
+        }
+
+        private void EarthCurveEditorForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            EventDistributor.Instance.UnRegisterComponent(this);
+        }
+
+        private void SetObject(ObjectModel obj)
+        {
+            _objectModel = obj;
+            // Correction needs an object, so the button stays disabled while none is set.
+            cmdCorrect.Enabled = _objectModel != null;
+            SetInitialCorrectionOptions();
+        }
+
+        private void SetInitialCorrectionOptions()
+        {
+            // Fs98 to Fs2002 suggest no correction and MSFS versions use their own rules. Any
+            // other value, including FSX and versions not listed, falls through to the FSX rules.
+            switch (FsUtilsSettingsWrapper.PreferredFsVersion)
+            {
+                case FsVersion.Fs98:
+                case FsVersion.Fs2000:
+                case FsVersion.Fs2002:
+                    SetInitialOptionsNone();
+                    break;
+                case FsVersion.Msfs2020:
+                case FsVersion.Msfs2024:
+                    SetInitialOptionsMsfs();
+                    break;
+                default:
+                    SetInitialOptionsFsx();
+                    break;
+            }
+        }
+
+        private void SetInitialOptionsNone()
+        {
+            cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.None;
+            cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionModeAttachedObject.None;
+        }
+
+        private void SetInitialOptionsMsfs()
+        {
+            // For MSFS, each part gets pre-correction if its tag is post-correction, and
+            // post-correction otherwise.
+            cmbGeometryMode.SelectedItem = ProjectionCorrection.GetObjectGeometryModeTag(_objectModel) == ProjectionCorrectionMode.PostCorrection ? ProjectionCorrectionMode.PreCorrection : ProjectionCorrectionMode.PostCorrection;
+            cmbAttachedObjectMode.SelectedItem = ProjectionCorrection.GetObjectAttachedObjectModeTag(_objectModel) == ProjectionCorrectionModeAttachedObject.PostCorrection ? ProjectionCorrectionModeAttachedObject.PreCorrection : ProjectionCorrectionModeAttachedObject.PostCorrection;
+        }
+
+        /// <summary>
+        /// The suggestions here map each tagged state onto one of the four combinations accepted in
+        /// CheckCorrectionSettingsAgainstObject. That keeps the default choice from triggering the
+        /// conflict warning.
+        /// </summary>
+        private void SetInitialOptionsFsx()
+        {
+            ProjectionCorrectionMode geomMode = ProjectionCorrection.GetObjectGeometryModeTag(_objectModel);
+            ProjectionCorrectionModeAttachedObject attMode = ProjectionCorrection.GetObjectAttachedObjectModeTag(_objectModel);
+
+            if (geomMode == ProjectionCorrectionMode.PostCorrection)
+            {
+                cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.PreCorrection;
+                cmbAttachedObjectMode.SelectedItem = attMode == ProjectionCorrectionModeAttachedObject.PostCorrection ? ProjectionCorrectionModeAttachedObject.PreCorrection : ProjectionCorrectionModeAttachedObject.None;
+            }
+            else if (attMode == ProjectionCorrectionModeAttachedObject.DoubleCorrection)
+            {
+                // Double-corrected attachpoints on untouched geometry lead to reverse
+                // pre-correction, which matches the third accepted combination.
+                cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.None;
+                cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionModeAttachedObject.ReversePreCorrection;
+            }
+            else
+            {
+                // Untouched objects get geometry post-correction without attachpoint changes,
+                // which matches the first accepted combination.
+                cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.PostCorrection;
+                cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionModeAttachedObject.None;
+            }
+        }
+
+        private DialogResult CheckCorrectionSettingsAgainstObject(ProjectionCorrectionMode geometryMode, ProjectionCorrectionModeAttachedObject attachedObjectMode)
+        {
+            ProjectionCorrectionMode geom = ProjectionCorrection.GetObjectGeometryModeTag(_objectModel);
+            ProjectionCorrectionModeAttachedObject att = ProjectionCorrection.GetObjectAttachedObjectModeTag(_objectModel);
+            // Only four combinations of already-applied tags and chosen modes pass without a
+            // warning. This one covers an untouched object getting geometry post-correction, with
+            // attachpoints either left alone or post-corrected as well.
+            bool condition1 = geom == ProjectionCorrectionMode.None && att == ProjectionCorrectionModeAttachedObject.None && geometryMode == ProjectionCorrectionMode.PostCorrection && (attachedObjectMode == ProjectionCorrectionModeAttachedObject.None || attachedObjectMode == ProjectionCorrectionModeAttachedObject.PostCorrection);
+            // This passes when the geometry carries a post-correction and the attachpoints are
+            // untouched, and the user picks pre-correction for the geometry alone.
+            bool condition2 = geom == ProjectionCorrectionMode.PostCorrection && att == ProjectionCorrectionModeAttachedObject.None && geometryMode == ProjectionCorrectionMode.PreCorrection && attachedObjectMode == ProjectionCorrectionModeAttachedObject.None;
+            // This passes when the attachpoints carry a double correction and the geometry is
+            // untouched, and the user reverses the pre-correction on the attachpoints only.
+            bool condition3 = geom == ProjectionCorrectionMode.None && att == ProjectionCorrectionModeAttachedObject.DoubleCorrection && geometryMode == ProjectionCorrectionMode.None && attachedObjectMode == ProjectionCorrectionModeAttachedObject.ReversePreCorrection;
+            // This passes when both geometry and attachpoints are post-corrected and the user
+            // pre-corrects both.
+            bool condition4 = geom == ProjectionCorrectionMode.PostCorrection && att == ProjectionCorrectionModeAttachedObject.PostCorrection && geometryMode == ProjectionCorrectionMode.PreCorrection && attachedObjectMode == ProjectionCorrectionModeAttachedObject.PreCorrection;
+
+            // Every other combination shows the warning. Only an explicit Yes continues; No or
+            // closing the box aborts.
+            if (!condition1 && !condition2 && !condition3 && !condition4)
+            {
+                DialogResult messageResult = MessageBox.Show("The specified projection correction options conflict with the corrections already applied to the object before. Are you sure you want to continue?", "ModelConverterX", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                if (messageResult != DialogResult.Yes)
+                {
+                    return DialogResult.Abort;
+                }
+            }
+
+            return DialogResult.OK;
+        }
+
+        private void cmdCorrect_Click(object sender, EventArgs e)
+        {
+            // An empty selection is treated as None.
+            ProjectionCorrectionMode geometryMode = cmbGeometryMode.SelectedItem != null ? (ProjectionCorrectionMode)cmbGeometryMode.SelectedItem : ProjectionCorrectionMode.None;
+            ProjectionCorrectionModeAttachedObject attachedObjectMode = cmbAttachedObjectMode.SelectedItem != null ? (ProjectionCorrectionModeAttachedObject)cmbAttachedObjectMode.SelectedItem : ProjectionCorrectionModeAttachedObject.None;
+
+            // Abort is returned only when the user declines the conflict warning.
+            if (CheckCorrectionSettingsAgainstObject(geometryMode, attachedObjectMode) == DialogResult.Abort) return;
+
+            ProjectionCorrection proj = new ProjectionCorrection();
+            proj.ApplyCorrection(_scenery, geometryMode, attachedObjectMode);
+
+            // Other views are told the vertices changed, with this form as sender.
+            RaiseObjectChanged(ObjectChangeLevel.VertexChanged, _objectModel, "Apply earth curve correction");
+        }
+    }
+}

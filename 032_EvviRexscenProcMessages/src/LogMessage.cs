@@ -1,0 +1,21 @@
+namespace EvviRex.scenProc.Messages;
+
+public class LogMessage : WorkerMessage
+{
+    public string Message { get; set; }
+
+    public LogMessage(string topic) : base("EVENT_LOG_MESSAGE", topic)
+    {
+    }
+
+    public override string ToString()
+    {
+        return Name + "|" + Message;
+    }
+
+    public override WorkerMessage FromString(string msg, string topic)
+    {
+        var split = msg.Split('|');
+        return new LogMessage(topic) { Message = split[1] };
+    }
+}

@@ -1,0 +1,1082 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using AIAEModelViewer.My;
+using AIAEModelViewer.My.Resources;
+using EvviRex.Interfaces;
+using EvviRex.ObjectModel3D;
+using EvviRex.ObjectReader;
+using EvviRex.ObjectRenderer;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using MRG.Controls.UI;
+
+namespace AIAEModelViewer;
+
+[DesignerGenerated]
+public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
+{
+	private IContainer components;
+
+	private AllObjectReader reader;
+
+	private ObjectModel currentObject;
+
+	public AllObjectReader ThisObjectReader_AllObjectReader;
+
+	public Renderer3DSettings ThisObjectRenderer_Renderer3DSettings;
+
+	public ObjectReaderSettings ThisObjectReader_ObjectReaderSettings;
+
+	public ObjectModel ThisObjectModel3D_ObjectModel;
+
+	public LoadingCircle ThisProgress;
+
+	public ReadOnlyCollection<string> CommandLineArgs;
+
+	/// <summary>
+	/// Being const, this value is compiled into any caller that reads it, so changing it needs
+	/// those callers rebuilt.
+	/// </summary>
+	public const string AppVer = "1.0.3";
+
+	/// <summary>
+	/// Pending livery name. OnObjectChanged applies it to the next non-null model and then resets
+	/// it to null.
+	/// </summary>
+	private string LoadTexture;
+
+	private ObjectChanged ObjectChangedEvent;
+
+	[field: AccessedThroughProperty("StatusStrip1")]
+	internal virtual StatusStrip StatusStrip1 { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel_SetColor")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel_SetColor { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ColorDialog1")]
+	internal virtual ColorDialog ColorDialog1 { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("OpenFileDialog1")]
+	internal virtual OpenFileDialog OpenFileDialog1 { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel_LODInfo")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel_LODInfo { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel_TextureInfo")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel_TextureInfo { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel_Model")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel_Model { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripDropDownButton_SetViewMode")]
+	internal virtual ToolStripDropDownButton ToolStripDropDownButton_SetViewMode { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripMenuItem_FreeRotate")]
+	internal virtual ToolStripMenuItem ToolStripMenuItem_FreeRotate { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripMenuItem_ViewTop")]
+	internal virtual ToolStripMenuItem ToolStripMenuItem_ViewTop { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripMenuItem_ViewBottom")]
+	internal virtual ToolStripMenuItem ToolStripMenuItem_ViewBottom { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripMenuItem_ViewLeft")]
+	internal virtual ToolStripMenuItem ToolStripMenuItem_ViewLeft { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripMenuItem_ViewRight")]
+	internal virtual ToolStripMenuItem ToolStripMenuItem_ViewRight { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripMenuItem_ViewFront")]
+	internal virtual ToolStripMenuItem ToolStripMenuItem_ViewFront { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripMenuItem_ViewBack")]
+	internal virtual ToolStripMenuItem ToolStripMenuItem_ViewBack { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel_AboutViewer")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel_AboutViewer { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("loadingCircleToolStripMenuItem1")]
+	private LoadingCircleToolStripMenuItem loadingCircleToolStripMenuItem1 { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("loadingCircle")]
+	private LoadingCircle loadingCircle { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("Renderer3DControl1")]
+	private Renderer3DControl Renderer3DControl1 { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel_LODs")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel_LODs { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel_Textures")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel_Textures { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripDropDownButton1")]
+	internal virtual ToolStripDropDownButton ToolStripDropDownButton1 { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("OpenMDLToolStripMenuItem")]
+	internal virtual ToolStripMenuItem OpenMDLToolStripMenuItem { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("TestLiveryToolStripMenuItem")]
+	internal virtual ToolStripMenuItem TestLiveryToolStripMenuItem { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[AccessedThroughProperty("ToolStripStatusLabel1_SetColor")]
+	private ToolStripStatusLabel _ToolStripStatusLabel1_SetColor;
+
+	/// <summary>
+	/// Unhooks the click handler from the old label before hooking it to the new one. Replacing the
+	/// control then neither leaves the old one firing nor subscribes the handler twice.
+	/// </summary>
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel1_SetColor
+	{
+		get
+		{
+			return _ToolStripStatusLabel1_SetColor;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			// The handler is built once so the same delegate instance is removed and added.
+			EventHandler value2 = ToolStripStatusLabel1_SetColor_Click;
+			ToolStripStatusLabel val = _ToolStripStatusLabel1_SetColor;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_ToolStripStatusLabel1_SetColor = value;
+			val = _ToolStripStatusLabel1_SetColor;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel2_LodCounter")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel2_LodCounter { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[AccessedThroughProperty("ToolStripStatusLabel3_LodInfo")]
+	private ToolStripStatusLabel _ToolStripStatusLabel3_LodInfo;
+
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel3_LodInfo
+	{
+		get
+		{
+			return _ToolStripStatusLabel3_LodInfo;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = ToolStripStatusLabel3_LodInfo_Click;
+			ToolStripStatusLabel val = _ToolStripStatusLabel3_LodInfo;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_ToolStripStatusLabel3_LodInfo = value;
+			val = _ToolStripStatusLabel3_LodInfo;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel4_TextureCounter")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel4_TextureCounter { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[AccessedThroughProperty("ToolStripStatusLabel5_TextureInfo")]
+	private ToolStripStatusLabel _ToolStripStatusLabel5_TextureInfo;
+
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel5_TextureInfo
+	{
+		get
+		{
+			return _ToolStripStatusLabel5_TextureInfo;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = ToolStripStatusLabel5_TextureInfo_Click;
+			ToolStripStatusLabel val = _ToolStripStatusLabel5_TextureInfo;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_ToolStripStatusLabel5_TextureInfo = value;
+			val = _ToolStripStatusLabel5_TextureInfo;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[field: AccessedThroughProperty("ToolStripSplitButton1_SetViewMode")]
+	internal virtual ToolStripSplitButton ToolStripSplitButton1_SetViewMode { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[field: AccessedThroughProperty("ToolStripStatusLabel6_ModelInfo")]
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel6_ModelInfo { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[AccessedThroughProperty("ToolStripStatusLabel7_AboutViewer")]
+	private ToolStripStatusLabel _ToolStripStatusLabel7_AboutViewer;
+
+	internal virtual ToolStripStatusLabel ToolStripStatusLabel7_AboutViewer
+	{
+		get
+		{
+			return _ToolStripStatusLabel7_AboutViewer;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = ToolStripStatusLabel7_AboutViewer_Click;
+			ToolStripStatusLabel val = _ToolStripStatusLabel7_AboutViewer;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_ToolStripStatusLabel7_AboutViewer = value;
+			val = _ToolStripStatusLabel7_AboutViewer;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[field: AccessedThroughProperty("ToolStripSplitButton2_Debug")]
+	internal virtual ToolStripSplitButton ToolStripSplitButton2_Debug { get; [MethodImpl(MethodImplOptions.Synchronized)]
+	set; }
+
+	[AccessedThroughProperty("BackViewToolStripMenuItem")]
+	private ToolStripMenuItem _BackViewToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem BackViewToolStripMenuItem
+	{
+		get
+		{
+			return _BackViewToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = BackViewToolStripMenuItem_Click;
+			ToolStripMenuItem val = _BackViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_BackViewToolStripMenuItem = value;
+			val = _BackViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("FrontViewToolStripMenuItem")]
+	private ToolStripMenuItem _FrontViewToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem FrontViewToolStripMenuItem
+	{
+		get
+		{
+			return _FrontViewToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = FrontViewToolStripMenuItem_Click;
+			ToolStripMenuItem val = _FrontViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_FrontViewToolStripMenuItem = value;
+			val = _FrontViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("RightViewToolStripMenuItem")]
+	private ToolStripMenuItem _RightViewToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem RightViewToolStripMenuItem
+	{
+		get
+		{
+			return _RightViewToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = RightViewToolStripMenuItem_Click;
+			ToolStripMenuItem val = _RightViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_RightViewToolStripMenuItem = value;
+			val = _RightViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("LeftViewToolStripMenuItem")]
+	private ToolStripMenuItem _LeftViewToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem LeftViewToolStripMenuItem
+	{
+		get
+		{
+			return _LeftViewToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = LeftViewToolStripMenuItem_Click;
+			ToolStripMenuItem val = _LeftViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_LeftViewToolStripMenuItem = value;
+			val = _LeftViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("BottomViewToolStripMenuItem")]
+	private ToolStripMenuItem _BottomViewToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem BottomViewToolStripMenuItem
+	{
+		get
+		{
+			return _BottomViewToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = BottomViewToolStripMenuItem_Click;
+			ToolStripMenuItem val = _BottomViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_BottomViewToolStripMenuItem = value;
+			val = _BottomViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("TopViewToolStripMenuItem")]
+	private ToolStripMenuItem _TopViewToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem TopViewToolStripMenuItem
+	{
+		get
+		{
+			return _TopViewToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = TopViewToolStripMenuItem_Click;
+			ToolStripMenuItem val = _TopViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_TopViewToolStripMenuItem = value;
+			val = _TopViewToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("FreeRotateToolStripMenuItem")]
+	private ToolStripMenuItem _FreeRotateToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem FreeRotateToolStripMenuItem
+	{
+		get
+		{
+			return _FreeRotateToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = FreeRotateToolStripMenuItem_Click;
+			ToolStripMenuItem val = _FreeRotateToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_FreeRotateToolStripMenuItem = value;
+			val = _FreeRotateToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("TestTextureToolStripMenuItem")]
+	private ToolStripMenuItem _TestTextureToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem TestTextureToolStripMenuItem
+	{
+		get
+		{
+			return _TestTextureToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = TestTextureToolStripMenuItem_Click;
+			ToolStripMenuItem val = _TestTextureToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_TestTextureToolStripMenuItem = value;
+			val = _TestTextureToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	[AccessedThroughProperty("LoadMDLToolStripMenuItem")]
+	private ToolStripMenuItem _LoadMDLToolStripMenuItem;
+
+	internal virtual ToolStripMenuItem LoadMDLToolStripMenuItem
+	{
+		get
+		{
+			return _LoadMDLToolStripMenuItem;
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		set
+		{
+			EventHandler value2 = LoadMDLToolStripMenuItem_Click;
+			ToolStripMenuItem val = _LoadMDLToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click -= value2;
+			}
+			_LoadMDLToolStripMenuItem = value;
+			val = _LoadMDLToolStripMenuItem;
+			if (val != null)
+			{
+				val.Click += value2;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Add and remove are synchronized on the form instance. Delegate.Combine and Delegate.Remove
+	/// return new delegates, so a copy taken before raising the event is not changed by later
+	/// subscriptions.
+	/// </summary>
+	public event ObjectChanged ObjectChanged
+	{
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		add
+		{
+			ObjectChangedEvent = (ObjectChanged)Delegate.Combine(ObjectChangedEvent, value);
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		remove
+		{
+			ObjectChangedEvent = (ObjectChanged)Delegate.Remove(ObjectChangedEvent, value);
+		}
+	}
+
+	/// <summary>
+	/// FormClosing and Load are attached before InitializeComponent. The click handlers are
+	/// attached inside InitializeComponent through the property setters when each control is
+	/// assigned.
+	/// </summary>
+	public Form1()
+	{
+		((Form)this).FormClosing += new FormClosingEventHandler(Form1_FormClosing);
+		Load += Form1_Load;
+		reader = new AllObjectReader();
+		ThisObjectReader_AllObjectReader = new AllObjectReader();
+		ThisObjectRenderer_Renderer3DSettings = new Renderer3DSettings();
+		ThisObjectReader_ObjectReaderSettings = new ObjectReaderSettings();
+		ThisObjectModel3D_ObjectModel = new ObjectModel();
+		ThisProgress = new LoadingCircle();
+		// The command line arguments are captured once, when the form is constructed.
+		CommandLineArgs = MyProject.Application.CommandLineArgs;
+		InitializeComponent();
+	}
+
+	[DebuggerNonUserCode]
+	protected override void Dispose(bool disposing)
+	{
+		// The finally block makes base disposal run even if disposing the components throws.
+		try
+		{
+			if (disposing && components != null)
+			{
+				components.Dispose();
+			}
+		}
+		finally
+		{
+			base.Dispose(disposing);
+		}
+	}
+
+	[DebuggerStepThrough]
+	private void InitializeComponent()
+	{
+		ComponentResourceManager resources = new ComponentResourceManager(typeof(Form1));
+		Renderer3DControl1 = new Renderer3DControl();
+		StatusStrip1 = new StatusStrip();
+		ToolStripStatusLabel1_SetColor = new ToolStripStatusLabel();
+		ToolStripStatusLabel2_LodCounter = new ToolStripStatusLabel();
+		ToolStripStatusLabel3_LodInfo = new ToolStripStatusLabel();
+		ToolStripStatusLabel4_TextureCounter = new ToolStripStatusLabel();
+		ToolStripStatusLabel5_TextureInfo = new ToolStripStatusLabel();
+		ToolStripSplitButton1_SetViewMode = new ToolStripSplitButton();
+		FreeRotateToolStripMenuItem = new ToolStripMenuItem();
+		FrontViewToolStripMenuItem = new ToolStripMenuItem();
+		BackViewToolStripMenuItem = new ToolStripMenuItem();
+		TopViewToolStripMenuItem = new ToolStripMenuItem();
+		BottomViewToolStripMenuItem = new ToolStripMenuItem();
+		LeftViewToolStripMenuItem = new ToolStripMenuItem();
+		RightViewToolStripMenuItem = new ToolStripMenuItem();
+		ToolStripStatusLabel6_ModelInfo = new ToolStripStatusLabel();
+		ToolStripStatusLabel7_AboutViewer = new ToolStripStatusLabel();
+		ToolStripSplitButton2_Debug = new ToolStripSplitButton();
+		TestTextureToolStripMenuItem = new ToolStripMenuItem();
+		LoadMDLToolStripMenuItem = new ToolStripMenuItem();
+		loadingCircleToolStripMenuItem1 = new LoadingCircleToolStripMenuItem();
+		OpenMDLToolStripMenuItem = new ToolStripMenuItem();
+		ColorDialog1 = new ColorDialog();
+		OpenFileDialog1 = new OpenFileDialog();
+		loadingCircle = new LoadingCircle();
+		StatusStrip1.SuspendLayout();
+		((Control)this).SuspendLayout();
+		((Control)Renderer3DControl1).Dock = DockStyle.Fill;
+		((Control)Renderer3DControl1).Location = new Point(0, 0);
+		((Control)Renderer3DControl1).Name = "Renderer3DControl1";
+		Renderer3DControl1.ShowToolbar = true;
+		((Control)Renderer3DControl1).Size = new Size(846, 529);
+		((Control)Renderer3DControl1).TabIndex = 0;
+		((StatusStrip)StatusStrip1).Items.AddRange((ToolStripItem[])(object)new ToolStripItem[9]
+		{
+			(ToolStripItem)ToolStripStatusLabel1_SetColor,
+			(ToolStripItem)ToolStripStatusLabel2_LodCounter,
+			(ToolStripItem)ToolStripStatusLabel3_LodInfo,
+			(ToolStripItem)ToolStripStatusLabel4_TextureCounter,
+			(ToolStripItem)ToolStripStatusLabel5_TextureInfo,
+			(ToolStripItem)ToolStripSplitButton1_SetViewMode,
+			(ToolStripItem)ToolStripStatusLabel6_ModelInfo,
+			(ToolStripItem)ToolStripStatusLabel7_AboutViewer,
+			(ToolStripItem)ToolStripSplitButton2_Debug
+		});
+		((Control)StatusStrip1).Location = new Point(0, 504);
+		((Control)StatusStrip1).Name = "StatusStrip1";
+		StatusStrip1.RenderMode = ToolStripRenderMode.ManagerRenderMode;
+		StatusStrip1.RightToLeft = RightToLeft.No;
+		StatusStrip1.ShowItemToolTips = true;
+		((Control)StatusStrip1).Size = new Size(846, 25);
+		((Control)StatusStrip1).TabIndex = 1;
+		((Control)StatusStrip1).Text = "StatusStrip1";
+		ToolStripStatusLabel1_SetColor.BorderSides = ToolStripStatusLabelBorderSides.All;
+		ToolStripStatusLabel1_SetColor.BorderStyle = Border3DStyle.Raised;
+		((ToolStripItem)ToolStripStatusLabel1_SetColor).Image = Resources.btn_ico_colorpicker;
+		((ToolStripItem)ToolStripStatusLabel1_SetColor).Name = "ToolStripStatusLabel1_SetColor";
+		((ToolStripItem)ToolStripStatusLabel1_SetColor).Size = new Size(75, 20);
+		((ToolStripItem)ToolStripStatusLabel1_SetColor).Text = "Set Color";
+		((ToolStripItem)ToolStripStatusLabel1_SetColor).ToolTipText = "Set the background color of the viewing area";
+		ToolStripStatusLabel2_LodCounter.BorderSides = ToolStripStatusLabelBorderSides.All;
+		ToolStripStatusLabel2_LodCounter.BorderStyle = Border3DStyle.Sunken;
+		((ToolStripItem)ToolStripStatusLabel2_LodCounter).Name = "ToolStripStatusLabel2_LodCounter";
+		((ToolStripItem)ToolStripStatusLabel2_LodCounter).Size = new Size(48, 20);
+		((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = "0 LODs";
+		((ToolStripItem)ToolStripStatusLabel2_LodCounter).ToolTipText = "Total of LODs in this model";
+		ToolStripStatusLabel3_LodInfo.BorderSides = ToolStripStatusLabelBorderSides.All;
+		ToolStripStatusLabel3_LodInfo.BorderStyle = Border3DStyle.Raised;
+		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Image = Resources.btn_ico_lodtxt;
+		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Name = "ToolStripStatusLabel3_LodInfo";
+		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Size = new Size(106, 20);
+		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Text = "Show LOD Info";
+		((ToolStripItem)ToolStripStatusLabel3_LodInfo).ToolTipText = "Show details for all LODs in model";
+		ToolStripStatusLabel4_TextureCounter.BorderSides = ToolStripStatusLabelBorderSides.All;
+		ToolStripStatusLabel4_TextureCounter.BorderStyle = Border3DStyle.Sunken;
+		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Name = "ToolStripStatusLabel4_TextureCounter";
+		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Size = new Size(64, 20);
+		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = "0 Textures";
+		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).ToolTipText = "Total of textures used by this model";
+		ToolStripStatusLabel5_TextureInfo.BorderSides = ToolStripStatusLabelBorderSides.All;
+		ToolStripStatusLabel5_TextureInfo.BorderStyle = Border3DStyle.Raised;
+		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Image = Resources.btn_ico_texture2;
+		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Name = "ToolStripStatusLabel5_TextureInfo";
+		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Size = new Size(122, 20);
+		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Text = "Show Texture Info";
+		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).ToolTipText = "Show all textures used by this model";
+		ToolStripSplitButton1_SetViewMode.DropDownItems.AddRange((ToolStripItem[])(object)new ToolStripItem[7]
+		{
+			(ToolStripItem)FreeRotateToolStripMenuItem,
+			(ToolStripItem)FrontViewToolStripMenuItem,
+			(ToolStripItem)BackViewToolStripMenuItem,
+			(ToolStripItem)TopViewToolStripMenuItem,
+			(ToolStripItem)BottomViewToolStripMenuItem,
+			(ToolStripItem)LeftViewToolStripMenuItem,
+			(ToolStripItem)RightViewToolStripMenuItem
+		});
+		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Image = Resources.btn_ico_view;
+		((ToolStripSplitButton)ToolStripSplitButton1_SetViewMode).ImageAlign = ContentAlignment.MiddleLeft;
+		((ToolStripItem)ToolStripSplitButton1_SetViewMode).ImageTransparentColor = Color.Magenta;
+		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Name = "ToolStripSplitButton1_SetViewMode";
+		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Size = new Size(117, 23);
+		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Text = "Set View Mode";
+		((ToolStripItem)ToolStripSplitButton1_SetViewMode).ToolTipText = "Set the view direction on the model";
+		((ToolStripItem)FreeRotateToolStripMenuItem).Image = Resources.btn_ico_freerotate;
+		((ToolStripItem)FreeRotateToolStripMenuItem).Name = "FreeRotateToolStripMenuItem";
+		((ToolStripItem)FreeRotateToolStripMenuItem).Size = new Size(142, 22);
+		((ToolStripItem)FreeRotateToolStripMenuItem).Text = "Free Rotate";
+		((ToolStripItem)FreeRotateToolStripMenuItem).ToolTipText = "Freely rotate the model";
+		((ToolStripItem)FrontViewToolStripMenuItem).Image = Resources.btn_ico_front;
+		((ToolStripItem)FrontViewToolStripMenuItem).Name = "FrontViewToolStripMenuItem";
+		((ToolStripItem)FrontViewToolStripMenuItem).Size = new Size(142, 22);
+		((ToolStripItem)FrontViewToolStripMenuItem).Text = "Front View";
+		((ToolStripItem)FrontViewToolStripMenuItem).ToolTipText = "View from front";
+		((ToolStripItem)BackViewToolStripMenuItem).Image = Resources.btn_ico_back;
+		((ToolStripItem)BackViewToolStripMenuItem).Name = "BackViewToolStripMenuItem";
+		((ToolStripItem)BackViewToolStripMenuItem).Size = new Size(142, 22);
+		((ToolStripItem)BackViewToolStripMenuItem).Text = "Back View";
+		((ToolStripItem)BackViewToolStripMenuItem).ToolTipText = "View from back";
+		((ToolStripItem)TopViewToolStripMenuItem).Image = Resources.btn_ico_top;
+		((ToolStripItem)TopViewToolStripMenuItem).Name = "TopViewToolStripMenuItem";
+		((ToolStripItem)TopViewToolStripMenuItem).Size = new Size(142, 22);
+		((ToolStripItem)TopViewToolStripMenuItem).Text = "Top View";
+		((ToolStripItem)TopViewToolStripMenuItem).ToolTipText = "View from top";
+		((ToolStripItem)BottomViewToolStripMenuItem).Image = Resources.btn_ico_bottom;
+		((ToolStripItem)BottomViewToolStripMenuItem).Name = "BottomViewToolStripMenuItem";
+		((ToolStripItem)BottomViewToolStripMenuItem).Size = new Size(142, 22);
+		((ToolStripItem)BottomViewToolStripMenuItem).Text = "Bottom View";
+		((ToolStripItem)BottomViewToolStripMenuItem).ToolTipText = "View from bottom";
+		((ToolStripItem)LeftViewToolStripMenuItem).Image = Resources.btn_ico_left;
+		((ToolStripItem)LeftViewToolStripMenuItem).Name = "LeftViewToolStripMenuItem";
+		((ToolStripItem)LeftViewToolStripMenuItem).Size = new Size(142, 22);
+		((ToolStripItem)LeftViewToolStripMenuItem).Text = "Left View";
+		((ToolStripItem)LeftViewToolStripMenuItem).ToolTipText = "View from left";
+		((ToolStripItem)RightViewToolStripMenuItem).Image = Resources.btn_ico_right;
+		((ToolStripItem)RightViewToolStripMenuItem).Name = "RightViewToolStripMenuItem";
+		((ToolStripItem)RightViewToolStripMenuItem).Size = new Size(142, 22);
+		((ToolStripItem)RightViewToolStripMenuItem).Text = "Right View";
+		((ToolStripItem)RightViewToolStripMenuItem).ToolTipText = "View from right";
+		ToolStripStatusLabel6_ModelInfo.BorderSides = ToolStripStatusLabelBorderSides.All;
+		ToolStripStatusLabel6_ModelInfo.BorderStyle = Border3DStyle.Sunken;
+		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Name = "ToolStripStatusLabel6_ModelInfo";
+		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Size = new Size(163, 20);
+		ToolStripStatusLabel6_ModelInfo.Spring = true;
+		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = "no model";
+		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).ToolTipText = "Currently loaded model name";
+		ToolStripStatusLabel7_AboutViewer.BorderSides = ToolStripStatusLabelBorderSides.All;
+		ToolStripStatusLabel7_AboutViewer.BorderStyle = Border3DStyle.Raised;
+		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Image = Resources.btn_ico_about;
+		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Name = "ToolStripStatusLabel7_AboutViewer";
+		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Size = new Size(60, 20);
+		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Text = "About";
+		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).ToolTipText = "About the model viewer";
+		((ToolStripSplitButton)ToolStripSplitButton2_Debug).DisplayStyle = ToolStripItemDisplayStyle.Text;
+		((ToolStripSplitButton)ToolStripSplitButton2_Debug).DropDownItems.AddRange((ToolStripItem[])(object)new ToolStripItem[2]
+		{
+			(ToolStripItem)TestTextureToolStripMenuItem,
+			(ToolStripItem)LoadMDLToolStripMenuItem
+		});
+		((ToolStripItem)ToolStripSplitButton2_Debug).Image = (Image)resources.GetObject("ToolStripSplitButton2_Debug.Image");
+		((ToolStripItem)ToolStripSplitButton2_Debug).ImageTransparentColor = Color.Magenta;
+		((ToolStripItem)ToolStripSplitButton2_Debug).Name = "ToolStripSplitButton2_Debug";
+		((ToolStripItem)ToolStripSplitButton2_Debug).Size = new Size(45, 23);
+		((ToolStripItem)ToolStripSplitButton2_Debug).Text = "Test";
+		((ToolStripItem)ToolStripSplitButton2_Debug).Visible = false;
+		((ToolStripItem)TestTextureToolStripMenuItem).Name = "TestTextureToolStripMenuItem";
+		((ToolStripItem)TestTextureToolStripMenuItem).Size = new Size(152, 22);
+		((ToolStripItem)TestTextureToolStripMenuItem).Text = "Test Texture";
+		((ToolStripItem)LoadMDLToolStripMenuItem).Name = "LoadMDLToolStripMenuItem";
+		((ToolStripItem)LoadMDLToolStripMenuItem).Size = new Size(152, 22);
+		((ToolStripItem)LoadMDLToolStripMenuItem).Text = "Load MDL";
+		((ToolStripControlHost)loadingCircleToolStripMenuItem1).BackColor = Color.Transparent;
+		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).AccessibleName = "loadingCircleToolStripMenuItem1";
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = false;
+		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).BackColor = Color.Transparent;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.Color = Color.DarkGray;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.InnerCircleRadius = 5;
+		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Location = new Point(0, 0);
+		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Name = "loadingCircleToolStripMenuItem1";
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.NumberSpoke = 12;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.OuterCircleRadius = 11;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.RotationSpeed = 100;
+		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Size = new Size(26, 23);
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.SpokeThickness = 2;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.StylePreset = LoadingCircle.StylePresets.MacOSX;
+		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).TabIndex = 1;
+		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Visible = false;
+		((ToolStripItem)loadingCircleToolStripMenuItem1).Name = "loadingCircleToolStripMenuItem1";
+		((ToolStripControlHost)loadingCircleToolStripMenuItem1).Size = new Size(26, 23);
+		((ToolStripItem)loadingCircleToolStripMenuItem1).ToolTipText = "Loader Progress Animation";
+		((ToolStripItem)loadingCircleToolStripMenuItem1).Visible = false;
+		((ToolStripItem)OpenMDLToolStripMenuItem).Name = "OpenMDLToolStripMenuItem";
+		((ToolStripItem)OpenMDLToolStripMenuItem).Size = new Size(131, 22);
+		((ToolStripItem)OpenMDLToolStripMenuItem).Text = "Open MDL";
+		OpenFileDialog1.FileName = "OpenFileDialog1";
+		loadingCircle.Active = false;
+		((Control)loadingCircle).BackColor = Color.Transparent;
+		loadingCircle.Color = Color.DarkGray;
+		((Control)loadingCircle).ForeColor = SystemColors.HotTrack;
+		loadingCircle.InnerCircleRadius = 5;
+		((Control)loadingCircle).Location = new Point(683, 75);
+		((Control)loadingCircle).Name = "loadingCircle";
+		loadingCircle.NumberSpoke = 12;
+		loadingCircle.OuterCircleRadius = 11;
+		loadingCircle.RotationSpeed = 80;
+		((Control)loadingCircle).Size = new Size(151, 135);
+		loadingCircle.SpokeThickness = 2;
+		loadingCircle.StylePreset = LoadingCircle.StylePresets.MacOSX;
+		((Control)loadingCircle).TabIndex = 15;
+		((Control)loadingCircle).Text = "loadingCircle";
+		((ContainerControl)this).AutoScaleDimensions = new SizeF(6f, 13f);
+		((ContainerControl)this).AutoScaleMode = AutoScaleMode.Font;
+		((Form)this).ClientSize = new Size(846, 529);
+		((Control)this).Controls.Add((Control)(object)StatusStrip1);
+		((Control)this).Controls.Add((Control)(object)loadingCircle);
+		((Control)this).Controls.Add((Control)(object)Renderer3DControl1);
+		((Form)this).Icon = (Icon)resources.GetObject("$this.Icon");
+		((Control)this).Name = "Form1";
+		((Control)this).Text = "AI-Aircraft Editor Model Viewer";
+		((Control)(object)StatusStrip1).ResumeLayout(false);
+		((Control)(object)StatusStrip1).PerformLayout();
+		((Control)this).ResumeLayout(false);
+		((Control)this).PerformLayout();
+	}
+
+	/// <summary>
+	/// Stores position and size on close; LoadWindowPosition reads these same settings.
+	/// </summary>
+	private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+	{
+		MySettingsProperty.Settings.WindowLocation = ((Control)this).Location;
+		MySettingsProperty.Settings.WindowSize = ((Control)this).Size;
+	}
+
+	/// <summary>
+	/// Returns the folder the application was started from, not the current working directory.
+	/// </summary>
+	public string App_Path()
+	{
+		return AppDomain.CurrentDomain.BaseDirectory;
+	}
+
+	/// <summary>
+	/// Called when a model is loaded, cleared or changed. A null model leaves the status labels and
+	/// spinners as they are, but the renderer is still refreshed.
+	/// </summary>
+	public void OnObjectChanged(ObjectChangeLevel level, ObjectModel obj, object sender, string changeDescription)
+	{
+		currentObject = obj;
+		if (currentObject != null)
+		{
+			ObjectStatistics statistics = currentObject.GetStatistics();
+			((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = currentObject.Name + ".mdl";
+			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = Conversions.ToString(Operators.ConcatenateObject((object)Strings.Trim(Conversions.ToString(currentObject.GetNumberOfLODs())), (object)" LODs"));
+			((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = Conversions.ToString(Operators.ConcatenateObject((object)Strings.Trim(Conversions.ToString(currentObject.TextureList.Count)), (object)" Textures"));
+			// A non-null model ends the load that LoadMDLToolStripMenuItem_Click started, so both
+			// spinners stop here.
+			loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = false;
+			loadingCircle.Active = false;
+			((Control)loadingCircle).Visible = false;
+			// Operators.CompareString treats null and an empty string as equal, so both mean no
+			// pending livery.
+			if (Operators.CompareString(LoadTexture, (string)null, false) != 0)
+			{
+				currentObject.SetLivery(LoadTexture);
+				// The pending livery is cleared before the notification goes out. If that
+				// notification comes back to this form, the livery is not applied a second time.
+				LoadTexture = null;
+				// The delegate is copied to a local first, so a handler removed between the null
+				// check and the call cannot cause a null invocation.
+				ObjectChanged objectChangedEvent = ObjectChangedEvent;
+				if (objectChangedEvent != null)
+				{
+					objectChangedEvent((ObjectChangeLevel)4, currentObject, (object)this, "Changed livery");
+				}
+			}
+		}
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	/// <summary>
+	/// Sends currentObject as it stands, which is null until a model has been received.
+	/// </summary>
+	public void RaiseObjectChanged()
+	{
+		ObjectChanged objectChangedEvent = ObjectChangedEvent;
+		if (objectChangedEvent != null)
+		{
+			objectChangedEvent((ObjectChangeLevel)4, currentObject, (object)this, "New livery");
+		}
+	}
+
+	/// <summary>
+	/// Cancelling the colour dialog leaves the background unchanged.
+	/// </summary>
+	private void ToolStripStatusLabel1_SetColor_Click(object sender, EventArgs e)
+	{
+		if (ColorDialog1.ShowDialog() == DialogResult.OK)
+		{
+			ThisObjectRenderer_Renderer3DSettings.BackgroundColor = ColorDialog1.Color;
+			((Control)loadingCircle).BackColor = ThisObjectRenderer_Renderer3DSettings.BackgroundColor;
+			((Control)Renderer3DControl1).Refresh();
+		}
+	}
+
+	private void ToolStripStatusLabel3_LodInfo_Click(object sender, EventArgs e)
+	{
+		Dialog1 obj = new Dialog1();
+		// Without a model the dialog is created but never shown.
+		if (currentObject != null)
+		{
+			ObjectStatistics statistics = currentObject.GetStatistics();
+			obj.TextBox1.AppendText("*****************************************************");
+			obj.TextBox1.AppendText(Environment.NewLine + "LOD information for model: " + currentObject.Name + ".mdl");
+			obj.TextBox1.AppendText(Environment.NewLine + "*****************************************************");
+			int num = 0;
+			// Checked arithmetic throws on overflow instead of wrapping; Count - 1 cannot overflow
+			// for a count of zero or more.
+			checked
+			{
+				// The loop upper bound is Count - 1. With 3 LODs it runs i = 0..2; with none, num2
+				// is -1, the loop is skipped and only the header is shown.
+				int num2 = statistics.LOD.Count - 1;
+				for (int i = num; i <= num2; i++)
+				{
+					StatisticsLOD statisticsLOD = statistics.LOD[i];
+					obj.TextBox1.AppendText(Environment.NewLine + "LOD:         " + Conversions.ToString(statisticsLOD.Value));
+					obj.TextBox1.AppendText(Environment.NewLine + "Drawcalls:   " + Conversions.ToString(statisticsLOD.DrawCalls));
+					obj.TextBox1.AppendText(Environment.NewLine + "Triangles:   " + Conversions.ToString(statisticsLOD.Triangles));
+					obj.TextBox1.AppendText(Environment.NewLine + "Vertices:    " + Conversions.ToString(statisticsLOD.Vertices));
+					obj.TextBox1.AppendText(Environment.NewLine + "------------------");
+				}
+			}
+			((Control)obj).Text = "Model LOD Information";
+			((Form)obj).ShowDialog();
+		}
+		// Only the local reference is dropped here; the dialog is not disposed in this method.
+		obj = null;
+	}
+
+	private void ToolStripStatusLabel5_TextureInfo_Click(object sender, EventArgs e)
+	{
+		Dialog1 obj = new Dialog1();
+		// Without a model nothing is shown.
+		if (currentObject != null)
+		{
+			ObjectStatistics statistics = currentObject.GetStatistics();
+			obj.TextBox1.AppendText("*****************************************************");
+			obj.TextBox1.AppendText(Environment.NewLine + "Texture list for model: " + currentObject.Name + ".mdl");
+			obj.TextBox1.AppendText(Environment.NewLine + "*****************************************************");
+			int num = 0;
+			checked
+			{
+				int num2 = currentObject.TextureList.Count - 1;
+				for (int i = num; i <= num2; i++)
+				{
+					obj.TextBox1.AppendText(Environment.NewLine + Conversions.ToString(Operators.ConcatenateObject((object)(Strings.Trim(Conversions.ToString(i + 1)) + ": "), (object)currentObject.TextureList[i])));
+				}
+			}
+			((Control)obj).Text = "Model Texture List";
+			((Form)obj).ShowDialog();
+		}
+		obj = null;
+	}
+
+	private void ToolStripStatusLabel7_AboutViewer_Click(object sender, EventArgs e)
+	{
+		System.IO.StringWriter stringWriter = new System.IO.StringWriter();
+		stringWriter.WriteLine("The viewer component is the work and © of Sam Example at viewer-author.example.");
+		stringWriter.WriteLine("I very much appreciate his approval and help to implement it into AIAE.");
+		stringWriter.WriteLine("The circular progress animation is by courtesy and © of Alex Sample.");
+		MessageBox.Show(stringWriter.ToString(), "About Model Viewer Component", MessageBoxButtons.OK);
+	}
+
+	/// <summary>
+	/// Each view item passes its own ViewMode value and then refreshes, so the new direction is
+	/// drawn at once instead of at the next paint.
+	/// </summary>
+	private void FreeRotateToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		Renderer3DControl1.SetViewMode((ViewMode)0);
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	private void FrontViewToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		Renderer3DControl1.SetViewMode((ViewMode)3);
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	private void BackViewToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		Renderer3DControl1.SetViewMode((ViewMode)4);
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	private void TopViewToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		Renderer3DControl1.SetViewMode((ViewMode)5);
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	private void BottomViewToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		Renderer3DControl1.SetViewMode((ViewMode)6);
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	private void LeftViewToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		Renderer3DControl1.SetViewMode((ViewMode)1);
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	private void RightViewToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		Renderer3DControl1.SetViewMode((ViewMode)2);
+		((Control)Renderer3DControl1).Refresh();
+	}
+
+	/// <summary>
+	/// The order matters here. The labels are reset and listeners are told to clear the previous
+	/// model before the new file is read. Cancelling the dialog changes nothing.
+	/// </summary>
+	private void LoadMDLToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		if (OpenFileDialog1.ShowDialog() == DialogResult.OK)
+		{
+			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = "0 LODs";
+			((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = "0 Textures";
+			((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = "no model";
+			ObjectChanged objectChangedEvent = ObjectChangedEvent;
+			if (objectChangedEvent != null)
+			{
+				// Level 0 carries the previous model, which is null if none was loaded yet.
+				objectChangedEvent((ObjectChangeLevel)0, currentObject, (object)this, "Clear");
+			}
+			// No result is taken from Read. currentObject changes only in OnObjectChanged.
+			ThisObjectReader_AllObjectReader.Read(OpenFileDialog1.FileName);
+			// The spinners start after Read is called, and they stop in OnObjectChanged once a
+			// non-null model arrives.
+			loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = true;
+			loadingCircle.Active = true;
+			((Control)loadingCircle).Visible = true;
+		}
+	}
+
+	/// <summary>
+	/// Needs a loaded model with at least one livery. Otherwise the click does nothing.
+	/// </summary>
+	private void TestTextureToolStripMenuItem_Click(object sender, EventArgs e)
+	{
+		if (!Information.IsNothing((object)currentObject) && currentObject.Liveries.Count > 0)
+		{
+			new Random().Next(0, checked(currentObject.Liveries.Count - 1));
+			currentObject.SetLivery("HIGH_VIZ_XM650");
+			ObjectChanged objectChangedEvent = ObjectChangedEvent;
+			if (objectChangedEvent != null)
+			{
+				// Level 4 is the same level OnObjectChanged uses after applying a pending livery.
+				objectChangedEvent((ObjectChangeLevel)4, currentObject, (object)this, "Changed livery");
+			}
+		}
+	}
+
+	/// <summary>
+	/// Restores the saved position only when it lies on a connected screen. Only the exact point
+	/// (-1, -1) counts as nothing saved, because the test uses "or"; a point like (-1, 200) still
+	/// goes on to the screen check.
+	/// </summary>
+	private void LoadWindowPosition()
+	{
+		if (MySettingsProperty.Settings.WindowLocation.X != -1 || MySettingsProperty.Settings.WindowLocation.Y != -1)
+		{
+			bool flag = false;
+			Screen[] allScreens = Screen.AllScreens;
+			foreach (Screen val in allScreens)
+			{
+				// Only the top-left corner is tested. A window whose corner lies on a screen is
+				// restored even if most of it hangs off that screen.
+				if (val.Bounds.Contains(MySettingsProperty.Settings.WindowLocation))
+				{
+					flag = true;
+					break;
+				}
+			}
+			// Size is restored only together with location. If no screen holds the saved point,
+			// both are ignored and the form keeps its default start position.
+			if (flag)
+			{
+				((Form)this).StartPosition = FormStartPosition.Manual;
+				((Control)this).Location = MySettingsProperty.Settings.WindowLocation;
+				((Control)this).Size = MySettingsProperty.Settings.WindowSize;
+			}
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using DigitalRune.Windows.TextEditor.GUI;
+using DigitalRune.Windows.TextEditor.GUI.Completion;
+using EvviRex.Utils;
+
+namespace EvviRex.scenProc.Steps.Arguments
+{
+    /// <summary>
+    /// Day/night argument whose valid values and completion list both come from DayNightValues, so
+    /// the two cannot disagree.
+    /// </summary>
+    public class DayNight : StepArgument
+    {
+        #region Public methods
+
+        /// <summary>
+        /// Initializes a new instance of the DayNight class.
+        /// </summary>
+        /// <param name="step">The step to which the attribute belongs.</param> 
+        public DayNight(ProcStep step) : base(step, StepArgumentType.DayNight, true) { }
+
+        /// <summary>
+        /// Returns whether a given value is valid for an attribute.
+        /// </summary>
+        /// <param name="value">The value to validate.</param> 
+        /// <param name="errorMessage">Will receive a validation error message if validation failed, and a string.Empty otherwise.</param> 
+        /// <returns>Whether the given value is valid for the attribute, and false otherwise.</returns> 
+        public override ValidationState Validate(string value, out string errorMessage)
+        {
+            // What the helper accepts, such as casing or multiple values, is decided by
+            // ValidateAllowedEnumValues rather than here.
+            return ValidateAllowedEnumValues<DayNightValues>(value, "Day/night option", out errorMessage);
+        }
+
+        /// <summary>
+        /// Returns the code completion contained for a particular document state.
+        /// </summary>
+        /// <param name="fileName">The name of the active file.</param>
+        /// <param name="textArea">Will receive the TextArea to which the completion data will be added.</param> 
+        /// <param name="charTyped">The last character typed by the user.</param> 
+        /// <returns>The completion data.</returns> 
+        public override ICompletionData[] GenerateCompletionData(string fileName, TextArea textArea, char charTyped)
+        {
+            return GetCompletionFromEnum<DayNightValues>();
+        }
+        #endregion
+    }
+}

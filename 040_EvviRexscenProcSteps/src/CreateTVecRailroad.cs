@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace EvviRex.scenProc.Steps
+{
+	/// <summary>
+	/// Railroad lines, using the shared CreateTVecFeature process.
+	/// </summary>
+	public class CreateTVecRailroad : CreateTVecFeature
+	{
+		public CreateTVecRailroad() : base("CreateTVecRailroad",
+			"Create railroad terrain vector lines from the selected features.",
+			[2])
+		{
+			AddArgumentDefinition(Arguments.StepArgumentType.Filter,
+				"filter",
+				"Filter to select the features to create terrain vectors from.");
+			AddArgumentDefinition(Arguments.StepArgumentType.TerrainTextureGUID,
+				"guid",
+				"The GUID of the terrain vector type to use.");
+		}
+
+		public override void Process(List<DataModel.GridCell> cells, string[] arguments)
+		{
+			// Only line features are selected.
+			Process(cells, arguments, "LINE", VectorType.RAILROAD.ToString());
+		}
+	}
+}

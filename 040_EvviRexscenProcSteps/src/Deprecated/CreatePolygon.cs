@@ -1,0 +1,15 @@
+namespace EvviRex.scenProc.Steps.Deprecated
+{
+    /// <summary>
+    /// Uses the default implementation for deprecated steps
+    /// </summary>
+    internal class CreatePolygon : DeprecatedStep
+    {
+        /// <summary>
+        /// The replacement name "None" is passed, which marks this step as having no successor.
+        /// </summary>
+        public CreatePolygon() : base("CreatePolygon", "None")
+        {
+        }
+    }
+}

@@ -1,0 +1,495 @@
+using EvviRex.Coordinates;
+using EvviRex.Geometry;
+using OSGeo.OSR;
+
+namespace EvviRex.scenProc.DataModel;
+
+/// <summary>
+/// Adds special attributes (FTYPE, FAREA, FSHAPE and so on) computed from geometry on demand, plus
+/// layer and source file kept as indexer indices.
+/// </summary>
+public abstract class BaseFeature : Attributes
+{
+    private const double PERPENDICULAR_EPS = 3.0;
+
+    private const double PARALLEL_DOT_THRESHOLD = 0.98;
+
+    private const double RECTANGLE_AREA_RATIO_THRESHOLD = 0.98;
+
+    private const double SQUARE_RATIO_THRESHOLD = 0.98;
+
+    private const double CIRCLE_RADIUS_RATIO_THRESHOLD = 0.95;
+
+    private const double CIRCLE_AREA_EPS = 0.05;
+
+    private int _layerIndex = -1;
+
+    private int _fileIndex = -1;
+
+    public abstract BoundingBox GetBoundingBox();
+
+    public abstract Polygon GetMinimumAreaPolygon();
+
+    protected abstract double GetArea();
+
+    public abstract int NumberOfVertices(int hole = -1);
+
+    public abstract int NumberOfHoles();
+
+    public abstract Vector3D GetVertex(int index, int hole = -1);
+
+    public abstract BaseFeature Copy(bool copyAttributes = true);
+
+    public abstract void SetElevation(double elevation);
+
+    public abstract void SetVertexElevation(double elevation, int index, int hole = -1);
+
+    public abstract void ReProject(CoordinateTransformation coordinateTransformation);
+
+    public abstract List<BaseFeature> Simplify(double tolerance);
+
+    public abstract List<BaseFeature> Subtract(PolygonFeature poly);
+
+    public abstract List<BaseFeature> Intersection(PolygonFeature poly);
+
+    public abstract BaseFeature Buffer(double size);
+
+    protected abstract AttributeString GetFeatureTypeAttribute();
+
+    /// <summary>
+    /// Turn angle at vertex i+1 between edges (i,i+1) and (i+1,i+2), with all points projected onto
+    /// a flat plane around vertex 0. Indices reach count+1, so the closing turns depend on how
+    /// GetVertex treats indices past the last vertex.
+    /// </summary>
+    private List<double> GetAnglesList()
+    {
+        CoordinateConverter coordinateConverter = new CoordinateConverter();
+        List<double> list = new List<double>();
+        for (int i = 0; i < NumberOfVertices(); i++)
+        {
+            Vector3D vector3D = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i), GetVertex(0));
+            Vector3D vector3D2 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 1), GetVertex(0));
+            Vector3D vector3D3 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 2), GetVertex(0));
+            Vector3D vector3D4 = vector3D2 - vector3D;
+            Vector3D vector3D5 = vector3D3 - vector3D2;
+            double num = vector3D4.AngleWith(vector3D5);
+            // Wraps into [-180, 180] so the sign gives the turn direction, e.g. 270 becomes -90.
+            if (num > 180.0)
+            {
+                num -= 360.0;
+            }
+            if (num < -180.0)
+            {
+                num += 360.0;
+            }
+            list.Add(num);
+        }
+        return list;
+    }
+
+    private AttributeDouble GetRandomAttribute()
+    {
+        // Seeded from the bounding-box centre, so a feature gets the same value on every run while
+        // its position is unchanged.
+        return new AttributeDouble(new Random(GetBoundingBox().Center.GetSeed()).NextDouble());
+    }
+
+    private AttributeInteger GetNumberOfVerticesAttribute()
+    {
+        return new AttributeInteger(NumberOfVertices());
+    }
+
+    private AttributeDouble GetMinimumSideAttribute()
+    {
+        // Stays double.MaxValue when the feature has no vertices.
+        double num = double.MaxValue;
+        for (int i = 0; i < NumberOfVertices(); i++)
+        {
+            Vector3D vertex = GetVertex(i);
+            Vector3D vertex2 = GetVertex(i + 1);
+            double num2 = CalculateLength(new Edge(vertex, vertex2));
+            if (num2 < num)
+            {
+                num = num2;
+            }
+        }
+        return new AttributeDouble(num);
+    }
+
+    private AttributeDouble GetMaximumSideAttribute()
+    {
+        double num = 0.0;
+        for (int i = 0; i < NumberOfVertices(); i++)
+        {
+            Vector3D vertex = GetVertex(i);
+            Vector3D vertex2 = GetVertex(i + 1);
+            double num2 = CalculateLength(new Edge(vertex, vertex2));
+            if (num2 > num)
+            {
+                num = num2;
+            }
+        }
+        return new AttributeDouble(num);
+    }
+
+    /// <summary>
+    /// Product of two adjacent edges of the minimum-area polygon, so this is the enclosing
+    /// rectangle's area rather than the true area. Edges of 10 m and 20 m give 200.
+    /// </summary>
+    private AttributeDouble GetAreaAttribute()
+    {
+        Polygon minimumAreaPolygon = GetMinimumAreaPolygon();
+        double num = CalculateLength(minimumAreaPolygon.GetEdge(0));
+        double num2 = CalculateLength(minimumAreaPolygon.GetEdge(1));
+        return new AttributeDouble(num * num2);
+    }
+
+    /// <summary>
+    /// True area over enclosing-rectangle area: 1 for a rectangle, about 0.785 for a circle.
+    /// </summary>
+    private AttributeDouble GetAreaRatioAttribute()
+    {
+        double area = GetArea();
+        return new AttributeDouble(area / GetAreaAttribute().DoubleValue());
+    }
+
+    private AttributeDouble GetLengthAttribute()
+    {
+        Polygon minimumAreaPolygon = GetMinimumAreaPolygon();
+        double num = CalculateLength(minimumAreaPolygon.GetEdge(0));
+        double num2 = CalculateLength(minimumAreaPolygon.GetEdge(1));
+        return new AttributeDouble(Math.Max(num, num2));
+    }
+
+    private AttributeDouble GetWidthAttribute()
+    {
+        Polygon minimumAreaPolygon = GetMinimumAreaPolygon();
+        double num = CalculateLength(minimumAreaPolygon.GetEdge(0));
+        double num2 = CalculateLength(minimumAreaPolygon.GetEdge(1));
+        return new AttributeDouble(Math.Min(num, num2));
+    }
+
+    private AttributeDouble GetHeadingAttribute()
+    {
+        return new AttributeDouble(CalculateHeading(GetMinimumAreaPolygon().GetEdge(0)));
+    }
+
+    private AttributeDouble GetCircumferenceAttribute()
+    {
+        return new AttributeDouble(GetCircumference());
+    }
+
+    /// <summary>
+    /// Width over length, in (0, 1]: 5 by 20 gives 0.25, and a square gives 1.
+    /// </summary>
+    private AttributeDouble GetRatioAttribute()
+    {
+        double num = GetWidthAttribute().DoubleValue();
+        double num2 = GetLengthAttribute().DoubleValue();
+        return new AttributeDouble(num / num2);
+    }
+
+    private AttributeInteger GetNumberOfPerpendicularAnglesAttribute()
+    {
+        List<double> anglesList = GetAnglesList();
+        int num = 0;
+        foreach (double item in anglesList)
+        {
+            // An angle counts as perpendicular within 3 degrees of ±90, the same tolerance as
+            // PERPENDICULAR_EPS.
+            if (Math.Abs(Math.Abs(item) - 90.0) < 3.0)
+            {
+                num++;
+            }
+        }
+        return new AttributeInteger(num);
+    }
+
+    private AttributeInteger GetNumberOfNotParallelEdgesAttribute()
+    {
+        Dictionary<Vector3D, List<Line>> parallelDict = GetParallelDict();
+        int num = 0;
+        foreach (var item in parallelDict)
+        {
+            // A direction group with a single edge has no parallel partner.
+            if (item.Value.Count < 2)
+            {
+                num++;
+            }
+        }
+        return new AttributeInteger(num);
+    }
+
+    private AttributeInteger GetConvexAttribute()
+    {
+        List<double> anglesList = GetAnglesList();
+        // After sorting, the first and last entries are the extreme turns. Equal signs mean every
+        // turn goes the same way. A zero (collinear) turn has sign 0 and makes the result 0 when
+        // mixed with nonzero turns. With no vertices the list is empty and indexing throws.
+        anglesList.Sort();
+        if (Math.Sign(anglesList[0]) != Math.Sign(anglesList[^1]))
+        {
+            return new AttributeInteger(0);
+        }
+        return new AttributeInteger(1);
+    }
+
+    private AttributeString GetLayerAttribute()
+    {
+        // -1 means the layer was never set.
+        if (_layerIndex == -1)
+        {
+            return new AttributeString(string.Empty);
+        }
+        return new AttributeString(AttributeValueIndexer.Instance.GetLayerValue(_layerIndex));
+    }
+
+    private AttributeString GetFromFileAttribute()
+    {
+        if (_fileIndex != -1)
+        {
+            // FROMFILE gives the file name only; FROMPATH gives the stored full path.
+            return new AttributeString(Path.GetFileName(AttributeValueIndexer.Instance.GetFileValue(_fileIndex)));
+        }
+        return new AttributeString(string.Empty);
+    }
+
+    private AttributeString GetFromPathAttribute()
+    {
+        if (_fileIndex == -1)
+        {
+            return new AttributeString(string.Empty);
+        }
+        return new AttributeString(AttributeValueIndexer.Instance.GetFileValue(_fileIndex));
+    }
+
+    private AttributeString GetShapeAttribute()
+    {
+        // Order matters: rectangle and square are tested first, then L-shape, then circle. An area
+        // ratio above 0.98 qualifies whatever the vertex count.
+        if ((NumberOfVertices() == 4 && GetNumberOfPerpendicularAnglesAttribute().IntegerValue() == 4) || GetAreaRatioAttribute().DoubleValue() > 0.98)
+        {
+            double num = GetMinimumSideAttribute().DoubleValue();
+            double num2 = GetMaximumSideAttribute().DoubleValue();
+            // Square when the shortest side is within 2% of the longest, e.g. 10 and 10.1 gives
+            // 0.99.
+            if (!(num / num2 > 0.98))
+            {
+                return new AttributeString("RECTANGLE");
+            }
+            return new AttributeString("SQUARE");
+        }
+        if (NumberOfVertices() == 6 && GetNumberOfPerpendicularAnglesAttribute().IntegerValue() == 6)
+        {
+            return new AttributeString("LSHAPE");
+        }
+        // Circle when the nearest and farthest vertices from the bounding-box centre differ by
+        // under 5%, and the true area is within 5% of pi times the mean radius squared. A mean
+        // radius of 10 gives 314.16, so an area of 300 gives a ratio of 0.955, which passes.
+        List<double> centerRadiusList = GetCenterRadiusList();
+        double area = GetArea();
+        double num3 = Math.PI * Math.Pow(centerRadiusList.Average(), 2.0);
+        double num4 = area / num3;
+        if (centerRadiusList.First() / centerRadiusList.Last() > 0.95 && num4 > 0.95 && num4 < 1.05)
+        {
+            return new AttributeString("CIRCLE");
+        }
+        return new AttributeString("OTHER");
+    }
+
+    public override AttributeValue GetSpecialAttributes(string category)
+    {
+        switch (category)
+        {
+            case "FTYPE":
+                return GetFeatureTypeAttribute();
+            case "FRAND":
+                return GetRandomAttribute();
+            case "FNUMVERT":
+                return GetNumberOfVerticesAttribute();
+            case "FMAXSIDE":
+                return GetMaximumSideAttribute();
+            case "FMINSIDE":
+                return GetMinimumSideAttribute();
+            case "FAREA":
+                return GetAreaAttribute();
+            case "FAREARAT":
+                return GetAreaRatioAttribute();
+            case "FLENGTH":
+                return GetLengthAttribute();
+            case "FWIDTH":
+                return GetWidthAttribute();
+            case "FHEADING":
+                return GetHeadingAttribute();
+            case "FCIRCUM":
+                return GetCircumferenceAttribute();
+            case "FRATIO":
+                return GetRatioAttribute();
+            case "FNUMPERPANG":
+                return GetNumberOfPerpendicularAnglesAttribute();
+            case "FNUMNOTPAR":
+                return GetNumberOfNotParallelEdgesAttribute();
+            case "FCONVEX":
+                return GetConvexAttribute();
+            case "FLAYER":
+                return GetLayerAttribute();
+            case "FROMFILE":
+                return GetFromFileAttribute();
+            case "FROMPATH":
+                return GetFromPathAttribute();
+            case "FSHAPE":
+                return GetShapeAttribute();
+            // Unknown category names yield AttributeMissing rather than throwing.
+            default:
+                return new AttributeMissing();
+        }
+    }
+
+    private List<double> GetCenterRadiusList()
+    {
+        List<double> list = new List<double>();
+        Vector3D center = GetBoundingBox().Center;
+        for (int i = 0; i < NumberOfVertices(); i++)
+        {
+            Vector3D vertex = GetVertex(i);
+            Edge e = new Edge(center, vertex);
+            list.Add(CalculateLength(e));
+        }
+        // Sorted ascending, so First is the smallest radius and Last the largest.
+        list.Sort();
+        return list;
+    }
+
+    /// <summary>
+    /// Includes the closing edge from the last vertex back to the first.
+    /// </summary>
+    protected virtual double GetCircumference()
+    {
+        double num = 0.0;
+        for (int i = 0; i < NumberOfVertices(); i++)
+        {
+            Vector3D vertex = GetVertex(i);
+            Vector3D vertex2 = GetVertex(i + 1);
+            Edge e = new Edge(vertex, vertex2);
+            num += CalculateLength(e);
+        }
+        return num;
+    }
+
+    /// <summary>
+    /// Groups edges by direction. Directions are flipped into the half-plane facing (1,1), so
+    /// opposite sides of a rectangle land in one group. A dot product above 0.98 means within about
+    /// 11.5 degrees of the group's key, which is its first edge's direction.
+    /// </summary>
+    public Dictionary<Vector3D, List<Line>> GetParallelDict()
+    {
+        CoordinateConverter coordinateConverter = new CoordinateConverter();
+        Vector3D b = new Vector3D(1.0, 1.0, 0.0).Normalize();
+        Dictionary<Vector3D, List<Line>> dictionary = new Dictionary<Vector3D, List<Line>>();
+        Vector3D vector3D = GetVertex(0);
+        for (int i = 0; i < NumberOfVertices(); i++)
+        {
+            Vector3D vector3D2 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i), vector3D);
+            Vector3D vector3D3 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 1), vector3D);
+            Line line = new Line(vector3D2, vector3D3);
+            Vector3D vector3D4 = line.Direction.Normalize();
+            // The negated test also skips a NaN length, not just zero.
+            if (!(vector3D4.Length() > 0.0))
+            {
+                continue;
+            }
+            if (vector3D4.Dot(b) < 0.0)
+            {
+                vector3D4.Flip();
+                // Line endpoints are swapped along with the flip, so every line in a group points
+                // the same way as its key.
+                line = new Line(vector3D3, vector3D2);
+            }
+            bool flag = false;
+            foreach (KeyValuePair<Vector3D, List<Line>> item in dictionary)
+            {
+                if (item.Key.Dot(vector3D4) > 0.98)
+                {
+                    dictionary[item.Key].Add(line);
+                    flag = true;
+                    break;
+                }
+            }
+            if (!flag)
+            {
+                dictionary.Add(vector3D4, new List<Line>());
+                dictionary[vector3D4].Add(line);
+            }
+        }
+        return dictionary;
+    }
+
+    protected static double CalculateLength(Edge e)
+    {
+        CoordinateConverter coordinateConverter = new CoordinateConverter();
+        return coordinateConverter.LatLongWGS84toFlatEarthXYZ(e.EndVertex.Coor, e.StartVertex.Coor).Length();
+    }
+
+    private static double CalculateHeading(Edge e)
+    {
+        CoordinateConverter coordinateConverter = new CoordinateConverter();
+        Vector3D v = coordinateConverter.LatLongWGS84toFlatEarthXYZ(e.EndVertex.Coor, e.StartVertex.Coor).Normalize();
+        return -v.AngleWith(new Vector3D(0.0, 1.0, 0.0));
+    }
+
+    protected BaseFeature()
+    {
+    }
+
+    /// <summary>
+    /// Copies the indices, not the strings; both features then resolve to the same indexer entries.
+    /// </summary>
+    public void CopyAttributesTo(BaseFeature toFeat)
+    {
+        base.CopyAttributesTo(toFeat);
+        toFeat._fileIndex = _fileIndex;
+        toFeat._layerIndex = _layerIndex;
+    }
+
+    public void SetLayerAttribute(string layer)
+    {
+        _layerIndex = AttributeValueIndexer.Instance.GetLayerIndex(layer);
+    }
+
+    public void SetFileAttribute(string file)
+    {
+        _fileIndex = AttributeValueIndexer.Instance.GetFileIndex(file);
+    }
+
+    public List<Vector3D> LocalVertices(Vector3D origin = null)
+    {
+        CoordinateConverter coordinateConverter = new CoordinateConverter();
+        List<Vector3D> list = new List<Vector3D>();
+        if (origin == null)
+        {
+            origin = GetVertex(0);
+        }
+        for (int i = 0; i < NumberOfVertices(); i++)
+        {
+            Vector3D v = GetVertex(i);
+            Vector3D item = coordinateConverter.LatLongWGS84toFlatEarthXYZ(v, origin);
+            list.Add(item);
+        }
+        return list;
+    }
+
+    public double GetAttributeOrParseAsDouble(string attrName)
+    {
+        if (HasAttribute(attrName))
+        {
+            return GetAttribute(attrName).DoubleValue();
+        }
+        // A non-attribute name is parsed as a number in the current culture, e.g. "12.5" gives
+        // 12.5. Anything else gives 0.
+        if (!double.TryParse(attrName, out var result))
+        {
+            return 0.0;
+        }
+        return result;
+    }
+}

@@ -1,0 +1,51 @@
+using OSGeo.GDAL;
+using OSGeo.OGR;
+
+namespace EvviRex.scenProc.DataModel
+{
+    /// <summary>
+    /// Static lookups of the installed GDAL/OGR drivers and their metadata.
+    /// </summary>
+    public static class GdalHelper
+    {
+        /// <summary>
+        /// Returns only OGR drivers that report the ODrCCreateDataSource capability, so every name
+        /// can be used to create vector output.
+        /// </summary>
+        public static List<string> GetOGRWriteDrivers()
+        {
+            List<string> vectorDrivers = new List<string>();
+            for (int i = 0; i < Ogr.GetDriverCount(); i++)
+            {
+                OSGeo.OGR.Driver drv = Ogr.GetDriver(i);
+                if (drv.TestCapability(Ogr.ODrCCreateDataSource))
+                {
+                    vectorDrivers.Add(drv.name);
+                }
+            }
+            return vectorDrivers;
+        }
+
+        /// <summary>
+        /// Returns the short name of every registered raster driver. Unlike the OGR list, no
+        /// capability test is applied.
+        /// </summary>
+        public static List<string> GetGDALWriteDrivers()
+        {
+            List<string> gdalDrivers = new List<string>();
+            for (int i = 0; i < Gdal.GetDriverCount(); i++)
+            {
+                OSGeo.GDAL.Driver drv = Gdal.GetDriver(i);
+                gdalDrivers.Add(drv.ShortName);
+            }
+
+            return gdalDrivers;
+        }
+
+        public static string? GetExtension(string format)
+        {
+            // Returns the driver's default file extension, or null if the driver declares none.
+            return Gdal.GetDriverByName(format).GetMetadataItem("DMD_EXTENSION", null);
+        }
+    }
+}
