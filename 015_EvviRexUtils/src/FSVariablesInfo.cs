@@ -52,9 +52,8 @@ namespace EvviRex.Utils
             EndAngleList = new List<double>();
             DescriptionList = new List<string>();
 
-            // Splits on Environment.NewLine, so the resource must use that line ending, or all its
-            // lines are read as a single line.
-            string[] lines = Regex.Split(UtilsResource.VariableInfo, Environment.NewLine);
+            // Lines may end in "\r\n" or "\n", whatever the platform the resource was built on.
+            string[] lines = Regex.Split(UtilsResource.VariableInfo, "\r?\n");
             foreach (string line in lines)
             {
                 // Lines starting with '#' are comments and empty lines are skipped. Every other
@@ -79,9 +78,9 @@ namespace EvviRex.Utils
                     NameList.Add(parts[2]);
                     TypeList.Add(parts[3]);
                     DefaultValueList.Add(Convert.ToInt32(parts[4]));
-                    TimeList.Add(Convert.ToDouble(parts[5]));
-                    StartAngleList.Add(Convert.ToDouble(parts[6]));
-                    EndAngleList.Add(Convert.ToDouble(parts[7]));
+                    TimeList.Add(Converter.ToDouble(parts[5]));
+                    StartAngleList.Add(Converter.ToDouble(parts[6]));
+                    EndAngleList.Add(Converter.ToDouble(parts[7]));
 
                     // The description column is optional and defaults to an empty string.
                     if (parts.Length > 8)

@@ -1,4 +1,5 @@
 using System;
+using EvviRex.Utils.Properties;
 
 namespace EvviRex.Utils
 {

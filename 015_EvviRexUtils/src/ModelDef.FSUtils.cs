@@ -6,9 +6,9 @@ using System.Xml;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 using System.Text.RegularExpressions;
-using EvviRex.Utils;
+using EvviRex.Utils.FS;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils
 {
     /// <summary>
     /// Class defintion for managing the content of the ModelDef.xml file
