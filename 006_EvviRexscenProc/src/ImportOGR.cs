@@ -11,6 +11,7 @@ using System.Diagnostics;
 
 namespace EvviRex.scenProc
 {
+    using Geometry = OSGeo.OGR.Geometry;
     public class ImportOGR : GenericImporter
     {
 

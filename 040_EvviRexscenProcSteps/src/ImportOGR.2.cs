@@ -18,6 +18,7 @@ using EvviRex.LicenseHelper;
 
 namespace EvviRex.scenProc.Steps
 {
+    using Geometry = OSGeo.OGR.Geometry;
     /// <summary>
     /// Import step that reads every layer of one or more OGR-readable files into the "all" grid
     /// cell, applying the optional bounding box and attribute filters, reprojecting each feature

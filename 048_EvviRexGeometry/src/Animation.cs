@@ -284,7 +284,7 @@ namespace EvviRex.Geometry
             return this == other;
         }
 
-        public override bool Equals(Object obj)
+        public override bool Equals(object obj)
         {
             if (obj is not Animation key)
                 return false;

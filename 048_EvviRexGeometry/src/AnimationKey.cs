@@ -101,7 +101,7 @@ namespace EvviRex.Geometry
             return this == other;
         }
 
-        public override bool Equals(Object obj)
+        public override bool Equals(object obj)
         {
             if (obj == null || GetType() != obj.GetType())
             {

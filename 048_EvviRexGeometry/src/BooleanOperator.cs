@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using EvviRex.Common;
 
 namespace EvviRex.Geometry
 {

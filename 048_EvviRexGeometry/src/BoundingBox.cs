@@ -1,4 +1,3 @@
-using EvviRex.Common;
 using System;
 
 namespace EvviRex.Geometry

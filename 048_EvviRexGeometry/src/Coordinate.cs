@@ -1,4 +1,3 @@
-using EvviRex.Common;
 
 namespace EvviRex.Geometry
 {

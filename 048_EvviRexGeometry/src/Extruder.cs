@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EvviRex.Common;
 
 namespace EvviRex.Geometry
 {
