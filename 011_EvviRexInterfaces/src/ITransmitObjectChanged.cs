@@ -28,11 +28,6 @@ namespace EvviRex.Interfaces
         ActiveAnimationChange
     }
 
-    /// <summary>
-    /// Can only change all objects like geometry, materials, animations, ...
-    /// </summary>
-    public delegate void ObjectChanged(ObjectChangeLevel level, object obj, object sender, string changeDescription);
-
     public interface ITransmitObjectChanged
     {
         event ObjectChanged ObjectChanged;

@@ -13,11 +13,6 @@ namespace EvviRex.Interfaces
         ObjectRemoved
     }
 
-    /// <summary>
-    /// The scenery is passed untyped, so listeners must cast it.
-    /// </summary>
-    public delegate void SceneryChanged(SceneryChangeLevel level, Object scenery);
-
     public interface ITransmitSceneryChanged
     {
         event SceneryChanged SceneryChanged;

@@ -1,6 +1,3 @@
-using EvviRex.ObjectModel3D;
-using EvviRex.TextureObject;
-
 namespace EvviRex.Interfaces
 {
     public interface TransmitSettingsChanged
