@@ -1,14 +1,15 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using EvviRex.Interfaces.Interfaces;
 
-namespace EvviRex.Utils
+namespace EvviRex.Utils.Error
 {
 	/// <summary>
 	/// Modal-style report dialog; it has no close box, so it is left through Continue or Send
 	/// report.
 	/// </summary>
-	public class ErrorHandler : Form
+	public class ErrorHandler : Form, IErrorReporter
 	{
         private Exception m_exception;
         private System.Windows.Forms.Button cmdContinue;
@@ -28,6 +29,28 @@ namespace EvviRex.Utils
         string attachedFileName2;
         SendError sendError;
         
+        /// <summary>
+        /// The reporter that processing code is handed (IErrorReporter); it is never shown itself.
+        /// </summary>
+        public ErrorHandler()
+        {
+        }
+
+        /// <summary>
+        /// Each reported exception opens its own report dialog: the exception's message as the
+        /// context, its inner exception as the error, and a file it names offered for upload.
+        /// </summary>
+        public void ReportError(Exception exception)
+        {
+            Exception cause = exception.InnerException ?? exception;
+            using (ErrorHandler dialog = exception is FileProcessException { FilePath: not null } fileException
+                ? new ErrorHandler(cause, exception.Message, fileException.FilePath)
+                : new ErrorHandler(cause, exception.Message))
+            {
+                dialog.ShowDialog();
+            }
+        }
+
         /// <summary>
         /// Without a file the upload checkbox is disabled, although it stays checked.
         /// </summary>
