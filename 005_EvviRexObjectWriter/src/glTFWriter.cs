@@ -154,7 +154,7 @@ namespace EvviRex.ObjectWriter
                 model.Rotate(0, 0, 180, AxisRotationOrder.ZYX, true);
             }
 
-            if (model.DisallowAnimationExport && !LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.MDLeditor))
+            if (model.DisallowAnimationExport && !LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.ExportAnimations))
             {
                 if (model.HasAnimation())
                 {
@@ -265,12 +265,12 @@ namespace EvviRex.ObjectWriter
                 WriteXMLLOD(xmlFile, model, filename);
             }
 
-            if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.MDLeditor))
+            if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.ExportAnimations))
             {
                 WriteXMLAnimation(xmlFile, model);
             }
 
-            if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.MDLeditor))
+            if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.ExportAnimations))
             {
                 if (model.HasVisibilityConditions() || model.HasMouseRectangles())
                 {

@@ -155,9 +155,8 @@ namespace EvviRex.LicenseHelper
         }
         public string GetAllowedIDs()
         {
-            // Returns null when the attribute is absent, which CheckNoValidationErrors then calls
-            // Contains on.
-            if (license != null && license.AdditionalAttributes != null) return license.AdditionalAttributes.Get("AllowedIDs");
+            // An absent attribute reads as empty, so CheckNoValidationErrors refuses the machine.
+            if (license != null && license.AdditionalAttributes != null) return license.AdditionalAttributes.Get("AllowedIDs") ?? string.Empty;
             else return string.Empty;
         }
 

@@ -11,6 +11,8 @@ namespace EvviRex.LicenseHelper
         {
             get
             {
+                // Mono has no WinNT directory provider; there the computer is named by its host name.
+                if (Environment.OSVersion.Platform == PlatformID.Unix) return Environment.MachineName;
                 DirectoryEntry dirEntry = new DirectoryEntry(string.Format("WinNT://{0},Computer", Environment.MachineName));
                 DirectoryEntries dirEntries = dirEntry.Children;
                 // Reads the SID of the first local account on this computer and keeps only its

@@ -9,7 +9,7 @@ using EvviRex.Geometry.Coordinates;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
-using EvviRex.Utils.License;
+using EvviRex.LicenseHelper;
 using Animation = EvviRex.Geometry.Animation;
 using Bone = EvviRex.Object.DataModel.Bone;
 using Material = EvviRex.Object.DataModel.Material;
@@ -103,7 +103,7 @@ namespace EvviRex.Object.Writer
         private bool CheckExportAnimations(ObjectModel objectModel)
         {
             bool includeAnimations = !objectModel.DisallowAnimationExport ||
-                                     LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.MdlSupport);
+                                     LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.ExportAnimations);
             if (objectModel.HasAnimation() && includeAnimations == false)
             {
                 RaiseLogEvent(

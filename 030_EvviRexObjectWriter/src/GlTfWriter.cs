@@ -7,7 +7,7 @@ using EvviRex.Object.DataModel;
 using EvviRex.Object.Processor;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
-using EvviRex.Utils.License;
+using EvviRex.LicenseHelper;
 using Newtonsoft.Json.Linq;
 
 namespace EvviRex.Object.Writer;
@@ -120,7 +120,7 @@ public class GlTfWriter : ObjectWriter
         }
 
         if (obj.DisallowAnimationExport &&
-            !LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.NoLimitModelExport)) {
+            !LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.ExportAnimations)) {
             if (obj.HasAnimation()) {
                 RaiseLogEvent("Exporting of animations is disabled because the model was imported from a MDL or BGL file.",
                     EventLogLevel.Warning);
@@ -219,13 +219,13 @@ public class GlTfWriter : ObjectWriter
             WriteXmlLod(xmlFile, model, filename);
         }
 
-        if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.NoLimitModelExport))
+        if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.ExportAnimations))
         {
             CheckUnknownAnimations(model);
             WriteXmlAnimation(xmlFile, model);
         }
 
-        if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.NoLimitModelExport))
+        if (!model.DisallowAnimationExport || LicenseValidator.Instance.ContainsProductFeature(ProductFeatures.ExportAnimations))
         {
             if (model.HasVisibilityConditions() || model.HasMouseRectangles())
             {

@@ -26,7 +26,7 @@ namespace EvviRex.scenProc.Steps
     {
         public CreateXMLLibObj() : base("Create XML library objects from the selected features.",
             new int[] { 6, 7, 8 },
-            SplitGridRequirement.None, ProcStepStatus.Normal, ProductFeatures.None)
+            SplitGridRequirement.None, ProcStepStatus.Normal, ProductFeatures.Free)
         {
             this.AddArgumentDefinition(StepArgumentType.Filter, "filter",
                                        "Filter to select features to create the XML library objects from.");

@@ -18,7 +18,7 @@ namespace EvviRex.scenProc.Steps
     {
         public ExportBGL() :
             base("Export XML objects to BGL file.",
-            new[] { 3, 4 }, SplitGridRequirement.None, ProcStepStatus.Normal, ProductFeatures.None, "None")
+            new[] { 3, 4 }, SplitGridRequirement.None, ProcStepStatus.Normal, ProductFeatures.Free, "None")
         {
             AddArgumentDefinition(StepArgumentType.FSVersion, "version", "FS version to export the BGL for.");
             AddArgumentDefinition(StepArgumentType.BaseFilename, "basename", "Base filename of the exported BGL files.");

@@ -20,7 +20,7 @@ namespace EvviRex.scenProc.Steps
 
         public ExportBLN() :
             base("Export features to the BLN format.",
-            new[] { 2 }, SplitGridRequirement.None, ProcStepStatus.Normal, LicenseHelper.ProductFeatures.None, "None")
+            new[] { 2 }, SplitGridRequirement.None, ProcStepStatus.Normal, LicenseHelper.ProductFeatures.Free, "None")
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select features to export.");
             AddArgumentDefinition(StepArgumentType.BaseFilename, "basename", "Base filename of the file to export to.");

@@ -13,7 +13,7 @@ namespace EvviRex.scenProc.Steps
     {
         public ExportGDAL() :
             base("Export raster features to image file.",
-            new[] { 5 }, SplitGridRequirement.After, ProcStepStatus.Normal, LicenseHelper.ProductFeatures.None, "None")
+            new[] { 5 }, SplitGridRequirement.After, ProcStepStatus.Normal, LicenseHelper.ProductFeatures.Free, "None")
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select the features to export.");
             AddArgumentDefinition(StepArgumentType.GdalFormat, "format", "Image format to export to.");

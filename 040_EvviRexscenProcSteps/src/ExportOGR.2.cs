@@ -39,7 +39,7 @@ namespace EvviRex.scenProc.Steps
 
         public ExportOGR() :
             base("Export features to one of the formats supported by OGR, for example Shapefiles.",
-            new[] { 4, 5 }, SplitGridRequirement.None, ProcStepStatus.Normal, LicenseHelper.ProductFeatures.None, "None")
+            new[] { 4, 5 }, SplitGridRequirement.None, ProcStepStatus.Normal, LicenseHelper.ProductFeatures.Free, "None")
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select features to export.");
             AddArgumentDefinition(StepArgumentType.OgrFormat, "format", "OGR format to export to.");

@@ -30,7 +30,7 @@ namespace EvviRex.scenProc.Steps
         /// <summary>
         /// Create UnloadXMLObjects processing step
         /// </summary>
-        public UnloadXMLObjects() : base("Unload all created XML objects from memory.", new int[] { 0 }, SplitGridRequirement.None, ProcStepStatus.Normal, ProductFeatures.None, "None")
+        public UnloadXMLObjects() : base("Unload all created XML objects from memory.", new int[] { 0 }, SplitGridRequirement.None, ProcStepStatus.Normal, ProductFeatures.Free, "None")
         {
         }
 
