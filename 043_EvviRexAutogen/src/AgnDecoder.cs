@@ -58,7 +58,7 @@ namespace EvviRex.Autogen
 				if (typeOfFile == "RIFF" && type == "AGNX")
 				{
 					ParseAGN();
-					tile.FsVersion = FsVersion.FS2020;
+					tile.FsVersion = FsVersion.MSFS2020;
 				}
 				else
 				{

@@ -13,7 +13,7 @@ namespace EvviRex.Autogen
 		public override string ToString()
 		{
 			using (StringWriter sw = new StringWriter()) {
-				sw.Write("AGNGenericBuilding {{{0}}} {1} {2} {3} {4} {5} {6}", GUID, Position.X, Position.Y, Direction.X, Direction.Y, Offset.X, Offset.Y);
+				sw.Write("AgnGenericBuilding {{{0}}} {1} {2} {3} {4} {5} {6}", GUID, Position.X, Position.Y, Direction.X, Direction.Y, Offset.X, Offset.Y);
 
 				return sw.ToString();
 			}

@@ -14,7 +14,7 @@ namespace EvviRex.Autogen
 		{
 			using (StringWriter sw = new StringWriter()) {
 				// The same text layout as AgnGenericBuilding; only the leading token differs.
-				sw.Write("AGNLibraryObject {{{0}}} {1} {2} {3} {4} {5} {6}", GUID, Position.X, Position.Y, Direction.X, Direction.Y, Offset.X, Offset.Y);
+				sw.Write("AgnLibraryObject {{{0}}} {1} {2} {3} {4} {5} {6}", GUID, Position.X, Position.Y, Direction.X, Direction.Y, Offset.X, Offset.Y);
 
 				return sw.ToString();
 			}

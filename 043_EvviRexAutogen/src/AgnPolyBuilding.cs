@@ -63,7 +63,7 @@ namespace EvviRex.Autogen
 		{
 			using (StringWriter sw = new StringWriter()) {
 				// Closed is printed as True or False, which Convert.ToBoolean in Parse reads back.
-				sw.Write("AGNPolyBuilding {{{0}}} {1} {2} ", GUID, Closed, ExtrusionDepth);
+				sw.Write("AgnPolyBuilding {{{0}}} {1} {2} ", GUID, Closed, ExtrusionDepth);
 				foreach (Vector3D pos in points) {
 					sw.Write("{0} {1} ", pos.X, pos.Y);
 				}

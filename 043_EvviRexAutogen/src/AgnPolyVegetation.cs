@@ -49,7 +49,7 @@ namespace EvviRex.Autogen
 			using (StringWriter sw = new StringWriter()) {
 				// Text form is the type token, the braced GUID and then X Y pairs; the vertex
 				// count is not written.
-				sw.Write("AGNPolyVegetation {{{0}}} ", GUID);
+				sw.Write("AgnPolyVegetation {{{0}}} ", GUID);
 				foreach (Vector3D pos in points) {
 					sw.Write("{0} {1} ", pos.X, pos.Y);
 				}

@@ -13,7 +13,7 @@ namespace EvviRex.Autogen
 		{
 			using (StringWriter sw = new StringWriter()) {
 				// Rectangles carry no direction, only position and offset.
-				sw.Write("AGNRectangularVegetation {{{0}}} {1} {2} {3} {4}", GUID, Position.X, Position.Y, Offset.X, Offset.Y);
+				sw.Write("AgnRectangularVegetation {{{0}}} {1} {2} {3} {4}", GUID, Position.X, Position.Y, Offset.X, Offset.Y);
 
 				return sw.ToString();
 			}

@@ -14,7 +14,7 @@ namespace EvviRex.Autogen
 			using (StringWriter sw = new StringWriter()) {
 				// There is no GUID in this text form, so it does not survive a round trip. Parse
 				// leaves it empty.
-				sw.Write("AGNRowHouse {0} {1} {2} {3} {4} {5}", Position.X, Position.Y, Direction.X, Direction.Y, Offset.X, Offset.Y);
+				sw.Write("AgnRowHouse {0} {1} {2} {3} {4} {5}", Position.X, Position.Y, Direction.X, Direction.Y, Offset.X, Offset.Y);
 
 				return sw.ToString();
 			}

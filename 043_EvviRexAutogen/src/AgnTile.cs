@@ -29,7 +29,7 @@ public class AgnTile
         Percentage68Floor = 0;
         Percentage912Floor = 0;
         Variant = -1;
-        FsVersion = FsVersion.FS9;
+        FsVersion = FsVersion.FS2004;
     }
 
     public FsVersion FsVersion { get; set; }

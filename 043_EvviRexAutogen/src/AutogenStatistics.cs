@@ -160,7 +160,7 @@ public class AutogenStatistics
     {
         // Descriptions come from the FSX/P3D roof configuration whatever version the tiles were.
         // The casts pick the SimPropAutogenConfiguration GetObjectDictionary.
-        var dict = ((SimPropAutogenConfiguration)new RoofDescriptions(FsVersion.FSX_P3D)).GetObjectDictionary();
+        var dict = ((SimPropAutogenConfiguration)new RoofDescriptions(FsVersion.FSX)).GetObjectDictionary();
         var numBuilding = 0;
         Console.WriteLine("Generic buildings");
         foreach (var it in genBuildCount)
@@ -182,7 +182,7 @@ public class AutogenStatistics
 
     private void PrintPolygonalVegetation()
     {
-        var dict = ((SimPropAutogenConfiguration)new AutogenDescriptions(FsVersion.FSX_P3D)).GetObjectDictionary();
+        var dict = ((SimPropAutogenConfiguration)new AutogenDescriptions(FsVersion.FSX)).GetObjectDictionary();
         var numVeg = 0;
         Console.WriteLine("Polygonal vegetation");
         foreach (var it in polyVegCount)
@@ -201,7 +201,7 @@ public class AutogenStatistics
 
     private void PrintRectangularVegetation()
     {
-        var dict = ((SimPropAutogenConfiguration)new AutogenDescriptions(FsVersion.FSX_P3D)).GetObjectDictionary();
+        var dict = ((SimPropAutogenConfiguration)new AutogenDescriptions(FsVersion.FSX)).GetObjectDictionary();
         var numVeg = 0;
         Console.WriteLine("Rectangular vegetation");
         foreach (var it in rectVegCount)
@@ -220,7 +220,7 @@ public class AutogenStatistics
 
     private void PrintLibraryObjects()
     {
-        var dict = new DefaultXml(FsVersion.FSX_P3D).GetObjectDictionary();
+        var dict = new DefaultXml(FsVersion.FSX).GetObjectDictionary();
         var numLib = 0;
         Console.WriteLine("Library objects");
         foreach (var it in libObjCount)
