@@ -14,8 +14,6 @@ namespace Emgu.CV
 
     public interface IInputOutputArray : IOutputArray { }
 
-    public interface IImage : IInputOutputArray { }
-
     /// <summary>A pixel type of Image: the channel count and the channel values.</summary>
     public interface IColor
     {
@@ -24,7 +22,7 @@ namespace Emgu.CV
     }
 
     /// <summary>What an input array holds: a Mat (sharing its pixels) or a scalar.</summary>
-    public class InputArray : IDisposable
+    public class InputArray
     {
         internal readonly Mat Mat;
         internal readonly double[] Scalar;
@@ -36,17 +34,15 @@ namespace Emgu.CV
         public Size GetSize() => Mat == null ? new Size(1, 1) : Mat.Size;
         public DepthType GetDepth() => Mat == null ? DepthType.Cv64F : Mat.Depth;
         public int GetChannels() => Mat == null ? Scalar.Length : Mat.NumberOfChannels;
-        public void Dispose() { }
     }
 
     /// <summary>A constant; a single value applies to every channel of the other operand.</summary>
-    public class ScalarArray : IInputArray, IDisposable
+    public class ScalarArray : IInputArray
     {
         private readonly double[] _values;
 
         public ScalarArray(double value) { _values = new[] { value }; }
 
         public InputArray GetInputArray() => new InputArray(_values);
-        public void Dispose() { }
     }
 }

@@ -9,7 +9,7 @@ namespace Emgu.CV
     /// Height x Width pixels of TColor (its Dimension channels) with TDepth elements, kept in
     /// Data [row, column, channel]. With an ROI set, the Image works on that region only.
     /// </summary>
-    public class Image<TColor, TDepth> : IImage, IDisposable where TColor : struct, IColor where TDepth : new()
+    public class Image<TColor, TDepth> : IInputOutputArray where TColor : struct, IColor where TDepth : new()
     {
         private static readonly int Channels = new TColor().Dimension;
         private static readonly DepthType ElemDepth = Mat.DepthOf(typeof(TDepth));
@@ -81,7 +81,6 @@ namespace Emgu.CV
 
         public InputArray GetInputArray() => new InputArray(Mat);
 
-        public void Dispose() { }
 
         private Image<TColor, TDepth> With(double[] v)
         {
@@ -191,6 +190,10 @@ namespace Emgu.CV
         }
 
         public Bitmap ToBitmap() => Mat.ToBitmap();
+
+        /// <summary>value minus each element (every channel), saturated.</summary>
+        public static Image<TColor, TDepth> operator -(double value, Image<TColor, TDepth> image)
+            => image.With(image.Mat.Read().Select(v => value - v).ToArray());
     }
 
     /// <summary>Converts pixels between gray (one channel) and colour orders, with alpha where there is one.</summary>

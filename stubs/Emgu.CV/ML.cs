@@ -26,7 +26,7 @@ namespace Emgu.CV.ML
     }
 
     /// <summary>Samples (one per row, or per column with ColSample) and one response per sample.</summary>
-    public class TrainData : IDisposable
+    public class TrainData
     {
         internal readonly double[][] Samples;
         internal readonly double[] Responses;
@@ -41,7 +41,6 @@ namespace Emgu.CV.ML
             if (Responses.Length != Samples.Length) throw new ArgumentException("there must be one response per sample");
         }
 
-        public void Dispose() { }
     }
 
     internal static class Model
@@ -71,7 +70,7 @@ namespace Emgu.CV.ML
     /// Multi-layer perceptron. Inputs are standardised and the training responses mapped into the
     /// activation's range (both learnt from the training data); predictions are mapped back.
     /// </summary>
-    public class ANN_MLP : IStatModel, IDisposable
+    public class ANN_MLP : IStatModel
     {
         public enum AnnMlpTrainMethod { Backprop = 0, Rprop = 1, Anneal = 2 }
 
@@ -348,14 +347,13 @@ namespace Emgu.CV.ML
             _w = e.Elements("weights").Select(x => Model.Numbers(x.Value)).ToArray();
         }
 
-        public void Dispose() { }
     }
 
     /// <summary>
     /// Support vector classifier (CSvc): one soft-margin machine per pair of classes, trained by
     /// sequential minimal optimisation; prediction is the class with most pairwise votes.
     /// </summary>
-    public class SVM : IStatModel, IDisposable
+    public class SVM : IStatModel
     {
         public enum SvmType { CSvc = 100, NuSvc = 101, OneClass = 102, EpsSvr = 103, NuSvr = 104 }
 
@@ -517,6 +515,5 @@ namespace Emgu.CV.ML
                     Model.Numbers(mc.Element("index").Value).Select(x => (int)x).ToArray(), Model.Numbers(mc.Element("coef").Value)));
         }
 
-        public void Dispose() { }
     }
 }

@@ -11,7 +11,7 @@ namespace Emgu.CV
     /// primitive array that views (ROI, rows, reshapes) share; Offset and Step, in elements, place
     /// this view in it.
     /// </summary>
-    public class Mat : IInputOutputArray, IDisposable
+    public class Mat : IInputOutputArray
     {
         internal Array Storage;
         internal int Offset;
@@ -63,7 +63,6 @@ namespace Emgu.CV
 
         public InputArray GetInputArray() => new InputArray(this);
 
-        public void Dispose() { }
 
         #region element type
 

@@ -5,7 +5,7 @@ using Emgu.CV.Structure;
 namespace Emgu.CV
 {
     /// <summary>Rows x Cols elements (times channels), kept in Data [row, column * channels].</summary>
-    public class Matrix<TDepth> : IInputOutputArray, IDisposable where TDepth : new()
+    public class Matrix<TDepth> : IInputOutputArray where TDepth : new()
     {
         private static readonly DepthType ElemDepth = Mat.DepthOf(typeof(TDepth));
 
@@ -38,7 +38,6 @@ namespace Emgu.CV
 
         public InputArray GetInputArray() => new InputArray(Mat);
 
-        public void Dispose() { }
 
         /// <summary>A view of one row; writing to it writes to this matrix.</summary>
         public Matrix<TDepth> GetRow(int row) => new Matrix<TDepth>(new Mat(Mat, new Rectangle(0, row, Cols, 1)) { FixedType = true });

@@ -1,7 +1,7 @@
 // Stand-in for Emgu.CV: the Emgu.CV.Util vectors the callers use.
 namespace Emgu.CV.Util
 {
-    public class VectorOfMat : IDisposable
+    public class VectorOfMat
     {
         private readonly List<Mat> _items = new List<Mat>();
 
@@ -10,10 +10,9 @@ namespace Emgu.CV.Util
         public void Push(Mat value) => _items.Add(value);
         public int Size => _items.Count;
         public Mat this[int index] => _items[index];
-        public void Dispose() { }
     }
 
-    public class VectorOfPoint : IDisposable
+    public class VectorOfPoint
     {
         private readonly Point[] _points;
 
@@ -21,15 +20,13 @@ namespace Emgu.CV.Util
 
         public int Size => _points.Length;
         public Point this[int index] => _points[index];
-        public void Dispose() { }
     }
 
-    public class VectorOfVectorOfPoint : IDisposable
+    public class VectorOfVectorOfPoint
     {
         internal readonly List<VectorOfPoint> Items = new List<VectorOfPoint>();
 
         public int Size => Items.Count;
         public VectorOfPoint this[int index] => Items[index];
-        public void Dispose() { }
     }
 }
