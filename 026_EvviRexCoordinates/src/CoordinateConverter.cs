@@ -76,8 +76,7 @@ public class CoordinateConverter
 
 
         LL.X = System.Math.Atan2(pos.Y, pos.X);
-        var pa1 = new Vector3D();
-        pa1.Copy(pos);
+        var pa1 = pos.Clone();
         pa1.Z = 0;
 
         var p = pa1.Length();
@@ -133,7 +132,7 @@ public class CoordinateConverter
         var refCoords = LatLongWGS84toGeoCentricXYZ(refPoint);
 
         var localXYZ = LatLongWGS84toGeoCentricXYZ(pos) - refCoords;
-        const AxisRotationOrder rotationOrderXYZ = AxisRotationOrder.XYZ;
+        const AxisRotationOrder rotationOrderXYZ = AxisRotationOrder.XYZ_Intrinsic;
 
         var tran = new Transformation();
 
@@ -151,7 +150,7 @@ public class CoordinateConverter
 
     public Vector3D RelativeGeoCentricXYZtoLatLongWGS84(Vector3D pos, Vector3D refPoint)
     {
-        const AxisRotationOrder rotationOrderXYZ = AxisRotationOrder.XYZ;
+        const AxisRotationOrder rotationOrderXYZ = AxisRotationOrder.XYZ_Intrinsic;
 
         var tran2 = new Transformation();
 

@@ -13,7 +13,7 @@ using EvviRex.Autogen;
 using EvviRex.Geometry;
 using EvviRex.Geometry.sceneryObjects;
 using EvviRex.Coordinates;
-using AF2Utils;
+using EvviRex.Utils.AF2;
 using EvviRex.Utils;
 using GeoAPI.Geometries;
 using System.Collections.Concurrent;
