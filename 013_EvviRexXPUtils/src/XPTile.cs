@@ -16,10 +16,10 @@ namespace EvviRex.XPUtils
             // The latitude is padded to 2 digits and the longitude to 3.
             return string.Format("{0}{1:00}{2}{3:000}",
                /* negative and positive Lat and Lon */
-               center.y >= 0 ? "+" : "-",
-               Math.Abs(Convert.ToInt32(Math.Floor(center.y / size) * size)),
-               center.x >= 0 ? "+" : "-",
-               Math.Abs(Convert.ToInt32(Math.Floor(center.x / size) * size)));
+               center.Y >= 0 ? "+" : "-",
+               Math.Abs(Convert.ToInt32(Math.Floor(center.Y / size) * size)),
+               center.X >= 0 ? "+" : "-",
+               Math.Abs(Convert.ToInt32(Math.Floor(center.X / size) * size)));
         }
     }
 }

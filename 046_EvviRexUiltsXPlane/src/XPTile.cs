@@ -15,10 +15,10 @@ namespace EvviRex.Uilts.XPlane
             const string format = "{0}{1:00}{2}{3:000}";
             object[] arr = [
 
-                center.X > 0.0d ? "+" : "-",
-                    Convert.ToInt32(Math.Floor(center.Y / size) * size),
-                    center.Y > 0.0d ? "+" : "-",
-                    Convert.ToInt32(Math.Floor(center.X / size) * size)];
+                center.Y >= 0.0d ? "+" : "-",
+                    Math.Abs(Convert.ToInt32(Math.Floor(center.Y / size) * size)),
+                    center.X >= 0.0d ? "+" : "-",
+                    Math.Abs(Convert.ToInt32(Math.Floor(center.X / size) * size))];
             return string.Format(format, arr);
         }
     }
