@@ -35,7 +35,7 @@ namespace EvviRex.Uilts.XPlane
             int[] point = new int[NumberOfPlanes];
             point[0] = Convert.ToUInt16(((lon - offsets[0]) / scales[0]) * 65535.0d);
             point[1] = Convert.ToUInt16(((lat - offsets[1]) / scales[1]) * 65535.0d);
-            point[2] = Convert.ToUInt16(((LimitAngle360(heading) - offsets[2]) / scales[2]) * 65535.0d);
+            point[2] = Convert.ToUInt16(((heading.LimitAngle360() - offsets[2]) / scales[2]) * 65535.0d);
             points.Add(point);
         }
 
