@@ -38,15 +38,15 @@ namespace EvviRex.Utils.FS
                 // Loop ends when fewer than 8 bytes of the RIFF body remain, since each chunk
                 // needs a 4-char tag and a 4-byte length; length here is the outer RIFF length,
                 // measured from after the header tag.
-                while (_mdlReader.BaseStream.Position + 8 < startPos + length)
+                long riffEnd = startPos + length;
+                while (_mdlReader.BaseStream.Position + 8 < riffEnd)
                 {
                     name = new string(_mdlReader.ReadChars(4));
                     // A tag read near the end of the stream with no room for its length stops
                     // parsing instead of throwing on ReadInt32.
                     if (_mdlReader.BaseStream.Length - _mdlReader.BaseStream.Position < 4)
                         break;
-                    // From here length is the current chunk's size; the outer loop bound already
-                    // used the RIFF length, so reusing the variable is harmless.
+                    // From here length is the current chunk's size; the loop bound is kept in riffEnd.
                     length = _mdlReader.ReadInt32();
 
                     switch (name)

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils.FS
 {
     /// <summary>
     ///     RIFF Classes for Flight Simulator Models and Animations
@@ -76,6 +76,37 @@ namespace EvviRex.FSUtils
                 }
 
                 riff.AddChild(child);
+            }
+        }
+
+        /// <summary>
+        ///     Puts the model of another MDL file in as this model's shadow: a SHAM section in MDLD that holds
+        ///     the shadow file's MDLD sections, as the MDL readers read SHAM.
+        /// </summary>
+        /// <param name="filename">Path and name of the shadow MDL file</param>
+        /// <param name="replaceExisting">Drop a SHAM section the model has already</param>
+        public void AddShadowModel(string filename, bool replaceExisting)
+        {
+            var shadow = new RiffObject();
+            shadow.Read(filename, riffFormatInfo);
+            var shadowModel = shadow.FindChild("MDLD");
+            var model = FindChild("MDLD");
+            if (shadowModel == null || model == null)
+            {
+                throw new InvalidDataException("No MDLD section in " + (model == null ? Name : filename));
+            }
+
+            var old = model.FindChild("SHAM");
+            if (replaceExisting && old != null)
+            {
+                model.RemoveChild(old);
+            }
+
+            using (var ms = new MemoryStream())
+            {
+                shadowModel.WriteToStream(new BinaryWriter(ms));
+                // The SHAM body is the shadow's MDLD body: its sections without the MDLD name and length.
+                model.AddChild(new RiffSection { Name = "SHAM", Data = ms.ToArray().Skip(8).ToArray() });
             }
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils.FS
 {
     /// <summary>
     ///     General class for operations on the UserCfg.opt file.
@@ -32,14 +32,22 @@ namespace EvviRex.FSUtils
             return null;
         }
 
-        public static string InstalledPackagesPath
+        public static string Msfs2020InstalledPackagesPath =>
+            FindInstalledPackagesPath("Microsoft.FlightSimulator_8wekyb3d8bbwe", "Microsoft Flight Simulator");
+
+        public static string Msfs2024InstalledPackagesPath =>
+            FindInstalledPackagesPath("Microsoft.Limitless_8wekyb3d8bbwe", "Microsoft Flight Simulator 2024");
+
+        /// <summary>
+        /// Looks in the UserCfg.opt of the store app package first, then in the one of the Steam
+        /// install (a folder under the roaming application data).
+        /// </summary>
+        private static string FindInstalledPackagesPath(string storePackage, string steamFolder)
         {
-            get
-            {
                 var userFilepathStoreApp = Path.Combine(
-                    Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Packages\Microsoft.FlightSimulator_8wekyb3d8bbwe\LocalCache\UserCfg.opt");
+                    Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Packages\" + storePackage + @"\LocalCache\UserCfg.opt");
                 var userFilepath = Path.Combine(
-                    Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Microsoft Flight Simulator\UserCfg.opt");
+                    Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), steamFolder + @"\UserCfg.opt");
 
                 // If this file exists but lacks the key, null is returned and the second file is
                 // never checked.
@@ -54,7 +62,6 @@ namespace EvviRex.FSUtils
                 }
 
                 return null;
-            }
         }
     }
 }

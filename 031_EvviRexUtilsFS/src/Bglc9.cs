@@ -7,7 +7,7 @@ namespace EvviRex.Utils.FS;
 /// <summary>
 /// It runs the BGL compiler from the tools folder on a file.
 /// </summary>
-public static class BglCompiler
+public static class Bglc9
 {
     /// <summary>
     /// Runs Tools\bglc_9.exe from the application folder with -mdl and the file, and blocks until

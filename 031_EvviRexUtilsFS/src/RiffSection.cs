@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils.FS
 {
     /// <summary>
     /// Node of the section tree. The stored length is never kept; it is always derived from Data

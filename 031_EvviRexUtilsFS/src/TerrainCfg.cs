@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils.FS
 {
     /// <summary>
     /// Class for parsing Prepar3Ds "terrain_cache.cfg"

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils.FS
 {
     /// <summary>
     /// One detail level. Each part is one draw call, so three parts sharing a texture still count
@@ -15,7 +15,7 @@ namespace EvviRex.FSUtils
             m_parts = new List<StatisticsPart>();
         }
 
-        public int Value { get; set; }
+        public int Lod { get; set; }
 
         public List<StatisticsPart> PartList
         {

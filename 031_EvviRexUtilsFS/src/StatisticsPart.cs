@@ -1,6 +1,6 @@
 using System;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils.FS
 {
     public class StatisticsPart
     {

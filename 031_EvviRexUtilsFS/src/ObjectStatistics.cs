@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using EvviRex.Geometry;
 
-namespace EvviRex.FSUtils
+namespace EvviRex.Utils.FS
 {
     /// <summary>
-    /// Model statistics. LODs are created on demand by GetLOD, one per distinct value, in the order
+    /// Model statistics. LODs are created on demand by GetStatisticsLod, one per distinct value, in the order
     /// first requested.
     /// </summary>
     public class ObjectStatistics
@@ -19,7 +19,7 @@ namespace EvviRex.FSUtils
             BoundingBox = new BoundingBox();
         }
 
-        public Guid GUID { get; set; }
+        public Guid Guid { get; set; }
         public string Name { get; set; }
         public string FilePath { get; set; }
         public FsVersion Version { get; set; }
@@ -36,7 +36,7 @@ namespace EvviRex.FSUtils
             get
             {
                 var triangles = 0;
-                foreach (var lod in LOD)
+                foreach (var lod in StatisticsLodList)
                 {
                     triangles += lod.Triangles;
                 }
@@ -45,7 +45,7 @@ namespace EvviRex.FSUtils
             }
         }
 
-        public List<StatisticsLod> LOD
+        public List<StatisticsLod> StatisticsLodList
         {
             get { return lodList; }
         }
@@ -53,18 +53,18 @@ namespace EvviRex.FSUtils
         /// <summary>
         /// Get-or-create: an unseen value appends a new, empty LOD.
         /// </summary>
-        public StatisticsLod GetLOD(int value)
+        public StatisticsLod GetStatisticsLod(int value)
         {
             foreach (var statisticsLod in lodList)
             {
-                if (statisticsLod.Value == value)
+                if (statisticsLod.Lod == value)
                 {
                     return statisticsLod;
                 }
             }
 
             var newLod = new StatisticsLod();
-            newLod.Value = value;
+            newLod.Lod = value;
             lodList.Add(newLod);
             return newLod;
         }
