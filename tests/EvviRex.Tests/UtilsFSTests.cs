@@ -136,28 +136,6 @@ public class UtilsFSTests
     }
 
     [Fact]
-    public void UserCfgOptGivesEachSimulatorsPackagesPath()
-    {
-        string home = TempFile("xdg"), config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
-        try
-        {
-            string cfg2020 = Path.Combine(home, "Microsoft Flight Simulator", "UserCfg.opt");
-            Directory.CreateDirectory(Path.GetDirectoryName(cfg2020));
-            File.WriteAllText(cfg2020, "Version 1\nInstalledPackagesPath \"D:\\MSFS Packages\"\n");
-
-            Assert.Equal("D:\\MSFS Packages", UserCfgOpt.Msfs2020InstalledPackagesPath);
-            Assert.Null(UserCfgOpt.Msfs2024InstalledPackagesPath);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-        }
-    }
-
-    [Fact]
     public void SettingsTellTheSimulatorOfAFolder()
     {
         FsUtilsSettingsWrapper.P3Dv4Path = "/sims/p3d4";
@@ -178,5 +156,33 @@ public class UtilsFSTests
         File.WriteAllText(Path.Combine(Dir, "obj_0.asm"), "; part\n");
         Assert.True(Bglc9.CompileAsm(asm));
         Assert.Equal("RIFF", Encoding.ASCII.GetString(File.ReadAllBytes(Path.ChangeExtension(asm, ".mdl")), 0, 4));
+    }
+}
+
+// Changes the process's XDG folders for a moment, so it runs alone.
+[CollectionDefinition(nameof(UserCfgOptTests), DisableParallelization = true)]
+[Collection(nameof(UserCfgOptTests))]
+public class UserCfgOptTests
+{
+    [Fact]
+    public void UserCfgOptGivesEachSimulatorsPackagesPath()
+    {
+        string home = Path.Combine(Path.GetTempPath(), "utilsfs-xdg"), config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
+        try
+        {
+            string cfg2020 = Path.Combine(home, "Microsoft Flight Simulator", "UserCfg.opt");
+            Directory.CreateDirectory(Path.GetDirectoryName(cfg2020));
+            File.WriteAllText(cfg2020, "Version 1\nInstalledPackagesPath \"D:\\MSFS Packages\"\n");
+
+            Assert.Equal("D:\\MSFS Packages", UserCfgOpt.Msfs2020InstalledPackagesPath);
+            Assert.Null(UserCfgOpt.Msfs2024InstalledPackagesPath);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+        }
     }
 }
