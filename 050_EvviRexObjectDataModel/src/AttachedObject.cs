@@ -74,8 +74,8 @@ public class AttachedObject : SceneGraphNodeContent, IEquatable<AttachedObject>
     [McxObjIgnore]
     public Vector3D Rotation
     {
-        // Rotation is always read and written in the Normal order, so a round trip is consistent.
-        get => GetTransformation().GetRotation(AxisRotationOrder.Normal);
+        // Rotation is always read and written in the same ZXY order, so a round trip is consistent.
+        get => GetTransformation().GetRotation(AxisRotationOrder.ZXY_Intrinsic);
         set
         {
             //Ignore the mode, when set the Euler angles we always use the same order.
@@ -85,7 +85,7 @@ public class AttachedObject : SceneGraphNodeContent, IEquatable<AttachedObject>
                 TransformItems.Add(trans);
             }
 
-            (TransformItems[0] as Transformation)!.SetRotation(value.X, value.Y, value.Z, AxisRotationOrder.Normal);
+            (TransformItems[0] as Transformation)!.SetRotation(value.X, value.Y, value.Z, AxisRotationOrder.ZXY_Intrinsic);
         }
     }
 

@@ -35,7 +35,7 @@ namespace EvviRex.Object.DataModel {
                 Geometry.Transformation trans = this.GetTransformation(0, true);
                 // ZXY order must match the setter below, or a read-then-write would change the
                 // rotation.
-                return trans.GetRotation(Geometry.AxisRotationOrder.ZXY);
+                return trans.GetRotation(Geometry.AxisRotationOrder.ZXY_Intrinsic);
             }
             set {
                 if (this.TransformItems.Count == 0) {
@@ -44,7 +44,7 @@ namespace EvviRex.Object.DataModel {
                 }
 
                 Geometry.Transformation tr = this.TransformItems[0] as Geometry.Transformation;
-                tr.SetRotation(value.X, value.Y, value.Z, Geometry.AxisRotationOrder.ZXY);
+                tr.SetRotation(value.X, value.Y, value.Z, Geometry.AxisRotationOrder.ZXY_Intrinsic);
             }
         }
 

@@ -44,7 +44,7 @@ public class EffectParamEditorForm : Form
     {
         lstParam.Clear();
         foreach (EffectParam param in _parameters)
-            lstParam.Items.Add(Enum.GetName(param.Name)!);
+            lstParam.Items.Add(param.Name.ToString());
     }
 
     private void UpdateEnabled()

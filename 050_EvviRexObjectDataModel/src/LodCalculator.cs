@@ -89,7 +89,7 @@ public class LodCalculator
         if (limitBasedOnVertexCount)
         {
             int calcMin = GetMinSizeFromVertices(vertexCount);
-            min = int.Max(min, calcMin);
+            min = Math.Max(min, calcMin);
         }
         return min;
     }

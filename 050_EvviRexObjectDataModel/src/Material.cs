@@ -8,7 +8,6 @@ namespace EvviRex.Object.DataModel
 	using System.Linq;
 	using EvviRex.Utils;
 	using EvviRex.Utils.FS;
-	using Settings;
 	using UITypeEditor = System.Windows.Forms.Design.FileNameEditor;
 
 	public sealed class Material : IEquatable<Material>
@@ -602,10 +601,10 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string NormalTexture
 		{
-			get => _textures[(int)TextureType.NormalTexture];
+			get => _textures[(int)TextureType.Normal];
 			// Every texture setter trims through TrimTextureFilename. A null value throws, and the
 			// stored form is lower-case.
-			set => _textures[(int)TextureType.NormalTexture] = TrimTextureFilename(value);
+			set => _textures[(int)TextureType.Normal] = TrimTextureFilename(value);
 		}
 
 		[Description("Environment texture of the material")]
@@ -615,8 +614,8 @@ namespace EvviRex.Object.DataModel
 		[Editor(typeof(UITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public string EnvironmentTexture
 		{
-			get => _textures[(int)TextureType.EnvironmentTexture];
-			set => _textures[(int)TextureType.EnvironmentTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.Environment];
+			set => _textures[(int)TextureType.Environment] = TrimTextureFilename(value);
 		}
 
 		[Description("The destination color (what is behind the material in the scene) gets blended by this value.")]
@@ -667,8 +666,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string DetailTexture
 		{
-			get => _textures[(int)TextureType.DetailTexture];
-			set => _textures[(int)TextureType.DetailTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.Detail];
+			set => _textures[(int)TextureType.Detail] = TrimTextureFilename(value);
 		}
 
 		[Description("Detail normal texture")]
@@ -723,8 +722,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string DetailMetallicRoughAoTexture
 		{
-			get => _textures[(int)TextureType.DetailMetallicRoughAo];
-			set => _textures[(int)TextureType.DetailMetallicRoughAo] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.DetailMetalicRoughAo];
+			set => _textures[(int)TextureType.DetailMetalicRoughAo] = TrimTextureFilename(value);
 		}
 
 		[Description("Detail blend mask texture")]
@@ -779,8 +778,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string ExtraOcclusionTexture
 		{
-			get => _textures[(int)TextureType.ExtraOcclusionTexture];
-			set => _textures[(int)TextureType.ExtraOcclusionTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.ExtraOcclusion];
+			set => _textures[(int)TextureType.ExtraOcclusion] = TrimTextureFilename(value);
 		}
 
 		[Description("Extra occlusion UV channel")]
@@ -819,8 +818,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string IridescentThicknessTexture
 		{
-			get => _textures[(int)TextureType.IriThicknessTexture];
-			set => _textures[(int)TextureType.IriThicknessTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.IridescentThickness];
+			set => _textures[(int)TextureType.IridescentThickness] = TrimTextureFilename(value);
 		}
 
 		[Description("Iridescent mimimum thickness")]
@@ -944,8 +943,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string AnisotropicDirectionTexture
 		{
-			get => _textures[(int)TextureType.AnisotropicDirectionTexture];
-			set => _textures[(int)TextureType.AnisotropicDirectionTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.AnisotropicDirection];
+			set => _textures[(int)TextureType.AnisotropicDirection] = TrimTextureFilename(value);
 		}
 
 		[Description("The map determines the clear coat nature of the material. " +
@@ -962,8 +961,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string ClearCoatTexture
 		{
-			get => _textures[(int)TextureType.ClearCoatTexture];
-			set => _textures[(int)TextureType.ClearCoatTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.ClearCoat];
+			set => _textures[(int)TextureType.ClearCoat] = TrimTextureFilename(value);
 		}
 
 		[Description("A normal texture used for the clearcoated layer. " +
@@ -977,8 +976,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string ClearCoatNormalTexture
 		{
-			get => _textures[(int)TextureType.ClearCoatNormalTexture];
-			set => _textures[(int)TextureType.ClearCoatNormalTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.ClearCoatNormal];
+			set => _textures[(int)TextureType.ClearCoatNormal] = TrimTextureFilename(value);
 		}
 
 		[Description("Mandatory texture used to determine clearcoat parameters. " +
@@ -1048,8 +1047,8 @@ namespace EvviRex.Object.DataModel
 		[Editor(typeof(UITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public string PrecipitationTexture
 		{
-			get => _textures[(int)TextureType.PrecipitationTexture];
-			set => _textures[(int)TextureType.PrecipitationTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.Precipitation];
+			set => _textures[(int)TextureType.Precipitation] = TrimTextureFilename(value);
 		}
 
 		[Description("The clear coat map contains normal maps in the blue and alpha channels. " +
@@ -1070,8 +1069,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string BehindWindowTexture
 		{
-			get => _textures[(int)TextureType.BehindWindowTexture];
-			set => _textures[(int)TextureType.BehindWindowTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.BehindWindow];
+			set => _textures[(int)TextureType.BehindWindow] = TrimTextureFilename(value);
 		}
 
 		[Description("Metallic/smoothness/AO texture of the material")]
@@ -1102,8 +1101,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string MetallicSmoothAoTexture
 		{
-			get => _textures[(int)TextureType.MetallicSmoothAoTexture];
-			set => _textures[(int)TextureType.MetallicSmoothAoTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.MetallicSmoothAo];
+			set => _textures[(int)TextureType.MetallicSmoothAo] = TrimTextureFilename(value);
 		}
 
 		[Browsable(false)]
@@ -1178,8 +1177,8 @@ namespace EvviRex.Object.DataModel
 		[MaterialSynonym("AlbedoTexture")]
 		public string DiffuseTexture
 		{
-			get => _textures[(int)TextureType.DiffuseTexture];
-			set => _textures[(int)TextureType.DiffuseTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.Diffuse];
+			set => _textures[(int)TextureType.Diffuse] = TrimTextureFilename(value);
 		}
 
 		[Description("Albedo texture of the material.")]
@@ -1223,8 +1222,8 @@ namespace EvviRex.Object.DataModel
 		[Editor(typeof(UITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public string FresnelTexture
 		{
-			get => _textures[(int)TextureType.FresnelTexture];
-			set => _textures[(int)TextureType.FresnelTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.Fresnel];
+			set => _textures[(int)TextureType.Fresnel] = TrimTextureFilename(value);
 		}
 
 		[Category("zz_ignore")]
@@ -1447,8 +1446,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string EmissiveTexture
 		{
-			get => _textures[(int)TextureType.EmissiveTexture];
-			set => _textures[(int)TextureType.EmissiveTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.Emissive];
+			set => _textures[(int)TextureType.Emissive] = TrimTextureFilename(value);
 		}
 
 		[Description("This will completely turn off the shadow for this material. Note, if there is no volume shadow and this is not checked, " +
@@ -1592,8 +1591,8 @@ namespace EvviRex.Object.DataModel
 		[Editor(typeof(UITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public string SpecularTexture
 		{
-			get => _textures[(int)TextureType.SpecularTexture];
-			set => _textures[(int)TextureType.SpecularTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.Specular];
+			set => _textures[(int)TextureType.Specular] = TrimTextureFilename(value);
 		}
 
 		public void SetDefaultTransparent(double minimumAlpha)
@@ -2651,8 +2650,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string WiperMaskTexture
 		{
-			get => _textures[(int)TextureType.WiperMaskTexture];
-			set => _textures[(int)TextureType.WiperMaskTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.WiperMask];
+			set => _textures[(int)TextureType.WiperMask] = TrimTextureFilename(value);
 		}
 
 		[Description("Windshield detail normal texture")]
@@ -2665,8 +2664,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string WindshieldDetailNormalTexture
 		{
-			get => _textures[(int)TextureType.WindshieldDetailNormalTexture];
-			set => _textures[(int)TextureType.WindshieldDetailNormalTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.WindshieldDetailNormal];
+			set => _textures[(int)TextureType.WindshieldDetailNormal] = TrimTextureFilename(value);
 		}
 
 		[Description("Scratches normal texture")]
@@ -2679,8 +2678,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string ScratchesNormalTexture
 		{
-			get => _textures[(int)TextureType.ScratchesNormalTexture];
-			set => _textures[(int)TextureType.ScratchesNormalTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.ScratchesNormal];
+			set => _textures[(int)TextureType.ScratchesNormal] = TrimTextureFilename(value);
 		}
 
 		[Description("Insects albedo texture")]
@@ -2693,8 +2692,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string InsectsAlbedoTexture
 		{
-			get => _textures[(int)TextureType.InsectsAlbedoTexture];
-			set => _textures[(int)TextureType.InsectsAlbedoTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.InsectsAlbedo];
+			set => _textures[(int)TextureType.InsectsAlbedo] = TrimTextureFilename(value);
 		}
 
 		[Description("Insects mask texture")]
@@ -2707,8 +2706,8 @@ namespace EvviRex.Object.DataModel
 		)]
 		public string InsectsMaskTexture
 		{
-			get => _textures[(int)TextureType.InsectsMaskTexture];
-			set => _textures[(int)TextureType.InsectsMaskTexture] = TrimTextureFilename(value);
+			get => _textures[(int)TextureType.InsectsMask];
+			set => _textures[(int)TextureType.InsectsMask] = TrimTextureFilename(value);
 		}
 
 		[Description("Flag to indicate if the material is a collision material.")]
@@ -3219,8 +3218,8 @@ namespace EvviRex.Object.DataModel
 			}
 			else
 			{
-				if (version == FsVersion.Fs2004 ||
-					version == FsVersion.Fsx)
+				if (version == FsVersion.FS2004 ||
+					version == FsVersion.FSX)
 				{
 					// positive z-bias
 

@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Linq;
 using EvviRex.Geometry;
-using EvviRex.Utils.Collections;
-using EvviRex.Utils.UITypes;
 using UITypeEditor = System.Drawing.Design.UITypeEditor;
 
 namespace EvviRex.Object.DataModel
@@ -947,7 +945,7 @@ namespace EvviRex.Object.DataModel
                 }
 
                 normal = normal.Normalize();
-                normal.Type = Vector3D.VectorType.Tensor;
+                normal.Type = Vector3D.VectorType.Normal;
                 newNormals.TryAdd(toUpdateIndex, normal);
             }
 
@@ -1207,7 +1205,7 @@ namespace EvviRex.Object.DataModel
             Vector3D v1 = p1 - p0;
             Vector3D v2 = p2 - p0;
             Vector3D res = v1.Cross(v2).Normalize();
-            res.Type = Vector3D.VectorType.Tensor;
+            res.Type = Vector3D.VectorType.Normal;
             return res;
         }
 

@@ -13,7 +13,7 @@ namespace EvviRex.Object.DataModel
         public static Triangle TinyTriangle()
         {
             Triangle t = new();
-            Vector3D n = new(0, 1, 0, Vector3D.VectorType.Direction);
+            Vector3D n = new(0, 1, 0, Vector3D.VectorType.Normal);
             t.Vertices[0].Coor = new(-0.001, 0, 0);
             t.Vertices[1].Coor = new(0.001, 0, 0);
             t.Vertices[2].Coor = new(0, 0, -0.001);

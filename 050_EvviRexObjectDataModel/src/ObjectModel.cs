@@ -84,7 +84,7 @@ namespace EvviRex.Object.DataModel
 			// operation that wraps RootNode keeps that conversion below the new root.
 			RootNode = new SceneGraphNode();
 
-			if (upAxis == UpAxis.YUp)
+			if (upAxis == UpAxis.FS)
 				RootNode.AddTransformForYAxisUp();
 			else
 				RootNode.AddTransform(upAxis, false);
@@ -1314,12 +1314,12 @@ namespace EvviRex.Object.DataModel
 
 		public bool HasTexCoord2() => ModelPartList.Any(part => part.HasTextureCoordinate2);
 
-		public bool HasAnimation(AnimationType animType = AnimationType.AnyAnimation,
+		public bool HasAnimation(AnimationType animType = AnimationType.Any,
 			bool allowZeroLength = false)
 		{
 			foreach (var node in NodeList)
 				foreach (var anim in node.GetAnimations())
-					if (animType == AnimationType.AnyAnimation || anim.Type == animType)
+					if (animType == AnimationType.Any || anim.Type == animType)
 						if (allowZeroLength || anim.GetLength() > 0)
 							return true;
 			return false;

@@ -2,7 +2,6 @@ using System;
 using EvviRex.Geometry;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Utils.FS;
-using EvviRex.Utils.Scenery;
 using System.Drawing.Design;
 
 namespace EvviRex.Object.DataModel

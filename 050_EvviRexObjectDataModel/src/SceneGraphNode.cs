@@ -624,8 +624,8 @@ public class SceneGraphNode
     /// </summary>
     public SceneGraphNode OrderTransformationsAndAnimations()
     {
-        var translationAnimationIndex = GetAnimationIndex(AnimationType.AnimationTypeTranslation);
-        var rotationAnimationIndex = GetAnimationIndex(AnimationType.AnimationTypeRotation);
+        var translationAnimationIndex = GetAnimationIndex(AnimationType.Position);
+        var rotationAnimationIndex = GetAnimationIndex(AnimationType.Rotation);
             
         // Moves the translation animation to the rotation animation's former slot, so it now
         // follows the rotation in the stack.

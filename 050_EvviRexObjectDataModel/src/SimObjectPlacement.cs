@@ -1,5 +1,4 @@
 using EvviRex.Geometry;
-using EvviRex.Object.Texture;
 
 namespace EvviRex.Object.DataModel;
 

@@ -1,7 +1,7 @@
 using System;
+using EvviRex.Geometry;
 
-
-namespace EvviRex.ObjectModel3D
+namespace EvviRex.Object.DataModel
 {
     using System.Globalization;
     using System.ComponentModel;
@@ -9,7 +9,7 @@ namespace EvviRex.ObjectModel3D
     /// <summary>
     /// Converts a Vector3d object to a string and from a string to a Vector3d object 
     /// </summary>
-    public class Vector3dConverter: ExpandableObjectConverter
+    public class Vector3DConverter: ExpandableObjectConverter
     {
         /// <summary>
         /// Determines is the converter can change an object of one data type to another data type 
@@ -21,7 +21,7 @@ namespace EvviRex.ObjectModel3D
         {
             // Only claims the Vector3d target here; ConvertTo below handles string and hands any
             // other target to the base class.
-            if (destinationType == typeof(Vector3d))
+            if (destinationType == typeof(Vector3D))
                 return true;
 
             return base.CanConvertTo(context, destinationType);
@@ -37,12 +37,12 @@ namespace EvviRex.ObjectModel3D
         /// <returns>An object that represents the converted value</returns>
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            if (destinationType == typeof(string) && value is Vector3d)
+            if (destinationType == typeof(string) && value is Vector3D)
             {
-                Vector3d vec = (Vector3d)value;
+                Vector3D vec = (Vector3D)value;
                 // Uses two decimals and the current culture, so text may use a decimal comma;
                 // semicolons keep that comma from splitting the parts, e.g. "(1.00; 2.50; -3.00)".
-                return "(" + vec.x.ToString("0.00") + "; " + vec.y.ToString("0.00") + "; " + vec.z.ToString("0.00") + ")";
+                return "(" + vec.X.ToString("0.00") + "; " + vec.Y.ToString("0.00") + "; " + vec.Z.ToString("0.00") + ")";
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
@@ -86,14 +86,14 @@ namespace EvviRex.ObjectModel3D
                     {
                         // double.Parse uses the current culture and ignores the culture argument,
                         // matching the formatting in ConvertTo; leading spaces are allowed.
-                        return new Vector3d() { x = double.Parse(s[1]), y = double.Parse(s[2]), z = double.Parse(s[3]) };
+                        return new Vector3D(double.Parse(s[1]), double.Parse(s[2]), double.Parse(s[3]));
                     }
                 }
                 catch
                 {
                     // A piece that is not a number ends up here; the original parse exception is
                     // replaced by this message.
-                    throw new ArgumentException("Can not convert '" + (string)value + "' to type Vector3d");
+                    throw new ArgumentException("Can not convert '" + (string)value + "' to type Vector3D");
                 }
             }
             return base.ConvertFrom(context, culture, value);
