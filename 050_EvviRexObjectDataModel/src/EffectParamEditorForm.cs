@@ -292,7 +292,7 @@ public class EffectParamEditorForm : Form
         this.lstParam.Size = new global::System.Drawing.Size(144, 170);
         this.lstParam.TabIndex = 0;
         this.lstParam.UseCompatibleStateImageBehavior = false;
-        this.lstParam.View = global::System.Windows.Forms.View.Details;
+        this.lstParam.View = global::System.Windows.Forms.View.List;
         this.lstParam.SelectedIndexChanged += new global::System.EventHandler(this.lstParam_SelectedIndexChanged);
 
         this.cmdAdd.Location = new global::System.Drawing.Point(164, 13);
