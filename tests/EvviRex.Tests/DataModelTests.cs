@@ -123,6 +123,19 @@ public class DataModelTests
     }
 
     [Fact]
+    public void LightTakesItsCategoryFromTheParentConditionInTheShippedLightMapping()
+    {
+        var model = Model("lights");
+        var node = new SceneGraphNode { VisibilityCondition = "light_beacon" };
+        var light = new AttachedLight();
+        model.RootNode.AddChild(node);
+        node.AddChild(light);
+        LightUtils.AssignLightCategories(model, true);
+        Assert.Equal(LightCategory.Beacon, light.Category);
+        Assert.Equal(string.Empty, node.VisibilityCondition);
+    }
+
+    [Fact]
     public void GenericSupportedAttributeIsReadByReflection()
     {
         var attributes = typeof(Material).GetProperty(nameof(Material.EmissiveTexture))!
