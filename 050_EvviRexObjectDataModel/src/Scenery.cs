@@ -193,7 +193,6 @@ public class Scenery : IEnumerable<ISceneryItem>
         ExtrusionBridgeList.Clear();
         RectangleList.Clear();
         ObjectReferenceList.Clear();
-        CustomObjects.Clear();
         _activeObjectModel = null;
         ActiveObjectPlacement = null;
     }
