@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using OpenTK.Mathematics;
+using OpenTK;
 
 namespace EvviRex.Object.Renderer
 {

@@ -1,5 +1,4 @@
-using OpenTK.Mathematics;
-using EvviRex.ObjectData;
+using OpenTK;
 using EvviRex.Utils;
 
 namespace EvviRex.Object.Renderer

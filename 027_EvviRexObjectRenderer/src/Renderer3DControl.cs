@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using OpenTK.GLControl;
 using OpenTK.Graphics.OpenGL;
-using OpenTK.Mathematics;
 using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
@@ -68,10 +67,10 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
         numAmbientLightStrength.NumericUpDownControl.Increment = new decimal(new[] { 1, 0, 0, 65536 });
         numAmbientLightStrength.NumericUpDownControl.Value = Convert.ToDecimal(Renderer3DSettings.Default.AmbientLightStrength);
 
-        cmbTextureLayout.Items.Add(TextureLayoutStyle.GSG);
-        cmbTextureLayout.Items.Add(TextureLayoutStyle.OSG);
-        cmbTextureLayout.Items.Add(TextureLayoutStyle.ERB);
-        cmbTextureLayout.Items.Add(TextureLayoutStyle.SKY);
+        cmbTextureLayout.Items.Add(TextureLayoutStyle.FS_P3D);
+        cmbTextureLayout.Items.Add(TextureLayoutStyle.MSFS);
+        cmbTextureLayout.Items.Add(TextureLayoutStyle.glTF);
+        cmbTextureLayout.Items.Add(TextureLayoutStyle.XPlane);
         // Selecting index 0 fires CmbTextureLayoutSelectedIndexChanged, which returns early
         // because no object exists yet.
         cmbTextureLayout.SelectedIndex = 0;
@@ -323,7 +322,7 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
         _previewHandler.SecondaryHighlightedMaterials = secMats;
         // The new highlight lists take effect when the model is pushed again with
         // MaterialSelectionChange.
-        _previewHandler.SetObjectModel(_currentObject, ObjectChangeLevel.MaterialSelectionChange, true);
+        _previewHandler.SetObjectModel(_currentObject, ObjectChangeLevel.MaterialHighlightChange, true);
         RefreshPreview();
     }
 
@@ -397,15 +396,15 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
 
         // This runs before UpdateRepresentationButtons, so the buttons and LOD list are built from
         // a representation the object still has.
-        if (level == ObjectChangeLevel.GeneralChange && _currentObject != null)
+        if (level == ObjectChangeLevel.NewObject && _currentObject != null)
         {
             CheckActiveRepresentation();
         }
 
         // These three change levels leave the representation, LOD and livery lists as they are.
-        if (level != ObjectChangeLevel.GeometryFormatChange &&
-            level != ObjectChangeLevel.TextureFormatChange &&
-            level != ObjectChangeLevel.PartsChange)
+        if (level != ObjectChangeLevel.GeometryChanged &&
+            level != ObjectChangeLevel.MaterialChangedTextureRefresh &&
+            level != ObjectChangeLevel.MinorChange)
         {
             UpdateRepresentationButtons();
             UpdateLodList();
@@ -476,11 +475,11 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
         if (_currentObject != null)
         {
             var representations = _currentObject.GetRepresentations();
-            if (representations.Contains(NodeRepresentation.Exterior))
+            if (representations.Contains(NodeRepresentation.External))
             {
                 cmdExternalRepresentation.Enabled = true;
             }
-            if (representations.Contains(NodeRepresentation.Interior))
+            if (representations.Contains(NodeRepresentation.Internal))
             {
                 cmdInternalRepresentation.Enabled = true;
             }
@@ -509,7 +508,7 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
     {
         switch (representation)
         {
-            case NodeRepresentation.Exterior:
+            case NodeRepresentation.External:
             {
                 cmdExternalRepresentation.Checked = true;
                 cmdInternalRepresentation.Checked = false;
@@ -518,7 +517,7 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
                 break;
             }
 
-            case NodeRepresentation.Interior:
+            case NodeRepresentation.Internal:
             {
                 cmdExternalRepresentation.Checked = false;
                 cmdInternalRepresentation.Checked = true;
@@ -1221,7 +1220,7 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
 
     private void CmdReloadTexturesClick(object sender, EventArgs e)
     {
-        _previewHandler.SetObjectModel(_currentObject, ObjectChangeLevel.TextureReload, true);
+        _previewHandler.SetObjectModel(_currentObject, ObjectChangeLevel.MaterialChangedTextureReload, true);
         _previewHandler.ForceTextureReload();
         RefreshPreview();
     }
@@ -1253,7 +1252,7 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
             _imageHandler.UpdateAspectRatio(width, height);
 
             // Create new object for smooth frames (no screen refresh)
-            _imageHandler.SetObjectModel((ObjectModel)obj, ObjectChangeLevel.GeneralChange, true);
+            _imageHandler.SetObjectModel((ObjectModel)obj, ObjectChangeLevel.NewObject, true);
 
             var textureWriter = new AllTextureWriter();
 
@@ -1272,7 +1271,7 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
                     // _99). A step below 3.6 degrees yields three-digit indexes from _100 on. The
                     // extension is whatever format's ToString yields.
                     var storePath = $"{filepath}_{i:00}.{format}";
-                    textureWriter.Write(image, storePath, format, TextureOrigin.BottomLeft);
+                    textureWriter.Write(image, storePath, format, TextureOrigin.Bottom);
                     // Rotating after the write means image i shows the object turned by i ×
                     // rotateStep degrees, and image 0 is unrotated.
                     _imageHandler.RotateObject(Convert.ToSingle(rotateStep));
@@ -1282,12 +1281,12 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
             {
                 ITextureImage image = _imageHandler.PaintToTextureImage(width, height);
                 var storePath = $"{filepath}.{format}";
-                textureWriter.Write(image, storePath, format, TextureOrigin.BottomLeft);
+                textureWriter.Write(image, storePath, format, TextureOrigin.Bottom);
             }
         
             // Detaching the model afterwards means the image renderer holds no reference to it
             // between requests.
-            _imageHandler.SetObjectModel(null, ObjectChangeLevel.None, true);
+            _imageHandler.SetObjectModel(null, ObjectChangeLevel.Clear, true);
         }
     }
 
@@ -1313,7 +1312,7 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
         if (cmbLivery.SelectedIndex > -1 && _currentObject.ActiveLiveryIndex != cmbLivery.SelectedIndex)
         {
             _currentObject.ActiveLiveryIndex = cmbLivery.SelectedIndex;
-            _previewHandler.SetObjectModel(_currentObject, ObjectChangeLevel.TextureReload, true);
+            _previewHandler.SetObjectModel(_currentObject, ObjectChangeLevel.MaterialChangedTextureReload, true);
             RefreshPreview();
         }
     }
@@ -1394,12 +1393,12 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
 
     private void CmdExternalRepresentationOnClick(object sender, EventArgs e)
     {
-        ActivateRepresentation(NodeRepresentation.Exterior);
+        ActivateRepresentation(NodeRepresentation.External);
     }
 
     private void CmdInternalRepresentationOnClick(object sender, EventArgs e)
     {
-        ActivateRepresentation(NodeRepresentation.Interior);
+        ActivateRepresentation(NodeRepresentation.Internal);
     }
 
     private void CmdShadowRepresentationOnClick(object sender, EventArgs e)

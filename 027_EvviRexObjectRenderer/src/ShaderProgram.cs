@@ -1,6 +1,6 @@
 using EvviRex.Interfaces.Events;
 using OpenTK.Graphics.OpenGL;
-using OpenTK.Mathematics;
+using OpenTK;
 
 namespace EvviRex.Object.Renderer;
 
@@ -241,7 +241,8 @@ public abstract class ShaderProgram : ITransmitEventLogMessages
         if (hasError || Renderer3DSettings.Default.ShowShaderWarnings)
         {
             GL.GetShader(shader, ShaderParameter.InfoLogLength, out int logLength);
-            GL.GetShaderInfoLog(shader, logLength, out int length, out string log);
+            GL.GetShaderInfoLog(shader, out string log);
+            int length = log.Length;
             if (length > 0)
             {
                 PrintErrorLog(log, hasError, shaderType.ToString());
@@ -263,7 +264,8 @@ public abstract class ShaderProgram : ITransmitEventLogMessages
         if (hasError || Renderer3DSettings.Default.ShowShaderWarnings)
         {
             GL.GetProgram(program, GetProgramParameterName.InfoLogLength, out int logLength);
-            GL.GetProgramInfoLog(program, logLength, out int length, out string log);
+            GL.GetProgramInfoLog(program, out string log);
+            int length = log.Length;
             if (length > 0)
             {
                 PrintErrorLog(log, hasError, "program");

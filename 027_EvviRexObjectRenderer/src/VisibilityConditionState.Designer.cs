@@ -1,3 +1,5 @@
+using System.Drawing;
+
 namespace EvviRex.Object.Renderer;
 
 partial class VisibilityConditionState

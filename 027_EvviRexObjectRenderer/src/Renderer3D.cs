@@ -5,28 +5,39 @@ using System.Media;
 using System.Text;
 using System.Windows.Forms;
 using EvviRex.Geometry;
-using EvviRex.Interfaces;
-using EvviRex.ObjectModel3D;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel;
 using EvviRex.ParticleEffects;
-using EvviRex.TextureObject;
+using EvviRex.Texture.Object;
 using OpenTK;
+using OpenTK.GLControl;
 using OpenTK.Graphics.OpenGL;
-using Vector3d = EvviRex.Geometry.Vector3d;
+using BlendingFactor = OpenTK.Graphics.OpenGL.BlendingFactorSrc;
 
-namespace EvviRex.ObjectRenderer
+namespace EvviRex.Object.Renderer
 {
     /// <summary>
     /// Preview renderer that draws an ObjectModel into a GLControl. It owns the GL textures in
     /// textureDict and the particle effects in particleEffectDict, and it registers with
     /// EventDistributor for its lifetime.
     /// </summary>
-    public class Renderer3D : TransmitEventLogMessage, TransmitProgressMessage
+    public class Renderer3D : ITransmitEventLogMessages, ITransmitProgressMessage, ITransmitSelectedNodesChanged
     {
         /// <summary>
         /// Size of the bone matrix uniform array. Bones with an index at or above this are skipped
         /// in CalculateBoneMatrices.
         /// </summary>
         private const int maxNumBones = 128;
+
+        /// <summary>
+        /// Particle types drawn as a marker point instead of a billboard.
+        /// </summary>
+        private enum EParticleType
+        {
+            PositionMarker,
+            VectorMarker
+        }
 
         /// <summary>
         /// Maps a texture name to its GL texture id. Names are added even when loading fails, so
@@ -78,6 +89,26 @@ namespace EvviRex.ObjectRenderer
 
         private readonly IErrorReporter _errorReporter;
 
+        private readonly ITextureCache _textureCache;
+
+        private readonly IRendererState _rendererState;
+
+        private readonly IAllObjectReader _allObjectReader;
+
+        /// <summary>
+        /// Models of attached model files, read once through the object reader.
+        /// </summary>
+        private readonly Dictionary<string, ObjectModel> attachedModelDict = new Dictionary<string, ObjectModel>();
+
+        private bool loadTextures = true;
+
+        private readonly bool transmitMessages;
+
+        /// <summary>
+        /// Parts in the order the select pass drew them; part i is drawn in colour i + 1.
+        /// </summary>
+        private readonly List<SceneGraphNode> selectNodes = new List<SceneGraphNode>();
+
         private double objectSize;
         private double mTime;
         private double lastX;
@@ -85,7 +116,7 @@ namespace EvviRex.ObjectRenderer
         private double rotx;
         private double rotz;
 
-        private Vector3d tran = new Vector3d(0, 0, 0);
+        private Vector3D tran = new Vector3D(0, 0, 0);
         /// <summary>
         /// Camera distance. zoom_orig keeps the fitted distance so that zoom steps are a fixed
         /// fraction of the fitted view, not of the current one.
@@ -95,13 +126,18 @@ namespace EvviRex.ObjectRenderer
 
         private float[] boneMatrices;
 
-        private Vector3d lightPosition;
+        private Vector3D lightPosition;
 
-        private Vector3d ligthDirectionMC;
+        private Vector3D ligthDirectionMC;
 
-        private Vector3d cameraPositionMC;
+        private Vector3D cameraPositionMC;
 
         private ModelPart groundPart;
+
+        /// <summary>
+        /// Representation drawn by the shadow pass; the other passes draw the active one.
+        /// </summary>
+        private NodeRepresentation shadowRepresentation;
 
         private SoundPlayer effectSoundPlayer;
 
@@ -123,27 +159,36 @@ namespace EvviRex.ObjectRenderer
 
         private ShaderProgram symbolsShaderProgram;
 
-        public Renderer3D(GLControl control, IErrorReporter errorReporter)
+        private ShaderProgram texDistortionShaderProgram;
+
+        private ShaderProgram selectShaderProgram;
+
+        /// <summary>
+        /// Only a renderer made with transmitMessages sends log and progress messages, so those of
+        /// the helper renderers are not sent twice.
+        /// </summary>
+        public Renderer3D(GLControl control, ITextureCache textureCache, IErrorReporter errorReporter,
+            IRendererState rendererState, IAllObjectReader allObjectReader, bool transmitMessages)
         {
             this.blendDict = new Dictionary<Material.EBlend, BlendingFactor>();
             this.blendDict.Add(Material.EBlend.Zero, BlendingFactor.Zero);
             this.blendDict.Add(Material.EBlend.One, BlendingFactor.One);
             this.blendDict.Add(Material.EBlend.SrcColor, BlendingFactor.SrcColor);
-            this.blendDict.Add(Material.EBlend.OneMinusSrcColor, BlendingFactor.OneMinusSrcColor);
+            this.blendDict.Add(Material.EBlend.InvSrcColor, BlendingFactor.OneMinusSrcColor);
             this.blendDict.Add(Material.EBlend.SrcAlpha, BlendingFactor.SrcAlpha);
-            this.blendDict.Add(Material.EBlend.OneMinusSrcAlpha, BlendingFactor.OneMinusSrcAlpha);
-            this.blendDict.Add(Material.EBlend.DstAlpha, BlendingFactor.DstAlpha);
-            this.blendDict.Add(Material.EBlend.OneMinusDstAlpha, BlendingFactor.OneMinusDstAlpha);
-            this.blendDict.Add(Material.EBlend.DstColor, BlendingFactor.DstColor);
-            this.blendDict.Add(Material.EBlend.OneMinusDstColor, BlendingFactor.OneMinusDstColor);
+            this.blendDict.Add(Material.EBlend.InvSrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+            this.blendDict.Add(Material.EBlend.DestAlpha, BlendingFactor.DstAlpha);
+            this.blendDict.Add(Material.EBlend.InvDestAlpha, BlendingFactor.OneMinusDstAlpha);
+            this.blendDict.Add(Material.EBlend.DestColor, BlendingFactor.DstColor);
+            this.blendDict.Add(Material.EBlend.InvDestColor, BlendingFactor.OneMinusDstColor);
 
             this.alphaTestDict = new Dictionary<Material.EAlphaTest, AlphaFunction>();
             this.alphaTestDict.Add(Material.EAlphaTest.Less, AlphaFunction.Less);
             this.alphaTestDict.Add(Material.EAlphaTest.Equal, AlphaFunction.Equal);
-            this.alphaTestDict.Add(Material.EAlphaTest.Lequal, AlphaFunction.Lequal);
+            this.alphaTestDict.Add(Material.EAlphaTest.LessEqual, AlphaFunction.Lequal);
             this.alphaTestDict.Add(Material.EAlphaTest.Greater, AlphaFunction.Greater);
-            this.alphaTestDict.Add(Material.EAlphaTest.Notequal, AlphaFunction.Notequal);
-            this.alphaTestDict.Add(Material.EAlphaTest.Gequal, AlphaFunction.Gequal);
+            this.alphaTestDict.Add(Material.EAlphaTest.NotEqual, AlphaFunction.Notequal);
+            this.alphaTestDict.Add(Material.EAlphaTest.GreaterEqual, AlphaFunction.Gequal);
             this.alphaTestDict.Add(Material.EAlphaTest.Never, AlphaFunction.Never);
             this.alphaTestDict.Add(Material.EAlphaTest.Always, AlphaFunction.Always);
 
@@ -153,6 +198,10 @@ namespace EvviRex.ObjectRenderer
 
             this.glControl = control;
             this._errorReporter = errorReporter;
+            this._textureCache = textureCache;
+            this._rendererState = rendererState;
+            this._allObjectReader = allObjectReader;
+            this.transmitMessages = transmitMessages;
 
             EventDistributor.Instance.RegisterComponent(this);
         }
@@ -187,27 +236,38 @@ namespace EvviRex.ObjectRenderer
 
         public List<object> HighlightedMaterials
         {
+            get => this.mHighlightedMaterials;
             set
             {
                 this.mHighlightedMaterials = value;
             }
         }
 
-        public List<object> SecondaryHightlightedMaterials
+        public List<object> SecondaryHighlightedMaterials
         {
+            get => this.mSecondaryHighlightedMaterials;
             set
             {
                 this.mSecondaryHighlightedMaterials = value;
             }
         }
 
-        public List<object> HighlightedSceneGraphNodes
+        public List<object> HighlightedNodes
         {
+            get => this.mHighlightedSceneGraphNodes;
             set
             {
                 this.mHighlightedSceneGraphNodes = value;
             }
         }
+
+        public bool HasHighlightedNodes => this.mHighlightedSceneGraphNodes.Count > 0;
+
+        public bool IsSelectRenderer { get; set; }
+
+        public InteractionMode InteractionMode { get; set; }
+
+        public InteractionSubMode InteractionSubMode { get; set; }
 
         /// <summary>
         /// Builds a 2000 x 2000 square of two triangles, normal to the configured up axis. It is
@@ -445,6 +505,15 @@ namespace EvviRex.ObjectRenderer
             MeshPart mPart, Material mat, RenderNodes renderNodes, bool highlight, bool useMaterial)
         {
             Material mMaterial = mat;
+            if (this.IsSelectRenderer)
+            {
+                // Each part gets its own flat colour, the number the click is read back as.
+                this.selectNodes.Add(mPart);
+                double[] idColor = IntColorConversion.IntToColor(this.selectNodes.Count);
+                this.activeShaderProgram.SetUniformFloat4Values("uDiffuseColor", idColor[0], idColor[1], idColor[2], 1.0);
+                GL.PolygonMode(MaterialFace.FrontAndBack, PolygonMode.Fill);
+                useMaterial = false;
+            }
             if (useMaterial)
             {
                 // Shadows replace the part's material with a flat shadow-colour material and turn
@@ -458,13 +527,13 @@ namespace EvviRex.ObjectRenderer
                             Renderer3DSettings.Default.ShadowColor.B / 255.0);
                     // Keeps skinning on for the shadow so that animated parts cast their posed
                     // shape.
-                    mMaterial.SkinnedMesh = mPart.HasBoneWeights;
-                    SetColorsAndTextures(mMaterial, false, mPart.HasBoneWeights);
+                    mMaterial.SkinnedMesh = mPart.HasBoneWeight;
+                    SetColorsAndTextures(mMaterial, false, mPart.HasBoneWeight);
                     this.activeShaderProgram.SetUniformIntValue("uDoLightCalculations", 0);
                 }
                 else
                 {
-                    SetColorsAndTextures(mMaterial, highlight, mPart.HasBoneWeights);
+                    SetColorsAndTextures(mMaterial, highlight, mPart.HasBoneWeight);
                     SetOpenGLStateBeforeDrawingModelPart(mMaterial, highlight);
                 }
             }
@@ -498,6 +567,13 @@ namespace EvviRex.ObjectRenderer
             GL.EnableVertexAttribArray(tangentAttr);
             GL.VertexAttribPointer<float>(tangentAttr, 3, VertexAttribPointerType.Float, false, 0, mPart.TangentArray);
 
+            Int32 texCoord1Attr = this.activeShaderProgram.GetAttributeLocation("aTexCoord1");
+            if (mPart.HasTextureCoordinate2)
+            {
+                GL.EnableVertexAttribArray(texCoord1Attr);
+                GL.VertexAttribPointer<float>(texCoord1Attr, 2, VertexAttribPointerType.Float, false, 0, mPart.TextureCoordinate2Array);
+            }
+
             GL.EnableVertexAttribArray(biTangentAttr);
             GL.VertexAttribPointer<float>(
                 biTangentAttr,
@@ -507,11 +583,11 @@ namespace EvviRex.ObjectRenderer
                 0,
                 mPart.BiTangentArray);
 
-            if (mPart.HasBoneWeights)
+            if (mPart.HasBoneWeight)
             {
                 // Bone weight and index arrays are bound only when the shader will skin this part,
                 // which mirrors the uSkinnedMesh rule in SetColorsAndTextures.
-                if (mMaterial.SkinnedMesh || mMaterial.IsPBRMaterial)
+                if (mMaterial.SkinnedMesh || mMaterial.IsPbrMaterial)
                 {
                     GL.EnableVertexAttribArray(weightAttr);
                     GL.VertexAttribPointer<float>(weightAttr, 4, VertexAttribPointerType.Float, false, 0, mPart.WeightArray);
@@ -523,7 +599,7 @@ namespace EvviRex.ObjectRenderer
                 }
             }
 
-            if (mPart.HasColors)
+            if (mPart.HasColor)
             {
                 this.activeShaderProgram.SetUniformIntValue("uHasVertexColor", 1);
                 GL.EnableVertexAttribArray(colorAttr);
@@ -544,11 +620,12 @@ namespace EvviRex.ObjectRenderer
             GL.DisableVertexAttribArray(tangentAttr);
             GL.DisableVertexAttribArray(biTangentAttr);
             GL.DisableVertexAttribArray(colorAttr);
+            GL.DisableVertexAttribArray(texCoord1Attr);
 
             // Disables the bone attributes under the same condition that enabled them.
-            if (mPart.HasBoneWeights)
+            if (mPart.HasBoneWeight)
             {
-                if (mMaterial.SkinnedMesh || mMaterial.IsPBRMaterial)
+                if (mMaterial.SkinnedMesh || mMaterial.IsPbrMaterial)
                 {
                     GL.DisableVertexAttribArray(weightAttr);
                     GL.DisableVertexAttribArray(indexAttr);
@@ -575,9 +652,9 @@ namespace EvviRex.ObjectRenderer
             this.activeShaderProgram.SetUniformIntValue("uAssumeVerticalNormal", mMaterial.AssumeVerticalNormal ? 1 : 0);
             // Skinning needs both vertex weights and a material that asks for them (or is PBR).
             this.activeShaderProgram.SetUniformIntValue(
-                "uSkinnedMesh", hasBoneWeights && (mMaterial.SkinnedMesh || mMaterial.IsPBRMaterial) ? 1 : 0);
+                "uSkinnedMesh", hasBoneWeights && (mMaterial.SkinnedMesh || mMaterial.IsPbrMaterial) ? 1 : 0);
             this.activeShaderProgram.SetUniformIntValue(
-                "uIsPBRMaterial", mMaterial.IsPBRMaterial ? 1 : 0);
+                "uIsPbrMaterial", mMaterial.IsPbrMaterial ? 1 : 0);
             this.activeShaderProgram.SetUniformIntValue(
                 "uDoLightCalculations", Renderer3DSettings.Default.RenderMode == RenderMode.Wireframe ? 0 : 1);
 
@@ -617,7 +694,7 @@ namespace EvviRex.ObjectRenderer
                 "uMetallicHasOcclusion", mMaterial.MetallicHasOcclusion ? 1 : 0);
             this.activeShaderProgram.SetUniformIntValue(
                 "uAlbedoAlphaHasSmooth",
-                mMaterial.SmoothnessSource == Material.ESmoothnessSource.BaseAlpha
+                mMaterial.SmoothnessSource == Material.ESmoothnessSource.AlbedoAlpha
                     ? 1
                     : 0);
             this.activeShaderProgram.SetUniformIntValue(
@@ -655,7 +732,7 @@ namespace EvviRex.ObjectRenderer
                     GL.BindTexture(TextureTarget.Texture2D, textID);
                     // Only PBR materials have a separate Y scale. Other materials use the X scale
                     // for both axes.
-                    if (mMaterial.IsPBRMaterial)
+                    if (mMaterial.IsPbrMaterial)
                     {
                         this.activeShaderProgram.SetUniformFloat2Values(
                             "uNormalTextureScale", mMaterial.NormalScaleX, mMaterial.NormalScaleY);
@@ -704,7 +781,7 @@ namespace EvviRex.ObjectRenderer
                     int textID = this.textureDict[mMaterial.DetailTexture];
                     GL.ActiveTexture(TextureUnit.Texture2);
                     GL.BindTexture(TextureTarget.Texture2D, textID);
-                    if (mMaterial.IsPBRMaterial)
+                    if (mMaterial.IsPbrMaterial)
                     {
                         this.activeShaderProgram.SetUniformFloat2Values(
                             "uDetailTextureScale", mMaterial.DetailScaleX, mMaterial.DetailScaleY);
@@ -769,7 +846,7 @@ namespace EvviRex.ObjectRenderer
                     int textID = this.textureDict[mMaterial.EmissiveTexture];
                     GL.ActiveTexture(TextureUnit.Texture5);
                     GL.BindTexture(TextureTarget.Texture2D, textID);
-                    if (mMaterial.IsPBRMaterial)
+                    if (mMaterial.IsPbrMaterial)
                     {
                         this.activeShaderProgram.SetUniformIntValue(
                             "uEmissiveMode", Convert.ToInt32(mMaterial.EmissiveModePbr));
@@ -799,10 +876,10 @@ namespace EvviRex.ObjectRenderer
 
                 this.activeShaderProgram.SetUniformIntValue(
                     "uHasMetalSmoothAOTexture",
-                    mMaterial.MetalSmoothAOTexture != string.Empty ? 1 : 0);
-                if (mMaterial.MetalSmoothAOTexture != string.Empty)
+                    mMaterial.MetallicSmoothAoTexture != string.Empty ? 1 : 0);
+                if (mMaterial.MetallicSmoothAoTexture != string.Empty)
                 {
-                    int textID = this.textureDict[mMaterial.MetalSmoothAOTexture];
+                    int textID = this.textureDict[mMaterial.MetallicSmoothAoTexture];
                     GL.ActiveTexture(TextureUnit.Texture7);
                     GL.BindTexture(TextureTarget.Texture2D, textID);
                 }
@@ -841,9 +918,9 @@ namespace EvviRex.ObjectRenderer
                 }
                 // PBR materials that are not opaque always use standard alpha blending and ignore
                 // the source and destination blend settings.
-                if (mMaterial.IsPBRMaterial && mMaterial.AlphaMode != Material.EAlphaMode.Opaque)
+                if (mMaterial.IsPbrMaterial && mMaterial.AlphaMode != Material.EAlphaMode.Opaque)
                 {
-                    GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+                    GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
                 }
                 else
                 {
@@ -853,7 +930,7 @@ namespace EvviRex.ObjectRenderer
                         this.blendDict.ContainsKey(mMaterial.DestinationBlend))
                     {
                         GL.BlendFunc(
-                            this.blendDict[mMaterial.SourceBlend], this.blendDict[mMaterial.DestinationBlend]);
+                            this.blendDict[mMaterial.SourceBlend], (BlendingFactorDest)this.blendDict[mMaterial.DestinationBlend]);
                     }
                 }
             }
@@ -929,7 +1006,7 @@ namespace EvviRex.ObjectRenderer
             GL.Disable(EnableCap.Texture2D);
 
             GL.AlphaFunc(AlphaFunction.Always, 0);
-            GL.BlendFunc(BlendingFactor.One, BlendingFactor.Zero);
+            GL.BlendFunc(BlendingFactor.One, BlendingFactorDest.Zero);
             GL.DepthMask(true);
 
             GL.Disable(EnableCap.PolygonOffsetFill);
@@ -983,10 +1060,10 @@ namespace EvviRex.ObjectRenderer
                 Transformation trans = new Transformation();
                 // Only the heading (rotz) is used, so arrow keys pan parallel to the ground
                 // whatever the tilt.
-                trans.SetRotation(0.0, 0.0, rotz, AxisRotationOrder.ZYX);
-                Vector3d xRotAxis = new Vector3d(
+                trans.SetRotation(0.0, 0.0, rotz, AxisRotationOrder.ZYX_Intrinsic);
+                Vector3D xRotAxis = new Vector3D(
                     trans.Matrix.Data[0, 0], trans.Matrix.Data[0, 1], trans.Matrix.Data[0, 2]);
-                Vector3d yRotAxis = new Vector3d(
+                Vector3D yRotAxis = new Vector3D(
                     trans.Matrix.Data[1, 0], trans.Matrix.Data[1, 1], trans.Matrix.Data[1, 2]);
 
                 // Right gives -1, Left gives +1 and any other key gives 0. vertFactor works the
@@ -1018,7 +1095,7 @@ namespace EvviRex.ObjectRenderer
                     zFactor *= -1.0;
                 }
 
-                this.tran += new Vector3d(0, 0,
+                this.tran += new Vector3D(0, 0,
                     zFactor * pfactor * Renderer3DSettings.Default.PanScale);
                 Paint(sender, null);
             }
@@ -1030,7 +1107,7 @@ namespace EvviRex.ObjectRenderer
         /// </summary>
         private void LoadTextures()
         {
-            this.mObject.ResetTextureCount();
+            this._textureCache.ResetCounters();
 
             List<string> usedTextures = new List<string>();
 
@@ -1092,9 +1169,9 @@ namespace EvviRex.ObjectRenderer
                             usedTextures.Add("GlobalEnvTest.dds");
                         }
 
-                        if (mat.MetalSmoothAOTexture != string.Empty && !usedTextures.Contains(mat.MetalSmoothAOTexture)) 
+                        if (mat.MetallicSmoothAoTexture != string.Empty && !usedTextures.Contains(mat.MetallicSmoothAoTexture)) 
                         {
-                            usedTextures.Add(mat.MetalSmoothAOTexture);
+                            usedTextures.Add(mat.MetallicSmoothAoTexture);
                         }
 
                         // Read texture to OpenTK if it isn't already loaded
@@ -1130,9 +1207,9 @@ namespace EvviRex.ObjectRenderer
                         {
                             ReadTextureCube("GlobalEnvTest.dds");
                         }
-                        if (mat.MetalSmoothAOTexture != string.Empty)
+                        if (mat.MetallicSmoothAoTexture != string.Empty)
                         {
-                            ReadTexture(mat.MetalSmoothAOTexture);
+                            ReadTexture(mat.MetallicSmoothAoTexture);
                         }
                     }
                 }
@@ -1149,7 +1226,7 @@ namespace EvviRex.ObjectRenderer
         /// </summary>
         private void RemoveUnusedTextures(List<string> usedTextures)
         {
-            this.mObject.RemoveUnusedTextures();
+            this._textureCache.RemoveUnused();
 
             List<string> unusedTextures = new List<string>();
             foreach (KeyValuePair<string, int> entry in this.textureDict)
@@ -1191,15 +1268,14 @@ namespace EvviRex.ObjectRenderer
                 // checkerboard, so later lookups never miss.
                 this.textureDict.Add(texture, textID[0]);
 
-                bool isVCTexture = Material.IsVCTexture(texture);
+                bool isVCTexture = texture.StartsWith("$") && Path.GetExtension(texture) == "";
                 bool validTexture = true;
-                TextureImage texImg = this.mObject.GetTextureImage(texture);
+                ITextureImage texImg = this._textureCache.GetTextureImage(texture, Path.GetDirectoryName(this.mObject.FilePath), this.mObject.ActiveLivery);
                 if (texImg == null)
                 {
                     // Placeholder image for textures that cannot be read: 128 x 128 pixels, with
                     // 16 passed to CreateCheckerBoard.
-                    texImg = new TextureImage(128, 128);
-                    texImg.CreateCheckerBoard(16);
+                    texImg = TextureImage.CreateCheckerBoard(Path.GetFileName(texture));
                     validTexture = false;
                 }
                 GL.BindTexture(TextureTarget.Texture2D, this.textureDict[texture]);
@@ -1208,8 +1284,8 @@ namespace EvviRex.ObjectRenderer
                     TextureTarget.Texture2D,
                     0,
                     PixelInternalFormat.Rgba,
-                    texImg.Size.Width,
-                    texImg.Size.Height,
+                    texImg.Width,
+                    texImg.Height,
                     0,
                     PixelFormat.Bgra,
                     PixelType.UnsignedByte,
@@ -1217,28 +1293,28 @@ namespace EvviRex.ObjectRenderer
                 if (validTexture)
                 {
                     RaiseLogEvent("Loaded texture: " + texImg.Path);
-                    if (!texImg.Size.IsSizePowerOfTwo())
+                    if (!new TextureSize(texImg).IsPowerOfTwo())
                     {
                         RaiseLogEvent(
                             string.Format("The size of {0} is not a power of 2, this is required by FS", texture),
-                            EventLogLevel.EELError);
+                            EventLogLevel.Error);
                     }
                 }
                 else
                 {
                     if (isVCTexture)
                     {
-                        RaiseLogEvent(texture + " is a dynamic VC texture and will not be shown", EventLogLevel.EELWarning);
+                        RaiseLogEvent(texture + " is a dynamic VC texture and will not be shown", EventLogLevel.Warning);
                     }
                     else
                     {
-                        RaiseLogEvent("Failed to load texture: " + texture, EventLogLevel.EELError);
+                        RaiseLogEvent("Failed to load texture: " + texture, EventLogLevel.Error);
                     }
                 }
                 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
                 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
             }
-            this.mObject.CountTexture(texture);
+            this._textureCache.AddCount(texture);
         }
 
         /// <summary>
@@ -1254,14 +1330,14 @@ namespace EvviRex.ObjectRenderer
                 GL.GenTextures(1, textID);
                 this.textureDict.Add(texture, textID[0]);
 
-                List<TextureImage> texImgList = this.mObject.GetTextureImageCube(texture);
+                List<ITextureImage> texImgList = this._textureCache.GetTextureImageCube(texture, Path.GetDirectoryName(this.mObject.FilePath), this.mObject.ActiveLivery);
                 if (texImgList != null)
                 {
                     if (texImgList.Count != 6)
                     {
                         RaiseLogEvent(
                             "Texture is not a valid cube map: " + texture,
-                            EventLogLevel.EELError);
+                            EventLogLevel.Error);
                     }
                     else
                     {
@@ -1295,8 +1371,8 @@ namespace EvviRex.ObjectRenderer
                                 (TextureTarget)((int)TextureTarget.TextureCubeMapPositiveX + i),
                                 0,
                                 PixelInternalFormat.Rgba,
-                                texImgList[i].Size.Width,
-                                texImgList[i].Size.Height,
+                                texImgList[i].Width,
+                                texImgList[i].Height,
                                 0,
                                 PixelFormat.Bgra,
                                 PixelType.UnsignedByte,
@@ -1308,10 +1384,10 @@ namespace EvviRex.ObjectRenderer
                 }
                 else
                 {
-                    RaiseLogEvent("Failed to load texture: " + texture, EventLogLevel.EELError);
+                    RaiseLogEvent("Failed to load texture: " + texture, EventLogLevel.Error);
                 }
             }
-            this.mObject.CountTexture(texture);
+            this._textureCache.AddCount(texture);
         }
 
         #region Mouse functions
@@ -1380,12 +1456,12 @@ namespace EvviRex.ObjectRenderer
                 Transformation trans = new Transformation();
                 // The pan axes come from the full view rotation, so a right drag follows the
                 // screen directions.
-                trans.SetRotation(this.rotx, 0.0, this.rotz, AxisRotationOrder.YXZ);
+                trans.SetRotation(this.rotx, 0.0, this.rotz, AxisRotationOrder.YXZ_Intrinsic);
 
                 // Set up basic axis for panning
-                Vector3d xRotAxis = new Vector3d(
+                Vector3D xRotAxis = new Vector3D(
                     trans.Matrix.Data[0, 0], trans.Matrix.Data[0, 1], trans.Matrix.Data[0, 2]);
-                Vector3d yRotAxis = new Vector3d(
+                Vector3D yRotAxis = new Vector3D(
                     trans.Matrix.Data[1, 0], trans.Matrix.Data[1, 1], trans.Matrix.Data[1, 2]);
 
                 // Screen y grows downward, so yoffset is negated to make dragging up move the
@@ -1408,6 +1484,48 @@ namespace EvviRex.ObjectRenderer
             UpdateZoom(-sensitivity * (double)e.Delta / 120.0);
 
             Paint(sender, null);
+        }
+
+        /// <summary>
+        /// A press starts a drag from the pressed point. In select mode a left click on the select
+        /// renderer picks the part under the cursor.
+        /// </summary>
+        public void MouseDown(object sender, MouseEventArgs e)
+        {
+            this.lastX = e.X;
+            this.lastY = e.Y;
+            this.firstMouse = false;
+
+            if (this.IsSelectRenderer && this.InteractionMode == InteractionMode.Select &&
+                e.Button == MouseButtons.Left && this.mObject != null)
+            {
+                SelectNode(e.X, e.Y);
+            }
+        }
+
+        /// <summary>
+        /// Draws the active LOD off-screen with one colour per part and sends the part under the
+        /// cursor as the selected node; a click beside the model clears the selection.
+        /// </summary>
+        private void SelectNode(int x, int y)
+        {
+            int width = Math.Max(1, this.glControl.ClientSize.Width);
+            int height = Math.Max(1, this.glControl.ClientSize.Height);
+            this.glControl.MakeCurrent();
+            ITextureImage image = PaintToTextureImage(width, height);
+            image.GetPixel(height - 1 - y, x, out byte r, out byte g, out byte b, out byte a);
+            int id = IntColorConversion.ColorToInt(r, g, b);
+            List<object> nodes = new List<object>();
+            if (id > 0 && id <= this.selectNodes.Count)
+            {
+                nodes.Add(this.selectNodes[id - 1]);
+            }
+            SelectedNodesChanged?.Invoke(nodes, nodes.Count > 0, this);
+        }
+
+        public void MouseUp(object sender, MouseEventArgs e)
+        {
+            this.firstMouse = true;
         }
         #endregion
 
@@ -1455,12 +1573,12 @@ namespace EvviRex.ObjectRenderer
 
                 RaiseLogEvent(
                     "The preview is not working due to shader errors. Please use version 1.4 until " +
-                    "these issues have been fixed.", EventLogLevel.EELError);
+                    "these issues have been fixed.", EventLogLevel.Error);
             }
             else if (anyErrors)
             {
                 RaiseLogEvent(
-                    "The preview is working with limited functionality due to shader errors.", EventLogLevel.EELError);
+                    "The preview is working with limited functionality due to shader errors.", EventLogLevel.Error);
             }
 
             // With ForceSimpleShader, the inspect modes are routed to the simple shader.
@@ -1468,6 +1586,8 @@ namespace EvviRex.ObjectRenderer
             if (Renderer3DSettings.Default.ForceSimpleShader)
             {
                 // Make all shaders the same simple shader
+                this.texDistortionShaderProgram = this.simpleShaderProgram;
+                this.selectShaderProgram = this.simpleShaderProgram;
                 this.normalInspectShaderProgram = this.simpleShaderProgram;
                 this.texMapInspectShaderProgram = this.simpleShaderProgram;
                 this.boneWeightInspectShaderProgram = this.simpleShaderProgram;
@@ -1485,6 +1605,8 @@ namespace EvviRex.ObjectRenderer
                     }
                 }
 
+                this.texDistortionShaderProgram = new TexDistortionShaderProgram();
+                this.selectShaderProgram = new SelectShaderProgram();
                 this.texMapInspectShaderProgram = new TexMapInspectShaderProgram();
                 if (this.texMapInspectShaderProgram.HasErrors())
                 {
@@ -1541,7 +1663,22 @@ namespace EvviRex.ObjectRenderer
         {
             foreach (string error in errors)
             {
-                RaiseLogEvent(error, EventLogLevel.EELProgrammingError);
+                RaiseLogEvent(error, EventLogLevel.Error);
+            }
+        }
+
+        /// <summary>
+        /// Builds the shaders again when ForceSimpleShader changed since they were built, so a
+        /// render mode switch uses the programs the settings ask for.
+        /// </summary>
+        public void CheckSimpleShader()
+        {
+            if (this.Initialized && Renderer3DSettings.Default.ForceSimpleShader != (this.standardShaderProgram == null))
+            {
+                this.glControl.MakeCurrent();
+                this.standardShaderProgram = null;
+                this.useSimpleShaderDueToError = false;
+                InitializeShaders();
             }
         }
 
@@ -1561,7 +1698,7 @@ namespace EvviRex.ObjectRenderer
         /// Draws one frame into an off-screen framebuffer of the given size, with a colour texture
         /// and a depth renderbuffer, and reads it back as BGRA.
         /// </summary>
-        public TextureImage PaintToTextureImage(int width, int height)
+        public ITextureImage PaintToTextureImage(int width, int height)
         {
             GL.Enable(EnableCap.Texture2D);
 
@@ -1628,7 +1765,11 @@ namespace EvviRex.ObjectRenderer
         private void ClearScreen()
         {
             float r, g, b;
-            if (Renderer3DSettings.Default.RenderMode == RenderMode.Textured_Night)
+            if (this.IsSelectRenderer)
+            {
+                r = g = b = 0f;
+            }
+            else if (Renderer3DSettings.Default.RenderMode == RenderMode.Textured_Night)
             {
                 r = Renderer3DSettings.Default.BackgroundColorNight.R / 255.0f;
                 g = Renderer3DSettings.Default.BackgroundColorNight.G / 255.0f;
@@ -1668,20 +1809,17 @@ namespace EvviRex.ObjectRenderer
 
         private void RaiseLogEvent(string message, EventLogLevel level)
         {
-            if (EventLogMessage != null)
-            {
-                EventLogMessage(message, "ObjectRenderer", System.DateTime.Now, level);
-            }
+            if (this.transmitMessages) EventLogMessages?.Invoke([new EventLogMessage(message, "ObjectRenderer", System.DateTime.Now, level, string.Empty)]);
         }
 
         private void RaiseLogEvent(string message)
         {
-            RaiseLogEvent(message, EventLogLevel.EELWarning);
+            RaiseLogEvent(message, EventLogLevel.Warning);
         }
 
         private void RaiseProgressMessage(double progress)
         {
-            if (ProgressMessage != null)
+            if (ProgressMessage != null && this.transmitMessages)
             {
                 ProgressMessage(progress, "Loading textures");
             }
@@ -1746,7 +1884,7 @@ namespace EvviRex.ObjectRenderer
             // Rotate
             GL.Rotate(this.rotx, 1.0f, 0.0f, 0.0f);
             GL.Rotate(this.rotz, 0.0f, 0.0f, 1.0f);
-            GL.Translate(this.tran.x, this.tran.y, this.tran.z);
+            GL.Translate(this.tran.X, this.tran.Y, this.tran.Z);
 
             //
             // Modelview matrix from here
@@ -1762,7 +1900,7 @@ namespace EvviRex.ObjectRenderer
             // Rotate
             GL.Rotate(this.rotx, 1.0f, 0.0f, 0.0f);
             GL.Rotate(this.rotz, 0.0f, 0.0f, 1.0f);
-            GL.Translate(this.tran.x, this.tran.y, this.tran.z);
+            GL.Translate(this.tran.X, this.tran.Y, this.tran.Z);
 
             Matrix4 viewMatrix;
             GL.GetFloat(GetPName.ModelviewMatrix, out viewMatrix);
@@ -1773,7 +1911,7 @@ namespace EvviRex.ObjectRenderer
             Vector4 camerapos = new Vector4(0, 0, 0, 1);
             camerapos = Vector4.Transform(camerapos, viewMatrix);
 
-            this.cameraPositionMC = new Vector3d(camerapos.X, camerapos.Y, camerapos.Z);
+            this.cameraPositionMC = new Vector3D(camerapos.X, camerapos.Y, camerapos.Z);
 
             // Rotate and translate light
             GL.LoadIdentity();
@@ -1787,16 +1925,16 @@ namespace EvviRex.ObjectRenderer
             else
             {
                 // Make sun rays...
-                lightPosition = new Vector3d();
+                lightPosition = new Vector3D();
                 // A sun at distance 15000 placed by azimuth and elevation in degrees. For example,
                 // azimuth 0 and elevation 90 gives (0, 0, 15000), straight overhead.
-                lightPosition.x = 15000.0 *
+                lightPosition.X = 15000.0 *
                                   Math.Cos(Renderer3DSettings.Default.LightAzimuth * Math.PI / 180.0) *
                                   Math.Cos(Renderer3DSettings.Default.LightElevation * Math.PI / 180.0);
-                lightPosition.y = 15000.0 *
+                lightPosition.Y = 15000.0 *
                                   Math.Sin(Renderer3DSettings.Default.LightAzimuth * Math.PI / 180.0) *
                                   Math.Cos(Renderer3DSettings.Default.LightElevation * Math.PI / 180.0);
-                lightPosition.z = 15000.0 * Math.Sin(Renderer3DSettings.Default.LightElevation * Math.PI / 180.0);
+                lightPosition.Z = 15000.0 * Math.Sin(Renderer3DSettings.Default.LightElevation * Math.PI / 180.0);
             }
 
             // Only the direction reaches the shaders. The unnormalised position is kept for the
@@ -1808,13 +1946,13 @@ namespace EvviRex.ObjectRenderer
             this.activeShaderProgram.Use();
             SetCommonShaderUniforms();
             SetVertexShaderMatrices(this.activeShaderProgram);
-            if (Renderer3DSettings.Default.ShowGrid)
+            if (Renderer3DSettings.Default.ShowGrid && !this.IsSelectRenderer)
             {
                 DrawGrid();
             }
 
             // Normal visualisation
-            if (Renderer3DSettings.Default.ShowNormals)
+            if (Renderer3DSettings.Default.ShowNormals && !this.IsSelectRenderer)
             {
                 ShaderProgram tempShader = this.activeShaderProgram;
                 this.activeShaderProgram = this.normalVisShaderProgram;
@@ -1830,7 +1968,7 @@ namespace EvviRex.ObjectRenderer
                 // The Shadow pass is reused here because it draws every part of the active LOD
                 // regardless of transparency. renderMaterial false leaves the normal shader's
                 // uniforms as set above.
-                RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.Shadow, this.mObject.ActiveLOD, false, false);
+                RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.Shadow, this.mObject.ActiveLod, false, false);
                 // Restores the symbols program so that the object pass below starts from the same
                 // state as when normals are hidden.
                 this.activeShaderProgram = tempShader;
@@ -1851,6 +1989,10 @@ namespace EvviRex.ObjectRenderer
             {
                 this.activeShaderProgram = this.boneWeightInspectShaderProgram;
             }
+            else if (Renderer3DSettings.Default.RenderMode == RenderMode.TexDistortion)
+            {
+                this.activeShaderProgram = this.texDistortionShaderProgram;
+            }
             else if (!Renderer3DSettings.Default.ComplexShader ||
                 Renderer3DSettings.Default.ForceSimpleShader ||
                 this.useSimpleShaderDueToError)
@@ -1861,12 +2003,17 @@ namespace EvviRex.ObjectRenderer
             {
                 this.activeShaderProgram = this.standardShaderProgram;
             }
+            if (this.IsSelectRenderer)
+            {
+                this.activeShaderProgram = this.selectShaderProgram;
+                this.selectNodes.Clear();
+            }
             this.activeShaderProgram.Use();
 
             SetCommonShaderUniforms();
             SetVertexShaderMatrices(this.activeShaderProgram);
 
-            if (Renderer3DSettings.Default.ShowGround)
+            if (Renderer3DSettings.Default.ShowGround && !this.IsSelectRenderer)
             {
                 // The ground is drawn with LOD -1, which equals the activeLOD passed here, so the
                 // LOD filter always lets it through.
@@ -1874,13 +2021,13 @@ namespace EvviRex.ObjectRenderer
                     RenderNodes.NonAlpha, -1, false, true);
             }
 
-            if (Renderer3DSettings.Default.ShowShadows)
+            if (Renderer3DSettings.Default.ShowShadows && !this.IsSelectRenderer)
             {
                 RenderShadows();
             }
 
-            RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.NonAlpha, this.mObject.ActiveLOD, false, true);
-            RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.Alpha, this.mObject.ActiveLOD, false, true);
+            RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.NonAlpha, this.mObject.ActiveLod, false, true);
+            RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.Alpha, this.mObject.ActiveLod, false, true);
 
             // Send spot light data to shaders
             SetSpotLights();
@@ -1945,7 +2092,7 @@ namespace EvviRex.ObjectRenderer
                                 // Find global transform
                                 Transformation totTrans = this.mObject.RootNode.GetTotalTransformation(
                                     ao, this.mTime, false, false);
-                                Vector3d pos = totTrans.GetTranslation();
+                                Vector3D pos = totTrans.GetTranslation();
 
                                 numSpotLights++;
                                 // The shader receives cosines. For example, a 30 degree cone gives
@@ -1956,9 +2103,9 @@ namespace EvviRex.ObjectRenderer
                                 directions.Add(totTrans.Matrix.Data[0, 1]); // Spot light direction is
                                 directions.Add(totTrans.Matrix.Data[1, 1]); // along Y axis
                                 directions.Add(totTrans.Matrix.Data[2, 1]);
-                                positions.Add(pos.x);
-                                positions.Add(pos.y);
-                                positions.Add(pos.z);
+                                positions.Add(pos.X);
+                                positions.Add(pos.Y);
+                                positions.Add(pos.Z);
                                 colors.Add(light.Color.r);
                                 colors.Add(light.Color.g);
                                 colors.Add(light.Color.b);
@@ -1972,12 +2119,12 @@ namespace EvviRex.ObjectRenderer
                     else if (ao is AttachedLight)
                     {
                         AttachedLight light = ao as AttachedLight;
-                        if (light.Type == AttachedLight.LightType.Spot && CheckSpotLightShown(light))
+                        if (light.Type == LightType.Spot && CheckSpotLightShown(light))
                         {
                             // Find global transform
                             Transformation totTrans = this.mObject.RootNode.GetTotalTransformation(
                                 ao, this.mTime, false, false);
-                            Vector3d pos = totTrans.GetTranslation();
+                            Vector3D pos = totTrans.GetTranslation();
 
                             numSpotLights++;
                             outerCone.Add(Math.Cos(light.OuterConeAngle * Math.PI / 180.0));
@@ -1986,9 +2133,9 @@ namespace EvviRex.ObjectRenderer
                             directions.Add(totTrans.Matrix.Data[0, 1]); // Spot light direction is
                             directions.Add(totTrans.Matrix.Data[1, 1]); // along Y axis
                             directions.Add(totTrans.Matrix.Data[2, 1]);
-                            positions.Add(pos.x);
-                            positions.Add(pos.y);
-                            positions.Add(pos.z);
+                            positions.Add(pos.X);
+                            positions.Add(pos.Y);
+                            positions.Add(pos.Z);
                             colors.Add(light.Color.r);
                             colors.Add(light.Color.g);
                             colors.Add(light.Color.b);
@@ -2018,13 +2165,13 @@ namespace EvviRex.ObjectRenderer
         {
             GL.PushMatrix();
             double[,] lsMat = new double[4, 4];
-            lsMat[0, 0] = lightPosition.z;
+            lsMat[0, 0] = lightPosition.Z;
             lsMat[0, 1] = 0.0;
-            lsMat[0, 2] = -lightPosition.x;
+            lsMat[0, 2] = -lightPosition.X;
             lsMat[0, 3] = 0.0;
             lsMat[1, 0] = 0.0;
-            lsMat[1, 1] = lightPosition.z;
-            lsMat[1, 2] = -lightPosition.y;
+            lsMat[1, 1] = lightPosition.Z;
+            lsMat[1, 2] = -lightPosition.Y;
             lsMat[1, 3] = 0.0;
             lsMat[2, 0] = 0.0;
             lsMat[2, 1] = 0.0;
@@ -2035,10 +2182,10 @@ namespace EvviRex.ObjectRenderer
             lsMat[3, 0] = 0.0;
             lsMat[3, 1] = 0.0;
             lsMat[3, 2] = -1.0;
-            lsMat[3, 3] = lightPosition.z;
+            lsMat[3, 3] = lightPosition.Z;
             Transformation lightspace = new Transformation();
             lightspace.Matrix = new Matrix(lsMat);
-            float[] lsOpenGLMat = lightspace.GetOpenGLMatrix();
+            float[] lsOpenGLMat = lightspace.GetOpenGlMatrix();
 
             GL.MultMatrix(lsOpenGLMat);
 
@@ -2050,17 +2197,13 @@ namespace EvviRex.ObjectRenderer
             // changed
             SetVertexShaderMatrices(this.activeShaderProgram);
 
-            // A dedicated shadow model, if present, replaces the visible geometry for this pass.
-            if (this.mObject.ShadowModel == null)
-            {
-                RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.Shadow,
-                    this.mObject.ActiveLOD, false, true);
-            }
-            else
-            {
-                RenderSceneGraphNode(this.mObject.ShadowModel.RootNode, RenderNodes.Shadow,
-                    this.mObject.ActiveLOD, false, true);
-            }
+            // A dedicated shadow representation, if present, replaces the visible geometry for this pass.
+            this.shadowRepresentation = this.mObject.HasRepresentation(NodeRepresentation.Shadow)
+                ? NodeRepresentation.Shadow
+                : this.mObject.ActiveRepresentation;
+            RenderSceneGraphNode(this.mObject.RootNode, RenderNodes.Shadow,
+                this.mObject.ActiveLod, false, true);
+            this.shadowRepresentation = this.mObject.ActiveRepresentation;
 
             GL.PopMatrix();
         }
@@ -2079,13 +2222,13 @@ namespace EvviRex.ObjectRenderer
                 {
                     RaiseLogEvent(
                         "A maximum of " + maxNumBones.ToString() + " are supported per model",
-                        EventLogLevel.EELProgrammingError);
+                        EventLogLevel.Error);
                     continue;
                 }
 
-                Transformation tr = bone.GetTotalBoneTransform(this.mObject.RootNode, this.mTime);
+                Transformation tr = this.mObject.RootNode.GetTotalTransformation(bone, this.mTime);
 
-                float[] boneMatrices = tr.GetOpenGLMatrix();
+                float[] boneMatrices = tr.GetOpenGlMatrix();
                 for (int i = 0; i < 16; i++)
                 {
                     this.boneMatrices[(16 * boneIndex) + i] = boneMatrices[i];
@@ -2097,15 +2240,20 @@ namespace EvviRex.ObjectRenderer
         {
             this.activeShaderProgram.SetUniformFloat3Values(
                 "uLightDirectionMC",
-                this.ligthDirectionMC.x,
-                this.ligthDirectionMC.y,
-                this.ligthDirectionMC.z);
+                this.ligthDirectionMC.X,
+                this.ligthDirectionMC.Y,
+                this.ligthDirectionMC.Z);
 
             this.activeShaderProgram.SetUniformFloat3Values(
                 "uCameraPositionMC",
-                this.cameraPositionMC.x,
-                this.cameraPositionMC.y,
-                this.cameraPositionMC.z);
+                this.cameraPositionMC.X,
+                this.cameraPositionMC.Y,
+                this.cameraPositionMC.Z);
+
+            this.activeShaderProgram.SetUniformFloatValue(
+                "uDiffuseLightStrength", Renderer3DSettings.Default.DiffuseLightStrength);
+            this.activeShaderProgram.SetUniformFloatValue(
+                "uAmbientLightStrength", Renderer3DSettings.Default.AmbientLightStrength);
 
             this.activeShaderProgram.SetUniformIntValue(
                 "uBoneWeightInspectShader",
@@ -2130,7 +2278,8 @@ namespace EvviRex.ObjectRenderer
             }
 
             this.activeShaderProgram.SetUniformIntValue(
-                "uPBRLayoutStyle", Convert.ToInt32(mObject.PBRLayoutStyle));
+                "uTextureLayoutStyle", Convert.ToInt32(mObject.TextureLayoutStyle));
+            this.activeShaderProgram.SetUniformIntValue("uRenderUV", Renderer3DSettings.Default.RenderUV);
         }
 
         private void SetVertexShaderMatrices(ShaderProgram program)
@@ -2157,7 +2306,7 @@ namespace EvviRex.ObjectRenderer
         {
             GL.PushMatrix();
 
-            GL.MultMatrix(sn.GetTransformation(this.mTime, false).GetOpenGLMatrix());
+            GL.MultMatrix(sn.GetTransformation(this.mTime, false, this._rendererState).GetOpenGlMatrix());
 
             bool highlight = CheckHighlightNode(sn) || highlightParent;
             // The shader is given this node's accumulated matrix before anything of the node is
@@ -2205,9 +2354,9 @@ namespace EvviRex.ObjectRenderer
             {
                 RenderBone(sn as Bone, renderNodes);
             }
-            else if (sn is CFGPoint)
+            else if (sn is CfgPoint)
             {
-                RenderCFGPoint(sn as CFGPoint, renderNodes);
+                RenderCFGPoint(sn as CfgPoint, renderNodes);
             }
 
             foreach (SceneGraphNode child in sn.Children)
@@ -2225,7 +2374,7 @@ namespace EvviRex.ObjectRenderer
         private void RenderModelPartShadow(
             RenderNodes renderNodes, int activeLOD, bool renderMaterial, ModelPart mp)
         {
-            if (mp.LOD == activeLOD && !mp.Material.NoShadow)
+            if (mp.Lod == activeLOD && !mp.Material.NoShadow && mp.Representation == this.shadowRepresentation)
             {
                 DrawModelPart(mp, mp.Material, renderNodes, false, renderMaterial);
             }
@@ -2234,9 +2383,9 @@ namespace EvviRex.ObjectRenderer
         /// <summary>
         /// Picks a half-transparent colour by point type. Unknown types get orange.
         /// </summary>
-        private Material SelectCFGPointColor(CFGPoint cfgPoint)
+        private Material SelectCFGPointColor(CfgPoint cfgPoint)
         {
-            if (cfgPoint is CFGExit)
+            if (cfgPoint is CfgExit)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGExitColor.R / 255.0,
@@ -2244,7 +2393,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGExitColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGLight)
+            else if (cfgPoint is CfgLight)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGLightColor.R / 255.0,
@@ -2252,7 +2401,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGLightColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGContactPoint)
+            else if (cfgPoint is CfgContactPoint)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGContactPointColor.R / 255.0,
@@ -2260,7 +2409,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGContactPointColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGEngine)
+            else if (cfgPoint is CfgEngine)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGEngineColor.R / 255.0,
@@ -2268,7 +2417,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGEngineColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGFuelTank)
+            else if (cfgPoint is CfgFuelTank)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGFuelTankColor.R / 255.0,
@@ -2276,7 +2425,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGFuelTankColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGSmokeSystem)
+            else if (cfgPoint is CfgSmokeSystem)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGSmokeSystemColor.R / 255.0,
@@ -2284,7 +2433,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGSmokeSystemColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGSecondaryRotor || cfgPoint is CFGMainRotor)
+            else if (cfgPoint is CfgSecondaryRotor || cfgPoint is CfgMainRotor)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGRotorColor.R / 255.0,
@@ -2292,7 +2441,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGRotorColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGStationLoad)
+            else if (cfgPoint is CfgStationLoad)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGStationLoadColor.R / 255.0,
@@ -2300,7 +2449,7 @@ namespace EvviRex.ObjectRenderer
                     Renderer3DSettings.Default.CFGStationLoadColor.B / 255.0,
                     0.5);
             }
-            else if (cfgPoint is CFGCameraDefinition)
+            else if (cfgPoint is CfgCameraDefinition)
             {
                 return new Material(
                     Renderer3DSettings.Default.CFGCameraDefinitionColor.R / 255.0,
@@ -2320,7 +2469,7 @@ namespace EvviRex.ObjectRenderer
         /// Draws a marker for the point in the opaque pass. Lights and smoke systems also run their
         /// effect, which is read once from the model's folder.
         /// </summary>
-        private void RenderCFGPoint(CFGPoint cfgPoint, RenderNodes renderNodes)
+        private void RenderCFGPoint(CfgPoint cfgPoint, RenderNodes renderNodes)
         {
             if (Renderer3DSettings.Default.ShowCFGPoints && renderNodes == RenderNodes.NonAlpha)
             {
@@ -2339,7 +2488,7 @@ namespace EvviRex.ObjectRenderer
 
                 RenderPoint(0.0f, 0.0f, 0.0f, 6.0f, r, g, b);
 
-                if (cfgPoint is CFGCameraDefinition)
+                if (cfgPoint is CfgCameraDefinition)
                 {
                     // Camera definitions get one unit line along +Z to show their direction.
                     float[] cPos = new float[] { 0f, 0f, 0f, 0f, 0f, 1f };
@@ -2347,12 +2496,12 @@ namespace EvviRex.ObjectRenderer
                     this.RenderLines(cPos, cCol);
                 }
             }
-            if (cfgPoint is CFGLight && Renderer3DSettings.Default.ShowParticleEffects && renderNodes == RenderNodes.NonAlpha)
+            if (cfgPoint is CfgLight && Renderer3DSettings.Default.ShowParticleEffects && renderNodes == RenderNodes.NonAlpha)
             {
-                CFGLight cfgLight = cfgPoint as CFGLight;
+                CfgLight cfgLight = cfgPoint as CfgLight;
                 if (!this.particleEffectDict.ContainsKey(cfgLight))
                 {
-                    FXReader fxReader = new FXReader();
+                    FxReader fxReader = new FxReader();
                     particleEffectDict.Add(
                         cfgLight,
                         fxReader.Read(
@@ -2360,12 +2509,12 @@ namespace EvviRex.ObjectRenderer
                 }
                 RenderSpecialEffect(this.particleEffectDict[cfgLight]);
             }
-            else if (cfgPoint is CFGSmokeSystem && Renderer3DSettings.Default.ShowParticleEffects && renderNodes == RenderNodes.NonAlpha)
+            else if (cfgPoint is CfgSmokeSystem && Renderer3DSettings.Default.ShowParticleEffects && renderNodes == RenderNodes.NonAlpha)
             {
-                CFGSmokeSystem cfgSmoke = cfgPoint as CFGSmokeSystem;
+                CfgSmokeSystem cfgSmoke = cfgPoint as CfgSmokeSystem;
                 if (!this.particleEffectDict.ContainsKey(cfgSmoke))
                 {
-                    FXReader fxReader = new FXReader();
+                    FxReader fxReader = new FxReader();
                     particleEffectDict.Add(
                         cfgSmoke, fxReader.Read(
                             cfgSmoke.EffectName, Path.GetDirectoryName(this.mObject.FilePath)));
@@ -2419,10 +2568,10 @@ namespace EvviRex.ObjectRenderer
                     {
                         // Each line to a child bone uses the child's local offset at time 0, so
                         // the lines show the rest pose.
-                        Vector3d childPos = child.GetTransformation(0.0, false).GetTranslation();
+                        Vector3D childPos = child.GetTransformation(0.0, false).GetTranslation();
                         float[] cPos = new float[] {
                         0f,                                 0f,                                   0f,
-                        (float) childPos.x,                 (float) childPos.y,                   (float) childPos.z};
+                        (float) childPos.X,                 (float) childPos.Y,                   (float) childPos.Z};
                         float[] cCol = new float[] { r, g, b, r, g, b };
                         this.RenderLines(cPos, cCol);
                     }
@@ -2503,7 +2652,7 @@ namespace EvviRex.ObjectRenderer
                         if (!Renderer3DSettings.Default.OnlyShowSelectedSpotLight || this.mHighlightedSceneGraphNodes.Contains(ao))
                         {
                             AttachedLight al = ao as AttachedLight;
-                            if (al.Type == AttachedLight.LightType.Spot)
+                            if (al.Type == LightType.Spot)
                             {
                                 AddSpotLightToArray(al, ref cPos, ref cCol);
                             }
@@ -2526,7 +2675,7 @@ namespace EvviRex.ObjectRenderer
                 AttachedEffect ae = ao as AttachedEffect;
                 if (!this.particleEffectDict.ContainsKey(ae))
                 {
-                    FXReader fxReader = new FXReader();
+                    FxReader fxReader = new FxReader();
                     particleEffectDict.Add(
                         ae,
                         fxReader.Read(
@@ -2554,19 +2703,19 @@ namespace EvviRex.ObjectRenderer
             // Mode 0 is opaque, mode 1 is alpha blended, and 2 or above is additive.
             if (emitter.BlendMode == 0)
             {
-                GL.BlendFunc(BlendingFactor.One, BlendingFactor.Zero);
+                GL.BlendFunc(BlendingFactor.One, BlendingFactorDest.Zero);
             }
             else if (emitter.BlendMode == 1)
             {
-                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
             }
             else if (emitter.BlendMode == 2)
             {
-                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.One);
+                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactorDest.One);
             }
             else
             {
-                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.One);
+                GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactorDest.One);
             }
 
             // Depth testing is off, so particles draw over all geometry.
@@ -2577,7 +2726,7 @@ namespace EvviRex.ObjectRenderer
         {
             GL.BindTexture(TextureTarget.Texture2D, -1);
             GL.Disable(EnableCap.Texture2D);
-            GL.BlendFunc(BlendingFactor.One, BlendingFactor.Zero);
+            GL.BlendFunc(BlendingFactor.One, BlendingFactorDest.Zero);
             GL.Enable(EnableCap.DepthTest);
         }
 
@@ -2645,7 +2794,7 @@ namespace EvviRex.ObjectRenderer
                 }
 
                 GL.PushMatrix();
-                GL.Translate(effect.Position.x, effect.Position.y, effect.Position.z);
+                GL.Translate(effect.Position.X, effect.Position.Y, effect.Position.Z);
 
                 foreach (ParticleEmitter pe in effect.GetEmitters())
                 {
@@ -2730,10 +2879,10 @@ namespace EvviRex.ObjectRenderer
             // UV1 and UV2 are opposite corners of the particle's rectangle in the texture.
             float[] textureCoords = new float[]
             {
-                    Convert.ToSingle(particle.UV1.x), Convert.ToSingle(particle.UV1.y),
-                    Convert.ToSingle(particle.UV2.x), Convert.ToSingle(particle.UV1.y),
-                    Convert.ToSingle(particle.UV2.x), Convert.ToSingle(particle.UV2.y),
-                    Convert.ToSingle(particle.UV1.x), Convert.ToSingle(particle.UV2.y)
+                    Convert.ToSingle(particle.Uv1.X), Convert.ToSingle(particle.Uv1.Y),
+                    Convert.ToSingle(particle.Uv2.X), Convert.ToSingle(particle.Uv1.Y),
+                    Convert.ToSingle(particle.Uv2.X), Convert.ToSingle(particle.Uv2.Y),
+                    Convert.ToSingle(particle.Uv1.X), Convert.ToSingle(particle.Uv2.Y)
             };
             int[] indices = new int[]
             {
@@ -2775,14 +2924,14 @@ namespace EvviRex.ObjectRenderer
             GL.PushMatrix();
 
             // Position
-            GL.Translate(particle.Position.x, particle.Position.y, particle.Position.z);
+            GL.Translate(particle.Position.X, particle.Position.Y, particle.Position.Z);
 
             // Render common for all particle types
-            if (particle.Type == (int)ParticleEffects.Particle.EParticleType.PositionMarker)
+            if (particle.Type == (int)EParticleType.PositionMarker)
             {
                 RenderPoint(0f, 0f, 0f, 6f, 1f, 0f, 0f);
             }
-            else if (particle.Type == (int)ParticleEffects.Particle.EParticleType.VectorMarker)
+            else if (particle.Type == (int)EParticleType.VectorMarker)
             {
                 RenderPoint(0f, 0f, 0f, 6f, 1f, 0f, 0f);
             }
@@ -2807,7 +2956,7 @@ namespace EvviRex.ObjectRenderer
             }
 
             // Scaling
-            GL.Scale(particle.Scale.x, particle.Scale.z, particle.Scale.y); // Note the coordinate system used in particles...
+            GL.Scale(particle.Scale.X, particle.Scale.Z, particle.Scale.Y); // Note the coordinate system used in particles...
             SetVertexShaderMatrices(this.activeShaderProgram);
 
             DrawParticle(particle, fade);
@@ -2831,41 +2980,41 @@ namespace EvviRex.ObjectRenderer
         {
             Material mat = new Material(r, g, b);
             float[] pos = new float[72];
-            SetArrayData(pos, 0, bbox.min.x, bbox.min.y, bbox.min.z);
-            SetArrayData(pos, 1, bbox.max.x, bbox.min.y, bbox.min.z);
+            SetArrayData(pos, 0, bbox.Min.X, bbox.Min.Y, bbox.Min.Z);
+            SetArrayData(pos, 1, bbox.Max.X, bbox.Min.Y, bbox.Min.Z);
 
-            SetArrayData(pos, 2, bbox.min.x, bbox.min.y, bbox.min.z);
-            SetArrayData(pos, 3, bbox.min.x, bbox.max.y, bbox.min.z);
+            SetArrayData(pos, 2, bbox.Min.X, bbox.Min.Y, bbox.Min.Z);
+            SetArrayData(pos, 3, bbox.Min.X, bbox.Max.Y, bbox.Min.Z);
 
-            SetArrayData(pos, 4, bbox.max.x, bbox.max.y, bbox.min.z);
-            SetArrayData(pos, 5, bbox.max.x, bbox.min.y, bbox.min.z);
+            SetArrayData(pos, 4, bbox.Max.X, bbox.Max.Y, bbox.Min.Z);
+            SetArrayData(pos, 5, bbox.Max.X, bbox.Min.Y, bbox.Min.Z);
 
-            SetArrayData(pos, 6, bbox.max.x, bbox.max.y, bbox.min.z);
-            SetArrayData(pos, 7, bbox.min.x, bbox.max.y, bbox.min.z);
+            SetArrayData(pos, 6, bbox.Max.X, bbox.Max.Y, bbox.Min.Z);
+            SetArrayData(pos, 7, bbox.Min.X, bbox.Max.Y, bbox.Min.Z);
 
-            SetArrayData(pos, 8, bbox.min.x, bbox.min.y, bbox.max.z);
-            SetArrayData(pos, 9, bbox.max.x, bbox.min.y, bbox.max.z);
+            SetArrayData(pos, 8, bbox.Min.X, bbox.Min.Y, bbox.Max.Z);
+            SetArrayData(pos, 9, bbox.Max.X, bbox.Min.Y, bbox.Max.Z);
 
-            SetArrayData(pos, 10, bbox.min.x, bbox.min.y, bbox.max.z);
-            SetArrayData(pos, 11, bbox.min.x, bbox.max.y, bbox.max.z);
+            SetArrayData(pos, 10, bbox.Min.X, bbox.Min.Y, bbox.Max.Z);
+            SetArrayData(pos, 11, bbox.Min.X, bbox.Max.Y, bbox.Max.Z);
 
-            SetArrayData(pos, 12, bbox.max.x, bbox.max.y, bbox.max.z);
-            SetArrayData(pos, 13, bbox.max.x, bbox.min.y, bbox.max.z);
+            SetArrayData(pos, 12, bbox.Max.X, bbox.Max.Y, bbox.Max.Z);
+            SetArrayData(pos, 13, bbox.Max.X, bbox.Min.Y, bbox.Max.Z);
 
-            SetArrayData(pos, 14, bbox.max.x, bbox.max.y, bbox.max.z);
-            SetArrayData(pos, 15, bbox.min.x, bbox.max.y, bbox.max.z);
+            SetArrayData(pos, 14, bbox.Max.X, bbox.Max.Y, bbox.Max.Z);
+            SetArrayData(pos, 15, bbox.Min.X, bbox.Max.Y, bbox.Max.Z);
 
-            SetArrayData(pos, 16, bbox.min.x, bbox.min.y, bbox.min.z);
-            SetArrayData(pos, 17, bbox.min.x, bbox.min.y, bbox.max.z);
+            SetArrayData(pos, 16, bbox.Min.X, bbox.Min.Y, bbox.Min.Z);
+            SetArrayData(pos, 17, bbox.Min.X, bbox.Min.Y, bbox.Max.Z);
 
-            SetArrayData(pos, 18, bbox.min.x, bbox.max.y, bbox.min.z);
-            SetArrayData(pos, 19, bbox.min.x, bbox.max.y, bbox.max.z);
+            SetArrayData(pos, 18, bbox.Min.X, bbox.Max.Y, bbox.Min.Z);
+            SetArrayData(pos, 19, bbox.Min.X, bbox.Max.Y, bbox.Max.Z);
 
-            SetArrayData(pos, 20, bbox.max.x, bbox.min.y, bbox.min.z);
-            SetArrayData(pos, 21, bbox.max.x, bbox.min.y, bbox.max.z);
+            SetArrayData(pos, 20, bbox.Max.X, bbox.Min.Y, bbox.Min.Z);
+            SetArrayData(pos, 21, bbox.Max.X, bbox.Min.Y, bbox.Max.Z);
 
-            SetArrayData(pos, 22, bbox.max.x, bbox.max.y, bbox.min.z);
-            SetArrayData(pos, 23, bbox.max.x, bbox.max.y, bbox.max.z);
+            SetArrayData(pos, 22, bbox.Max.X, bbox.Max.Y, bbox.Min.Z);
+            SetArrayData(pos, 23, bbox.Max.X, bbox.Max.Y, bbox.Max.Z);
 
             float[] col = new float[72];
             for (int i = 0; i < 24; i++)
@@ -2938,7 +3087,7 @@ namespace EvviRex.ObjectRenderer
         /// </summary>
         private void RenderModelPart(MeshPart p, Material mat, RenderNodes renderNodes, int activeLOD, bool highlight, bool useMaterial)
         {
-            if (p.LOD == activeLOD && !p.EmptyLOD)
+            if (p.Lod == activeLOD && !p.EmptyLod && (activeLOD == -1 || p.Representation == this.mObject.ActiveRepresentation))
             {
                 if ((mat.HasTransparency() && renderNodes == RenderNodes.Alpha) ||
                     ((!mat.HasTransparency() && renderNodes == RenderNodes.NonAlpha) ||
@@ -2949,11 +3098,11 @@ namespace EvviRex.ObjectRenderer
                     {
                         if (highlight)
                         {
-                            RenderBoundingBox(p.GetBoundingBox(false, false), 1.0, 0.0, 0.0);
+                            RenderBoundingBox(p.GetBoundingBox(0d, false, false), 1.0, 0.0, 0.0);
                         }
                         else
                         {
-                            RenderBoundingBox(p.GetBoundingBox(false, false), 1.0, 1.0, 0.0);
+                            RenderBoundingBox(p.GetBoundingBox(0d, false, false), 1.0, 1.0, 0.0);
                         }
                     }
                 }
@@ -2988,9 +3137,9 @@ namespace EvviRex.ObjectRenderer
         {
             this.zoom = 1000.0;
             this.zoom_orig = this.zoom;
-            this.tran.x = 0.0;
-            this.tran.y = 0.0;
-            this.tran.z = 0.0;
+            this.tran.X = 0.0;
+            this.tran.Y = 0.0;
+            this.tran.Z = 0.0;
             this.firstMouse = true;
 
             switch (Renderer3DSettings.Default.ViewMode)
@@ -3045,14 +3194,14 @@ namespace EvviRex.ObjectRenderer
 
             // Zoom
             double actualSizeX = Math.Abs(
-                Math.Sin(this.rotx * Math.PI / 180.0) * bbox.Size.x) +
-                Math.Abs(Math.Cos(this.rotx * Math.PI / 180.0) * bbox.Size.y) +
-                Math.Abs(Math.Sin(this.rotz * Math.PI / 180.0) * bbox.Size.z);
-            double actualSizeY = Math.Abs(Math.Cos(this.rotz * Math.PI / 180.0) * bbox.Size.z) +
+                Math.Sin(this.rotx * Math.PI / 180.0) * bbox.Size.X) +
+                Math.Abs(Math.Cos(this.rotx * Math.PI / 180.0) * bbox.Size.Y) +
+                Math.Abs(Math.Sin(this.rotz * Math.PI / 180.0) * bbox.Size.Z);
+            double actualSizeY = Math.Abs(Math.Cos(this.rotz * Math.PI / 180.0) * bbox.Size.Z) +
                 Math.Abs(Math.Sin(this.rotz * Math.PI / 180.0) *
-                         Math.Cos(this.rotx * Math.PI / 180.0) * bbox.Size.x) +
+                         Math.Cos(this.rotx * Math.PI / 180.0) * bbox.Size.X) +
                 Math.Abs(Math.Sin(this.rotz * Math.PI / 180.0) *
-                         Math.Sin(this.rotx * Math.PI / 180.0) * bbox.Size.y);
+                         Math.Sin(this.rotx * Math.PI / 180.0) * bbox.Size.Y);
             double z1 = 0.5 * actualSizeY / Math.Tan(0.5 * 45.0 * Math.PI / 180.0);
             double z2 = 0.5 * actualSizeX / (this.aspectRatio * Math.Tan(0.5 * 45.0 * Math.PI / 180.0));
             this.zoom = Math.Max(5.0, 1.25 * Math.Max(z1, z2));
@@ -3066,7 +3215,7 @@ namespace EvviRex.ObjectRenderer
         /// Applies a model change. A lower level means a larger change, and every level also runs
         /// the steps of all levels above it. A call made while a load is running is ignored.
         /// </summary>
-        public void SetObjectModel(ObjectModel newObj, ObjectChangeLevel level)
+        public void SetObjectModel(ObjectModel newObj, ObjectChangeLevel level, bool loadTextures)
         {
             if (this.loadingObject)
             {
@@ -3075,6 +3224,7 @@ namespace EvviRex.ObjectRenderer
 
             this.loadingObject = true;
             this.mObject = newObj;
+            this.loadTextures = loadTextures;
             ReloadSettings();
 
             if (this.mObject == null)
@@ -3087,40 +3237,43 @@ namespace EvviRex.ObjectRenderer
             }
             else
             {
-                if (level <= ObjectChangeLevel.Material)
+                if (level <= ObjectChangeLevel.NewObjectKeepTextureCache)
                 {
-                    BoundingBox bbox = newObj.GetBoundingBox(true);
+                    BoundingBox bbox = newObj.GetBoundingBox(0d, true);
                     // A box with radius zero (empty model) is replaced by a 20 x 20 x 20 box so
                     // that the fit has a size to use.
                     if (bbox.Radius == 0.0)
                     {
                         // Set a 20x20x20 box if the bounding box is null
                         bbox = new BoundingBox();
-                        bbox.min = new Vector3d(-10, -10, -10);
-                        bbox.max = new Vector3d(10, 10, 10);
+                        bbox.Min = new Vector3D(-10, -10, -10);
+                        bbox.Max = new Vector3D(10, 10, 10);
                     }
                     ResetView(bbox);
                     this.objectSize = bbox.Radius;
                 }
 
-                if (level <= ObjectChangeLevel.MeshPart)
+                if (level <= ObjectChangeLevel.GeometryChanged)
                 {
                     particleEffectDict.Clear();
                     StopEffectSound();
                 }
 
-                if (level <= ObjectChangeLevel.Texture)
+                if (level <= ObjectChangeLevel.MaterialChangedTextureReload)
                 {
                     // Texture ids are dropped before LoadTextures, so every texture is uploaded
                     // again.
                     ClearTextureDict();
-                    this.mObject.RemoveUnusedTextures();
-                    this.mObject.ResetTextureCount();
+                    this._textureCache.RemoveUnused();
+                    this._textureCache.ResetCounters();
                 }
 
-                if (level <= ObjectChangeLevel.Geometry)
+                if (level <= ObjectChangeLevel.MaterialChanged)
                 {
-                    LoadTextures();
+                    if (loadTextures)
+                    {
+                        LoadTextures();
+                    }
                     // Tangents are recomputed after geometry changes because normal mapping reads
                     // them.
                     foreach (SceneGraphNode sn in this.mObject.NodeList)
@@ -3138,8 +3291,8 @@ namespace EvviRex.ObjectRenderer
 
         public void ForceTextureReload()
         {
-            this.mObject.ResetTextureCount();
-            this.mObject.RemoveUnusedTextures();
+            this._textureCache.ResetCounters();
+            this._textureCache.RemoveUnused();
         }
 
         public double Time
@@ -3156,7 +3309,9 @@ namespace EvviRex.ObjectRenderer
 
         public event ProgressMessage ProgressMessage;
 
-        public event EventLogMessage EventLogMessage;
+        public event SelectedNodesChanged SelectedNodesChanged;
+
+        public event EventLogMessages EventLogMessages;
         public bool Initialized
         {
             get; set;
