@@ -171,13 +171,13 @@ namespace EvviRex.ParticleEffects {
         /// A preferred version not listed here falls back to the Fs2004 install path.
         /// </summary>
         private static string GetBaseSoundFolder() {
-            if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2000) {
+            if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv2) {
                 return FsUtilsSettingsWrapper.P3Dv2Path + "\\Sound\\";
-            } else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2002) {
+            } else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv3) {
                 return FsUtilsSettingsWrapper.P3Dv3Path + "\\Sound\\";
-            } else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2004) {
+            } else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv4) {
                 return FsUtilsSettingsWrapper.P3Dv4Path + "\\Sound\\";
-            } else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.MsfsX) {
+            } else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FSX) {
                 return FsUtilsSettingsWrapper.FsxPath + "\\Sound\\";
             } else {
                 return FsUtilsSettingsWrapper.Fs2004Path + "\\Sound\\";
@@ -449,28 +449,28 @@ namespace EvviRex.ParticleEffects {
                 }
                 // Preferred-version fallback, used only when the current folder lies under none of
                 // the known installs.
-                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2000 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv2Path)) {
+                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv2 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv2Path)) {
                     return FsUtilsSettingsWrapper.P3Dv2Path + "\\effects\\" + filename;
                 }
-                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2002 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv3Path)) {
+                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv3 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv3Path)) {
                     return FsUtilsSettingsWrapper.P3Dv3Path + "\\effects\\" + filename;
                 }
-                if ((FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2004 || FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.MsfsXboxOne) && Directory.Exists(FsUtilsSettingsWrapper.P3Dv4Path)) {
+                if ((FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv4 || FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv44) && Directory.Exists(FsUtilsSettingsWrapper.P3Dv4Path)) {
                     return FsUtilsSettingsWrapper.P3Dv4Path + "\\effects\\" + filename;
                 }
-                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2020 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv5Path)) {
+                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv5 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv5Path)) {
                     return FsUtilsSettingsWrapper.P3Dv5Path + "\\effects\\" + filename;
                 }
-                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Msfs2024 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv6Path)) {
+                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv6 && Directory.Exists(FsUtilsSettingsWrapper.P3Dv6Path)) {
                     return FsUtilsSettingsWrapper.P3Dv6Path + "\\effects\\" + filename;
                 }
-                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.MsfsX && Directory.Exists(FsUtilsSettingsWrapper.FsxPath)) {
+                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FSX && Directory.Exists(FsUtilsSettingsWrapper.FsxPath)) {
                     return FsUtilsSettingsWrapper.FsxPath + "\\effects\\" + filename;
                 }
-                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.MsfsSE && Directory.Exists(FsUtilsSettingsWrapper.FsxSePath)) {
+                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FSX_SteamEdition && Directory.Exists(FsUtilsSettingsWrapper.FsxSePath)) {
                     return FsUtilsSettingsWrapper.FsxSePath + "\\effects\\" + filename;
                 }
-                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Fs2004 && Directory.Exists(FsUtilsSettingsWrapper.Fs2004Path)) {
+                if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FS2004 && Directory.Exists(FsUtilsSettingsWrapper.Fs2004Path)) {
                     return FsUtilsSettingsWrapper.Fs2004Path + "\\effects\\" + filename;
                 }
             }

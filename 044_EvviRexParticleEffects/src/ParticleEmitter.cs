@@ -283,7 +283,7 @@ public class ParticleEmitter
     /// </summary>
     public AttachedLight GetSpotLight()
     {
-        var retval = new AttachedLight(GetLightType(), LightCategory.Standard)
+        var retval = new AttachedLight(GetLightType(), LightCategory.None)
                      {
                          InnerConeAngle = _particleTemplate.InnerConeAngle,
                          OuterConeAngle = _particleTemplate.OuterConeAngle,
