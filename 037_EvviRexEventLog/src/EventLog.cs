@@ -154,7 +154,7 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
                 e.CellStyle.BackColor = Color.PeachPuff;
                 e.CellStyle.ForeColor = Color.Black;
                 break;
-            case EventLogLevel.Info:
+            case EventLogLevel.Information:
                 e.CellStyle.BackColor = Color.White;
                 e.CellStyle.ForeColor = Color.Black;
                 break;
@@ -171,7 +171,7 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
     public void OnObjectChanged(ObjectChangeLevel level, object obj, object sender, string? changeDescription)
     {
         // Only a new arrangement clears the entries; every other change level is ignored.
-        if (level != ObjectChangeLevel.NewArrangement)
+        if (level != ObjectChangeLevel.NewObject)
         {
             return;
         }
@@ -255,7 +255,7 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
         logDataGrid.RowHeadersVisible = false;
 
         // Reset highest level
-        _highestLevel = EventLogLevel.Test;
+        _highestLevel = EventLogLevel.None;
         RaiseHighestLevelChanged(_highestLevel);
     }
 
@@ -264,7 +264,7 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
     /// </summary>
     private void cmbFilterLog_TextChanged(object sender, EventArgs e)
     {
-        // These numbers must match the underlying values of EventLogLevel.Info, Warning and Error.
+        // These numbers must match the underlying values of EventLogLevel.Information, Warning and Error.
         // "Any" and any other item give an empty filter, which shows all rows.
         _filteredBindingSource.Filter = (cmbFilterLog.SelectedItem as string) switch
         {
@@ -317,10 +317,10 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
             var level = (EventLogLevel)row[3];
             // Non-Info entries get a second tab between the level name and the message. The level
             // is written before the message, unlike the table column order.
-            sw.WriteLine(level == EventLogLevel.Info ? "{0}\t{1}\t{2}\t{3}" : "{0}\t{1}\t{2}\t\t{3}",
+            sw.WriteLine(level == EventLogLevel.Information ? "{0}\t{1}\t{2}\t{3}" : "{0}\t{1}\t{2}\t\t{3}",
                 ((DateTime)row[0]).ToShortTimeString(), // time string
                 row[1], // sender
-                Enum.GetName(level), // level
+                Enum.GetName(typeof(EventLogLevel), level), // level
                 row[2]); // log message
         }
         sw.Close();
@@ -340,7 +340,7 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
         foreach (var row in selectedRows)
         {
             var level = (EventLogLevel)row.Cells[3].Value;
-            ms.WriteLine(level == EventLogLevel.Info ? "{0}\t{1}\t{2}\t{3}" : "{0}\t{1}\t{2}\t\t{3}",
+            ms.WriteLine(level == EventLogLevel.Information ? "{0}\t{1}\t{2}\t{3}" : "{0}\t{1}\t{2}\t\t{3}",
                 ((DateTime)row.Cells[0].Value).ToShortTimeString(), // time string
                 row.Cells[1].Value, // sender
                 level, // level
