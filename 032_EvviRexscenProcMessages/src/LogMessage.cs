@@ -15,7 +15,6 @@ public class LogMessage : WorkerMessage
 
     public override WorkerMessage FromString(string msg, string topic)
     {
-        var split = msg.Split('|');
-        return new LogMessage(topic) { Message = split[1] };
+        return new LogMessage(topic) { Message = msg.Substring(msg.IndexOf('|') + 1) };
     }
 }
