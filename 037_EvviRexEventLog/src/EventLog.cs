@@ -206,6 +206,8 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
 
         // Set grid properties
         logDataGrid.ReadOnly = true;
+        // A read-only log takes no new rows; Mono would otherwise keep a pending new row in the bound view.
+        logDataGrid.AllowUserToAddRows = false;
         // Without this, the grid would also create a column for Action, which is kept only for the
         // double-click link.
         logDataGrid.AutoGenerateColumns = false;

@@ -44,7 +44,7 @@ namespace EvviRex.Tests
                 sender.Send(("no height", EventLogLevel.Warning), ("bad ring", EventLogLevel.Error), ("more", EventLogLevel.Warning));
                 Application.DoEvents();
                 Assert.Equal(new[] { "read a.shp", "no height", "bad ring", "more" }, Shown(grid));
-                Assert.Equal(new[] { EventLogLevel.Information, EventLogLevel.Warning, EventLogLevel.Error }, levels);
+                Assert.Equal(new List<EventLogLevel> { EventLogLevel.Information, EventLogLevel.Warning, EventLogLevel.Error }, levels);
 
                 sender.Change(ObjectChangeLevel.MaterialChanged);
                 Assert.Equal(4, grid.RowCount);

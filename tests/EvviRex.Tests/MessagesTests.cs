@@ -52,9 +52,11 @@ namespace EvviRex.Tests
         [Fact]
         public void RunnerAndWorkerExchangeThroughTheBrokerOnThisMachine()
         {
+            // xunit waits for every BackgroundWorker started under its context; the broker's never ends.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             // The runner (045) and worker (012) set up the broker and both ends on this address.
+            Environment.SetEnvironmentVariable("EVVIREX_HOST_ADDRESS", "127.0.0.1");
             string ip = IpAddress.GetLocalIpAddress();
-            Assert.True(IPAddress.IsLoopback(IPAddress.Parse(ip)), "this test needs the host name to resolve to loopback, got " + ip);
             int pubPort = FreePort(), subPort = FreePort();
             new MessageBroker(pubPort, subPort);
             var runner = new MessagePubSub(">tcp://" + ip, pubPort);
@@ -90,6 +92,7 @@ namespace EvviRex.Tests
             {
                 runner.Close();
                 worker.Close();
+                NetMQ.NetMQConfig.Cleanup(false); // ends the broker and the receive loops
             }
         }
     }
