@@ -27,7 +27,7 @@ namespace EvviRex.Texture.Object
             };
 
             // invert g channel
-            newImage.InvertChannel(TextureChannel.Green);
+            newImage.InvertChannel(TextureChannel.G);
 
             // create b channel
             newImage.BlueChannel = new TextureImage(nmap.Width, nmap.Height, Color.White);
@@ -51,7 +51,7 @@ namespace EvviRex.Texture.Object
             };
 
             // invert g channel
-            newImage.InvertChannel(TextureChannel.Green);
+            newImage.InvertChannel(TextureChannel.G);
 
             // remove blue and alpha channel
             newImage.BlueChannel = new TextureImage(fsnmap.Width, fsnmap.Height, Color.White);

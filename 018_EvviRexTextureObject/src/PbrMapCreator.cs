@@ -27,7 +27,7 @@ namespace EvviRex.Texture.Object
 
 
             // Inverting here makes the output green the inverse of the source alpha.
-            newImage.InvertChannel(TextureChannel.Green);
+            newImage.InvertChannel(TextureChannel.G);
             // metallic in B
             newImage.BlueChannel = p3dMap.RedChannel; // metallic
 
@@ -54,7 +54,7 @@ namespace EvviRex.Texture.Object
 
             // Inverting alpha undoes the green inversion done in the forward conversion, so a
             // round trip keeps the original values.
-            newImage.InvertChannel(TextureChannel.Alpha);
+            newImage.InvertChannel(TextureChannel.A);
 
             return newImage;
         }

@@ -272,7 +272,7 @@ namespace EvviRex.Texture.Object
             {
                 foreach (var bytes in value)
                 {
-                    tex.SetChannel(TextureChannel.Alpha, bytes, true);
+                    tex.SetChannel(TextureChannel.A, bytes, true);
                 }
             }
 

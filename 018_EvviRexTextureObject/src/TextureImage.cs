@@ -1,6 +1,7 @@
 using EvviRex.Interfaces.Interfaces;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 
 namespace EvviRex.Texture.Object;
 
@@ -24,7 +25,7 @@ public class TextureImage : ITextureImage
         {
             { 0, new byte[width * height * 4] }
         };
-        TextureCompression = TextureCompressionType.NONE;
+        TextureCompression = TextureCompressionType.None;
         NumberOfMips = 1;
     }
 
@@ -165,7 +166,7 @@ public class TextureImage : ITextureImage
         var includesLowAlpha = false;
         var includesHighAlpha = false;
 
-        foreach (var alpha in mask == null ? GetChannelBytes(TextureChannel.ALPHA) : GetChannelBytes(TextureChannel.ALPHA, mask))
+        foreach (var alpha in mask == null ? GetChannelBytes(TextureChannel.A) : GetChannelBytes(TextureChannel.A, mask))
         {
             switch (alpha)
             {
@@ -176,26 +177,26 @@ public class TextureImage : ITextureImage
                     includesHighAlpha = true;
                     break;
                 default:
-                    return AlphaType.SEMI_TRANSPARENT;
+                    return AlphaType.Gradient;
             }
         }
 
         if (includesHighAlpha && includesLowAlpha)
         {
-            return AlphaType.RANGED;
+            return AlphaType.BlackWhite;
         }
 
         if (includesLowAlpha)
         {
-            return AlphaType.TRANSPARENT;
+            return AlphaType.Black;
         }
 
-        return AlphaType.OPAQUE;
+        return AlphaType.White;
     }
 
     public bool HasAlphaChannel()
     {
-        return GetAlphaChannelType() != AlphaType.OPAQUE;
+        return GetAlphaChannelType() != AlphaType.White;
     }
 
     /// <summary>
@@ -205,7 +206,7 @@ public class TextureImage : ITextureImage
     public int GetMinimumAlphaValue()
     {
         var threshold = TextureSettings.Default.AlphaDetectionThreshold;
-        return GetChannelBytes(TextureChannel.ALPHA).Where(n => n < byte.MaxValue - threshold).DefaultIfEmpty().Min();
+        return GetChannelBytes(TextureChannel.A).Where(n => n < byte.MaxValue - threshold).DefaultIfEmpty().Min();
     }
 
     /// <summary>
@@ -214,7 +215,7 @@ public class TextureImage : ITextureImage
     public int GetMinimumAlphaValue(ITextureImage maskImage)
     {
         var threshold = TextureSettings.Default.AlphaDetectionThreshold;
-        return GetChannelBytes(TextureChannel.ALPHA, maskImage).Where(n => n > threshold).DefaultIfEmpty().Min();
+        return GetChannelBytes(TextureChannel.A, maskImage).Where(n => n > threshold).DefaultIfEmpty().Min();
     }
 
     /// <summary>
@@ -320,12 +321,12 @@ public class TextureImage : ITextureImage
     {
         get
         {
-            return GetChannel(TextureChannel.ALPHA);
+            return GetChannel(TextureChannel.A);
         }
 
         set
         {
-            SetChannel(value, TextureChannel.ALPHA);
+            SetChannel(value, TextureChannel.A);
         }
     }
 
@@ -333,12 +334,12 @@ public class TextureImage : ITextureImage
     {
         get
         {
-            return GetChannel(TextureChannel.RED);
+            return GetChannel(TextureChannel.R);
         }
 
         set
         {
-            SetChannel(value, TextureChannel.RED);
+            SetChannel(value, TextureChannel.R);
         }
     }
 
@@ -346,12 +347,12 @@ public class TextureImage : ITextureImage
     {
         get
         {
-            return GetChannel(TextureChannel.GREEN);
+            return GetChannel(TextureChannel.G);
         }
 
         set
         {
-            SetChannel(value, TextureChannel.GREEN);
+            SetChannel(value, TextureChannel.G);
         }
     }
 
@@ -359,12 +360,12 @@ public class TextureImage : ITextureImage
     {
         get
         {
-            return GetChannel(TextureChannel.BLUE);
+            return GetChannel(TextureChannel.B);
         }
 
         set
         {
-            SetChannel(value, TextureChannel.BLUE);
+            SetChannel(value, TextureChannel.B);
         }
     }
 
@@ -851,7 +852,7 @@ public class TextureImage : ITextureImage
     /// </summary>
     private byte[] GetChannelBytes(TextureChannel channel, ITextureImage mask)
     {
-        var redMask = mask.GetChannelBytes(TextureChannel.RED);
+        var redMask = mask.GetChannelBytes(TextureChannel.R);
         var channelBytes = new byte[redMask.Count(m => m != 0)];
         var data = Data.AsSpan();
         var i = (int)channel;

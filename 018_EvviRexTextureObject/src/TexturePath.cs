@@ -19,6 +19,6 @@ public static class TexturePath
     /// </summary>
     public static string GetExtension(TextureFormatWrite format)
     {
-        return format == TextureFormatWrite.BITMAP ? "bmp" : format.ToString().ToLower();
+        return format == TextureFormatWrite.BMP ? "bmp" : format.ToString().ToLower();
     }
 }

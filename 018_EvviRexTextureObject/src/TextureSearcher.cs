@@ -20,7 +20,7 @@ namespace EvviRex.Texture.Object
         private string _foundTexture;
         private readonly MsfsVirtualFileSystem _virtualStructure = new();
         private readonly List<string> _checkedFolder = new();
-        private FsVersion _virtualStructureVersion = FsVersion.Fs1970;
+        private FsVersion _virtualStructureVersion = FsVersion.Unknown;
 
         public event EventLogMessages EventLogMessages;
 
@@ -75,7 +75,7 @@ namespace EvviRex.Texture.Object
 
             _checkedFolder.Clear();
 
-            RaiseEventLogMessage("Starting searching for texture " + textureFilename, EventLogLevel.Debug);
+            RaiseEventLogMessage("Starting searching for texture " + textureFilename, EventLogLevel.Information);
 
             // quick check if the texture name is an absolute path
             if (File.Exists(textureFilename))
@@ -132,11 +132,11 @@ namespace EvviRex.Texture.Object
 
             if (_foundTexture != null)
             {
-                RaiseEventLogMessage("Found texture " + _foundTexture, EventLogLevel.Debug);
+                RaiseEventLogMessage("Found texture " + _foundTexture, EventLogLevel.Information);
             }
             else
             {
-                RaiseEventLogMessage("Texture not found " + textureFilename, EventLogLevel.Debug);
+                RaiseEventLogMessage("Texture not found " + textureFilename, EventLogLevel.Information);
             }
 
             return _foundTexture;
@@ -161,7 +161,7 @@ namespace EvviRex.Texture.Object
                 return;
             }
 
-            RaiseEventLogMessage("Possible search folder " + realPath, EventLogLevel.Debug);
+            RaiseEventLogMessage("Possible search folder " + realPath, EventLogLevel.Information);
 
             // Recorded before following fallbacks, so texture.cfg files that point at each other
             // cannot recurse forever.
@@ -173,7 +173,7 @@ namespace EvviRex.Texture.Object
 
             string cfgPath = Path.GetFullPath(Path.Combine(realPath, "texture.cfg"));
 
-            RaiseEventLogMessage("checking CFG " + cfgPath, EventLogLevel.Debug);
+            RaiseEventLogMessage("checking CFG " + cfgPath, EventLogLevel.Information);
 
             if (!File.Exists(cfgPath))
             {
@@ -303,32 +303,32 @@ namespace EvviRex.Texture.Object
         {
             string objFolderPath = Path.GetFullPath(objectPath).ToLower();
             string msfs2020Path = FsUtilsSettingsWrapper.Msfs2020Path.ToLower();
-            string msfs2024Path = FsUtilsSettingsWrapper.Msfs2020Path.ToLower();
+            string msfs2024Path = FsUtilsSettingsWrapper.Msfs2024Path.ToLower();
 
             // Lower-cased prefix match. The structure is rebuilt only when the detected version
             // changes, so repeated searches in one simulator reuse it.
             if (msfs2020Path != string.Empty && objFolderPath.StartsWith(msfs2020Path))
             {
-                if (_virtualStructureVersion != FsVersion.Fs2020)
+                if (_virtualStructureVersion != FsVersion.MSFS2020)
                 {
                     _virtualStructure.Initialize(msfs2020Path);
                 }
 
-                _virtualStructureVersion = FsVersion.Fs2020;
+                _virtualStructureVersion = FsVersion.MSFS2020;
             }
             else if (msfs2024Path != string.Empty && objFolderPath.StartsWith(msfs2024Path))
             {
-                if (_virtualStructureVersion != FsVersion.Fs2024)
+                if (_virtualStructureVersion != FsVersion.MSFS2024)
                 {
                     _virtualStructure.Initialize(msfs2024Path);
                 }
 
-                _virtualStructureVersion = FsVersion.Fs2024;
+                _virtualStructureVersion = FsVersion.MSFS2024;
             }
             else
             {
                 _virtualStructure.Clear();
-                _virtualStructureVersion = FsVersion.Fs1970;
+                _virtualStructureVersion = FsVersion.Unknown;
             }
         }
     }

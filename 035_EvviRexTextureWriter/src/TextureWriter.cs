@@ -10,7 +10,7 @@ public abstract class TextureWriter : ITextureWriter
 {
 	public abstract void Write(ITextureImage texture, string filename,
 	                           TextureFormatWrite format,
-	                           TextureOrigin textureOrigin = TextureOrigin.BottomLeft);
+	                           TextureOrigin textureOrigin = TextureOrigin.Bottom);
 
 	/// <summary>
 	/// Arrays are stored as given, not copied or length-checked; a shorter Descriptions or

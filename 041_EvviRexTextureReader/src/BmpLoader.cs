@@ -76,7 +76,7 @@ public class BmpLoader : ITextureFormatReader
             _bmpReader = new BinaryReader(File.Open(filename, FileMode.Open, FileAccess.Read), Encoding.ASCII);
             var bmpHeader = ReadHeader();
             if (bmpHeader.Width <= 0 || bmpHeader.Height <= 0 ||
-                4L * bmpHeader.Width * bmpHeader.Height > Array.MaxLength)
+                4L * bmpHeader.Width * bmpHeader.Height > 0x7FFFFFC7)
                 return null;
             byte[,]? colors = null;
             if (bmpHeader.NBitsPixel is 1 or 8) colors = ReadBmpColors(bmpHeader);
@@ -91,15 +91,15 @@ public class BmpLoader : ITextureFormatReader
             var compType = (TextureCompressionType)bmpHeader.CompressionType;
             for (int i = 0; i < tex.NumberOfMips; i++)
             {
-                if (compType is TextureCompressionType.Dxt1 or TextureCompressionType.Dxt3 or TextureCompressionType.Dxt5)
+                if (compType is TextureCompressionType.DXT1 or TextureCompressionType.DXT3 or TextureCompressionType.DXT5_COLOR)
                 {
-                    tex.SourceFormat = TextureFormatRead.DxtRead;
+                    tex.SourceFormat = TextureFormatRead.DXTBMP;
                     var deComp = new DxtDecompressor();
                     deComp.ReadDxtData(_bmpReader, tex, compType, bmpHeader.Width, bmpHeader.Height, i, true);
                     continue;
                 }
 
-                tex.SourceFormat = TextureFormatRead.BmpRead;
+                tex.SourceFormat = TextureFormatRead.BMP;
                 if (!ReadBmpData(bmpHeader, tex, colors, i)) return null;
             }
 

@@ -26,9 +26,9 @@ public class DdsLoader : ITextureFormatReader, ICubeTextureReader
                 if (_ddsHeader.Magic == 0x20534444)
                 {
                     if (_ddsHeader.PixelFormat.FourCc == 0 ||
-                        _ddsHeader.PixelFormat.FourCc == TextureCompressionType.Dxt1 ||
-                        _ddsHeader.PixelFormat.FourCc == TextureCompressionType.Dxt3 ||
-                        _ddsHeader.PixelFormat.FourCc == TextureCompressionType.Dxt5)
+                        _ddsHeader.PixelFormat.FourCc == TextureCompressionType.DXT1 ||
+                        _ddsHeader.PixelFormat.FourCc == TextureCompressionType.DXT3 ||
+                        _ddsHeader.PixelFormat.FourCc == TextureCompressionType.DXT5_COLOR)
                         validate = true;
                 }
             }
@@ -86,7 +86,7 @@ public class DdsLoader : ITextureFormatReader, ICubeTextureReader
             _ddsReader = new BinaryReader(File.Open(filename, FileMode.Open, FileAccess.Read), Encoding.ASCII);
             _ddsHeader = ReadHeader();
             if (_ddsHeader.Width <= 0 || _ddsHeader.Height <= 0 ||
-                4L * _ddsHeader.Width * _ddsHeader.Height > Array.MaxLength)
+                4L * _ddsHeader.Width * _ddsHeader.Height > 0x7FFFFFC7)
                 return null;
             ITextureImage tex = new TextureImage(_ddsHeader.Width, _ddsHeader.Height);
             var decomp = new DxtDecompressor();
@@ -112,10 +112,10 @@ public class DdsLoader : ITextureFormatReader, ICubeTextureReader
 
             _ddsReader.Close();
 
-            if (TextureSettingsWrapper.TextureOriginRead == TextureOrigin.Upperleft)
+            if (TextureSettingsWrapper.TextureOriginRead == TextureOrigin.Top)
                 tex = tex.VerticalFlip();
 
-            tex.SourceFormat = TextureFormatRead.DdsRead;
+            tex.SourceFormat = TextureFormatRead.DDS;
             tex.Path = filename;
 
             return tex;

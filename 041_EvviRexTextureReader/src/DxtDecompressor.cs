@@ -48,16 +48,16 @@ public class DxtDecompressor
                 byte[] currentBlock = new byte[64];
                 switch (compressionType)
                 {
-                    case TextureCompressionType.CompressedDxt5Normal:
+                    case TextureCompressionType.DXT5_SNORM:
                         currentBlock = ReadDxt5NormalBlock();
                         break;
-                    case TextureCompressionType.CompressedDxt1:
+                    case TextureCompressionType.DXT1:
                         currentBlock = ReadDxt1Block();
                         break;
-                    case TextureCompressionType.CompressedDxt3:
+                    case TextureCompressionType.DXT3:
                         currentBlock = ReadDxt3Block();
                         break;
-                    case TextureCompressionType.CompressedDxt5Color:
+                    case TextureCompressionType.DXT5_COLOR:
                         currentBlock = ReadDxt5ColorBlock();
                         break;
                 }

@@ -180,14 +180,14 @@ public class Ktx2Loader : ITextureFormatReader
             case 0x84: // VK_FORMAT_BC1_RGB_SRGB_BLOCK
             case 0x85: // VK_FORMAT_BC1_RGBA_UNORM_BLOCK
             case 0x86: // VK_FORMAT_BC1_RGBA_SRGB_BLOCK
-                return TextureCompressionType.CompressedDxt1;
+                return TextureCompressionType.DXT1;
             case 0x89: // VK_FORMAT_BC3_UNORM_BLOCK
             case 0x8A: // VK_FORMAT_BC3_SRGB_BLOCK
-                return TextureCompressionType.CompressedDxt3;
+                return TextureCompressionType.DXT3;
             case 0x8D: // VK_FORMAT_BC5_UNORM_BLOCK
-                return TextureCompressionType.CompressedDxt5Color;
+                return TextureCompressionType.DXT5_COLOR;
             case 0x8E: // VK_FORMAT_BC5_SNORM_BLOCK
-                return TextureCompressionType.CompressedDxt5Normal;
+                return TextureCompressionType.DXT5_SNORM;
             default:
                 throw new NotSupportedException($"Unexpected vkFormat {vkFormat}");
         }

@@ -38,7 +38,7 @@ public class PfimLoader : ITextureFormatReader
         ITextureImage tex;
         try
         {
-            image = Pfimage.FromFile(filename);
+            image = Pfim.Pfim.FromFile(filename);
             image.ApplyColorMap();
         }
         catch
@@ -71,7 +71,7 @@ public class PfimLoader : ITextureFormatReader
             tex.GreenChannel = tex.BlueChannel;
         }
 
-        if (!isDDS || TextureSettingsWrapper.TextureOriginRead == TextureOrigin.TopLeft)
+        if (!isDDS || TextureSettingsWrapper.TextureOriginRead == TextureOrigin.Top)
         {
             tex = tex.VerticalFlip();
         }

@@ -74,7 +74,7 @@ public class PsdLoader : ITextureFormatReader
         _psdHeader = ReaderHeader();
 
         if (_psdHeader.Width < 0 || _psdHeader.Height < 0 ||
-            4L * _psdHeader.Width * _psdHeader.Height > Array.MaxLength)
+            4L * _psdHeader.Width * _psdHeader.Height > 0x7FFFFFC7)
         {
             throw new InvalidDataException(
                 $"Unexpected image size: {_psdHeader.Width} x {_psdHeader.Height}");

@@ -54,7 +54,7 @@ public class RgbLoader : ITextureFormatReader
             }
 
             _rgbReader.Close();
-            tex.SourceFormat = TextureFormatRead.SgiRgb;
+            tex.SourceFormat = TextureFormatRead.RGB;
             tex.Path = filename;
             return tex;
         }
