@@ -15,10 +15,10 @@ public static class TexturePath
     }
 
     /// <summary>
-    /// The lowercased format name, except BITMAP, which maps to "bmp".
+    /// The lowercased format name, except DXTBMP, which maps to "bmp" too.
     /// </summary>
     public static string GetExtension(TextureFormatWrite format)
     {
-        return format == TextureFormatWrite.BMP ? "bmp" : format.ToString().ToLower();
+        return format is TextureFormatWrite.BMP or TextureFormatWrite.DXTBMP ? "bmp" : format.ToString().ToLower();
     }
 }

@@ -5,78 +5,49 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
-using System.Windows.Forms;
-using EvviRex.TextureObject;
+using BCnEncoder.Shared;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Texture.Object;
 using EvviRex.Utils;
 
-namespace EvviRex.TextureWriter
+namespace EvviRex.Texture.Writer
 {
     /// <summary>
     /// Maps each writable format to the writer that handles it and keeps the formats in
     /// registration order for the caller.
     /// </summary>
-    public class AllTextureWriter
+    public class AllTextureWriter : TextureWriter
     {
-        private readonly Dictionary<TextureFormatWrite, ITextureWriter> mExtensionDict;
+        private readonly Dictionary<TextureFormatWrite, TextureWriter> mExtensionDict;
 
         private readonly List<TextureFormatWrite> mExtenionList;
 
-        public AllTextureWriter()
+        public AllTextureWriter() : this(new GenericWriter(), new DXTWriter(), new RgbWriter())
         {
-            mExtensionDict = new Dictionary<TextureFormatWrite, ITextureWriter>();
+        }
+
+        private AllTextureWriter(params TextureWriter[] writers)
+            : base(writers.SelectMany(w => w.SupportedFormats).ToArray(), writers.SelectMany(w => w.Descriptions).ToArray(),
+                writers.SelectMany(w => w.Extensions).ToArray())
+        {
+            mExtensionDict = new Dictionary<TextureFormatWrite, TextureWriter>();
             mExtenionList = new List<TextureFormatWrite>();
-            GenericWriter genericWriter = new GenericWriter();
             // Dictionary.Add throws if two writers list the same format, so each format must
             // belong to exactly one writer.
-            foreach (TextureFormatWrite tel in genericWriter.Extension())
+            foreach (TextureWriter writer in writers)
             {
-                mExtensionDict.Add(tel, genericWriter);
-                mExtenionList.Add(tel);
-            }
-
-            DXTWriter dxtWriter = new DXTWriter();
-            foreach (TextureFormatWrite tel in dxtWriter.Extension())
-            {
-                mExtensionDict.Add(tel, dxtWriter);
-                mExtenionList.Add(tel);
-            }
-
-            RgbWriter rgbWriter = new RgbWriter();
-            foreach (TextureFormatWrite tel in rgbWriter.Extension())
-            {
-                mExtensionDict.Add(tel, rgbWriter);
-                mExtenionList.Add(tel);
-            }
-        }
-
-        /// <summary>
-        /// Returns true when something is wrong and the save should stop. Only Dds and Mip depend
-        /// on the external tool.
-        /// </summary>
-        public static bool CheckSettingsMessageBox(TextureFormatWrite format)
-        {
-            if (format == TextureFormatWrite.Dds || format == TextureFormatWrite.Mip)
-            {
-                TextureSettingsWrapper settings = new TextureSettingsWrapper();
-                if (!File.Exists(settings.ImageToolPath))
+                foreach (TextureFormatWrite tel in writer.SupportedFormats)
                 {
-                    MessageBox.Show("ImageTool not found, please set the correct location in the options",
-                        Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    return true;
+                    mExtensionDict.Add(tel, writer);
+                    mExtenionList.Add(tel);
                 }
             }
-
-            return false;
         }
 
-        public void Write(TextureImage texture, string filename, TextureFormatWrite format)
+        public override void Write(ITextureImage texture, string filename, TextureFormatWrite format,
+            TextureOrigin textureOrigin = TextureOrigin.Bottom)
         {
-            mExtensionDict[format].Write(texture, filename, format);
-        }
-
-        public bool WriterReady(TextureFormatWrite format)
-        {
-            return mExtensionDict[format].WriterReady();
+            mExtensionDict[format].Write(texture, filename, format, textureOrigin);
         }
 
         public List<TextureFormatWrite> GetExtensions()
@@ -87,129 +58,143 @@ namespace EvviRex.TextureWriter
         }
     }
 
-    interface ITextureWriter
+    /// <summary>
+    /// DDS and FS DXT-BMP files, block-compressed by BCnEncoder.Net (DXT1/DXT3/DXT5) when the settings ask for
+    /// compression, else 32 bit BGRA; with mip maps when the settings ask for them.
+    /// </summary>
+    class DXTWriter : TextureWriter
     {
-        void Write(TextureImage texture, string filename, TextureFormatWrite format);
-
-        bool WriterReady();
-
-        TextureFormatWrite[] Extension();
-    }
-
-
-    class DXTWriter : ITextureWriter
-    {
-        public TextureFormatWrite[] Extension()
+        public DXTWriter() : base([TextureFormatWrite.DDS, TextureFormatWrite.DXTBMP],
+            ["DirectDraw Surface", "DXT compressed bitmap"], ["dds", "bmp"])
         {
-            return new[] {TextureFormatWrite.Dds, TextureFormatWrite.Mip};
         }
 
-        public bool WriterReady()
+        public override void Write(ITextureImage tex, string filename, TextureFormatWrite format,
+            TextureOrigin textureOrigin = TextureOrigin.Bottom)
         {
-            TextureSettingsWrapper settings = new TextureSettingsWrapper();
-            if (!File.Exists(settings.ImageToolPath))
+            // DDS rows follow the write origin (Default: the one the settings name), as DdsLoader reads them; a
+            // DXT-BMP keeps the bitmap's rows as BmpLoader reads them.
+            if (textureOrigin == TextureOrigin.Default)
             {
-                MessageBox.Show("Please set the path to ImageTool in the options",
-                    Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                return false;
+                textureOrigin = TextureSettingsWrapper.TextureOriginWrite;
             }
 
-            return true;
-        }
-
-        public void Write(TextureImage tex, string filename, TextureFormatWrite format)
-        {
-            TextureSettingsWrapper settings = new TextureSettingsWrapper();
-            if (!File.Exists(settings.ImageToolPath))
+            if (format == TextureFormatWrite.DDS && textureOrigin == TextureOrigin.Top)
             {
-                MessageBox.Show("Please set the path to ImageTool in the options",
-                    Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                return;
+                tex = tex.VerticalFlip();
             }
 
-            // The temporary file has a random name and no .bmp extension. GDI+ still writes BMP
-            // because the format is passed in explicitly.
-            string tempBmp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-            GenericWriter bmpWriter = new GenericWriter();
-            bmpWriter.Write(tex, tempBmp, TextureFormatWrite.Bmp);
-
-            using (Process process = new Process())
+            // With alpha, Dds gets dxt5 and DXT-BMP gets dxt3. Without alpha, both get dxt1, and so does a black
+            // and white alpha when the settings ask for it.
+            CompressionFormat compression = CompressionFormat.Bgra;
+            TextureCompressionType fourCc = TextureCompressionType.None;
+            if (TextureSettingsWrapper.CompressTexture)
             {
-                process.StartInfo.WorkingDirectory = Path.GetDirectoryName(tempBmp);
-                process.StartInfo.UseShellExecute = false;
-                process.StartInfo.RedirectStandardOutput = false;
-                process.StartInfo.FileName = settings.ImageToolPath;
-                // Arguments is built up piece by piece. Each flag ends with a space so the next
-                // one stays separate.
-                if (format == TextureFormatWrite.Dds)
+                AlphaType alpha = tex.GetAlphaChannelType();
+                if (alpha == AlphaType.White && !TextureSettingsWrapper.IncludeWhiteAlpha)
                 {
-                    process.StartInfo.Arguments += "-dds ";
+                    compression = CompressionFormat.Bc1;
+                    fourCc = TextureCompressionType.DXT1;
+                }
+                else if (alpha == AlphaType.BlackWhite && TextureSettingsWrapper.BlackWhiteAlphaAsDxt1)
+                {
+                    compression = CompressionFormat.Bc1WithAlpha;
+                    fourCc = TextureCompressionType.DXT1;
+                }
+                else if (format == TextureFormatWrite.DDS)
+                {
+                    compression = CompressionFormat.Bc3;
+                    fourCc = TextureCompressionType.DXT5_COLOR;
                 }
                 else
                 {
-                    process.StartInfo.Arguments += "-bmp ";
+                    compression = CompressionFormat.Bc2;
+                    fourCc = TextureCompressionType.DXT3;
                 }
-
-                // With alpha, Dds gets dxt5 and Mip gets dxt3. Without alpha, both get dxt1.
-                if (tex.HasAlphaChannel())
-                {
-                    if (format == TextureFormatWrite.Dds)
-                    {
-                        process.StartInfo.Arguments += "-dxt5 ";
-                    }
-                    else
-                    {
-                        process.StartInfo.Arguments += "-dxt3 ";
-                    }
-                }
-                else
-                {
-                    process.StartInfo.Arguments += "-dxt1 ";
-                }
-
-                if (!settings.AddMipMap)
-                {
-                    process.StartInfo.Arguments += "-nomip ";
-                }
-
-                // Both paths are quoted so that spaces in them do not split the arguments.
-                process.StartInfo.Arguments += String.Format("-batch -nogui -o \"{0}\" \"{1}\"", filename, tempBmp);
-                process.StartInfo.CreateNoWindow = true;
-                process.Start();
-
-                // Waits for the tool to finish so the output exists before the rename and the temp
-                // cleanup below.
-                process.WaitForExit();
             }
 
-            // For Mip, the tool's result is looked for beside the target with a .mip extension. It
-            // replaces any file already at the requested name and then takes that name.
-            if (format == TextureFormatWrite.Mip)
+            var encoder = new BCnEncoder.Encoder.BcEncoder(compression);
+            encoder.OutputOptions.GenerateMipMaps = TextureSettingsWrapper.AddMipMap;
+            encoder.OutputOptions.MaxMipMapLevel = new TextureSize(tex.Width, tex.Height).MaximumNumberOfMips;
+            encoder.OutputOptions.Quality = BCnEncoder.Encoder.CompressionQuality.Balanced;
+            byte[][] mips = encoder.EncodeToRawBytes(tex.Data, tex.Width, tex.Height, BCnEncoder.Encoder.PixelFormat.Bgra32);
+
+            using BinaryWriter writer = new(File.Open(filename, FileMode.Create), Encoding.ASCII);
+            if (format == TextureFormatWrite.DDS)
             {
-                string mip = Path.ChangeExtension(filename, ".mip");
-                if (File.Exists(filename) && File.Exists(mip))
-                {
-                    File.Delete(filename);
-                }
-
-                if (File.Exists(mip))
-                {
-                    File.Move(mip, filename);
-                }
+                WriteDdsHeader(writer, tex.Width, tex.Height, mips, fourCc);
+            }
+            else
+            {
+                WriteBmpHeader(writer, tex.Width, tex.Height, mips, fourCc);
             }
 
-            // This cleanup is reached only if nothing above threw, so an exception leaves the temp
-            // bitmap behind.
-            File.Delete(tempBmp);
+            foreach (byte[] mip in mips)
+            {
+                writer.Write(mip);
+            }
+        }
+
+        /// <summary>
+        /// The 128 byte DDS header: compressed data names its FourCC, uncompressed data is 32 bit A8R8G8B8.
+        /// </summary>
+        private static void WriteDdsHeader(BinaryWriter writer, int width, int height, byte[][] mips, TextureCompressionType fourCc)
+        {
+            bool compressed = fourCc != TextureCompressionType.None;
+            writer.Write(0x20534444);
+            writer.Write(124);
+            writer.Write(0x1007 | (mips.Length > 1 ? 0x20000 : 0) | (compressed ? 0x80000 : 0x8));
+            writer.Write(height);
+            writer.Write(width);
+            writer.Write(compressed ? mips[0].Length : width * 4);
+            writer.Write(0);
+            writer.Write(mips.Length);
+            writer.Write(new byte[44]);
+            writer.Write(32);
+            writer.Write(compressed ? 0x4 : 0x41);
+            writer.Write((int)fourCc);
+            writer.Write(compressed ? 0 : 32);
+            writer.Write(compressed ? 0 : 0x00FF0000);
+            writer.Write(compressed ? 0 : 0x0000FF00);
+            writer.Write(compressed ? 0 : 0x000000FF);
+            writer.Write(compressed ? 0 : unchecked((int)0xFF000000));
+            writer.Write(0x1000 | (mips.Length > 1 ? 0x400008 : 0));
+            writer.Write(new byte[16]);
+        }
+
+        /// <summary>
+        /// The 54 byte bitmap header of an FS DXT-BMP: the FourCC stands as the compression, the size of all mips
+        /// as the image size.
+        /// </summary>
+        private static void WriteBmpHeader(BinaryWriter writer, int width, int height, byte[][] mips, TextureCompressionType fourCc)
+        {
+            int size = mips.Sum(m => m.Length);
+            writer.Write((ushort)19778);
+            writer.Write(54 + size);
+            writer.Write(0);
+            writer.Write(54);
+            writer.Write(40);
+            writer.Write(width);
+            writer.Write(height);
+            writer.Write((ushort)1);
+            writer.Write((ushort)32);
+            writer.Write((int)fourCc);
+            writer.Write(size);
+            writer.Write(new byte[16]);
         }
     }
 
-    class GenericWriter : ITextureWriter
+    class GenericWriter : TextureWriter
     {
-        public void Write(TextureImage tex, string filename, TextureFormatWrite format)
+        public GenericWriter() : base([TextureFormatWrite.BMP, TextureFormatWrite.JPG, TextureFormatWrite.PNG, TextureFormatWrite.TIF],
+            ["Bitmap", "JPEG", "Portable Network Graphics", "TIFF"], ["bmp", "jpg", "png", "tif"])
         {
-            if (format == TextureFormatWrite.Bmp)
+        }
+
+        public override void Write(ITextureImage tex, string filename, TextureFormatWrite format,
+            TextureOrigin textureOrigin = TextureOrigin.Bottom)
+        {
+            if (format == TextureFormatWrite.BMP)
             {
                 if (tex.HasAlphaChannel())
                 {
@@ -230,60 +215,46 @@ namespace EvviRex.TextureWriter
                     image.Save(filename, ImageFormat.Bmp);
                 }
             }
-            else if (format == TextureFormatWrite.Jpeg)
+            else if (format == TextureFormatWrite.JPG)
             {
                 tex.Image.Save(filename, ImageFormat.Jpeg);
             }
-            else if (format == TextureFormatWrite.Png)
+            else if (format == TextureFormatWrite.PNG)
             {
                 tex.Image.Save(filename, ImageFormat.Png);
             }
-            else if (format == TextureFormatWrite.Tiff)
+            else if (format == TextureFormatWrite.TIF)
             {
                 tex.Image.Save(filename, ImageFormat.Tiff);
             }
         }
 
-        public bool WriterReady()
-        {
-            return true;
-        }
-
-        public TextureFormatWrite[] Extension()
-        {
-            return new[] {TextureFormatWrite.Bmp, TextureFormatWrite.Jpeg, TextureFormatWrite.Png, TextureFormatWrite.Tiff};
-        }
     }
 
-    class RgbWriter : ITextureWriter
+    class RgbWriter : TextureWriter
     {
         private BigEndianBinaryWriter rgbWriter;
 
-        public TextureFormatWrite[] Extension()
+        public RgbWriter() : base([TextureFormatWrite.RGB], ["SGI RGB"], ["rgb"])
         {
-            return new[] {TextureFormatWrite.Rgb};
         }
 
-        public bool WriterReady()
-        {
-            return true;
-        }
-
-        public void Write(TextureImage tex, string filename, TextureFormatWrite format)
+        public override void Write(ITextureImage tex, string filename, TextureFormatWrite format,
+            TextureOrigin textureOrigin = TextureOrigin.Bottom)
         {
             // FileMode.Create truncates an existing file. All values are written big-endian.
             rgbWriter = new BigEndianBinaryWriter(File.Open(filename, FileMode.Create), Encoding.ASCII);
 
             // The header's channel count and the number of planes in WriteData both come from
             // HasAlphaChannel, so they always agree.
-            WriteHeader(tex.Size.Width, tex.Size.Height, tex.HasAlphaChannel());
+            WriteHeader(tex.Width, tex.Height, tex.HasAlphaChannel());
 
             WriteData(tex);
 
             rgbWriter.Close();
         }
 
-        private void WriteData(TextureImage tex)
+        private void WriteData(ITextureImage tex)
         {
             // The data is planar: every pixel of one channel, row by row, then the next channel.
             // Three planes without alpha, four with it.
@@ -296,14 +267,14 @@ namespace EvviRex.TextureWriter
 
             for (int l = 0; l < layers; l++)
             {
-                for (int y = 0; y < tex.Size.Height; y++)
+                for (int y = 0; y < tex.Height; y++)
                 {
-                    for (int x = 0; x < tex.Size.Width; x++)
+                    for (int x = 0; x < tex.Width; x++)
                     {
                         // Data holds 4 bytes per pixel, and the planes take byte 2, then 1, then
                         // 0, then 3 of each pixel. Example: with width 8, the pixel at x=1, y=0
                         // starts at offset 4, so the first plane reads Data[6].
-                        rgbWriter.Write(tex.Data[y * tex.Size.Width * 4 + x * 4 + order[l]]);
+                        rgbWriter.Write(tex.Data[y * tex.Width * 4 + x * 4 + order[l]]);
                     }
                 }
             }
