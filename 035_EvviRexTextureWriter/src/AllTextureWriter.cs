@@ -228,7 +228,6 @@ namespace EvviRex.Texture.Writer
                 tex.Image.Save(filename, ImageFormat.Tiff);
             }
         }
-
     }
 
     class RgbWriter : TextureWriter
