@@ -183,7 +183,7 @@ public class Ktx2Loader : ITextureFormatReader
                 return TextureCompressionType.DXT1;
             case 0x89: // VK_FORMAT_BC3_UNORM_BLOCK
             case 0x8A: // VK_FORMAT_BC3_SRGB_BLOCK
-                return TextureCompressionType.DXT3;
+                return TextureCompressionType.DXT5_COLOR;
             case 0x8D: // VK_FORMAT_BC5_UNORM_BLOCK
                 return TextureCompressionType.DXT5_COLOR;
             case 0x8E: // VK_FORMAT_BC5_SNORM_BLOCK
