@@ -108,12 +108,12 @@ public class TextureImage : ITextureImage
     public static ITextureImage FromBitmap(Bitmap img)
     {
         var graphicsUnit = GraphicsUnit.Pixel;
-        // Cloning to 32bpp ARGB gives B, G, R, A bytes, 4 per pixel, whatever the input format, so
-        // the stride equals Width * 4 and the buffer matches the layout.
+        // Locking as 32bpp ARGB gives B, G, R, A bytes, 4 per pixel, whatever the input format (Mono's
+        // Clone keeps the source format), so the stride equals Width * 4 and the buffer matches the layout.
         var bitmap = img.Clone(img.GetBounds(ref graphicsUnit), PixelFormat.Format32bppArgb);
         var data = bitmap.LockBits(new(0, 0, bitmap.Width, bitmap.Height),
             ImageLockMode.ReadOnly,
-            bitmap.PixelFormat);
+            PixelFormat.Format32bppArgb);
         var len = data.Stride * data.Height;
         var bytes = new byte[len];
         Marshal.Copy(data.Scan0, bytes, 0, len);
