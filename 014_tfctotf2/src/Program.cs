@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using static System.Console;
 using EvviRex.scenProc.DataModel;
+using TextureFilter = EvviRex.scenProc.DataModel.TextureFilter;
 
 namespace tfc_to_tf2 {
   class Program {

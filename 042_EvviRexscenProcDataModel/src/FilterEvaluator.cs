@@ -34,7 +34,7 @@ public class FilterEvaluator : ITransmitEventLogMessages
     {
         EventLogMessages?.Invoke(new List<EventLogMessage>
         {
-            new EventLogMessage(message, "FilterEvaluator", DateTime.Now, level)
+            new EventLogMessage(message, "FilterEvaluator", DateTime.Now, level, string.Empty)
         });
     }
 

@@ -33,9 +33,9 @@ namespace EvviRex.scenProc.DataModel
         public static List<string> GetGDALWriteDrivers()
         {
             List<string> gdalDrivers = new List<string>();
-            for (int i = 0; i < Gdal.GetDriverCount(); i++)
+            for (int i = 0; i < OSGeo.GDAL.Gdal.GetDriverCount(); i++)
             {
-                OSGeo.GDAL.Driver drv = Gdal.GetDriver(i);
+                OSGeo.GDAL.Driver drv = OSGeo.GDAL.Gdal.GetDriver(i);
                 gdalDrivers.Add(drv.ShortName);
             }
 
@@ -45,7 +45,7 @@ namespace EvviRex.scenProc.DataModel
         public static string? GetExtension(string format)
         {
             // Returns the driver's default file extension, or null if the driver declares none.
-            return Gdal.GetDriverByName(format).GetMetadataItem("DMD_EXTENSION", null);
+            return OSGeo.GDAL.Gdal.GetDriverByName(format).GetMetadataItem("DMD_EXTENSION", null);
         }
     }
 }

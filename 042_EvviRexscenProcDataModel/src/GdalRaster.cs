@@ -33,7 +33,7 @@ namespace EvviRex.scenProc.DataModel
                 // changes can be written back; ".tiff" and other files are read-only. A thrown
                 // error is recorded in LoadedSuccessful/LoadErrorMessage instead of propagating,
                 // and _dataset then stays null.
-                _dataset = Gdal.Open(filename, ".tif".Equals(Path.GetExtension(filename), StringComparison.OrdinalIgnoreCase) ? Access.GA_Update : Access.GA_ReadOnly);
+                _dataset = OSGeo.GDAL.Gdal.Open(filename, ".tif".Equals(Path.GetExtension(filename), StringComparison.OrdinalIgnoreCase) ? Access.GA_Update : Access.GA_ReadOnly);
             }
             catch (Exception ex)
             {
@@ -54,7 +54,7 @@ namespace EvviRex.scenProc.DataModel
             // SetUllr.
             int w = tex[0].Size.Width;
             int h = tex[0].Size.Height;
-            Driver memDriver = Gdal.GetDriverByName("MEM");
+            Driver memDriver = OSGeo.GDAL.Gdal.GetDriverByName("MEM");
             DepthType depth = tex[0].GetInputArray().GetDepth();
             if (depth == DepthType.Cv8U)
             {
@@ -146,8 +146,8 @@ namespace EvviRex.scenProc.DataModel
                 // The warp uses bilinear resampling with a maximum error of 0.125 pixels. Copying
                 // into MEM evaluates the warp once, so later reads do not re-warp. On failure
                 // _dataset is left as it was and the error is recorded.
-                Dataset wkt = Gdal.AutoCreateWarpedVRT(_dataset, srcPrj, reqWgs84, ResampleAlg.GRA_Bilinear, 0.125);
-                Driver memDriver = Gdal.GetDriverByName("MEM");
+                Dataset wkt = OSGeo.GDAL.Gdal.AutoCreateWarpedVRT(_dataset, srcPrj, reqWgs84, ResampleAlg.GRA_Bilinear, 0.125);
+                Driver memDriver = OSGeo.GDAL.Gdal.GetDriverByName("MEM");
                 _dataset = memDriver.CreateCopy("mem_reproj", wkt, 1, null, null, null);
             }
             catch (Exception ex)
@@ -176,7 +176,7 @@ namespace EvviRex.scenProc.DataModel
             // For slope, -s 111120 is the vertical-to-horizontal unit ratio gdaldem uses for a
             // raster in degrees with elevations in metres. -compute_edges fills the border pixels
             // instead of leaving them as nodata.
-            Dataset dst = Gdal.wrapper_GDALDEMProcessing(filename, _dataset, operation.ToString(), null, operation == GdalDemProcessing.GDAL_SLOPE ? new GDALDEMProcessingOptions(["-s", "111120", "-compute_edges"]) : new GDALDEMProcessingOptions(["-compute_edges"]), WaitForFinish, null);
+            Dataset dst = OSGeo.GDAL.Gdal.wrapper_GDALDEMProcessing(filename, _dataset, operation.ToString(), null, operation == GdalDemProcessing.slope ? new GDALDEMProcessingOptions(["-s", "111120", "-compute_edges"]) : new GDALDEMProcessingOptions(["-compute_edges"]), WaitForFinish, null);
             Band dstBand = dst.GetRasterBand(1);
             if (convertByte && dstBand.DataType == DataType.GDT_Float32)
             {
@@ -199,7 +199,7 @@ namespace EvviRex.scenProc.DataModel
                     }
                 }
 
-                Dataset convDatatset = Gdal.GetDriverByName("MEM").Create("mem", dstBand.XSize, dstBand.YSize, 1, DataType.GDT_Byte, null);
+                Dataset convDatatset = OSGeo.GDAL.Gdal.GetDriverByName("MEM").Create("mem", dstBand.XSize, dstBand.YSize, 1, DataType.GDT_Byte, null);
                 double[] transform = new double[6];
                 // gdaldem output has the same pixel grid as the source, so the source geotransform
                 // applies. The projection is always set to WGS 84, the target of Reproject.
@@ -554,7 +554,7 @@ namespace EvviRex.scenProc.DataModel
             Point max = GetPixel(maxBbox);
             int width = max.X - min.X;
             int height = min.Y - max.Y;
-            Driver memDriver = Gdal.GetDriverByName("MEM");
+            Driver memDriver = OSGeo.GDAL.Gdal.GetDriverByName("MEM");
             DataType bufferType = GetDataType();
             // Only the first min(RasterCount, numBand) bands are copied. The output geotransform
             // comes from bbox and the projection is always WGS 84.
@@ -613,7 +613,7 @@ namespace EvviRex.scenProc.DataModel
             var options = new string[] { "INTERLEAVE=PIXEL" };
             // The full result is built in MEM first, then copied with the chosen driver. Disposing
             // gtiff writes the file.
-            Dataset gtiff = Gdal.GetDriverByName(format).CreateCopy(filename, resultDataset, 1, options, null, null);
+            Dataset gtiff = OSGeo.GDAL.Gdal.GetDriverByName(format).CreateCopy(filename, resultDataset, 1, options, null, null);
             resultDataset.Dispose();
             gtiff.Dispose();
         }

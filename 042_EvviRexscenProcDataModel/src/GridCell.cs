@@ -1,7 +1,6 @@
 using EvviRex.Autogen;
 using EvviRex.Geometry;
 using EvviRex.Object.DataModel;
-using EvviRex.Utils.FuzzyVector;
 using OSGeo.OGR;
 
 namespace EvviRex.scenProc.DataModel

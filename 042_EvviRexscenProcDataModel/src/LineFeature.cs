@@ -177,6 +177,25 @@ public class LineFeature: BaseFeature
     }
 
     /// <summary>
+    /// Turns an overlay result into line features carrying this feature's attributes; each line
+    /// of a multi-part result becomes its own feature, other parts are dropped.
+    /// </summary>
+    private List<BaseFeature> GeometryToFeatureList(NetTopologySuite.Geometries.Geometry geom)
+    {
+        var list = new List<BaseFeature>();
+        for (int i = 0; i < geom.NumGeometries; i++)
+        {
+            if (geom.GetGeometryN(i) is LineString part && !part.IsEmpty)
+            {
+                var feat = new LineFeature(part);
+                CopyAttributesTo(feat);
+                list.Add(feat);
+            }
+        }
+        return list;
+    }
+
+    /// <summary>
     /// Non-line entries become null, so the result has the same length as the input.
     /// </summary>
     public static List<LineFeature> BaseListToLineList(List<BaseFeature> baseList)

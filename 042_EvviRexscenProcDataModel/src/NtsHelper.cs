@@ -67,7 +67,7 @@ public static class NtsHelper
     /// <summary>
     /// Closed rectangle starting and ending at the min corner, with every point at Min.Z.
     /// </summary>
-    public static Polygon AsNtsPolygon(BoundingBox bbox)
+    public static Polygon AsNtsPolygon(this BoundingBox bbox)
     {
         Coordinate[] pointArray =
         [

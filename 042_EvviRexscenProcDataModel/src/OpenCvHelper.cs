@@ -55,7 +55,7 @@ public static class OpenCvHelper
     /// <summary>
     /// Takes up to four values, and missing channels stay 0. An empty array throws.
     /// </summary>
-    public static MCvScalar DoubleArrayToScalar(double[] arr)
+    public static MCvScalar DoubleArrayToScalar(this double[] arr)
     {
         var scalar = new MCvScalar();
         scalar.V0 = arr[0];
@@ -80,7 +80,7 @@ public static class OpenCvHelper
     /// <summary>
     /// Per-channel maxima over the whole image, packed into a scalar.
     /// </summary>
-    public static MCvScalar GetMaxValue(IInputArray img)
+    public static MCvScalar GetMaxValue(this IInputArray img)
     {
         double[] min;
         double[] max;
@@ -95,7 +95,7 @@ public static class OpenCvHelper
     /// Maps the Image&lt;,&gt; depth to its element type for Gray, Ab, Rgb and Rgba. Anything else,
     /// including a plain Mat, throws.
     /// </summary>
-    public static Type GetDataType(IInputArray tex)
+    public static Type GetDataType(this IInputArray tex)
     {
         if (tex is Image<Gray, byte> || tex is Image<Ab, byte> || tex is Image<Rgb, byte> || tex is Image<Rgba, byte>) return typeof(byte);
         if (tex is Image<Gray, short> || tex is Image<Ab, short> || tex is Image<Rgb, short> || tex is Image<Rgba, short>) return typeof(short);

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using EvviRex.Geometry;
 using Emgu.CV;
 using Emgu.CV.CvEnum;
-using Emgu.CV.Cuda;
 using Emgu.CV.Structure;
 
 namespace EvviRex.scenProc.DataModel.TextureFilter

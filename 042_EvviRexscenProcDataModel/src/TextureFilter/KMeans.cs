@@ -3,7 +3,6 @@ using Emgu.CV;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using Emgu.CV.Util;
-using Emgu.CV.XImgproc;
 using System.Drawing;
 using EvviRex.Geometry;
 using System.ComponentModel;

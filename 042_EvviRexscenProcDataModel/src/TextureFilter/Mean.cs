@@ -8,7 +8,6 @@ using System.Drawing;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using Emgu.CV.Util;
-using Emgu.CV.XFeatures2D;
 using EvviRex.Geometry;
 
 namespace EvviRex.scenProc.DataModel.TextureFilter

@@ -18,7 +18,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             OutputConnectors[0] = new OutputConnector(this, 0, ConnectorType.AnyNumberBand, "Result min(A,B)", true);
         }
 
-        public override Mat GetImage(int outputConnectorIndex, EvviRex.Geometry.GridCell cell, EvviRex.Geometry.BoundingBox bbox, Mat overwriteInput = null, Mat mask = null)
+        public override Mat GetImage(int outputConnectorIndex, GridCell cell, EvviRex.Geometry.BoundingBox bbox, Mat overwriteInput = null, Mat mask = null)
         {
             Mat inputImageA = InputConnectors[0].ConnectedOutputConnector.GetImage(cell, bbox, overwriteInput, mask);
             Mat inputImageB = InputConnectors[1].ConnectedOutputConnector.GetImage(cell, bbox, overwriteInput, mask);

@@ -6,7 +6,6 @@ using System.Drawing;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using Emgu.CV.Util;
-using Emgu.CV.XFeatures2D;
 using EvviRex.Geometry;
 
 namespace EvviRex.scenProc.DataModel.TextureFilter
@@ -24,7 +23,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             OutputConnectors[0] = new OutputConnector(this, 0, ConnectorType.AnyNumberBand, "Resulting image min value per label", true);
         }
 
-        public override Mat GetImage(int outputConnectorIndex, EvviRex.Geometry.GridCell cell, EvviRex.Geometry.BoundingBox bbox, Mat overwriteInput = null, Mat mask = null)
+        public override Mat GetImage(int outputConnectorIndex, GridCell cell, EvviRex.Geometry.BoundingBox bbox, Mat overwriteInput = null, Mat mask = null)
         {
             Mat inputImage = InputConnectors[0].ConnectedOutputConnector.GetImage(cell, bbox, overwriteInput, mask);
             Mat inputLabels = InputConnectors[1].ConnectedOutputConnector.GetImage(cell, bbox, overwriteInput, mask);

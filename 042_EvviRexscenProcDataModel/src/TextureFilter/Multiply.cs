@@ -4,7 +4,6 @@ using Emgu.CV;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Structure;
 using Emgu.CV.Util;
-using EvviRex.scenProc.DataModel.Misc;
 using EvviRex.scenProc.DataModel.Properties;
 using EvviRex.Geometry;
 

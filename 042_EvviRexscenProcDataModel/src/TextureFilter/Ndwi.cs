@@ -2,7 +2,6 @@ using System.Drawing;
 using Emgu.CV;
 using Emgu.CV.CvEnum;
 using Emgu.CV.Util;
-using EvviRex.scenProc.DataModel.Misc;
 using EvviRex.scenProc.DataModel.Properties;
 using EvviRex.Geometry;
 
