@@ -43,11 +43,16 @@ namespace EvviRex.Utils
         /// <summary>
         /// Converts element text into the type of the named property of type (enums, numbers,
         /// bools, strings, ...). Numbers are read invariant first, then in the machine's culture,
-        /// which ToString() wrote them in.
+        /// which ToString() wrote them in. A Point is read back from its ToString() form "{X=1,Y=2}".
         /// </summary>
         protected static object GetNodeObject(Type type, string propertyName, string text)
         {
-            TypeConverter converter = TypeDescriptor.GetConverter(type.GetProperty(propertyName).PropertyType);
+            Type propertyType = type.GetProperty(propertyName).PropertyType;
+            if (propertyType == typeof(Point))
+            {
+                text = text.Trim('{', '}').Replace("X=", "").Replace("Y=", "");
+            }
+            TypeConverter converter = TypeDescriptor.GetConverter(propertyType);
             try
             {
                 return converter.ConvertFromInvariantString(text);

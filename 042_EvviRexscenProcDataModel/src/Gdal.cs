@@ -16,14 +16,16 @@ namespace EvviRex.scenProc.DataModel
         public static void Initialize()
         {
             // The plugin path must be set before AllRegister, since drivers are loaded during
-            // registration.
-            SetGDALPluginsPath();
+            // registration. Plugins and gdal-data ship beside the program on Windows only; elsewhere
+            // the system's GDAL finds its own.
+            bool bundled = Path.DirectorySeparatorChar == '\\';
+            if (bundled) SetGDALPluginsPath();
             OSGeo.GDAL.Gdal.AllRegister();
             // 500000000 bytes is roughly 477 MB of raster block cache.
             OSGeo.GDAL.Gdal.SetCacheMax(500000000); // max cache size in byte
             Ogr.RegisterAll();
 
-            OSGeo.GDAL.Gdal.SetConfigOption("GDAL_DATA", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\gdal-data");
+            if (bundled) OSGeo.GDAL.Gdal.SetConfigOption("GDAL_DATA", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\gdal-data");
             OSGeo.GDAL.Gdal.SetConfigOption("OGR_INTERLEAVED_READING", "YES");
             // After this, GDAL errors throw exceptions instead of returning error codes.
             OSGeo.GDAL.Gdal.UseExceptions();

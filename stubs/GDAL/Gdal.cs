@@ -42,7 +42,7 @@ namespace OSGeo.GDAL
 
         public static Driver GetDriverByName(string name) => Driver.Wrap(GDALGetDriverByName(name));
 
-        public static Dataset Open(string name, Access access) => Dataset.Wrap(Check(GDALOpen(name, (int)access)));
+        public static Dataset Open(string name, Access access) => Dataset.Wrap(Check(GDALOpen(FilePath(name), (int)access)));
 
         /// <summary>The warped VRT reads from src, so it keeps src alive.</summary>
         public static Dataset AutoCreateWarpedVRT(Dataset src, string srcWkt, string dstWkt, ResampleAlg alg, double maxError)
@@ -56,7 +56,7 @@ namespace OSGeo.GDAL
             try
             {
                 if (callback != null) GDALDEMProcessingOptionsSetProgress(options.Handle, callback, data);
-                IntPtr h = GDALDEMProcessing(destName, src.Handle, processing, colorFilename, options.Handle, out _);
+                IntPtr h = GDALDEMProcessing(FilePath(destName), src.Handle, processing, colorFilename, options.Handle, out _);
                 GC.KeepAlive(callback);
                 return Dataset.Wrap(Check(h));
             }
@@ -118,7 +118,7 @@ namespace OSGeo.GDAL
         public Dataset Create(string name, int xSize, int ySize, int bands, DataType type, string[] options)
         {
             using var opts = new StringList(options);
-            return Dataset.Wrap(Check(GDALCreate(Handle, name, xSize, ySize, bands, (int)type, opts.Ptr)));
+            return Dataset.Wrap(Check(GDALCreate(Handle, FilePath(name), xSize, ySize, bands, (int)type, opts.Ptr)));
         }
 
         public Dataset CreateCopy(string name, Dataset src, int strict, string[] options,
@@ -126,7 +126,7 @@ namespace OSGeo.GDAL
         {
             using var opts = new StringList(options);
             IntPtr data = Utf8(callbackData);
-            IntPtr h = GDALCreateCopy(Handle, name, src.Handle, strict, opts.Ptr, callback, data);
+            IntPtr h = GDALCreateCopy(Handle, FilePath(name), src.Handle, strict, opts.Ptr, callback, data);
             GC.KeepAlive(callback);
             Marshal.FreeHGlobal(data);
             return Dataset.Wrap(Check(h));

@@ -30,6 +30,10 @@ namespace OSGeo
             return s;
         }
 
+        /// <summary>File names as the Windows library takes them: backslashes become '/' here, as MONO_IOMAP does for
+        /// managed file access.</summary>
+        internal static string FilePath(string name) => Path.DirectorySeparatorChar == '/' ? name?.Replace('\\', '/') : name;
+
         internal static IntPtr Utf8(string s)
         {
             if (s == null) return IntPtr.Zero;

@@ -34,7 +34,7 @@ namespace OSGeo.OGR
         public static Driver GetDriverByName(string name) => Driver.Wrap(OGRGetDriverByName(name));
 
         /// <summary>update 1 opens for writing; null when no driver can open the file.</summary>
-        public static DataSource Open(string name, int update) => DataSource.Wrap(OGROpen(name, update, IntPtr.Zero));
+        public static DataSource Open(string name, int update) => DataSource.Wrap(OGROpen(FilePath(name), update, IntPtr.Zero));
     }
 
     /// <summary>A registered vector driver; owned by the driver manager.</summary>
@@ -52,15 +52,15 @@ namespace OSGeo.OGR
 
         public bool TestCapability(string cap) => OGR_Dr_TestCapability(Handle, cap) != 0;
 
-        public DataSource Open(string name, int update) => DataSource.Wrap(OGR_Dr_Open(Handle, name, update));
+        public DataSource Open(string name, int update) => DataSource.Wrap(OGR_Dr_Open(Handle, FilePath(name), update));
 
         public DataSource CreateDataSource(string name, string[] options)
         {
             using var opts = new StringList(options);
-            return DataSource.Wrap(OGR_Dr_CreateDataSource(Handle, name, opts.Ptr));
+            return DataSource.Wrap(OGR_Dr_CreateDataSource(Handle, FilePath(name), opts.Ptr));
         }
 
-        public int DeleteDataSource(string name) => OGR_Dr_DeleteDataSource(Handle, name);
+        public int DeleteDataSource(string name) => OGR_Dr_DeleteDataSource(Handle, FilePath(name));
     }
 
     /// <summary>An open vector data source; Dispose flushes and closes it.</summary>

@@ -35,7 +35,8 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
         OneBand,
         ThreeBand,
         FourBand,
-        Labels
+        Labels,
+        BlackWhite
     }
 
     /// <summary>
