@@ -95,11 +95,6 @@ namespace EvviRex.Object.Renderer
 
         private readonly IAllObjectReader _allObjectReader;
 
-        /// <summary>
-        /// Models of attached model files, read once through the object reader.
-        /// </summary>
-        private readonly Dictionary<string, ObjectModel> attachedModelDict = new Dictionary<string, ObjectModel>();
-
         private bool loadTextures = true;
 
         private readonly bool transmitMessages;
