@@ -11,8 +11,10 @@ namespace EvviRex.Tests;
 
 /// <summary>
 /// The renderer control on a shown form (Mesa GL under Xvfb); the GenerateImage event answers with
-/// image files.
+/// image files. Alone, since other tests reset the event hub.
 /// </summary>
+[CollectionDefinition(nameof(RendererTests), DisableParallelization = true)]
+[Collection(nameof(RendererTests))]
 public class RendererTests
 {
     /// <summary>
@@ -28,6 +30,7 @@ public class RendererTests
 
     private static System.Drawing.Color CentreOfImage(Renderer3DControl control, ObjectModel model, string file)
     {
+        File.Delete(file + ".PNG");
         EventDistributor.Instance.OnGenerateImage(model, 64, 48, file, TextureFormatWrite.PNG, 0);
         using var image = new Bitmap(file + ".PNG");
         Assert.Equal(new Size(64, 48), image.Size);
