@@ -11,10 +11,10 @@ internal sealed class Renderer3DSettings : ApplicationSettingsBase
 {
     public static Renderer3DSettings Default { get; } = (Renderer3DSettings)Synchronized(new Renderer3DSettings());
 
-    [UserScopedSetting, DefaultSettingValue("-60")]
+    [UserScopedSetting, DefaultSettingValue("300")]
     public double DefaultRotationX { get => (double)this["DefaultRotationX"]; set => this["DefaultRotationX"] = value; }
 
-    [UserScopedSetting, DefaultSettingValue("-30")]
+    [UserScopedSetting, DefaultSettingValue("330")]
     public double DefaultRotationY { get => (double)this["DefaultRotationY"]; set => this["DefaultRotationY"] = value; }
 
     [UserScopedSetting, DefaultSettingValue("1")]
