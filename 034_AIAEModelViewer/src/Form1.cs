@@ -7,18 +7,24 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using AIAEModelViewer.My;
 using AIAEModelViewer.My.Resources;
-using EvviRex.Interfaces;
-using EvviRex.ObjectModel3D;
-using EvviRex.ObjectReader;
-using EvviRex.ObjectRenderer;
+using EvviRex.Interfaces.Events;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
+using EvviRex.Object.Reader;
+using EvviRex.Object.Renderer;
+using EvviRex.Texture.Object;
+using EvviRex.Texture.Reader;
+using EvviRex.Utils.Error;
+using EvviRex.Utils.FS;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using MRG.Controls.UI;
+using Color = System.Drawing.Color;
 
 namespace AIAEModelViewer;
 
 [DesignerGenerated]
-public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
+public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 {
 	private IContainer components;
 
@@ -28,9 +34,7 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 
 	public AllObjectReader ThisObjectReader_AllObjectReader;
 
-	public Renderer3DSettings ThisObjectRenderer_Renderer3DSettings;
-
-	public ObjectReaderSettings ThisObjectReader_ObjectReaderSettings;
+	public Renderer3DSettingsWrapper ThisObjectRenderer_Renderer3DSettings;
 
 	public ObjectModel ThisObjectModel3D_ObjectModel;
 
@@ -552,15 +556,17 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 	{
 		((Form)this).FormClosing += new FormClosingEventHandler(Form1_FormClosing);
 		Load += Form1_Load;
-		reader = new AllObjectReader();
-		ThisObjectReader_AllObjectReader = new AllObjectReader();
-		ThisObjectRenderer_Renderer3DSettings = new Renderer3DSettings();
-		ThisObjectReader_ObjectReaderSettings = new ObjectReaderSettings();
-		ThisObjectModel3D_ObjectModel = new ObjectModel();
+		TextureCache textureCache = new TextureCache(new AllTextureReader(), new DdsLoader(), new TextureSearcher());
+		reader = (AllObjectReader)new ObjectReaderFactory(new ObjectProcessorFactory(textureCache), textureCache).CreateAllReader();
+		ThisObjectReader_AllObjectReader = reader;
+		ThisObjectRenderer_Renderer3DSettings = new Renderer3DSettingsWrapper();
+		ThisObjectModel3D_ObjectModel = new ObjectModel(UpAxis.FS);
 		ThisProgress = new LoadingCircle();
 		// The command line arguments are captured once, when the form is constructed.
 		CommandLineArgs = MyProject.Application.CommandLineArgs;
 		InitializeComponent();
+		Renderer3DControl1.InitializeHandlers(textureCache, new ErrorHandler(), new RendererState(), reader);
+		EventDistributor.Instance.RegisterComponent(this);
 	}
 
 	[DebuggerNonUserCode]
@@ -818,6 +824,29 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 	}
 
 	/// <summary>
+	/// Restores the window and reads the model named on the command line; a second argument is the
+	/// livery that OnObjectChanged applies once the model arrives. Started without a model, the Test
+	/// menu shows, whose Load MDL opens the file dialog.
+	/// </summary>
+	private void Form1_Load(object sender, EventArgs e)
+	{
+		LoadWindowPosition();
+		if (CommandLineArgs.Count == 0)
+		{
+			((ToolStripItem)ToolStripSplitButton2_Debug).Visible = true;
+			return;
+		}
+		if (CommandLineArgs.Count > 1)
+		{
+			LoadTexture = CommandLineArgs[1];
+		}
+		ThisObjectReader_AllObjectReader.Read(CommandLineArgs[0]);
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = true;
+		loadingCircle.Active = true;
+		((Control)loadingCircle).Visible = true;
+	}
+
+	/// <summary>
 	/// Returns the folder the application was started from, not the current working directory.
 	/// </summary>
 	public string App_Path()
@@ -829,14 +858,14 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 	/// Called when a model is loaded, cleared or changed. A null model leaves the status labels and
 	/// spinners as they are, but the renderer is still refreshed.
 	/// </summary>
-	public void OnObjectChanged(ObjectChangeLevel level, ObjectModel obj, object sender, string changeDescription)
+	public void OnObjectChanged(ObjectChangeLevel level, object obj, object sender, string changeDescription)
 	{
-		currentObject = obj;
+		currentObject = obj as ObjectModel;
 		if (currentObject != null)
 		{
 			ObjectStatistics statistics = currentObject.GetStatistics();
 			((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = currentObject.Name + ".mdl";
-			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = Conversions.ToString(Operators.ConcatenateObject((object)Strings.Trim(Conversions.ToString(currentObject.GetNumberOfLODs())), (object)" LODs"));
+			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = Conversions.ToString(Operators.ConcatenateObject((object)Strings.Trim(Conversions.ToString(currentObject.GetNumberOfLods())), (object)" LODs"));
 			((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = Conversions.ToString(Operators.ConcatenateObject((object)Strings.Trim(Conversions.ToString(currentObject.TextureList.Count)), (object)" Textures"));
 			// A non-null model ends the load that LoadMDLToolStripMenuItem_Click started, so both
 			// spinners stop here.
@@ -856,7 +885,7 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 				ObjectChanged objectChangedEvent = ObjectChangedEvent;
 				if (objectChangedEvent != null)
 				{
-					objectChangedEvent((ObjectChangeLevel)4, currentObject, (object)this, "Changed livery");
+					objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, (object)this, "Changed livery");
 				}
 			}
 		}
@@ -871,7 +900,7 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 		ObjectChanged objectChangedEvent = ObjectChangedEvent;
 		if (objectChangedEvent != null)
 		{
-			objectChangedEvent((ObjectChangeLevel)4, currentObject, (object)this, "New livery");
+			objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, (object)this, "New livery");
 		}
 	}
 
@@ -882,8 +911,8 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 	{
 		if (ColorDialog1.ShowDialog() == DialogResult.OK)
 		{
-			ThisObjectRenderer_Renderer3DSettings.BackgroundColor = ColorDialog1.Color;
-			((Control)loadingCircle).BackColor = ThisObjectRenderer_Renderer3DSettings.BackgroundColor;
+			Renderer3DSettingsWrapper.BackgroundColor = ColorDialog1.Color;
+			((Control)loadingCircle).BackColor = Renderer3DSettingsWrapper.BackgroundColor;
 			((Control)Renderer3DControl1).Refresh();
 		}
 	}
@@ -905,11 +934,11 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 			{
 				// The loop upper bound is Count - 1. With 3 LODs it runs i = 0..2; with none, num2
 				// is -1, the loop is skipped and only the header is shown.
-				int num2 = statistics.LOD.Count - 1;
+				int num2 = statistics.StatisticsLodList.Count - 1;
 				for (int i = num; i <= num2; i++)
 				{
-					StatisticsLOD statisticsLOD = statistics.LOD[i];
-					obj.TextBox1.AppendText(Environment.NewLine + "LOD:         " + Conversions.ToString(statisticsLOD.Value));
+					StatisticsLod statisticsLOD = statistics.StatisticsLodList[i];
+					obj.TextBox1.AppendText(Environment.NewLine + "LOD:         " + Conversions.ToString(statisticsLOD.Lod));
 					obj.TextBox1.AppendText(Environment.NewLine + "Drawcalls:   " + Conversions.ToString(statisticsLOD.DrawCalls));
 					obj.TextBox1.AppendText(Environment.NewLine + "Triangles:   " + Conversions.ToString(statisticsLOD.Triangles));
 					obj.TextBox1.AppendText(Environment.NewLine + "Vertices:    " + Conversions.ToString(statisticsLOD.Vertices));
@@ -1042,8 +1071,8 @@ public partial class Form1 : Form, TransmitObjectChanged, ReceiveObjectChanged
 			ObjectChanged objectChangedEvent = ObjectChangedEvent;
 			if (objectChangedEvent != null)
 			{
-				// Level 4 is the same level OnObjectChanged uses after applying a pending livery.
-				objectChangedEvent((ObjectChangeLevel)4, currentObject, (object)this, "Changed livery");
+				// The same level OnObjectChanged uses after applying a pending livery.
+				objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, (object)this, "Changed livery");
 			}
 		}
 	}
