@@ -825,8 +825,8 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 
 	/// <summary>
 	/// Restores the window and reads the model named on the command line; a second argument is the
-	/// livery that OnObjectChanged applies once the model arrives. Started without a model, the Test
-	/// menu shows, whose Load MDL opens the file dialog.
+	/// livery that OnObjectChanged applies once the model arrives. Started without a model, the idle
+	/// spinner hides and the Test menu shows, whose Load MDL opens the file dialog.
 	/// </summary>
 	private void Form1_Load(object sender, EventArgs e)
 	{
@@ -834,6 +834,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		if (CommandLineArgs.Count == 0)
 		{
 			((ToolStripItem)ToolStripSplitButton2_Debug).Visible = true;
+			((Control)loadingCircle).Visible = false;
 			return;
 		}
 		if (CommandLineArgs.Count > 1)
