@@ -12,7 +12,7 @@ using Color = EvviRex.Object.DataModel.Color;
 
 namespace EvviRex.Object.Reader
 {
-    public class GlTfReader : ObjectReader
+    public partial class GlTfReader : ObjectReader
     {
         /// <summary>
         /// Copies glTF material settings onto mat; any property absent from the JSON leaves the

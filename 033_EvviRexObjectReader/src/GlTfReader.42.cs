@@ -18,7 +18,7 @@ using EvviRex.Utils.Interfaces;
 
 namespace EvviRex.Object.Reader
 {
-    public class GlTfReader : ObjectReader
+    public partial class GlTfReader : ObjectReader
     {
         /// <summary>
         /// Copies the simulator's UV option extension from a parsed glTF material onto mat; the

@@ -17,7 +17,7 @@ public partial class GlTfReader : ObjectReader
 {
     ObjectModel _obj;
 
-    object _glTf;
+    dynamic _glTf;
 
     List<BinaryReader> _buffers;
 

@@ -1,37 +1,12 @@
-using System.Collections.Concurrent;
-using EvviRex.Interfaces;
-using EvviRex.Geometry;
-using EvviRex.Geometry.Operations;
-using EvviRex.FSUtils;
-using EvviRex.ObjectModel3D;
-using EvviRex.XPUtils;
-using Microsoft.CSharp.RuntimeBinder;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms.VisualStyles;
-using ZipTree = System.Collections.Generic.Dictionary<string, object>;
-using TexTree = System.Collections.Generic.Dictionary<string, System.Drawing.Image>;
-using MatTree = System.Collections.Generic.Dictionary<string, EvviRex.ObjectModel3D.Material>;
-using EvviRex.Utils.Maths;
+using EvviRex.Object.DataModel;
 using Newtonsoft.Json.Linq;
-using Assimp;
-using Assimp.Configs;
-using EvviRex.ObjectModel3D.Effects;
-using EvviRex.Utils;
-using System.Runtime.CompilerServices;
 
-namespace EvviRex.ObjectReader
+namespace EvviRex.Object.Reader
 {
-    /// <summary>
-    /// An ObjectReader class for glTF version 2.0 (not validated so far)
-    /// This class uses the AssimpNet tool.
-    /// </summary>
-
-
-    public partial class glTFReader : ISceneryReader, TransmitEventLogMessage, TransmitProgressMessage
+    public partial class GlTfReader : ObjectReader
     {
 
-        private void ProcessMaterialPbr(dynamic material, EvviRex.ObjectModel3D.Material mat)
+        private void ProcessMaterialPbr(dynamic material, EvviRex.Object.DataModel.Material mat)
         {
             if (material.pbrMetallicRoughness != null)
             {
@@ -39,7 +14,7 @@ namespace EvviRex.ObjectReader
                 // Only the colour factor is read here. Other keys are checked one by one below.
                 if (pbr.baseColorFactor != null)
                 {
-                    mat.DiffuseColor = JsonHelper.GetColor(pbr.baseColorFactor);
+                    mat.DiffuseColor = GlTfHelper.GetColor((JArray)pbr.baseColorFactor);
 
                 }
                 if (pbr.baseColorTexture != null)
@@ -67,15 +42,15 @@ namespace EvviRex.ObjectReader
                 if (material.occlusionTexture != null)          // https://github.com/KhronosGroup/glTF/blob/master/specification/2.0/README.md#reference-normaltextureinfo
                 {
                     int index = (int)material.occlusionTexture.index;
-                    mat.MetalSmoothAOTexture = this.GetTexture(index);
+                    mat.MetallicSmoothAoTexture = this.GetTexture(index);
 
                 }
                 // This runs after the occlusion step, so when both textures are given, this one is
-                // the texture left in MetalSmoothAOTexture.
+                // the texture left in MetallicSmoothAoTexture.
                 if (pbr.metallicRoughnessTexture != null)   // https://github.com/KhronosGroup/glTF/blob/master/specification/2.0/README.md#reference-textureinfo
                 {
                     int index = (int)pbr.metallicRoughnessTexture.index;
-                    mat.MetalSmoothAOTexture = this.GetTexture(index);
+                    mat.MetallicSmoothAoTexture = this.GetTexture(index);
                 }
             }
         }

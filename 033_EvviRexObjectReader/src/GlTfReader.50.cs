@@ -1,19 +1,19 @@
-using EvviRex.Interfaces;
-using EvviRex.ObjectModel3D;
+using EvviRex.Interfaces.Events;
+using EvviRex.Object.DataModel;
 using EvviRex.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using EvviRex.Geometry;
 
-namespace EvviRex.ObjectReader
+namespace EvviRex.Object.Reader
 {
     #region glTFReader implementation
-    public partial class glTFReader : ISceneryReader, TransmitEventLogMessage, TransmitProgressMessage
+    public partial class GlTfReader : ObjectReader
     {
         private void SaveBufferViewImage(int index, string name)
         {
-            dynamic bufferView = glTF.bufferViews[index];
+            dynamic bufferView = _glTf.bufferViews[index];
             int bufferIndex = (int)bufferView.buffer;
             int start = 0;
             // byteOffset is optional in glTF and defaults to 0.
@@ -23,7 +23,7 @@ namespace EvviRex.ObjectReader
             }            
             int length = (int)bufferView.byteLength;
             // Seeks the shared reader; later reads from this buffer must set their own position.
-            buffers[bufferIndex].BaseStream.Position = start;
+            _buffers[bufferIndex].BaseStream.Position = start;
             string tempFolder = TempFolder.TempFolderPath("");
             TempFolder.EnsureExists("", false);
             string imagePath = Path.Combine(tempFolder, name);
@@ -31,11 +31,11 @@ namespace EvviRex.ObjectReader
             // temporary folder.
             if (!IsInsideFolder(tempFolder, imagePath))
             {
-                RaiseLogEvent("Image name " + name + " does not resolve to a location in the temporary folder", EventLogLevel.ErrorMessage);
+                RaiseLogEvent("Image name " + name + " does not resolve to a location in the temporary folder", EventLogLevel.Error);
                 return;
             }
             BinaryWriter writer = new BinaryWriter(File.Create(imagePath));
-            writer.Write(buffers[bufferIndex].ReadBytes(length), 0, length);
+            writer.Write(_buffers[bufferIndex].ReadBytes(length), 0, length);
             writer.Close();
         }
 
@@ -60,7 +60,7 @@ namespace EvviRex.ObjectReader
                     MemoryStream memoryStream = new MemoryStream();
                     memoryStream.Write(buffBytes, 0, buffBytes.Length);
                     memoryStream.Position = 0;
-                    buffers.Add(new BinaryReader(memoryStream));
+                    _buffers.Add(new BinaryReader(memoryStream));
                 }
                 else
                 {
@@ -68,25 +68,25 @@ namespace EvviRex.ObjectReader
                     // External buffer files must resolve inside the model's own folder.
                     if (!IsInsideFolder(folder, fullPath))
                     {
-                        RaiseLogEvent("Buffer " + uri + " is outside the model folder", EventLogLevel.ErrorMessage);
+                        RaiseLogEvent("Buffer " + uri + " is outside the model folder", EventLogLevel.Error);
                         return false;
                     }
                     if (File.Exists(fullPath))
                     {
-                        BinaryReader reader = new BinaryReader(new FileStream(fullPath, FileMode.Open));
-                        buffers.Add(reader);
+                        BinaryReader reader = new BinaryReader(new FileStream(fullPath, FileMode.Open, FileAccess.Read));
+                        _buffers.Add(reader);
                     }
                     else
                     {
-                        RaiseLogEvent("Failed to located " + uri, EventLogLevel.ErrorMessage);
+                        RaiseLogEvent("Failed to located " + uri, EventLogLevel.Error);
                         return false;
                     }
                 }
                 // Checks whichever buffer was just added, embedded or external, against the
                 // declared byteLength.
-                if (buffers[buffers.Count-1].BaseStream.Length != byteLength)
+                if (_buffers[_buffers.Count-1].BaseStream.Length != byteLength)
                 {
-                    RaiseLogEvent("The buffer length specified does not match with the BIN file.", EventLogLevel.ErrorMessage);
+                    RaiseLogEvent("The buffer length specified does not match with the BIN file.", EventLogLevel.Error);
                     return false;
                 }                
             }
@@ -113,77 +113,74 @@ namespace EvviRex.ObjectReader
 
         private void CloseBuffers()
         {
-            foreach (BinaryReader reader in buffers)
+            foreach (BinaryReader reader in _buffers)
             {
                 reader.Close();
             }
         }
 
-        public ObjectModel ReadStream(BinaryReader glTFStream, string filename)
+        public ObjectModel ReadStream(BinaryReader glTFStream, string filename, List<string> liveries)
         {
             // A fresh model and buffer list per call keep data from an earlier read from leaking
             // in.
-            obj = new ObjectModel(UpAxis.YUp, -999);
-            // As the ObjectModel is a DirectX implementation we will adopt the DirectX PBR layout convention
-            // This will allow us to use all features of the glTF material implementation
-            obj.PBRLayoutStyle = PBRLayoutStyle.DirectX;
-            buffers = new List<BinaryReader>();
-            glbReader = glTFStream;
+            _obj = new ObjectModel(UpAxis.YAxisUp, -999);
+            _buffers = new List<BinaryReader>();
+            _glbReader = glTFStream;
             ProcessGLB(filename);
-            return obj;
+            return _obj;
         }
 
-        private void ReadglTFBinary(string filename)
+        private void ReadGlTfBinary(string filename)
         {
-            glbReader = new BinaryReader(new FileStream(filename, FileMode.Open));
+            _glbReader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read));
             ProcessGLB(filename);
         }
 
         private void ProcessGLB(string filename)
         {
-            string glTFHeader = new string(glbReader.ReadChars(4));
+            string glTFHeader = new string(_glbReader.ReadChars(4));
             if (glTFHeader != "glTF")
             {
-                RaiseLogEvent("This is not a valid binary glTF file", EventLogLevel.ErrorMessage);
+                RaiseLogEvent("This is not a valid binary glTF file", EventLogLevel.Error);
                 return;
             }
-            UInt32 version = glbReader.ReadUInt32();
-            UInt32 length = glbReader.ReadUInt32();
+            UInt32 version = _glbReader.ReadUInt32();
+            UInt32 length = _glbReader.ReadUInt32();
 
-            UInt32 chunkLength = glbReader.ReadUInt32();
-            UInt32 chunkType = glbReader.ReadUInt32();
+            UInt32 chunkLength = _glbReader.ReadUInt32();
+            UInt32 chunkType = _glbReader.ReadUInt32();
             // GLB chunk types are fixed little-endian tags; the first chunk must be the JSON chunk
             // or nothing else can be read.
             if (chunkType != 1313821514)
             {
-                RaiseLogEvent("glTF JSON chunk type is not valid", EventLogLevel.ErrorMessage);
+                RaiseLogEvent("glTF JSON chunk type is not valid", EventLogLevel.Error);
                 return;
             }
-            byte[] strBytes = glbReader.ReadBytes(Convert.ToInt32(chunkLength));
+            byte[] strBytes = _glbReader.ReadBytes(Convert.ToInt32(chunkLength));
             string json = System.Text.Encoding.UTF8.GetString(strBytes);
             // The binary chunk is optional: it is read only when the declared total length runs
             // past the end of the JSON chunk.
-            if ((ulong)length > (ulong)glbReader.BaseStream.Position)
+            if ((ulong)length > (ulong)_glbReader.BaseStream.Position)
             {
-                chunkLength = glbReader.ReadUInt32();
-                chunkType = glbReader.ReadUInt32();
+                chunkLength = _glbReader.ReadUInt32();
+                chunkType = _glbReader.ReadUInt32();
                 if (chunkType != 5130562)
                 {
-                    RaiseLogEvent("glTF binary chunk type is not valid", EventLogLevel.ErrorMessage);
+                    RaiseLogEvent("glTF binary chunk type is not valid", EventLogLevel.Error);
                     return;
                 }
                 // The packaged binary chunk is copied into memory and added first, so it becomes
-                // buffer 0 before ProcessglTF adds any uri-based buffers.
-                BinaryReader reader = new BinaryReader(new MemoryStream(glbReader.ReadBytes(Convert.ToInt32(chunkLength))));
-                buffers.Add(reader);
+                // buffer 0 before ProcessglTF adds any uri-based _buffers.
+                BinaryReader reader = new BinaryReader(new MemoryStream(_glbReader.ReadBytes(Convert.ToInt32(chunkLength))));
+                _buffers.Add(reader);
             }
             // All needed bytes are already copied out, so the source stream can be closed before
             // the JSON is processed.
-            glbReader.Close();
-            ProcessglTF(json, filename);
+            _glbReader.Close();
+            ProcessGlTf(json, filename);
         }
 
-        private void ReadglTF(string filename)
+        private void ReadGlTf(string filename)
         {
             StreamReader streamReader = new StreamReader(filename);
             string json = string.Empty;
@@ -193,7 +190,7 @@ namespace EvviRex.ObjectReader
                 json += streamReader.ReadLine();
             }
             streamReader.Close();
-            ProcessglTF(json, filename);
+            ProcessGlTf(json, filename);
         }
     }
     #endregion

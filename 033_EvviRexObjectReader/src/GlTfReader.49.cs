@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 
-namespace EvviRex.Object.Reader.glTF
+namespace EvviRex.Object.Reader
 {
     public partial class GlTfReader : ObjectReader
     {

@@ -1,15 +1,8 @@
-using System.Runtime.CompilerServices;
-using EvviRex.Utils;
-using EvviRex.Interfaces;
-using EvviRex.ObjectModel3D;
-using Mat4d = EvviRex.Utils.Mat4d<EvviRex.Utils.Radian>;
-using Rot3d = EvviRex.Utils.Rot3d<EvviRex.Utils.Radian>;
-using EvviRex.FSUtils;
-using lib3dsNet;
+using EvviRex.Object.DataModel;
 
-namespace EvviRex.ObjectReader
+namespace EvviRex.Object.Reader
 {
-    public partial class glTFReader : ISceneryReader, TransmitEventLogMessage, TransmitProgressMessage
+    public partial class GlTfReader : ObjectReader
     {
         #region Helper function
 
@@ -24,6 +17,18 @@ namespace EvviRex.ObjectReader
                 // The cast turns the dynamic JSON value into the int index that GetTexture takes.
                 mat.AnisotropicDirectionTexture = GetTexture((int)material.extensions.ASOBO_material_anisotropic.wetnessAOTexture.index);
             }
+        }
+        private void ProcessMaterialClearCoat(dynamic material, Material mat)
+        {
+          if (material.extensions.ASOBO_material_clear_coat != null)
+          {
+            if (material.extensions.ASOBO_material_clear_coat.dirtTexture != null )
+            {
+              // The dirt texture's index is cast to int and passed to GetTexture; a missing index
+              // member fails that cast at runtime.
+              mat.ClearCoatTexture = GetTexture((int)material.extensions.ASOBO_material_clear_coat.dirtTexture.index);
+            }
+          }
         }
         #endregion
 
