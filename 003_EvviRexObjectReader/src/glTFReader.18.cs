@@ -27,19 +27,6 @@ namespace EvviRex.ObjectReader
       }
     }
 
-    private void ProcessMaterialClearCoat(dynamic material, Material mat)
-    {
-      if (material.extensions.ASOBO_material_clear_coat != null)
-      {
-        if (material.extensions.ASOBO_material_clear_coat.dirtTexture != null )
-        {
-          // The dirt texture's index is cast to int and passed to GetTexture; a missing index
-          // member fails that cast at runtime.
-          mat.ClearCoatTexture = GetTexture((int)material.extensions.ASOBO_material_clear_coat.dirtTexture.index);
-        }
-      }
-    }
-
     #endregion
   }
 }
