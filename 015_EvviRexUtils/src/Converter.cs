@@ -19,7 +19,7 @@ namespace EvviRex.Utils
         /// <summary>
         /// Returns defaultValue when the text is null or no number.
         /// </summary>
-        public static double ToDouble(string value, double defaultValue, bool allowCurrentCulture = false)
+        public static double ToDouble(this string value, double defaultValue, bool allowCurrentCulture = false)
         {
             if (double.TryParse(value, FloatStyle, CultureInfo.InvariantCulture, out double result) ||
                 (allowCurrentCulture && double.TryParse(value, FloatStyle, CultureInfo.CurrentCulture, out result)))

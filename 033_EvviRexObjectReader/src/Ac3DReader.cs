@@ -3,18 +3,19 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
-using EvviRex.ObjectModel3D;
+using EvviRex.Object.DataModel;
 using EvviRex.Geometry;
 using EvviRex.Utils;
-using EvviRex.XPUtils;
-using EvviRex.Interfaces;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel.Interfaces;
 
-namespace EvviRex.ObjectReader
+namespace EvviRex.Object.Reader
 {
 	/// <summary>
 	/// Class to read AC3D object files
 	/// </summary>
-	public class AC3DReader : ISceneryReader, TransmitEventLogMessage, TransmitProgressMessage
+	public class Ac3DReader : ObjectReader
 	{
 		/// <summary>
 		/// Shared by CanRead, IsAC3D and ProcessACFile, so one instance can only read one file at a
@@ -33,8 +34,8 @@ namespace EvviRex.ObjectReader
 		private Stack<int> numberChildStack;
 		private ModelPart currentPart, currentPartSmooth;
 		private List<Material> materialList;
-		private List<Vector3d> vertexList;
-		private Vector3d textureOffset, textureRepeat;
+		private List<Vector3D> vertexList;
+		private Vector3D textureOffset, textureRepeat;
 		private string currentTexture;
 		private string currentName;
 		private bool shaded, doubleSided;
@@ -42,40 +43,12 @@ namespace EvviRex.ObjectReader
 		private Material currentMaterial;
 		private int lineCount = 0;
 
-		public event EventLogMessage EventLogMessage;
-		public event ProgressMessage ProgressMessage;
-
-		private void RaiseLogEvent(string message, EventLogLevel level)
+		internal Ac3DReader() : base(false, ["ac"], ["AC3D object"], [ShortFormat.AC3D],
+			[ObjectProcessorType.SetAlphaTextures], false, TextureLayoutStyle.XPlane)
 		{
-			if (EventLogMessage != null)
-				EventLogMessage(message, "AC3DReader", DateTime.Now, level);
-		}
-
-		private void RaiseProgressEvent(double progress)
-		{
-			if (ProgressMessage != null)
-				ProgressMessage(progress, "Reading AC3D");
-		}
-
-		public AC3DReader()
-		{
-			EventDistributor.Instance.RegisterComponent(this);
-		}
-
-		~AC3DReader()
-		{
-			EventDistributor.Instance.UnRegisterComponent(this);
 		}
 
 		#region ISceneryReader Members
-		/// <summary>
-		/// Check whether this reader has a parent
-		/// </summary>
-		/// <returns>true if it does</returns>
-		public bool HasParentReader()
-		{
-			return false;
-		}
 
 		/// <summary>
 		/// A "nan" token is read as 0 rather than failing the whole import; every other number is
@@ -152,7 +125,7 @@ namespace EvviRex.ObjectReader
 			Transformation trans = new Transformation();
 			// Fixed axis swap applied to the whole model: AC3D x becomes -y, y becomes z and z
 			// becomes -x in the tool's frame.
-			trans.SetRotationByMatrix(0, 0, -1,
+			trans.SetRotation(0, 0, -1,
 				-1, 0, 0,
 				0, 1, 0);
 			rootNode.TransformItems.Add(trans);
@@ -164,19 +137,19 @@ namespace EvviRex.ObjectReader
 		{
 			// -999 is passed through unchanged; the constructor's meaning for it is not shown
 			// here.
-			currentObject = new ObjectModel(ObjectReaderSettings.Default.UpAxis, -999);
+			currentObject = new ObjectModel(ObjectReaderSettings.Default.UpAxisDefaultY, -999);
 
-			vertexList = new List<Vector3d>();
+			vertexList = new List<Vector3D>();
 			attachNodeStack = new Stack<SceneGraphNode>();
 			numberChildStack = new Stack<int>();
 
 			materialList = new List<Material>();
 
-			textureOffset = new Vector3d();
-			textureRepeat = new Vector3d(1, 1, 0);
+			textureOffset = new Vector3D();
+			textureRepeat = new Vector3D(1, 1, 0);
 		}
 
-		public void CleanUp()
+		internal override void CleanUp()
 		{
 			vertexList = null;
 			attachNodeStack = null;
@@ -209,10 +182,10 @@ namespace EvviRex.ObjectReader
 			// Token positions follow "MATERIAL name rgb r g b amb r g b emis r g b spec r g b shi
 			// n trans t", so s[21] is transparency and alpha is 1 minus it, for example trans 0.25
 			// gives alpha 0.75.
-			m.DiffuseColor = new EvviRex.ObjectModel3D.Color(ToDouble(s[3]), ToDouble(s[4]), ToDouble(s[5]), 1 - ToDouble(s[21]));
-			m.AmbientColor = new EvviRex.ObjectModel3D.Color(ToDouble(s[7]), ToDouble(s[8]), ToDouble(s[9]));
-			m.EmissiveColor = new EvviRex.ObjectModel3D.Color(ToDouble(s[11]), ToDouble(s[12]), ToDouble(s[13]));
-			m.SpecularColor = new EvviRex.ObjectModel3D.Color(ToDouble(s[15]), ToDouble(s[16]), ToDouble(s[17]));
+			m.DiffuseColor = new Color(ToDouble(s[3]), ToDouble(s[4]), ToDouble(s[5]), 1 - ToDouble(s[21]));
+			m.AmbientColor = new Color(ToDouble(s[7]), ToDouble(s[8]), ToDouble(s[9]));
+			m.EmissiveColor = new Color(ToDouble(s[11]), ToDouble(s[12]), ToDouble(s[13]));
+			m.SpecularColor = new Color(ToDouble(s[15]), ToDouble(s[16]), ToDouble(s[17]));
 			materialList.Add(m);
 		}
 
@@ -235,7 +208,7 @@ namespace EvviRex.ObjectReader
 			for (int indexVert = 0; indexVert < numVert; indexVert++)
 			{
 				List<string> vertLine = ReadNextLine(true);
-				vertexList.Add(new Vector3d(ToDouble(vertLine[0]), ToDouble(vertLine[1]), ToDouble(vertLine[2])));
+				vertexList.Add(new Vector3D(ToDouble(vertLine[0]), ToDouble(vertLine[1]), ToDouble(vertLine[2])));
 			}
 		}
 
@@ -243,12 +216,12 @@ namespace EvviRex.ObjectReader
 		{
 			// A new texture resets texrep and texoff, so those lines only count when they come
 			// after the texture line.
-			textureOffset = new Vector3d();
-			textureRepeat = new Vector3d(1, 1, 0);
+			textureOffset = new Vector3D();
+			textureRepeat = new Vector3D(1, 1, 0);
 			currentTexture = s[1];
 		}
 
-		private void ProcessColor(List<string> s, EvviRex.ObjectModel3D.Color col)
+		private void ProcessColor(List<string> s, Color col)
 		{
 			col.r = ToDouble(s[1]);
 			col.g = ToDouble(s[2]);
@@ -280,8 +253,8 @@ namespace EvviRex.ObjectReader
 
 			// Both a flat and a smooth part are fetched now, because SURF flags decide per polygon
 			// which one receives the triangles.
-			currentPart = this.currentObject.GetPart(this.attachNodeStack.Peek(), newMaterial, lod, false);
-			currentPartSmooth = this.currentObject.GetPart(this.attachNodeStack.Peek(), newMaterial, lod, true);
+			currentPart = ObjectModel.GetPart(this.attachNodeStack.Peek(), newMaterial, lod, NodeRepresentation.External, false);
+			currentPartSmooth = ObjectModel.GetPart(this.attachNodeStack.Peek(), newMaterial, lod, NodeRepresentation.External, true);
 		}
 
 		private void ProcessRefs(List<string> s)
@@ -296,9 +269,9 @@ namespace EvviRex.ObjectReader
 				// Texture coordinates are scaled by texrep and then shifted by texoff, for example
 				// u 0.5 with repeat 2 and offset 0.1 gives 1.1.
 				Vertex vertex = new Vertex(vertexList[indexVert]);
-				vertex.TexCoor = new Vector2d();
-				vertex.TexCoor.x = textureOffset.x + ToDouble(lineRef[1]) * textureRepeat.x;
-				vertex.TexCoor.y = textureOffset.y + ToDouble(lineRef[2]) * textureRepeat.y;
+				vertex.TexCoor = new Vector2D();
+				vertex.TexCoor.X = textureOffset.X + ToDouble(lineRef[1]) * textureRepeat.X;
+				vertex.TexCoor.Y = textureOffset.Y + ToDouble(lineRef[2]) * textureRepeat.Y;
 				polygon.AddVertex(vertex);
 			}
 
@@ -308,7 +281,7 @@ namespace EvviRex.ObjectReader
 				// The polygon normal comes from its first three vertices, so a refs list with
 				// fewer than three entries throws here even when it is not a polygon.
 				Triangle t = new Triangle(polygon.GetVertex(0), polygon.GetVertex(1), polygon.GetVertex(2));
-				polygon.SetNormal(t.GetNormal(), false);
+				polygon.SetNormalAndPerformScasmChecks(t.GetNormal(), false);
 
 				// Reverse triangles
 				List<Triangle> newTriangles = new List<Triangle>();
@@ -325,7 +298,7 @@ namespace EvviRex.ObjectReader
 					((MeshPart)currentPart).AddTriangles(newTriangles);
 			}
 			else
-				RaiseLogEvent("Ignoring non-polygon surface", EventLogLevel.WARNING);
+				RaiseLogEvent("Ignoring non-polygon surface", EventLogLevel.Warning);
 		}
 
 		private void ProcessData()
@@ -396,7 +369,7 @@ namespace EvviRex.ObjectReader
 		{
 			// Set rotation transform
 			Transformation t = new Transformation();
-			t.SetRotationByMatrix(ToDouble(s[1]), ToDouble(s[2]), ToDouble(s[3]),
+			t.SetRotation(ToDouble(s[1]), ToDouble(s[2]), ToDouble(s[3]),
 				ToDouble(s[4]), ToDouble(s[5]), ToDouble(s[6]),
 				ToDouble(s[7]), ToDouble(s[8]), ToDouble(s[9]));
 			attachNodeStack.Peek().TransformItems.Add(t);
@@ -404,12 +377,12 @@ namespace EvviRex.ObjectReader
 
 		private void ProcessTexRef(List<string> s)
 		{
-			textureRepeat = new Vector3d(ToDouble(s[1]), ToDouble(s[2]), 0);
+			textureRepeat = new Vector3D(ToDouble(s[1]), ToDouble(s[2]), 0);
 		}
 
 		private void ProcessTexOff(List<string> s)
 		{
-			textureOffset = new Vector3d(ToDouble(s[1]), ToDouble(s[2]), 0);
+			textureOffset = new Vector3D(ToDouble(s[1]), ToDouble(s[2]), 0);
 		}
 
 		/// <summary>
@@ -485,7 +458,7 @@ namespace EvviRex.ObjectReader
 				else if (s[0] == "texoff")
 					ProcessTexOff(s);
 				else
-					RaiseLogEvent("Unsupported element " + s[0], EventLogLevel.WARNING);
+					RaiseLogEvent("Unsupported element " + s[0], EventLogLevel.Warning);
 			}
 			acFile.Close();
 		}
@@ -506,41 +479,17 @@ namespace EvviRex.ObjectReader
 		/// </summary>
 		/// <param name="filename">name of the file</param>
 		/// <returns>Scenery holding the object, never null</returns>
-		public Scenery Read(string filename)
+		internal override Scenery ReadFormat(string filename, List<string> liveries = null)
 		{
 			InitializeObjectss();
 
 			SetObjectPathAndName(filename);
 
 			SetupRootNode();
-			RaiseLogEvent("Starting reading of file " + filename, EventLogLevel.INFO);
-			RaiseProgressEvent(0);
 			ProcessACFile(filename);
 			ProcessSmoothing();
 			currentObject.CleanUp();
-			currentObject.SetAlphaTextures();
-			RaiseLogEvent("Finished reading objects", EventLogLevel.INFO);
-			RaiseProgressEvent(1);
-
 			return ReturnCurrentObject();
-		}
-
-		/// <summary>
-		/// Returns the file extension the reader can open
-		/// </summary>
-		/// <returns></returns>
-		public string[] GetExtension()
-		{
-			return new string[] { "ac" };
-		}
-
-		/// <summary>
-		/// Returns a description of the object type the reader can read
-		/// </summary>
-		/// <returns></returns>
-		public string[] GetDescription()
-		{
-			return new string[] { "AC3D object" };
 		}
 
 		/// <summary>
@@ -583,7 +532,7 @@ namespace EvviRex.ObjectReader
 		/// </summary>
 		/// <param name="filename"></param>
 		/// <returns></returns>
-		public bool CanRead(string filename)
+		public override bool CanRead(string filename)
 		{
 			if (Path.GetExtension(filename.ToLower()) == ".ac")
 			{

@@ -4,46 +4,48 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text;
-using EvviRex.ObjectModel3D;
+using EvviRex.Object.DataModel;
 using EvviRex.Utils;
-using EvviRex.Interfaces;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel.Interfaces;
 
-namespace EvviRex.ObjectReader
+namespace EvviRex.Object.Reader
 {
 	/// <summary>
 	/// Is responsible for instantiating the correct reader for the correct file
 	/// It checks all objects in the application that can read files, and chooses the correct one
 	/// </summary>
-	public sealed class AllObjectReader : TransmitEventLogMessage, ReceiveImportObject, TransmitSceneryChanged, TransmitObjectChanged, IDisposable
+	public sealed class AllObjectReader : ObjectReader, IAllObjectReader, IReaderWriterInfo, IReceiveImportObjects, ITransmitSceneryChanged, ITransmitObjectChanged, IDisposable
 	{
-		private readonly List<ISceneryReader> readerList;
+		private readonly List<ObjectReader> readerList;
 		private readonly BackgroundWorker bw;
 		private readonly IErrorReporter _errorReporter;
 
 		#region TransmitSceneryChanged Members
 
-		public event EventLogMessage EventLogMessage;
 		public event SceneryChanged SceneryChanged;
 		public event ObjectChanged ObjectChanged;
 
 		private void RaiseSceneryChanged(Scenery scen)
 		{
 			if (SceneryChanged != null)
-				SceneryChanged(SceneryChangeLevel.NONE, scen);
+				SceneryChanged(SceneryChangeLevel.NewScenery, scen);
 		}
 
 		private void RaiseObjectChanged(ObjectModel obj)
 		{
 			if (ObjectChanged != null)
-				ObjectChanged(ObjectChangeLevel.NONE, obj, this, "New object");
+				ObjectChanged(ObjectChangeLevel.NewObject, obj, this, "New object");
 		}
 		#endregion
 
 		#region ReceiveImportObject Members
 
-		public void OnImportObject(string filename)
+		public void OnImportObjects(IEnumerable<string> filenames)
 		{
-			Read(filename);
+			foreach (string filename in filenames)
+				Read(filename);
 		}
 
 		#endregion
@@ -94,7 +96,7 @@ namespace EvviRex.ObjectReader
 				{
 					foreach (Material m in obj.MaterialList)
 					{
-						m.RemoveTextures();
+						m.RemoveAllTextures();
 					}
 				}
 			}
@@ -114,70 +116,42 @@ namespace EvviRex.ObjectReader
 				// Check whether file exits
 				if (!File.Exists(filename))
 				{
-					RaiseLogEvent("The file does not exist: " + filename, EventLogLevel.ERROR);
+					RaiseLogEvent("The file does not exist: " + filename, EventLogLevel.Error);
 					return new Scenery();
 				}
 
 				// Check whether file is locked by another process
 				if (FileLocked.IsFileLocked(filename, FileAccess.Read))
 				{
-					RaiseLogEvent("The file is in use by another process and can't be opened now: " + filename, EventLogLevel.ERROR);
+					RaiseLogEvent("The file is in use by another process and can't be opened now: " + filename, EventLogLevel.Error);
 					return new Scenery();
 				}
 
 				// Find reader, go thru all object readers and check whether they can read the object file
-				foreach (ISceneryReader r in this.readerList)
+				foreach (ObjectReader r in this.readerList)
 					if (r.CanRead(filename))
 					{
+						// ObjectReader.Read cleans the objects, drops empty ones and runs CleanUp.
 						Scenery s = r.Read(filename);
-						// Clean up objects
-						bool replaceLights = ObjectReaderSettings.Default.ReplaceEffectsByLights;
-						ObjectModel3DSettingsWrapper wrapper = new ObjectModel3DSettingsWrapper();
-						double smallTriangleLimit = wrapper.SmallTriangleLimit;
-						bool collapseModelParts = wrapper.CollapseModelParts;
-						bool removeMirrorTranform = wrapper.RemoveMirrorTransform;
-						// Runs backwards because objects with no nodes left are removed from this
-						// list during the loop.
-						for (int i = s.ObjectModelList.Count - 1; i >= 0; i--)
-						{
-							ObjectModel currentObject = s.ObjectModelList[i];
-							// This is backwards compatible, starting with the highest LOD
-							currentObject.ActiveLOD = currentObject.GetHighestLOD();
-							List<string> cleanItems = currentObject.CleanUp(smallTriangleLimit, collapseModelParts, removeMirrorTranform);
-							if (currentObject.NodeList.Count == 0)
-							{
-								s.RemoveItem(currentObject);
-							}
-							else if (cleanItems != null && cleanItems.Count > 0)
-							{
-								RaiseLogEvent("Cleaning object: " + currentObject.Name, EventLogLevel.INFO);
-								foreach (String st in cleanItems)
-									RaiseLogEvent(st, EventLogLevel.INFO);
-							}
-							if (replaceLights)
-								currentObject.ReplaceEffectsByLights();
-						}
-						r.CleanUp();
-						return s;
+						return s ?? new Scenery();
 					}
-				RaiseLogEvent("No reader supports reading object: " + filename, EventLogLevel.ERROR);
+				RaiseLogEvent("No reader supports reading object: " + filename, EventLogLevel.Error);
 				return new Scenery();
 			}
 			catch (NotAllowedReadException e)
 			{
-				RaiseLogEvent(e.Message, EventLogLevel.ERROR);
+				RaiseLogEvent(e.Message, EventLogLevel.Error);
 			}
 			catch (Exception e)
 			{
-				// Without an error reporter the exception is rethrown; on the background worker it
-				// then shows up through RunWorkerCompleted.
+				// A file that can't be read is reported in the event log (and to the error reporter
+				// when there is one); the caller gets an empty scenery.
+				RaiseLogEvent("An error occured during importing " + filename + ": " + e.Message, EventLogLevel.Error);
 				if (_errorReporter != null)
 				{
 					FileProcessException m = new FileProcessException("An error occured during importing " + filename, e, filename);
 					_errorReporter.ReportError(m);
 				}
-				else
-					throw;
 			}
 			finally
 			{
@@ -188,32 +162,19 @@ namespace EvviRex.ObjectReader
 			return new Scenery();
 		}
 
-		private static List<ISceneryReader> GetReaderList()
+		private static List<ObjectReader> GetReaderList(ObjectReaderFactory factory)
 		{
-			// Find all classes with this interface
-			List<ISceneryReader> lst = new List<ISceneryReader>();
-			Assembly myassembly = Assembly.GetExecutingAssembly();
-			Type objInterface = typeof(ISceneryReader);
-
-			foreach (System.Type type in myassembly.GetTypes())
+			// One reader of each type the factory builds
+			List<ObjectReader> lst = new List<ObjectReader>();
+			foreach (ObjectReaderType type in Enum.GetValues(typeof(ObjectReaderType)))
 			{
-				if (objInterface.IsAssignableFrom(type) && type != objInterface)
-				{
-					// Check if the type has a public constructor, if not continue
-					ConstructorInfo[] cons = type.GetConstructors();
-					// Only the first public constructor is invoked, with no arguments, so a reader
-					// needs a parameterless constructor first.
-					if (cons.Length == 0)
-						continue;
-
-					// Invoke the constructor
-					object[] paramList = new object[0];
-					ISceneryReader obj1 = (ISceneryReader)cons[0].Invoke(paramList);
-					// Readers that report a parent are left out of the list and are not tried on
-					// their own.
-					if (!obj1.HasParentReader())
-						lst.Add(obj1);
-				}
+				if (type == ObjectReaderType.All)
+					continue;
+				ObjectReader obj1 = factory.CreateReader(type);
+				// Readers that report a parent are left out of the list and are not tried on
+				// their own.
+				if (!obj1.HasParentReader)
+					lst.Add(obj1);
 			}
 			return lst;
 		}
@@ -221,25 +182,19 @@ namespace EvviRex.ObjectReader
 		/// <summary>
 		/// Initialize object
 		/// </summary>
-		public AllObjectReader(IErrorReporter errorReporter = null)
+		internal AllObjectReader(ObjectReaderFactory factory, IErrorReporter errorReporter = null) : this(GetReaderList(factory), errorReporter)
+		{
+		}
+
+		private AllObjectReader(List<ObjectReader> readers, IErrorReporter errorReporter) : base(false,
+			readers.SelectMany(r => r.Extensions).ToArray(), readers.SelectMany(r => r.Descriptions).ToArray(),
+			readers.SelectMany(r => r.ShortFormats).ToArray(), [], false, TextureLayoutStyle.NotSpecified, true)
 		{
 			bw = new BackgroundWorker();
 			bw.DoWork += new DoWorkEventHandler(bw_DoWork);
 			bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
-			readerList = GetReaderList();
+			readerList = readers;
 			_errorReporter = errorReporter;
-			EventDistributor.Instance.RegisterComponent(this);
-		}
-
-		~AllObjectReader()
-		{
-			EventDistributor.Instance.UnRegisterComponent(this);
-		}
-
-		private void RaiseLogEvent(string message, EventLogLevel level)
-		{
-			if (EventLogMessage != null)
-				EventLogMessage(message, "AllObjectReader", DateTime.Now, level);
 		}
 
 
@@ -247,16 +202,13 @@ namespace EvviRex.ObjectReader
 		/// Get filter strings, which helps the form determine which files are possible to read
 		/// </summary>
 		/// <returns></returns>
-		public static string GetFilterString()
+		public string GetFilterString()
 		{
 			StringBuilder s = new StringBuilder();
-			// Creates new reader instances each time it is called, and each one registers with
-			// EventDistributor in its constructor.
-			List<ISceneryReader> list = GetReaderList();
-			foreach (ISceneryReader e in list)
+			foreach (ObjectReader e in readerList)
 			{
-				string[] e1 = e.GetExtension();
-				string[] e2 = e.GetDescription();
+				string[] e1 = e.Extensions;
+				string[] e2 = e.Descriptions;
 				for (int i = 0; i < e1.Length; i++)
 				{
 					// Assumes each extension has a description at the same index, and builds pairs
@@ -273,7 +225,7 @@ namespace EvviRex.ObjectReader
 		/// </summary>
 		public void CleanReaders()
 		{
-			foreach (ISceneryReader iSceneryReader in readerList)
+			foreach (ObjectReader iSceneryReader in readerList)
 			{
 				iSceneryReader.CleanUp();
 			}
@@ -301,7 +253,34 @@ namespace EvviRex.ObjectReader
 			if (!bw.IsBusy)
 				bw.RunWorkerAsync(filename);
 			else
-				RaiseLogEvent("Background worker still busy, failed to start reading " + filename, EventLogLevel.ERROR);
+				RaiseLogEvent("Background worker still busy, failed to start reading " + filename, EventLogLevel.Error);
 		}
+
+		public dynamic ReadObject(string filename)
+		{
+			return ReadDirect(filename);
+		}
+
+		internal override Scenery ReadFormat(string filename, List<string> liveries = null)
+		{
+			return ReadScenery(filename);
+		}
+
+		public override bool CanRead(string filename)
+		{
+			return readerList.Any(r => r.CanRead(filename));
+		}
+
+		internal override void CleanUp()
+		{
+		}
+
+		public List<string> GetDescriptions() => Descriptions.ToList();
+
+		public List<string> GetExtensions() => Extensions.ToList();
+
+		public List<ShortFormat> GetShortFormats() => ShortFormats.ToList();
+
+		public List<string> GetDescriptionExtensionStrings() => Descriptions.Select((d, i) => $"{d} (*.{Extensions[i]})").ToList();
 	}
 }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EvviRex.Geometry;
+using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
+using EvviRex.Object.DataModel.Interfaces;
 using Assimp;
 using Bone = EvviRex.Object.DataModel.Bone;
 using Color = EvviRex.Object.DataModel.Color;
@@ -24,6 +26,12 @@ public class AssimpReader : ObjectReader
   private List<Material> _materials;
   private Dictionary<string, int> _boneIndices;
   private Dictionary<Assimp.Mesh, ModelPart> _meshModelPartMapping;
+
+  internal AssimpReader() : base(false, ["fbx", "dae", "stl", "dxf", "blend"],
+    ["AutoDesk FBX", "COLLADA", "Stereolithography", "AutoCad DXF", "Blender project"],
+    [ShortFormat.FBX, ShortFormat.DAE, ShortFormat.STL, ShortFormat.DXF, ShortFormat.BLEND], [], false, TextureLayoutStyle.NotSpecified)
+  {
+  }
   
   internal override Scenery ReadFormat(string filename, List<string> liveries = null)
   {
@@ -46,7 +54,7 @@ public class AssimpReader : ObjectReader
       if (string.Equals(Path.GetExtension(filename), ".dae", StringComparison.OrdinalIgnoreCase) ||
           string.Equals(Path.GetExtension(filename), ".3ds", StringComparison.OrdinalIgnoreCase))
       {
-        upAxis = UpAxis.Y;
+        upAxis = UpAxis.RightHandedYUp;
       }
       ProcessMaterials(_scene.Materials);
       // Materials are converted first because AddMesh looks them up by the mesh's material index.
@@ -300,7 +308,7 @@ public class AssimpReader : ObjectReader
     if (mesh.Faces[0].IndexCount != 3)
       return; // only allow triangles
     
-    var newMeshPart = ObjectModel.GetPart(_currentParent, _materials[mesh.MaterialIndex], lod, NodeRepresentation.Mesh, false);
+    var newMeshPart = ObjectModel.GetPart(_currentParent, _materials[mesh.MaterialIndex], lod, NodeRepresentation.External, false);
     // TryAdd keeps the first part when one mesh is referenced by several nodes.
     _meshModelPartMapping.TryAdd(mesh, newMeshPart);
 
@@ -379,7 +387,7 @@ public class AssimpReader : ObjectReader
     {
       for (var j = 0; j < 4; j++)
       {
-        arr[4 * i + j] = vector[i][j];
+        arr[4 * i + j] = j switch { 0 => vector[i].X, 1 => vector[i].Y, 2 => vector[i].Z, _ => vector[i].W };
       }
     }
     return arr;
@@ -393,7 +401,7 @@ public class AssimpReader : ObjectReader
     {
       for (var j = 0; j < numElem; j++)
       {
-        arr[numElem * i + j] = vector[i][j];
+        arr[numElem * i + j] = j switch { 0 => vector[i].X, 1 => vector[i].Y, _ => vector[i].Z };
       }
     }
     return arr;

@@ -1,6 +1,5 @@
 using EvviRex.Geometry;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.Interfaces;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
@@ -47,7 +46,7 @@ namespace EvviRex.Object.Reader
             // false value leaves it untouched.
             if (material.extensions.ASOBO_material_alphamode_dither?.enabled != null && material.extensions.ASOBO_material_alphamode_dither.enabled == true)
             {
-                mat.AlphaMode = Material.EAlphaMode.dither;
+                mat.AlphaMode = Material.EAlphaMode.Dither;
             }
         }
     }

@@ -42,9 +42,9 @@ namespace EvviRex.Object.Reader
         internal FscReader() :
             base(false, new string[] { "fsc", "fsp" },
             ["FSDS object", "FSDS part"],
-            [ShortFormat.FSG, ShortFormat.FSC],
-            [ObjectProcessorType.FSDS_OBJECT, ObjectProcessorType.FSDS_PART],
-            false, TextureLayoutStyle.Rectangular, false, false)
+            [ShortFormat.FSC, ShortFormat.FSC],
+            [ObjectProcessorType.SetAlphaTextures],
+            false, TextureLayoutStyle.FS_P3D, false, false)
         { }
 
 
@@ -98,7 +98,7 @@ namespace EvviRex.Object.Reader
             _fscReader.ReadInt32();  // formatMinor is not used
             if (formatMajor < 2)
             {
-                RaiseLogEvent("FSC files prior to version 2 are not supported", EventLogLevel.ERROR);
+                RaiseLogEvent("FSC files prior to version 2 are not supported", EventLogLevel.Error);
                 return false;
             }
             return true;
@@ -123,7 +123,7 @@ namespace EvviRex.Object.Reader
                 }
                 else
                 {
-                    RaiseLogEvent("The FSC file is from a not supported version", EventLogLevel.ERROR);
+                    RaiseLogEvent("The FSC file is from a not supported version", EventLogLevel.Error);
                 }
             }
             else if (firstByteChar == 9)
@@ -134,12 +134,12 @@ namespace EvviRex.Object.Reader
                 }
                 else
                 {
-                    RaiseLogEvent("The FSP file is from a not supported version", EventLogLevel.ERROR);
+                    RaiseLogEvent("The FSP file is from a not supported version", EventLogLevel.Error);
                 }
             }
             else
             {
-                RaiseLogEvent("This is an unknown FSC or FSP file", EventLogLevel.ERROR);
+                RaiseLogEvent("This is an unknown FSC or FSP file", EventLogLevel.Error);
             }
 
             _fscReader.Close();
@@ -210,7 +210,7 @@ namespace EvviRex.Object.Reader
 
         private void InitialMemberVariables(FscUnit unit)
         {
-            _objectModel = new ObjectModel(UpAxis.UP_Z);
+            _objectModel = new ObjectModel(UpAxis.RightHandedZUp);
             _attachRoot = _objectModel.RootNode;
 
             _partList = new List<SceneGraphNode>();
@@ -456,7 +456,7 @@ namespace EvviRex.Object.Reader
             if (rotAnim.Keys.Count == 0)
             {
                 // Y is negated here and the order is ZYX, unlike the XZY order used for keys.
-                position.SetRotation(_axisRotation.X, -_axisRotation.Y, _axisRotation.Z, AxisRotationOrder.ZYX);
+                position.SetRotation(_axisRotation.X, -_axisRotation.Y, _axisRotation.Z, AxisRotationOrder.ZYX_Intrinsic);
             }
             _localRoot.TransformItems.Add(position);
 
@@ -532,7 +532,7 @@ namespace EvviRex.Object.Reader
                     Transformation q = new Transformation();
                     // Key rotation is combined with the axis rotation, with X negated, then turned
                     // into a quaternion.
-                    q.SetRotation(-_axisRotation.X - rx, _axisRotation.Y + ry, _axisRotation.Z + rz, AxisRotationOrder.XZY);
+                    q.SetRotation(-_axisRotation.X - rx, _axisRotation.Y + ry, _axisRotation.Z + rz, AxisRotationOrder.XZY_Intrinsic);
                     Quaternion rot = q.GetRotationAsQuaternion();
                     kr = new AnimationKeyRotation(frame, rot);
                 }
@@ -580,7 +580,7 @@ namespace EvviRex.Object.Reader
 
             _fscReader.ReadInt32();  // vnormIndex is not used
             Vector3D vnorm = ReadVector();
-            vnorm.Type = Vector3D.VectorType.UNIT_VECTOR;
+            vnorm.Type = Vector3D.VectorType.Normal;
             string texture = ReadTexture();
 
             _fscReader.ReadInt32();  // nplotMaps is not used
@@ -619,7 +619,7 @@ namespace EvviRex.Object.Reader
 
                 // Geometry is grouped per part node, material and the LOD set by the last
                 // ReadObject.
-                ModelPart modelPart = ObjectModel.GetPart(_localRoot, material, _activeLod, NodeRepresentation.AUTO);
+                ModelPart modelPart = ObjectModel.GetPart(_localRoot, material, _activeLod, NodeRepresentation.External);
 
                 List<Triangle> triangles = new List<Triangle>();
                 bool complete;
@@ -637,7 +637,7 @@ namespace EvviRex.Object.Reader
                 // Triangles built before a failure are still kept.
                 if (!complete)
                 {
-                    RaiseLogEvent("The triangulation failed, some polygons might be missing!", EventLogLevel.WARNING);
+                    RaiseLogEvent("The triangulation failed, some polygons might be missing!", EventLogLevel.Warning);
                 }
             }
         }

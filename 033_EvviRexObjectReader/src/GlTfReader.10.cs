@@ -1,21 +1,11 @@
 using EvviRex.Geometry;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.DataModel.Elements;
 using System;
 using EvviRex.Texture.Object;
-using EvviRex.Utils.Filesystem;
-using static EvviRex.Object.DataModel.ComponentPivot;
 using EvviRex.Object.Reader;
-using EvviRex.Utils.Json;
-using EvviRex.Geometry.BoundingGeometry;
-using EvviRex.Texture.Reader.Utils;
-using EvviRex.Texture.Object.Data;
 using EvviRex.Texture.Reader;
-using EvviRex.Texture.DataModel;
-using AssimpNetter.Content;
 using EvviRex.Utils;
 using EvviRex.Coordinates;
-using EvviRex.Object.RequiredAttributes;
 
 namespace EvviRex.Object.Reader
 {

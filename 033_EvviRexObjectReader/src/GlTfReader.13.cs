@@ -1,12 +1,5 @@
 using EvviRex.Interfaces.Events;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.DataModel.Effects;
-using EvviRex.Object.DataModel.Effects.Direct;
-using EvviRex.Object.DataModel.Effects.Ext;
-using EvviRex.Object.DataModel.Mesh;
-using EvviRex.Object.DataModel.Texture;
-using EvviRex.Object.Effect;
-using EvviRex.Object.Mesh;
 using EvviRex.Utils;
 using EvviRex.Utils.glTf;
 using Newtonsoft.Json;
@@ -32,7 +25,7 @@ namespace EvviRex.Object.Reader
             int bufferIndex = bufferViewData.buffer;
             if (bufferIndex < 0 || bufferIndex >= _buffers.Count)
             {
-                RaiseLogEvent($"Buffer {bufferIndex} not found", EventLogLevel.eError);
+                RaiseLogEvent($"Buffer {bufferIndex} not found", EventLogLevel.Error);
                 return Array.Empty<object>();
             }
             int referenceOffset = 0;
@@ -48,14 +41,14 @@ namespace EvviRex.Object.Reader
                 }
                 catch (InvalidDataException)
                 {
-                    RaiseLogEvent($"Failed to decompress data, skipping...", EventLogLevel.eError);
+                    RaiseLogEvent($"Failed to decompress data, skipping...", EventLogLevel.Error);
                     return Array.Empty<object>();
                 }
             }
             long available = buf.BaseStream.Length - buf.BaseStream.Position - (long)accessorOffset;
             if (accessorOffset < 0 || count < 0 || count > available)
             {
-                RaiseLogEvent($"Accessor data exceeds buffer {bufferIndex}, skipping...", EventLogLevel.eError);
+                RaiseLogEvent($"Accessor data exceeds buffer {bufferIndex}, skipping...", EventLogLevel.Error);
                 return Array.Empty<object>();
             }
             buf.BaseStream.Position += accessorOffset;

@@ -2,7 +2,6 @@ using EvviRex.Utils;
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
 using EvviRex.Geometry;
-using EvviRex.Geometry.Materials;
 using EvviRex.Object.DataModel;
 using System;
 using System.IO.Compression;

@@ -1,10 +1,6 @@
 using EvviRex.Coordinates;
-using EvviRex.DataModel;
 using EvviRex.Geometry;
-using EvviRex.Image;
 using EvviRex.Interfaces;
-using EvviRex.Logging;
-using EvviRex.Mathematic;
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
 using System.Numerics;

@@ -1,5 +1,3 @@
-using EvviRex.Geometry.XPlane;
-using EvviRex.Interfaces.Numeric;
 using EvviRex.Object.DataModel;
 using System;
 using System.Linq;
@@ -26,11 +24,11 @@ namespace EvviRex.Object.Reader
                 // Material codes are tested before any extension, so a recognised code takes
                 // precedence even when the material also carries clear coat, glass or other
                 // extensions; any other code falls through to the extension checks.
-                if ((extras.ASOBO_material_code ?? null) == "Porthole") return MaterialType.Window2;
+                if ((extras.ASOBO_material_code ?? null) == "Porthole") return MaterialType.Porthole;
                 if ((extras.ASOBO_material_code ?? null) == "GeoDecalFrosted") return MaterialType.Decal;
                 if ((extras.ASOBO_material_code ?? null) == "Tree") return MaterialType.Tree;
                 if ((extras.ASOBO_material_code ?? null) == "Vegetation") return MaterialType.Vegetation;
-                if ((extras.ASOBO_material_code ?? null) == "Propeller") return MaterialType.Prop;
+                if ((extras.ASOBO_material_code ?? null) == "Propeller") return MaterialType.Propeller;
             }
 
             if (material.extensions != null)
@@ -42,25 +40,25 @@ namespace EvviRex.Object.Reader
                 if (clearCoat != null || material.extensions.ASOBO_material_clear_coat_v2 != null) return MaterialType.ClearCoat;
 
                 dynamic windShield = material.extensions?.ASOBO_material_windshield;
-                if (windShield != null || material.extensions.ASOBO_material_windshield_v3 != null) return MaterialType.WindShield;
+                if (windShield != null || material.extensions.ASOBO_material_windshield_v3 != null) return MaterialType.Windshield;
 
                 dynamic sss = material.extensions?.ASOBO_material_SSS;
-                if (sss != null) return MaterialType.Skin;
+                if (sss != null) return MaterialType.SSS;
 
                 dynamic parallax = material.extensions?.ASOBO_material_parallax_window;
                 if (parallax != null) return MaterialType.ParallaxWindow;
 
                 dynamic fresnel_fade = material.extensions?.ASOBO_material_fresnel_fade;
-                if (fresnel_fade != null) return MaterialType.Window;
+                if (fresnel_fade != null) return MaterialType.FresnelFade;
 
                 dynamic glass = material.extensions?.ASOBO_material_glass;
                 if (glass != null || material.extensions.ASOBO_material_glass_v2 != null) return MaterialType.Glass;
 
                 dynamic env = material.extensions?.ASOBO_material_environment_occluder;
-                if (env != null) return MaterialType.EnvOccluder;
+                if (env != null) return MaterialType.EnvironmentOccluder;
 
                 dynamic fakeTerrain = material.extensions?.ASOBO_material_fake_terrain;
-                if (fakeTerrain != null) return MaterialType.Terrain;
+                if (fakeTerrain != null) return MaterialType.FakeTerrain;
 
                 dynamic invisible = material.extensions?.ASOBO_material_invisible;
                 if (invisible != null) return MaterialType.Invisible;
@@ -70,8 +68,8 @@ namespace EvviRex.Object.Reader
                 // DrawOverCockpit1, with one they become Placard.
                 if (anisotropic != null || material.extensions.ASOBO_material_anisotropic_v2 != null)
                 {
-                    if (material.extensions.ASOBO_material_detail_map == null) return MaterialType.DrawOverCockpit1;
-                    return MaterialType.Placard;
+                    if (material.extensions.ASOBO_material_detail_map == null) return MaterialType.Anisotropic;
+                    return MaterialType.Anisotropic;
                 }
 
                 dynamic blend_gbuffer = material.extensions?.ASOBO_material_blend_gbuffer;
@@ -80,8 +78,8 @@ namespace EvviRex.Object.Reader
                 if (blend_gbuffer != null || material.extensions.ASOBO_material_geometry_decal != null)
                 {
                     dynamic blendMask = material.extensions?.ASOBO_material_detail_map?.blendMaskTexture;
-                    if (blendMask != null) return MaterialType.Decal2;
-                    return MaterialType.NormalAlphaShadow;
+                    if (blendMask != null) return MaterialType.GeoDecalBlendedMask;
+                    return MaterialType.Decal;
                 }
 
                 dynamic ghostEffect = material.extensions?.ASOBO_material_ghost_effect;
@@ -92,7 +90,7 @@ namespace EvviRex.Object.Reader
             }
             // Materials with no extensions, no matching code and no matching extension all fall
             // back to Normal.
-            return MaterialType.Normal;
+            return MaterialType.Standard;
         }
     }
 }

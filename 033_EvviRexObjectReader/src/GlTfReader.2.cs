@@ -1,10 +1,8 @@
 using EvviRex.Geometry;
-using EvviRex.Interfaces.Tracer;
 using EvviRex.Object.DataModel;
 using EvviRex.Texture.Object;
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
-using AssimpNetter;
 using lib3ds.Net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

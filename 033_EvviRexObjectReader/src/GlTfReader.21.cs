@@ -1,13 +1,10 @@
 using EvviRex.Object.DataModel;
 using Material = EvviRex.Object.DataModel.Material;
-using Texture = EvviRex.Object.DataModel.Texture;
 using System;
-using EvviRex.Base;
 using EvviRex.Geometry;
 using EvviRex.Texture.Object;
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
-using static EvviRex.Utils.glTf.GlTfHelper;
 using Color = EvviRex.Object.DataModel.Color;
 
 namespace EvviRex.Object.Reader

@@ -1,6 +1,5 @@
 using System;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.Reader.Common;
 using EvviRex.Texture.Object;
 using EvviRex.Utils;
 using EvviRex.Utils.glTf;

@@ -1,12 +1,9 @@
 using EvviRex.Geometry;
 using EvviRex.Object.Reader;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.DataModel.Mesh;
 using System;
 using System.IO.Compression;
 using System.Numerics;
-using GroundEffectActions = EvviRex.Object.DataModel.GroundEffectActions;
-using EvviRex.Object.DataModel.Animation;
 
 namespace EvviRex.Object.Reader
 {

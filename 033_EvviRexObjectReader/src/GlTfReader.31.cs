@@ -3,7 +3,6 @@ using EvviRex.Object.DataModel;
 using EvviRex.Utils.glTf;
 using System;
 using System.Numerics;
-using static EvviRex.Object.DataModel.Face;
 
 namespace EvviRex.Object.Reader
 {

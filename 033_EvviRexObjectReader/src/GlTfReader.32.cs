@@ -1,15 +1,11 @@
 using EvviRex.Coordinates;
-using EvviRex.FS;
 using EvviRex.Geometry;
 using EvviRex.Object.DataModel;
 using lib3ds.Net;
 using Microsoft.CSharp.RuntimeBinder;
 using System.Numerics;
-using EvviRex.Object.DataModel.Animation;
 using EvviRex.Utils;
 using EvviRex.Texture.Object;
-using EvviRex.Texture.Object.Target;
-using EvviRex.Texture.Object.Packaging;
 
 namespace EvviRex.Object.Reader{
     /// <summary>

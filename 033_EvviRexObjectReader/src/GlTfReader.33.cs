@@ -1,12 +1,8 @@
 using System;
 using Assimp;
-using EvviRex.Logger;
 using EvviRex.Object.DataModel;
-using AT.MIN;
-using EvviRex.Utils.Maths;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
-using EvviRex.Utils.Tools;
 
 namespace EvviRex.Object.Reader
 {

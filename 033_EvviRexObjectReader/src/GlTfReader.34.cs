@@ -3,7 +3,6 @@ using EvviRex.Object.DataModel;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
-using AssimpNetter;
 using System;
 using System.Numerics;
 

@@ -6,8 +6,6 @@ using EvviRex.Geometry;
 using EvviRex.Object.DataModel;
 using EvviRex.Texture;
 using EvviRex.Texture.Object;
-using EvviRex.Utils.glTF;
-using EvviRex.Utils.glTF.jsonStructure;
 using Newtonsoft.Json;
 
 public partial class GlTfReader : ObjectReader

@@ -1,20 +1,13 @@
 using System;
 
-using EvviRex.Logging;
 using EvviRex.Object.DataModel;
 using EvviRex.Texture;
 using EvviRex.Utils;
 using EvviRex.Utils.glTf;
-using EvviRex.Utils.Obfuscate;
 
-using EvviRex.Utils.Data;
-using EvviRex.Utils.Coordinates;
 using System.Numerics;
-using EvviRex.Utils.Geometry;
-using EvviRex.Utils.Converters;
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
-using EvviRex.Utils.Interfaces;
 
 namespace EvviRex.Object.Reader
 {

@@ -30,7 +30,7 @@ namespace EvviRex.Object.Reader
             {
                 "MASK" => Material.EAlphaMode.Mask,
                 "BLEND" => Material.EAlphaMode.Blend,
-                _ => Material.EAlphaMode.None
+                _ => Material.EAlphaMode.Opaque
             };
         }
 
@@ -41,7 +41,7 @@ namespace EvviRex.Object.Reader
             {
                 "frosted" => Material.EDecalMode.Frosted,
                 "blendMasked" => Material.EDecalMode.BlendMasked,
-                _ => Material.EDecalMode.None
+                _ => Material.EDecalMode.Default
             };
         }
 

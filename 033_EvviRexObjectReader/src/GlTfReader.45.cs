@@ -35,7 +35,7 @@ public partial class GlTfReader : ObjectReader
             }
             else
             {
-                RaiseLogEvent(string.Format("Unsupported mimeType for embedded textures {0}", image.mimeType), EventLogLevel.error);
+                RaiseLogEvent(string.Format("Unsupported mimeType for embedded textures {0}", image.mimeType), EventLogLevel.Error);
             }
 
             name = RemoveIllegalChars.FromString(name, false);

@@ -21,12 +21,12 @@ namespace EvviRex.Object.Reader
         /// </summary>
         private void CheckExtensions()
         {
-            _msfsVersion = FsVersion.NotMsfsSpecific;
+            _msfsVersion = FsVersion.Unknown;
             _isAsoboOptimized = false;
             if (_glTf.asset.extensions?.ASOBO_asset_optimized != null)
             {
                 _isAsoboOptimized = true;
-                _obj.TextureLayoutStyle = TextureLayoutStyle.GltfBasisu;
+                _obj.TextureLayoutStyle = TextureLayoutStyle.MSFS;
                 _obj.PerformDdsVerticalFlip = true;
             }
 
@@ -127,7 +127,7 @@ namespace EvviRex.Object.Reader
             AdjustLightDirection();
             if (ObjectReaderSettings.Default.Rotate180Degrees)
             {
-                _obj.Rotate(0, 0, 180, AxisRotationOrder.XYZ);
+                _obj.Rotate(0, 0, 180, AxisRotationOrder.XYZ_Intrinsic);
             }
         }
 
@@ -138,7 +138,7 @@ namespace EvviRex.Object.Reader
         private void AdjustLightDirection()
         {
             var transform = new Transformation();
-            transform.SetRotation(-90, 0, 0, AxisRotationOrder.XYZ);
+            transform.SetRotation(-90, 0, 0, AxisRotationOrder.XYZ_Intrinsic);
             foreach (var attachedObject in _obj.AttachedObjectList.OfType<AttachedLight>())
             {
                 // Each light gets its own clone, so no two lights share one transformation
@@ -151,7 +151,7 @@ namespace EvviRex.Object.Reader
         {
             foreach (var part in _obj.ModelPartList)
             {
-                if (part.Material.MaterialType == MaterialType.Ground
+                if (part.Material.MaterialType == MaterialType.FakeTerrain
                     && part.Material.CollisionMaterial)
                 {
                     // Only Ground parts with a collision material are swapped for a collision part
@@ -202,7 +202,7 @@ namespace EvviRex.Object.Reader
                 {
                     // Road or ground-collision material alone is not enough. The part must also be
                     // of type Ground before it becomes a platform.
-                    if (part.Material.MaterialType == MaterialType.Ground)
+                    if (part.Material.MaterialType == MaterialType.FakeTerrain)
                     {
                         var platform = new AttachedPlatform(true);
                         platform.TriangleList.AddRange(part.GetTriangles());

@@ -1,5 +1,5 @@
+using EvviRex.Interfaces.Events;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.Reader.WorkObjects;
 using EvviRex.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -21,7 +21,7 @@ namespace EvviRex.Object.Reader
 
             if (textures == null || index >= textures.Count)
             {
-                RaiseLogEvent(string.Format($"No texture with index {index} defined"));
+                RaiseLogEvent(string.Format($"No texture with index {index} defined"), EventLogLevel.Warning);
                 return string.Empty;
             }
 
@@ -38,7 +38,7 @@ namespace EvviRex.Object.Reader
 
             if (source == -1)
             {
-                RaiseLogEvent($"Texture with index {index} does not have a source specified, skipping this texture.");
+                RaiseLogEvent($"Texture with index {index} does not have a source specified, skipping this texture.", EventLogLevel.Warning);
                 return string.Empty;
             }
 
@@ -68,7 +68,7 @@ namespace EvviRex.Object.Reader
                     else if (image.mimeType == "image/png")
                         filename += ".png";
                     else
-                        RaiseLogEvent(string.Format("Unsupported mimeType for embedded textures {0}", image.mimeType));
+                        RaiseLogEvent(string.Format("Unsupported mimeType for embedded textures {0}", image.mimeType), EventLogLevel.Warning);
                 }
 
                 filename = RemoveIllegalChars.FromString(filename, false);

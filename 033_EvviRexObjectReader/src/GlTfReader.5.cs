@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using EvviRex.Uilts.XPlane;
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
-using EvviRex.Utils.Miscellaneous;
 using EvviRex.Geometry;
 
 namespace EvviRex.Object.Reader;

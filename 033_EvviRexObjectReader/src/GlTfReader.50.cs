@@ -123,7 +123,7 @@ namespace EvviRex.Object.Reader
         {
             // A fresh model and buffer list per call keep data from an earlier read from leaking
             // in.
-            _obj = new ObjectModel(UpAxis.YAxisUp, -999);
+            _obj = new ObjectModel(UpAxis.RightHandedYUp, -999);
             _buffers = new List<BinaryReader>();
             _glbReader = glTFStream;
             ProcessGLB(filename);

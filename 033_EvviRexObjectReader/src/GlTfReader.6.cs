@@ -13,7 +13,7 @@ public partial class GlTfReader : ObjectReader
     /// </summary>
     private AttachedLight ReadLight(dynamic node)
     {
-        var result = new AttachedLight(LightType.SpotLight, LightCategory.Default)
+        var result = new AttachedLight(LightType.Spot, LightCategory.None)
         {
             Name = _obj.GetUniqueAttachPointName("light")
         };
@@ -26,7 +26,7 @@ public partial class GlTfReader : ObjectReader
             // Only exactly 360 turns the light into a point light; its cone angles stay at 180.
             if (node.cone_angle == 360)
             {
-                result.Type = LightType.PointLight;
+                result.Type = LightType.Point;
             }
         }
 

@@ -2,7 +2,6 @@ using EvviRex.Geometry;
 using EvviRex.Interfaces;
 using EvviRex.Object.DataModel;
 using System.Dynamic;
-using Tracer = EvviRex.Utils.Tracer;
 
 
 namespace EvviRex.Object.Reader

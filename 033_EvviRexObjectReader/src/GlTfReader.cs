@@ -3,12 +3,10 @@ namespace EvviRex.Object.Reader;
 using System.Collections.Generic;
 using System.IO;
 
-using EvviRex.ExportTargets;
 
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.DataModel.Interfaces;
-using EvviRex.ObjectReader.GlTf.MSHelpers;
 
 using EvviRex.Utils.FS;
 using EvviRex.Utils.glTf;
@@ -38,10 +36,10 @@ public partial class GlTfReader : ObjectReader
             false,
             ["gltf", "glb"],
             ["glTF", "glTF binary"],
-            [ShortFormat.gltf, ShortFormat.glb],
-            [ObjectProcessorType.XPLANE_11, ObjectProcessorType.MSFS_24],
+            [ShortFormat.GLTF, ShortFormat.GLB],
+            [ObjectProcessorType.EmissiveTextureWhiteColor, ObjectProcessorType.VerticalFlipDdsTextureMapping],
             false,
-            TextureLayoutStyle.DoNotTouch, false, false)
+            TextureLayoutStyle.glTF, false, false)
     {
     }
 

@@ -1,5 +1,4 @@
 using EvviRex.Object.DataModel;
-using EvviRex.Object.DataModel.ModelFormat;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,7 +20,7 @@ class KmlReader : ObjectReader
     private XmlNamespaceManager? _namespaceManager;
 
     internal KmlReader(ObjectReader daeReader) : base(false, ["kml"], ["Keyhole Markup Language"],
-        [Interfaces.Interfaces.ShortFormat.Kml], [], false, TextureLayoutStyle.LeftHanded, false)
+        [Interfaces.Interfaces.ShortFormat.KML], [], false, TextureLayoutStyle.NotSpecified, false)
     { _daeReader = daeReader; }
 
     public override bool CanRead(string filename)
@@ -97,7 +96,7 @@ class KmlReader : ObjectReader
         Scenery scenery = []; Vector3D offset = outerPolygon.GetBoundingBox().Center; Polygon outer = CreateLocalPolygon(outerPolygon, offset);
         List<Polygon> inner = []; foreach (Polygon polygon in innerPolygons) inner.Add(CreateLocalPolygon(polygon, offset));
         // Buildings get a single light grey part, with 0.75 for each colour channel.
-        ObjectModel model = new(UpAxis.Z, -999) { Name = name }; ModelPart part = model.GetPart(model.RootNode, new (0.75, 0.75, 0.75));
+        ObjectModel model = new(UpAxis.RightHandedZUp, -999) { Name = name }; ModelPart part = model.GetPart(model.RootNode, new (0.75, 0.75, 0.75));
         // Inner rings get walls facing the other way from the outer walls, so they face into the
         // courtyard. The roof is the outer ring minus every inner ring.
         AddWalls(part, outer); foreach (Polygon polygon in inner) AddWalls(part, polygon, false); AddRoof(part, outer, inner);
@@ -151,7 +150,7 @@ class KmlReader : ObjectReader
     {
         // A null ring maps to null, and AddWalls then skips it.
         if (polygon == null) return null!;
-        CoordinateConverter cc = new(); Polygon converted = [];
+        CoordinateConverter cc = new(); Polygon converted = new();
         foreach (Vector3D vector in polygon.Vertices) converted.AddVertex(new (cc.LatLongWGS84toFlatEarthXYZ(vector, refPoint)));
         return converted;
     }
@@ -160,7 +159,7 @@ class KmlReader : ObjectReader
     {
         XmlNode? linearRing = boundaryNode.SelectSingleNode($"ns:LinearRing", _namespaceManager);
         XmlNode? coordinates = linearRing?.SelectSingleNode($"ns:coordinates", _namespaceManager);
-        Polygon polygon = [];
+        Polygon polygon = new();
         // KML coordinates are whitespace-separated "lon,lat,alt" tuples. All three values are
         // read, so a tuple without altitude throws on values[2]. A boundary without coordinates
         // throws at this line.

@@ -1,4 +1,3 @@
-using EvviRex.Object.DataModel.ModelFormat;
 using EvviRex.Utils;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +10,7 @@ namespace EvviRex.Object.Reader;
 /// Unzips a KMZ into the temp folder and reads every top-level .kml in it through the KML reader.
 /// </summary>
 class KmzReader(ObjectReader kmlReader) : ObjectReader(false, ["kmz"], ["Keyhole Markup Language Zipped"],
-    [Interfaces.Interfaces.ShortFormat.Kmz], [], false, TextureLayoutStyle.LeftHanded)
+    [Interfaces.Interfaces.ShortFormat.KMZ], [], false, TextureLayoutStyle.NotSpecified)
 {
     private readonly ObjectReader _kmlReader = kmlReader;
     private Scenery? _scenery;

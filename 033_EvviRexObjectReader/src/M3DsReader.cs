@@ -1,4 +1,3 @@
-using EvviRex.Object.DataModel.ModelFormat;
 using EvviRex.Utils;
 using lib3ds.Net;
 using System;
@@ -20,7 +19,7 @@ public class M3DsReader : ObjectReader
     private ObjectModel currentObject = null!;
 
     internal M3DsReader() : base(false, ["3ds"], ["3DS Max object"],
-        [Interfaces.Interfaces.ShortFormat.Max3DS], [DataModel.Interfaces.ObjectProcessorType.ZUp], false, TextureLayoutStyle.LeftHanded)
+        [Interfaces.Interfaces.ShortFormat.M3DS], [DataModel.Interfaces.ObjectProcessorType.SetAlphaTextures], false, TextureLayoutStyle.NotSpecified)
     { }
 
     internal override Scenery ReadFormat(string filename, List<string>? liveries = null)
@@ -180,7 +179,7 @@ public class M3DsReader : ObjectReader
             for (int j = 0; j < 3; j++) { triangle.Vertices[j] = vertices[(int)mesh.faces[i].index[j]].Clone();
                 // Normals are per face corner, stored at i*3+j, and are not shared between
                 // vertices.
-                triangle.Vertices[j].Normal = new((double)normals[i * 3 + j][0], (double)normals[i * 3 + j][1], (double)normals[i * 3 + j][2], Vector3D.VectorType.DirectionalVector); }
+                triangle.Vertices[j].Normal = new((double)normals[i * 3 + j][0], (double)normals[i * 3 + j][1], (double)normals[i * 3 + j][2], Vector3D.VectorType.Normal); }
         }
         part.AddTriangles(triangles);
     }
@@ -198,7 +197,7 @@ public class M3DsReader : ObjectReader
     {
         if (level == Lib3dsLogLevel.LIB3DS_LOG_ERROR) RaiseLogEvent(msg, Interfaces.Events.EventLogLevel.Error);
         else if (level == Lib3dsLogLevel.LIB3DS_LOG_WARN) RaiseLogEvent(msg, Interfaces.Events.EventLogLevel.Warning);
-        else if (ObjectReaderSettings.Default.DebugMode) RaiseLogEvent(msg, Interfaces.Events.EventLogLevel.Debug);
+        else if (ObjectReaderSettings.Default.DebugMode) RaiseLogEvent(msg, Interfaces.Events.EventLogLevel.Information);
     }
 
     internal override void CleanUp()

@@ -34,7 +34,7 @@ internal class M3MfReader : ObjectReader
 
     #region Public_constructor
 
-    internal M3MfReader() : base(false, ["3mf"], ["3D Manufacturing Format"], [ShortFormat.ThreeMf], [], false, TextureLayoutStyle.Flexible,
+    internal M3MfReader() : base(false, ["3mf"], ["3D Manufacturing Format"], [ShortFormat.M3MF], [], false, TextureLayoutStyle.NotSpecified,
         false, false)
     {
     }
@@ -109,7 +109,7 @@ internal class M3MfReader : ObjectReader
 
     private void ParseModel(string modelFile)
     {
-        RaiseLogEvent("Start reading model " + modelFile, EventLogLevel.Info);
+        RaiseLogEvent("Start reading model " + modelFile, EventLogLevel.Information);
         var xmlDoc = new System.Xml.XmlDocument();
         xmlDoc.Load(modelFile);
 

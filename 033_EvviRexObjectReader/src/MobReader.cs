@@ -40,10 +40,10 @@ public class MobReader : ObjectReader
         false,
         ["mob"],
         ["ModelConverterX Object"],
-        [ShortFormat.ModelConverterXob],
+        [ShortFormat.MOB],
         [],
         false,
-        TextureLayoutStyle.V2,
+        TextureLayoutStyle.NotSpecified,
         true, true)
     {
         _textureCache = textureCache;
@@ -53,7 +53,7 @@ public class MobReader : ObjectReader
     #region read format
     internal override Scenery ReadFormat(string filename, List<string>? liveries = null)
     {
-        _objectModel = new ObjectModel(UpAxis.Y, -999);
+        _objectModel = new ObjectModel(UpAxis.RightHandedYUp, -999);
         _objectStream = new StreamReader(new MemoryStream(BinaryPacker.UnpackData(filename, new BinaryPackerHeader("MCX"), new BinaryPackerHeader("OBJ"))));
         _objectStream.ReadLine(); // get rid of file format version
         _textureStream = new BinaryReader(new MemoryStream(BinaryPacker.UnpackData(filename, new BinaryPackerHeader("MCX"), new BinaryPackerHeader("TEX"))));
@@ -122,7 +122,7 @@ public class MobReader : ObjectReader
             
         object[] parameters = nodeTypeString switch
         {
-            "AttachedLight" => [LightType.Regular, LightCategory.Beacon],
+            "AttachedLight" => [LightType.Point, LightCategory.Beacon],
             "AttachedPlatform" => [false],
             _ => []
         };

@@ -42,10 +42,10 @@ public class MsfsProject : ObjectReader
         false,
         ["xml"],
         ["MSFS project XML"],
-        [ShortFormat.PmdgXmlMdl],
+        [ShortFormat.XML_PROJECT],
         [],
         false,
-        TextureLayoutStyle.V2, false, false)
+        TextureLayoutStyle.MSFS, false, false)
     {
         _xmlReader = xmlReader;
         _modelXmlReader = modelXmlReader;
@@ -85,7 +85,7 @@ public class MsfsProject : ObjectReader
         _baseFolder = Path.GetDirectoryName(filename);
         _scenery = new Scenery();
         ProcessProjectXml(filename);
-        RaiseLogEvent($"Read {_scenery.ObjectModelList.Count} object models, {_scenery.PlacementList.Count} object placements, {_scenery.EffectList.Count} effect placements", EventLogLevel.Info);
+        RaiseLogEvent($"Read {_scenery.ObjectModelList.Count} object models, {_scenery.PlacementList.Count} object placements, {_scenery.EffectList.Count} effect placements", EventLogLevel.Information);
         return _scenery;
     }
     #endregion
@@ -145,7 +145,7 @@ public class MsfsProject : ObjectReader
             case "MarketplaceData":
                 break;
             default:
-                RaiseLogEvent("Unsupported asset group type " + type, EventLogLevel.Warn);
+                RaiseLogEvent("Unsupported asset group type " + type, EventLogLevel.Warning);
                 break;
         }
     }

@@ -48,11 +48,11 @@ namespace EvviRex.Object.Reader
             base(false,
               new string[] { "obj" },
               new string[] { "Wavefront OBJ" },
-              new ShortFormat[] { ShortFormat.ObjMeshModel },
+              new ShortFormat[] { ShortFormat.OBJ },
               Array.Empty<DataModel.Interfaces.ObjectProcessorType>(),
-            supportsAutogenAndExclusion: false,
-            supportedMaterialLayoutStyle: TextureLayoutStyle.Tiley,
-            canPlaceRunways: false,
+            disallowAnimationExport: false,
+            textureLayout: TextureLayoutStyle.NotSpecified,
+            skipOptimizations: false,
             false)
         {
         }

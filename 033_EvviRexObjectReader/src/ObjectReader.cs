@@ -168,7 +168,7 @@ public abstract class ObjectReader : ITransmitEventLogMessages, ITransmitProgres
 
             // A style the format reader already set wins. The reader-wide default only fills
             // Undefined.
-            if (obj.TextureLayoutStyle == TextureLayoutStyle.Undefined)
+            if (obj.TextureLayoutStyle == TextureLayoutStyle.NotSpecified)
             {
                 obj.TextureLayoutStyle = TextureLayoutStyle;
             }

@@ -58,7 +58,7 @@ public class Bgl9Reader : ObjectReader
     /// <summary>
     /// New instance
     /// </summary>
-    internal Bgl9Reader(ScasmReader scasmReader) : base(true, new[] { "bgl" }, new[] { "Section9 BGL file" }, new[] { ShortFormat.bgl }, new ObjectProcessorType[1], true, default, false, false) { scaRead = scasmReader; }
+    internal Bgl9Reader(ScasmReader scasmReader) : base(true, new[] { "bgl" }, new[] { "Section9 BGL file" }, new[] { ShortFormat.BGL_9 }, new ObjectProcessorType[1], true, default, false, false) { scaRead = scasmReader; }
 
     /// <summary>
     /// Decode a section 9 BGL file into a list of SCASM commands
@@ -83,7 +83,7 @@ public class Bgl9Reader : ObjectReader
             // section table.
             if (ReadSectionPointers(out uint[] secPoint, out uint[] secEndPoint) && binReader.ReadUInt16() == 0xEEF1)
             {
-                RaiseLogEvent("This BGL file is compressed and can not be read.", EventLogLevel.ErrorMessage);
+                RaiseLogEvent("This BGL file is compressed and can not be read.", EventLogLevel.Error);
                 return ([]);
             }
 
@@ -163,7 +163,7 @@ public class Bgl9Reader : ObjectReader
             long recordPos = (long)secPoint[0x0A] + s10_delta;
             if (recordPos > binReader.BaseStream.Length)
             {
-                RaiseLogEvent("Invalid section 10 pointer, stopping!", EventLogLevel.FatalError);
+                RaiseLogEvent("Invalid section 10 pointer, stopping!", EventLogLevel.Error);
                 return;
             }
             // Update progress
@@ -213,7 +213,7 @@ public class Bgl9Reader : ObjectReader
                 // file stops the walk.
                 if (bytes < 9 || bytes - 9 > binReader.BaseStream.Length - binReader.BaseStream.Position)
                 {
-                    RaiseLogEvent(string.Format("Invalid vector record size {0} at {1}", bytes.ToString("X"), binReader.BaseStream.Position.ToString("X")), EventLogLevel.FatalError);
+                    RaiseLogEvent(string.Format("Invalid vector record size {0} at {1}", bytes.ToString("X"), binReader.BaseStream.Position.ToString("X")), EventLogLevel.Error);
                     return;
                 }
                 binReader.ReadBytes(bytes - 9);
@@ -252,7 +252,7 @@ public class Bgl9Reader : ObjectReader
                 // here instead.
                 if (size < 0 || size > binReader.BaseStream.Length - binReader.BaseStream.Position)
                 {
-                    RaiseLogEvent(string.Format("Invalid object record size at {0}", binReader.BaseStream.Position.ToString("X")), EventLogLevel.FatalError);
+                    RaiseLogEvent(string.Format("Invalid object record size at {0}", binReader.BaseStream.Position.ToString("X")), EventLogLevel.Error);
                     return;
                 }
                 using (MemoryStream memoryStream = new())
@@ -266,7 +266,7 @@ public class Bgl9Reader : ObjectReader
             }
             else
             {
-                RaiseLogEvent(string.Format("Unknown object header type {0} at {1}", nextCommand.ToString("X"), binReader.BaseStream.Position.ToString("X")), EventLogLevel.FatalError);
+                RaiseLogEvent(string.Format("Unknown object header type {0} at {1}", nextCommand.ToString("X"), binReader.BaseStream.Position.ToString("X")), EventLogLevel.Error);
                 return;
             }
         }
@@ -327,14 +327,14 @@ public class Bgl9Reader : ObjectReader
         // past the name when a record is skipped.
         if (tableLen < 0 || miscLen < 0)
         {
-            RaiseLogEvent("Library object length specified is negative, skipping this object", EventLogLevel.ErrorMessage);
+            RaiseLogEvent("Library object length specified is negative, skipping this object", EventLogLevel.Error);
             return scas;
         }
 
         // Small validation check will read beyond the end of file and throw an exception
         if (pos + tableLen + miscLen > binReader.BaseStream.Length)
         {
-            RaiseLogEvent("Library object length specified is bigger than file size, skipping this object", EventLogLevel.ErrorMessage);
+            RaiseLogEvent("Library object length specified is bigger than file size, skipping this object", EventLogLevel.Error);
             return scas;
         }
 

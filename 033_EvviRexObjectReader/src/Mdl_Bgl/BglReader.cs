@@ -1,3 +1,5 @@
+using EvviRex.Interfaces.Interfaces;
+
 namespace EvviRex.Object.Reader.Mdl_Bgl;
 
 public class BglReader : ObjectReader
@@ -6,7 +8,7 @@ public class BglReader : ObjectReader
     private readonly Bgl9Reader reader9;
 
     internal BglReader(BglXReader bglXReader, Bgl9Reader bgl9Reader) : base(false, ["bgl"],
-        ["FS BGL object"], [Interfaces.ShortFormat.Fs9], [], true, default, false, false)
+        ["FS BGL object"], [ShortFormat.BGL], [], true, default, false, false)
     {
         readerX = bglXReader;
         reader9 = bgl9Reader;
@@ -37,7 +39,7 @@ public class BglReader : ObjectReader
         else
         {
             RaiseLogEvent(
-                $"The file {Path.GetFileName(filename)} is of a non-supported BGL format", Events.EventLogLevel.Error);
+                $"The file {Path.GetFileName(filename)} is of a non-supported BGL format", EvviRex.Interfaces.Events.EventLogLevel.Error);
         }
 
         return scenery;

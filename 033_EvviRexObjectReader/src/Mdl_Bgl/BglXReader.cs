@@ -1,3 +1,8 @@
+using System.Text;
+using System.Windows.Forms;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Utils.FS;
+
 namespace EvviRex.Object.Reader.Mdl_Bgl;
 
 public class BglXReader : ObjectReader
@@ -63,7 +68,7 @@ public class BglXReader : ObjectReader
     }
 
     internal BglXReader(MdlReader mdlReader) : base(true, ["bgl"],
-        ["BGLComp BGL file"], [Interfaces.ShortFormat.Fsx], [], true, default, false, false)
+        ["BGLComp BGL file"], [ShortFormat.BGL_X], [], true, default, false, false)
     {
         _mdlReader = mdlReader;
     }
@@ -72,20 +77,20 @@ public class BglXReader : ObjectReader
     {
         if (!CanRead(filename))
         {
-            RaiseLogEvent("This is not a supported BGL file", Events.EventLogLevel.Error);
+            RaiseLogEvent("This is not a supported BGL file", EvviRex.Interfaces.Events.EventLogLevel.Error);
             return new DataModel.Scenery();
         }
 
         if (ObjectReaderSettings.Default.SaveMDLFiles)
         {
             RaiseLogEvent("The option to decompile the BGL file into MDL files is enabled",
-                Events.EventLogLevel.Question);
+                EvviRex.Interfaces.Events.EventLogLevel.Information);
         }
 
         if (ObjectReaderSettings.Default.SelectObjects) SelectObjectFilter(filename);
 
         _scenery = new DataModel.Scenery();
-        _nameDict = FS.BglNameDictionary.ReadNameDict(filename);
+        _nameDict = BglNameDictionary.ReadNameDict(filename);
         _binReader =
             new BinaryReader(
                 new FileInfo(filename).Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.ASCII);
@@ -101,7 +106,7 @@ public class BglXReader : ObjectReader
         {
             if (_binReader.BaseStream.Length - _binReader.BaseStream.Position < 20)
             {
-                RaiseLogEvent("BGL file is corrupt, reading will stop", Events.EventLogLevel.Error);
+                RaiseLogEvent("BGL file is corrupt, reading will stop", EvviRex.Interfaces.Events.EventLogLevel.Error);
                 return _scenery;
             }
 
@@ -111,13 +116,13 @@ public class BglXReader : ObjectReader
         _binReader.Close();
         RaiseLogEvent(
             $"Read {_scenery.ObjectModelList.Count} object models, {_scenery.PlacementList.Count} object placements, {_scenery.EffectList.Count} effect placements",
-            Events.EventLogLevel.Info);
+            EvviRex.Interfaces.Events.EventLogLevel.Information);
         return _scenery;
     }
 
     private void SelectObjectFilter(string filename)
     {
-        var statsReader = new FS.BglXStatsReader();
+        var statsReader = new BglXStatsReader();
         var objectStats = statsReader.ReadStatistics(filename);
         var filterForm = new Utils.SelectGuidForm(objectStats.ToDictionary(p => p.Guid.ToString(), p => p.Name), true);
         if (filterForm.ShowDialog() == DialogResult.OK)
@@ -147,7 +152,7 @@ public class BglXReader : ObjectReader
         var position = _binReader.BaseStream.Position;
         if (subSectionOffset > _binReader.BaseStream.Length)
         {
-            RaiseLogEvent("Failed to read subsection, stopping!", Events.EventLogLevel.Question);
+            RaiseLogEvent("Failed to read subsection, stopping!", EvviRex.Interfaces.Events.EventLogLevel.Error);
             return;
         }
 
@@ -196,7 +201,7 @@ public class BglXReader : ObjectReader
 
         if (ObjectReaderSettings.Default.DebugMode)
             RaiseLogEvent($"[{_scenery.ObjectModelList.Count}] Starting reading object {guid} with length {mdlSize}",
-                Events.EventLogLevel.Info);
+                EvviRex.Interfaces.Events.EventLogLevel.Information);
         var position = _binReader.BaseStream.Position;
         _binReader.BaseStream.Position = subSectionOffset + mdlRelOffset;
         var mdlMemStream = new MemoryStream(_binReader.ReadBytes(Convert.ToInt32(mdlSize)));
@@ -239,7 +244,7 @@ public class BglXReader : ObjectReader
                 else
                     res.Name = Path.GetFileNameWithoutExtension(_filename) + _scenery.ObjectModelList.Count.ToString("000");
 
-            if (mdlVersion == FS.FsVersion.Version7)
+            if (mdlVersion == FsVersion.FSX)
             {
                 res.FilePath = _filename;
                 PerformPostProcessing(res);
@@ -247,8 +252,8 @@ public class BglXReader : ObjectReader
         }
         catch (Exception e)
         {
-            RaiseLogEvent("Failed to read MDL object from BGL file", Events.EventLogLevel.Question);
-            RaiseLogEvent(e.Message, Events.EventLogLevel.Question);
+            RaiseLogEvent("Failed to read MDL object from BGL file", EvviRex.Interfaces.Events.EventLogLevel.Error);
+            RaiseLogEvent(e.Message, EvviRex.Interfaces.Events.EventLogLevel.Error);
             res = null;
         }
         finally
@@ -389,7 +394,7 @@ public class BglXReader : ObjectReader
                 if (refSize < 4)
                 {
                     RaiseLogEvent("Attached object record has an invalid size, skipping remaining attached objects",
-                        Events.EventLogLevel.Question);
+                        EvviRex.Interfaces.Events.EventLogLevel.Warning);
                     break;
                 }
 

@@ -27,13 +27,12 @@ public class CfgReader : ObjectReader
             false,
             new [] { "cfg" },
             new [] { "Aircraft CFG file" },
-            new[] { ShortFormat.aircraftCfg },
-            new[]
+            new[] { ShortFormat.CFG },
+            new ObjectProcessorType[]
             {
-                ObjectProcessorType.CfgProcessor
             },
             false,
-            TextureLayoutStyle.FlightSim,
+            TextureLayoutStyle.FS_P3D,
             false,
             false)
     {
@@ -77,16 +76,16 @@ public class CfgReader : ObjectReader
         _scenery = new Scenery { AircraftCfgPath = filename };
         
         RaiseProgressEvent(0);
-        RaiseLogEvent("Starting reading " + filename);
+        RaiseLogEvent("Starting reading " + filename, EventLogLevel.Information);
 
-        RaiseLogEvent("Reading models from aircraft.cfg");
+        RaiseLogEvent("Reading models from aircraft.cfg", EventLogLevel.Information);
         ReadModels();
 
         // The model was named but not listed in any model.cfg, so it is read alone with no
         // liveries. The scenery then drops the cfg path, and no points are read.
         if (_onlyReadModelPath != null && !_foundOnlyReadModel)
         {
-            RaiseLogEvent("Model not found in aircraft.cfg file, loading model normally");
+            RaiseLogEvent("Model not found in aircraft.cfg file, loading model normally", EventLogLevel.Information);
             var om = ReadObjectModel(_onlyReadModelPath, []);
             if (om != null)
             {
@@ -98,7 +97,7 @@ public class CfgReader : ObjectReader
             return null;
         }
 
-        RaiseLogEvent("Reading points from aircraft.cfg");
+        RaiseLogEvent("Reading points from aircraft.cfg", EventLogLevel.Information);
 
         // When flight_model.cfg sits next to aircraft.cfg, points are read from it instead. The
         // scenery records that path so later point updates parse the same file.
@@ -112,7 +111,7 @@ public class CfgReader : ObjectReader
         ReadCfgPoints();
         
         RaiseProgressEvent(1);
-        RaiseLogEvent("Finished reading aircraft.cfg");
+        RaiseLogEvent("Finished reading aircraft.cfg", EventLogLevel.Information);
 
         return _scenery;
     }
@@ -153,7 +152,7 @@ public class CfgReader : ObjectReader
                     }
                     else
                     {
-                        RaiseLogEvent("Could not find file " + normalModelPath, EventLogLevel.warning);
+                        RaiseLogEvent("Could not find file " + normalModelPath, EventLogLevel.Warning);
                     }
                 }
             }
@@ -175,13 +174,13 @@ public class CfgReader : ObjectReader
                     {
                         intOm = ReadObjectModel(interiorModelPath,
                                                              liveries);
-                        intOm?.SetRepresentation(NodeRepresentation.Interior);
+                        intOm?.SetRepresentation(NodeRepresentation.Internal);
                         _foundOnlyReadModel = true;
                     }
                     else
                     {
                         RaiseLogEvent(
-                            "Could not find file " + interiorModelPath, EventLogLevel.warning);
+                            "Could not find file " + interiorModelPath, EventLogLevel.Warning);
                     }
                 }
             }
@@ -273,12 +272,12 @@ public class CfgReader : ObjectReader
         {
             try
             {
-                refDatum = CfgPoint.ParseVector(refDatumLine, 0.0, 0.3048);
+                refDatum = CfgPoint.ParseVector(refDatumLine, 0, 0.3048);
             }
             catch
             {
                 refDatum = new Vector3D(0, 0, 0);
-                RaiseLogEvent("Failed to process reference datum", EventLogLevel.error);
+                RaiseLogEvent("Failed to process reference datum", EventLogLevel.Error);
             }
         }
 
@@ -297,7 +296,7 @@ public class CfgReader : ObjectReader
         ReadEngines(refDatum);
         ReadRotors(refDatum);
         ReadCameraDefinitions();
-        RaiseLogEvent("Read " + _cfgPoints.Count + " points");
+        RaiseLogEvent("Read " + _cfgPoints.Count + " points", EventLogLevel.Information);
         // The cfg points and the camera points need different axis transforms, so they go under
         // separate parent nodes. Each object model gets its own clone of both nodes.
         var refDatumNode = new SceneGraphNode();
@@ -312,12 +311,12 @@ public class CfgReader : ObjectReader
             // This must be captured before the new children are added, because adding them changes
             // the set of representations.
             var hasOnlyInterior = objectModel.GetNumberOfRepresentations() == 1 
-                                  && objectModel.HasRepresentation(NodeRepresentation.Interior);
+                                  && objectModel.HasRepresentation(NodeRepresentation.Internal);
             objectModel.RootNode.AddChild(refDatumNode.Clone());
             objectModel.RootNode.AddChild(cameraNode.Clone());
             // If it only has Interior representation, File > Add CFG will set that representation,
             // which will make the CFG points invisble. We need to reset representation as a workaround.
-            if(hasOnlyInterior) objectModel.SetRepresentation(NodeRepresentation.Interior);
+            if(hasOnlyInterior) objectModel.SetRepresentation(NodeRepresentation.Internal);
         }
     }
     
@@ -332,7 +331,7 @@ public class CfgReader : ObjectReader
             }
             catch
             {
-                RaiseLogEvent("Failed to process CFG point with name " + cameraDef.Name, EventLogLevel.error);
+                RaiseLogEvent("Failed to process CFG point with name " + cameraDef.Name, EventLogLevel.Error);
             }
         }
     }
@@ -427,7 +426,7 @@ public class CfgReader : ObjectReader
         catch
         {
             RaiseLogEvent("Failed to process CFG point with name " + line.Name,
-                EventLogLevel.error);
+                EventLogLevel.Error);
         }
     }
 
@@ -488,7 +487,7 @@ public class CfgReader : ObjectReader
             new AircraftCfg(updateScen.AircraftCfgPath!,
                             cfgText.Split(splitParams,
                                           StringSplitOptions.RemoveEmptyEntries));
-        RaiseLogEvent("Updating points from aircraft.cfg");
+        RaiseLogEvent("Updating points from aircraft.cfg", EventLogLevel.Information);
         RemoveCfgPoints();
         ReadCfgPoints();
     }

@@ -1,5 +1,6 @@
 using System.Text;
 using EvviRex.Interfaces.Interfaces;
+using EvviRex.Interfaces.Events;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.DataModel.Interfaces;
 using EvviRex.Object.Reader.Scasm;
@@ -16,13 +17,12 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
 
     internal Mdl7Reader(ScasmReader scasmReader, Mdl9Reader mdl9Reader)
       : base(true, new[] { "mdl" }, new[] { "Pre-FS2004 MDL object" },
-             new[] { ShortFormat.Mdl7 },
+             new[] { ShortFormat.MDL_7 },
              [
-               ObjectProcessorType.Mdl7,
-               ObjectProcessorType.Mdl9,
-               ObjectProcessorType.Scm
+               ObjectProcessorType.SetAlphaTextures,
+               ObjectProcessorType.SetFinalAlpha
              ],
-             true, TextureLayoutStyle.FlightSim, false, false)
+             true, TextureLayoutStyle.FS_P3D, false, false)
     {
       _scaRead = scasmReader;
       _mdl9Read = mdl9Reader;
@@ -152,7 +152,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
       {
         foreach (var command in sca)
         {
-          RaiseLogEvent(command.ToString());
+          RaiseLogEvent(command.ToString(), EventLogLevel.Information);
         }
       }
 

@@ -37,13 +37,12 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
             true,
             new[] { "mdl" },
             new[] { "FS2002/FS2004 MDL object" },
-            new ShortFormat[] { ShortFormat.MDL },
+            new ShortFormat[] { ShortFormat.MDL_9 },
 
-            new ObjectProcessorType[] { ObjectProcessorType.SceryObjectProcessor,
-                ObjectProcessorType.Mx9ObjectProcessor,
-                ObjectProcessorType.GusObjectProcessor },
+            new ObjectProcessorType[] { ObjectProcessorType.SetAlphaTextures,
+                ObjectProcessorType.SetFinalAlpha },
             true,
-            TextureLayoutStyle.Stacked,
+            TextureLayoutStyle.FS_P3D,
             false,
             false)
         {
@@ -188,7 +187,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                     tokenLength = _binReader.ReadInt32();
                     if (tokenLength < 0)
                     {
-                        RaiseLogEvent($"Invalid length {tokenLength} for section {token}, stopping", EventLogLevel.error);
+                        RaiseLogEvent($"Invalid length {tokenLength} for section {token}, stopping", EventLogLevel.Error);
                         break;
                     }
                     long remaining = _binReader.BaseStream.Length - _binReader.BaseStream.Position;
@@ -196,7 +195,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                         tokenLength = (int)remaining;
 
                     if (ObjectReaderSettings.Default.DebugMode)
-                        RaiseLogEvent($"Found section {token} with length {tokenLength}", EventLogLevel.info);
+                        RaiseLogEvent($"Found section {token} with length {tokenLength}", EventLogLevel.Information);
                     RaiseProgressEvent((double)_binReader.BaseStream.Position / _binReader.BaseStream.Length);
                     switch (token)
                     {
@@ -278,7 +277,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                                 }
                                 continue;
                             }
-                            RaiseLogEvent("Unsupported RIFF section: " + token, EventLogLevel.warn);
+                            RaiseLogEvent("Unsupported RIFF section: " + token, EventLogLevel.Warning);
                             if (tokenLength > 0 && tokenLength < _binReader.BaseStream.Length - _binReader.BaseStream.Position)
                             {
                                 var data = new byte[tokenLength];
@@ -286,7 +285,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                             }
                             else
                             {
-                                RaiseLogEvent("Can not skip length of section, stopping", EventLogLevel.error);
+                                RaiseLogEvent("Can not skip length of section, stopping", EventLogLevel.Error);
                                 _binReader.Close();
                                 quit = true;
                             }
@@ -305,7 +304,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
 
                 return ReplaceIndirect(scaCommands);
             }
-            RaiseLogEvent("This is not a supported MDL file, file is of type " + typ, EventLogLevel.error);
+            RaiseLogEvent("This is not a supported MDL file, file is of type " + typ, EventLogLevel.Error);
             return scaCommands;
         }
 
@@ -594,7 +593,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                     }
                     else
                     {
-                        RaiseLogEvent("Animation with offset " + offsetName + " already defined, skipping this one", EventLogLevel.warn);
+                        RaiseLogEvent("Animation with offset " + offsetName + " already defined, skipping this one", EventLogLevel.Warning);
                         skip = true;
                     }
                 }
@@ -638,7 +637,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                     }
                     else
                     {
-                        RaiseLogEvent($"Unsupported animation GUID {guid} for parameters {param}", EventLogLevel.warn);
+                        RaiseLogEvent($"Unsupported animation GUID {guid} for parameters {param}", EventLogLevel.Warning);
                     }
 
                     if (name != null && !_offsetAnimationNameDict.ContainsKey(kv.Key))
@@ -713,7 +712,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                     aobj.Name = label;
                     if (!_attoDict.TryAdd(label, aobj))
                     {
-                        RaiseLogEvent("Attachpoint with duplicate name found, this one skipped: " + label, EventLogLevel.warn);
+                        RaiseLogEvent("Attachpoint with duplicate name found, this one skipped: " + label, EventLogLevel.Warning);
                     }
                 }
                 else if (type == 4) // effect
@@ -729,7 +728,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                     eff.Name = label;
                     if (!_attoDict.TryAdd(label, eff))
                     {
-                        RaiseLogEvent("Attachpoint with duplicate name found, this one skipped: " + label, EventLogLevel.warn);
+                        RaiseLogEvent("Attachpoint with duplicate name found, this one skipped: " + label, EventLogLevel.Warning);
                     }
                 }
                 else

@@ -35,9 +35,9 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
         #region Constructors, destructors, etc.
 
         internal MdlGlTfReader(GlTfReader gltfReader) : base(true, new[] { "mdl" }, new[] { "MSFS MDL object" },
-            new[] { ShortFormat.FormatMSFSMdl },
-            new[] { ObjectProcessorType.MdlObjectProcessor }, true,
-            TextureLayoutStyle.DdsLayoutFlippedMips, false, false)
+            new[] { ShortFormat.MDL_GLTF },
+            new[] { ObjectProcessorType.VerticalFlipDdsTextureMapping }, true,
+            TextureLayoutStyle.MSFS, false, false)
         {
             _gltfReader = gltfReader;
             _gltfReader.ReadOnlyTextureName = true;
@@ -207,7 +207,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                                     var uncompressedSize = _binReader.ReadInt32();
                                     // Rejects sizes that cannot be allocated or that would read
                                     // past the end of the stream before any buffer is created.
-                                    if (uncompressedSize < 0 || uncompressedSize > Array.MaxLength || objectSize < 4 ||
+                                    if (uncompressedSize < 0 || uncompressedSize > 0x7FFFFFC7 || objectSize < 4 ||
                                         objectSize - 4 > _binReader.BaseStream.Length - _binReader.BaseStream.Position)
                                     {
                                         throw new InvalidDataException($"Invalid size for compressed object {_objectCount}");
@@ -246,7 +246,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                                     }
                                     else
                                     {
-                                        RaiseLogEvent($"Failed to decompress object {_objectCount}, skipping object", EventLogLevel.Debug);
+                                        RaiseLogEvent($"Failed to decompress object {_objectCount}, skipping object", EventLogLevel.Information);
                                         // A skipped object still uses up a counter value, so later
                                         // objects keep their position-based names and LOD index.
                                         _objectCount += 1;
@@ -265,7 +265,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                         default:
                         {
                             _binReader.ReadBytes(size);
-                            RaiseLogEvent("Skipping unknown section " + key, EventLogLevel.Debug);
+                            RaiseLogEvent("Skipping unknown section " + key, EventLogLevel.Information);
                             break;
                         }
                     }
@@ -295,7 +295,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
         {
             // Combines every object read so far into one model with the Y axis up, carrying the
             // GUID and name from the GXML block.
-            ObjectModel om = new ObjectModel(UpAxis.YAxisUp, -999){ TextureLayoutStyle = TextureLayoutStyle.DdsLayoutFlippedMips, Guid = _activeGuid, Name = _activeName};
+            ObjectModel om = new ObjectModel(UpAxis.RightHandedYUp, -999){ TextureLayoutStyle = TextureLayoutStyle.MSFS, Guid = _activeGuid, Name = _activeName};
             var index = 0;
             foreach (var nodeOm in _scenery.ObjectModelList)
             {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel;
 using EvviRex.Object.DataModel.Interfaces;
 using EvviRex.Utils.FS;
 
@@ -25,9 +26,9 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
         /// file.
         /// </summary>
         internal MdlReader(MdlXReader mdlXReader, Mdl9Reader mdl9Reader, Mdl7Reader mdl7Reader, MdlGlTfReader mdlGlTfReader) : base(false, new[] { "mdl" }, new[] { "FS MDL object" },
-            new[] { ShortFormat.FormatMdl },
+            new[] { ShortFormat.MDL },
             new ObjectProcessorType[] {  }, true,
-            TextureLayoutStyle.Default, false, false)
+            TextureLayoutStyle.FS_P3D, false, false)
         {
             readerX = mdlXReader;
             reader9 = mdl9Reader;
@@ -115,12 +116,12 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
         {
             if (readerX.ValidateStream(stream))
             {
-                return FsVersion.FS20;
+                return FsVersion.FSX;
             }
 
             if (readerglTF.ValidateStream(stream))
             {
-                return FsVersion.MSFS;
+                return FsVersion.MSFS2020;
             }
 
             if (reader9.ValidateStream(stream))

@@ -1,7 +1,9 @@
 using System.Text;
 using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
+using EvviRex.Object.DataModel.Interfaces;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
 using static EvviRex.Object.DataModel.Material;
@@ -12,6 +14,10 @@ public class MdlXReader : ObjectReader
 {
     private BinaryReader? _binReader;
     private BinaryReader? _mdlReader;
+
+    internal MdlXReader() : base(true, ["mdl"], ["FSX/P3D MDL object"], [ShortFormat.MDL_X], [], true, TextureLayoutStyle.FS_P3D)
+    {
+    }
 
     private readonly Dictionary<string, RiffSectionInfo> _sectionInfoDict = new()
     {
@@ -250,7 +256,7 @@ public class MdlXReader : ObjectReader
 
     private ObjectModel? ReadMdl(long len, List<string>? liveries)
     {
-        _objectModel = new ObjectModel(UpAxis.YUp, -999);
+        _objectModel = new ObjectModel(UpAxis.FS, -999);
         if(liveries != null)
         {
             _objectModel.Liveries.AddRange(liveries);
@@ -308,7 +314,7 @@ public class MdlXReader : ObjectReader
 
             if (ObjectReaderSettings.Default.DebugMode)
             {
-                RaiseLogEvent($"Found section {header}", EventLogLevel.Info);
+                RaiseLogEvent($"Found section {header}", EventLogLevel.Information);
             }
             RaiseProgressEvent((double)_binReader.BaseStream.Position / (double)_binReader.BaseStream.Length);
 
@@ -479,12 +485,12 @@ public class MdlXReader : ObjectReader
             var name = _objectModel.AttachedObjectList[i].Name;
             if (name == "_MCX_CURCOR_")
             {
-                _objectModel.AddTag(ObjectTag.Cursor, "FlatToRound");
+                _objectModel.AddTag(ObjectTag.ProjectCorrectionGeometry, "FlatToRound");
                 _objectModel.AttachedObjectList.RemoveAt(i);
             }
             else if (name == "_MCX_ATTCOR_")
             {
-                _objectModel.AddTag(ObjectTag.AttachPoint, "FlatToRoundXy");
+                _objectModel.AddTag(ObjectTag.ProjectCorrectionAttachedObjects, "FlatToRoundXy");
                 _objectModel.AttachedObjectList.RemoveAt(i);
             }
             else if (name.StartsWith("_MCX_Tag_"))
@@ -524,7 +530,7 @@ public class MdlXReader : ObjectReader
             r.BaseStream.Position = 0;
             var reader = new MdlXReader();
             _shadowModel = reader.ReadStream(r, Convert.ToUInt32(length));
-            _shadowModel!.SetRepresentation(NodeRepresentation.LowRes);
+            _shadowModel!.SetRepresentation(NodeRepresentation.Shadow);
         }
     }
 
@@ -580,7 +586,7 @@ public class MdlXReader : ObjectReader
         // the "default" winding order in MSFS is counter-clockwise
         // even though this is odd, this way we get the correct normal signs after triangulation
         // for both clock- and counter clockwise generated triangles
-        poly.SetNormal(AutoNormalOptions.FaceNormalCounterclockwiseVertices, false);
+        poly.SetNormal(AutoNormalOptions.manual_noarg, false);
 
         var plat = new AttachedPlatform(true)
         {
@@ -895,7 +901,7 @@ public class MdlXReader : ObjectReader
         }
         if (ObjectReaderSettings.Default.DebugMode)
         {
-            RaiseLogEvent($"Processing animation: {_activeAnimationName}", EventLogLevel.Info);
+            RaiseLogEvent($"Processing animation: {_activeAnimationName}", EventLogLevel.Information);
         }
         var subId = new string(_binReader.ReadChars(4));
         var l = _binReader.ReadInt32();
@@ -913,7 +919,7 @@ public class MdlXReader : ObjectReader
                         _activeAnimationName = ModelDef.Instance.AddAnimationCode(guid, frameRate, frameCount, userProps, condition);
                         if(ObjectReaderSettings.Default.DebugMode)
                         {
-                            RaiseLogEvent($"Animation defined as: {_activeAnimationName}", EventLogLevel.Info);
+                            RaiseLogEvent($"Animation defined as: {_activeAnimationName}", EventLogLevel.Information);
                         }
                     }
                 }
@@ -933,7 +939,7 @@ public class MdlXReader : ObjectReader
                         _activeAnimationName = ModelDef.Instance.AddAnimationSim(guid, frameRate, frameCount, userProps, var);
                         if(ObjectReaderSettings.Default.DebugMode)
                         {
-                            RaiseLogEvent($"Animation defined as: {_activeAnimationName}", EventLogLevel.Info);
+                            RaiseLogEvent($"Animation defined as: {_activeAnimationName}", EventLogLevel.Information);
                         }
                     }
                 }
@@ -1549,44 +1555,44 @@ public class MdlXReader : ObjectReader
 
             if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.DetailBlendModeMultiply))
             {
-                material.DetailBlendMode = EDetailBlend.BLEND_MUL;
+                material.DetailBlendMode = EDetailBlend.Multiply;
             }
             else if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.DetailBlendModeBlend))
             {
-                material.DetailBlendMode = EDetailBlend.BLEND_BLEND;
+                material.DetailBlendMode = EDetailBlend.Blend;
             }
 
             if (MaterialFlagSet(matFlags, PrimaryMaterialFlags.EmissiveModeBlend))
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_BLEND;
+                material.EmissiveMode = EmissiveMode.Blend;
             }
             else if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.EmissiveModeAdditive))
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_ADDITIVE;
+                material.EmissiveMode = EmissiveMode.Additive;
             }
             else if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.EmissiveModeAdditiveNightOnlyUserControlled))
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_ADDITIVE_NIGHT_ONLY;
+                material.EmissiveMode = EmissiveMode.AdditiveNightOnlyUserControlled;
             }
             else if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.EmissiveModeAdditiveUserControlled))
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_ADDITIVE_USER;
+                material.EmissiveMode = EmissiveMode.AdditiveUserControlled;
             }
             else if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.EmissiveModeBlendUserControlled))
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_BLEND_USER;
+                material.EmissiveMode = EmissiveMode.BlendUserControlled;
             }
             else if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.EmissiveModeMultiplyBlend))
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_BLEND_MUL;
+                material.EmissiveMode = EmissiveMode.MultiplyBlend;
             }
             else if (MaterialFlag2Set(matFlags2, SecondaryMaterialFlags.EmissiveModeMultiplyBlendUserControlled))
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_BLEND_MUL_USER;
+                material.EmissiveMode = EmissiveMode.MultiplyBlendUserControlled;
             }
             else
             {
-                material.EmissiveMode = EmissiveMode.EMISSIVE_NORMAL; // no emission
+                material.EmissiveMode = EmissiveMode.AdditiveNightOnly; // FSX default mode
             }
 
             _materialList.Add(material);

@@ -22,9 +22,9 @@ public class ModelXmlReader : ObjectReader {
     internal ModelXmlReader(GlTfReader glTfReader) :
         base(false, ["xml"],
             ["MSFS Model XML"],
-            [Interfaces.Interfaces.ShortFormat.FsModelXml],
-            [ObjectProcessorType.Textures, ObjectProcessorType.Lods],
-            false, TextureLayoutStyle.GlTf, false, false) {
+            [Interfaces.Interfaces.ShortFormat.XML_MODEL],
+            [ObjectProcessorType.EmissiveTextureWhiteColor, ObjectProcessorType.VerticalFlipDdsTextureMapping],
+            false, TextureLayoutStyle.glTF, false, false) {
         _glTfReader = glTfReader;
     }
 
@@ -65,7 +65,7 @@ public class ModelXmlReader : ObjectReader {
     public Scenery ReadFormat(string filename, string onlyModel,
         List<string> liveries) {
         _scenery = new Scenery();
-        RaiseLogEvent($"Started reading file {filename}", EventLogLevel.Info);
+        RaiseLogEvent($"Started reading file {filename}", EventLogLevel.Information);
         XmlDocument xmlDocument = GetDummyXml(filename, out var errorMessage);
 
         if (xmlDocument == null) {
@@ -220,7 +220,7 @@ public class ModelXmlReader : ObjectReader {
         // The container model is created from the first loaded glTF and takes its texture
         // settings.
         if (_scenery.ActiveObjectModel == null) {
-            _scenery.AddItem(new ObjectModel(UpAxis.Z, -999) {
+            _scenery.AddItem(new ObjectModel(UpAxis.RightHandedZUp, -999) {
                 TextureLayoutStyle = obj.TextureLayoutStyle,
                 PerformDdsVerticalFlip = obj.PerformDdsVerticalFlip
             });

@@ -18,8 +18,8 @@ public class XmlReader : ObjectReader
     private readonly MdlReader _mdlReader;
     public bool ReadModelDataAsReference { get; set; }
 
-    internal XmlReader(MdlReader mdlReader) : base(false, ["xml"], ["BGLComp XML file"], [ShortFormat.BglComp], [],
-        true)
+    internal XmlReader(MdlReader mdlReader) : base(false, ["xml"], ["BGLComp XML file"], [ShortFormat.XML_X], [],
+        true, TextureLayoutStyle.FS_P3D)
     {
         _mdlReader = mdlReader;
     }
@@ -122,7 +122,7 @@ public class XmlReader : ObjectReader
         // overwrites the scenery version, so the last one read decides it.
         if (modelData.Attributes.GetNamedItem("name") != null)
         {
-            _scenery.Version = FsVersion.FS9;
+            _scenery.Version = FsVersion.FS2004;
             var mdlGuidStr = modelData.Attributes.GetNamedItem("name").Value;
 
             // A name containing a dash is taken as a standard GUID string, otherwise it is
@@ -146,14 +146,14 @@ public class XmlReader : ObjectReader
                 var statsReader = new MdlStatsReader();
                 var stats = statsReader.GetStatistics(mdlFile);
 
-                if (stats.Version == FsVersion.P3D3)
-                    _scenery.Version = FsVersion.P3D3;
+                if (stats.Version == FsVersion.Prepar3Dv3)
+                    _scenery.Version = FsVersion.Prepar3Dv3;
 
-                else if (stats.Version == FsVersion.P3D4)
-                    _scenery.Version = FsVersion.P3D4;
+                else if (stats.Version == FsVersion.Prepar3Dv4)
+                    _scenery.Version = FsVersion.Prepar3Dv4;
 
-                else if (stats.Version == FsVersion.XP12)
-                    _scenery.Version = FsVersion.XP12;
+                else if (stats.Version == FsVersion.Prepar3Dv44)
+                    _scenery.Version = FsVersion.Prepar3Dv44;
             }
         }
 
@@ -448,22 +448,22 @@ public class XmlReader : ObjectReader
             .GetNamedItem("longitudeMaximum").Value);
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeAllObjects", false))
-            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.AllObjects;
+            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.All;
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeBeaconObjects", false))
-            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.BeaconObjects;
+            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.Beacon;
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeCarParking", false))
             obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.CarParking;
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeEffectObjects", false))
-            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.EffectObjects;
+            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.Effects;
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeExtrusionBridgeObjects", false))
-            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.ExtrusionBridgeObjects;
+            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.ExtrusionBridges;
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeGenericBuildingObjects", false))
-            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.GenericBuildings;
+            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.GenericBuilding;
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeLibraryObjects", false))
             obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.LibraryObjects;
@@ -478,7 +478,7 @@ public class XmlReader : ObjectReader
             obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.TriggerObjects;
 
         if (TryReadAttributeAsBoolean(exclusionRectangle, "excludeWindsockObjects", false))
-            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.Windsocks;
+            obj.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.WindsockObjects;
 
         _scenery.AddItem(obj);
     }
@@ -515,20 +515,20 @@ public class XmlReader : ObjectReader
         var root = doc.DocumentElement;
         _scenery = new Scenery();
 
-        RaiseLogEvent("Started reading file " + filename, EventLogLevel.Debug);
+        RaiseLogEvent("Started reading file " + filename, EventLogLevel.Information);
 
-        RaiseLogEvent("Reading object models", EventLogLevel.Debug);
+        RaiseLogEvent("Reading object models", EventLogLevel.Information);
 
         // Models are read first so the scenery version is set before placements are read.
         foreach (System.Xml.XmlNode n in root!.SelectNodes("ModelData")!)
             ReadModelData(filename, n);
 
-        RaiseLogEvent("Reading object placements", EventLogLevel.Debug);
+        RaiseLogEvent("Reading object placements", EventLogLevel.Information);
 
         foreach (System.Xml.XmlNode n in root.SelectNodes("SceneryObject")!)
             ReadSceneryObject(n);
 
-        RaiseLogEvent("Reading exclusion rectangles", EventLogLevel.Debug);
+        RaiseLogEvent("Reading exclusion rectangles", EventLogLevel.Information);
 
         foreach (System.Xml.XmlNode n in root.SelectNodes("ExclusionRectangle")!)
             ReadExclusionRectangle(n);
@@ -537,7 +537,7 @@ public class XmlReader : ObjectReader
 
         RaiseLogEvent(
             $"Read {_scenery.ObjectModelList.Count} object models, {_scenery.PlacementList.Count} object placements, {_scenery.EffectList.Count} effect placements",
-            EventLogLevel.Debug);
+            EventLogLevel.Information);
 
         return _scenery;
     }

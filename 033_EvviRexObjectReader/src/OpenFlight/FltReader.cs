@@ -36,7 +36,7 @@ namespace EvviRex.Object.Reader.OpenFlight
         private string currentFile;
         private HashSet<string> parentFiles = new(StringComparer.Ordinal);
 
-        internal FltReader() : base(false, new string[] { "flt" }, new string[] { "OpenFlight" }, new ShortFormat[] { ShortFormat.FLT }, new ObjectProcessorType[1], false, TextureLayoutStyle.NoSpecialTreatment, false, false)
+        internal FltReader() : base(false, new string[] { "flt" }, new string[] { "OpenFlight" }, new ShortFormat[] { ShortFormat.FLT }, new ObjectProcessorType[1], false, TextureLayoutStyle.NotSpecified, false, false)
         {
         }
 
@@ -267,7 +267,7 @@ namespace EvviRex.Object.Reader.OpenFlight
                     SkipOpcodeContent(length);
                     break;
                 default:
-                    RaiseLogEvent("Unknown FLT opcode " + opcode.ToString() + " at position " + (this.fltReader.BaseStream.Position - 4).ToString(), EvviRex.Interfaces.Events.EventLogLevel.Detail);
+                    RaiseLogEvent("Unknown FLT opcode " + opcode.ToString() + " at position " + (this.fltReader.BaseStream.Position - 4).ToString(), EvviRex.Interfaces.Events.EventLogLevel.Information);
                     SkipOpcodeContent(length);
                     break;
             }
@@ -329,12 +329,12 @@ namespace EvviRex.Object.Reader.OpenFlight
             AddNewNode();
             if (System.IO.File.Exists(filename))
             {
-                RaiseLogEvent("Reading external " + filename, EvviRex.Interfaces.Events.EventLogLevel.Normal);
+                RaiseLogEvent("Reading external " + filename, EvviRex.Interfaces.Events.EventLogLevel.Information);
                 AddExternalModel(filename);
             }
             else
             {
-                RaiseLogEvent("Failed to read external " + filename, EvviRex.Interfaces.Events.EventLogLevel.Detail);
+                RaiseLogEvent("Failed to read external " + filename, EvviRex.Interfaces.Events.EventLogLevel.Information);
             }
         }
 
@@ -347,7 +347,7 @@ namespace EvviRex.Object.Reader.OpenFlight
             }
             if (chain.Contains(Path.GetFullPath(filename)))
             {
-                RaiseLogEvent("Skipping circular external reference " + filename, EvviRex.Interfaces.Events.EventLogLevel.Detail);
+                RaiseLogEvent("Skipping circular external reference " + filename, EvviRex.Interfaces.Events.EventLogLevel.Information);
                 return;
             }
             FltReader r = new FltReader { parentFiles = chain };
@@ -436,9 +436,9 @@ namespace EvviRex.Object.Reader.OpenFlight
             // Position 384
             if (ObjectReaderSettings.Default.DebugMode)
             {
-                RaiseLogEvent("Reading DOF record " + shortId, EvviRex.Interfaces.Events.EventLogLevel.Normal);
-                RaiseLogEvent($"x:{xMin}/{xCurrent}/{xMax} y:{yMin}/{yCurrent}/{yMax} z:{zMin}/{zCurrent}/{zMax}", EvviRex.Interfaces.Events.EventLogLevel.Normal);
-                RaiseLogEvent($"p:{pitchMin}/{pitchCurrent}/{pitchMax} r:{rollMin}/{rollCurrent}/{rollMax} y:{yawMin}/{yawCurrent}/{yawMax}", EvviRex.Interfaces.Events.EventLogLevel.Normal);
+                RaiseLogEvent("Reading DOF record " + shortId, EvviRex.Interfaces.Events.EventLogLevel.Information);
+                RaiseLogEvent($"x:{xMin}/{xCurrent}/{xMax} y:{yMin}/{yCurrent}/{yMax} z:{zMin}/{zCurrent}/{zMax}", EvviRex.Interfaces.Events.EventLogLevel.Information);
+                RaiseLogEvent($"p:{pitchMin}/{pitchCurrent}/{pitchMax} r:{rollMin}/{rollCurrent}/{rollMax} y:{yawMin}/{yawCurrent}/{yawMax}", EvviRex.Interfaces.Events.EventLogLevel.Information);
             }
 
             // Nieuwe knoop gemaakt
@@ -472,7 +472,7 @@ namespace EvviRex.Object.Reader.OpenFlight
             else
             {
                 Transformation transRotate = new Transformation();
-                transRotate.SetRotation(rollCurrent, pitchCurrent, yawCurrent, AxisRotationOrder.RollPitchYaw);
+                transRotate.SetRotation(rollCurrent, pitchCurrent, yawCurrent, AxisRotationOrder.XYZ_Extrinsic);
                 currentNode.TransformItems.Add(transRotate);
             }
 
@@ -571,7 +571,7 @@ namespace EvviRex.Object.Reader.OpenFlight
                 if (isLightStack.Peek())
                 {
                     // Switch used to encode attached
-                    AttachedLight lightPoint = new(LightType.Omni, LightCategory.Strobe)
+                    AttachedLight lightPoint = new(LightType.Point, LightCategory.Strobe)
                     {
                         Name = "light_" + numAttach.ToString("00"),
                         Position = vertex.Coor,
@@ -617,7 +617,7 @@ namespace EvviRex.Object.Reader.OpenFlight
                 // Hardware accelerated vertex...
                 // Vertex with increased precision
                 default:
-                    RaiseLogEvent("Unknown FLT opcode " + opcode.ToString() + " at position " + (this.fltReader.BaseStream.Position - 4).ToString(), EvviRex.Interfaces.Events.EventLogLevel.Detail);
+                    RaiseLogEvent("Unknown FLT opcode " + opcode.ToString() + " at position " + (this.fltReader.BaseStream.Position - 4).ToString(), EvviRex.Interfaces.Events.EventLogLevel.Information);
                     break;
             }
             fltReader.BaseStream.Position = headerPosition;
@@ -787,7 +787,7 @@ namespace EvviRex.Object.Reader.OpenFlight
             Vertex vertex = new();
             fltReader.ReadBytes(4);
             vertex.Coor = new Vector3D(fltReader.ReadDouble(), fltReader.ReadDouble(), fltReader.ReadDouble());
-            vertex.Normal = new Vector3D(fltReader.ReadSingle(), fltReader.ReadSingle(), fltReader.ReadSingle(), Vector3D.VectorType.NormalizedVector);
+            vertex.Normal = new Vector3D(fltReader.ReadSingle(), fltReader.ReadSingle(), fltReader.ReadSingle(), Vector3D.VectorType.Normal);
             fltReader.ReadBytes(4);
             int colorIndex = fltReader.ReadInt32();
             col = GetColor(colorIndex);

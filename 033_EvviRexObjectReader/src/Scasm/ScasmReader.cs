@@ -2,7 +2,9 @@ using System.Globalization;
 using System.Windows.Forms;
 using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
+using EvviRex.Object.DataModel.Interfaces;
 using EvviRex.Object.Reader.Mdl_Bgl;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
@@ -14,6 +16,12 @@ namespace EvviRex.Object.Reader.Scasm;
 
 public class ScasmReader : ObjectReader
 {
+    internal ScasmReader() : base(false, ["sca", "scm", "api", "txt", "scd", "scc", "sbm"],
+        ["SCASM source", "SCASM macro", "SCASM API macro", "SCASM text", "SCASM source", "SCASM source", "SCASM source"],
+        [ShortFormat.SCA, ShortFormat.SCM, ShortFormat.API], [ObjectProcessorType.SetAlphaTextures], true, TextureLayoutStyle.FS_P3D)
+    {
+    }
+
     #region Fields
 
     private Stack<int>? _callStack;
@@ -57,7 +65,7 @@ public class ScasmReader : ObjectReader
         _scale = 1;
         _defaultScale = 1;
         _zBias = 0;
-        _activeRepresentation = NodeRepresentation.Perspective;
+        _activeRepresentation = NodeRepresentation.External;
 
         var commandList = ReadScasmFile(filename);
 
@@ -105,7 +113,7 @@ public class ScasmReader : ObjectReader
         foreach (var mod in lodModelDict.Values)
             if ((mod != null) && (maxRadius < 2.5 * mod.GetRadius()))
                 maxRadius = 2.5 * mod.GetRadius();
-        _obj = new ObjectModel(UpAxis.Z, -999);
+        _obj = new ObjectModel(UpAxis.RightHandedZUp, -999);
         foreach (var res in lodModelDict)
         {
             // Converts a threshold into an integer LOD value and never lets it drop below 1; e.g.
@@ -222,7 +230,7 @@ public class ScasmReader : ObjectReader
         {
             // IndexOf is only used as a label for the log; lists are distinct objects, so it
             // returns each list's own position.
-            RaiseLogEvent("Starting reading of sub object " + commandLists.IndexOf(list), EventLogLevel.Info);
+            RaiseLogEvent("Starting reading of sub object " + commandLists.IndexOf(list), EventLogLevel.Information);
 
             ObjectModel? shadowModel = null;
             // The shadow commands are cut out of the list before labels are indexed, because
@@ -261,11 +269,11 @@ public class ScasmReader : ObjectReader
 
             // Children are added as interior, then exterior, then shadow, so the exterior Guid
             // overrides the interior one when both exist.
-            ObjectModel finalObject = new(UpAxis.Z);
+            ObjectModel finalObject = new(UpAxis.RightHandedZUp);
 
             if (interiorModel != null)
             {
-                interiorModel.SetRepresentation(NodeRepresentation.Interior);
+                interiorModel.SetRepresentation(NodeRepresentation.Internal);
                 finalObject.RootNode.AddChild(interiorModel.RootNode);
                 finalObject.Guid = interiorModel.Guid;
                 // The += relies on the operator defined for OverrideBoundingBox to merge the two
@@ -282,11 +290,11 @@ public class ScasmReader : ObjectReader
 
             if (shadowModel != null)
             {
-                shadowModel.SetRepresentation(NodeRepresentation.ShadowVertical);
+                shadowModel.SetRepresentation(NodeRepresentation.Shadow);
                 finalObject.RootNode.AddChild(shadowModel.RootNode);
             }
 
-            RaiseLogEvent("Finished reading of sub object " + commandLists.IndexOf(list), EventLogLevel.Info);
+            RaiseLogEvent("Finished reading of sub object " + commandLists.IndexOf(list), EventLogLevel.Information);
             // A count of 1 means only the root node exists, so empty objects are dropped from the
             // scenery.
             if (finalObject.NodeList.Count > 1)
@@ -317,7 +325,7 @@ public class ScasmReader : ObjectReader
                     // Generate3DModel.
                     finalObject.Scale(_defaultScale, true);
                     if (_defaultScale != 1)
-                        RaiseLogEvent("Applied default scale of " + _defaultScale, EventLogLevel.Info);
+                        RaiseLogEvent("Applied default scale of " + _defaultScale, EventLogLevel.Information);
                 }
 
                 if (liveries != null)
@@ -358,7 +366,7 @@ public class ScasmReader : ObjectReader
             {
                 var attType = att.Category.ToString();
                 var effectid = string.Empty;
-                if (att.Category == LightCategory.Navigation)
+                if (att.Category == LightCategory.Nav)
                 {
                     // The navigation effect is chosen by each channel's share of the total. With a
                     // black colour the sum is 0, both shares are NaN, both tests fail and the
@@ -1026,7 +1034,7 @@ public class ScasmReader : ObjectReader
         if (ModelDef.Instance.ContainsAnimation(varName))
             return ModelDef.Instance.GetVisibilityFromAnimation(varName, lowVal, upVal, mask);
         var visibilityCode =
-            ModelDef.ConstructVisibilityConditionCode(varName, lowVal, upVal, mask);
+            ModelDef.Instance.ConstructVisibilityConditionCode(varName, lowVal, upVal, mask);
         return ModelDef.Instance.FindVisibilityCode(visibilityCode) ??
                ModelDef.Instance.AddNewVisibilityCode(visibilityCode);
     }
@@ -1051,7 +1059,7 @@ public class ScasmReader : ObjectReader
         _materialList = new Dictionary<int, Material>();
         _textureList = new Dictionary<int, Material>();
         _deflectionLimits = new Dictionary<string, double>();
-        _obj = new ObjectModel(UpAxis.X);
+        _obj = new ObjectModel(UpAxis.FS);
         _scale = 1;
         _zBias = 0;
         _modelPartTex = null;
@@ -1068,7 +1076,7 @@ public class ScasmReader : ObjectReader
         {
             var sca = cmdList[cmdLine];
             if (ObjectReaderSettings.Default.DebugMode)
-                RaiseLogEvent($"{cmdLine:00000} {sca}", EventLogLevel.Info);
+                RaiseLogEvent($"{cmdLine:00000} {sca}", EventLogLevel.Information);
             // Progress is raised about every twentieth of the file's lines.
             if (sca.LineNumber > _lastProgressLineNumber + _maxLineNumber / 20)
             {
@@ -1098,7 +1106,7 @@ public class ScasmReader : ObjectReader
                 if (sca.Arguments[0] == "0")
                 {
                     cond = true;
-                    RaiseLogEvent("Ignoring content of mif block", EventLogLevel.Info);
+                    RaiseLogEvent("Ignoring content of mif block", EventLogLevel.Information);
                 }
 
                 cmdLine++;
@@ -1402,7 +1410,7 @@ public class ScasmReader : ObjectReader
             else if (string.Equals(sca.Command, "perspectivecall", StringComparison.OrdinalIgnoreCase) ||
                      string.Equals(sca.Command, "pbhcall", StringComparison.OrdinalIgnoreCase))
             {
-                _activeRepresentation = NodeRepresentation.Perspective;
+                _activeRepresentation = NodeRepresentation.External;
                 cmdLine = CallToLabel(sca.Arguments[0], cmdLine, false);
             }
             else if (string.Equals(sca.Command, "shadowvicall", StringComparison.OrdinalIgnoreCase))
@@ -1413,7 +1421,7 @@ public class ScasmReader : ObjectReader
                 //Skip shadow transform during PBH and shadow call
                 if (!analyser.DoCallsOverlap(firstLabel, tmpCmdLine, pbhParentLabel, cmdLine))
                 {
-                    _activeRepresentation = NodeRepresentation.ShadowVertical;
+                    _activeRepresentation = NodeRepresentation.Shadow;
                     cmdLine = tmpCmdLine;
                 }
                 else
@@ -1442,7 +1450,7 @@ public class ScasmReader : ObjectReader
                 // Arguments 1, 3 and 2 are passed in that order, which swaps the last two axes.
                 trans.SetRotation(Argument2Double(sca.Arguments[1], 0),
                     Argument2Double(sca.Arguments[3], 0),
-                    Argument2Double(sca.Arguments[2], 0), AxisRotationOrder.ZYX);
+                    Argument2Double(sca.Arguments[2], 0), AxisRotationOrder.ZYX_Intrinsic);
                 node.TransformItems.Add(trans);
                 _attachNodeStack.Peek().AddChild(node);
                 _attachNodeStack.Push(node);
@@ -1476,7 +1484,7 @@ public class ScasmReader : ObjectReader
                 trans.SetRotation(Argument2Double(sca.Arguments[4],
                         0) + c1Val,
                     Argument2Double(sca.Arguments[8], 0) + c2Val,
-                    Argument2Double(sca.Arguments[6], 0) + c3Val, AxisRotationOrder.YZX);
+                    Argument2Double(sca.Arguments[6], 0) + c3Val, AxisRotationOrder.YZX_Intrinsic);
                 var varName = GetAnimationVariable(sca.Arguments[5], sca.Arguments[7], sca.Arguments[9]);
                 // The rotation axis follows whichever variable slot is non-zero: argument 5 gives
                 // X, argument 9 gives Y, argument 7 gives Z.
@@ -2024,7 +2032,7 @@ public class ScasmReader : ObjectReader
             }
             else if (string.Equals(sca.Command, "dot", StringComparison.OrdinalIgnoreCase))
             {
-                AttachedLight bead = new(LightType.Point, LightCategory.Regular)
+                AttachedLight bead = new(LightType.Point, LightCategory.None)
                 {
                     Name = _obj.GetUniqueAttachPointName("attpt_light"),
                     Position = new Vector3D(sca.Arguments[0].ToDouble(0, true),
@@ -2041,7 +2049,7 @@ public class ScasmReader : ObjectReader
             else if (string.Equals(sca.Command, "bigdot", StringComparison.OrdinalIgnoreCase) ||
                      string.Equals(sca.Command, "ball", StringComparison.OrdinalIgnoreCase))
             {
-                AttachedLight bigBead = new(LightType.Point, LightCategory.Regular)
+                AttachedLight bigBead = new(LightType.Point, LightCategory.None)
                 {
                     Name = _obj.GetUniqueAttachPointName("attpt_light"),
                     Position = new Vector3D(sca.Arguments[1].ToDouble(0, true),
@@ -2059,7 +2067,7 @@ public class ScasmReader : ObjectReader
             {
                 foreach (var arg in sca.Arguments)
                 {
-                    AttachedLight dot = new(LightType.Point, LightCategory.Regular)
+                    AttachedLight dot = new(LightType.Point, LightCategory.None)
                         { Name = _obj.GetUniqueAttachPointName("attpt_light") };
                     var index = Convert.ToInt32(arg);
                     // Index beyond the vertex count skips the light.
@@ -2109,7 +2117,7 @@ public class ScasmReader : ObjectReader
                     }
 
                     ring.AutoTextureMapping(0, 1, 0, 1);
-                    ring.SetNormal(AutoNormalOptions.InvertedVertices, false);
+                    ring.SetNormal(AutoNormalOptions.auto, false);
                     // Parts are only used when they belong to this object, so a part left from an
                     // earlier pass is not written to.
                     if (_obj.NodeList.Contains(_modelPartTex))
@@ -2171,7 +2179,7 @@ public class ScasmReader : ObjectReader
                     }
 
                     ring.AutoTextureMapping(0, 1, 0, 1);
-                    ring.SetNormal(AutoNormalOptions.InvertedVertices, false);
+                    ring.SetNormal(AutoNormalOptions.auto, false);
                     if (_obj.NodeList.Contains(_modelPartTex))
                         _modelPartTex.AddTriangles(Triangulator.TriangulatePolygon(ring));
                     else if (_obj.NodeList.Contains(_modelPartNoTex))
@@ -2264,7 +2272,7 @@ public class ScasmReader : ObjectReader
             if (cmdLine >= cmdList.Count)
             {
                 _finishedObject = true;
-                RaiseLogEvent("Reached end of file", EventLogLevel.Info);
+                RaiseLogEvent("Reached end of file", EventLogLevel.Information);
             }
         }
 
@@ -2463,7 +2471,7 @@ public class ScasmReader : ObjectReader
                 sca.Arguments[i + 1].ToDouble(0, true),
                 sca.Arguments[i + 2].ToDouble(0, true)));
         // generate normals
-        tri.SetNormal(AutoNormalOptions.InvertedVertices, false);
+        tri.SetNormal(AutoNormalOptions.auto, false);
         // populate TriangleList
         platform.TriangleList.AddRange(Triangulator.TriangulatePolygon(tri));
         return platform;
@@ -2522,7 +2530,7 @@ public class ScasmReader : ObjectReader
 
     private static AttachedLight Light2AttachedLight(ScasmCommand sca, string name)
     {
-        AttachedLight att = new(LightType.Point, LightCategory.Regular)
+        AttachedLight att = new(LightType.Point, LightCategory.None)
         {
             Name = name,
             //Conversion: Lat/lon/alt => geo vectors
@@ -2703,32 +2711,32 @@ public class ScasmReader : ObjectReader
         //Generate polygon from points
         var offset = 1;
         Vector3D normal = new(Vector3D.VectorType.Normal);
-        var normalOption = AutoNormalOptions.None;
-        var textureOption = AutoTextureOptions.None;
+        var normalOption = AutoNormalOptions.manual_noarg;
+        var textureOption = AutoTextureOptions.none;
         // A non-numeric first argument is a flag string. Later tests override earlier ones, so
         // "ai" beats 'a', and 'L' beats 'b' and 't'.
         if (!double.TryParse(sca.Arguments[0], out _))
         {
-            if (sca.Arguments[0].Contains('a')) normalOption = AutoNormalOptions.InvertedVertices;
+            if (sca.Arguments[0].Contains('a')) normalOption = AutoNormalOptions.auto;
 
-            if (sca.Arguments[0].Contains("ai")) normalOption = AutoNormalOptions.Inverted;
+            if (sca.Arguments[0].Contains("ai")) normalOption = AutoNormalOptions.autoinner;
 
-            if (sca.Arguments[0].Contains("au")) normalOption = AutoNormalOptions.Up;
+            if (sca.Arguments[0].Contains("au")) normalOption = AutoNormalOptions.autoup;
 
-            if (sca.Arguments[0].Contains("ad")) normalOption = AutoNormalOptions.Down;
+            if (sca.Arguments[0].Contains("ad")) normalOption = AutoNormalOptions.autodown;
 
-            if (sca.Arguments[0].Contains('m')) normalOption = AutoNormalOptions.FacesCenterOfMass;
+            if (sca.Arguments[0].Contains('m')) normalOption = AutoNormalOptions.manual;
 
-            if (sca.Arguments[0].Contains('b')) textureOption = AutoTextureOptions.Box;
+            if (sca.Arguments[0].Contains('b')) textureOption = AutoTextureOptions.fit;
 
-            if (sca.Arguments[0].Contains('t')) textureOption = AutoTextureOptions.CylinderLateral;
+            if (sca.Arguments[0].Contains('t')) textureOption = AutoTextureOptions.fit_ratio;
 
-            if (sca.Arguments[0].Contains('L')) textureOption = AutoTextureOptions.CylinderLongitudinal;
+            if (sca.Arguments[0].Contains('L')) textureOption = AutoTextureOptions.fit_limited;
         }
 
         // Auto texture mapping replaces explicit coordinates, so vertices are then read without
         // them.
-        if (textureOption != AutoTextureOptions.None) textureMapping = false;
+        if (textureOption != AutoTextureOptions.none) textureMapping = false;
 
         // With texture coordinates each vertex takes three arguments: index, u, v.
         if (textureMapping)
@@ -2736,10 +2744,10 @@ public class ScasmReader : ObjectReader
         int startOfPoints;
         // Explicit normals take arguments 0–2 and a distance, so points start at 4. Centre-of-mass
         // and longitudinal flags carry extra values.
-        if (normalOption == AutoNormalOptions.None)
+        if (normalOption == AutoNormalOptions.manual_noarg)
             startOfPoints = 4;
-        else if ((normalOption == AutoNormalOptions.FacesCenterOfMass) ||
-                 (textureOption == AutoTextureOptions.CylinderLongitudinal))
+        else if ((normalOption == AutoNormalOptions.manual) ||
+                 (textureOption == AutoTextureOptions.fit_limited))
             startOfPoints = vecPoly ? 7 : 5;
         else
             startOfPoints = 1;
@@ -2783,8 +2791,8 @@ public class ScasmReader : ObjectReader
             }
         }
 
-        if (textureOption != AutoTextureOptions.None)
-            if (textureOption == AutoTextureOptions.CylinderLongitudinal)
+        if (textureOption != AutoTextureOptions.none)
+            if (textureOption == AutoTextureOptions.fit_limited)
                 ring.AutoTextureMapping(
                     Converter.ToDouble(sca.Arguments[1], 0, true) / 255.0,
                     Converter.ToDouble(sca.Arguments[3], 0, true) / 255.0,
@@ -2793,14 +2801,14 @@ public class ScasmReader : ObjectReader
             else
                 ring.AutoTextureMapping(0, 1, 0, 1);
 
-        if (normalOption == AutoNormalOptions.None)
+        if (normalOption == AutoNormalOptions.manual_noarg)
         {
             normal.X = Converter.ToDouble(sca.Arguments[0], 0, true);
             normal.Y = Converter.ToDouble(sca.Arguments[1], 0, true);
             normal.Z = Converter.ToDouble(sca.Arguments[2], 0, true);
             ring.SetNormalAndPerformScasmChecks(normal, shading);
         }
-        else if (normalOption == AutoNormalOptions.FacesCenterOfMass)
+        else if (normalOption == AutoNormalOptions.manual)
         {
             if (vecPoly)
             {
@@ -2970,7 +2978,7 @@ public class ScasmReader : ObjectReader
                 Transformation trans = new();
                 // Argument 3 rotates about Z and argument 4 about X, turning an X-pointing normal.
                 trans.SetRotation(Converter.ToDouble(sca.Arguments[i + 4], 0, true), 0,
-                    Converter.ToDouble(sca.Arguments[i + 3], 0, true), AxisRotationOrder.XYZ);
+                    Converter.ToDouble(sca.Arguments[i + 3], 0, true), AxisRotationOrder.XYZ_Intrinsic);
                 v.Normal = trans.Apply(v.Normal);
                 _vertexList[index] = v;
                 index++;
@@ -3013,7 +3021,7 @@ public class ScasmReader : ObjectReader
                 Transformation trans = new();
                 // Pitch is negated and heading is measured from 90 degrees.
                 trans.SetRotation(-pitch, 0, 90 - heading,
-                    AxisRotationOrder.XYZ);
+                    AxisRotationOrder.XYZ_Intrinsic);
                 Vector3D origNormal = new(1, 0, 0);
                 origNormal = trans.Apply(origNormal);
                 v.Normal = origNormal;
@@ -3079,7 +3087,7 @@ public class ScasmReader : ObjectReader
                 if (refFrameMult == 256)
                 {
                     material.EmissiveTexture = sca.Arguments[8 * i + 8];
-                    material.EmissiveMode = EmissiveMode.AmbientDiffuse;
+                    material.EmissiveMode = EmissiveMode.AdditiveNightOnly;
                 }
                 else if (refFrameMult == 512)
                 {

@@ -1,5 +1,4 @@
 using EvviRex.Geometry;
-using EvviRex.Interfaces;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.DataModel.Interfaces;
@@ -58,7 +57,7 @@ namespace EvviRex.Object.Reader.X
             ["x"],
             ["DirectX X file"],
             [ShortFormat.X],
-            [ObjectProcessorType.Composite])
+            [ObjectProcessorType.SetAlphaTextures], false, TextureLayoutStyle.FS_P3D)
         {
         }
 
@@ -76,7 +75,7 @@ namespace EvviRex.Object.Reader.X
                 _animDict = animParser.Parse(fileNameAnim);
                 if (animParser.Error)
                 {
-                    RaiseLogEvent("Error file parsing XAnim file, animations might be missing", Events.EventLogLevel.Error);
+                    RaiseLogEvent("Error file parsing XAnim file, animations might be missing", EvviRex.Interfaces.Events.EventLogLevel.Error);
                 }
             }
         }
@@ -151,7 +150,7 @@ namespace EvviRex.Object.Reader.X
         {
             _attachNodeStack = new Stack<SceneGraphNode>();
             _boneList = new List<string>();
-            _obj = new ObjectModel(UpAxis.Y);
+            _obj = new ObjectModel(UpAxis.FS);
             _attachNodeStack.Push(_obj.RootNode);
             _globalMaterialList = new Dictionary<string, Material>();
             PreProcessFs2004Animations(xRoot);
@@ -220,7 +219,7 @@ namespace EvviRex.Object.Reader.X
                     var fs2004AnimType = Converter.ToInt(child.Arguments[0], 0);
                     if (fs2004AnimType == 1)
                     {
-                        RaiseLogEvent("Unsupported animation type scale", Events.EventLogLevel.Error);
+                        RaiseLogEvent("Unsupported animation type scale", EvviRex.Interfaces.Events.EventLogLevel.Error);
                         return;
                     }
                   
@@ -384,9 +383,9 @@ namespace EvviRex.Object.Reader.X
             _currentMaterial.SpecularPower = specularPower;
             _currentMaterial.ZWriteAlpha = true;
             _currentMaterial.ZTestAlpha = true;
-            _currentMaterial.AlphaTestFunction = Material.EAlphaTest.GreaterOrEqual;
-            _currentMaterial.DestinationBlend = Material.EBlend.InvertSourceAlpha;
-            _currentMaterial.SourceBlend = Material.EBlend.SourceAlpha;
+            _currentMaterial.AlphaTestFunction = Material.EAlphaTest.GreaterEqual;
+            _currentMaterial.DestinationBlend = Material.EBlend.InvSrcAlpha;
+            _currentMaterial.SourceBlend = Material.EBlend.SrcAlpha;
 
             // Inside a mesh material list, materials are added to the list in order so that face
             // indices resolve to them. Top-level ones, and those added through
@@ -413,7 +412,7 @@ namespace EvviRex.Object.Reader.X
         {
             if (ObjectReaderSettings.Default.DebugMode)
             {
-                RaiseLogEvent($"Processing command: {command.Command}", Events.EventLogLevel.Info);
+                RaiseLogEvent($"Processing command: {command.Command}", EvviRex.Interfaces.Events.EventLogLevel.Information);
             }
 
             switch (command.Command.ToLower())
@@ -703,7 +702,7 @@ namespace EvviRex.Object.Reader.X
                 case "shadowmapready":
                     break;
                 default:
-                    RaiseLogEvent($"Unsupported X command {command.Command}", Events.EventLogLevel.Error);
+                    RaiseLogEvent($"Unsupported X command {command.Command}", EvviRex.Interfaces.Events.EventLogLevel.Error);
                     break;
             }
 
@@ -844,7 +843,7 @@ namespace EvviRex.Object.Reader.X
             if (_activeBone != null)
                 _activeBone.InverseKinematicConstraints = jointConstraint;
             else
-                RaiseLogEvent("No bone read yet to assign joint constraints to", Events.EventLogLevel.Error);
+                RaiseLogEvent("No bone read yet to assign joint constraints to", EvviRex.Interfaces.Events.EventLogLevel.Error);
         }
 
         private void ProcessIkChain(XCommand command)
@@ -1252,7 +1251,7 @@ namespace EvviRex.Object.Reader.X
                         // A placeholder is added for a missing name so the indices after it still
                         // line up.
                         _materialList.Add(new Material());
-                        RaiseLogEvent($"Could not find material named {name}", Events.EventLogLevel.Error);
+                        RaiseLogEvent($"Could not find material named {name}", EvviRex.Interfaces.Events.EventLogLevel.Error);
                     } 
                 }
             }
@@ -1477,7 +1476,7 @@ namespace EvviRex.Object.Reader.X
                 }
                 else
                 {
-                    RaiseLogEvent($"Could not find linked animation for {animName}", Events.EventLogLevel.Error);
+                    RaiseLogEvent($"Could not find linked animation for {animName}", EvviRex.Interfaces.Events.EventLogLevel.Error);
                 }
             }
         }
@@ -1593,7 +1592,7 @@ namespace EvviRex.Object.Reader.X
             }
             catch
             {
-                RaiseLogEvent("Failed to parse visibility condition XML code, skipping", Events.EventLogLevel.Error);
+                RaiseLogEvent("Failed to parse visibility condition XML code, skipping", EvviRex.Interfaces.Events.EventLogLevel.Error);
             }
 
             return null;
@@ -1615,7 +1614,7 @@ namespace EvviRex.Object.Reader.X
             }
             catch
             {
-                RaiseLogEvent("Failed to parse mouse rectangle XML code, skipping", Events.EventLogLevel.Error);
+                RaiseLogEvent("Failed to parse mouse rectangle XML code, skipping", EvviRex.Interfaces.Events.EventLogLevel.Error);
 
             }
 
@@ -1700,7 +1699,7 @@ namespace EvviRex.Object.Reader.X
             }
             catch
             {
-                RaiseLogEvent("Failed to parse attachpoint XML code, skipping attachpoint", Events.EventLogLevel.Error);
+                RaiseLogEvent("Failed to parse attachpoint XML code, skipping attachpoint", EvviRex.Interfaces.Events.EventLogLevel.Error);
             }
 
             return null;
@@ -1733,7 +1732,7 @@ namespace EvviRex.Object.Reader.X
 
             if (materialIndex >= _materialList.Count)
             {
-                RaiseLogEvent("Invalid material index specified, using last defined material instead", Events.EventLogLevel.Error);
+                RaiseLogEvent("Invalid material index specified, using last defined material instead", EvviRex.Interfaces.Events.EventLogLevel.Error);
                 return _materialList[^1];
             }
 
@@ -2030,7 +2029,7 @@ namespace EvviRex.Object.Reader.X
                         return true;
                     }
 
-                    RaiseLogEvent("Only X files using text encoding are supported", Events.EventLogLevel.Error);
+                    RaiseLogEvent("Only X files using text encoding are supported", EvviRex.Interfaces.Events.EventLogLevel.Error);
                     return false;
                 }
             }

@@ -31,8 +31,8 @@ namespace EvviRex.Object.Reader.X_Plane
 
         internal DsfReader(ObjectReader xobjReader) : base(false, new string[1] { "dsf" }, new string[1] { "X-Plane DSF file" }, new Interfaces.Interfaces.ShortFormat[1]
         {
-            Interfaces.Interfaces.ShortFormat.X_PLANE_DSF
-        }, Array.Empty<ObjectProcessorType>())
+            Interfaces.Interfaces.ShortFormat.DSF
+        }, Array.Empty<ObjectProcessorType>(), false, TextureLayoutStyle.XPlane)
         {
             _xobjReader = xobjReader;
         }
@@ -71,7 +71,7 @@ namespace EvviRex.Object.Reader.X_Plane
             string path = Path.Combine(libraryPath, "library.txt");
             if (!File.Exists(path))
             {
-                RaiseLogEvent("Failed to find library.txt in folder " + libraryPath, EventLogLevel.ERROR);
+                RaiseLogEvent("Failed to find library.txt in folder " + libraryPath, EventLogLevel.Error);
                 return;
             }
             using StreamReader streamReader = new StreamReader(path);
@@ -96,7 +96,7 @@ namespace EvviRex.Object.Reader.X_Plane
                 }
                 else
                 {
-                    RaiseLogEvent("Failed to parse line from library.txt: " + line, EventLogLevel.ERROR);
+                    RaiseLogEvent("Failed to parse line from library.txt: " + line, EventLogLevel.Error);
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace EvviRex.Object.Reader.X_Plane
                         ReadSCAL();
                         break;
                     default:
-                        RaiseLogEvent("Unsupported atom " + atomType, EventLogLevel.ERROR);
+                        RaiseLogEvent("Unsupported atom " + atomType, EventLogLevel.Error);
                         dsfReader.ReadBytes(Convert.ToInt32(atomLength - 8));
                         break;
                     case "DEFN":
@@ -169,7 +169,7 @@ namespace EvviRex.Object.Reader.X_Plane
                 }
             }
             dsfReader.Close();
-            RaiseLogEvent("Finished reading of file " + filename, EventLogLevel.INFO);
+            RaiseLogEvent("Finished reading of file " + filename, EventLogLevel.Information);
             RaiseProgressEvent(1.0);
             return scen;
         }
@@ -453,7 +453,7 @@ namespace EvviRex.Object.Reader.X_Plane
                             break;
                         }
                     default:
-                        RaiseLogEvent(string.Format("Unsupported command {0}, stopping reading", command), EventLogLevel.WARNING);
+                        RaiseLogEvent(string.Format("Unsupported command {0}, stopping reading", command), EventLogLevel.Warning);
                         dsfReader.ReadBytes(Convert.ToInt32(len - (dsfReader.BaseStream.Position - start)));
                         break;
                 }
@@ -464,7 +464,7 @@ namespace EvviRex.Object.Reader.X_Plane
         {
             if (currentDefinition >= objGuidList.Count)
             {
-                RaiseLogEvent($"No object with index {currentDefinition} defined, skipping", EventLogLevel.ERROR);
+                RaiseLogEvent($"No object with index {currentDefinition} defined, skipping", EventLogLevel.Error);
                 return;
             }
             Coordinate coordinate = poolList[currentPool].GetCoordinate(index);
@@ -505,7 +505,7 @@ namespace EvviRex.Object.Reader.X_Plane
                     exclusionRectangle.LatitudeMinimum = Converter.ToDouble(bounds[1]);
                     exclusionRectangle.LongitudeMaximum = Converter.ToDouble(bounds[2]);
                     exclusionRectangle.LatitudeMaximum = Converter.ToDouble(bounds[3]);
-                    exclusionRectangle.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.OTHER_OBJECTS;
+                    exclusionRectangle.ExclusionFlags |= ExclusionRectangle.EExclusionFlags.LibraryObjects;
                     scen.AddItem(exclusionRectangle);
                 }
             }
@@ -546,7 +546,7 @@ namespace EvviRex.Object.Reader.X_Plane
                     }
                     else
                     {
-                        RaiseLogEvent("Failed to find object " + fullPath, EventLogLevel.ERROR);
+                        RaiseLogEvent("Failed to find object " + fullPath, EventLogLevel.Error);
                         objGuidList.Add(Guid.Empty);
                     }
                     name = string.Empty;

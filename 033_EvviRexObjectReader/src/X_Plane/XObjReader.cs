@@ -67,8 +67,8 @@ namespace EvviRex.Object.Reader.X_Plane
             new[] { "obj" },
             new[] { "X-Plane OBJ" },
             new[] { ShortFormat.XOBJ },
-            new[] { ObjectProcessorType.KeepAllData, ObjectProcessorType.RemoveOtherLoD, ObjectProcessorType.RemoveComplexLodTransitions },
-            false, TextureLayoutStyle.DDS_16)
+            new[] { ObjectProcessorType.SetAlphaTextures },
+            false, TextureLayoutStyle.XPlane)
         {
             _animationMapping = IniReader.ReadSectionDictionary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "animation_mapping.ini"), "XPLANE_FSX");
         }
@@ -117,7 +117,7 @@ namespace EvviRex.Object.Reader.X_Plane
         {
             var blackColor = new Color(0, 0, 0);
             var whiteColor = new Color(1, 1, 1);
-            _activePart = _objectModel.GetPart(_attachNodeStack.Peek(), whiteColor, new Color(1, 1, 1), blackColor, new Color(0, 0, 0), NodeRepresentation.LightGeometry);
+            _activePart = _objectModel.GetPart(_attachNodeStack.Peek(), whiteColor, new Color(1, 1, 1), blackColor, new Color(0, 0, 0), NodeRepresentation.External);
             SetSpecularAttributes(_activePart.Material);
             _activePart.Material.IsPbrMaterial = _globalIsPbrMaterial;
             _activePart.Material.DiffuseTexture = _globalDiffuseTexture;
@@ -128,7 +128,7 @@ namespace EvviRex.Object.Reader.X_Plane
         private void InitializeObjects()
         {
            _objectModel = new ObjectModel(ObjectReaderSettings.Default.UpAxisDefaultZ, -999)
-                {PerformDdsVerticalFlip = true, TextureLayoutStyle = TextureLayoutStyle.DDS_16};
+                {PerformDdsVerticalFlip = true, TextureLayoutStyle = TextureLayoutStyle.XPlane};
             _positionList = [];
             _normalList = [];
             _texCoordList = [];
@@ -161,7 +161,7 @@ namespace EvviRex.Object.Reader.X_Plane
             // four elements plus VT should be in this List -> scan it and store it into array
             if (s.Count < 9)
             {
-                RaiseLogEvent("Incomplete VT entry, skipping vertex");
+                RaiseLogEvent("Incomplete VT entry, skipping vertex", EventLogLevel.Warning);
                 return;
             }
             // Bounds check in long so a huge _vertexTableIndex cannot overflow the int multiply;
@@ -171,7 +171,7 @@ namespace EvviRex.Object.Reader.X_Plane
                 (long)_vertexTableIndex * 3 + 2 >= _normalList.Length ||
                 (long)_vertexTableIndex * 2 + 1 >= _texCoordList.Length)
             {
-                RaiseLogEvent("More VT entries than declared in POINT_COUNTS, skipping vertex");
+                RaiseLogEvent("More VT entries than declared in POINT_COUNTS, skipping vertex", EventLogLevel.Warning);
                 return;
             }
             // Each vertex takes 3 floats of position, 3 of normal and 2 of texture coordinates, so
@@ -198,9 +198,9 @@ namespace EvviRex.Object.Reader.X_Plane
             int pointCount = Convert.ToInt32(s[1]);
             // every vertex needs its own VT line, so the total can never exceed the file size
             long totalPoints = (long)_positionList.Length / 3 + pointCount;
-            if (pointCount < 0 || totalPoints > _objReader.BaseStream.Length || totalPoints * 3 > Array.MaxLength)
+            if (pointCount < 0 || totalPoints > _objReader.BaseStream.Length || totalPoints * 3 > 0x7FFFFFC7)
             {
-                RaiseLogEvent("Invalid point count " + s[1] + " in POINT_COUNTS command, skipping vertex table");
+                RaiseLogEvent("Invalid point count " + s[1] + " in POINT_COUNTS command, skipping vertex table", EventLogLevel.Warning);
                 return;
             }
             // POINT_COUNTS may appear more than once; the arrays grow and new VT lines continue
@@ -245,19 +245,19 @@ namespace EvviRex.Object.Reader.X_Plane
             int count = Converter.ToInt(s[2], -1);
             if (count == -1)
             {
-                RaiseLogEvent("Invalid count " + s[2] + " in TRIS command, skipping triangles");
+                RaiseLogEvent("Invalid count " + s[2] + " in TRIS command, skipping triangles", EventLogLevel.Warning);
                 return;
             }
             if (count % 3 != 0)
             {
-                RaiseLogEvent("Count " + s[2] + " in TRIS command must be multiple of 3, skipping triangles");
+                RaiseLogEvent("Count " + s[2] + " in TRIS command must be multiple of 3, skipping triangles", EventLogLevel.Warning);
                 return;
             }
             // The range check uses long so startIndex + count cannot overflow; a negative start is
             // rejected as well.
             if (startIndex < 0 || _indexList.Length < (long)startIndex + count)
             {
-                RaiseLogEvent("Not sufficient indices to process, skipping triangles");
+                RaiseLogEvent("Not sufficient indices to process, skipping triangles", EventLogLevel.Warning);
                 return;
             }
 
@@ -339,7 +339,7 @@ namespace EvviRex.Object.Reader.X_Plane
                 return;
             }
 
-            RaiseLogEvent("TEXTURE_MAP usage " + s[1] + " is not supported");
+            RaiseLogEvent("TEXTURE_MAP usage " + s[1] + " is not supported", EventLogLevel.Warning);
         }
 
         private void ProcessLayerGroup(List<string> s)
@@ -415,7 +415,7 @@ namespace EvviRex.Object.Reader.X_Plane
             }
             else
             {
-                RaiseLogEvent("Can't process anim_end, no matching anim_begin");
+                RaiseLogEvent("Can't process anim_end, no matching anim_begin", EventLogLevel.Warning);
             }
         }
 
@@ -476,7 +476,7 @@ namespace EvviRex.Object.Reader.X_Plane
             var mat = _activePart.Material.Clone();
             mat.AlphaTestFunction = Material.EAlphaTest.GreaterEqual;
             mat.ZTestAlpha = true;
-            mat.AlphaMode = Material.EAlphaMode.AlphaTest;
+            mat.AlphaMode = Material.EAlphaMode.Mask;
             // The default threshold of 127 is on the 0..255 scale; an explicit value is taken as
             // written.
             mat.AlphaTestThreshold = s.Count > 1 ? Converter.ToDouble(s[1]) : 127;
@@ -493,7 +493,7 @@ namespace EvviRex.Object.Reader.X_Plane
         private void ProcessLightParam(List<string> s)
         {
             AttachedLight al;
-            var light = new AttachedLight(LightType.WarningLight, LightCategory.Cabin) { Name = "attachedLight" + _lightCount++ };
+            var light = new AttachedLight(LightType.Point, LightCategory.None) { Name = "attachedLight" + _lightCount++ };
             light.Position = new Vector3D(Converter.ToDouble(s[2]), Converter.ToDouble(s[3]), Converter.ToDouble(s[4]));
             al = light;
             // Only the custom halo variants get colour, size, direction and cone values; every
@@ -502,7 +502,7 @@ namespace EvviRex.Object.Reader.X_Plane
                 // param1= type (full_custom_halo), 
                 // param2..4=xyz, param5..8=r.g,b,a, param9=Size in meter, param10,11,12=axis, 13=angle
             {
-                al.Type = LightType.PointLight;
+                al.Type = LightType.Point;
 
                 if (s.Count >= 9)
                 {
@@ -540,10 +540,10 @@ namespace EvviRex.Object.Reader.X_Plane
             // 13 or 14 tokens are accepted; tokens beyond index 12 are not read.
             if (s.Count != 13 && s.Count != 14)
             {
-                RaiseLogEvent("LIGHT_SPILL_CUSTOM has invalid number of arguments, skipping this light");
+                RaiseLogEvent("LIGHT_SPILL_CUSTOM has invalid number of arguments, skipping this light", EventLogLevel.Warning);
                 return;
             }
-            var light = new AttachedLight(LightType.PointLight, LightCategory.Cabin);
+            var light = new AttachedLight(LightType.Point, LightCategory.None);
             light.Position = new Vector3D(Converter.ToDouble(s[1]), Converter.ToDouble(s[2]), Converter.ToDouble(s[3]));
             double red = Converter.ToDouble(s[4]);
             double green = Converter.ToDouble(s[5]);
@@ -578,7 +578,7 @@ namespace EvviRex.Object.Reader.X_Plane
         {
             if (s.Count < 5)
             {
-                RaiseLogEvent("Skipping incomplete LIGHT_NAMED definition");
+                RaiseLogEvent("Skipping incomplete LIGHT_NAMED definition", EventLogLevel.Warning);
                 return;
             }
 
@@ -597,7 +597,7 @@ namespace EvviRex.Object.Reader.X_Plane
 
         void AddLightNamedAsLight(List<string> s)
         {
-            var node = new AttachedLight(LightType.WarningLight, LightCategory.Cabin)
+            var node = new AttachedLight(LightType.Point, LightCategory.None)
             {
                 Name = "attachedLight" + _lightCount++,
                 XPlaneName = s[1]
@@ -624,7 +624,7 @@ namespace EvviRex.Object.Reader.X_Plane
 
         private void ProcessLightCustom(List<string> s)
         {
-            var light = new AttachedLight(LightType.WarningLight, LightCategory.Cabin)
+            var light = new AttachedLight(LightType.Point, LightCategory.None)
             {
                 Name = "attachedLight" + _lightCount++,
                 Position = new Vector3D(Converter.ToDouble(s[1]), Converter.ToDouble(s[2]), Converter.ToDouble(s[3]))
@@ -900,7 +900,7 @@ namespace EvviRex.Object.Reader.X_Plane
                 }
                 else
                 {
-                    RaiseLogEvent("Unsupported element " + words[0]);
+                    RaiseLogEvent("Unsupported element " + words[0], EventLogLevel.Warning);
                 }
             }
 
