@@ -1,0 +1,45 @@
+using EvviRex.Interfaces.Events;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Reader;
+using Xunit;
+
+namespace EvviRex.Tests;
+
+public class ReaderTests
+{
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "033");
+
+    private static Scenery Read(ObjectReaderType type, string file) =>
+        new ObjectReaderFactory(null, null).CreateReader(type).Read(Path.Combine(Data, file));
+
+    /// <summary>
+    /// Parts, vertices and triangles of the scenery's single model.
+    /// </summary>
+    private static (int parts, int vertices, int triangles) Counts(Scenery scenery)
+    {
+        var model = Assert.Single(scenery.ObjectModelList);
+        var parts = model.ModelPartList;
+        return (parts.Count, parts.Sum(p => p.NumberOfVertices), parts.Sum(p => p.NumberOfTriangles));
+    }
+
+    [Theory]
+    [InlineData("quad.gltf")]
+    [InlineData("quad.glb")]
+    public void GlTfReadsTheQuad(string file)
+    {
+        Assert.Equal((1, 4, 2), Counts(Read(ObjectReaderType.glTf, file)));
+    }
+
+    [Theory]
+    [InlineData(ObjectReaderType.Obj, "quad.obj", 6)]
+    [InlineData(ObjectReaderType.Ac3d, "quad.ac", 4)]
+    [InlineData(ObjectReaderType.XObj, "quad_xp.obj", 4)]
+    [InlineData(ObjectReaderType.Assimp, "quad.dae", 4)]
+    [InlineData(ObjectReaderType.X, "quad.x", 4)]
+    [InlineData(ObjectReaderType.Scasm, "quad.sca", 4)]
+    [InlineData(ObjectReaderType.Mdl, "quad9.mdl", 4)]
+    public void TextFormatsReadTheQuad(ObjectReaderType type, string file, int vertices)
+    {
+        Assert.Equal((1, vertices, 2), Counts(Read(type, file)));
+    }
+}
