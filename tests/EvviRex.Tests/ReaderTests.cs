@@ -31,15 +31,19 @@ public class ReaderTests
     }
 
     [Theory]
-    [InlineData(ObjectReaderType.Obj, "quad.obj", 6)]
-    [InlineData(ObjectReaderType.Ac3d, "quad.ac", 4)]
-    [InlineData(ObjectReaderType.XObj, "quad_xp.obj", 4)]
-    [InlineData(ObjectReaderType.Assimp, "quad.dae", 4)]
-    [InlineData(ObjectReaderType.X, "quad.x", 4)]
-    [InlineData(ObjectReaderType.Scasm, "quad.sca", 4)]
-    [InlineData(ObjectReaderType.Mdl, "quad9.mdl", 4)]
-    public void TextFormatsReadTheQuad(ObjectReaderType type, string file, int vertices)
+    [InlineData(ObjectReaderType.Obj, "quad.obj", 6, 2)]
+    [InlineData(ObjectReaderType.Ac3d, "quad.ac", 4, 2)]
+    [InlineData(ObjectReaderType.XObj, "quad_xp.obj", 4, 2)]
+    [InlineData(ObjectReaderType.Assimp, "quad.dae", 4, 2)]
+    [InlineData(ObjectReaderType.X, "quad.x", 4, 2)]
+    [InlineData(ObjectReaderType.Scasm, "quad.sca", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quad9.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.M3ds, "quad.3ds", 4, 2)]
+    [InlineData(ObjectReaderType.All, "quad.3mf", 4, 2)]
+    [InlineData(ObjectReaderType.Kml, "block.kml", 20, 10)]
+    [InlineData(ObjectReaderType.All, "block.kmz", 20, 10)]
+    public void FormatsReadTheModel(ObjectReaderType type, string file, int vertices, int triangles)
     {
-        Assert.Equal((1, vertices, 2), Counts(Read(type, file)));
+        Assert.Equal((1, vertices, triangles), Counts(Read(type, file)));
     }
 }
