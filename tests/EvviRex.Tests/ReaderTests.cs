@@ -49,4 +49,24 @@ public class ReaderTests
     {
         Assert.Equal((1, vertices, triangles), Counts(Read(type, file)));
     }
+
+    private class LogCollector : IReceiveEventLogMessages
+    {
+        public readonly List<EventLogMessage> Messages = [];
+        public void OnEventLogMessages(List<EventLogMessage> logMessages) => Messages.AddRange(logMessages);
+    }
+
+    [Fact]
+    public void BrokenFileIsReportedInTheEventLogAndGivesAnEmptyScenery()
+    {
+        var log = new LogCollector();
+        EventDistributor.Instance.RegisterComponent(log);
+        var reader = new ObjectReaderFactory(null, null).CreateAllReader();
+
+        Scenery scenery = reader.ReadObject(Path.Combine(Data, "broken.x"));
+
+        EventDistributor.Instance.UnRegisterComponent(log);
+        Assert.Empty(scenery.ObjectModelList);
+        Assert.Contains(log.Messages, m => m.Level == EventLogLevel.Error && m.Message.Contains("broken.x") && m.Message.Contains("exceeds the available data"));
+    }
 }
