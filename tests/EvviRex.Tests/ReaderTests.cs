@@ -41,6 +41,8 @@ public class ReaderTests
     [InlineData(ObjectReaderType.Bgl, "quad9.bgl", 4, 2)]
     [InlineData(ObjectReaderType.M3ds, "quad.3ds", 4, 2)]
     [InlineData(ObjectReaderType.Xml, "quad_bglcomp.xml", 4, 2)]
+    [InlineData(ObjectReaderType.Mob, "quad.mob", 4, 2)]
+    [InlineData(ObjectReaderType.Fsc, "quad.fsp", 4, 2)]
     [InlineData(ObjectReaderType.Cfg, "aircraft/aircraft.cfg", 4, 2)]
     [InlineData(ObjectReaderType.All, "quad.3mf", 4, 2)]
     [InlineData(ObjectReaderType.Kml, "block.kml", 20, 10)]
