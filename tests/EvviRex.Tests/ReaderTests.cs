@@ -38,6 +38,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.X, "quad.x", 4, 2)]
     [InlineData(ObjectReaderType.Scasm, "quad.sca", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad9.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quadx.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Bgl, "quad9.bgl", 4, 2)]
     [InlineData(ObjectReaderType.M3ds, "quad.3ds", 4, 2)]
     [InlineData(ObjectReaderType.Xml, "quad_bglcomp.xml", 4, 2)]

@@ -21,6 +21,11 @@ public class MdlXReader : ObjectReader
 
     private readonly Dictionary<string, RiffSectionInfo> _sectionInfoDict = new()
     {
+        { "MDLD", new RiffSectionInfo(true) },
+        { "VERB", new RiffSectionInfo(true) },
+        { "LODT", new RiffSectionInfo(true) },
+        { "ANIB", new RiffSectionInfo(8, true) },
+        { "XANL", new RiffSectionInfo(true) },
         { "XANH", new RiffSectionInfo(8, false) },
         { "XANI", new RiffSectionInfo(156, true) },
         { "XANS", new RiffSectionInfo(12, true) },
