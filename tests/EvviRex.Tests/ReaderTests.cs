@@ -25,6 +25,7 @@ public class ReaderTests
     [Theory]
     [InlineData("quad.gltf")]
     [InlineData("quad.glb")]
+    [InlineData("quad_meshopt.glb")]
     public void GlTfReadsTheQuad(string file)
     {
         Assert.Equal((1, 4, 2), Counts(Read(ObjectReaderType.glTf, file)));
@@ -52,6 +53,15 @@ public class ReaderTests
     public void FormatsReadTheModel(ObjectReaderType type, string file, int vertices, int triangles)
     {
         Assert.Equal((1, vertices, triangles), Counts(Read(type, file)));
+    }
+
+    [Fact]
+    public void Fs2004ConditionBecomesTheVisibilityOfThePartItGuards()
+    {
+        var model = Assert.Single(Read(ObjectReaderType.Mdl, "quad9_condition.mdl").ObjectModelList);
+        var part = Assert.Single(model.ModelPartList);
+        Assert.Equal(2, part.NumberOfTriangles);
+        Assert.Contains(model.NodeList, n => !string.IsNullOrEmpty(n.VisibilityCondition));
     }
 
     private class LogCollector : IReceiveEventLogMessages
