@@ -17,14 +17,14 @@ namespace EvviRex.Object.Reader
                 return;
             else
             {
-                if (material.extensions.ASOBO_material_glass.glassReflectionMaskFactor != null)
+                if (material.extensions.ASOBO_material_glass?.glassReflectionMaskFactor != null)
                 {
                     // The dynamic JSON value is cast to double here, so a present but non-numeric
                     // factor throws at runtime.
                     mat!.GlassReflectionMaskFactor = (double)material.extensions.ASOBO_material_glass.glassReflectionMaskFactor;
                 }
 
-                if (material.extensions.ASOBO_material_glass.glassDeformationFactor != null)
+                if (material.extensions.ASOBO_material_glass?.glassDeformationFactor != null)
                 {
                     mat!.GlassDeformationFactor = (double)material.extensions.ASOBO_material_glass.glassDeformationFactor;
                 }

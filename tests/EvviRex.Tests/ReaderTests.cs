@@ -29,6 +29,7 @@ public class ReaderTests
     [InlineData("quad.gltf")]
     [InlineData("quad.glb")]
     [InlineData("quad_meshopt.glb")]
+    [InlineData("quad_msfs.gltf")]
     public void GlTfReadsTheQuad(string file)
     {
         Assert.Equal((1, 4, 2), Counts(Read(ObjectReaderType.glTf, file)));
