@@ -5,9 +5,6 @@ using Xunit;
 
 namespace EvviRex.Tests;
 
-// Readers log through the process-wide EventDistributor, so they run alone.
-[CollectionDefinition(nameof(ReaderTests), DisableParallelization = true)]
-[Collection(nameof(ReaderTests))]
 public class ReaderTests
 {
     private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "033");
