@@ -60,6 +60,17 @@ public class ReaderTests
     }
 
     [Fact]
+    public void DsfPlacesItsObject()
+    {
+        var scenery = Read(ObjectReaderType.Dsf, "xp/a/b/quad.dsf");
+        Assert.Equal((1, 4, 2), Counts(scenery));
+        var placement = Assert.Single(scenery.PlacementList);
+        Assert.Equal(scenery.ObjectModelList[0].Guid, placement.GUID);
+        Assert.Equal(47.5, placement.Latitude, 3);
+        Assert.Equal(8.5, placement.Longitude, 3);
+    }
+
+    [Fact]
     public void Fs2004ConditionBecomesTheVisibilityOfThePartItGuards()
     {
         var model = Assert.Single(Read(ObjectReaderType.Mdl, "quad9_condition.mdl").ObjectModelList);
