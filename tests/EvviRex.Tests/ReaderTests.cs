@@ -47,6 +47,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.M3ds, "quad.3ds", 4, 2)]
     [InlineData(ObjectReaderType.Xml, "quad_bglcomp.xml", 4, 2)]
     [InlineData(ObjectReaderType.All, "msfs/quad.xml", 4, 2)]
+    [InlineData(ObjectReaderType.ProjectXml, "project.xml", 4, 2)]
     [InlineData(ObjectReaderType.Mob, "quad.mob", 4, 2)]
     [InlineData(ObjectReaderType.Fsc, "quad.fsp", 4, 2)]
     [InlineData(ObjectReaderType.Flt, "quad.flt", 4, 2)]
