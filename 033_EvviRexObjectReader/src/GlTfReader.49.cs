@@ -1,12 +1,12 @@
+using EvviRex.Interfaces.Events;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.Reader.WorkObjects;
 using EvviRex.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 
-namespace EvviRex.Object.Reader.glTF
+namespace EvviRex.Object.Reader
 {
     public partial class GlTfReader : ObjectReader
     {
@@ -21,7 +21,7 @@ namespace EvviRex.Object.Reader.glTF
 
             if (textures == null || index >= textures.Count)
             {
-                RaiseLogEvent(string.Format($"No texture with index {index} defined"));
+                RaiseLogEvent(string.Format($"No texture with index {index} defined"), EventLogLevel.Warning);
                 return string.Empty;
             }
 
@@ -38,7 +38,7 @@ namespace EvviRex.Object.Reader.glTF
 
             if (source == -1)
             {
-                RaiseLogEvent($"Texture with index {index} does not have a source specified, skipping this texture.");
+                RaiseLogEvent($"Texture with index {index} does not have a source specified, skipping this texture.", EventLogLevel.Warning);
                 return string.Empty;
             }
 
@@ -68,7 +68,7 @@ namespace EvviRex.Object.Reader.glTF
                     else if (image.mimeType == "image/png")
                         filename += ".png";
                     else
-                        RaiseLogEvent(string.Format("Unsupported mimeType for embedded textures {0}", image.mimeType));
+                        RaiseLogEvent(string.Format("Unsupported mimeType for embedded textures {0}", image.mimeType), EventLogLevel.Warning);
                 }
 
                 filename = RemoveIllegalChars.FromString(filename, false);

@@ -1,0 +1,103 @@
+using EvviRex.Interfaces.Events;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Reader;
+using Xunit;
+
+namespace EvviRex.Tests;
+
+public class ReaderTests
+{
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "033");
+
+    private static Scenery Read(ObjectReaderType type, string file) =>
+        new ObjectReaderFactory(null, null).CreateReader(type).Read(Path.Combine(Data, file));
+
+    /// <summary>
+    /// Parts, vertices and triangles of the scenery's single model.
+    /// </summary>
+    private static (int parts, int vertices, int triangles) Counts(Scenery scenery)
+    {
+        var model = Assert.Single(scenery.ObjectModelList);
+        var parts = model.ModelPartList;
+        return (parts.Count, parts.Sum(p => p.NumberOfVertices), parts.Sum(p => p.NumberOfTriangles));
+    }
+
+    [Theory]
+    [InlineData("quad.gltf")]
+    [InlineData("quad.glb")]
+    [InlineData("quad_meshopt.glb")]
+    [InlineData("quad_msfs.gltf")]
+    public void GlTfReadsTheQuad(string file)
+    {
+        Assert.Equal((1, 4, 2), Counts(Read(ObjectReaderType.glTf, file)));
+    }
+
+    [Theory]
+    [InlineData(ObjectReaderType.Obj, "quad.obj", 6, 2)]
+    [InlineData(ObjectReaderType.Ac3d, "quad.ac", 4, 2)]
+    [InlineData(ObjectReaderType.XObj, "quad_xp.obj", 4, 2)]
+    [InlineData(ObjectReaderType.Assimp, "quad.dae", 4, 2)]
+    [InlineData(ObjectReaderType.X, "quad.x", 4, 2)]
+    [InlineData(ObjectReaderType.Scasm, "quad.sca", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quad9.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quad7.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quadx.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quad_msfs.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.Bgl, "quad9.bgl", 4, 2)]
+    [InlineData(ObjectReaderType.Bgl, "quadx.bgl", 4, 2)]
+    [InlineData(ObjectReaderType.M3ds, "quad.3ds", 4, 2)]
+    [InlineData(ObjectReaderType.Xml, "quad_bglcomp.xml", 4, 2)]
+    [InlineData(ObjectReaderType.All, "msfs/quad.xml", 4, 2)]
+    [InlineData(ObjectReaderType.ProjectXml, "project.xml", 4, 2)]
+    [InlineData(ObjectReaderType.Mob, "quad.mob", 4, 2)]
+    [InlineData(ObjectReaderType.Fsc, "quad.fsp", 4, 2)]
+    [InlineData(ObjectReaderType.Flt, "quad.flt", 4, 2)]
+    [InlineData(ObjectReaderType.Cfg, "aircraft/aircraft.cfg", 4, 2)]
+    [InlineData(ObjectReaderType.All, "quad.3mf", 4, 2)]
+    [InlineData(ObjectReaderType.Kml, "block.kml", 20, 10)]
+    [InlineData(ObjectReaderType.All, "block.kmz", 20, 10)]
+    public void FormatsReadTheModel(ObjectReaderType type, string file, int vertices, int triangles)
+    {
+        Assert.Equal((1, vertices, triangles), Counts(Read(type, file)));
+    }
+
+    [Fact]
+    public void DsfPlacesItsObject()
+    {
+        var scenery = Read(ObjectReaderType.Dsf, "xp/a/b/quad.dsf");
+        Assert.Equal((1, 4, 2), Counts(scenery));
+        var placement = Assert.Single(scenery.PlacementList);
+        Assert.Equal(scenery.ObjectModelList[0].Guid, placement.GUID);
+        Assert.Equal(47.5, placement.Latitude, 3);
+        Assert.Equal(8.5, placement.Longitude, 3);
+    }
+
+    [Fact]
+    public void Fs2004ConditionBecomesTheVisibilityOfThePartItGuards()
+    {
+        var model = Assert.Single(Read(ObjectReaderType.Mdl, "quad9_condition.mdl").ObjectModelList);
+        var part = Assert.Single(model.ModelPartList);
+        Assert.Equal(2, part.NumberOfTriangles);
+        Assert.Contains(model.NodeList, n => !string.IsNullOrEmpty(n.VisibilityCondition));
+    }
+
+    private class LogCollector : IReceiveEventLogMessages
+    {
+        public readonly List<EventLogMessage> Messages = [];
+        public void OnEventLogMessages(List<EventLogMessage> logMessages) => Messages.AddRange(logMessages);
+    }
+
+    [Fact]
+    public void BrokenFileIsReportedInTheEventLogAndGivesAnEmptyScenery()
+    {
+        var log = new LogCollector();
+        EventDistributor.Instance.RegisterComponent(log);
+        var reader = new ObjectReaderFactory(null, null).CreateAllReader();
+
+        Scenery scenery = reader.ReadObject(Path.Combine(Data, "broken.x"));
+
+        EventDistributor.Instance.UnRegisterComponent(log);
+        Assert.Empty(scenery.ObjectModelList);
+        Assert.Contains(log.Messages, m => m.Level == EventLogLevel.Error && m.Message.Contains("broken.x") && m.Message.Contains("exceeds the available data"));
+    }
+}
