@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Threading;
@@ -23,12 +24,23 @@ public class ModelViewerTests
     }
 
     /// <summary>
+    /// Runs what the reader's worker posts back on the test thread's pump (Mono's WinForms context
+    /// posts to the thread that first made one, which may be another test's).
+    /// </summary>
+    private class PumpContext : SynchronizationContext
+    {
+        public readonly ConcurrentQueue<(SendOrPostCallback, object)> Posted = new();
+        public override void Post(SendOrPostCallback d, object state) => Posted.Enqueue((d, state));
+    }
+
+    /// <summary>
     /// Shows Form1 started with the given arguments and pumps messages until done() or 30 s.
     /// </summary>
     private static void RunViewer(string[] args, Action<Form1> before, Func<Form1, bool> done, Action<Form1> check)
     {
         SynchronizationContext previous = SynchronizationContext.Current;
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        var context = new PumpContext();
+        SynchronizationContext.SetSynchronizationContext(context);
         EventDistributor.ResetInstance();
         try
         {
@@ -40,6 +52,7 @@ public class ModelViewerTests
             while (!done(form) && watch.Elapsed < TimeSpan.FromSeconds(30))
             {
                 Application.DoEvents();
+                while (context.Posted.TryDequeue(out var posted)) posted.Item1(posted.Item2);
                 Thread.Sleep(10);
             }
             check(form);
