@@ -1,6 +1,5 @@
 using EvviRex.Coordinates;
 using EvviRex.Geometry;
-using EvviRex.Geometry.Intersection3D;
 using EvviRex.Object.DataModel;
 using EvviRex.Utils;
 using NetTopologySuite.Geometries;
@@ -44,7 +43,7 @@ namespace EvviRex.Object.Processor
             List<Triangle> triangleList = GenerateFootprint(objIn, minimumArea);
 
             ObjectModel obj = new ObjectModel(UpAxis.Z_UP, -999);
-            MeshPart meshPart = (MeshPart)EvviRex.Object.DataModel.ObjectModel.GetPart(obj.RootNode, new Material(), node: NodeRepresentation.SimpleMesh);
+            MeshPart meshPart = (MeshPart)EvviRex.Object.DataModel.ObjectModel.GetPart(obj.RootNode, new Material(), representation: NodeRepresentation.External);
             meshPart.AddTriangles(triangleList);
 
             return obj;

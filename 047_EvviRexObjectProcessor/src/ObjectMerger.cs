@@ -15,7 +15,7 @@ namespace EvviRex.Object.Processor
         /// <param name="offset">This is the amount in Dec dgrees to move the object to be merged in</param>
         /// <param name="overwriteRepresentation">Determines if the representation of the insert model should be overwritten</param>
         /// <param name="representation">Target representation for the combined model. Only used when overwriteRepresentation is true</param>
-        public static void MergeObjects(ObjectModel mainModel, ObjectModel insertModel, int insertModelLod = -1, Vector3D offset = null, bool overwriteRepresentation = false, NodeRepresentation representation = NodeRepresentation.Default)
+        public static void MergeObjects(ObjectModel mainModel, ObjectModel insertModel, int insertModelLod = -1, Vector3D offset = null, bool overwriteRepresentation = false, NodeRepresentation representation = NodeRepresentation.External)
         {
             int targetLod = insertModelLod;
             // -1 means the highest LOD of the main model's only active representation.

@@ -4,6 +4,7 @@ using EvviRex.Texture.Object;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Color = System.Drawing.Color;
 
 namespace EvviRex.Object.Processor
 {
