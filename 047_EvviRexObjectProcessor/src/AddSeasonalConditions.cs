@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using EvviRex.Object.DataModel;
+using EvviRex.Utils;
 using EvviRex.Utils.FS;
 
 namespace EvviRex.Object.Processor;
@@ -82,10 +83,10 @@ public class AddSeasonalConditions
             int endDay = _seasonSettings.GetEndDay(season);
             // Hard winter days are folded into the winter branch, because IncludeSeason drops hard
             // winter as its own season while winter is active.
-            if (season == Season.Winter && _seasonSettings.IsActive(Season.HardWinter))
+            if (season == Season.Winter && _seasonSettings.IsActive(Season.HeavyWinter))
             {
-                int hardWinterStart = _seasonSettings.GetStartDay(Season.HardWinter);
-                int hardWinterEnd = _seasonSettings.GetEndDay(Season.HardWinter);
+                int hardWinterStart = _seasonSettings.GetStartDay(Season.HeavyWinter);
+                int hardWinterEnd = _seasonSettings.GetEndDay(Season.HeavyWinter);
                 // A start day above the end day means the range wraps the year end. For example,
                 // 335 to 59 becomes "day >= 335 or day <= 59".
                 if (startDay > endDay)
@@ -163,7 +164,7 @@ public class AddSeasonalConditions
     {
         // Hard winter counts as a separate season only when winter is inactive.
         return _seasonSettings.IsActive(seas) &&
-               (seas != Season.HardWinter || !_seasonSettings.IsActive(Season.Winter));
+               (seas != Season.HeavyWinter || !_seasonSettings.IsActive(Season.Winter));
     }
 
     /// <summary>
@@ -175,10 +176,10 @@ public class AddSeasonalConditions
     {
         int startDay = _seasonSettings.GetStartDay(season);
         int endDay = _seasonSettings.GetEndDay(season);
-        if (season == Season.Winter && _seasonSettings.IsActive(Season.HardWinter))
+        if (season == Season.Winter && _seasonSettings.IsActive(Season.HeavyWinter))
         {
-            int hardWinterStart = _seasonSettings.GetStartDay(Season.HardWinter);
-            int hardWinterEnd = _seasonSettings.GetEndDay(Season.HardWinter);
+            int hardWinterStart = _seasonSettings.GetStartDay(Season.HeavyWinter);
+            int hardWinterEnd = _seasonSettings.GetEndDay(Season.HeavyWinter);
             return string.Format(
                 "(E:LOCAL DAY OF YEAR, number) {0} >= (E:LOCAL DAY OF YEAR, number) {1} <= {2} (E:LOCAL DAY OF YEAR, number) {3} >= (E:LOCAL DAY OF YEAR, number) {4} <= {5} or if{{ 1 }} els{{ 0 }}", startDay, endDay, (endDay > startDay) ? "and" : "or", hardWinterStart, hardWinterEnd, (hardWinterEnd > hardWinterStart) ? "and" : "or");
         }
@@ -195,10 +196,10 @@ public class AddSeasonalConditions
         {
             Season.Spring => ObjectModel3DSettingsWrapper.SpringTextureSuffix,
             Season.Summer => ObjectModel3DSettingsWrapper.SummerTextureSuffix,
-            Season.Autumn => ObjectModel3DSettingsWrapper.AutumnTextureSuffix,
-            Season.Winter or Season.HardWinter =>
+            Season.Fall => ObjectModel3DSettingsWrapper.AutumnTextureSuffix,
+            Season.Winter =>
                 ObjectModel3DSettingsWrapper.WinterTextureSuffix,
-            Season.Undefined => ObjectModel3DSettingsWrapper.HardWinterTextureSuffix,
+            Season.HeavyWinter => ObjectModel3DSettingsWrapper.HardWinterTextureSuffix,
             _ => throw new InvalidDataException("unsupported season")
         };
     }

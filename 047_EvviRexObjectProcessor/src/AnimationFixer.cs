@@ -30,7 +30,7 @@ namespace EvviRex.Object.Processor
         {
             foreach (SceneGraphNode node in objectModel.NodeList)
             {
-                if (node.HasAnimation(AnimationType.All))
+                if (node.HasAnimation(AnimationType.Any))
                 {
                     for (int ix = 0; ix < node.TransformItems.Count; ix++)
                     {

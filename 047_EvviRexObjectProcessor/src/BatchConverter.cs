@@ -80,13 +80,13 @@ namespace EvviRex.Object.Processor
             _objectIndex = 0;
             // A null scenery, a non-object change level or an empty object list skips export and
             // moves straight on to the next file.
-            if (_currentScenery != null && level == SceneryChangeLevel.Object && _currentScenery.ObjectModelList.Count > 0)
+            if (_currentScenery != null && level == SceneryChangeLevel.NewScenery && _currentScenery.ObjectModelList.Count > 0)
             {
                 switch (OutputMode)
                 {
                     // Mixed mode applies the operators to every object but raises no export event,
                     // so it calls OnExportFinished itself to continue the chain.
-                    case BatchOutputMode.Mixed:
+                    case BatchOutputMode.None:
                         foreach (var objectModel in _currentScenery.ObjectModelList)
                         {
                             PerformBatchOperators(objectModel);
@@ -230,7 +230,7 @@ namespace EvviRex.Object.Processor
             else
             {
                 // The Cleared change signals the end of the batch to listeners.
-                RaiseObjectChanged(ObjectChangeLevel.Cleared, null, "Cleared object");
+                RaiseObjectChanged(ObjectChangeLevel.Clear, null, "Cleared object");
                 if (SaveLog)
                 {
                     _logStream!.Close();

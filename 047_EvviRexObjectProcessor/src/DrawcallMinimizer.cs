@@ -182,13 +182,13 @@ public class DrawcallMinimizer : ITransmitProgressMessage
         // File name suffixes for the companion textures written next to each sheet.
         _texSuffix = new Dictionary<TextureType, string>
                      {
-                         { TextureType.Bump,     ObjectProcessorSettings.Default.BumpTextureSuffix    },
+                         { TextureType.Normal,     ObjectProcessorSettings.Default.BumpTextureSuffix    },
                          { TextureType.Detail,   ObjectProcessorSettings.Default.DetailTextureSuffix  },
                          { TextureType.Emissive, ObjectProcessorSettings.Default.NightTextureSuffix   },
                          { TextureType.Fresnel,  ObjectProcessorSettings.Default.FresnelTextureSuffix },
-                         { TextureType.Reflection, "reflection"},
+                         { TextureType.Environment, "reflection"},
                          { TextureType.Specular,  ObjectProcessorSettings.Default.SpecularTextureSuffix },
-                         { TextureType.Metalness, ObjectProcessorSettings.Default.MetallicTextureSuffix  }
+                         { TextureType.MetallicSmoothAo, ObjectProcessorSettings.Default.MetallicTextureSuffix  }
                      };
     }
     
@@ -482,7 +482,7 @@ public class DrawcallMinimizer : ITransmitProgressMessage
             foreach (TextureType t in dict.Keys)
             {
                 // Reflection maps are not packed into companion sheets.
-                if (!_subTextures.Contains(t) && t != TextureType.Reflection)
+                if (!_subTextures.Contains(t) && t != TextureType.Environment)
                 {
                     _subTextures.Add(t);
                 }
@@ -507,7 +507,7 @@ public class DrawcallMinimizer : ITransmitProgressMessage
                 {
                     // Diffuse is the key itself and cube maps cannot be packed, so neither is
                     // listed as a companion.
-                    if (type == TextureType.CubeMap || type == TextureType.Diffuse) continue;
+                    if (type == TextureType.Environment || type == TextureType.Diffuse) continue;
                     // For a diffuse texture shared by several materials, the first material with a
                     // given companion type decides its map.
                     if (m.GetTexture(type) != string.Empty && dict.ContainsKey(type) == false)

@@ -127,7 +127,7 @@ namespace EvviRex.Object.Processor
         {
             ObjectModel objScaled = objIn.Clone();
             objScaled.Scale(place.Scale);
-            objScaled.Rotate(0.0, 0.0, -place.Heading, aro: AxisRotationOrder.HPB);
+            objScaled.Rotate(0.0, 0.0, -place.Heading, aro: AxisRotationOrder.ZXY_Intrinsic);
 
             List<Triangle> footPrint = GenerateFootprint(objScaled, minimumArea);
             EvviRex.Coordinates.CoordinateConverter con = new EvviRex.Coordinates.CoordinateConverter();

@@ -109,7 +109,7 @@ namespace EvviRex.Object.Processor
         {
             foreach (ObjectModel om in scenery.ObjectModelList)
             {
-                om.Rotate(0, 0, -Heading, AxisRotationOrder.ZYX);
+                om.Rotate(0, 0, -Heading, AxisRotationOrder.ZYX_Intrinsic);
             }
         }
         

@@ -62,22 +62,22 @@ namespace EvviRex.Object.Processor
 
             switch (locationType)
             {
-                case LocationType.AttachedObjectPosition:
+                case LocationType.UpdatePosition:
                     UpdateSelectedAttachedObjectPosition(x,y,z);
                     break;
-                case LocationType.AttachedObjectDirection:
+                case LocationType.Direction:
                     UpdateSelectedAttachedObjectDirection(x,y,z);
                     break;
-                case LocationType.AttachedLight:
+                case LocationType.NewLight:
                     AddNewLight(x, y, z);
                     break;
-                case LocationType.AttachedEffect:
+                case LocationType.NewEffect:
                     AddNewEffect(x, y, z);
                     break;
-                case LocationType.NodeTranslation:
+                case LocationType.MoveNode:
                     PerformMoveNode(x,y,z, locationUpdateType);
                     break;
-                case LocationType.NodeRotation:
+                case LocationType.RotateNode:
                     PerformRotateNode(x, y, z, locationUpdateType);
                     break;
                 default:
@@ -94,10 +94,10 @@ namespace EvviRex.Object.Processor
         {
             switch (locationUpdateType)
             {
-                case LocationUpdateType.Start:
+                case LocationUpdateType.StartUpdate:
                     StartNodeMove();
                     break;
-                case LocationUpdateType.UpdateEnd:
+                case LocationUpdateType.EndUpdate:
                     EndNodeMove();
                     break;
                 case LocationUpdateType.Update:
@@ -110,10 +110,10 @@ namespace EvviRex.Object.Processor
         {
             switch (locationUpdateType)
             {
-                case LocationUpdateType.Start:
+                case LocationUpdateType.StartUpdate:
                     StartNodeRotate();
                     break;
-                case LocationUpdateType.UpdateEnd:
+                case LocationUpdateType.EndUpdate:
                     EndNodeRotate();
                     break;
                 case LocationUpdateType.Update:
@@ -128,7 +128,7 @@ namespace EvviRex.Object.Processor
         private void EndNodeMove()
         {
             _objectModel.CollapseTransformations();
-            RaiseObjectChanged("Finished node move", ObjectChangeLevel.DoNotReload);
+            RaiseObjectChanged("Finished node move", ObjectChangeLevel.MinorChange);
         }
         
         /// <summary>
@@ -163,13 +163,13 @@ namespace EvviRex.Object.Processor
                 if (selectedNode1.TransformItems[0] is Transformation transformation1)
                     transformation1.SetTranslation(vector3D1);
             }
-            RaiseObjectChanged("Node moved", ObjectChangeLevel.RefreshTransformations);
+            RaiseObjectChanged("Node moved", ObjectChangeLevel.MinorChangeNoUndo);
         }
 
         private void EndNodeRotate()
         {
             _objectModel.CollapseTransformations();
-            RaiseObjectChanged("Finished node rotate", ObjectChangeLevel.DoNotReload);
+            RaiseObjectChanged("Finished node rotate", ObjectChangeLevel.MinorChange);
         }
         
         /// <summary>
@@ -193,9 +193,9 @@ namespace EvviRex.Object.Processor
             foreach (object obj in this._selectedNodes)
             {
                 List<ITransformItem> transformItems = ((SceneGraphNode)obj).TransformItems;
-                (transformItems[^1] as Transformation)?.SetRotation(x, y, z, AxisRotationOrder.XYZ);
+                (transformItems[^1] as Transformation)?.SetRotation(x, y, z, AxisRotationOrder.XYZ_Intrinsic);
             }
-            RaiseObjectChanged("Node rotated", ObjectChangeLevel.RefreshTransformations);
+            RaiseObjectChanged("Node rotated", ObjectChangeLevel.MinorChangeNoUndo);
         }
         
         /// <summary>
@@ -214,7 +214,7 @@ namespace EvviRex.Object.Processor
                 }
             }
 
-            if (isLightOrEffectUpdated) RaiseObjectChanged("Attached object position updated", ObjectChangeLevel.DoNotReload);
+            if (isLightOrEffectUpdated) RaiseObjectChanged("Attached object position updated", ObjectChangeLevel.MinorChange);
         }
 
         /// <summary>
@@ -232,15 +232,15 @@ namespace EvviRex.Object.Processor
                     var target = new Vector3D(x, y, z);
                     Transformation trans = new();
                     if (obj is AttachedLight)    // Light attracts minus X
-                        trans.SetRotation((pos - target).Normalize(), Axis.MinusX);
+                        trans.SetRotation((pos - target).Normalize(), Axis.X);
                     else                         // Sound and effects attract plus Z
-                        trans.SetRotation((target - pos).Normalize(), Axis.PlusZ);
-                    ao.Rotation = trans.GetRotation(AxisRotationOrder.XYZ);
+                        trans.SetRotation((target - pos).Normalize(), Axis.Z);
+                    ao.Rotation = trans.GetRotation(AxisRotationOrder.XYZ_Intrinsic);
                     isLightOrEffectUpdated = true;
                 }
             }
 
-            if (isLightOrEffectUpdated) RaiseObjectChanged("Attached object direction updated", ObjectChangeLevel.DoNotReload);
+            if (isLightOrEffectUpdated) RaiseObjectChanged("Attached object direction updated", ObjectChangeLevel.MinorChange);
         }
 
         /// <summary>
@@ -252,11 +252,11 @@ namespace EvviRex.Object.Processor
             AttachedLight nal = new AttachedLight(default(LightType))
             {
                 Position = new Vector3D(x, y, z),
-                Type = LightType.Flood,
+                Type = LightType.Spot,
                 Name = _objectModel.GetUniqueAttachPointName("attpt_light")
             };
             _objectModel.RootNode.AddChild(nal);
-            RaiseObjectChanged("Added new light", ObjectChangeLevel.ReloadObject);
+            RaiseObjectChanged("Added new light", ObjectChangeLevel.GeometryChanged);
             RaiseSelectedNodesChanged(nal);
         }
 
@@ -268,7 +268,7 @@ namespace EvviRex.Object.Processor
                 Name = _objectModel.GetUniqueAttachPointName("attpt_effect")
             };
             _objectModel.RootNode.AddChild(nae);
-            RaiseObjectChanged("Added new effect", ObjectChangeLevel.ReloadObject);
+            RaiseObjectChanged("Added new effect", ObjectChangeLevel.GeometryChanged);
             RaiseSelectedNodesChanged(nae);
         }
 

@@ -242,19 +242,19 @@ namespace EvviRex.Object.Processor
                 case TextureType.Specular:
                     textureSuffix = ObjectProcessorSettings.Default.SpecularTextureSuffix;
                     break;
-                case TextureType.DetailOverlay:
+                case TextureType.Detail:
                     textureSuffix = ObjectProcessorSettings.Default.DetailTextureSuffix;
                     break;
-                case TextureType.Bump:
+                case TextureType.Normal:
                     textureSuffix = ObjectProcessorSettings.Default.BumpTextureSuffix;
                     break;
-                case TextureType.ReflectionTransparency:
+                case TextureType.Fresnel:
                     textureSuffix = ObjectProcessorSettings.Default.FresnelTextureSuffix;
                     break;
-                case TextureType.RoughnessMetallic:
+                case TextureType.MetallicSmoothAo:
                     textureSuffix = ObjectProcessorSettings.Default.MetallicTextureSuffix;
                     break;
-                case TextureType.Light:
+                case TextureType.Emissive:
                     textureSuffix = ObjectProcessorSettings.Default.NightTextureSuffix;
                     break;
                 default:

@@ -80,19 +80,19 @@ public class MaterialConverterProfileXmlSerializer : BaseXmlSerializer
             // than plain text.
             if (childNode.Name == "RedChannel")
             {
-                texture.SetChannel(TextureChannel.Red, ReadMaterialConverterTextureChannel(childNode));
+                texture.SetChannel(TextureChannel.R, ReadMaterialConverterTextureChannel(childNode));
             }
             else if (childNode.Name == "GreenChannel")
             {
-                texture.SetChannel(TextureChannel.Green, ReadMaterialConverterTextureChannel(childNode));
+                texture.SetChannel(TextureChannel.G, ReadMaterialConverterTextureChannel(childNode));
             }
             else if (childNode.Name == "BlueChannel")
             {
-                texture.SetChannel(TextureChannel.Blue, ReadMaterialConverterTextureChannel(childNode));
+                texture.SetChannel(TextureChannel.B, ReadMaterialConverterTextureChannel(childNode));
             }
             else if (childNode.Name == "AlphaChannel")
             {
-                texture.SetChannel(TextureChannel.Alpha, ReadMaterialConverterTextureChannel(childNode));
+                texture.SetChannel(TextureChannel.A, ReadMaterialConverterTextureChannel(childNode));
             }
             else
             {

@@ -26,8 +26,8 @@ public class MaterialConverterTexture : IEquatable<MaterialConverterTexture>
     {
         // The getters throw when the channel was never set, so every texture needs all four
         // channels before it is read.
-        set => _channels[TextureChannel.Red] = value;
-        get => _channels[TextureChannel.Red];
+        set => _channels[TextureChannel.R] = value;
+        get => _channels[TextureChannel.R];
     }
 
     /// <summary>
@@ -35,8 +35,8 @@ public class MaterialConverterTexture : IEquatable<MaterialConverterTexture>
     /// </summary>
     public MaterialConverterTextureChannel GreenChannel
     {
-        set => _channels[TextureChannel.Green] = value;
-        get => _channels[TextureChannel.Green];
+        set => _channels[TextureChannel.G] = value;
+        get => _channels[TextureChannel.G];
     }
 
     /// <summary>
@@ -44,8 +44,8 @@ public class MaterialConverterTexture : IEquatable<MaterialConverterTexture>
     /// </summary>
     public MaterialConverterTextureChannel BlueChannel
     {
-        set => _channels[TextureChannel.Blue] = value;
-        get => _channels[TextureChannel.Blue];
+        set => _channels[TextureChannel.B] = value;
+        get => _channels[TextureChannel.B];
     }
 
     /// <summary>
@@ -53,8 +53,8 @@ public class MaterialConverterTexture : IEquatable<MaterialConverterTexture>
     /// </summary>
     public MaterialConverterTextureChannel AlphaChannel
     {
-        set => _channels[TextureChannel.Alpha] = value;
-        get => _channels[TextureChannel.Alpha];
+        set => _channels[TextureChannel.A] = value;
+        get => _channels[TextureChannel.A];
     }
 
     /// <summary>
@@ -134,10 +134,10 @@ public class MaterialConverterTexture : IEquatable<MaterialConverterTexture>
         }
 
         return Type.Equals(other.Type)
-               && GetChannel(TextureChannel.Red).Equals(other.GetChannel(TextureChannel.Red))
-               && GetChannel(TextureChannel.Green).Equals(other.GetChannel(TextureChannel.Green))
-               && GetChannel(TextureChannel.Blue).Equals(other.GetChannel(TextureChannel.Blue))
-               && GetChannel(TextureChannel.Alpha).Equals(other.GetChannel(TextureChannel.Alpha));
+               && GetChannel(TextureChannel.R).Equals(other.GetChannel(TextureChannel.R))
+               && GetChannel(TextureChannel.G).Equals(other.GetChannel(TextureChannel.G))
+               && GetChannel(TextureChannel.B).Equals(other.GetChannel(TextureChannel.B))
+               && GetChannel(TextureChannel.A).Equals(other.GetChannel(TextureChannel.A));
     }
 
     /// <inheritdoc />

@@ -36,7 +36,7 @@ public class MaterialTemplateTransparent : MaterialTemplate
             {
                 // The diffuse colour's alpha is copied into the texture's alpha channel, then the
                 // colour is made opaque so the alpha is not applied twice.
-                image.SetChannel(TextureChannel.Alpha, Convert.ToByte(color.A));
+                image.SetChannel(TextureChannel.A, Convert.ToByte(color.A));
                 mat.SetDefaultTransparent(color.A);
                 color.A = 255;
             }

@@ -19,8 +19,8 @@ namespace EvviRex.Object.Processor
             mTextureCache = textureCache;
             _typeMapping = new Dictionary<ObjectProcessorType, Type>()
             {
-                { ObjectProcessorType.SetMaterialForAlphaTextures, typeof(SetMaterialForAlphaTextures) },
-                { ObjectProcessorType.SetMaterialFinalAlpha, typeof(SetMaterialFinalAlpha) },
+                { ObjectProcessorType.SetAlphaTextures, typeof(SetMaterialForAlphaTextures) },
+                { ObjectProcessorType.SetFinalAlpha, typeof(SetMaterialFinalAlpha) },
                 { ObjectProcessorType.TextureConverter, typeof(TextureConverter) },
                 { ObjectProcessorType.EmissiveTextureWhiteColor, typeof(EmissiveTextureWhiteColor) },
                 { ObjectProcessorType.VerticalFlipDdsTextureMapping, typeof(VerticalFlipDdsTextureMapping) },

@@ -82,10 +82,10 @@ namespace EvviRex.Object.Processor
             // puts the object back in its initial state, so the tag is dropped. Any other non-None
             // mode overwrites the tag.
             if (reducesCorrectionToInitialState)
-                _objectModel.RemoveTag(ObjectTag.ProcessAttachedObject);
+                _objectModel.RemoveTag(ObjectTag.ProjectCorrectionAttachedObjects);
             else
             if (attachedObjectMode != ProjectionCorrectionModeAttachedObject.None)
-                _objectModel.AddTag(ObjectTag.ProcessAttachedObject, attachedObjectMode.ToString());
+                _objectModel.AddTag(ObjectTag.ProjectCorrectionAttachedObjects, attachedObjectMode.ToString());
         }
 
         private void AddGeometryModeTag(ProjectionCorrectionMode geometryMode)
@@ -96,10 +96,10 @@ namespace EvviRex.Object.Processor
             // RoundToFlat applied after a recorded FlatToRound cancels out, so the tag is removed.
             // None leaves the existing tag untouched.
             if (reducesCorrectionToInitialState)
-                _objectModel.RemoveTag(ObjectTag.ProcessGeometry);
+                _objectModel.RemoveTag(ObjectTag.ProjectCorrectionGeometry);
             else
             if (geometryMode != ProjectionCorrectionMode.None)
-                _objectModel.AddTag(ObjectTag.ProcessGeometry, geometryMode.ToString());
+                _objectModel.AddTag(ObjectTag.ProjectCorrectionGeometry, geometryMode.ToString());
         }
 
         private void SetObjectAndTransformations(Scenery scenery)
@@ -113,10 +113,10 @@ namespace EvviRex.Object.Processor
             _headingTransformation = new Transformation();
             // The placement heading is rotated out so that the coordinate conversion works in
             // north-aligned axes. The inverse transform below restores the heading afterwards.
-            _headingTransformation.SetRotation(0, 0, -_objectPlacement.Heading, EvviRex.Geometry.AxisRotationOrder.XYZ);
+            _headingTransformation.SetRotation(0, 0, -_objectPlacement.Heading, EvviRex.Geometry.AxisRotationOrder.XYZ_Intrinsic);
 
             _inverseHeadingTransformation = new Transformation();
-            _inverseHeadingTransformation.SetRotation(0, 0, _objectPlacement.Heading, EvviRex.Geometry.AxisRotationOrder.XYZ);
+            _inverseHeadingTransformation.SetRotation(0, 0, _objectPlacement.Heading, EvviRex.Geometry.AxisRotationOrder.XYZ_Intrinsic);
         }
 
         private static bool IsPositionSet(Scenery scenery)
@@ -193,7 +193,7 @@ namespace EvviRex.Object.Processor
                     if (transformItem is not Animation animation)
                         continue;
 
-                    if (animation.Type != AnimationType.Translate)
+                    if (animation.Type != AnimationType.Position)
                         continue;
 
                     foreach (AnimationKeyTranslation animationKeyTranslation in animation.Keys.OfType<AnimationKeyTranslation>())
@@ -253,20 +253,20 @@ namespace EvviRex.Object.Processor
 
         public static ProjectionCorrectionMode GetObjectGeometryModeTag(ObjectModel objectModel)
         {
-            if (!objectModel.HasTag(ObjectTag.ProcessGeometry))
+            if (!objectModel.HasTag(ObjectTag.ProjectCorrectionGeometry))
                 return ProjectionCorrectionMode.None;
 
             // Enum.Parse throws if the stored tag text is not a member name. The tags written by
             // this class always use ToString of the enum.
-            return (ProjectionCorrectionMode)Enum.Parse(typeof(ProjectionCorrectionMode), objectModel.GetTag(ObjectTag.ProcessGeometry));
+            return (ProjectionCorrectionMode)Enum.Parse(typeof(ProjectionCorrectionMode), objectModel.GetTag(ObjectTag.ProjectCorrectionGeometry));
         }
 
         public static ProjectionCorrectionModeAttachedObject GetObjectAttachedObjectModeTag(ObjectModel objectModel)
         {
-            if (!objectModel.HasTag(ObjectTag.ProcessAttachedObject))
+            if (!objectModel.HasTag(ObjectTag.ProjectCorrectionAttachedObjects))
                 return ProjectionCorrectionModeAttachedObject.None;
 
-            return (ProjectionCorrectionModeAttachedObject)Enum.Parse(typeof(ProjectionCorrectionModeAttachedObject), objectModel.GetTag(ObjectTag.ProcessAttachedObject));
+            return (ProjectionCorrectionModeAttachedObject)Enum.Parse(typeof(ProjectionCorrectionModeAttachedObject), objectModel.GetTag(ObjectTag.ProjectCorrectionAttachedObjects));
         }
 
         #region Private Member Variables

@@ -226,7 +226,7 @@ public class SceneBuilder : ITransmitProgressMessage
     
     Transformation rotationTrans = new();
     // The heading is negated and applied about Z only.
-    rotationTrans.SetRotation(0,0, -place.Heading, AxisRotationOrder.XZY);
+    rotationTrans.SetRotation(0,0, -place.Heading, AxisRotationOrder.XZY_Intrinsic);
     
     Transformation scaleTrans = new();
     scaleTrans.SetScale(place.Scale);

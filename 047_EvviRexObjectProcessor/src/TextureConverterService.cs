@@ -171,38 +171,38 @@ namespace EvviRex.Object.Processor
             // Any type not listed, including plain diffuse, is written as the decal slot.
             switch (type)
             {
-                case TextureType.NormalsDefault:
+                case TextureType.Normal:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_NORMAL");
                     break;
-                case TextureType.Rough:
+                case TextureType.MetallicSmoothAo:
                     // Packed metal/rough/AO maps are written with alpha forced off.
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_METAL_ROUGH_AO", true);
                     break;
-                case TextureType.DetailRough:
+                case TextureType.DetailMetalicRoughAo:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_DETAIL_METAL_ROUGH_AO", true);
                     break;
                 case TextureType.DetailNormal:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_DETAILNORMAL");
                     break;
-                case TextureType.DiffuseDetail:
+                case TextureType.Detail:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_DETAILDIFFUSE");
                     break;
-                case TextureType.Emission:
+                case TextureType.Emissive:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_EMISSIVE");
                     break;
-                case TextureType.OcclusionRgba:
+                case TextureType.ExtraOcclusion:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_OCCLUSION");
                     break;
-                case TextureType.WindowDrops:
+                case TextureType.WiperMask:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_WIPERMASK");
                     break;
-                case TextureType.Coat:
+                case TextureType.ClearCoat:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_CLEARCOATCOLORROUGHNESS");
                     break;
-                case TextureType.CoatNormal:
+                case TextureType.ClearCoatNormal:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_CLEARCOATNORMAL");
                     break;
-                case TextureType.AnisoDirection:
+                case TextureType.AnisotropicDirection:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_ANISO_DIR_ROUGH");
                     break;
                 case TextureType.ScratchesNormal:
@@ -211,13 +211,13 @@ namespace EvviRex.Object.Processor
                 case TextureType.WindshieldDetailNormal:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_WINDSHIELDDETAILNORMAL");
                     break;
-                case TextureType.WindshieldInsects:
+                case TextureType.InsectsAlbedo:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_WINDSHIELDINSECTS");
                     break;
-                case TextureType.WindshieldInsectsMask:
+                case TextureType.InsectsMask:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_WINDSHIELDINSECTSMASK");
                     break;
-                case TextureType.DiffuseIridescentThickness:
+                case TextureType.IridescentThickness:
                     WriteTextureXml(xmlFilename, "MTL_BITMAP_IRIDESCENTTHICKNESS");
                     break;
                 default:

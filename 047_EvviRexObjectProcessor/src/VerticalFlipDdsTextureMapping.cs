@@ -45,7 +45,7 @@ namespace EvviRex.Object.Processor
           ITextureImage image = this.textureCache.GetTextureImage(path, objectModel.FilePath, objectModel.ActiveLivery);
           // One DDS texture is enough to flip the part once; the break stops a second texture from
           // flipping it back.
-          if (image != null && image.SourceFormat == TextureFormatRead.Dds)
+          if (image != null && image.SourceFormat == TextureFormatRead.DDS)
           {
             ((MeshPart)part).FlipUv();
             break;

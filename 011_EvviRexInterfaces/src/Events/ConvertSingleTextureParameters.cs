@@ -1,7 +1,8 @@
-using EvviRex.Interfaces.Interfaces;
-
 namespace EvviRex.Interfaces.Events
 {
+    // inside the namespace, so these names bind here before the older EvviRex.Interfaces copies
+    using EvviRex.Interfaces.Interfaces;
+
     /// <summary>
     /// Settings for converting one texture, carried by the ConvertSingleTexture event. No property
     /// has an initializer, so unset references and strings stay null and numbers stay zero.

@@ -1,8 +1,10 @@
 using System;
-using EvviRex.Interfaces.Interfaces;
 
 namespace EvviRex.Interfaces.Events
 {
+    // inside the namespace, so these names bind here before the older EvviRex.Interfaces copies
+    using EvviRex.Interfaces.Interfaces;
+
     /// <summary>
     /// Both parameter classes carry a file name and a format and differ only in the payload member.
     /// </summary>
