@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvviRex.Interfaces.Interfaces;
 
 namespace EvviRex.Interfaces.Events;
+
+// after the namespace, so these names bind here before the older EvviRex.Interfaces copies
+using EvviRex.Interfaces.Interfaces;
 
 /// <summary>
 /// Central hub that forwards events from transmitting components to receiving components

@@ -1,7 +1,8 @@
-using EvviRex.Interfaces.Interfaces;
-
 namespace EvviRex.Interfaces.Events
 {
+    // inside the namespace, so these names bind here before the older EvviRex.Interfaces copies
+    using EvviRex.Interfaces.Interfaces;
+
     /// <summary>
     /// Requests rendering of an object to an image file of the given size and texture format,
     /// stepped by rotateStep.
