@@ -2,6 +2,7 @@ using EvviRex.Utils;
 using System;
 using System.Reflection;
 using System.Xml;
+using EvviRex.Interfaces.Interfaces;
 
 namespace EvviRex.Object.Processor
 {

@@ -12,7 +12,7 @@ namespace EvviRex.Object.Processor
     {
         public abstract void Perform(ObjectModel objectModel, Scenery scenery);
 
-        protected BatchOperator(string description, bool allowMultipleInstances)
+        protected BatchOperator(string description, bool allowMultipleInstances = false)
         {
             AllowMultipleInstances = allowMultipleInstances;
             Description = description;

@@ -7,6 +7,7 @@ using NetTopologySuite.Operation.Union;
 using System.Collections.Generic;
 using Polygon = EvviRex.Geometry.Polygon;
 using Triangle = EvviRex.Geometry.Triangle;
+using Coordinate = NetTopologySuite.Geometries.Coordinate;
 
 namespace EvviRex.Object.Processor
 {
@@ -42,8 +43,8 @@ namespace EvviRex.Object.Processor
         {
             List<Triangle> triangleList = GenerateFootprint(objIn, minimumArea);
 
-            ObjectModel obj = new ObjectModel(UpAxis.Z_UP, -999);
-            MeshPart meshPart = (MeshPart)EvviRex.Object.DataModel.ObjectModel.GetPart(obj.RootNode, new Material(), representation: NodeRepresentation.External);
+            ObjectModel obj = new ObjectModel(UpAxis.RightHandedZUp, -999);
+            MeshPart meshPart = (MeshPart)obj.GetPart(obj.RootNode, new Material(), representation: NodeRepresentation.External);
             meshPart.AddTriangles(triangleList);
 
             return obj;
@@ -127,7 +128,7 @@ namespace EvviRex.Object.Processor
         {
             ObjectModel objScaled = objIn.Clone();
             objScaled.Scale(place.Scale);
-            objScaled.Rotate(0.0, 0.0, -place.Heading, aro: AxisRotationOrder.ZXY_Intrinsic);
+            objScaled.Rotate(0.0, 0.0, -place.Heading, order: AxisRotationOrder.ZXY_Intrinsic);
 
             List<Triangle> footPrint = GenerateFootprint(objScaled, minimumArea);
             EvviRex.Coordinates.CoordinateConverter con = new EvviRex.Coordinates.CoordinateConverter();
@@ -180,14 +181,14 @@ namespace EvviRex.Object.Processor
             // first reset animation
             if (_obj.HasAnimation())
             {
-                new AnimationFixer().Perform(_obj, null);
+                new AnimationFixer(null).Perform(_obj, null);
             }
 
             var triangleList = new List<Triangle>();
             RemoveMaterials();
 
             var filter = new ObjectFilter(_obj);
-            filter.ProjectPolygonsOnGround();
+            filter.ProjectPolygonsOnGround(0);
             filter.FilterNonGroundPolygons();
 
             if (_obj.ModelPartList.Count > 0)

@@ -93,7 +93,7 @@ namespace EvviRex.Object.Processor
             }
             else if (ImageName == ImageNameClass.FS2004GUID)
             {
-                filepath += GuidConverter.FSXtoFS2004(obj.Guid);
+                filepath += EvviRex.Utils.FS.GuidConverter.FSXtoFS2004(obj.Guid);
             }
             else if (ImageName == ImageNameClass.ObjectName)
             {

@@ -1,4 +1,3 @@
-using EvviRex.Interfaces;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;

@@ -153,10 +153,10 @@ namespace EvviRex.Object.Processor
 
             SceneGraphNode selectedNode = (SceneGraphNode)this._selectedNodes[_selectedNodeIndex];
             // Animations are left out, so the move works on the static pose at the current time.
-            Transformation totalTransToParent = _objectModel.RootNode.GetTotalTransformation(selectedNode.Parent, _currentTime, transpose: false, includeAnimations: false).Inverse();
+            Transformation totalTransToParent = _objectModel.RootNode.GetTotalTransformation(selectedNode.Parent, _currentTime, ignoreAnimations: true).Inverse();
             foreach (SceneGraphNode selectedNode1 in this._selectedNodes)
             {
-                Transformation totalTransToNode1 = _objectModel.RootNode.GetTotalTransformation(selectedNode1.Parent, _currentTime, transpose: false, includeAnimations: false);
+                Transformation totalTransToNode1 = _objectModel.RootNode.GetTotalTransformation(selectedNode1.Parent, _currentTime, ignoreAnimations: true);
                 Transformation transformation = totalTransToParent.Multiply(totalTransToNode1);
                 transformation.SetTranslation(0.0, 0.0, 0.0);
                 Vector3D vector3D1 = transformation.Apply(offset);

@@ -33,7 +33,7 @@ namespace EvviRex.Object.Processor
         {
             // The vector that points to a positive z-direction
             Vector3D UP = new Vector3D(0, 0, 1);
-            UP.Type = Vector3D.VectorType.Vertex;
+            UP.Type = Vector3D.VectorType.Coordinate;
 
             // For each part
             foreach (ModelPart mesh in currentObject.ModelPartList)
@@ -154,10 +154,10 @@ namespace EvviRex.Object.Processor
                 {
                     Polygon poly = new Polygon();
                     // Corners are listed clockwise as seen from +Z.
-                    poly.AddVertex(new Vertex((double)(i) * size, (double)(j) * size));
-                    poly.AddVertex(new Vertex((double)(i) * size, (double)(j + 1) * size));
-                    poly.AddVertex(new Vertex((double)(i + 1) * size, (double)(j + 1) * size));
-                    poly.AddVertex(new Vertex((double)(i + 1) * size, (double)(j) * size));
+                    poly.AddVertex(new Vertex((double)(i) * size, (double)(j) * size, 0));
+                    poly.AddVertex(new Vertex((double)(i) * size, (double)(j + 1) * size, 0));
+                    poly.AddVertex(new Vertex((double)(i + 1) * size, (double)(j + 1) * size, 0));
+                    poly.AddVertex(new Vertex((double)(i + 1) * size, (double)(j) * size, 0));
                     gridPolyList.Add(poly);
                 }
             }

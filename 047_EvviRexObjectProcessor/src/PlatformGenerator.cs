@@ -28,7 +28,7 @@ namespace EvviRex.Object.Processor
         /// </summary>
         public void CreatePlatforms(double normalUpwards, bool filterMaterial, string materialName)
         {
-            Vector3D up = new Vector3D(0, 0, 1, Vector3D.VectorType.Direction);
+            Vector3D up = new Vector3D(0, 0, 1, Vector3D.VectorType.Normal);
 
             foreach (ModelPart modelPart in currentObject.ModelPartList)
             {

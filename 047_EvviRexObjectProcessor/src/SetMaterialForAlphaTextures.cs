@@ -61,10 +61,10 @@ public class SetMaterialForAlphaTextures : IObjectProcessor, ITransmitProgressMe
         const int maxAlpha = 255;
         int alpha = atype switch
         {
-          AlphaType.NoTransparancy => maxAlpha,
-          AlphaType.ByTransparentColor => 0,
-          AlphaType.Binary => 0,
-          AlphaType.ByTexture => diffuseTexture.GetMinimumAlphaValue(mask),
+          AlphaType.White => maxAlpha,
+          AlphaType.Black => 0,
+          AlphaType.BlackWhite => 0,
+          AlphaType.Gradient => diffuseTexture.GetMinimumAlphaValue(mask),
           _ => maxAlpha,
         };
 

@@ -50,7 +50,7 @@ public class TextureConverter : BatchOperator, IObjectProcessor, ITransmitConver
   
   [Description("Specifies if the texture is required to have a specific size.")]
   [Browsable(true)]
-  public TextureSizeType RequireTextureSize { get; set; } = TextureSizeType.TrueSize;
+  public TextureSizeType RequireTextureSize { get; set; } = TextureSizeType.None;
   
   [Description("Minimize the amount of textures in the model")]
   [Browsable(true)]
@@ -78,7 +78,7 @@ public class TextureConverter : BatchOperator, IObjectProcessor, ITransmitConver
   
   [Description("The texture size to use when minimizing textures")]
   [Browsable(true)]
-  public CommonTextureSize TextureSize { get; set; } = CommonTextureSize.Auto;
+  public CommonTextureSize TextureSize { get; set; } = CommonTextureSize.size_1024x1024;
   
   [Description("When set to true a MSFS 2024 XML file with meta data about the texture is written together with the texture.")]
   [Browsable(true)]

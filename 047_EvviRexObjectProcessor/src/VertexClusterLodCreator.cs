@@ -195,7 +195,7 @@ namespace EvviRex.Object.Processor
       // phase may finish below 0.2.
       double count = _objectModel.ModelPartList.Count;
 
-      foreach (MeshPart m in _objectModel.ModelPartList.Where(p => p.Lod == toLod))
+      foreach (ModelPart m in _objectModel.ModelPartList.Where(p => p.Lod == toLod))
       {
         RaiseProgressEvent(_objectModel.ModelPartList.IndexOf(m) / count * 0.2);
 
