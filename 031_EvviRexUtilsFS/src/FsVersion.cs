@@ -19,6 +19,7 @@ namespace EvviRex.Utils.FS
         Prepar3Dv5,
         Prepar3Dv6,
         MSFS2020,
-        MSFS2024
+        MSFS2024,
+        XP11
     }
 }

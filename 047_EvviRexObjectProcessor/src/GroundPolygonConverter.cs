@@ -67,14 +67,14 @@ namespace EvviRex.Object.Processor
 
         /// <summary>
         /// Asks any subscriber to convert the textures; nothing happens when no handler is
-        /// attached. XP11 gets DDS output, every other version KTX2.
+        /// attached. Every version gets DDS output (no KTX2 writer exists).
         /// </summary>
         private void ConvertGroundObjectTextures(ObjectModel obj)
         {
             ConvertTexturesParameters ctp = new ConvertTexturesParameters
             {
                 ObjectModel = obj,
-                TextureFormat = FsVersion == FsVersion.XP11 ? TextureFormatWrite.Dds : TextureFormatWrite.Ktx2,
+                TextureFormat = FsVersion == FsVersion.XP11 ? TextureFormatWrite.DDS : TextureFormatWrite.DDS,
                 OverwriteExistingTextures = OverwriteExistingTextures,
                 OutputPath = TextureFolder
             };

@@ -43,7 +43,7 @@ namespace EvviRex.Object.Processor
             {
                 for (int j = 0; j < gridYCount; j++)
                 {
-                    gridModel[i, j] = new ObjectModel();
+                    gridModel[i, j] = new ObjectModel(UpAxis.RightHandedZUp);
                     gridModel[i, j].Name = currentObject.Name;
                     gridModel[i, j].SeasonSettings = currentObject.SeasonSettings;
                 }

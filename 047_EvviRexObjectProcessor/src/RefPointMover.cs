@@ -54,7 +54,7 @@ namespace EvviRex.Object.Processor
 			return latLon;
 		}
 
-		public void MoveAndCenter(Vector3D fromLatLong, bool roundEarth)
+		public void MoveAndCenter(Vector3D fromLatLong, bool roundEarth = false)
 		{
 			Vector3D localOrigin = this._currentObject.GetBoundingBox(0, false).Center;
 			// The bounding-box centre Z is replaced by the Z of the reference point, so the
@@ -65,7 +65,7 @@ namespace EvviRex.Object.Processor
 			Move(fromLatLong, toLatLong, roundEarth);
 		}
 
-		public void Move(Vector3D fromLatLong, bool roundEarth)
+		public void Move(Vector3D fromLatLong, bool roundEarth = false)
 		{
 			Vector3D toLatLong = fromLatLong.Clone();
 			Move(fromLatLong, toLatLong, roundEarth);

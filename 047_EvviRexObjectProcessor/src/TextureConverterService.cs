@@ -258,7 +258,7 @@ namespace EvviRex.Object.Processor
             if(texImage != null)
             {
                 texImage.Path = texturePath;
-                texImage.SourceFormat = outputFormat;
+                texImage.SourceFormat = (TextureFormatRead)Enum.Parse(typeof(TextureFormatRead), outputFormat.ToString());
 
                 // An existing file is kept unless overwriting is requested, but the object is
                 // still pointed at it below.
