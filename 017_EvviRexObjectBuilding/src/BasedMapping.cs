@@ -9,6 +9,11 @@ namespace EvviRex.Object.Building
     {
         public RectangleF Rectangle { get; set; }
 
+        public float X => Rectangle.X;
+        public float Y => Rectangle.Y;
+        public float Width => Rectangle.Width;
+        public float Height => Rectangle.Height;
+
         public BasedMapping(RectangleF rectangle)
         {
             Rectangle = rectangle;

@@ -47,12 +47,12 @@ namespace EvviRex.Object.Building
         private void AddGeometryToObjectModel(GeometryGenerator geometryGenerator)
         {
             Material material = geometryGenerator.GetWallMaterial();
-            MeshPart meshPart = (MeshPart)_obj.GetPart(_obj.RootNode, material, NodeRepresentation.Mesh);
+            MeshPart meshPart = (MeshPart)_obj.GetPart(_obj.RootNode, material, NodeRepresentation.External);
             meshPart.AddTriangles(geometryGenerator.WallTriangles);
             meshPart.RemoveSmallTriangles(1e-5);
 
             material = geometryGenerator.GetRoofMaterial();
-            meshPart = (MeshPart)_obj.GetPart(_obj.RootNode, material, NodeRepresentation.Mesh);
+            meshPart = (MeshPart)_obj.GetPart(_obj.RootNode, material, NodeRepresentation.External);
             meshPart.AddTriangles(geometryGenerator.RoofTriangles);
             meshPart.RemoveSmallTriangles(1e-5);
         }
@@ -61,7 +61,7 @@ namespace EvviRex.Object.Building
         {
             // The model is recreated per call, so geometry from an earlier call is never carried
             // over.
-            _obj = new ObjectModel(UpAxis.Y, 100);
+            _obj = new ObjectModel(UpAxis.RightHandedYUp, 100);
             _buildingDefinition = buildingDefinition;
             foreach (BuildingPolygon p in _buildingDefinition.GetPolygons())
             {

@@ -243,7 +243,7 @@ namespace EvviRex.Object.Building
                 GetEdgeProperties(i)!.Gable =
                     i == start || i == end + 2 ? GableMode.FullGable : gableMode;
                 GetEdgeProperties(i)!.TextureMappingPreference =
-                    i == start || i == end + 2 ? MappingPreference.WallTextureOnly : texturePreference;
+                    i == start || i == end + 2 ? MappingPreference.NoSemantics : texturePreference;
             }
         }
 

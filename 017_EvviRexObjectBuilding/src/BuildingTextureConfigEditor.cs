@@ -1,5 +1,7 @@
 using System.ComponentModel;
+using System.Drawing;
 using System.Globalization;
+using System.Windows.Forms;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Texture.Reader;
 using EvviRex.Utils;

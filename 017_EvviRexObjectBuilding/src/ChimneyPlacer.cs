@@ -40,7 +40,7 @@ public class ChimneyPlacer
             var y = box.Min.Y + RandomHelper.Instance.NextDouble() * box.Size.Y;
             pos = new Vector3D(x, y, 0);
         }
-        while (shrunkPolygon.IsInside(pos) != InsidePolygon.Yes);
+        while (shrunkPolygon.IsInside(pos) != InsidePolygon.Inside);
 
         chimney.CenterPosition = pos;
 

@@ -39,7 +39,7 @@ namespace EvviRex.Object.Building
         {
             MappingFinderGable mappingFinderGable = new MappingFinderGable(Texture);
             if (!mappingFinderGable.FindMapping(new RequestedMapping(0f, 0f, width, height),
-                    TextureMappingMode.GableNoSemantics, checkValidity: false).Valid)
+                    TextureMappingMode.GableNoSemantics, useFallback: false).Valid)
             {
                 return 0.0;
             }
@@ -49,7 +49,7 @@ namespace EvviRex.Object.Building
         {
             MappingFinderGable mappingFinderGable = new MappingFinderGable(Texture);
             if (!mappingFinderGable.FindMapping(new RequestedMapping(0f, 0f, width, height),
-                    TextureMappingMode.GableWindow, checkValidity: false).Valid)
+                    TextureMappingMode.GableWindow, useFallback: false).Valid)
             {
                 return 0.0;
             }

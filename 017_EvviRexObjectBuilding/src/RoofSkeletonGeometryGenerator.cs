@@ -1,6 +1,7 @@
 #region
 
 using EvviRex.Geometry;
+using EvviRex.Utils;
 using StraightSkeletonNet;
 using StraightSkeletonNet.Primitives;
 using System;
@@ -151,7 +152,7 @@ namespace EvviRex.Object.Building
                 // Each wall face independently picks gable or whole window mapping at random by
                 // WindowedGablePercentage.
                 var gable = RandomHelper.Instance.NextDouble() <= WallTexture.WindowedGablePercentage;
-                wallMapper.GenerateTextureMapping(gable ? TextureMappingMode.Gable : TextureMappingMode.Whole);
+                wallMapper.GenerateTextureMapping(gable ? TextureMappingMode.GableWindow : TextureMappingMode.GableNoSemantics);
                 if (mode == GeometryMode.Roof)
                     return;
 
