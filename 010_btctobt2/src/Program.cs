@@ -1,5 +1,5 @@
 using System.IO;
-using EvviRex.Object.Processor;
+using Building = EvviRex.Object.Processor.Building;
 
 namespace btc_to_bt2 {
     internal class Program {
