@@ -42,12 +42,22 @@ namespace EvviRex.Utils
 
         /// <summary>
         /// Converts element text into the type of the named property of type (enums, numbers,
-        /// bools, strings, ...). Numbers are read invariant first, then in the machine's culture,
+        /// bools, strings, points, ...). Numbers are read invariant first, then in the machine's culture,
         /// which ToString() wrote them in.
         /// </summary>
         protected static object GetNodeObject(Type type, string propertyName, string text)
         {
-            TypeConverter converter = TypeDescriptor.GetConverter(type.GetProperty(propertyName).PropertyType);
+            Type propertyType = type.GetProperty(propertyName).PropertyType;
+            // PointF and RectangleF have no converter; their ToString() form is read back here.
+            if (propertyType == typeof(PointF))
+            {
+                return PointUtils.FromStringF(text);
+            }
+            if (propertyType == typeof(RectangleF))
+            {
+                return RectangleUtils.FromStringF(text);
+            }
+            TypeConverter converter = TypeDescriptor.GetConverter(propertyType);
             try
             {
                 return converter.ConvertFromInvariantString(text);
