@@ -108,7 +108,7 @@ public class ProcessorTests : IDisposable
             case AddPlacement: d.Latitude = 10.0; break;
             case AddEmptyLod: break;
             case OverrideBoundingBox: d.Scale = 2.0; break;
-            case QuadraticLodBatch: d.TriangleTarget = 2; break;
+            case QuadraticLodBatch: d.TriangleTarget = 70; break;
             case VertexClusterLodBatch: d.GridSize = 20.0; break;
             case FlatShade: part.SmoothShade(); break;
             case EmissivityMultiplication: part.Material.EmissiveTexture = "wall.png"; part.Material.EmissiveFactor = 1.5; d.EmissiveIntensityFactor = 2.0; break;
