@@ -5,13 +5,13 @@ namespace EvviRex.Texture.Object;
 public static class TexturePath
 {
     /// <summary>
-    /// Uses a backslash separator and replaces the extension, so "a\b", "x.png" and DDS give
-    /// "a\b\x.dds".
+    /// Joins with the platform separator and replaces the extension, so "a\b", "x.png" and DDS
+    /// give "a\b\x.dds" (a native image writer would take a backslash literally under Mono).
     /// </summary>
     public static string ConstructTexturePath(string folder, string filename, TextureFormatWrite format)
     {
         var extension = GetExtension(format);
-        return $"{folder}\\{Path.GetFileNameWithoutExtension(filename)}.{extension}";
+        return Path.Combine(folder, $"{Path.GetFileNameWithoutExtension(filename)}.{extension}");
     }
 
     /// <summary>

@@ -505,9 +505,9 @@ public class DrawcallMinimizer : ITransmitProgressMessage
                 }
                 foreach (TextureType type in Enum.GetValues<TextureType>())
                 {
-                    // Diffuse is the key itself and cube maps cannot be packed, so neither is
-                    // listed as a companion.
-                    if (type == TextureType.Environment || type == TextureType.Diffuse) continue;
+                    // Diffuse is the key itself, cube maps cannot be packed and NumberOfTextures
+                    // is only the count, so none is listed as a companion.
+                    if (type == TextureType.Environment || type == TextureType.Diffuse || type == TextureType.NumberOfTextures) continue;
                     // For a diffuse texture shared by several materials, the first material with a
                     // given companion type decides its map.
                     if (m.GetTexture(type) != string.Empty && dict.ContainsKey(type) == false)

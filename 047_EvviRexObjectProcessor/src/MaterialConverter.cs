@@ -159,7 +159,7 @@ namespace EvviRex.Object.Processor
                     ITextureImage textureImage = dictionary2[key2];
                     if (textureImage.Width != width || textureImage.Height != height)
                         textureImage = textureImage.Resize(width, height, 0);
-                    if (dictionary1[channel.Value].Invert != textureInfo0.GetChannel(key2).Invert)
+                    if (dictionary1[key2].Invert != textureInfo0.GetChannel(key2).Invert)
                         textureImage.InvertChannel(channel.Value);
                     byte[] channelBytes = textureImage.GetChannelBytes(channel.Value);
                     textureImage1.SetChannel(key2, channelBytes, false);
@@ -203,11 +203,9 @@ namespace EvviRex.Object.Processor
                 material.IsPbrMaterial = this._toProfile.IsPbrMaterial;
                 if (this._fromProfile.TexturedMaterialWhiteColor)
                     material.DiffuseColor = new Color(1.0, 1.0, 1.0, 1.0);
+                foreach (KeyValuePair<string, ITextureImage> localStorageTexture in this._texturesToUpdate!)
+                    TextureHelper.ReplaceTexture(_objectModel, localStorageTexture.Key, localStorageTexture.Key, localStorageTexture.Value, _textureCache);
             }
-            // Only the dictionary from the last textured material is replaced, because
-            // DetermineTexturesToUpdate builds a new one for each material.
-            foreach (KeyValuePair<string, ITextureImage> localStorageTexture in this._texturesToUpdate!)
-                TextureHelper.ReplaceTexture(_objectModel, localStorageTexture.Key, localStorageTexture.Key, localStorageTexture.Value, _textureCache);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
+using EvviRex.Object.DataModel.Interfaces;
 using EvviRex.Object.Processor;
 using EvviRex.Texture.Object;
 using EvviRex.Texture.Reader;
@@ -170,5 +171,277 @@ public class ProcessorTests : IDisposable
         var copy = (ModelPart)part.Clone();
         copy.Lod = lod;
         return copy;
+    }
+
+    private ObjectModel TwoTextureModel()
+    {
+        Png("wall.png", 6, Color.FromArgb(255, 200, 100, 50));
+        Png("roof.png", 6, Color.FromArgb(255, 20, 100, 150));
+        var model = Model();
+        var roof = (MeshPart)model.GetPart(model.RootNode, new Material(1, 1, 1) { DiffuseTexture = "roof.png" });
+        roof.AddTriangles([new Triangle(V(0, 0, 5, 0, 0), V(10, 0, 5, 1, 0), V(10, 10, 5, 1, 1))]);
+        return model;
+    }
+
+    [Fact]
+    public void TextureConverterOperatorHasTheServiceResizeWriteAndRewireTextures()
+    {
+        var service = new TextureConverterService(_cache, new AllTextureWriter());
+        var model = TwoTextureModel();
+        string output = Path.Combine(_dir, "out");
+        Directory.CreateDirectory(output);
+        var op = new TextureConverter { OutputPath = output, TextureFormat = TextureFormatWrite.BMP, RequireTextureSize = TextureSizeType.PowerOfTwo };
+
+        op.Perform(model, null);
+
+        Assert.Equal(new[] { "roof.bmp", "wall.bmp" }, model.MaterialList.Select(m => m.DiffuseTexture).OrderBy(t => t));
+        var written = new AllTextureReader().Read(Path.Combine(output, "wall.bmp"));
+        Assert.True(written.Width is 4 or 8 && written.Width == written.Height);
+        written.GetPixel(1, 1, out byte r, out _, out byte b, out _);
+        Assert.Equal((200, 50), (r, b));
+
+        // Minimizing draw calls puts both textures on one sheet, shared by every part.
+        model = TwoTextureModel();
+        op.MinimizeAmountTextures = true;
+        op.TextureSize = CommonTextureSize.size_128x128;
+        op.Perform(model, null);
+        Assert.Single(model.MaterialList.Select(m => m.DiffuseTexture).Distinct());
+        Assert.True(File.Exists(Path.Combine(output, model.MaterialList[0].DiffuseTexture)));
+        GC.KeepAlive(service);
+    }
+
+    [Fact]
+    public void KaiserResizeKeepsFlatColourAndEdges()
+    {
+        var image = new TextureImage(8, 8, Color.FromArgb(255, 200, 100, 50));
+        var small = EvviRex.Texture.Transform.TextureResize.Resize(image, 3, 5, EvviRex.Texture.Transform.TextureResizeFilter.KaiserFilter);
+        Assert.Equal((3, 5), (small.Width, small.Height));
+        Assert.All(Enumerable.Range(0, 15), i => { small.GetPixel(i / 3, i % 3, out byte r, out byte g, out byte b, out byte a); Assert.Equal((200, 100, 50, 255), (r, g, b, a)); });
+
+        // Left half black, right half white, down to 2 x 2: the halves stay apart.
+        var halves = new TextureImage(8, 8, Color.Black);
+        for (int row = 0; row < 8; row++)
+            for (int col = 4; col < 8; col++)
+                halves.SetPixel(row, col, 255, 255, 255, 255);
+        var two = EvviRex.Texture.Transform.TextureResize.Resize(halves, 2, 2, EvviRex.Texture.Transform.TextureResizeFilter.KaiserFilter);
+        two.GetPixel(0, 0, out byte left, out _, out _, out _);
+        two.GetPixel(0, 1, out byte right, out _, out _, out _);
+        Assert.True(left < 40 && right > 215, $"{left} {right}");
+    }
+
+    [Fact]
+    public void MaterialConverterTurnsSpecularGlossIntoMsfsRoughness()
+    {
+        MaterialConverterTexture Texture(TextureType type, params TextureChannelContent[] content)
+        {
+            var texture = new MaterialConverterTexture { Type = type };
+            var channels = new[] { TextureChannel.R, TextureChannel.G, TextureChannel.B, TextureChannel.A };
+            for (int i = 0; i < 4; i++)
+                texture.SetChannel(channels[i], new MaterialConverterTextureChannel { Content = content[i], FallbackValue = 255, Invert = content[i] == TextureChannelContent.Roughness });
+            return texture;
+        }
+        var diffuse = Texture(TextureType.Diffuse, TextureChannelContent.DiffuseR, TextureChannelContent.DiffuseG, TextureChannelContent.DiffuseB, TextureChannelContent.DiffuseA);
+        var fsx = new MaterialConverterProfile { Name = "FSX/P3D" };
+        fsx.AddTexture(diffuse);
+        fsx.AddTexture(Texture(TextureType.Specular, TextureChannelContent.SpecularR, TextureChannelContent.SpecularG, TextureChannelContent.SpecularB, TextureChannelContent.Roughness));
+        var msfs = new MaterialConverterProfile { Name = "MSFS", IsPbrMaterial = true };
+        msfs.AddTexture(diffuse);
+        msfs.AddTexture(Texture(TextureType.MetallicSmoothAo, TextureChannelContent.AO, TextureChannelContent.Roughness, TextureChannelContent.Metallic, TextureChannelContent.Fixed));
+        msfs.GetTexture(TextureType.MetallicSmoothAo).GetChannel(TextureChannel.G).Invert = false;
+        string folder = Path.Combine(_dir, "profiles");
+        Directory.CreateDirectory(folder);
+        new MaterialConverterProfileXmlSerializer().Save(fsx, Path.Combine(folder, "fsx.mcxmpf"));
+        new MaterialConverterProfileXmlSerializer().Save(msfs, Path.Combine(folder, "msfs.mcxmpf"));
+        Png("wall.png", 4, Color.FromArgb(255, 200, 100, 50));
+        Png("spec.png", 4, Color.FromArgb(60, 10, 10, 10));
+        var model = Model();
+        var material = model.MaterialList[0];
+        material.SpecularTexture = "spec.png";
+
+        new MaterialConverter(_cache, null, folder).Perform(model, new Scenery());
+
+        Assert.True(material.IsPbrMaterial);
+        Assert.Equal("", material.SpecularTexture);
+        Assert.EndsWith(".png", material.MetallicSmoothAoTexture);
+        var packed = _cache.GetTextureImage(material.MetallicSmoothAoTexture, model.FilePath, "");
+        packed.GetPixel(0, 0, out byte ao, out byte rough, out byte metal, out _);
+        Assert.Equal((255, 255 - 60, 255), (ao, rough, metal));
+    }
+
+    [Fact]
+    public void ProjectionCorrectionBendsFlatGeometryOverTheEarthAndBack()
+    {
+        var model = new ObjectModel(UpAxis.RightHandedZUp, 100) { Name = "runway" };
+        ((MeshPart)model.GetPart(model.RootNode, new Material(1, 1, 1))).AddTriangles([
+            new Triangle(V(-2000, -10, 0, 0, 0), V(2000, -10, 0, 1, 0), V(2000, 10, 0, 1, 1))]);
+        var scenery = new Scenery();
+        scenery.AddItem(model);
+        scenery.AddItem(new ObjectPlacement(52, 4, model.Guid));
+        var correction = new ProjectionCorrection();
+
+        correction.ApplyCorrection(scenery, ProjectionCorrectionMode.FlatToRound, ProjectionCorrectionModeAttachedObject.None);
+        var box = model.GetBoundingBox(0, false);
+        Assert.InRange(box.Min.Z, -0.4, -0.2);   // 2 km from the origin the earth falls away by about d^2 / 2R
+        Assert.Equal(ProjectionCorrectionMode.FlatToRound, ProjectionCorrection.GetObjectGeometryModeTag(model));
+
+        correction.ApplyCorrection(scenery, ProjectionCorrectionMode.RoundToFlat, ProjectionCorrectionModeAttachedObject.None);
+        Assert.InRange(model.GetBoundingBox(0, false).Min.Z, -0.01, 0.01);
+    }
+
+    [Fact]
+    public void MergeSliceFilterAndGridSplitTheGeometry()
+    {
+        var model = Model();
+        ObjectMerger.MergeObjects(model, Model(), offset: new Vector3D(20, 0, 0));
+        Assert.Equal(6, Triangles(model));
+        Assert.Equal(30, model.GetBoundingBox(0, false).Size.X, 6);
+
+        model = Model();
+        model.Scale(20);
+        new ObjectSlicer(model).Slice(50);
+        Assert.True(Triangles(model) > 3);
+        Assert.Equal(200, model.GetBoundingBox(0, false).Size.X, 6);
+
+        model = Model();
+        new ObjectFilter(model).FilterNonGroundPolygons();
+        Assert.Equal(2, Triangles(model));
+        Assert.Equal(0, model.GetBoundingBox(0, false).Size.Z, 6);
+
+        model = Model();
+        new ObjectFilter(model).FilterGroundPolygons();
+        Assert.Equal(1, Triangles(model));
+
+        var cells = new ObjectGridFilter(Model()).GridFilterObject(4);
+        Assert.Equal(3, cells.Sum(c => Triangles(c)));
+        Assert.True(cells.Count(c => Triangles(c) > 0) > 1);
+    }
+
+    [Fact]
+    public void FootprintAndPlatformsComeFromTheUpwardFaces()
+    {
+        var model = Model();
+        var footprint = new FootprintGenerator().GenerateFootprintObject(model, 1.0);
+        Assert.Equal(2, Triangles(footprint));
+        Assert.Equal(3, Triangles(model));
+
+        var polygons = new FootprintGenerator().GenerateFootprintPolygons(model, new ObjectPlacement(52, 4, model.Guid));
+        var polygon = Assert.Single(polygons);
+        Assert.Equal(4, polygon.NumberOfVertices);
+        Assert.All(polygon.Vertices, v => Assert.InRange(v.Y, 52, 52.001));
+
+        new PlatformGenerator(model).CreatePlatforms(0.9, false, null);
+        var platform = Assert.Single(model.AttachedObjectList.OfType<AttachedPlatform>());
+        Assert.Equal(2, platform.TriangleList.Count);
+    }
+
+    [Fact]
+    public void SceneBuilderPlacesEveryPlacedModelInOneObject()
+    {
+        var model = Model();
+        var scenery = new Scenery();
+        scenery.AddItem(model);
+        scenery.AddItem(new ObjectPlacement(52, 4, model.Guid));
+        scenery.AddItem(new ObjectPlacement(52.001, 4, model.Guid));
+        scenery.AddItem(new ObjectPlacement(52, 4, Guid.NewGuid()));
+        var builder = new SceneBuilder(null);
+        builder.AddScenery(scenery);
+
+        var combined = builder.GenerateScene();
+
+        Assert.Equal((2, 1), (builder.PlacedObjects(), builder.MissingObjects()));
+        Assert.Equal(6, Triangles(combined.ActiveObjectModel));
+        Assert.Equal(52.0005, combined.ActiveObjectPlacement.Latitude, 6);
+        Assert.InRange(combined.ActiveObjectModel.GetBoundingBox(0, false).Size.Z, 120, 122);   // 0.001 degree of latitude and the 10 m model
+    }
+
+    [Fact]
+    public void Xml2SurfaceTypeWritesAnAreaPerApron()
+    {
+        string xml = Path.Combine(_dir, "apron.xml"), sca = Path.Combine(_dir, "apron.sca");
+        File.WriteAllText(xml, "<FSData><Airport><Aprons><Apron>" +
+            "<Vertex lon=\"4.0\" lat=\"52.0\"/><Vertex lon=\"4.001\" lat=\"52.0\"/><Vertex lon=\"4.001\" lat=\"52.001\"/><Vertex lon=\"4.0\" lat=\"52.001\"/>" +
+            "</Apron></Aprons></Airport></FSData>");
+
+        Xml2SurfaceTypeConverter.ConvertXml2Sca(xml, sca);
+
+        var lines = File.ReadAllLines(sca);
+        Assert.StartsWith("Header( 1 52.001 52 4 4.001 )", lines[0]);
+        Assert.Single(lines, l => l.StartsWith("Area( 5 52.0005 4.0005"));
+        Assert.Equal(2, lines.Count(l => l.StartsWith("SenseBorder(")));
+        Assert.Contains("-343 -556", lines);   // a corner in decimetres from the apron centre
+    }
+
+    [Fact]
+    public void ObjectProcessorFactoryBuildsEveryProcessorType()
+    {
+        var factory = new ObjectProcessorFactory(_cache);
+        foreach (ObjectProcessorType type in Enum.GetValues(typeof(ObjectProcessorType)))
+            Assert.NotNull(factory.CreateObjectProcessor(type));
+        Assert.Throws<NotSupportedException>(() => factory.CreateObjectProcessor((ObjectProcessorType)99));
+    }
+
+    private class Host : IReceiveImportObjects, ITransmitSceneryChanged, IReceiveExportObject, ITransmitExportFinished
+    {
+        public readonly List<string> Exported = [];
+        public Func<string, Scenery> Read;
+        public event SceneryChanged SceneryChanged;
+        public event ExportFinished ExportFinished;
+        public void OnImportObjects(IEnumerable<string> filenames) => SceneryChanged?.Invoke(SceneryChangeLevel.NewScenery, Read(filenames.Single()));
+        public void OnExportObject(ExporterParametersObject parameters)
+        {
+            Exported.Add(Path.GetFileName(parameters.FileName) + ":" + ((ObjectModel)parameters.Object).Name);
+            ExportFinished?.Invoke();
+        }
+    }
+
+    [Fact]
+    public void BatchConverterRunsOperatorsAndExportsEachFileThenSavesItsSettings()
+    {
+        var host = new Host { Read = file => { var s = new Scenery(); var m = Model(); m.FilePath = file; s.AddItem(m); return s; } };
+        var batch = new BatchConverter(_cache) { OutputFolder = _dir, OutputMode = BatchOutputMode.Objects, ExporterExtension = ".bgl", Format = ShortFormat.BGL, SaveLog = true };
+        batch.AddFiles([Path.Combine(_dir, "a.x"), Path.Combine(_dir, "b.x")]);
+        batch.AddOperator(new RenameObject { Name = "pre_" });
+        EventDistributor.Instance.RegisterComponent(host);
+        try
+        {
+            batch.Process();
+        }
+        finally
+        {
+            EventDistributor.Instance.UnRegisterComponent(host);
+            EventDistributor.Instance.UnRegisterComponent(batch);
+        }
+
+        Assert.Equal(new[] { "a.bgl:pre_cube", "b.bgl:pre_cube" }, host.Exported);
+        Assert.Empty(batch.Files);
+        Assert.True(File.Exists(Path.Combine(_dir, "batch_convert.log")));
+
+        var factory = new BatchOperatorFactory(_cache, new AllTextureWriter(), null);
+        string mbc = Path.Combine(_dir, "settings.mbc");
+        new BatchConverterXmlSerializer(factory).Save(batch, mbc);
+        var loaded = new BatchConverter(_cache);
+        EventDistributor.Instance.UnRegisterComponent(loaded);
+        new BatchConverterXmlSerializer(factory).Load(mbc, loaded);
+        Assert.Equal((BatchOutputMode.Objects, ShortFormat.BGL, _dir), (loaded.OutputMode, loaded.Format, loaded.OutputFolder));
+        Assert.Equal("pre_", ((RenameObject)Assert.Single(loaded.Operators)).Name);
+    }
+
+    [Fact]
+    public void OperatorsSkipWhatIsAlreadyDoneOrUnknown()
+    {
+        var model = Model();
+        var scenery = new Scenery();
+        new AddEmptyLod().Perform(model, scenery);
+        new AddEmptyLod { LOD = 7 }.Perform(model, scenery);
+        Assert.Single(model.ModelPartList, p => p.EmptyLod);
+
+        var material = model.MaterialList[0];
+        var before = material.AlphaTestThreshold;
+        new ApplyMaterialTemplate(_cache, _dir) { SelectedTemplate = "no such template" }.Perform(model, scenery);
+        new ApplyMaterialTemplate(_cache, _dir) { Filter = "other.png", FilterOn = MaterialFilterOn.DiffuseTexture, FilterMode = MaterialFilterMode.Equals }.Perform(model, scenery);
+        Assert.Equal(before, material.AlphaTestThreshold);
+
+        new KeepHighestLod().Perform(model, scenery);
+        Assert.Contains(100, model.GetLods());
     }
 }
