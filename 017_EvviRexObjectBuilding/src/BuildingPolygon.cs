@@ -394,9 +394,9 @@ namespace EvviRex.Object.Building
             int longestIndex = FindLongestEdgeIndex();
             for (int i = 0; i < NumberOfVertices; i++)
             {
-                // Edges with the parity of the longest edge become full gables, and the other pair
-                // gets the requested mode.
-                _edgeProperties[i].Gable = i % 2 != longestIndex % 2 ? gableMode : GableMode.FullGable;
+                // Edges with the parity of the longest edge stay sloped, and the other (end) pair
+                // gets the requested gable mode.
+                _edgeProperties[i].Gable = i % 2 != longestIndex % 2 ? gableMode : GableMode.NoGable;
             }
         }
 

@@ -1,0 +1,105 @@
+using System.Drawing;
+using System.Reflection;
+using EvviRex.Geometry;
+using EvviRex.Object.Building;
+using EvviRex.Object.DataModel;
+using Xunit;
+
+namespace EvviRex.Tests;
+
+public class BuildingTests : IDisposable
+{
+    private readonly string _dir = Path.Combine(Path.GetTempPath(), "evvirex-bld-" + Guid.NewGuid().ToString("N"));
+
+    public BuildingTests() => Directory.CreateDirectory(_dir);
+
+    public void Dispose() => Directory.Delete(_dir, true);
+
+    /// <summary>A 10 x 20 m footprint, 5 m high.</summary>
+    private static BuildingPolygon Footprint(RoofType roof)
+    {
+        var polygon = new Polygon();
+        polygon.AddVertex(new Vertex(0, 0, 0));
+        polygon.AddVertex(new Vertex(10, 0, 0));
+        polygon.AddVertex(new Vertex(10, 20, 0));
+        polygon.AddVertex(new Vertex(0, 20, 0));
+        return new BuildingPolygon(polygon) { Height = 5, RoofType = roof };
+    }
+
+    [Theory]
+    [InlineData(RoofType.Flat, GableMode.NoGable, 5.0, 5.0)]
+    [InlineData(RoofType.Parapets, GableMode.NoGable, 6.0, 6.0)]
+    [InlineData(RoofType.Hipped, GableMode.NoGable, 7.8, 8.0)]
+    [InlineData(RoofType.Hipped, GableMode.FullGable, 7.8, 8.0)]
+    [InlineData(RoofType.Mansard, GableMode.HalfGable, 5.5, 8.5)]
+    public void BuildingFromFootprintGetsWallsAndRoof(RoofType roof, GableMode gable, double minTop, double maxTop)
+    {
+        var polygon = Footprint(roof);
+        polygon.AutoAssignGabledEdges(gable);
+        var model = new BuildingGenerator().CreateBuilding(new BuildingDefinition(polygon));
+
+        Assert.Equal(new[] { 100 }, model.GetLods());
+        Assert.True(model.ModelPartList.Sum(p => p.NumberOfTriangles) >= 10);
+        var box = model.GetBoundingBox(0, false);
+        Assert.InRange(box.Max.Y - box.Min.Y, minTop, maxTop);   // Y is up in the building model
+        Assert.InRange(Math.Max(box.Size.X, box.Size.Z), 19.9, 20.6);
+    }
+
+    [Theory]
+    [InlineData(DormerRoofType.Flat)]
+    [InlineData(DormerRoofType.Sloped)]
+    [InlineData(DormerRoofType.Hipped)]
+    [InlineData(DormerRoofType.GabledHipped)]
+    public void ChimneyAndDormerSitOnTheRoof(DormerRoofType dormerRoof)
+    {
+        var polygon = Footprint(RoofType.Hipped);
+        var definition = new BuildingDefinition(polygon);
+        var plain = new BuildingGenerator().CreateBuilding(new BuildingDefinition(Footprint(RoofType.Hipped)));
+        definition.AddFeature(new ChimneyPlacer().PlaceChimney(polygon));
+        definition.AddFeature(new DormerPlacer().PlaceDormer(polygon, dormerRoof));
+
+        var model = new BuildingGenerator().CreateBuilding(definition);
+
+        Assert.True(model.ModelPartList.Sum(p => p.NumberOfTriangles) > plain.ModelPartList.Sum(p => p.NumberOfTriangles));
+    }
+
+    [Fact]
+    public void BtcToBt2ConvertsABuildingTextureConfiguration()
+    {
+        var configuration = new EvviRex.Object.Processor.Building.TextureConfiguration();
+        configuration.AddTexture(new EvviRex.Object.Processor.Building.BuildingTexture
+        {
+            File = Path.Combine(_dir, "wall.png"),
+            Offset = new PointF(0.1f, 0.2f),
+            Size = new PointF(0.5f, 0.25f),
+            WindowOffset = new PointF(0.05f, 0),
+            Windows = [new RectangleF(0.1f, 0.1f, 0.2f, 0.3f)]
+        }, "walls");
+        string btc = Path.Combine(_dir, "in.btc"), bt2 = Path.Combine(_dir, "out.bt2");
+        configuration.Save(btc);
+        var main = Assembly.Load("btc_to_bt2").GetType("btc_to_bt2.Program").GetMethod("Main");
+
+        main.Invoke(null, [new[] { btc, bt2 }]);
+
+        Assert.True(TextureConfigurationXmlSerializer.IsValid(bt2));
+        var texture = Assert.Single(new TextureConfigurationXmlSerializer().Load(bt2).Textures["walls"]);
+        Assert.Equal(new PointF(0.1f, 0.2f), texture.Offset);
+        Assert.Equal(new PointF(0.05f, 0), texture.SemanticOffset);
+        Assert.Equal(new RectangleF(0.1f, 0.1f, 0.2f, 0.3f), Assert.Single(texture.Semantics).Position);
+
+        // Wrong arguments print the usage and write nothing.
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            main.Invoke(null, [new[] { btc }]);
+            main.Invoke(null, [new[] { bt2, btc }]);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Equal(2, output.ToString().Split('\n').Count(l => l.StartsWith("Usage: btc_to_bt2 <in.btc> <out.bt2>")));
+    }
+}
