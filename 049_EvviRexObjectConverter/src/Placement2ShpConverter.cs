@@ -1,4 +1,4 @@
-using EvviRex.FSUtils;
+using EvviRex.Utils.FS;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.Reader;
 using MapTools;
@@ -50,8 +50,8 @@ namespace EvviRex.ObjectConverter
                     {
                         // The first file that defines a guid wins; later definitions of the same
                         // guid are ignored.
-                        if (!objDict.ContainsKey(stat.GUID))
-                            objDict.Add(stat.GUID, Path.GetFileNameWithoutExtension(stat.Name).ToLower());
+                        if (!objDict.ContainsKey(stat.Guid))
+                            objDict.Add(stat.Guid, Path.GetFileNameWithoutExtension(stat.Name).ToLower());
                     }
                 }
             }
@@ -104,7 +104,7 @@ namespace EvviRex.ObjectConverter
             int fScalY = ShapeLib.DBFAddField(hDBF, "SCALy", ShapeLib.DBFFieldType.FTDouble, 16, 6);
             int fScalZ = ShapeLib.DBFAddField(hDBF, "SCALz", ShapeLib.DBFFieldType.FTDouble, 16, 6);
 
-            ObjectReader bglReader = _objectReaderFactory.CreateReader(ObjectReaderType.BGLX);
+            ObjectReader bglReader = _objectReaderFactory.CreateReader(ObjectReaderType.BglX);
             // Unlike ScanFolderForObjects this throws if the scenery folder does not exist.
             foreach (string fileName in Directory.GetFiles(sceneryfolder, "*.bgl"))   //For all bgl files excluding model files
             {
