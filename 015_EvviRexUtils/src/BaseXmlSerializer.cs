@@ -42,18 +42,16 @@ namespace EvviRex.Utils
 
         /// <summary>
         /// Converts element text into the type of the named property of type (enums, numbers,
-<<<<<<< HEAD
-        /// bools, strings, points, ...). Numbers are read invariant first, then in the machine's culture,
-        /// which ToString() wrote them in.
-=======
         /// bools, strings, ...). Numbers are read invariant first, then in the machine's culture,
         /// which ToString() wrote them in. A Point is read back from its ToString() form "{X=1,Y=2}".
->>>>>>> main
         /// </summary>
         protected static object GetNodeObject(Type type, string propertyName, string text)
         {
             Type propertyType = type.GetProperty(propertyName).PropertyType;
-<<<<<<< HEAD
+            if (propertyType == typeof(Point))
+            {
+                text = text.Trim('{', '}').Replace("X=", "").Replace("Y=", "");
+            }
             // PointF and RectangleF have no converter; their ToString() form is read back here.
             if (propertyType == typeof(PointF))
             {
@@ -62,11 +60,6 @@ namespace EvviRex.Utils
             if (propertyType == typeof(RectangleF))
             {
                 return RectangleUtils.FromStringF(text);
-=======
-            if (propertyType == typeof(Point))
-            {
-                text = text.Trim('{', '}').Replace("X=", "").Replace("Y=", "");
->>>>>>> main
             }
             TypeConverter converter = TypeDescriptor.GetConverter(propertyType);
             try
