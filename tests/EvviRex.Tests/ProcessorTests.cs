@@ -232,26 +232,7 @@ public class ProcessorTests : IDisposable
     [Fact]
     public void MaterialConverterTurnsSpecularGlossIntoMsfsRoughness()
     {
-        MaterialConverterTexture Texture(TextureType type, params TextureChannelContent[] content)
-        {
-            var texture = new MaterialConverterTexture { Type = type };
-            var channels = new[] { TextureChannel.R, TextureChannel.G, TextureChannel.B, TextureChannel.A };
-            for (int i = 0; i < 4; i++)
-                texture.SetChannel(channels[i], new MaterialConverterTextureChannel { Content = content[i], FallbackValue = 255, Invert = content[i] == TextureChannelContent.Roughness });
-            return texture;
-        }
-        var diffuse = Texture(TextureType.Diffuse, TextureChannelContent.DiffuseR, TextureChannelContent.DiffuseG, TextureChannelContent.DiffuseB, TextureChannelContent.DiffuseA);
-        var fsx = new MaterialConverterProfile { Name = "FSX/P3D" };
-        fsx.AddTexture(diffuse);
-        fsx.AddTexture(Texture(TextureType.Specular, TextureChannelContent.SpecularR, TextureChannelContent.SpecularG, TextureChannelContent.SpecularB, TextureChannelContent.Roughness));
-        var msfs = new MaterialConverterProfile { Name = "MSFS", IsPbrMaterial = true };
-        msfs.AddTexture(diffuse);
-        msfs.AddTexture(Texture(TextureType.MetallicSmoothAo, TextureChannelContent.AO, TextureChannelContent.Roughness, TextureChannelContent.Metallic, TextureChannelContent.Fixed));
-        msfs.GetTexture(TextureType.MetallicSmoothAo).GetChannel(TextureChannel.G).Invert = false;
-        string folder = Path.Combine(_dir, "profiles");
-        Directory.CreateDirectory(folder);
-        new MaterialConverterProfileXmlSerializer().Save(fsx, Path.Combine(folder, "fsx.mcxmpf"));
-        new MaterialConverterProfileXmlSerializer().Save(msfs, Path.Combine(folder, "msfs.mcxmpf"));
+        string folder = Path.Combine(AppContext.BaseDirectory, "material_profiles");
         Png("wall.png", 4, Color.FromArgb(255, 200, 100, 50));
         Png("spec.png", 4, Color.FromArgb(60, 10, 10, 10));
         var model = Model();
@@ -265,7 +246,7 @@ public class ProcessorTests : IDisposable
         Assert.EndsWith(".png", material.MetallicSmoothAoTexture);
         var packed = _cache.GetTextureImage(material.MetallicSmoothAoTexture, model.FilePath, "");
         packed.GetPixel(0, 0, out byte ao, out byte rough, out byte metal, out _);
-        Assert.Equal((255, 255 - 60, 255), (ao, rough, metal));
+        Assert.Equal((255, 255 - 60, 0), (ao, rough, metal));
     }
 
     [Fact]
