@@ -61,7 +61,7 @@ namespace EvviRex.Object.Building
         {
             // The model is recreated per call, so geometry from an earlier call is never carried
             // over.
-            _obj = new ObjectModel(UpAxis.RightHandedYUp, 100);
+            _obj = new ObjectModel(UpAxis.RightHandedZUp, 100);
             _buildingDefinition = buildingDefinition;
             foreach (BuildingPolygon p in _buildingDefinition.GetPolygons())
             {

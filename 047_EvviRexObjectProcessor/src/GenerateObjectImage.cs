@@ -80,10 +80,10 @@ namespace EvviRex.Object.Processor
         {
             // No extension is added here. The path is passed without one, together with Format, to
             // the handler.
-            string filepath = OutputFolder + "\\";
+            string filepath = OutputFolder + Path.DirectorySeparatorChar;
             if (FilenameSubFolder)
             {
-                filepath += Path.GetFileName(obj.FilePath) + "\\";
+                filepath += Path.GetFileName(obj.FilePath) + Path.DirectorySeparatorChar;
             }
 
             if (ImageName == ImageNameClass.FSXGUID)

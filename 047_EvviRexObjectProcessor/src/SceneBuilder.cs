@@ -252,7 +252,7 @@ public class SceneBuilder : ITransmitProgressMessage
 
   private void ConstructCombinedScenery()
   {
-    ObjectModel combinedModel = new(UpAxis.RightHandedYUp, -999)
+    ObjectModel combinedModel = new(UpAxis.RightHandedZUp, -999)
     {
       Name = "Combined Scene",
     };

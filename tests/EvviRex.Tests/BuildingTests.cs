@@ -41,8 +41,8 @@ public class BuildingTests : IDisposable
         Assert.Equal(new[] { 100 }, model.GetLods());
         Assert.True(model.ModelPartList.Sum(p => p.NumberOfTriangles) >= 10);
         var box = model.GetBoundingBox(0, false);
-        Assert.InRange(box.Max.Y - box.Min.Y, minTop, maxTop);   // Y is up in the building model
-        Assert.InRange(Math.Max(box.Size.X, box.Size.Z), 19.9, 20.6);
+        Assert.InRange(box.Max.Z - box.Min.Z, minTop, maxTop);
+        Assert.InRange(box.Size.Y, 19.9, 20.6);
     }
 
     [Theory]

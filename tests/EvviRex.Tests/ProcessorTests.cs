@@ -150,7 +150,7 @@ public class ProcessorTests : IDisposable
             case AnimationFixer: Assert.DoesNotContain(model.NodeList, n => n.HasAnimation()); break;
             case FlatShade: Assert.All(Enumerable.Range(0, 9), i => Assert.Equal(1, part.GetTriangleNormal(i / 3).Dot(part.GetNormal(i / 3, i % 3)), 6)); break;
             case SmoothShade: Assert.True(part.NumberOfVertices < 9); break;
-            case GenerateObjectImage: Assert.Equal(_dir + "\\{" + model.Guid + "}", receiver.File); break;
+            case GenerateObjectImage: Assert.Equal(Path.Combine(_dir, "{" + model.Guid + "}"), receiver.File); break;
             case GroundPolygonConverter: Assert.Equal(scenery.ObjectModelList.Count, scenery.PlacementList.Count); Assert.True(scenery.ObjectModelList.Count > 1); Assert.All(scenery.PlacementList, p => Assert.InRange(p.Latitude, 51.99, 52.01)); break;
             case TextureMatcher: Assert.Equal("brick.png", part.Material.DiffuseTexture); break;
             case KeepHighestLod: Assert.Equal(new[] { 100 }, model.GetLods()); break;
@@ -332,7 +332,7 @@ public class ProcessorTests : IDisposable
         Assert.Equal((2, 1), (builder.PlacedObjects(), builder.MissingObjects()));
         Assert.Equal(6, Triangles(combined.ActiveObjectModel));
         Assert.Equal(52.0005, combined.ActiveObjectPlacement.Latitude, 6);
-        Assert.InRange(combined.ActiveObjectModel.GetBoundingBox(0, false).Size.Z, 120, 122);   // 0.001 degree of latitude and the 10 m model
+        Assert.InRange(combined.ActiveObjectModel.GetBoundingBox(0, false).Size.Y, 120, 122);   // 0.001 degree of latitude and the 10 m model
     }
 
     [Fact]
