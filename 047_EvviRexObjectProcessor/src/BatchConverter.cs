@@ -103,7 +103,7 @@ namespace EvviRex.Object.Processor
             }
             else
             {
-                OnExportFinished();
+                ImportObjectModel();
             }
         }
 

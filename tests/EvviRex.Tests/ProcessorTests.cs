@@ -378,9 +378,10 @@ public class ProcessorTests : IDisposable
     [Fact]
     public void BatchConverterRunsOperatorsAndExportsEachFileThenSavesItsSettings()
     {
-        var host = new Host { Read = file => { var s = new Scenery(); var m = Model(); m.FilePath = file; s.AddItem(m); return s; } };
+        // A file that gives no scenery is skipped and the batch goes on with the next.
+        var host = new Host { Read = file => { if (file.EndsWith("c.x")) return null; var s = new Scenery(); var m = Model(); m.FilePath = file; s.AddItem(m); return s; } };
         var batch = new BatchConverter(_cache) { OutputFolder = _dir, OutputMode = BatchOutputMode.Objects, ExporterExtension = ".bgl", Format = ShortFormat.BGL, SaveLog = true };
-        batch.AddFiles([Path.Combine(_dir, "a.x"), Path.Combine(_dir, "b.x")]);
+        batch.AddFiles([Path.Combine(_dir, "a.x"), Path.Combine(_dir, "c.x"), Path.Combine(_dir, "b.x")]);
         batch.AddOperator(new RenameObject { Name = "pre_" });
         EventDistributor.Instance.RegisterComponent(host);
         try
@@ -405,6 +406,8 @@ public class ProcessorTests : IDisposable
         new BatchConverterXmlSerializer(factory).Load(mbc, loaded);
         Assert.Equal((BatchOutputMode.Objects, ShortFormat.BGL, _dir), (loaded.OutputMode, loaded.Format, loaded.OutputFolder));
         Assert.Equal("pre_", ((RenameObject)Assert.Single(loaded.Operators)).Name);
+        File.WriteAllText(mbc, File.ReadAllText(mbc).Replace("<SaveLog>", "<Unknown>x</Unknown><SaveLog>"));
+        Assert.Throws<NotSupportedException>(() => new BatchConverterXmlSerializer(factory).Load(mbc, loaded));
     }
 
     [Fact]
