@@ -1,24 +1,17 @@
 using System;
 
-using EvviRex.Logging;
 using EvviRex.Object.DataModel;
 using EvviRex.Texture;
 using EvviRex.Utils;
 using EvviRex.Utils.glTf;
-using EvviRex.Utils.Obfuscate;
 
-using EvviRex.Utils.Data;
-using EvviRex.Utils.Coordinates;
 using System.Numerics;
-using EvviRex.Utils.Geometry;
-using EvviRex.Utils.Converters;
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
-using EvviRex.Utils.Interfaces;
 
 namespace EvviRex.Object.Reader
 {
-    public class GlTfReader : ObjectReader
+    public partial class GlTfReader : ObjectReader
     {
         /// <summary>
         /// Copies the simulator's UV option extension from a parsed glTF material onto mat; the

@@ -6,6 +6,7 @@ using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.DataModel.Interfaces;
 using EvviRex.Object.Processor;
+using EvviRex.Object.Reader;
 using EvviRex.Texture.Object;
 using EvviRex.Texture.Reader;
 using EvviRex.Texture.Writer;
@@ -427,5 +428,34 @@ public class ProcessorTests : IDisposable
 
         new KeepHighestLod().Perform(model, scenery);
         Assert.Contains(100, model.GetLods());
+    }
+
+    [Fact]
+    public void Placement2ShpWritesAPointPerPlacementOfTheSceneryFolder()
+    {
+        string shp = Path.Combine(_dir, "places.shp");
+        new EvviRex.ObjectConverter.Placement2ShpConverter(new ObjectReaderFactory(null, null))
+            .ConvertPlacement2SHP(Path.Combine(AppContext.BaseDirectory, "data", "049", "scenery"), shp, Path.Combine(_dir, "lib1"), Path.Combine(_dir, "lib2"));
+
+        var shape = File.ReadAllBytes(shp);
+        Assert.Equal(100 + 2 * 28, shape.Length);   // header and two point records
+        Assert.Equal(8.002, BitConverter.ToDouble(shape, 100 + 28 + 12), 5);
+        Assert.Equal(47.001, BitConverter.ToDouble(shape, 100 + 28 + 20), 5);
+        string dbf = File.ReadAllText(Path.ChangeExtension(shp, ".dbf"));
+        Assert.Contains("11111111-2222-3333-4444-555555555555", dbf);
+        Assert.True(File.Exists(Path.ChangeExtension(shp, ".prj")));
+    }
+
+    [Fact]
+    public void SceneBuilderReadsPlacementsAndModelsThroughTheReaders()
+    {
+        var builder = new SceneBuilder(new ObjectReaderFactory(null, null).CreateAllReader());
+        builder.AddBglFile(Path.Combine(AppContext.BaseDirectory, "data", "047", "scene.xml"));
+
+        var combined = builder.GenerateScene(onlyHighestLod: true);
+
+        Assert.Equal((2, 0), (builder.PlacedObjects(), builder.MissingObjects()));
+        Assert.Equal(4, Triangles(combined.ActiveObjectModel));
+        Assert.Equal(47.00025, combined.ActiveObjectPlacement.Latitude, 6);
     }
 }
