@@ -360,6 +360,16 @@ public class ProcessorTests : IDisposable
         foreach (ObjectProcessorType type in Enum.GetValues(typeof(ObjectProcessorType)))
             Assert.NotNull(factory.CreateObjectProcessor(type));
         Assert.Throws<NotSupportedException>(() => factory.CreateObjectProcessor((ObjectProcessorType)99));
+
+        // Every reader asks the factory for its post-processors and so can be built with it.
+        var readers = new ObjectReaderFactory(factory, _cache);
+        foreach (ObjectReaderType type in Enum.GetValues(typeof(ObjectReaderType)))
+        {
+            try { Assert.NotNull(readers.CreateReader(type)); }
+            catch (NotSupportedException e) { Assert.StartsWith("Reader type", e.Message); }
+        }
+        var scenery = (Scenery)readers.CreateAllReader().ReadObject(Path.Combine(AppContext.BaseDirectory, "data", "047", "scene.xml"));
+        Assert.Equal(2, Triangles(Assert.Single(scenery.ObjectModelList)));
     }
 
     private class Host : IReceiveImportObjects, ITransmitSceneryChanged, IReceiveExportObject, ITransmitExportFinished
