@@ -372,42 +372,51 @@ public class ProcessorTests : IDisposable
         Assert.Equal(2, Triangles(Assert.Single(scenery.ObjectModelList)));
     }
 
-    private class Host : IReceiveImportObjects, ITransmitSceneryChanged, IReceiveExportObject, ITransmitExportFinished
+    private class Exporter : IReceiveExportObject, ITransmitExportFinished, IReceiveObjectChanged
     {
         public readonly List<string> Exported = [];
-        public Func<string, Scenery> Read;
-        public event SceneryChanged SceneryChanged;
+        public readonly System.Threading.ManualResetEventSlim Done = new();
         public event ExportFinished ExportFinished;
-        public void OnImportObjects(IEnumerable<string> filenames) => SceneryChanged?.Invoke(SceneryChangeLevel.NewScenery, Read(filenames.Single()));
         public void OnExportObject(ExporterParametersObject parameters)
         {
             Exported.Add(Path.GetFileName(parameters.FileName) + ":" + ((ObjectModel)parameters.Object).Name);
             ExportFinished?.Invoke();
+        }
+        public void OnObjectChanged(ObjectChangeLevel level, dynamic obj, object sender, string description)
+        {
+            if (level == ObjectChangeLevel.Clear && sender is BatchConverter) Done.Set();
         }
     }
 
     [Fact]
     public void BatchConverterRunsOperatorsAndExportsEachFileThenSavesItsSettings()
     {
-        // A file that gives no scenery is skipped and the batch goes on with the next.
-        var host = new Host { Read = file => { if (file.EndsWith("c.x")) return null; var s = new Scenery(); var m = Model(); m.FilePath = file; s.AddItem(m); return s; } };
+        // The readers' All reader answers the imports, as in the program; a file it cannot read is skipped.
+        EventDistributor.ResetInstance();
+        foreach (string file in new[] { "scene.xml", "quad9.mdl" })
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "047", file), Path.Combine(_dir, file));
+        File.Copy(Path.Combine(_dir, "scene.xml"), Path.Combine(_dir, "b.xml"));
+        var reader = new ObjectReaderFactory(null, _cache).CreateAllReader();
+        var exporter = new Exporter();
         var batch = new BatchConverter(_cache) { OutputFolder = _dir, OutputMode = BatchOutputMode.Objects, ExporterExtension = ".bgl", Format = ShortFormat.BGL, SaveLog = true };
-        batch.AddFiles([Path.Combine(_dir, "a.x"), Path.Combine(_dir, "c.x"), Path.Combine(_dir, "b.x")]);
+        batch.AddFiles([Path.Combine(_dir, "scene.xml"), Path.Combine(_dir, "missing.x"), Path.Combine(_dir, "b.xml")]);
         batch.AddOperator(new RenameObject { Name = "pre_" });
-        EventDistributor.Instance.RegisterComponent(host);
+        EventDistributor.Instance.RegisterComponent(exporter);
         try
         {
             batch.Process();
+            Assert.True(exporter.Done.Wait(20000));
         }
         finally
         {
-            EventDistributor.Instance.UnRegisterComponent(host);
-            EventDistributor.Instance.UnRegisterComponent(batch);
+            EventDistributor.ResetInstance();
         }
 
-        Assert.Equal(new[] { "a.bgl:pre_cube", "b.bgl:pre_cube" }, host.Exported);
+        Assert.Equal(new[] { "quad9.bgl", "quad9.bgl" }, exporter.Exported.Select(e => e.Split(':')[0]));   // named after the model file
+        Assert.All(exporter.Exported, e => Assert.StartsWith("pre_", e.Split(':')[1]));
         Assert.Empty(batch.Files);
         Assert.True(File.Exists(Path.Combine(_dir, "batch_convert.log")));
+        GC.KeepAlive(reader);
 
         var factory = new BatchOperatorFactory(_cache, new AllTextureWriter(), null);
         string mbc = Path.Combine(_dir, "settings.mbc");
