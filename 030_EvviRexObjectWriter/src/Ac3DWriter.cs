@@ -76,7 +76,7 @@ namespace EvviRex.Object.Writer
 
                rootNode.AddChild(objectModelClone.RootNode);
 
-               ObjectModel output = new ObjectModel(UpAxis.Z_UP, -999);
+               ObjectModel output = new ObjectModel(UpAxis.RightHandedZUp, -999);
                output.RootNode = rootNode;
 
                output.OptimizeSceneGraph();

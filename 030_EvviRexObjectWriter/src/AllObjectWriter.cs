@@ -171,9 +171,9 @@ namespace EvviRex.Object.Writer
                         var objectToWriteNoShadow = objectToWrite;
                         // Formats that cannot hold a shadow model get a copy without it, which
                         // also lowers the representation count checked below.
-                        if(!writer.SupportsShadowModel(param.Format) && objectToWrite.HasRepresentation(DataModel.NodeRepresentation.ShadowModel))
+                        if(!writer.SupportsShadowModel(param.Format) && objectToWrite.HasRepresentation(DataModel.NodeRepresentation.Shadow))
                         {
-                            objectToWriteNoShadow = objectToWrite.RemoveRepresentation(DataModel.NodeRepresentation.ShadowModel);
+                            objectToWriteNoShadow = objectToWrite.RemoveRepresentation(DataModel.NodeRepresentation.Shadow);
                         }
 
                         if(objectToWriteNoShadow.GetNumberOfRepresentations().Equals(0))
@@ -194,14 +194,14 @@ namespace EvviRex.Object.Writer
                             // to have external - if not, check the preferences
                             if(writer.SupportsMultipleRepresentations(param.Format).Equals(MultipleRepresentationSupport.ExternalShadow) &&
                                ((ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferActive &&
-                                  (objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.NativeModel ||
-                                  objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.ShadowModel)) ||
+                                  (objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.External ||
+                                  objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.Shadow)) ||
                                  ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferExternalModel
                                )
                               )
                             {
                                // choose external, strip the converted model
-                               writer.Write(param.FileName, objectToWriteNoShadow.RemoveRepresentation(EvviRex.Object.DataModel.NodeRepresentation.ConvertedModel), param.Format);
+                               writer.Write(param.FileName, objectToWriteNoShadow.RemoveRepresentation(EvviRex.Object.DataModel.NodeRepresentation.Internal), param.Format);
                             }
                             else
                             {
@@ -213,22 +213,22 @@ namespace EvviRex.Object.Writer
                                 }
                                 else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferExternalModel)
                                 {
-                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.NativeModel), param.Format);
+                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.External), param.Format);
                                 }
                                 else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferInternalModel)
                                 {
-                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.ConvertedModel), param.Format);
+                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.Internal), param.Format);
                                 }
-                                else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.Both)
+                                else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.SeparateFiles)
                                 {
-                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.NativeModel), param.Format);
+                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.External), param.Format);
                                     var extension = System.IO.Path.GetExtension(param.FileName);
                                     // Replace changes every occurrence of the extension text in
                                     // the path, not just the final one. For example, "a.obj"
                                     // becomes "a_internal.obj".
                                     var newFilename = param.FileName.Replace(extension, "_internal" + extension);
 
-                                    writer.Write(newFilename, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.ConvertedModel), param.Format);
+                                    writer.Write(newFilename, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.Internal), param.Format);
                                 }
 
                             }

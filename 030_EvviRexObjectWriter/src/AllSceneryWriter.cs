@@ -177,7 +177,7 @@ namespace EvviRex.Object.Writer
                         {
                             testScenery.AddItem(cloneModel.RemoveRepresentation(NodeRepresentation.External));
                         }
-                        else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.ExportBoth)
+                        else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.SeparateFiles)
                         {
                             testScenery.AddItem(cloneModel.RemoveRepresentation(NodeRepresentation.Internal));
                             // The second copy gets a fresh Guid so the two exported models do not

@@ -130,8 +130,8 @@ namespace EvviRex.Object.Writer
             }
         }
 
-        [GeneratedRegex(@"\s+")]
-        private static partial Regex MultipleSpaceRegex();
+        private static readonly Regex MultipleSpace = new Regex(@"\s+");
+        private static Regex MultipleSpaceRegex() => MultipleSpace;
         /// <summary>
         /// With ignoreMultipleSpaces, runs of whitespace collapse to one space before matching, so
         /// the search text should use single spaces. Returns -1 when nothing matches.

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Numerics;
 using Assimp;
 using EvviRex.Geometry;
-using EvviRex.Geometry.Coordinates;
+using EvviRex.Coordinates;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
@@ -14,6 +14,7 @@ using Animation = EvviRex.Geometry.Animation;
 using Bone = EvviRex.Object.DataModel.Bone;
 using Material = EvviRex.Object.DataModel.Material;
 using Quaternion = EvviRex.Geometry.Quaternion;
+using TextureType = Assimp.TextureType;
 
 namespace EvviRex.Object.Writer
 {
@@ -40,7 +41,7 @@ namespace EvviRex.Object.Writer
         public AssimpWriter() : base(
             new[] { "dae", "obj", "fbx" },
             new[] { "COLLADA", "Wavefront OBJ", "Autodesk FBX" },
-            new[] { ShortFormat.Collada, ShortFormat.Obj, ShortFormat.Fbx },
+            new[] { ShortFormat.DAE, ShortFormat.OBJ, ShortFormat.FBX },
             new MultipleRepresentationSupport[3])
         {
         }
@@ -55,7 +56,7 @@ namespace EvviRex.Object.Writer
             // OBJ keeps its materials in a separate file with the same base name and a .mtl
             // extension, so both files belong to one export.
             List<string> filenames = [filename];
-            if (format is ShortFormat.Obj)
+            if (format is ShortFormat.OBJ)
             {
                 //get materials
                 filenames.Add(Path.ChangeExtension(filename, "mtl"));
@@ -74,17 +75,17 @@ namespace EvviRex.Object.Writer
             var context = new AssimpContext();
             switch (format)
             {
-                case ShortFormat.Collada:
+                case ShortFormat.DAE:
                     // COLLADA is exported Y-up, so BuildScene wraps the model in an extra root
                     // node that carries the axis transform.
-                    BuildScene(objectModel, false, UpAxis.Y);
+                    BuildScene(objectModel, false, UpAxis.RightHandedYUp);
                     context.ExportFile(_scene, filename, "collada");
                     break;
-                case ShortFormat.Obj:
+                case ShortFormat.OBJ:
                     BuildScene(objectModel, false);
                     context.ExportFile(_scene, filename, "obj");
                     break;
-                case ShortFormat.Fbx:
+                case ShortFormat.FBX:
                     BuildScene(objectModel, includeAnimations);
                     context.ExportFile(_scene, filename, "fbx");
                     break;
@@ -118,13 +119,13 @@ namespace EvviRex.Object.Writer
         /// Works on a clone, so the caller's model is never changed when a new root node is wedged
         /// in for a non-Z up axis.
         /// </summary>
-        private void BuildScene(ObjectModel objectModel, bool includeAnimations, UpAxis up = UpAxis.Z)
+        private void BuildScene(ObjectModel objectModel, bool includeAnimations, UpAxis up = UpAxis.RightHandedZUp)
         {
             // Create a cloned object model for export, so we can manipulate it when needed
             _objectModel = objectModel.Clone();
 
             // Check if we need to transform the scene
-            if (up != UpAxis.Z)
+            if (up != UpAxis.RightHandedZUp)
             {
                 SceneGraphNode rootNode = new SceneGraphNode();
 

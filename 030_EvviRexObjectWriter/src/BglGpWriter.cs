@@ -26,8 +26,8 @@ namespace EvviRex.Object.Writer
         ///     Initializes an instance of the BglGpWriter class, which is used to write ground polygon scenery files.
         /// </summary>
         public BglGpWriter() : base(new[] { "bgl" },
-            new[] { "FS2002 style ground polygon BGL file" }, new[] { ShortFormat.BglGp },
-            new[] { MultipleRepresentationSupport.NotSupported })
+            new[] { "FS2002 style ground polygon BGL file" }, new[] { ShortFormat.BGL_GP },
+            new[] { MultipleRepresentationSupport.None })
         {
         }
 
@@ -84,7 +84,7 @@ namespace EvviRex.Object.Writer
             string path = Path.GetDirectoryName(filename);
 
             // Use the SCA writer to write the SCA file, and then use the scasm class to assemble the SCA file.
-            _scaWriter.Write(tempScaName, scenery, ShortFormat.ScaGp);
+            _scaWriter.Write(tempScaName, scenery, ShortFormat.SCA_GP);
 
             // Both output streams are redirected and read asynchronously, so the tool cannot block
             // on a full pipe while WaitForExit waits.

@@ -22,8 +22,8 @@ namespace EvviRex.Object.Writer
         ///     Initializes an instance of the BglXFlatWriter class, which can write FSX flatten BGL scenery files.
         /// </summary>
         public BglXFlatWriter() : base(new[] { "bgl" },
-            new[] { "FSX flatten BGL file" }, new[] { ShortFormat.BglFlat },
-            new[] { MultipleRepresentationSupport.NotSupported })
+            new[] { "FSX flatten BGL file" }, new[] { ShortFormat.BGL_FLATTEN },
+            new[] { MultipleRepresentationSupport.None })
         {
         }
 
@@ -108,7 +108,7 @@ namespace EvviRex.Object.Writer
             }
 
             // Call the shp2vec exporter
-            _shpWriter.Write(shpFileName, scenery, ShortFormat.ShpFlat);
+            _shpWriter.Write(shpFileName, scenery, ShortFormat.SHP);
 
             // Write the meta data
             WriteXml(xmlFileName);

@@ -16,11 +16,20 @@ namespace EvviRex.Object.Writer
     /// </summary>
     public class BglXWriter : SceneryWriter
     {
-        private readonly Mdl9Writer _mdl9Writer = new Mdl9Writer();
-        private readonly MdlXWriter _mdlXWriter = new MdlXWriter();
+        private readonly Mdl9Writer _mdl9Writer;
+        private readonly MdlXWriter _mdlXWriter;
         private readonly XmlWriter _xmlWriter = new XmlWriter();
         private FsVersion _bglVersion;
 
+
+        public BglXWriter(ITextureCache textureCache) : base(["bgl", "bgl", "bgl", "bgl", "bgl"],
+            ["FS2004 BGL file", "FSX BGL file", "P3D v2 BGL file", "P3D v4 BGL file", "P3D v4.4 BGL file"],
+            [ShortFormat.BGL_9, ShortFormat.BGL_X, ShortFormat.BGL_P2, ShortFormat.BGL_P4, ShortFormat.BGL_P44],
+            new MultipleRepresentationSupport[5])
+        {
+            _mdl9Writer = new Mdl9Writer(textureCache);
+            _mdlXWriter = new MdlXWriter(textureCache);
+        }
         public bool CheckSubWriterSettings { get; set; } = true;
 
         /// <summary>
@@ -94,19 +103,19 @@ namespace EvviRex.Object.Writer
             switch (_bglVersion)
             {
                 case FsVersion.FS2004:
-                    _mdl9Writer.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.FS2004_MDL);
+                    _mdl9Writer.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_9_SCENERY);
                     break;
                 case FsVersion.P3Dv2:
-                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.P3Dv2_MDLX_EXPORT);
+                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_P2);
                     break;
                 case FsVersion.P3Dv4:
-                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.P3Dv4_MDLX_EXPORT);
+                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_P4);
                     break;
                 case FsVersion.P3Dv44:
-                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.P3Dv44_MDLX_EXPORT);
+                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_P44);
                     break;
                 default:
-                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.FSX_MDLX_EXPORT);
+                    _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_X);
                     break;
             }
         }
@@ -142,10 +151,10 @@ namespace EvviRex.Object.Writer
         {
             _bglVersion = format switch
             {
-                ShortFormat.FS2004_BGL => FsVersion.FS2004,
-                ShortFormat.P3Dv2_BGL => FsVersion.P3Dv2,
-                ShortFormat.P3Dv4_BGL => FsVersion.P3Dv4,
-                ShortFormat.P3Dv44_BGL => FsVersion.P3Dv44,
+                ShortFormat.BGL_9 => FsVersion.FS2004,
+                ShortFormat.BGL_P2 => FsVersion.P3Dv2,
+                ShortFormat.BGL_P4 => FsVersion.P3Dv4,
+                ShortFormat.BGL_P44 => FsVersion.P3Dv44,
                 _ => FsVersion.FSX
             };
         }
@@ -172,22 +181,22 @@ namespace EvviRex.Object.Writer
                 switch (_bglVersion)
                 {
                     case FsVersion.FS2004:
-                        _mdl9Writer.Write(mdlName, objectList[i], ShortFormat.FS2004_MDL_EXPORT);
+                        _mdl9Writer.Write(mdlName, objectList[i], ShortFormat.MDL_9_SCENERY);
                         break;
                     case FsVersion.FSX:
-                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.FSX_MDLX_EXPORT);
+                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.MDL_X);
                         break;
                     case FsVersion.P3Dv4:
-                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.P3Dv4_MDLX_EXPORT);
+                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.MDL_P4);
                         break;
                     case FsVersion.P3Dv44:
-                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.P3Dv44_MDLX_EXPORT);
+                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.MDL_P44);
                         break;
                     // The fall-through case here is P3Dv2, unlike the settings check, where the
                     // fall-through is FSX. Both switches must be kept in step if a version is
                     // added.
                     default:
-                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.P3Dv2_MDLX_EXPORT);
+                        _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.MDL_P2);
                         break;
                 }
             }
@@ -195,7 +204,7 @@ namespace EvviRex.Object.Writer
             var xmlName = baseName + ".xml";
             _xmlWriter.Write(xmlName, scenery,
                 _bglVersion == FsVersion.FS2004 ?
-                    ShortFormat.XML_FS9 : ShortFormat.XML_FSX
+                    ShortFormat.XML_9 : ShortFormat.XML_X
             );
             // Cleanup runs only after the compiler has exited, because it still needs the
             // description and model files while it runs.
@@ -222,8 +231,8 @@ namespace EvviRex.Object.Writer
                     txtName,
                     scenery,
                     _bglVersion == FsVersion.FS2004
-                        ? ShortFormat.TXT_FS2004
-                        : ShortFormat.TXT_FSX
+                        ? ShortFormat.TXT_9
+                        : ShortFormat.TXT_X
                 );
             }
 

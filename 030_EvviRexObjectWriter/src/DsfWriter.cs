@@ -250,7 +250,7 @@ namespace EvviRex.Object.Writer
             {
                 var objectQualifiedName = Path.ChangeExtension(obj.Name, ".obj");
                 var objectName = Path.Combine(objectFolder, objectQualifiedName);
-                _objWriter.Write(objectName, obj, ShortFormat.XOBJ8);
+                _objWriter.Write(objectName, obj, ShortFormat.XOBJ);
                 // Add throws if two models share a GUID.
                 _objIndexList.Add(obj.Guid, new List<int>());
                 // A model with several materials is written as several object files with a

@@ -22,7 +22,7 @@ namespace EvviRex.Object.Writer
         /// <summary>
         /// One format is registered: the fbx extension with the ASCII FBX description.
         /// </summary>
-        public FbxWriter() : base(new[] { "fbx" }, new[] { "Autodesk FBX (ASCII)" }, new[] { ShortFormat.FBXASCII }, new MultipleRepresentationSupport[1])
+        public FbxWriter() : base(new[] { "fbx" }, new[] { "Autodesk FBX (ASCII)" }, new[] { ShortFormat.FBX_ASCII }, new MultipleRepresentationSupport[1])
         {
         }
 

@@ -23,6 +23,11 @@ public class FltWriter : ObjectWriter
     private int _faceCount;
     private ObjectModel _objectModel;
 
+    public FltWriter(ITextureCache textureCache) : base(["flt"], ["OpenFlight"], [ShortFormat.FLT], new MultipleRepresentationSupport[1])
+    {
+        _textureCache = textureCache;
+    }
+
     protected override void WriteFormat(string filename, ObjectModel objectModel, ShortFormat format)
     {
         _objectModel = objectModel;

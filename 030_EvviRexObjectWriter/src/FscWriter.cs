@@ -18,6 +18,11 @@ public class FscWriter : ObjectWriter
     /// </summary>
     private ITextureCache _textureCache;
 
+    public FscWriter(ITextureCache textureCache) : base(["fsc"], ["FSDS object"], [ShortFormat.FSC], new MultipleRepresentationSupport[1])
+    {
+        _textureCache = textureCache;
+    }
+
     /// <summary>
     /// The file to write to
     /// </summary>

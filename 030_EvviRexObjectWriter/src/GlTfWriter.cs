@@ -16,7 +16,7 @@ public class GlTfWriter : ObjectWriter
 {
     public GlTfWriter() : base(["gltf", "gltf", "gltf"],
         ["MSFS 2020 glTF", "MSFS 2024 glTF", "glTF"],
-        [ShortFormat.GltfV1, ShortFormat.GltfV2, ShortFormat.GLtf],
+        [ShortFormat.MSFS_2020_GLTF, ShortFormat.MSFS_2024_GLTF, ShortFormat.GLTF],
         new MultipleRepresentationSupport[3]) { }
 
     private JObject _glTf;
@@ -79,10 +79,10 @@ public class GlTfWriter : ObjectWriter
     private void SetVersion(ShortFormat format)
     {
         switch (format) {
-            case ShortFormat.GltfV1:
+            case ShortFormat.MSFS_2020_GLTF:
                 _msfsVersion = FsVersion.Msfs2020;
                 break;
-            case ShortFormat.GltfV2:
+            case ShortFormat.MSFS_2024_GLTF:
                 _msfsVersion = FsVersion.Msfs2024;
                 break;
             default:
@@ -94,7 +94,7 @@ public class GlTfWriter : ObjectWriter
     protected override void WriteFormat(string filename, ObjectModel objectModel, ShortFormat format)
     {
         SetVersion(format);
-        foreach (var file in GetAllFiles(filename, ShortFormat.GLtf, objectModel.GetNumberOfLods()))
+        foreach (var file in GetAllFiles(filename, ShortFormat.GLTF, objectModel.GetNumberOfLods()))
         {
             if (FileLocked.IsFileLocked(file, FileAccess.ReadWrite))
             {
@@ -131,7 +131,7 @@ public class GlTfWriter : ObjectWriter
 
         AdjustLightDirection(obj);
         var sn = new SceneGraphNode();
-        sn.AddTransform(UpAxis.Ypos);
+        sn.AddTransform(UpAxis.RightHandedYUp);
         sn.AddChild(obj.RootNode);
         obj.RootNode = sn;
         obj.OptimizeSceneGraph();

@@ -17,7 +17,7 @@ public class KmlWriter : SceneryWriter
     private string _modelFolder;
     private string _imagesFolder;
 
-    public KmlWriter() : base(new[] { "kml" }, new[] { "Keyhole Markup Language" }, [ShortFormat.Kml], new MultipleRepresentationSupport[1])
+    public KmlWriter() : base(new[] { "kml" }, new[] { "Keyhole Markup Language" }, [ShortFormat.KML], new MultipleRepresentationSupport[1])
     {
     }
 

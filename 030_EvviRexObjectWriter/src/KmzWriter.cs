@@ -12,7 +12,7 @@ namespace EvviRex.Object.Writer;
 /// </summary>
 public class KmzWriter : SceneryWriter
 {
-    public KmzWriter() : base(new[] { "kmz" }, new[] { "Keyhole Markup Language Zipped" }, [ShortFormat.Kmz], new MultipleRepresentationSupport[1])
+    public KmzWriter() : base(new[] { "kmz" }, new[] { "Keyhole Markup Language Zipped" }, [ShortFormat.KMZ], new MultipleRepresentationSupport[1])
     {
     }
 
@@ -24,7 +24,7 @@ public class KmzWriter : SceneryWriter
         TempFolder.EnsureExists("KMZ", true);
         var kmlWriter = new KmlWriter();
         var kmlPath = Path.Combine(tempFolder, "doc.kml");
-        kmlWriter.Write(kmlPath, scenery, ShortFormat.Kml);
+        kmlWriter.Write(kmlPath, scenery, ShortFormat.KML);
         // CreateFromDirectory throws if the target already exists, so an old archive is deleted
         // first.
         if (File.Exists(filename))

@@ -14,6 +14,11 @@ public class M3DsWriter : ObjectWriter
     private string _sourceLocation;
     private ITextureSearcher _textureSearcher;
 
+    public M3DsWriter(ITextureSearcher textureSearcher) : base(["3ds"], ["3DS Max (old)"], [ShortFormat.M3DS], new MultipleRepresentationSupport[1])
+    {
+        _textureSearcher = textureSearcher;
+    }
+
     protected override void WriteFormat(string filename, ObjectModel objectModel, ShortFormat format)
     {
         // Get the source location

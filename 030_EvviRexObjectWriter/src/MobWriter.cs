@@ -20,6 +20,11 @@ namespace EvviRex.Object.Writer
         private BinaryWriter _textureWriter;
         private ObjectModel _objectModel;
 
+        public MobWriter(ITextureCache textureCache) : base(["mob"], ["ModelConverterX Object"], [ShortFormat.MOB], new MultipleRepresentationSupport[1])
+        {
+            _textureCache = textureCache;
+        }
+
         protected override void WriteFormat(string filename, ObjectModel objectModel,
                                             EvviRex.Interfaces.Interfaces.ShortFormat format)
         {

@@ -180,7 +180,7 @@ namespace EvviRex.Object.Writer
                     OutputPath = outputFolder,
                     OverwriteExistingTextures = ObjectWriterSettings.Default.WriteTextureOverwriteExisting,
                     RequireTextureSize = ObjectWriterSettings.Default.WriteTextureRequiredSize,
-                    WriteMsfsTextureXml = (format == ShortFormat.MSFS_GLTF || format == ShortFormat.MSFS_GLB) && ObjectWriterSettings.Default.WriteTextureMsfsXml,
+                    WriteMsfsTextureXml = (format == ShortFormat.MSFS_2020_GLTF || format == ShortFormat.MSFS_2024_GLTF) && ObjectWriterSettings.Default.WriteTextureMsfsXml,
                     TextureOrigin = ObjectWriterSettings.Default.WriteTextureOrigin,
                 };
 

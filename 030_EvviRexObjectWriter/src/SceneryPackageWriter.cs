@@ -46,7 +46,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     /// Default constructor
     /// </summary>
     public SceneryPackageWriter()
-      : base(["", ""], ["MSFS 2020 scenery package", "MSFS 2024 scenery package"], [ShortFormat.MSFS2020Package, ShortFormat.MSFS2024Package], [
+      : base(["", ""], ["MSFS 2020 scenery package", "MSFS 2024 scenery package"], [ShortFormat.MSFS_2020_PACKAGE, ShortFormat.MSFS_2024_PACKAGE], [
                                           MultipleRepresentationSupport.None,
                                           MultipleRepresentationSupport.None])
     {
@@ -116,7 +116,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     /// <param name="format">Package format</param>
     private void SetVersion(ShortFormat format)
     {
-        if (format == ShortFormat.MSFS2020Package)
+        if (format == ShortFormat.MSFS_2020_PACKAGE)
         {
             // Any format other than the 2020 package maps to V13, which selects the 2024 packaging
             // tool.
@@ -164,7 +164,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
             // when PackageName was set beforehand.
             string sceneDataFile = Path.Combine(_sceneFolder, packageName + "_scene.xml");
             XmlWriter xmlWriter = new XmlWriter();
-            xmlWriter.Write(sceneDataFile, scenery, ShortFormat.EvviRexSceneXML);
+            xmlWriter.Write(sceneDataFile, scenery, ShortFormat.XML_MSFS);
         }
 
         if (hasModelLib)
@@ -203,11 +203,11 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
                 // file.
                 switch (format)
                 {
-                    case ShortFormat.MSFS2020Package:
-                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS2020IntermediateGltf);
+                    case ShortFormat.MSFS_2020_PACKAGE:
+                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS_2020_GLTF);
                         break;
-                    case ShortFormat.MSFS2024Package:
-                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS2024IntermediateGltf);
+                    case ShortFormat.MSFS_2024_PACKAGE:
+                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS_2024_GLTF);
                         break;
                 }
             }

@@ -9,10 +9,8 @@ using System.Runtime.CompilerServices;
 using EvviRex.Coordinates;
 using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
-using EvviRex.Interfaces.Exceptions;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
-using EvviRex.Object.DataModel.Exceptions;
 using EvviRex.Object.Processor;
 using EvviRex.ParticleEffects;
 using EvviRex.Utils;
@@ -32,6 +30,14 @@ namespace EvviRex.Object.Writer
         private Dictionary<string, Vector3D> _autoAnimationDirection;
         private Dictionary<string, bool> _alphaChannelCache;
         private ObjectModel _localObj;
+
+        public XWriter(ITextureCache textureCache) : base(["x", "x", "x", "x", "x", "x"],
+            ["FS2004 scenery object X file", "FS2004 aircraft object X file", "FSX object X file", "P3D v2 object X file", "P3D v4 object X file", "P3D v4.4 object X file"],
+            [ShortFormat.X_9_SCENERY, ShortFormat.X_9_AIRCRAFT, ShortFormat.X_X, ShortFormat.X_P2, ShortFormat.X_P4, ShortFormat.X_P44],
+            [MultipleRepresentationSupport.ExternalShadow, MultipleRepresentationSupport.Full, MultipleRepresentationSupport.None, MultipleRepresentationSupport.None, MultipleRepresentationSupport.None, MultipleRepresentationSupport.None])
+        {
+            _textureCache = textureCache;
+        }
 
         /// <summary>
         /// Builds the XML embedded in a frame's PartData. Visibility and mouse rectangles are
@@ -206,20 +212,20 @@ namespace EvviRex.Object.Writer
         {
             switch (format)
             {
-                case ShortFormat.Fs2004XScenery:
+                case ShortFormat.X_9_SCENERY:
                     _xVersion = FsVersion.Fs2004;
                     break;
-                case ShortFormat.Fs2004XAircraft:
+                case ShortFormat.X_9_AIRCRAFT:
                     _xVersion = FsVersion.Fs2004;
                     _isFs2004Aircraft = true;
                     break;
-                case ShortFormat.P3DX:
+                case ShortFormat.X_P2:
                     _xVersion = FsVersion.P3DV3;
                     break;
-                case ShortFormat.P3DX44:
+                case ShortFormat.X_P4:
                     _xVersion = FsVersion.P3DV4;
                     break;
-                case ShortFormat.P3DX45:
+                case ShortFormat.X_P44:
                     _xVersion = FsVersion.P3DV5;
                     break;
                 default:
@@ -257,11 +263,11 @@ namespace EvviRex.Object.Writer
             // The caller's model is cloned, so none of the per-target rewrites below touch it.
             ObjectModel clonedModel = objectModel.Clone();
 
-            if (format == ShortFormat.Fs2004XAircraft)
+            if (format == ShortFormat.X_9_AIRCRAFT)
             {
                 WriteFs2004AircraftXFiles(filename, clonedModel);
             }
-            else if (format == ShortFormat.Fs2004XScenery)
+            else if (format == ShortFormat.X_9_SCENERY)
             {
                 WriteFs2004SceneryXFiles(filename, clonedModel);
             }
@@ -276,14 +282,14 @@ namespace EvviRex.Object.Writer
         /// </summary>
         public static string GetHighestLodFileName(string filename, ObjectModel obj)
         {
-            if (obj.HasRepresentation(NodeRepresentation.Exterior))
+            if (obj.HasRepresentation(NodeRepresentation.External))
             {
-                return GetFs2004AircraftXFileName(filename, NodeRepresentation.Exterior,
-                    obj.GetOnlyRepresentation(NodeRepresentation.Exterior).GetHighestLod());
+                return GetFs2004AircraftXFileName(filename, NodeRepresentation.External,
+                    obj.GetOnlyRepresentation(NodeRepresentation.External).GetHighestLod());
             }
 
-            return GetFs2004AircraftXFileName(filename, NodeRepresentation.Interior,
-                obj.GetOnlyRepresentation(NodeRepresentation.Interior).GetHighestLod());
+            return GetFs2004AircraftXFileName(filename, NodeRepresentation.Internal,
+                obj.GetOnlyRepresentation(NodeRepresentation.Internal).GetHighestLod());
         }
 
         private static string GetFs2004AircraftXFileName(string filename, NodeRepresentation representation, int lod)
@@ -292,8 +298,8 @@ namespace EvviRex.Object.Writer
             string folder = Path.GetDirectoryName(filename);
             Dictionary<NodeRepresentation, string> prefix = new Dictionary<NodeRepresentation, string>
             {
-                {NodeRepresentation.Exterior, ""},
-                {NodeRepresentation.Interior, "interior_"},
+                {NodeRepresentation.External, ""},
+                {NodeRepresentation.Internal, "interior_"},
                 {NodeRepresentation.Shadow, "shadow_"}
             };
             // Example: "plane.x" with the interior representation at LOD 50 gives
@@ -327,7 +333,7 @@ namespace EvviRex.Object.Writer
             string justName = Path.GetFileNameWithoutExtension(filename);
             Dictionary<NodeRepresentation, string> postfixes = new Dictionary<NodeRepresentation, string>
             {
-                {NodeRepresentation.Exterior, ""},
+                {NodeRepresentation.External, ""},
                 {NodeRepresentation.Shadow, "_shadow"}
             };
 

@@ -1,4 +1,4 @@
-using EvviRex.Interfaces;
+using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
@@ -17,7 +17,7 @@ public class XmlWriter : SceneryWriter
     /// </summary>
     public XmlWriter() : base(["xml", "xml", "xml"],
 	    ["FS2004 BGLComp XML file", "FSX BGLComp XML file", "MSFS XML file"]
-        , [ShortFormat.XmlFs2004, ShortFormat.XmlFsx, ShortFormat.XmlMsfs],
+        , [ShortFormat.XML_9, ShortFormat.XML_X, ShortFormat.XML_MSFS],
         new MultipleRepresentationSupport[3])
         
     {
@@ -322,8 +322,8 @@ public class XmlWriter : SceneryWriter
         // Any format other than the two older XML formats falls back to MSFS.
         _xmlVersion = format switch
         {
-            ShortFormat.XmlFs2004 => FsVersion.Fs2004Xml,
-            ShortFormat.XmlFsx => FsVersion.FsXXml,
+            ShortFormat.XML_9 => FsVersion.Fs2004Xml,
+            ShortFormat.XML_X => FsVersion.FsXXml,
             _ => FsVersion.MsfsXml
         };
     }
