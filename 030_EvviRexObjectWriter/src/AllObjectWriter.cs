@@ -27,7 +27,7 @@ namespace EvviRex.Object.Writer
         private void RaiseEventLogMessage(string message, EventLogLevel level)
         {
             // Each message is wrapped in its own one-element list.
-            EventLogMessages?.Invoke(new List<EventLogMessage> { new EventLogMessage(message, nameof(AllObjectWriter), DateTime.Now, level) });
+            EventLogMessages?.Invoke(new List<EventLogMessage> { new EventLogMessage(message, nameof(AllObjectWriter), DateTime.Now, level, string.Empty) });
         }
 
         #endregion
@@ -155,7 +155,7 @@ namespace EvviRex.Object.Writer
             // exception.
             if (!FolderCanWrite.HasWriteAccessToFolder(folderName))
             {
-                RaiseEventLogMessage("No permission to write in folder " + folderName, EventLogLevel.Critical);
+                RaiseEventLogMessage("No permission to write in folder " + folderName, EventLogLevel.Error);
                 return;
             }
             
@@ -178,7 +178,7 @@ namespace EvviRex.Object.Writer
 
                         if(objectToWriteNoShadow.GetNumberOfRepresentations().Equals(0))
                         {
-                            RaiseEventLogMessage("Object is empty, nothing to export", EventLogLevel.Warn);
+                            RaiseEventLogMessage("Object is empty, nothing to export", EventLogLevel.Warning);
                         }
                         else if (objectToWriteNoShadow.GetNumberOfRepresentations().Equals(1) || writer.SupportsMultipleRepresentations(param.Format).Equals(MultipleRepresentationSupport.Full))
                         {
@@ -264,7 +264,7 @@ namespace EvviRex.Object.Writer
             }
             else
             {
-                RaiseEventLogMessage("Background worker still busy, failed to start reading " + param.FileName, Interfaces.Events.EventLogLevel.Critical);
+                RaiseEventLogMessage("Background worker still busy, failed to start reading " + param.FileName, Interfaces.Events.EventLogLevel.Error);
             }
         }
 

@@ -98,7 +98,7 @@ namespace EvviRex.Object.Writer
             }
             else
             {
-                RaiseEventLogMessage("Background worker still busy, failed to start reading " + param.FileName, EventLogLevel.ERROR);
+                RaiseEventLogMessage("Background worker still busy, failed to start reading " + param.FileName, EventLogLevel.Error);
             }
         }
 

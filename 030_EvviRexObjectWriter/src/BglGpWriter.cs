@@ -39,7 +39,7 @@ namespace EvviRex.Object.Writer
         {
             if (string.IsNullOrEmpty(outLine.Data) == false)
             {
-                var messageLevel = EventLogLevel.Verbose;
+                var messageLevel = EventLogLevel.Information;
                 string message = outLine.Data;
                 // Any output line containing "Error" is logged as an error. All other tool output
                 // is logged as verbose.

@@ -36,7 +36,7 @@ namespace EvviRex.Object.Writer
             var message = outLine.Data;
             if (string.IsNullOrEmpty(message) == false)
             {
-                RaiseLogEvent(message, EventLogLevel.Verbose, "shp2vec");
+                RaiseLogEvent(message, EventLogLevel.Information, "shp2vec");
             }
         }
 

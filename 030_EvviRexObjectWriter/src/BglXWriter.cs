@@ -41,14 +41,14 @@ namespace EvviRex.Object.Writer
         {
             if (!string.IsNullOrEmpty(outLine.Data))
             {
-                var logLevel = EventLogLevel.Verbose;
+                var logLevel = EventLogLevel.Information;
                 if (outLine.Data.Contains("error", StringComparison.OrdinalIgnoreCase))
                 {
-                    logLevel = EventLogLevel.ErrorsOnly;
+                    logLevel = EventLogLevel.Error;
                 }
                 else if (outLine.Data.Contains("warning", StringComparison.OrdinalIgnoreCase))
                 {
-                    logLevel = EventLogLevel.Warnings;
+                    logLevel = EventLogLevel.Warning;
                 }
 
                 RaiseLogEvent(outLine.Data, logLevel, "BGLComp");
@@ -236,7 +236,7 @@ namespace EvviRex.Object.Writer
                 );
             }
 
-            RaiseLogEvent("Finished writing of file " + filename, EventLogLevel.Verbose);
+            RaiseLogEvent("Finished writing of file " + filename, EventLogLevel.Information);
             RaiseProgressEvent(1);
         }
     }

@@ -37,7 +37,7 @@ namespace EvviRex.Object.Writer
             // An empty scenery only logs a warning. No folders or files are created.
             if (!scenery.ContainsPlacedObjects())
             {
-                RaiseLogEvent("Scenery contains no placed objects", EventLogLevel.Warnings);
+                RaiseLogEvent("Scenery contains no placed objects", EventLogLevel.Warning);
                 RaiseProgressEvent(1);
                 return;
             }

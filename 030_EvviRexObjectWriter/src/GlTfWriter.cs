@@ -98,7 +98,7 @@ public class GlTfWriter : ObjectWriter
         {
             if (FileLocked.IsFileLocked(file, FileAccess.ReadWrite))
             {
-                RaiseLogEvent(FileLocked.ErrorMessage(file), EventLogLevel.Critical);
+                RaiseLogEvent(FileLocked.ErrorMessage(file), EventLogLevel.Error);
                 return;
             }
         }
@@ -139,7 +139,7 @@ public class GlTfWriter : ObjectWriter
 
         var hasLodLevels = obj.GetNumberOfLods() > 1;
         if (hasLodLevels)
-            RaiseLogEvent("Object contains multiple LODs, these will be exported as separate objects.", EventLogLevel.Info);
+            RaiseLogEvent("Object contains multiple LODs, these will be exported as separate objects.", EventLogLevel.Information);
 
         var modelNumber = 0;
         foreach (var lod in obj.GetLods())

@@ -35,7 +35,7 @@ public class M3DsWriter : ObjectWriter
         operat.Perform(tmpModel, null);
         // Splits parts to at most 32767 vertices and triangles because vertex and face counts and
         // indices are written as 16-bit values.
-        ModelPartSplitter.SplitParts(tmpModel, 32767, 32767, MaterialChangeMode.MaterialChange);
+        ModelPartSplitter.SplitParts(tmpModel, 32767, 32767, MaterialChangeMode.FSX);
         WriteObjectModel(tmpModel);
         _m3dsFile.Close();
     }

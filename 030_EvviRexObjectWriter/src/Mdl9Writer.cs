@@ -3,50 +3,30 @@ using System.IO;
 using System.Windows.Forms;
 using System.Threading;
 using System;
-using EvviRex.Interfaces;
-using EvviRex.ObjectModel3D;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
 using EvviRex.Utils;
+using EvviRex.Utils.FS;
 
-namespace EvviRex.ObjectWriter {
-	public class MDL9Writer : IObjectWriter, EvviRex.Interfaces.TransmitEventLogMessage, EvviRex.Interfaces.TransmitProgressMessage {
+namespace EvviRex.Object.Writer {
+	public class Mdl9Writer : ObjectWriter {
 		#region private fields
 		private readonly XWriter xWriter;
 		#endregion
 
-		#region public events
-		public event EventLogMessage EventLogMessage;
-		public event ProgressMessage ProgressMessage;
-		#endregion
-
-		public MDL9Writer() {
-			xWriter = new XWriter();
-			EventDistributor.Instance.RegisterComponent( this );
+		public Mdl9Writer( ITextureCache textureCache ) : base( ["mdl", "mdl"], ["FS2004 MDL scenery object", "FS2004 MDL aircraft object"],
+			[ShortFormat.MDL_9_SCENERY, ShortFormat.MDL_9_AIRCRAFT], new MultipleRepresentationSupport[2] ) {
+			xWriter = new XWriter( textureCache );
 		}
-
-		#region destructor
-		/// <summary>
-		/// The component is unregistered only in the finalizer, so it stays registered until
-		/// garbage collection runs.
-		/// </summary>
-		~MDL9Writer() {
-			EventDistributor.Instance.UnRegisterComponent( this );
-		}
-		#endregion
 
 		#region private methods
 		private void processOutputHandler( object sendingProcess, DataReceivedEventArgs outLine ) {
 			// Null or empty lines, such as the null sent at end of stream, are not forwarded.
 			if( !string.IsNullOrEmpty( outLine.Data ) ) {
-				EventLogMessage?.Invoke(outLine.Data, "MakeMDL", System.DateTime.Now, EventLogLevel.INFORMATION );
+				RaiseLogEvent( outLine.Data, EventLogLevel.Information, "MakeMDL" );
 			}
-		}
-
-		private void raiseLogEvent( string message, EventLogLevel level ) {
-			EventLogMessage?.Invoke(message, "MDL9Writer", System.DateTime.Now, level);
-		}
-
-		private void RaiseProgressEvent( double progress ) {
-			ProgressMessage?.Invoke(progress, "Writing MDL9");
 		}
 		#endregion
 
@@ -55,35 +35,21 @@ namespace EvviRex.ObjectWriter {
 		/// Checks the writer settings if all neccessary settings are set to a valid value
 		/// </summary>
 		/// <param name="visualFeedback">Provides feedback to the user via visual dialog boxes</param>
-		/// <param name="subWriterIndex">Choose specific subwriter within a component</param>
+		/// <param name="format">Choose specific subwriter within a component</param>
 		/// <returns>Result of the check, true means success</returns>
-		public bool CheckSettingsCorrectForUsage( bool visualFeedback, int subWriterIndex ) {
+		public override bool CheckSettingsCorrectForUsage( bool visualFeedback, ShortFormat format ) {
 
 			// MakeMDL needs a dot as the decimal separator. Only the current thread's culture is
 			// checked here, not the system setting.
 			if( Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator != "." ) {
-				if( visualFeedback ) {
-					MessageBox.Show( "The decimal character on your machine is not set to dot. " +
-						"This is required for MakeMDL to run, please change it in your Windows Regional settings in the Control Panel.",
-						Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand );
-				} else {
-					raiseLogEvent( "The decimal character on your machine is not set to dot. " +
-						"This is required for MakeMDL to run, please change it in your Windows Regional settings in the Control Panel.",
-						EventLogLevel.ERROR );
-				}
+				RaiseFeedback( visualFeedback, "The decimal character on your machine is not set to dot. " +
+					"This is required for MakeMDL to run, please change it in your Windows Regional settings in the Control Panel." );
 				return false;
 			}
 
-			var settings = new ObjectWriterSettingsWrapper();
-
 			// The extension is compared after lowercasing, so ".EXE" is accepted as well.
-			if( !File.Exists( settings.MakeMDLPath ) || Path.GetExtension( settings.MakeMDLPath.ToLower() ) != ".exe" ) {
-				if( visualFeedback ) {
-					MessageBox.Show( "Failed to locate MakeMDL, please update the path in the options",
-						Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand );
-				} else {
-					raiseLogEvent( "Failed to locate MakeMDL, please update the path in the options", EventLogLevel.ERROR );
-				}
+			if( !File.Exists( ObjectWriterSettings.Default.MakeMDLPath ) || Path.GetExtension( ObjectWriterSettings.Default.MakeMDLPath.ToLower() ) != ".exe" ) {
+				RaiseFeedback( visualFeedback, "Failed to locate MakeMDL, please update the path in the options" );
 				return false;
 			}
 
@@ -95,17 +61,9 @@ namespace EvviRex.ObjectWriter {
 		/// </summary>
 		/// <param name="fileName">Absolute path with the FS2004 file name.</param>
 		/// <param name="objectModel">Valid object model.</param>
-		/// <param name="subWriterIndex">Choose specific subwriter within a component</param>
-		public void Write( string fileName, ObjectModel objectModel, int subWriterIndex ) {
-			// The check happens before any work, so a locked target aborts without creating any
-			// temp files.
-			if( FileLocked.IsFileLocked( fileName, FileAccess.ReadWrite ) ) {
-				raiseLogEvent( "The file is in use by another process and can't be written now: " + fileName, EventLogLevel.ERROR );
-				return;
-			}
-
-			// get object model writer settings
-			var settings = new ObjectWriterSettingsWrapper();
+		/// <param name="format">Choose specific subwriter within a component</param>
+		protected override void WriteFormat( string fileName, ObjectModel objectModel, ShortFormat format ) {
+			// The base Write has checked the file lock and the settings, and logs start and end.
 
 			// create FS2004 file names
 			var sFS2004_X_File = Path.GetDirectoryName( fileName ) + @"\" + Path.GetFileNameWithoutExtension( fileName ) + ".x";
@@ -117,20 +75,12 @@ namespace EvviRex.ObjectWriter {
 			// mcx_temp file name
 			string filename_mcx_temp = Path.GetDirectoryName( fileName ) + @"\_MCX_temp.x";
 
-			// The settings are validated silently here. Failures go only to the event log, never
-			// to a dialog.
-			if( !CheckSettingsCorrectForUsage( false, subWriterIndex ) )
-				return;
-
-			raiseLogEvent( "Starting writing of file " + fileName, EventLogLevel.INFORMATION );
-			RaiseProgressEvent( 0.0 );
-
 			// check for big parts
-			foreach( EvviRex.FSUtils.StatisticsLOD sLOD in objectModel.GetStatistics( false ).LOD ) {
+			foreach( StatisticsLod sLOD in objectModel.GetStatistics().StatisticsLodList ) {
 				// This check runs before any file is written. An object that is too large
 				// therefore leaves no temporary .x file behind.
 				if( sLOD.Vertices > 65535 ) {
-					raiseLogEvent( "This object has over 65535 vertices and can not be exported to FS2004 MDL", EventLogLevel.ERROR );
+					RaiseLogEvent( "This object has over 65535 vertices and can not be exported to FS2004 MDL", EventLogLevel.Error );
 
 					return;
 				}
@@ -142,10 +92,10 @@ namespace EvviRex.ObjectWriter {
 			int nParts = model.ModelPartList.Count;
 			// Parts above 21835 vertices are split. With the 65535 check above, no split part can
 			// exceed that limit.
-			model.SplitBigParts( 21835, int.MaxValue, false );
+			ModelPartSplitter.SplitParts( model, 21835, int.MaxValue, MaterialChangeMode.FS2004 );
 			int nNewParts = model.ModelPartList.Count;
 
-			xWriter.Write( filename_mcx_temp, model, 0 );
+			xWriter.Write( filename_mcx_temp, model, format == ShortFormat.MDL_9_AIRCRAFT ? ShortFormat.X_9_AIRCRAFT : ShortFormat.X_9_SCENERY );
 
 			#region MakeMDL
 			using( var makeMDL = new Process() ) {
@@ -153,12 +103,12 @@ namespace EvviRex.ObjectWriter {
 				makeMDL.StartInfo.WorkingDirectory = workingdirectory;
 				makeMDL.StartInfo.UseShellExecute = false;
 				makeMDL.StartInfo.RedirectStandardOutput = true;
-				makeMDL.StartInfo.FileName = settings.MakeMDLPath;
-				if( settings.SampleXML )
+				makeMDL.StartInfo.FileName = ObjectWriterSettings.Default.MakeMDLPath;
+				if( ObjectWriterSettings.Default.SampleXML )
 					makeMDL.StartInfo.Arguments += "/xml ";
-				if( settings.NoCrash )
+				if( ObjectWriterSettings.Default.NoCrash )
 					makeMDL.StartInfo.Arguments += "/crash- ";
-				if( settings.KeepASMFile )
+				if( ObjectWriterSettings.Default.KeepASMFile )
 					makeMDL.StartInfo.Arguments += "/keep ";
 				// Optimization is asked for only when no part was split. Once splitting has added
 				// parts, "/optimize-" is passed instead.
@@ -169,14 +119,14 @@ namespace EvviRex.ObjectWriter {
 				}
 				// Index 1 selects the aircraft switch "/ta", and every other index selects "/ts".
 				// This matches the order of GetDescription.
-				if( subWriterIndex == 1 )
+				if( format == ShortFormat.MDL_9_AIRCRAFT )
 					makeMDL.StartInfo.Arguments += "/ta ";
 				else
 					makeMDL.StartInfo.Arguments += "/ts ";
 
 				// The output and input paths are quoted so that directories containing spaces stay
 				// single arguments. "/batch" comes last among the switches, before the paths.
-				makeMDL.StartInfo.Arguments += "/batch /out:\"" + sFS2004_MDL_File + "\" \"" + filename_mcx_temp + "\"";
+				makeMDL.StartInfo.Arguments += "/batch /out:\"" + sFS2004_MDL_File + "\" \"" + ( format == ShortFormat.MDL_9_AIRCRAFT ? XWriter.GetHighestLodFileName( filename_mcx_temp, model ) : filename_mcx_temp ) + "\"";
 
 				makeMDL.StartInfo.CreateNoWindow = true;
 
@@ -194,7 +144,7 @@ namespace EvviRex.ObjectWriter {
 			}
 			#endregion
 
-			if( settings.KeepXFile ) {
+			if( ObjectWriterSettings.Default.KeepXFile ) {
 				// keep X file
 				File.Copy( filename_mcx_temp, sFS2004_X_File, true );
 			}
@@ -204,7 +154,7 @@ namespace EvviRex.ObjectWriter {
 			File.Delete( filename_mcx_temp );
 
 			// ASM file handling, there are 2 files to be considered _MCX_temp.asm (tempfile) and _MCX_temp_0.asm (original)
-			if( !settings.KeepASMFile ) {
+			if( !ObjectWriterSettings.Default.KeepASMFile ) {
 				string asm_full_name = Path.ChangeExtension( sFS2004_MDL_File, ".asm" );
 				// This is a plain string replace, not an extension change. It acts on every ".x"
 				// in the full temp path, directory part included.
@@ -253,7 +203,7 @@ namespace EvviRex.ObjectWriter {
 				using( StreamReader sr = new StreamReader( sLogFileName ) ) {
 					while( !sr.EndOfStream ) {
 						string line = sr.ReadLine();
-						raiseLogEvent( line, EventLogLevel.WARNING );
+						RaiseLogEvent( line, EventLogLevel.Warning );
 					}
 					sr.Close();
 				}
@@ -261,18 +211,6 @@ namespace EvviRex.ObjectWriter {
 				File.Delete( sLogFileName );
 			}
 
-			raiseLogEvent( "Finished writing of file " + fileName, EventLogLevel.INFORMATION );
-			RaiseProgressEvent( 1.0 );
-
-
-		}
-
-		public string[] GetExtension() {
-			return new[] { "mdl", "mdl" };
-		}
-
-		public string[] GetDescription() {
-			return new[] { "FS2004 MDL scenery object", "FS2004 MDL aircraft object" };
 		}
 		#endregion
 

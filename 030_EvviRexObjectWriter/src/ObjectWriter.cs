@@ -67,7 +67,7 @@ namespace EvviRex.Object.Writer
         {
             // Runs only when the garbage collector finalizes the instance, so unregistration
             // timing is not deterministic.
-            _ = EventDistributor.Instance.UnRegisterComponent(this);
+            EventDistributor.Instance.UnRegisterComponent(this);
         }
 
         // Events

@@ -50,15 +50,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
                                           MultipleRepresentationSupport.None,
                                           MultipleRepresentationSupport.None])
     {
-        EventDistributor.Instance.RegisterComponent(this);
-    }
-
-    /// <summary>
-    /// Default destructor
-    /// </summary>
-    ~SceneryPackageWriter()
-    {
-        EventDistributor.Instance.UnRegisterComponent(this);
+        // The base constructor registers this writer with the EventDistributor.
     }
 
     /// <summary>

@@ -1,81 +1,31 @@
 using System;
 using System.IO;
 
-using EvviRex.Interfaces;
-using EvviRex.ObjectModel3D;
-using EvviRex.FSUtils;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel;
+using EvviRex.Utils.FS;
 
-namespace EvviRex.ObjectWriter
+namespace EvviRex.Object.Writer
 {
     /// <summary>
-    /// Writer for a plain text object library, one line per object model, with two sub-writers
-    /// chosen by index.
+    /// Writer for a plain text object library, one line per object model, with two formats
+    /// (FS2004 and FSX/P3D).
     /// </summary>
-    public class TXTWriter : ISceneryWriter, TransmitEventLogMessage, TransmitProgressMessage
+    public class TxtWriter : SceneryWriter
     {
-        public event EventLogMessage EventLogMessage;
-        public event ProgressMessage ProgressMessage;
-
         private StreamWriter txtWriter;
 
-        public TXTWriter()
+        public TxtWriter() : base(["txt", "txt"], ["FS2004 object library TXT", "FSX/P3D object library TXT"],
+            [ShortFormat.TXT_9, ShortFormat.TXT_X], new MultipleRepresentationSupport[2])
         {
-            EventDistributor.Instance.RegisterComponent(this);
         }
 
-        ~TXTWriter()
+        protected override void WriteFormat(string filename, Scenery scenery, ShortFormat format)
         {
-            // Unregistration happens only when the finalizer runs, so the component stays
-            // registered with the distributor until garbage collection.
-            EventDistributor.Instance.UnRegisterComponent(this);
-        }
-
-
-        public string[] GetDescription()
-        {
-            // Order matters: the array position is the subWriterIndex passed to Write.
-            string[] info = new string[2] {
-                "FS2004 object library TXT",
-                "FSX/P3D object library TXT"};
-            return info;
-        }
-        public string[] GetExtension()
-        {
-            string[] info = new string[2] {"txt", "txt"};
-            return info;
-        }
-
-        public bool CheckSettingsCorrectForUsage(bool giveVisualFeedback, int subWriterIndex)
-        {
-            return true;
-        }
-
-        // --------------- log an progress events (following the observer pattern!) -----------------------------
-        private void RaiseLogEvent(string message, EventLogLevel level)
-        {
-            if (EventLogMessage != null)
-            {
-                EventLogMessage(message, "TXTWriter", DateTime.Now, level);
-            }
-        }
-
-        private void RaiseProgressEvent(double progress)
-        {
-            if (ProgressMessage != null)
-            {
-                ProgressMessage(progress, "Writing TXT");
-            }
-        }
-
-
-        public void Write(string filename, Scenery scenery, int subWriterIndex)
-        {
-            RaiseLogEvent("Starting writing of file " + filename, EventLogLevel.moreDetail);
-            RaiseProgressEvent(0);
-
-            // Index 0 converts each GUID with GUIDConverter.FSXtoFS2004 and writes it without
-            // braces; any other index writes the GUID inside braces.
-            bool writeFSXLibrary = (subWriterIndex == 0);
+            // TXT_9 converts each GUID with GuidConverter.FSXtoFS2004 and writes it without
+            // braces; TXT_X writes the GUID inside braces.
+            bool writeFSXLibrary = (format == ShortFormat.TXT_9);
 
             // setup txt name writer
             txtWriter = new StreamWriter(filename);
@@ -84,19 +34,16 @@ namespace EvviRex.ObjectWriter
             {
                 if (writeFSXLibrary)
                 {
-                    txtWriter.WriteLine("{0} {1}", GUIDConverter.FSXtoFS2004(m.GUID),m.Name);
+                    txtWriter.WriteLine("{0} {1}", GuidConverter.FSXtoFS2004(m.Guid),m.Name);
                 }
                 else
                 {
                     // Doubled braces escape to literal braces, giving lines like "{guid} name".
-                    txtWriter.WriteLine("{{{0}}} {1}", m.GUID, m.Name);
+                    txtWriter.WriteLine("{{{0}}} {1}", m.Guid, m.Name);
                 }
             }
 
             txtWriter.Close();
-            RaiseLogEvent("Starting writing of file " + filename, EventLogLevel.moreDetail);
-            // Progress is reported only as 0 at the start and 1 at the end, never in between.
-            RaiseProgressEvent(1);
         }
     }
 }

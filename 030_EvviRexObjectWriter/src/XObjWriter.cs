@@ -1,91 +1,34 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Forms;
 using EvviRex.Geometry;
-using EvviRex.Interfaces;
-using EvviRex.ObjectEditor;
-using EvviRex.ObjectModel3D;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
 using EvviRex.Utils;
 
-namespace EvviRex.ObjectWriter
+namespace EvviRex.Object.Writer
 {
-    public class XOBJWriter : IObjectWriter , TransmitEventLogMessage, TransmitProgressMessage
+    public class XObjWriter : ObjectWriter
     {
         private StreamWriter outFile;
-        List<ObjectModel3D.ObjectModel> splitObjs;
+        List<ObjectModel> splitObjs;
         private ObjectModel obj;
 
         //we need these dicts to convert the meshpart indices back to absolute indices
         private Dictionary<ModelPart, int> lodStartIndexDict;
         private Dictionary<ModelPart, int> lodstartVertexDict;
 
-        public event EventLogMessage EventLogMessage;
-        public event ProgressMessage ProgressMessage;
-
-        public XOBJWriter()
+        public XObjWriter() : base(["obj"], ["X-Plane OBJ"], [ShortFormat.XOBJ], new MultipleRepresentationSupport[1])
         {
-            EventDistributor.Instance.RegisterComponent(this);
         }
 
-        /// <summary>
-        /// The finalizer removes this writer from the event distributor. It cannot run while the
-        /// distributor still holds a strong reference to the writer.
-        /// </summary>
-        ~XOBJWriter()
+        protected override void WriteFormat(String fileName, ObjectModel objectModel, ShortFormat format)
         {
-            EventDistributor.Instance.UnRegisterComponent(this);
-        }
-
-        /************************************************************************/
-        /* interface implementation                                             */
-        /************************************************************************/
-        public string[] GetDescription()
-        {
-            string[] temp = { "X-Plane OBJ" };
-            return temp;
-        }
-
-        public string[] GetExtension()
-        {
-            string[] temp = { "obj" };
-            return temp;
-        }
-
-        private void RaiseLogEvent(string message, EventLogLevel level)
-        {
-            if (EventLogMessage != null)
-            {
-                EventLogMessage(message, "XOBJWriter", DateTime.Now, level);
-            }
-        }
-
-        private void RaiseProgressEvent(double progress)
-        {
-            if (ProgressMessage != null)
-            {
-                ProgressMessage(progress, "Writing X-Plane OBJ");
-            }
-        }
-
-        public bool CheckSettingsCorrectForUsage(bool visualFeedback, int subWriterIndex)
-        {
-            return true;
-        }
-
-        public void Write(String fileName, ObjectModel3D.ObjectModel objectModel, int subWriterIndex)
-        {
-            //is source file being written by another object?
-            if (FileLocked.IsFileLocked(fileName, FileAccess.ReadWrite))
-            {
-                RaiseLogEvent("The file is in use by another process and can't be written now: " + fileName, EventLogLevel.ERROR);
-                return;
-            }
-            RaiseLogEvent("Starting writing of file " + fileName, EventLogLevel.INFO);
-            RaiseProgressEvent(0);
             //setup
             if (objectModel.MaterialList.Count > 1)
-                RaiseLogEvent("This file uses more than 1 material, it will be split in multiple X-Plane OBJ files", EventLogLevel.WARNING);
+                RaiseLogEvent("This file uses more than 1 material, it will be split in multiple X-Plane OBJ files", EventLogLevel.Warning);
             // This must run before the loop, because GetFileName reads splitObjs to decide whether
             // suffixes are added.
             PrepareObject(objectModel);
@@ -103,8 +46,6 @@ namespace EvviRex.ObjectWriter
                 WriteLights();
                 outFile.Close();
             }
-            RaiseLogEvent("Finished writing of file " + fileName, EventLogLevel.INFO);
-            RaiseProgressEvent(1);
         }
 
         private string GetFileName(string fileName, ObjectModel objectModel)
@@ -117,9 +58,9 @@ namespace EvviRex.ObjectWriter
             //change the filename
             string path = Path.GetDirectoryName(fileName);
             string nwFileName = Path.GetFileNameWithoutExtension(fileName);
-            // Example: "C:\a\house.obj" with the second split becomes "C:\a\house_01.obj". The
-            // index comes from the position in splitObjs.
-            return string.Format("{0}_{1}.obj", Path.Combine(path, nwFileName), splitObjs.IndexOf(objectModel).ToString("00"));
+            // Example: "C:\a\house.obj" with the second split becomes "C:\a\house_001.obj" (the
+            // name DsfWriter lists). The index comes from the position in splitObjs.
+            return string.Format("{0}_{1}.obj", Path.Combine(path, nwFileName), splitObjs.IndexOf(objectModel).ToString("000"));
         }
 
         private void PrepareObject(ObjectModel objectModel)
@@ -134,7 +75,7 @@ namespace EvviRex.ObjectWriter
                 // with no materials writes no files.
                 var nwObjectModel = objectModel.Clone();
                 //calculate the animated (uv) coordinates and ignore all animations
-                AnimationFixer fixer = new AnimationFixer();
+                AnimationFixer fixer = new AnimationFixer(null);
                 // The model is baked at frame 0, which fixes animated texture coordinates and
                 // discards every animation.
                 fixer.AnimationFrame = 0;
@@ -149,7 +90,7 @@ namespace EvviRex.ObjectWriter
                 transformation.SetRotationByMatrix(1, 0, 0, 0, 0, 1, 0, -1, 0);
                 root.TransformItems.Add(transformation);
                 root.AddChild(nwObjectModel.RootNode);
-                var nwObj1 = new ObjectModel(UpAxis.Z_UP, -999);
+                var nwObj1 = new ObjectModel(UpAxis.RightHandedZUp, -999);
                 nwObj1.RootNode = root;
 
                 //delete all materials except the one we need from the new model class

@@ -380,7 +380,7 @@ namespace EvviRex.Object.Writer
                 CombineAnimationVisibilityCondition();
                 _localObj.SeparateTransformationAnimationNodes();
                 // Clamp to 65,535 to stay within the Fs2004 spec
-                ModelPartSplitter.SplitParts(_localObj, 65535 / 3, int.MaxValue, MaterialChangeMode.OnlyEncompassingParts);
+                ModelPartSplitter.SplitParts(_localObj, 65535 / 3, int.MaxValue, MaterialChangeMode.FS2004);
 
                 CheckMouseRectangleWithoutAnimation();
                 MapAnimationToFs2004();
@@ -598,7 +598,7 @@ namespace EvviRex.Object.Writer
             {
                 if (ObjectWriterSettings.Default.DebugMode)
                 {
-                    RaiseLogEvent("Processing animation: " + animationName, EventLogLevel.LowLevelInfo);
+                    RaiseLogEvent("Processing animation: " + animationName, EventLogLevel.Information);
                 }
                 // FindGuid is called again to write the value, so ModelDef is looked up twice per
                 // animation.

@@ -14,6 +14,7 @@ namespace MapTools
             PointShape = 1,
             ArcShape = 3,
             PolygonShape = 5,
+            PolygonZShape = 15,
             SHPT_POINT = PointShape
         }
 
