@@ -46,7 +46,7 @@ namespace EvviRex.Object.Writer
       private static ObjectModel PrepareObject(ObjectModel objectModel)
       {
          var objectModelClone = objectModel.Clone();
-         new AnimationFixer() { AnimationFrame = 0.0 }.Perform(objectModelClone);
+         new AnimationFixer(null) { AnimationFrame = 0.0 }.Perform(objectModelClone, null);
          
          SceneGraphNode rootNode = new SceneGraphNode();
 

@@ -308,7 +308,7 @@ namespace EvviRex.Object.Writer
         {
             switch (animation.Type)
             {
-                case AnimationType.Translation:
+                case AnimationType.Position:
                     animChannel.PositionKeys.AddRange(GetPositionKeys(animation, translation));
                     // Each channel always gets all three key tracks; a track that is not animated
                     // gets one identity key at time 0.

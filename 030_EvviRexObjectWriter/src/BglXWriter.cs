@@ -92,9 +92,9 @@ namespace EvviRex.Object.Writer
             _bglVersion switch
             {
                 FsVersion.FS2004 => ObjectWriterSettings.Default.FS2004_BGLCompPath,
-                FsVersion.P3Dv2 => ObjectWriterSettings.Default.P3Dv2_BGLCompPath,
-                FsVersion.P3Dv4 => ObjectWriterSettings.Default.P3Dv4_BGLCompPath,
-                FsVersion.P3Dv44 => ObjectWriterSettings.Default.P3Dv44_BGLCompPath,
+                FsVersion.Prepar3Dv2 => ObjectWriterSettings.Default.P3Dv2_BGLCompPath,
+                FsVersion.Prepar3Dv4 => ObjectWriterSettings.Default.P3Dv4_BGLCompPath,
+                FsVersion.Prepar3Dv44 => ObjectWriterSettings.Default.P3Dv44_BGLCompPath,
                 _ => ObjectWriterSettings.Default.FSX_BGLCompPath
             };
 
@@ -105,13 +105,13 @@ namespace EvviRex.Object.Writer
                 case FsVersion.FS2004:
                     _mdl9Writer.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_9_SCENERY);
                     break;
-                case FsVersion.P3Dv2:
+                case FsVersion.Prepar3Dv2:
                     _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_P2);
                     break;
-                case FsVersion.P3Dv4:
+                case FsVersion.Prepar3Dv4:
                     _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_P4);
                     break;
-                case FsVersion.P3Dv44:
+                case FsVersion.Prepar3Dv44:
                     _mdlXWriter.CheckSettingsCorrectForUsage(visualFeedback, ShortFormat.MDL_P44);
                     break;
                 default:
@@ -152,9 +152,9 @@ namespace EvviRex.Object.Writer
             _bglVersion = format switch
             {
                 ShortFormat.BGL_9 => FsVersion.FS2004,
-                ShortFormat.BGL_P2 => FsVersion.P3Dv2,
-                ShortFormat.BGL_P4 => FsVersion.P3Dv4,
-                ShortFormat.BGL_P44 => FsVersion.P3Dv44,
+                ShortFormat.BGL_P2 => FsVersion.Prepar3Dv2,
+                ShortFormat.BGL_P4 => FsVersion.Prepar3Dv4,
+                ShortFormat.BGL_P44 => FsVersion.Prepar3Dv44,
                 _ => FsVersion.FSX
             };
         }
@@ -186,10 +186,10 @@ namespace EvviRex.Object.Writer
                     case FsVersion.FSX:
                         _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.MDL_X);
                         break;
-                    case FsVersion.P3Dv4:
+                    case FsVersion.Prepar3Dv4:
                         _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.MDL_P4);
                         break;
-                    case FsVersion.P3Dv44:
+                    case FsVersion.Prepar3Dv44:
                         _mdlXWriter.Write(mdlName, objectList[i], ShortFormat.MDL_P44);
                         break;
                     // The fall-through case here is P3Dv2, unlike the settings check, where the

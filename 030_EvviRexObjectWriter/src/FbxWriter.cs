@@ -484,7 +484,7 @@ namespace EvviRex.Object.Writer
                 Vector3D translation = transformation.GetTranslation();
                 // The rotation is taken in XYZ order, which matches the RotationOrder 0 default in
                 // the Model template.
-                Vector3D rotation = transformation.GetRotation(AxisRotationOrder.XYZ);
+                Vector3D rotation = transformation.GetRotation(AxisRotationOrder.XYZ_Intrinsic);
                 Vector3D scale = transformation.GetScales();
                 // The key uses the node's list position. WriteConnections rebuilds the same key
                 // for parent, child and part links.

@@ -376,7 +376,7 @@ public class FscWriter : ObjectWriter
         // image, and the record is written in either case.
         if (tex != string.Empty)
         {
-            var im = _textureCache.GetTextureImage(tex, _objectModel.FilePath);
+            var im = _textureCache.GetTextureImage(tex, _objectModel.FilePath, string.Empty);
             if (im != null)
             {
                 width = im.Width;

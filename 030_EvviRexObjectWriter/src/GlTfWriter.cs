@@ -49,7 +49,7 @@ public class GlTfWriter : ObjectWriter
     private static void AdjustLightDirection(ObjectModel model)
     {
         Transformation rot = new();
-        rot.SetRotation(90, 0, 0, AxisRotationOrder.Xyz);
+        rot.SetRotation(90, 0, 0, AxisRotationOrder.XYZ_Intrinsic);
 
         foreach (var light in model.AttachedObjectList.OfType<AttachedLight>()) {
             light.TransformItems.Add(rot.Clone());
@@ -80,13 +80,13 @@ public class GlTfWriter : ObjectWriter
     {
         switch (format) {
             case ShortFormat.MSFS_2020_GLTF:
-                _msfsVersion = FsVersion.Msfs2020;
+                _msfsVersion = FsVersion.MSFS2020;
                 break;
             case ShortFormat.MSFS_2024_GLTF:
-                _msfsVersion = FsVersion.Msfs2024;
+                _msfsVersion = FsVersion.MSFS2024;
                 break;
             default:
-                _msfsVersion = FsVersion.GenericV2;
+                _msfsVersion = FsVersion.Unknown;
                 break;
         }
     }
@@ -116,7 +116,7 @@ public class GlTfWriter : ObjectWriter
 
         if (ObjectWriterSettings.Default.Rotate180Degrees)
         {
-            obj.Rotate(0, 0, 180, AxisRotationOrder.Xyz, true);
+            obj.Rotate(0, 0, 180, AxisRotationOrder.XYZ_Intrinsic, true);
         }
 
         if (obj.DisallowAnimationExport &&
@@ -126,7 +126,7 @@ public class GlTfWriter : ObjectWriter
                     EventLogLevel.Warning);
             }
             var animationFixer = new AnimationFixer(null);
-            animationFixer.Perform(obj);
+            animationFixer.Perform(obj, null);
         }
 
         AdjustLightDirection(obj);
@@ -179,7 +179,7 @@ public class GlTfWriter : ObjectWriter
             sw.Close();
         }
 
-        if (_msfsVersion != FsVersion.GenericV2)
+        if (_msfsVersion != FsVersion.Unknown)
         {
             var filenameModeldefXml = Path.ChangeExtension(filename, "xml");
             if (ObjectWriterSettings.Default.WriteModelXml == EvviRex.Object.Writer.WriteModelXml.Yes ||
@@ -212,7 +212,7 @@ public class GlTfWriter : ObjectWriter
         xmlFile.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
         xmlFile.WriteLine($"<ModelInfo guid=\"{{{model.Guid}}}\" version=\"1.1\">");
         var attachedModelsExist = model.AttachedObjectList.OfType<AttachedModel>().ToList().Count;
-        if (msfsVersion == FsVersion.Msfs2024 && ObjectWriterSettings.Default.AutoGenerateLods && attachedModelsExist == 0) {
+        if (msfsVersion == FsVersion.MSFS2024 && ObjectWriterSettings.Default.AutoGenerateLods && attachedModelsExist == 0) {
             xmlFile.WriteLine("<LODS autoGenerate=\"true\"/>");
         }
         else if (model.GetNumberOfLods() > 1 || attachedModelsExist > 0) {
@@ -348,7 +348,7 @@ public class GlTfWriter : ObjectWriter
         var lodNum = 0;
         var objFilename = Path.ChangeExtension(Path.GetFileName(filename), "gltf");
         var statistics = model.GetStatistics();
-        var limitSizeBasedOnVertexCount = _msfsVersion == FsVersion.Msfs2024 && ObjectWriterSettings.Default.LimitMinSizeBasedOnVertexCount;
+        var limitSizeBasedOnVertexCount = _msfsVersion == FsVersion.MSFS2024 && ObjectWriterSettings.Default.LimitMinSizeBasedOnVertexCount;
         xmlFile.WriteLine(@"  <LODS>");
         foreach (var lod in model.GetLods())
         {
@@ -476,7 +476,7 @@ public class GlTfWriter : ObjectWriter
             AddBufferView(BufferType.AnimationInput, index++);
         }
 
-        if (_obj.HasAnimation(AnimationType.Location, true))
+        if (_obj.HasAnimation(AnimationType.Position, true))
         {
             AddBufferView(BufferType.AnimationOutputVector, index++);
         }
@@ -486,7 +486,7 @@ public class GlTfWriter : ObjectWriter
             AddBufferView(BufferType.AnimationOutputQuaternion, index++);
         }
 
-        if (_obj.HasAnimation(AnimationType.Scaling, true))
+        if (_obj.HasAnimation(AnimationType.Scale, true))
         {
             AddBufferView(BufferType.AnimationOutputScale, index++);
         }
@@ -624,7 +624,7 @@ public class GlTfWriter : ObjectWriter
         if (images.Children().Any())
             _glTf.Add(new JProperty("images", images));
 
-        if (_extensions.Count == 0 || _msfsVersion == FsVersion.GenericV2)
+        if (_extensions.Count == 0 || _msfsVersion == FsVersion.Unknown)
             _glTf.Remove("extensionsUsed");
         else
             foreach (var extension in _extensions)
@@ -646,15 +646,15 @@ public class GlTfWriter : ObjectWriter
         AddSharedMaterialAttributes(mat, material, extension);
         AddDayNightSwitchAttributes(mat, extension);
 
-        if (_msfsVersion != FsVersion.GenericV2)
+        if (_msfsVersion != FsVersion.Unknown)
         {
             switch (mat.MaterialType)
             {
-                case MaterialType.Base:
+                case MaterialType.Anisotropic:
                     AddDetailTextureAttributes(mat, extension);
                     AddAnisotropicAttributes(mat, extension);
                     break;
-                case MaterialType.Basic:
+                case MaterialType.ClearCoat:
                     AddDetailTextureAttributes(mat, extension);
                     AddClearCoatAttributes(mat, extension);
                     AddRainOptionsAttributes(mat, extension);
@@ -667,7 +667,7 @@ public class GlTfWriter : ObjectWriter
                 case MaterialType.EnvironmentOccluder:
                     AddEnvironmentOccluderAttributes(extension);
                     break;
-                case MaterialType.Fake_terrain:
+                case MaterialType.FakeTerrain:
                     AddDetailTextureAttributes(mat, extension);
                     AddFakeTerrainAttributes(extension);
                     break;
@@ -684,7 +684,7 @@ public class GlTfWriter : ObjectWriter
                     AddDetailTextureAttributes(mat, extension);
                     AddGlassAttributes(mat, extension);
                     break;
-                case MaterialType.HairParallel:
+                case MaterialType.Hair:
                     AddAnisotropicAttributes(mat, extension);
                     break;
                 case MaterialType.Invisible:
@@ -697,14 +697,14 @@ public class GlTfWriter : ObjectWriter
                     AddDetailTextureAttributes(mat, extension);
                     AddPortholeAttributes(material);
                     break;
-                case MaterialType.Sss:
+                case MaterialType.SSS:
                     AddSssAttributes(mat, extension);
                     break;
-                case MaterialType.Pearl:
+                case MaterialType.Standard:
                     AddDetailTextureAttributes(mat, extension);
                     AddPearlAttributes(mat, extension);
                     break;
-                case MaterialType.GlassCockpit:
+                case MaterialType.Windshield:
                     AddDetailTextureAttributes(mat, extension);
                     AddWindshieldAttributes(mat, extension);
                     AddRainOptionsAttributes(mat, extension);
@@ -718,7 +718,7 @@ public class GlTfWriter : ObjectWriter
                     AddDetailTextureAttributes(mat, extension);
                     AddSailAttributes(mat, extension);
                     break;
-                case MaterialType.GeoDecal:
+                case MaterialType.GeoDecalBlendedMask:
                     AddDetailTextureAttributes(mat, extension);
                     AddGeometryDecalAttributes(mat, extension);
                     break;
@@ -738,7 +738,7 @@ public class GlTfWriter : ObjectWriter
             }
         }
 
-        if (_msfsVersion != FsVersion.GenericV2 && extension.Children().Any())
+        if (_msfsVersion != FsVersion.Unknown && extension.Children().Any())
         {
             material.Add(new JProperty("extensions", extension));
         }
@@ -751,7 +751,7 @@ public class GlTfWriter : ObjectWriter
         if (!mat.DayNightSwitch) return;
 
         AddExtension("ASOBO_material_day_night_switch");
-        if (_msfsVersion == FsVersion.Msfs2020)
+        if (_msfsVersion == FsVersion.MSFS2020)
             extension.Add(new JProperty("ASOBO_material_day_night_switch", new JObject(new JProperty("enabled", true))));
         else
             extension.Add(new JProperty("ASOBO_material_day_night_switch", new JObject()));
@@ -759,7 +759,7 @@ public class GlTfWriter : ObjectWriter
 
     private void AddPearlAttributes(Material mat, JObject extension)
     {
-        if (_msfsVersion != FsVersion.Msfs2024) return;
+        if (_msfsVersion != FsVersion.MSFS2024) return;
         if (!mat.UsePearlEffect) return;
 
         AddExtension("ASOBO_material_pearlescent");
@@ -772,7 +772,7 @@ public class GlTfWriter : ObjectWriter
 
     private void AddGhostAttributes(Material mat, JObject extension)
     {
-        if (_msfsVersion != FsVersion.Msfs2024) return;
+        if (_msfsVersion != FsVersion.MSFS2024) return;
 
         AddExtension("ASOBO_material_ghost_effect");
         extension.Add(new JProperty("ASOBO_material_ghost_effect", new JObject(
@@ -784,7 +784,7 @@ public class GlTfWriter : ObjectWriter
 
     private void AddSailAttributes(Material mat, JObject extension)
     {
-        if (_msfsVersion != FsVersion.Msfs2024) return;
+        if (_msfsVersion != FsVersion.MSFS2024) return;
 
         AddExtension("ASOBO_material_sail");
         extension.Add(new JProperty("ASOBO_material_sail", new JObject(
@@ -794,7 +794,7 @@ public class GlTfWriter : ObjectWriter
 
     private void AddGeometryDecalAttributes(Material mat, JObject extension)
     {
-        if (_msfsVersion != FsVersion.Msfs2024) return;
+        if (_msfsVersion != FsVersion.MSFS2024) return;
 
         AddExtension("ASOBO_material_geometry_decal");
         extension.Add(new JProperty("ASOBO_material_geometry_decal", new JObject(
@@ -825,10 +825,10 @@ public class GlTfWriter : ObjectWriter
     {
         switch (_msfsVersion)
         {
-            case FsVersion.Msfs2020:
+            case FsVersion.MSFS2020:
                 AddGlassAttributesV1(mat, extension);
                 break;
-            case FsVersion.Msfs2024:
+            case FsVersion.MSFS2024:
                 AddGlassAttributesV2(mat, extension);
                 break;
         }
@@ -857,10 +857,10 @@ public class GlTfWriter : ObjectWriter
     {
         switch (_msfsVersion)
         {
-            case FsVersion.Msfs2020:
+            case FsVersion.MSFS2020:
                 AddAnisotropicAttributesV1(mat, extension);
                 break;
-            case FsVersion.Msfs2024:
+            case FsVersion.MSFS2024:
                 AddAnisotropicAttributesV2(mat, extension);
                 break;
         }
@@ -874,7 +874,7 @@ public class GlTfWriter : ObjectWriter
         AddExtension("ASOBO_material_anisotropic");
         extension.Add(new JProperty("ASOBO_material_anisotropic", new JObject
         {
-            new JProperty("wetnessAOTexture", AddTexture(mat.AnisotropicDirectionTexture, TextureType.NormalAlba)),
+            new JProperty("wetnessAOTexture", AddTexture(mat.AnisotropicDirectionTexture, TextureType.AnisotropicDirection)),
         }));
     }
 
@@ -886,7 +886,7 @@ public class GlTfWriter : ObjectWriter
         AddExtension("ASOBO_material_anisotropic_v2");
         extension.Add(new JProperty("ASOBO_material_anisotropic_v2", new JObject
         {
-            new JProperty("anisoDirectionRoughnessTexture", AddTexture(mat.AnisotropicDirectionTexture, TextureType.NormalAlba)),
+            new JProperty("anisoDirectionRoughnessTexture", AddTexture(mat.AnisotropicDirectionTexture, TextureType.AnisotropicDirection)),
         }));
     }
 
@@ -894,10 +894,10 @@ public class GlTfWriter : ObjectWriter
     {
         switch (_msfsVersion)
         {
-            case FsVersion.Msfs2020:
+            case FsVersion.MSFS2020:
                 AddClearCoatAttributesV1(mat, extension);
                 break;
-            case FsVersion.Msfs2024:
+            case FsVersion.MSFS2024:
                 AddClearCoatAttributesV2(mat, extension);
                 break;
         }
@@ -911,7 +911,7 @@ public class GlTfWriter : ObjectWriter
         AddExtension("ASOBO_material_clear_coat");
         extension.Add(new JProperty("ASOBO_material_clear_coat", new JObject
         {
-            new JProperty("dirtTexture", AddTexture(mat.ClearCoatTexture, TextureType.Missed_Detail_O)),
+            new JProperty("dirtTexture", AddTexture(mat.ClearCoatTexture, TextureType.ClearCoat)),
         }));
     }
 
@@ -920,23 +920,23 @@ public class GlTfWriter : ObjectWriter
         AddExtension("ASOBO_material_clear_coat_v2");
 
         JObject atts =
-        [
+        new(
             new JProperty("clearcoatRoughnessFactor", mat.ClearCoatRoughnessFactor),
             new JProperty("clearcoatNormalFactor", mat.ClearCoatNormalFactor),
             new JProperty("clearcoatColorRoughnessTiling", mat.ClearCoatColorRoughnessTiling),
             new JProperty("clearcoatColorNormalTiling", mat.ClearCoatColorNormalTiling),
             new JProperty("clearcoatInverseRoughness", mat.ClearCoatInverseRoughness),
             new JProperty("clearcoatBaseRoughness", mat.ClearCoatBaseRoughness)
-        ];
+        );
 
         if (mat.ClearCoatTexture != string.Empty)
         {
-            atts.Add(new JProperty("clearcoatColorRoughnessTexture", AddTexture(mat.ClearCoatTexture, TextureType.Missed_Detail_O)));
+            atts.Add(new JProperty("clearcoatColorRoughnessTexture", AddTexture(mat.ClearCoatTexture, TextureType.ClearCoat)));
         }
 
         if (mat.ClearCoatNormalTexture != string.Empty)
         {
-            atts.Add(new JProperty("clearcoatNormalTexture", AddTexture(mat.ClearCoatNormalTexture, TextureType.Missed_Detail_O2)));
+            atts.Add(new JProperty("clearcoatNormalTexture", AddTexture(mat.ClearCoatNormalTexture, TextureType.ClearCoatNormal)));
         }
 
         extension.Add(new JProperty("ASOBO_material_clear_coat_v2", atts));
@@ -950,7 +950,7 @@ public class GlTfWriter : ObjectWriter
 
     private void AddDecalAttributes(Material mat, JObject extension)
     {
-        if (_msfsVersion == FsVersion.Msfs2020)
+        if (_msfsVersion == FsVersion.MSFS2020)
         {
             AddExtension("ASOBO_material_blend_gbuffer");
             extension.Add(new JProperty("ASOBO_material_blend_gbuffer", new JObject
@@ -991,17 +991,17 @@ public class GlTfWriter : ObjectWriter
         AddExtension("ASOBO_material_parallax_window");
 
         JObject atts =
-        [
+        new(
             new JProperty("parallaxScale", mat.ParallaxScale),
             new JProperty("roomSizeXScale", mat.RoomSizeXScale),
             new JProperty("roomSizeYScale", mat.RoomSizeYScale),
             new JProperty("roomNumberXY", mat.RoomNumberXy),
             new JProperty("corridor", mat.Corridor)
-        ];
+        );
 
         if (mat.BehindWindowTexture != string.Empty)
         {
-            atts.Add(new JProperty("behindWindowMapTexture", AddTexture(mat.BehindWindowTexture, TextureType.Missed_HeightMap)));
+            atts.Add(new JProperty("behindWindowMapTexture", AddTexture(mat.BehindWindowTexture, TextureType.BehindWindow)));
         }
 
         extension.Add(new JProperty("ASOBO_material_parallax_window", atts));
@@ -1011,10 +1011,10 @@ public class GlTfWriter : ObjectWriter
     {
         switch (_msfsVersion)
         {
-            case FsVersion.Msfs2020:
+            case FsVersion.MSFS2020:
                 AddWindshieldAttributesV1(mat, extension);
                 break;
-            case FsVersion.Msfs2024:
+            case FsVersion.MSFS2024:
                 AddWindshieldAttributesV3(mat, extension);
                 break;
         }
@@ -1023,17 +1023,17 @@ public class GlTfWriter : ObjectWriter
     private void AddWindshieldAttributesV1(Material mat, JObject extension)
     {
         JObject atts =
-        [
+        new(
             new JProperty("rainDropScale", mat.RainDropScale),
             new JProperty("wiper1State", mat.Wiper1State),
             new JProperty("wiper2State", mat.Wiper2State),
             new JProperty("wiper3State", mat.Wiper3State),
             new JProperty("wiper4State", mat.Wiper4State)
-        ];
+        );
 
         if (mat.WiperMaskTexture != string.Empty)
         {
-            atts.Add(new JProperty("wiperMaskTexture", AddTexture(mat.WiperMaskTexture, TextureType.Wipermask)));
+            atts.Add(new JProperty("wiperMaskTexture", AddTexture(mat.WiperMaskTexture, TextureType.WiperMask)));
         }
 
         AddExtension("ASOBO_material_windshield");
@@ -1043,7 +1043,7 @@ public class GlTfWriter : ObjectWriter
     private void AddWindshieldAttributesV3(Material mat, JObject extension)
     {
         JObject atts =
-        [
+        new(
             new JProperty("detail1Rough", mat.Detail1Roughness),
             new JProperty("detail2Rough", mat.Detail2Roughness),
             new JProperty("detail1Opacity", mat.Detail1Opacity),
@@ -1055,31 +1055,31 @@ public class GlTfWriter : ObjectWriter
             new JProperty("wiperLinesTiling", mat.WiperLinesTiling),
             new JProperty("wiperLinesStrength", mat.WiperLinesStrength),
             new JProperty("wiper1State", mat.Wiper1State)
-        ];
+        );
 
         if (mat.WiperMaskTexture != string.Empty)
         {
-            atts.Add(new JProperty("wiperMaskTexture", AddTexture(mat.WiperMaskTexture, TextureType.Wipermask)));
+            atts.Add(new JProperty("wiperMaskTexture", AddTexture(mat.WiperMaskTexture, TextureType.WiperMask)));
         }
 
         if (mat.WindshieldDetailNormalTexture != string.Empty)
         {
-            atts.Add(new JProperty("windshieldDetailNormalTexture", AddTexture(mat.WindshieldDetailNormalTexture, TextureType.Windshield_Detail_O)));
+            atts.Add(new JProperty("windshieldDetailNormalTexture", AddTexture(mat.WindshieldDetailNormalTexture, TextureType.WindshieldDetailNormal)));
         }
 
         if (mat.ScratchesNormalTexture != string.Empty)
         {
-            atts.Add(new JProperty("scratchesNormalTexture", AddTexture(mat.ScratchesNormalTexture, TextureType.Scratches)));
+            atts.Add(new JProperty("scratchesNormalTexture", AddTexture(mat.ScratchesNormalTexture, TextureType.ScratchesNormal)));
         }
 
         if (mat.InsectsAlbedoTexture != string.Empty)
         {
-            atts.Add(new JProperty("windshieldInsectsTexture", AddTexture(mat.InsectsAlbedoTexture, TextureType.Windshield_Decal1_O)));
+            atts.Add(new JProperty("windshieldInsectsTexture", AddTexture(mat.InsectsAlbedoTexture, TextureType.InsectsAlbedo)));
         }
 
         if (mat.InsectsMaskTexture != string.Empty)
         {
-            atts.Add(new JProperty("windshieldInsectsMaskTexture", AddTexture(mat.InsectsMaskTexture, TextureType.Windshield_Decal1_Msk)));
+            atts.Add(new JProperty("windshieldInsectsMaskTexture", AddTexture(mat.InsectsMaskTexture, TextureType.InsectsMask)));
         }
 
         AddExtension("ASOBO_material_windshield_v3");
@@ -1088,13 +1088,13 @@ public class GlTfWriter : ObjectWriter
 
     private void AddRainOptionsAttributes(Material mat, JObject extension)
     {
-        if (_msfsVersion != FsVersion.Msfs2024 || !mat.ReceiveRain) return;
+        if (_msfsVersion != FsVersion.MSFS2024 || !mat.ReceiveRain) return;
 
         JObject atts =
-        [
+        new(
             new JProperty("rainDropScale", mat.RainDropScale)
-        ];
-        if (mat.MaterialType == MaterialType.GlassCockpit)
+        );
+        if (mat.MaterialType == MaterialType.Windshield)
         {
             atts.Add(new JProperty("rainDropSide", mat.RainOnBackface));
         }
@@ -1105,12 +1105,12 @@ public class GlTfWriter : ObjectWriter
 
     private void AddIridescentAttributes(Material mat, JObject extension)
     {
-        if (_msfsVersion != FsVersion.Msfs2024) return;
+        if (_msfsVersion != FsVersion.MSFS2024) return;
 
         JObject atts = [];
         if (mat.IridescentThicknessTexture != string.Empty)
         {
-            atts.Add(new JProperty("iridescentThicknessTexture", AddTexture(mat.IridescentThicknessTexture, TextureType.Iridescent_Thickness)));
+            atts.Add(new JProperty("iridescentThicknessTexture", AddTexture(mat.IridescentThicknessTexture, TextureType.IridescentThickness)));
         }
         atts.Add(new JProperty("iridescentBrightness", mat.IridescentBrightness));
         atts.Add(new JProperty("iridescentMinThickness", mat.IridescentMinimumThickness));
@@ -1147,28 +1147,28 @@ public class GlTfWriter : ObjectWriter
 
         if (mat.DetailTexture != string.Empty)
         {
-            atts.Add(new JProperty("detailColorTexture", AddTexture(mat.DetailTexture, TextureType.Detail_O)));
+            atts.Add(new JProperty("detailColorTexture", AddTexture(mat.DetailTexture, TextureType.Detail)));
         }
 
         if (mat.DetailNormalTexture != string.Empty)
         {
-            atts.Add(new JProperty("detailNormalTexture", AddTexture(mat.DetailNormalTexture, TextureType.Detail_O2, mat.DetailNormalScale)));
+            atts.Add(new JProperty("detailNormalTexture", AddTexture(mat.DetailNormalTexture, TextureType.DetailNormal, mat.DetailNormalScale)));
         }
 
         if (mat.DetailMetallicRoughAoTexture != string.Empty)
         {
-            atts.Add(new JProperty("detailMetalRoughAOTexture", AddTexture(mat.DetailMetallicRoughAoTexture, TextureType.detail_Combined)));
+            atts.Add(new JProperty("detailMetalRoughAOTexture", AddTexture(mat.DetailMetallicRoughAoTexture, TextureType.DetailMetalicRoughAo)));
         }
 
         if (mat.DetailBlendMaskTexture != string.Empty && mat.MaterialType != MaterialType.Decal)
         {
-            atts.Add(new JProperty("blendMaskTexture", AddTexture(mat.DetailBlendMaskTexture, TextureType.MISSED_T)));
+            atts.Add(new JProperty("blendMaskTexture", AddTexture(mat.DetailBlendMaskTexture, TextureType.DetailBlendMask)));
         }
 
         if (atts.Children().Any())
         {
             atts.Add(new JProperty("UVScale", mat.DetailMapScale));
-            if (_msfsVersion == FsVersion.Msfs2020)
+            if (_msfsVersion == FsVersion.MSFS2020)
                 atts.Add(new JProperty("UVOffset", new JArray(mat.DetailOffsetU, mat.DetailOffsetV)));
 
             atts.Add(new JProperty("blendThreshold", mat.DetailBlendThreshold));
@@ -1193,37 +1193,37 @@ public class GlTfWriter : ObjectWriter
         pbr.Add(new JProperty("metallicFactor", mat.Metallic));
         if (mat.DiffuseTexture != string.Empty)
         {
-            pbr.Add(new JProperty("baseColorTexture", AddTexture(mat.DiffuseTexture, TextureType.MISSED_A)));
+            pbr.Add(new JProperty("baseColorTexture", AddTexture(mat.DiffuseTexture, TextureType.Diffuse)));
         }
         if (mat.MetallicSmoothAoTexture != string.Empty)
         {
-            pbr.Add(new JProperty("metallicRoughnessTexture", AddTexture(mat.MetallicSmoothAoTexture, TextureType.MISSED_A2)));
+            pbr.Add(new JProperty("metallicRoughnessTexture", AddTexture(mat.MetallicSmoothAoTexture, TextureType.MetallicSmoothAo)));
             //Add alongside normal occlusion texture
-            material.Add(new JProperty("occlusionTexture", AddTexture(mat.MetallicSmoothAoTexture, TextureType.MISSED_A2)));
+            material.Add(new JProperty("occlusionTexture", AddTexture(mat.MetallicSmoothAoTexture, TextureType.MetallicSmoothAo)));
         }
 
         material.Add(new JProperty("emissiveFactor", AddColor(mat.EmissiveColor, 3, mat.EmissiveFactor)));
         if (mat.EmissiveTexture != string.Empty)
         {
-            material.Add(new JProperty("emissiveTexture", AddTexture(mat.EmissiveTexture, TextureType.MISSED_C)));
+            material.Add(new JProperty("emissiveTexture", AddTexture(mat.EmissiveTexture, TextureType.Emissive)));
         }
 
         if (mat.NormalTexture != string.Empty)
         {
-            material.Add(new JProperty("normalTexture", AddTexture(mat.NormalTexture, TextureType.Missed_Normal, mat.BumpMapScale)));
+            material.Add(new JProperty("normalTexture", AddTexture(mat.NormalTexture, TextureType.Normal, mat.BumpMapScale)));
         }
 
         if (mat.ExtraOcclusionTexture != string.Empty)
         {
             AddExtension("ASOBO_extra_occlusion");
             extension.Add(new JProperty("ASOBO_extra_occlusion", new JObject(new JProperty("extraOcclusionTexture",
-                AddTexture(mat.ExtraOcclusionTexture, TextureType.MISSED_O, 1, mat.ExtraOcclusionUvChannel)))));
+                AddTexture(mat.ExtraOcclusionTexture, TextureType.ExtraOcclusion, 1, mat.ExtraOcclusionUvChannel)))));
         }
 
         //Transparency
         if (mat.AlphaMode != Material.EAlphaMode.Opaque)
         {
-            if (_msfsVersion != FsVersion.GenericV2 && mat.AlphaMode == Material.EAlphaMode.Dithered)
+            if (_msfsVersion != FsVersion.Unknown && mat.AlphaMode == Material.EAlphaMode.Dither)
             {
                 AddExtension("ASOBO_material_alphamode_dither");
                 extension.Add(new JProperty("ASOBO_material_alphamode_dither", new JObject(new JProperty("enabled", true))));
@@ -1234,24 +1234,24 @@ public class GlTfWriter : ObjectWriter
             }
         }
 
-        if (mat.AlphaMode == Material.EAlphaMode.Masked)
+        if (mat.AlphaMode == Material.EAlphaMode.Mask)
         {
             material.Add(new JProperty("alphaCutoff", mat.MaskedThreshold));
         }
 
-        if (_msfsVersion != FsVersion.GenericV2 && mat.ZBias != 0)
+        if (_msfsVersion != FsVersion.Unknown && mat.ZBias != 0)
         {
             AddExtension("ASOBO_material_draw_order");
             extension.Add(new JProperty("ASOBO_material_draw_order", new JObject(new JProperty("drawOrderOffset", mat.ZBias))));
         }
 
-        if (_msfsVersion != FsVersion.GenericV2 && mat.NoShadow)
+        if (_msfsVersion != FsVersion.Unknown && mat.NoShadow)
         {
             AddExtension("ASOBO_material_shadow_options");
             extension.Add(new JProperty("ASOBO_material_shadow_options", new JObject(new JProperty("noCastShadow", mat.NoShadow))));
         }
 
-        if (_msfsVersion != FsVersion.GenericV2 && mat.DisableMotionBlur)
+        if (_msfsVersion != FsVersion.Unknown && mat.DisableMotionBlur)
         {
             AddExtension("ASOBO_material_disable_motion_blur");
             extension.Add(new JProperty("ASOBO_material_disable_motion_blur", new JObject(new JProperty("enabled", mat.DisableMotionBlur))));
@@ -1262,7 +1262,7 @@ public class GlTfWriter : ObjectWriter
             material.Add(new JProperty("doubleSided", true));
         }
 
-        if (_msfsVersion != FsVersion.GenericV2
+        if (_msfsVersion != FsVersion.Unknown
             && (mat.ClampUvX || mat.ClampUvY || mat.UvOffsetU != 0 || mat.UvOffsetV != 0 || mat.UvTilingU != 1 || mat.UvTilingV != 1 || mat.UvRotation != 0))
         {
             AddExtension("ASOBO_material_UV_options");
@@ -1279,8 +1279,8 @@ public class GlTfWriter : ObjectWriter
 
         }
 
-        if ((_msfsVersion != FsVersion.GenericV2 && (mat.RoadMaterial || mat.CollisionMaterial)) ||
-            (_msfsVersion == FsVersion.Msfs2024 && mat.GroundCollisionMaterial))
+        if ((_msfsVersion != FsVersion.Unknown && (mat.RoadMaterial || mat.CollisionMaterial)) ||
+            (_msfsVersion == FsVersion.MSFS2024 && mat.GroundCollisionMaterial))
         {
             AddExtension("ASOBO_tags");
             var tags = new JArray();
@@ -1288,7 +1288,7 @@ public class GlTfWriter : ObjectWriter
                 tags.Add("Road");
             if (mat.CollisionMaterial)
                 tags.Add("Collision");
-            if (_msfsVersion == FsVersion.Msfs2024 && mat.GroundCollisionMaterial)
+            if (_msfsVersion == FsVersion.MSFS2024 && mat.GroundCollisionMaterial)
                 tags.Add("Ground");
             extension.Add(new JProperty("ASOBO_tags", new JObject(new JProperty("tags", tags))));
         }
@@ -1296,7 +1296,7 @@ public class GlTfWriter : ObjectWriter
 
     private void AddExtension(string name)
     {
-        if (_msfsVersion != FsVersion.GenericV2 && !_extensions.Contains(name))
+        if (_msfsVersion != FsVersion.Unknown && !_extensions.Contains(name))
         {
             _extensions.Add(name);
         }
@@ -1305,7 +1305,7 @@ public class GlTfWriter : ObjectWriter
     private static string GetAlphaModeString(Material.EAlphaMode alphaMode)
     {
         return alphaMode switch {
-            Material.EAlphaMode.Masked => "MASK",
+            Material.EAlphaMode.Mask => "MASK",
             Material.EAlphaMode.Blend => "BLEND",
             _ => "OPAQUE",
         };
@@ -1398,7 +1398,7 @@ public class GlTfWriter : ObjectWriter
         if (copyrightText.Length > 0)
             asset.Add(new JProperty("copyright", copyrightText));
 
-        if (_msfsVersion != FsVersion.GenericV2)
+        if (_msfsVersion != FsVersion.Unknown)
         {
             AddExtension("ASOBO_normal_map_convention");
             asset.Add(new JProperty("extensions", new JObject(new JProperty("ASOBO_normal_map_convention", new JObject(new JProperty("tangent_space_convention", "DirectX"))))));
@@ -1517,7 +1517,7 @@ public class GlTfWriter : ObjectWriter
                 WriteSkin(part);
             }
         }
-        else if (_msfsVersion != FsVersion.GenericV2) //glTF 2.0 does not support specific objects
+        else if (_msfsVersion != FsVersion.Unknown) //glTF 2.0 does not support specific objects
         {
             switch (node)
             {
@@ -1568,11 +1568,11 @@ public class GlTfWriter : ObjectWriter
 
     private static string GetAnimationPath(AnimationType animType)
     {
-        if (animType == AnimationType.Location)
+        if (animType == AnimationType.Position)
             return "translation";
         if (animType == AnimationType.Rotation)
             return "rotation";
-        if (animType == AnimationType.Scaling)
+        if (animType == AnimationType.Scale)
             return "scale";
         throw new InvalidDataException("Unexpected animation type " + animType);
     }
@@ -1582,7 +1582,7 @@ public class GlTfWriter : ObjectWriter
         var bufferView = anim.Type switch
         {
             AnimationType.Rotation => BufferType.AnimationOutputQuaternion,
-            AnimationType.Scaling => BufferType.AnimationOutputScale,
+            AnimationType.Scale => BufferType.AnimationOutputScale,
             _ => BufferType.AnimationOutputVector
         };
         JObject sampler = [];
@@ -1612,9 +1612,9 @@ public class GlTfWriter : ObjectWriter
     {
         return animType switch
         {
-            AnimationType.Location => "VEC3",
+            AnimationType.Position => "VEC3",
             AnimationType.Rotation => "VEC4",
-            AnimationType.Scaling => "VEC3",
+            AnimationType.Scale => "VEC3",
             _ => throw new InvalidDataException("Unexpected animation type " + animType)
         };
     }
@@ -1629,7 +1629,7 @@ public class GlTfWriter : ObjectWriter
 
     private JProperty WriteMacroLight(AttachedLight light)
     {
-        var extensionName = _msfsVersion == FsVersion.Msfs2024
+        var extensionName = _msfsVersion == FsVersion.MSFS2024
             ? "ASOBO_street_light"
             : "ASOBO_macro_light";
 
@@ -1649,7 +1649,7 @@ public class GlTfWriter : ObjectWriter
             new JProperty("rotation_speed", light.RotationSpeed),
             new JProperty("day_night_cycle", !light.ShowDuringDay));
 
-        if (_msfsVersion == FsVersion.Msfs2024)
+        if (_msfsVersion == FsVersion.MSFS2024)
         {
             attributeObj.Add(new JProperty("rotation_phase", light.RotationPhase));
             attributeObj.Add(new JProperty("random_phase", light.RandomPhase));
@@ -1703,10 +1703,10 @@ public class GlTfWriter : ObjectWriter
         JObject mesh = [];
         _meshes.Add(mesh);
         var indices = WriteBufferData(part);
-        JObject attributes = [
+        JObject attributes = new(
             new JProperty("POSITION", indices.Position),
             new JProperty("NORMAL", indices.Normal),
-            new JProperty("TEXCOORD_0", indices.TextureCoordinate)];
+            new JProperty("TEXCOORD_0", indices.TextureCoordinate));
         if (part.HasTextureCoordinate2)
         {
             attributes.Add(new JProperty("TEXCOORD_1", indices.TextureCoordinate2));

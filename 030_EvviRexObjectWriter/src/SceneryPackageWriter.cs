@@ -112,11 +112,11 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
         {
             // Any format other than the 2020 package maps to V13, which selects the 2024 packaging
             // tool.
-            MsfsVersion = FsVersion.V12;
+            MsfsVersion = FsVersion.MSFS2020;
         }
         else
         {
-            MsfsVersion = FsVersion.V13;
+            MsfsVersion = FsVersion.MSFS2024;
         }
     }
 
@@ -173,7 +173,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
             // Set texture output folder and output origin
             ObjectWriterSettings.Default.WriteTextureFolder = Path.Combine(_modelLibFolder, "texture");
             // Textures for all models go into one shared texture folder below the model library.
-            ObjectWriterSettings.Default.WriteTextureOrigin = TextureOrigin.ToPackageRoot;
+            ObjectWriterSettings.Default.WriteTextureOrigin = TextureOrigin.Top;
 
             foreach (ObjectModel model in scenery.ObjectModelList)
             {
@@ -223,12 +223,12 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     private bool CheckFsPackageToolPresent()
     {
         // Versions other than V12 and V13 pass this check, so no tool path is tested for them.
-        if (MsfsVersion == FsVersion.V12 && !File.Exists(ObjectWriterSettings.Default.Msfs2020FSPackageToolPath))
+        if (MsfsVersion == FsVersion.MSFS2020 && !File.Exists(ObjectWriterSettings.Default.Msfs2020FSPackageToolPath))
         {
             RaiseLogEvent("MSFS 2020 FSPackageTool not found, please set the path in the options.", EventLogLevel.Error);
             return false;
         }
-        else if (MsfsVersion == FsVersion.V13 && !File.Exists(ObjectWriterSettings.Default.Msfs2024FSPackageToolPath))
+        else if (MsfsVersion == FsVersion.MSFS2024 && !File.Exists(ObjectWriterSettings.Default.Msfs2024FSPackageToolPath))
         {
             RaiseLogEvent("MSFS 2024 FSPackageTool not found, please set the path in the options.", EventLogLevel.Error);
             return false;
@@ -243,7 +243,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     /// <returns>Path to FSPackageTool</returns>
     private string GetFsPackageToolPath()
     {
-        if (MsfsVersion == FsVersion.V12)
+        if (MsfsVersion == FsVersion.MSFS2020)
         {
             return ObjectWriterSettings.Default.Msfs2020FSPackageToolPath;
         }
@@ -387,7 +387,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
         if (scenery.ActiveObjectModel is not null && GenerateImage is not null)
         {
             // The file name has no extension; the JPEG format argument decides the saved type.
-            GenerateImage(scenery.ActiveObjectModel, GetThumbnailWidth(), GetThumbnailHeight(), Path.Combine(_contentInfoFolder, "thumbnail"), TextureFormatWrite.JpgFormat, 0.0);
+            GenerateImage(scenery.ActiveObjectModel, GetThumbnailWidth(), GetThumbnailHeight(), Path.Combine(_contentInfoFolder, "thumbnail"), TextureFormatWrite.JPG, 0.0);
         }
         else
         {
@@ -411,10 +411,10 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
             {
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
-                    g.Clear(Color.White);
+                    g.Clear(System.Drawing.Color.White);
                     using (Font font = new Font("Arial", 48))
                     {
-                        using (Brush brush = new SolidBrush(Color.Black))
+                        using (Brush brush = new SolidBrush(System.Drawing.Color.Black))
                         {
                             var text = "To be created";
                             var textSize = g.MeasureString(text, font);

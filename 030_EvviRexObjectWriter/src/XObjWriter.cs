@@ -87,7 +87,7 @@ namespace EvviRex.Object.Writer
                 // This rotation maps (x, y, z) to (x, z, -y), so the model's axes match the
                 // simulator's. The cloned tree is attached under the new root, and the new root
                 // carries the rotation.
-                transformation.SetRotationByMatrix(1, 0, 0, 0, 0, 1, 0, -1, 0);
+                transformation.SetRotation(1, 0, 0, 0, 0, 1, 0, -1, 0);
                 root.TransformItems.Add(transformation);
                 root.AddChild(nwObjectModel.RootNode);
                 var nwObj1 = new ObjectModel(UpAxis.RightHandedZUp, -999);
@@ -120,17 +120,17 @@ namespace EvviRex.Object.Writer
                 {
                     AttachedLight light = attachedObject as AttachedLight;
                     // Lights that are not directional are skipped and produce no output.
-                    if (light.Type != AttachedLight.LightType.Directional)
+                    if (light.Type != LightType.Spot)
                         continue;
                     Transformation trans = light.GetTransformation();
                     // The direction is the second column of the light's transform matrix.
-                    var dir = new Vector3d(trans.Matrix.Data[0, 1], trans.Matrix.Data[1, 1], trans.Matrix.Data[2, 1]);
+                    var dir = new Vector3D(trans.Matrix.Data[0, 1], trans.Matrix.Data[1, 1], trans.Matrix.Data[2, 1]);
                     // Argument {12} comes first, so the halo type precedes the position. The outer
                     // cone angle is given in degrees and written as its cosine. Example: 60
                     // degrees is written as 0.5.
-                    outFile.WriteLine("LIGHT_PARAM {12} {0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10} {11}", light.Position.x, light.Position.y, light.Position.z,
+                    outFile.WriteLine("LIGHT_PARAM {12} {0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10} {11}", light.Position.X, light.Position.Y, light.Position.Z,
                                     light.Color.r, light.Color.g, light.Color.b, light.Color.a,
-                                    light.Range, dir.x, dir.y, dir.z,
+                                    light.Range, dir.X, dir.Y, dir.Z,
                                     Math.Cos(light.OuterConeAngle * Math.PI / 180), light.ShowDuringDay ? "full_custom_halo" : "full_custom_halo_night");
                 }
             }
@@ -142,14 +142,14 @@ namespace EvviRex.Object.Writer
             List<ModelPart> parts = obj.ModelPartList;
             // LOD values are sorted in descending order and parts are grouped by them. Parts whose
             // LOD is not in this list are never written.
-            var lods = obj.GetLODs(true);
+            var lods = obj.GetLods(true);
             lods.Sort();
             lods.Reverse();
             foreach (int lod in lods)
             {
                 foreach (ModelPart modelPart in parts)
                 {
-                    if (modelPart.LOD != lod) continue;
+                    if (modelPart.Lod != lod) continue;
                     ProcessModelPart(modelPart);
                 }
             }
@@ -166,7 +166,7 @@ namespace EvviRex.Object.Writer
 
             // ATTR_no_blend is written only when both flags are set. The threshold is scaled from
             // 0..255 to 0..1.
-            if (part.Material.ZTestAlpha && part.Material.AlphaMode == Material.EAlphaMode.TESTING)
+            if (part.Material.ZTestAlpha && part.Material.AlphaMode == Material.EAlphaMode.Mask)
                 outFile.WriteLine("ATTR_no_blend {0}", part.Material.AlphaTestThreshold / 255.0);
             if (part.Material.Draped)
             {
@@ -189,8 +189,8 @@ namespace EvviRex.Object.Writer
             {
                 //xplane can handle a single lod, so only add these attributes if needed,
                 //so the object will still be valid in xplane 9
-                LODCalculator lodCalc = new LODCalculator(obj);
-                outFile.WriteLine("ATTR_LOD {0} {1}", lodCalc.GetSwitchOutDistance(part.LOD), lodCalc.GetSwitchInDistance(part.LOD));
+                LodCalculator lodCalc = new LodCalculator(obj);
+                outFile.WriteLine("ATTR_LOD {0} {1}", lodCalc.GetSwitchOutDistance(part.Lod), lodCalc.GetSwitchInDistance(part.Lod));
             }
             // This lookup requires that WriteVerticesAndIndices already ran for the current
             // object; otherwise the dictionary is stale or null.
@@ -313,7 +313,7 @@ namespace EvviRex.Object.Writer
                 outFile.WriteLine("TEXTURE_LIT {0}", material.EmissiveTexture);
             if (material.BumpTexture.Length > 0)
                 outFile.WriteLine("TEXTURE_NORMAL {0}", material.BumpTexture);
-            if (material.NormalMetalness)
+            if (material.IsPbrMaterial)
                 outFile.WriteLine("NORMAL_METALNESS");
             outFile.WriteLine("");
         }

@@ -49,14 +49,14 @@ namespace EvviRex.Object.Writer
             using (StringWriter xmlFile = new StringWriter())
             {
                 xmlFile.Write("<?xml version=\"1.0\" encoding=\"ISO-8859-1\" ?><FSMakeMdlData version=\"9.0\">");
-                if (_xVersion != FsVersion.Fs2004)
+                if (_xVersion != FsVersion.FS2004)
                 {
                     if (node.VisibilityCondition != null)
                     {
                         xmlFile.Write("<Visibility name=\"{0}\"></Visibility>", node.VisibilityCondition);
                     }
                 }
-                if (_xVersion != FsVersion.Fs2004)
+                if (_xVersion != FsVersion.FS2004)
                 {
                     if (node.MouseRectangle != null)
                     {
@@ -96,7 +96,7 @@ namespace EvviRex.Object.Writer
                     {
                         // Fs2004 needs the library GUID converted to its own text form. Other
                         // targets use the plain GUID string.
-                        string guid = _xVersion == FsVersion.Fs2004 ? GuidConverter.FSXtoFS2004(attachedLibraryObject.Guid) : attachedLibraryObject.Guid.ToString();
+                        string guid = _xVersion == FsVersion.FS2004 ? GuidConverter.FSXtoFS2004(attachedLibraryObject.Guid) : attachedLibraryObject.Guid.ToString();
                         xmlFile.Write("<AttachedObject><LibraryObject name=\"{0}\" scale=\"{1}\"/></AttachedObject>", guid, attachedLibraryObject.Scale);
                     }
                     else if (attachedObject is AttachedLight attachedLight)
@@ -104,14 +104,14 @@ namespace EvviRex.Object.Writer
                         string fxFileName;
                         // Spot and point light effects exist only for P3D v4 and v5. Every other
                         // light, and every other version, gets a billboard effect.
-                        if (attachedLight.Type == LightType.Spot && (_xVersion == FsVersion.P3DV4 || _xVersion == FsVersion.P3DV5))
+                        if (attachedLight.Type == LightType.Spot && (_xVersion == FsVersion.Prepar3Dv4 || _xVersion == FsVersion.Prepar3Dv5))
                         {
                             fxFileName = attachedLight.GetFxFilename(true);
                             FxWriter.WriteSpotLightFx(Path.GetDirectoryName(_xFileName) + "\\" + fxFileName + ".fx", attachedLight.Color,
                                 Convert.ToInt32(attachedLight.Strength), attachedLight.ShowDuringDay,
                                 attachedLight.FlashDuration, attachedLight.InnerConeAngle, attachedLight.OuterConeAngle, attachedLight.FalloffExponent, attachedLight.Range);
                         }
-                        else if (attachedLight.Type == LightType.Point && (_xVersion == FsVersion.P3DV4 || _xVersion == FsVersion.P3DV5))
+                        else if (attachedLight.Type == LightType.Point && (_xVersion == FsVersion.Prepar3Dv4 || _xVersion == FsVersion.Prepar3Dv5))
                         {
                             fxFileName = attachedLight.GetFxFilename(true);
                             FxWriter.WritePointLightFx(Path.GetDirectoryName(_xFileName) + "\\" + fxFileName + ".fx", attachedLight.Color,
@@ -213,23 +213,23 @@ namespace EvviRex.Object.Writer
             switch (format)
             {
                 case ShortFormat.X_9_SCENERY:
-                    _xVersion = FsVersion.Fs2004;
+                    _xVersion = FsVersion.FS2004;
                     break;
                 case ShortFormat.X_9_AIRCRAFT:
-                    _xVersion = FsVersion.Fs2004;
+                    _xVersion = FsVersion.FS2004;
                     _isFs2004Aircraft = true;
                     break;
                 case ShortFormat.X_P2:
-                    _xVersion = FsVersion.P3DV3;
+                    _xVersion = FsVersion.Prepar3Dv3;
                     break;
                 case ShortFormat.X_P4:
-                    _xVersion = FsVersion.P3DV4;
+                    _xVersion = FsVersion.Prepar3Dv4;
                     break;
                 case ShortFormat.X_P44:
-                    _xVersion = FsVersion.P3DV5;
+                    _xVersion = FsVersion.Prepar3Dv5;
                     break;
                 default:
-                    _xVersion = FsVersion.Fsx;
+                    _xVersion = FsVersion.FSX;
                     break;
             }
         }
@@ -360,7 +360,7 @@ namespace EvviRex.Object.Writer
             // follow see posed vertices.
             _localObj.ApplyBonePoseToGeometry();
 
-            if (_xVersion == FsVersion.Fs2004)
+            if (_xVersion == FsVersion.FS2004)
             {
                 CombineAnimationVisibilityCondition();
                 CheckAutoAnimationVisCond();
@@ -373,9 +373,9 @@ namespace EvviRex.Object.Writer
             newRoot.AddChild(_localObj.RootNode);
             _localObj.RootNode = newRoot;
             _localObj.OptimizeSceneGraph();
-            _localObj.CorrectAttachPointOrientationFs();
+            _localObj.CorrectAttachPointOrientationFs(false);
 
-            if (_xVersion == FsVersion.Fs2004)
+            if (_xVersion == FsVersion.FS2004)
             {
                 CombineAnimationVisibilityCondition();
                 _localObj.SeparateTransformationAnimationNodes();
@@ -396,16 +396,16 @@ namespace EvviRex.Object.Writer
 
                 CheckAttachpointIdentityMatrix();
             }
-            else if (_xVersion > FsVersion.Fs2004)
+            else if (_xVersion > FsVersion.FS2004)
             {
                 ReplaceTextureSpecialCharacters();
                 EnsurePositionAnimationsFirstKeyZero();
                 CombineSameAnimations();
             }
 
-            if (_xVersion == FsVersion.Fs2004)
+            if (_xVersion == FsVersion.FS2004)
             {
-                if ((_localObj.HasAnimation(AnimationType.TranslatePosRot) ||
+                if ((_localObj.HasAnimation(AnimationType.Any) ||
                      _localObj.HasVisibilityConditions() ||
                      _localObj.HasMouseRectangles()))
                 {
@@ -428,11 +428,11 @@ namespace EvviRex.Object.Writer
             _frameNameDict = new Dictionary<SceneGraphNode, string>();
             _alphaChannelCache = new Dictionary<string, bool>();
 
-            if (_xVersion != FsVersion.Fs2004)
+            if (_xVersion != FsVersion.FS2004)
             {
                 ReplaceEmptyLodByTriangle(_localObj);
             }
-            if (_xVersion == FsVersion.Fs2004)
+            if (_xVersion == FsVersion.FS2004)
             {
                 // Fs2004 model exporter doesn't seem to like models without mesh
                 if (!_isFs2004Aircraft && _localObj.AttachedObjectList.Count > 0)
@@ -466,7 +466,7 @@ namespace EvviRex.Object.Writer
             }
             _xFile.WriteLine("}");
             // write animations
-            if (_xVersion == FsVersion.Fs2004 && _localObj.HasAnimation(AnimationType.TranslatePosRot))
+            if (_xVersion == FsVersion.FS2004 && _localObj.HasAnimation(AnimationType.Any))
             {
                 _xFile.WriteLine("AnimationSet {");
                 WriteAnimation(_localObj.RootNode);
@@ -478,7 +478,7 @@ namespace EvviRex.Object.Writer
 
             // && binds tighter than ||, so the LOD clause needs more than one LOD with both
             // batching settings on.
-            if (_xVersion != FsVersion.Fs2004 && (_localObj.HasAnimation(AnimationType.TranslatePosRot) ||
+            if (_xVersion != FsVersion.FS2004 && (_localObj.HasAnimation(AnimationType.Any) ||
                                                   _localObj.HasVisibilityConditions() || _localObj.HasMouseRectangles()
                                                   || !ObjectWriterSettings.Default.DrawcallBatching
                                                   || _localObj.GetNumberOfLods() > 1 && ObjectWriterSettings.Default.DrawcallBatching && ObjectWriterSettings.Default.DrawcallBatchingWorkingLOD
@@ -522,7 +522,7 @@ namespace EvviRex.Object.Writer
         /// </summary>
         private void WriteAnimation(SceneGraphNode node)
         {
-            if (node.HasAnimation(AnimationType.TranslatePosRot))
+            if (node.HasAnimation(AnimationType.Any))
             {
                 Transformation trans = node.GetTransformation(0.0);
                 foreach (Animation an in node.GetAnimations())
@@ -669,7 +669,7 @@ namespace EvviRex.Object.Writer
         private String GetNodeName(SceneGraphNode node, int numberOfLod)
         {
             string s = "frm-";
-            if (_xVersion == FsVersion.Fs2004)
+            if (_xVersion == FsVersion.FS2004)
             {
                 if (node.VisibilityCondition != null)
                 {
@@ -679,7 +679,7 @@ namespace EvviRex.Object.Writer
                 {
                     s += node.MouseRectangle + "_";
                 }
-                else if (node.HasAnimation(AnimationType.TranslatePosRot))
+                else if (node.HasAnimation(AnimationType.Any))
                 {
                     s += node.GetAnimations()[0].Name + "_";
                 }
@@ -737,7 +737,7 @@ namespace EvviRex.Object.Writer
             _xFile.WriteLine("Frame {0} {{", frameName);
             Matrix frameMatrix = node.GetTransformation(0.0).Matrix;
 
-            if (_xVersion != FsVersion.Fs2004 || !_isFs2004Aircraft)
+            if (_xVersion != FsVersion.FS2004 || !_isFs2004Aircraft)
             {
                 // Fs2004 aircraft never get PartData. Every other target gets it only for nodes
                 // with a visibility condition, a mouse rectangle, an attach point or NoCrash.
@@ -763,7 +763,7 @@ namespace EvviRex.Object.Writer
 
             WriteMatrix(frameMatrix);
 
-            if (node.HasAnimation(AnimationType.TranslatePosRot))
+            if (node.HasAnimation(AnimationType.Any))
             {
                 _xFile.WriteLine("AnimLinkName {");
                 // The link name uses the same two-digit node number as partName in the xanim file.
@@ -841,7 +841,7 @@ namespace EvviRex.Object.Writer
         {
             ModelPart dummyPart = new ModelPart();
             dummyPart.AddTriangles(new List<Triangle> { ObjectCreator.TinyTriangle() });
-            Material dummyMat = new Material { DiffuseColor = new Color(0, 0, 0, 0), SourceBlend = Material.EBlend.D3DBLEND_SRCALPHA, DestinationBlend = Material.EBlend.D3DBLEND_INVSRCALPHA };
+            Material dummyMat = new Material { DiffuseColor = new Color(0, 0, 0, 0), SourceBlend = Material.EBlend.SrcAlpha, DestinationBlend = Material.EBlend.InvSrcAlpha };
 
             _xFile.WriteLine("Mesh dummy {");
             WriteVertices(dummyPart);
@@ -869,13 +869,13 @@ namespace EvviRex.Object.Writer
                     return "LIGHT_TAXI";
                 case LightCategory.Landing:
                     return "LIGHT_LAND";
-                case LightCategory.Navigation:
+                case LightCategory.Nav:
                     return "LIGHT_NAV";
                 case LightCategory.Wing:
                     return "LIGHT_WING";
                 case LightCategory.Strobe:
                     return "LIGHT_STROBE";
-                case LightCategory.Recognition:
+                case LightCategory.Reco:
                     return "LIGHT_RECO";
                 default:
                     return string.Empty;
@@ -899,9 +899,9 @@ namespace EvviRex.Object.Writer
             }
             else
             {
-                if (_xVersion == FsVersion.Fs2004 && _isFs2004Aircraft)
+                if (_xVersion == FsVersion.FS2004 && _isFs2004Aircraft)
                 {
-                    if (ao is AttachedLight light && light.Category != LightCategory.Unknown)
+                    if (ao is AttachedLight light && light.Category != LightCategory.None)
                     {
                         modelPart.AddTriangles(new List<Triangle> { ObjectCreator.TinyTriangle() });
                         matNamePrefix = GetMaterialPrefixLight(light.Category);
@@ -1010,7 +1010,7 @@ namespace EvviRex.Object.Writer
             _xFile.WriteLine("// {0} {1}", DateTime.Now.ToShortDateString(), DateTime.Now.ToShortTimeString());
             _xFile.WriteLine("");
             string texTemplate = FSUtilsResource.XHeaderTemplate;
-            if (_xVersion == FsVersion.P3DV4 || _xVersion == FsVersion.P3DV5)
+            if (_xVersion == FsVersion.Prepar3Dv4 || _xVersion == FsVersion.Prepar3Dv5)
             {
                 texTemplate = texTemplate.Replace("FS10Material", "P3DMaterial");
             }
@@ -1054,23 +1054,23 @@ namespace EvviRex.Object.Writer
             {
                 fullName = namePrefix + "_";
             }
-            if (_xVersion == FsVersion.Fs2004 && mat.DoubleSided)
+            if (_xVersion == FsVersion.FS2004 && mat.DoubleSided)
             {
                 fullName += "ds_";
             }
-            if (_xVersion == FsVersion.Fs2004 && mat.ZBias > 0.0)
+            if (_xVersion == FsVersion.FS2004 && mat.ZBias > 0.0)
             {
                 fullName += $"zbias_{mat.ZBias}_";
             }
             double minAlpha = 1.0;
             // Check if the material has an alpha channel
-            if (_xVersion == FsVersion.Fs2004 && _textureCache != null &&
+            if (_xVersion == FsVersion.FS2004 && _textureCache != null &&
                 mat.DiffuseTexture != string.Empty &&
                 mat.DiffuseTexture != mat.SpecularTexture &&
                 !mat.BlendEnvironmentBySpecularAlpha &&
                 !mat.BlendEnvironmentByInverseDiffuseAlpha &&
-                mat.SourceBlend != Material.EBlend.D3DBLEND_ONE &&
-                mat.DestinationBlend != Material.EBlend.D3DBLEND_ZERO)
+                mat.SourceBlend != Material.EBlend.One &&
+                mat.DestinationBlend != Material.EBlend.Zero)
             {
                 ITextureImage image = _textureCache.GetTextureImage(mat.DiffuseTexture,
                     _localObj.FilePath, _localObj.ActiveLivery);
@@ -1110,11 +1110,11 @@ namespace EvviRex.Object.Writer
             }
             // For Fs2004 the emissive texture goes out under the emissive tag for aircraft in the
             // listed modes, and under the ambient tag for everything else.
-            if (mat.EmissiveTexture != string.Empty && _xVersion == FsVersion.Fs2004)
+            if (mat.EmissiveTexture != string.Empty && _xVersion == FsVersion.FS2004)
             {
-                if (_isFs2004Aircraft && (mat.EmissiveMode == 0 || mat.EmissiveMode == EmissiveMode.CockPit ||
-                                          mat.EmissiveMode == EmissiveMode.Part || mat.EmissiveMode == EmissiveMode.InteriorPilotBodyScripted ||
-                                          mat.EmissiveMode == EmissiveMode.InteriorPlaneScripted || mat.EmissiveMode == EmissiveMode.ExteriorScripted))
+                if (_isFs2004Aircraft && (mat.EmissiveMode == 0 || mat.EmissiveMode == EmissiveMode.AdditiveUserControlled ||
+                                          mat.EmissiveMode == EmissiveMode.AdditiveNightOnly || mat.EmissiveMode == EmissiveMode.AdditiveNightOnlyUserControlled ||
+                                          mat.EmissiveMode == EmissiveMode.AdditiveNightOnlyUserControlled || mat.EmissiveMode == EmissiveMode.AdditiveUserControlled))
                 {
                     _xFile.WriteLine("  EmissiveTextureFileName  {");
                 }
@@ -1127,14 +1127,14 @@ namespace EvviRex.Object.Writer
             }
             // With additive source blending, an Fs2004 aircraft material reuses its diffuse
             // texture as the reflection texture.
-            if (_xVersion == FsVersion.Fs2004 && _isFs2004Aircraft && mat.SourceBlend == Material.EBlend.D3DBLEND_ONE)
+            if (_xVersion == FsVersion.FS2004 && _isFs2004Aircraft && mat.SourceBlend == Material.EBlend.One)
             {
                 _xFile.WriteLine("  ReflectionTextureFileName  {");
                 _xFile.WriteLine("     \"{0}\";", ProcessTextureName(mat.DiffuseTexture, onlyWriteTextureName));
                 _xFile.WriteLine("  }");
             }
 
-            if (_xVersion != FsVersion.Fs2004)
+            if (_xVersion != FsVersion.FS2004)
             {
                 WriteFs10Material(mat, onlyWriteTextureName);
             }
@@ -1149,7 +1149,7 @@ namespace EvviRex.Object.Writer
         {
             // P3D v4 and v5 use the P3DMaterial template name, which WriteHeader also swaps into
             // the header template. The two must stay in step.
-            if (_xVersion == FsVersion.P3DV4 || _xVersion == FsVersion.P3DV5)
+            if (_xVersion == FsVersion.Prepar3Dv4 || _xVersion == FsVersion.Prepar3Dv5)
             {
                 _xFile.WriteLine("  P3DMaterial {");
             }
@@ -1572,7 +1572,7 @@ namespace EvviRex.Object.Writer
                     WriteMaterialList(p);
                     // PBR blocks are written only for P3D v5. For other versions a PBR material
                     // falls back to the classic material, with a warning.
-                    if (p.Material.IsPbrMaterial && _xVersion == FsVersion.P3DV5)
+                    if (p.Material.IsPbrMaterial && _xVersion == FsVersion.Prepar3Dv5)
                     {
                         WritePbrMaterial(p.Material, index);
                     }
@@ -1622,7 +1622,7 @@ namespace EvviRex.Object.Writer
             {
                 // p.Material is dereferenced here for Fs2004 even though WriteModelPart checks it
                 // for null elsewhere.
-                if (_xVersion == FsVersion.Fs2004 && p.Material.AssumeVerticalNormal)
+                if (_xVersion == FsVersion.FS2004 && p.Material.AssumeVerticalNormal)
                 {
                     _xFile.WriteLine("{0}; {1}; {2};{3}",
                         Converter.ToString(0.0, false),
@@ -1766,7 +1766,7 @@ namespace EvviRex.Object.Writer
                 // The vertex push along the normal happens only for P3D v3 and non-VC materials.
                 // Example: ZBias 2 with an offset setting of 0.001 moves each vertex 0.002 along
                 // its normal.
-                if (p.Material?.ZBias > 0.0 && _xVersion == FsVersion.P3DV3 && !p.Material.IsVcTexture())
+                if (p.Material?.ZBias > 0.0 && _xVersion == FsVersion.Prepar3Dv3 && !p.Material.IsVcTexture())
                 {
                     x += p.Material.ZBias * zbias * n[3 * i];
                     y += p.Material.ZBias * zbias * n[3 * i + 1];
@@ -1806,7 +1806,7 @@ namespace EvviRex.Object.Writer
                 {
                     string[] vals = matchingEffect.Split('_');
 
-                    AttachedLight lightObj = new AttachedLight(LightType.Point, LightCategory.Unknown);
+                    AttachedLight lightObj = new AttachedLight(LightType.Point, LightCategory.None);
                     // A parse failure of any kind leaves the effect in place and moves on to the
                     // next effect.
                     try
@@ -1837,7 +1837,7 @@ namespace EvviRex.Object.Writer
         {
             foreach (SceneGraphNode node in _localObj.NodeList)
             {
-                if (!string.IsNullOrEmpty(node.MouseRectangle) && !node.HasAnimation(AnimationType.TranslatePosRot))
+                if (!string.IsNullOrEmpty(node.MouseRectangle) && !node.HasAnimation(AnimationType.Any))
                 {
                     Animation an = new Animation { Name = node.MouseRectangle };
                     an.AddKey(new AnimationKeyTranslation(0.0, 0.0, 0.0, 0.0));
@@ -1978,7 +1978,7 @@ namespace EvviRex.Object.Writer
             {
                 for (int i = 0; i < node.TransformItems.Count; i++)
                 {
-                    if (node.TransformItems[i] is Animation { Type: AnimationType.Translation } anim)
+                    if (node.TransformItems[i] is Animation { Type: AnimationType.Position } anim)
                     {
                         // Reads Keys[0] without a count check, so a translation animation here is
                         // expected to have at least one key.
@@ -2116,7 +2116,7 @@ namespace EvviRex.Object.Writer
         /// </summary>
         private static bool CheckNodeAnimationMatchesVisibilityCondition(SceneGraphNode node, string visCond)
         {
-            return node.HasAnimation(AnimationType.TranslatePosRot) &&
+            return node.HasAnimation(AnimationType.Any) &&
                    node.GetAnimations().Any(anim => anim.Name == visCond) &&
                    (node.VisibilityCondition == null || node.VisibilityCondition == visCond);
         }
@@ -2174,7 +2174,7 @@ namespace EvviRex.Object.Writer
             {
                 // Nodes that are already animated are skipped, so an animation written by the user
                 // is never replaced.
-                if (!node.HasAnimation(AnimationType.TranslatePosRot) && node.VisibilityCondition != null)
+                if (!node.HasAnimation(AnimationType.Any) && node.VisibilityCondition != null)
                 {
                     if (_autoAnimationDirection.ContainsKey(node.VisibilityCondition))
                     {

@@ -29,7 +29,7 @@ public class XmlWriter : SceneryWriter
     {
         // The MSFS header has no encoding declaration and no schema reference. Older versions
         // point to bglcomp.xsd.
-        if (_xmlVersion == FsVersion.MsfsXml)
+        if (_xmlVersion == FsVersion.MSFS2020)
         {
             _xmlFile.WriteLine("<?xml version=\"1.0\"?>");
             _xmlFile.WriteLine("<FSData version=\"9.0\">");
@@ -47,7 +47,7 @@ public class XmlWriter : SceneryWriter
         // FS2004 gets the GUID converted to its own name form. The other versions get the braced
         // "B" format.
         _xmlFile.Write("<LibraryObject name=\"{0}\" scale=\"{1:0.000}\"/>",
-            _xmlVersion == FsVersion.Fs2004Xml ? GuidConverter.FSXtoFS2004(place.GUID.ToString()) : place.GUID.ToString("B")
+            _xmlVersion == FsVersion.FS2004 ? GuidConverter.FSXtoFS2004(place.GUID.ToString()) : place.GUID.ToString("B")
             , place.Scale);
         // Attached objects are nested inside the SceneryObject, so they must be written before the
         // closing tag.
@@ -96,7 +96,7 @@ public class XmlWriter : SceneryWriter
         if (attachedObject is BglXAttachedObjectLibrary attLibObject)
         {
             _xmlFile.Write("<LibraryObject name=\"{0}\" scale=\"{1:0.000}\"/>",
-	            _xmlVersion == FsVersion.Fs2004Xml
+	            _xmlVersion == FsVersion.FS2004
 		            ? GuidConverter.FSXtoFS2004(attLibObject.GUID.ToString())
 		            : attLibObject.GUID.ToString("B")
 	            , attLibObject.Scale);
@@ -118,7 +118,7 @@ public class XmlWriter : SceneryWriter
         _xmlFile.Write("<SceneryObject");
         // The doubled braces write the GUID wrapped in single braces. FS2004 output never carries
         // instanceId, and an empty GUID is omitted for every version.
-        if (place.InstanceID != Guid.Empty && _xmlVersion != FsVersion.Fs2004Xml)
+        if (place.InstanceID != Guid.Empty && _xmlVersion != FsVersion.FS2004)
         {
             _xmlFile.Write(" instanceId=\"{{{0}}}\"", place.InstanceID);
         }
@@ -129,7 +129,7 @@ public class XmlWriter : SceneryWriter
             , place.Latitude, place.Longitude, place.Altitude, place.Pitch, place.Roll, LimitAngle.LimitAngle360(place.Heading)
             , place.AltIsAgl ? "TRUE" : "FALSE");
         // snapToGround and snapToNormal appear only in MSFS output.
-        if (_xmlVersion == FsVersion.MsfsXml)
+        if (_xmlVersion == FsVersion.MSFS2020)
         {
             _xmlFile.Write(" snapToGround=\"{0}\"  snapToNormal=\"{1}\"", place.SnapToGround ? "TRUE" : "FALSE",
                 place.SnapToNormal ? "TRUE" : "FALSE");
@@ -137,7 +137,7 @@ public class XmlWriter : SceneryWriter
         _xmlFile.Write(" imageComplexity=\"{0}\">", place.Complexity);
         // The flag child elements are omitted for FS2004, so for that version its opening tag is
         // followed directly by the payload.
-        if (_xmlVersion != FsVersion.Fs2004Xml)
+        if (_xmlVersion != FsVersion.FS2004)
         {
             WriteSceneryObjectAttributes(place);
         }
@@ -247,24 +247,24 @@ public class XmlWriter : SceneryWriter
         _xmlFile.Write(" latitudeMaximum = \"{0}\"", excl.LatitudeMaximum);
         _xmlFile.Write(" longitudeMinimum = \"{0}\"", excl.LongitudeMinimum);
         _xmlFile.Write(" longitudeMaximum = \"{0}\"", excl.LongitudeMaximum);
-        _xmlFile.Write(" excludeAllObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeAllObjects));
-        _xmlFile.Write(" excludeBeaconObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeBeaconObjects));
-        _xmlFile.Write(" excludeEffectObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeEffectObjects));
-        _xmlFile.Write(" excludeGenericBuildingObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeGenericBuildingObjects));
-        _xmlFile.Write(" excludeLibraryObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeLibraryObjects));
-        _xmlFile.Write(" excludeTaxiwaySignObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeTaxiwaySignObjects));
-        _xmlFile.Write(" excludeTriggerObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeTriggerObjects));
-        _xmlFile.Write(" excludeWindsockObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeWindsockObjects));
+        _xmlFile.Write(" excludeAllObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.All));
+        _xmlFile.Write(" excludeBeaconObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.Beacon));
+        _xmlFile.Write(" excludeEffectObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.Effects));
+        _xmlFile.Write(" excludeGenericBuildingObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.GenericBuilding));
+        _xmlFile.Write(" excludeLibraryObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.LibraryObjects));
+        _xmlFile.Write(" excludeTaxiwaySignObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.TaxiwaySigns));
+        _xmlFile.Write(" excludeTriggerObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.TriggerObjects));
+        _xmlFile.Write(" excludeWindsockObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.WindsockObjects));
         // The extrusion-bridge exclusion is written for FSX and MSFS. Car parking and SimObject
         // exclusions are written only for MSFS.
-        if (_xmlVersion != FsVersion.Fs2004Xml)
+        if (_xmlVersion != FsVersion.FS2004)
         {
-	        _xmlFile.Write(" excludeExtrusionBridgeObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeExtrusionBridgeObjects));
+	        _xmlFile.Write(" excludeExtrusionBridgeObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExtrusionBridges));
         }
-        if (_xmlVersion == FsVersion.MsfsXml)
+        if (_xmlVersion == FsVersion.MSFS2020)
         {
-	        _xmlFile.Write(" excludeCarParking = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeCarParking));
-	        _xmlFile.Write(" excludeSimObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.ExcludeSimObjects));
+	        _xmlFile.Write(" excludeCarParking = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.CarParking));
+	        _xmlFile.Write(" excludeSimObjects = \"{0}\"", GetFlagBooleanString(excl.ExclusionFlags, ExclusionRectangle.EExclusionFlags.SimObjects));
         }
         _xmlFile.Write(" />");
     }
@@ -322,9 +322,9 @@ public class XmlWriter : SceneryWriter
         // Any format other than the two older XML formats falls back to MSFS.
         _xmlVersion = format switch
         {
-            ShortFormat.XML_9 => FsVersion.Fs2004Xml,
-            ShortFormat.XML_X => FsVersion.FsXXml,
-            _ => FsVersion.MsfsXml
+            ShortFormat.XML_9 => FsVersion.FS2004,
+            ShortFormat.XML_X => FsVersion.FSX,
+            _ => FsVersion.MSFS2020
         };
     }
 
@@ -369,11 +369,11 @@ public class XmlWriter : SceneryWriter
 		{
 			string mdlFilename = $"{destDir}_{indexMld}.mdl";
 			// Only FS2004 and FSX emit ModelData. FS2004 also needs the model GUID as its name.
-			if (_xmlVersion == FsVersion.Fs2004Xml)
+			if (_xmlVersion == FsVersion.FS2004)
 			{
 				WriteXmlModelData(path.Guid, mdlFilename);
 			}
-			else if (_xmlVersion == FsVersion.FsXXml)
+			else if (_xmlVersion == FsVersion.FSX)
 			{
 				WriteXmlModelData(mdlFilename);
 			}
@@ -388,7 +388,7 @@ public class XmlWriter : SceneryWriter
     /// </summary>
     private void WriteRectangles(Scenery scenery)
     {
-        if (_xmlVersion != FsVersion.MsfsXml)
+        if (_xmlVersion != FsVersion.MSFS2020)
         {
             return;
         }
@@ -436,7 +436,7 @@ public class XmlWriter : SceneryWriter
     /// </summary>
     private void WriteSimObjectPlacements(Scenery scenery)
     {
-        if (_xmlVersion != FsVersion.MsfsXml)
+        if (_xmlVersion != FsVersion.MSFS2020)
         {
             return;
         }
@@ -452,7 +452,7 @@ public class XmlWriter : SceneryWriter
     /// </summary>
     private void WriteCarParks(Scenery scenery)
     {
-        if (_xmlVersion != FsVersion.MsfsXml)
+        if (_xmlVersion != FsVersion.MSFS2020)
         {
             return;
         }
@@ -469,10 +469,10 @@ public class XmlWriter : SceneryWriter
             // MSFS takes neither branch, so no ModelData references are written for it.
             switch (_xmlVersion)
             {
-                case FsVersion.Fs2004Xml:
+                case FsVersion.FS2004:
                     WriteXmlModelData(oRef.GUID, oRef.Path);
                     break;
-                case FsVersion.FsXXml:
+                case FsVersion.FSX:
                     WriteXmlModelData(oRef.Path);
                     break;
             }

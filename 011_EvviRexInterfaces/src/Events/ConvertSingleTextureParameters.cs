@@ -1,7 +1,9 @@
-using EvviRex.Interfaces.Interfaces;
 
 namespace EvviRex.Interfaces.Events
 {
+    // Inside the namespace, so these names bind to EvviRex.Interfaces.Interfaces, not to the older EvviRex.Interfaces twins.
+    using EvviRex.Interfaces.Interfaces;
+
     /// <summary>
     /// Settings for converting one texture, carried by the ConvertSingleTexture event. No property
     /// has an initializer, so unset references and strings stay null and numbers stay zero.

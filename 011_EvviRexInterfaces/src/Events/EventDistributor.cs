@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvviRex.Interfaces.Interfaces;
 
 namespace EvviRex.Interfaces.Events;
+
+// Inside the namespace, so these names bind to EvviRex.Interfaces.Interfaces, not to the older EvviRex.Interfaces twins.
+using EvviRex.Interfaces.Interfaces;
 
 /// <summary>
 /// Central hub that forwards events from transmitting components to receiving components

@@ -1,8 +1,10 @@
 using System;
-using EvviRex.Interfaces.Interfaces;
 
 namespace EvviRex.Interfaces.Events
 {
+    // Inside the namespace, so these names bind to EvviRex.Interfaces.Interfaces, not to the older EvviRex.Interfaces twins.
+    using EvviRex.Interfaces.Interfaces;
+
     /// <summary>
     /// Both parameter classes carry a file name and a format and differ only in the payload member.
     /// </summary>

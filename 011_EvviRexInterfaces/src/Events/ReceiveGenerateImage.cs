@@ -1,7 +1,9 @@
-using EvviRex.Interfaces.Interfaces;
 
 namespace EvviRex.Interfaces.Events
 {
+    // Inside the namespace, so these names bind to EvviRex.Interfaces.Interfaces, not to the older EvviRex.Interfaces twins.
+    using EvviRex.Interfaces.Interfaces;
+
     /// <summary>
     /// Requests rendering of an object to an image file of the given size and texture format,
     /// stepped by rotateStep.
