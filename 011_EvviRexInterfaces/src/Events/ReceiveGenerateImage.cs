@@ -1,7 +1,6 @@
-
 namespace EvviRex.Interfaces.Events
 {
-    // Inside the namespace, so these names bind to EvviRex.Interfaces.Interfaces, not to the older EvviRex.Interfaces twins.
+    // inside the namespace, so these names bind here before the older EvviRex.Interfaces copies
     using EvviRex.Interfaces.Interfaces;
 
     /// <summary>
