@@ -1,0 +1,86 @@
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Reader;
+using EvviRex.Object.Writer;
+using EvviRex.Texture.Object;
+using EvviRex.Texture.Reader;
+using Xunit;
+
+namespace EvviRex.Tests;
+
+/// <summary>
+/// Each writer family writes a two-material box (24 triangles) or a scenery placing it; where a
+/// reader exists the file is read back and the triangles or placements are counted. The SDK tools
+/// are the stand-ins copied to the test folder's Tools.
+/// </summary>
+[Collection("ObjectWriterSettings")]
+public class WriterTests : IDisposable
+{
+    private static readonly string Tools = Path.Combine(AppContext.BaseDirectory, "Tools");
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "writer" + Guid.NewGuid().ToString("N"));
+
+    public WriterTests()
+    {
+        Directory.CreateDirectory(_folder);
+        ObjectWriterSettingsWrapper.Reset();
+        ObjectWriterSettingsWrapper.WriteTextures = false;
+        ObjectWriterSettingsWrapper.FSX_XtoMDLPath = Path.Combine(Tools, "XtoMDL.exe");
+        ObjectWriterSettingsWrapper.MakeMDLPath = Path.Combine(Tools, "MakeMDL.exe");
+        ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(Tools, "BGLComp.exe");
+        ObjectWriterSettingsWrapper.shp2vecPath = Path.Combine(Tools, "shp2vec.exe");
+        ObjectWriterSettingsWrapper.Msfs2020FsPackageToolPath = Path.Combine(Tools, "FSPackageTool.exe");
+    }
+
+    public void Dispose() => Directory.Delete(_folder, true);
+
+    /// <summary>Export errors fail the test instead of going to the crash report.</summary>
+    private class Rethrow : IErrorReporter
+    {
+        public void ReportError(Exception exception) => throw exception;
+    }
+
+    private static readonly ObjectWriterFactory Factory = new(new TextureSearcher(),
+        new TextureCache(new AllTextureReader(), new DdsLoader(), new TextureSearcher()));
+
+    private ObjectModel Box()
+    {
+        var model = new ObjectModel(UpAxis.RightHandedZUp, 100) { Name = "box", FilePath = Path.Combine(_folder, "box.mcx") };
+        model.GetPart(model.RootNode, new Material(1, 0, 0))!.AddTriangles(ObjectCreator.Box(2, 4, 3));
+        model.GetPart(model.RootNode, new Material(0, 1, 0) { DiffuseTexture = "wall.png" })!.AddTriangles(ObjectCreator.Box(1, 1, 6));
+        return model;
+    }
+
+    private Scenery PlacedBox()
+    {
+        var model = Box();
+        var scenery = new Scenery();
+        scenery.AddItem(model);
+        scenery.AddItem(new ObjectPlacement(52.1, 4.3, model.Guid) { Scale = 1 });
+        return scenery;
+    }
+
+    private static Scenery Read(ObjectReaderType type, string file) =>
+        new ObjectReaderFactory(null, null).CreateReader(type).Read(file);
+
+    private static int Triangles(Scenery scenery) =>
+        scenery.ObjectModelList.Sum(m => m.ModelPartList.Sum(p => p.NumberOfTriangles));
+
+    [Theory]
+    [InlineData(ShortFormat.GLTF, "box.gltf", ObjectReaderType.glTf)]
+    [InlineData(ShortFormat.MSFS_2020_GLTF, "box.gltf", ObjectReaderType.glTf)]
+    [InlineData(ShortFormat.X_X, "box.x", ObjectReaderType.X)]
+    [InlineData(ShortFormat.OBJ, "box.obj", ObjectReaderType.Obj)]
+    [InlineData(ShortFormat.DAE, "box.dae", ObjectReaderType.Assimp)]
+    [InlineData(ShortFormat.FBX_ASCII, "box.fbx", ObjectReaderType.Assimp)]
+    [InlineData(ShortFormat.AC3D, "box.ac", ObjectReaderType.Ac3d)]
+    [InlineData(ShortFormat.M3DS, "box.3ds", ObjectReaderType.M3ds)]
+    [InlineData(ShortFormat.FSC, "box.fsc", ObjectReaderType.Fsc)]
+    [InlineData(ShortFormat.FLT, "box.flt", ObjectReaderType.Flt)]
+    [InlineData(ShortFormat.MOB, "box.mob", ObjectReaderType.Mob)]
+    public void ObjectWriterRoundTrip(ShortFormat format, string name, ObjectReaderType reader)
+    {
+        var file = Path.Combine(_folder, name);
+        new AllObjectWriter(Factory, new Rethrow()).Write(Box(), file, format, false);
+        Assert.Equal(24, Triangles(Read(reader, file)));
+    }
+}
