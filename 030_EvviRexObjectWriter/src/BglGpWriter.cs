@@ -72,10 +72,10 @@ namespace EvviRex.Object.Writer
             }
 
             // Get the BGL name
-            string bglName = $@"{Path.GetDirectoryName(filename)}\{Path.GetFileNameWithoutExtension(filename)}.bgl";
+            string bglName = Path.Combine(Path.GetDirectoryName(filename), $"{Path.GetFileNameWithoutExtension(filename)}.bgl");
 
             // Get the SCA file name.
-            string scaName = $@"{Path.GetDirectoryName(filename)}\{Path.GetFileNameWithoutExtension(filename)}.sca";
+            string scaName = Path.Combine(Path.GetDirectoryName(filename), $"{Path.GetFileNameWithoutExtension(filename)}.sca");
 
             // Get the temporary SCA name
             string tempScaName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

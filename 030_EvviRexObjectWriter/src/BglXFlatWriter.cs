@@ -94,8 +94,8 @@ namespace EvviRex.Object.Writer
             string filenameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
 
             // The name of the temporary SHP and XML files.
-            string shpFileName = $"{path}\\FLX_{filenameWithoutExtension}.shp";
-            string xmlFileName = $"{path}\\FLX_{filenameWithoutExtension}.xml";
+            string shpFileName = Path.Combine(path, $"FLX_{filenameWithoutExtension}.shp");
+            string xmlFileName = Path.Combine(path, $"FLX_{filenameWithoutExtension}.xml");
 
             // Check if all models in the scenery have a valid placement assigned
             foreach (ObjectModel model in scenery.ObjectModelList)

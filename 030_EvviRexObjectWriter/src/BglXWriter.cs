@@ -165,7 +165,7 @@ namespace EvviRex.Object.Writer
             // Model files are named after the output file plus the object's list index, e.g.
             // "C:\out\a_0.mdl", "C:\out\a_1.mdl". The placement description presumably refers to
             // them by the same index, so the order of the objects matters.
-            var baseName = Path.GetDirectoryName(filename) + "\\" + Path.GetFileNameWithoutExtension(filename);
+            var baseName = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename));
             var compilePath = Path.GetDirectoryName(filename);
             var objectList = scenery.ObjectModelList;
             string mdlName;

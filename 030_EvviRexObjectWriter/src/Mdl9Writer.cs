@@ -66,14 +66,14 @@ namespace EvviRex.Object.Writer {
 			// The base Write has checked the file lock and the settings, and logs start and end.
 
 			// create FS2004 file names
-			var sFS2004_X_File = Path.GetDirectoryName( fileName ) + @"\" + Path.GetFileNameWithoutExtension( fileName ) + ".x";
-			var sFS2004_MDL_File = Path.GetDirectoryName( fileName ) + @"\" + Path.GetFileNameWithoutExtension( fileName ) + ".mdl";
+			var sFS2004_X_File = Path.Combine( Path.GetDirectoryName( fileName ), Path.GetFileNameWithoutExtension( fileName ) + ".x" );
+			var sFS2004_MDL_File = Path.Combine( Path.GetDirectoryName( fileName ), Path.GetFileNameWithoutExtension( fileName ) + ".mdl" );
 
 			// extract MDL path from fullname
 			string workingdirectory = Path.GetDirectoryName( sFS2004_MDL_File );
 
 			// mcx_temp file name
-			string filename_mcx_temp = Path.GetDirectoryName( fileName ) + @"\_MCX_temp.x";
+			string filename_mcx_temp = Path.Combine( Path.GetDirectoryName( fileName ), "_MCX_temp.x" );
 
 			// check for big parts
 			foreach( StatisticsLod sLOD in objectModel.GetStatistics().StatisticsLodList ) {

@@ -363,7 +363,7 @@ public class XmlWriter : SceneryWriter
     {
         // Model files are named after the output file with an index suffix. For example,
         // C:\a\scene.xml gives C:\a\scene_0.mdl, C:\a\scene_1.mdl, and so on.
-        string destDir = $"{Path.GetDirectoryName(filename)}\\{Path.GetFileNameWithoutExtension(filename)}";
+        string destDir = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename));
 		int indexMld = 0;
 		foreach (ObjectModel path in scenery.ObjectModelList)
 		{

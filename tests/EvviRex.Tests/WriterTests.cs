@@ -39,8 +39,8 @@ public class WriterTests : IDisposable
         public void ReportError(Exception exception) => throw exception;
     }
 
-    private static readonly ObjectWriterFactory Factory = new(new TextureSearcher(),
-        new TextureCache(new AllTextureReader(), new DdsLoader(), new TextureSearcher()));
+    private static readonly TextureCache Cache = new(new AllTextureReader(), new DdsLoader(), new TextureSearcher());
+    private static readonly ObjectWriterFactory Factory = new(new TextureSearcher(), Cache);
 
     private ObjectModel Box()
     {
@@ -82,5 +82,74 @@ public class WriterTests : IDisposable
         var file = Path.Combine(_folder, name);
         new AllObjectWriter(Factory, new Rethrow()).Write(Box(), file, format, false);
         Assert.Equal(24, Triangles(Read(reader, file)));
+    }
+
+    [Theory]
+    [InlineData(ShortFormat.XML_X, "box.xml", ObjectReaderType.Xml)]
+    [InlineData(ShortFormat.SCA_GP, "box.sca", ObjectReaderType.Scasm)]
+    [InlineData(ShortFormat.KML, "box.kml", ObjectReaderType.Kml)]
+    [InlineData(ShortFormat.KMZ, "box.kmz", ObjectReaderType.Kmz)]
+    [InlineData(ShortFormat.DSF, "box.dsf", ObjectReaderType.Dsf)]
+    public void SceneryWriterRoundTrip(ShortFormat format, string name, ObjectReaderType reader)
+    {
+        var file = Path.Combine(_folder, name);
+        new AllSceneryWriter(new SceneryWriterFactory(new TextureSearcher(), Cache), new Rethrow()).Write(PlacedBox(), file, format, false);
+        if (format == ShortFormat.DSF)
+            file = Directory.GetFiles(_folder, "*.dsf", SearchOption.AllDirectories).Single();
+        // X-Plane writes one object per material, each placed.
+        Assert.Equal(format == ShortFormat.DSF ? 2 : 1, Read(reader, file).PlacementList.Count);
+    }
+
+    [Theory]
+    [InlineData(ShortFormat.BGL_9)]
+    [InlineData(ShortFormat.BGL_X)]
+    public void BglGoesThroughModelAndBglCompilers(ShortFormat format)
+    {
+        ObjectWriterSettingsWrapper.FS2004_BGLCompPath = ObjectWriterSettingsWrapper.FSX_BGLCompPath;
+        ObjectWriterSettingsWrapper.KeepXML = ObjectWriterSettingsWrapper.KeepMDL = ObjectWriterSettingsWrapper.CreateTXTList = true;
+        var scenery = PlacedBox();
+        new BglXWriter(Cache).Write(Path.Combine(_folder, "box.bgl"), scenery, format);
+        Assert.True(File.Exists(Path.Combine(_folder, "box.bgl")));
+        Assert.Equal(format == ShortFormat.BGL_X ? "MDLX" : "MDL9", File.ReadAllText(Path.Combine(_folder, "box_0.mdl")).Substring(8, 4));
+        Assert.Single(Read(ObjectReaderType.Xml, Path.Combine(_folder, "box.xml")).PlacementList);
+        Assert.EndsWith(" box", File.ReadAllText(Path.Combine(_folder, "box.txt")).Trim());
+    }
+
+    [Fact]
+    public void GroundPolygonsFlattenAndPackagesGoThroughTheirTools()
+    {
+        ObjectWriterSettingsWrapper.KeepSCA = ObjectWriterSettingsWrapper.CompilePackage = true;
+        var writer = new AllSceneryWriter(new SceneryWriterFactory(new TextureSearcher(), Cache), new Rethrow());
+        writer.Write(PlacedBox(), Path.Combine(_folder, "gp.bgl"), ShortFormat.BGL_GP, false);
+        Assert.True(File.Exists(Path.Combine(_folder, "gp.bgl")));
+        Assert.Equal(24, Triangles(Read(ObjectReaderType.Scasm, Path.Combine(_folder, "gp.sca"))));
+
+        writer.Write(PlacedBox(), Path.Combine(_folder, "flat.bgl"), ShortFormat.BGL_FLATTEN, false);
+        Assert.True(File.Exists(Path.Combine(_folder, "_flat.bgl")));
+        Assert.False(File.Exists(Path.Combine(_folder, "FLX_flat.shp")));
+
+        writer.Write(PlacedBox(), Path.Combine(_folder, "pack.xml"), ShortFormat.MSFS_2020_PACKAGE, false);
+        Assert.True(File.Exists(Path.Combine(_folder, "Packages", "pack", "layout.json")));
+        Assert.Equal(24, Triangles(Read(ObjectReaderType.glTf, Path.Combine(_folder, "PackageSources", "modellib", "box", "box.gltf"))));
+    }
+
+    [Fact]
+    public void ShapefileHasOneFlattenPolygonPerPlacement()
+    {
+        var shp = Path.Combine(_folder, "flat.shp");
+        new ShpWriter().Write(shp, PlacedBox(), ShortFormat.SHP);
+        // Record count of the .dbf header; polygon Z shapes in the .shp header.
+        Assert.Equal(1, BitConverter.ToInt32(File.ReadAllBytes(Path.ChangeExtension(shp, ".dbf")), 4));
+        Assert.Equal(15, BitConverter.ToInt32(File.ReadAllBytes(shp), 32));
+    }
+
+    [Fact]
+    public void MdlXTweaksTheKeptAsmAndCompilesItAgain()
+    {
+        ObjectWriterSettingsWrapper.KeepASMFile = ObjectWriterSettingsWrapper.NoShadow = true;
+        new AllObjectWriter(Factory, new Rethrow()).Write(Box(), Path.Combine(_folder, "box.mdl"), ShortFormat.MDL_X, false);
+        Assert.Contains("shadow_riff_start_0 label BGLCODE", File.ReadAllLines(Path.Combine(_folder, "box.asm")));
+        Assert.True(File.Exists(Path.Combine(_folder, "box_0.asm")));
+        Assert.False(File.Exists(Path.Combine(_folder, "box.x")));
     }
 }

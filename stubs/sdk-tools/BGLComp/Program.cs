@@ -10,7 +10,7 @@ internal static class Program
 {
     private static int Main(string[] args)
     {
-        bool mdl = args.Contains("-mdl");
+        bool mdl = Array.IndexOf(args, "-mdl") >= 0; // not args.Contains: C# 14 binds that to the span overload (System.Memory), which the Tools folder lacks
         string input = args.LastOrDefault(a => !a.StartsWith("-"));
         try
         {
