@@ -148,7 +148,7 @@ namespace EvviRex.Object.Writer
         public bool WriteATTR { get => (bool)this["WriteATTR"]; set => this["WriteATTR"] = value; }
         [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("False")]
         public bool WriteLightColor { get => (bool)this["WriteLightColor"]; set => this["WriteLightColor"] = value; }
-        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("No")]
+        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("WhenNotExists")]
         public WriteModelXml WriteModelXml { get => (WriteModelXml)this["WriteModelXml"]; set => this["WriteModelXml"] = value; }
         [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("")]
         public string WriteTextureFolder { get => (string)this["WriteTextureFolder"]; set => this["WriteTextureFolder"] = value; }

@@ -98,6 +98,30 @@ public class WriterTests : IDisposable
             file = Directory.GetFiles(_folder, "*.dsf", SearchOption.AllDirectories).Single();
         // X-Plane writes one object per material, each placed.
         Assert.Equal(format == ShortFormat.DSF ? 2 : 1, Read(reader, file).PlacementList.Count);
+        if (format == ShortFormat.DSF)
+            Assert.Equal(12, Triangles(Read(ObjectReaderType.XObj, Path.Combine(_folder, "objects", "box_000.obj"))));
+    }
+
+    [Theory]
+    [InlineData(MultipleRepresentationPreference.PreferExternalModel, "box.ac", 12)]
+    [InlineData(MultipleRepresentationPreference.PreferInternalModel, "box.ac", 1)]
+    [InlineData(MultipleRepresentationPreference.SeparateFiles, "box_internal.ac", 1)]
+    public void SingleModelFormatsTakeThePreferredRepresentation(MultipleRepresentationPreference preference, string name, int triangles)
+    {
+        ObjectWriterSettingsWrapper.MultipleRepresentationPreference = preference;
+        var model = new ObjectModel(UpAxis.RightHandedZUp, 100) { Name = "box" };
+        model.GetPart(model.RootNode, new Material(1, 0, 0))!.AddTriangles(ObjectCreator.Box(2, 4, 3));
+        model.GetPart(model.RootNode, new Material(0, 0, 1), NodeRepresentation.Internal)!.AddTriangles([ObjectCreator.TinyTriangle()]);
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, Path.Combine(_folder, "box.ac"), ShortFormat.AC3D, false);
+        Assert.Equal(triangles, Triangles(Read(ObjectReaderType.Ac3d, Path.Combine(_folder, name))));
+    }
+
+    [Fact]
+    public void MissingCompilerWritesNothing()
+    {
+        ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(_folder, "none.exe");
+        new BglXWriter(Cache).Write(Path.Combine(_folder, "box.bgl"), PlacedBox(), ShortFormat.BGL_X);
+        Assert.Empty(Directory.GetFiles(_folder));
     }
 
     [Theory]
@@ -130,7 +154,7 @@ public class WriterTests : IDisposable
 
         writer.Write(PlacedBox(), Path.Combine(_folder, "pack.xml"), ShortFormat.MSFS_2020_PACKAGE, false);
         Assert.True(File.Exists(Path.Combine(_folder, "Packages", "pack", "layout.json")));
-        Assert.Equal(24, Triangles(Read(ObjectReaderType.glTf, Path.Combine(_folder, "PackageSources", "modellib", "box", "box.gltf"))));
+        Assert.Equal(24, Triangles(Read(ObjectReaderType.ModelXml, Path.Combine(_folder, "PackageSources", "modellib", "box", "box.xml"))));
     }
 
     [Fact]
