@@ -22,6 +22,8 @@ public class WriterTests : IDisposable
     public WriterTests()
     {
         Directory.CreateDirectory(_folder);
+        // Process ids repeat, and the KMZ reader extracts into this process's temp folder.
+        Utils.TempFolder.Remove(string.Empty);
         ObjectWriterSettingsWrapper.Reset();
         ObjectWriterSettingsWrapper.WriteTextures = false;
         ObjectWriterSettingsWrapper.FSX_XtoMDLPath = Path.Combine(Tools, "XtoMDL.exe");
