@@ -118,6 +118,22 @@ public class WriterTests : IDisposable
         Assert.Equal(triangles, Triangles(Read(ObjectReaderType.Ac3d, Path.Combine(_folder, name))));
     }
 
+    [Theory]
+    [InlineData(false, true)]
+    [InlineData(true, false)]
+    public void AnimationsOfLockedModelsNeedTheLicence(bool disallowAnimationExport, bool animationWritten)
+    {
+        var model = Box();
+        model.DisallowAnimationExport = disallowAnimationExport;
+        var animation = new Geometry.Animation { Name = "lift", Type = Geometry.AnimationType.Position, Length = 10 };
+        animation.AddKey(new Geometry.AnimationKeyTranslation(0, 0, 0, 0));
+        animation.AddKey(new Geometry.AnimationKeyTranslation(10, 0, 0, 5));
+        model.ModelPartList[0].TransformItems.Add(animation);
+        var file = Path.Combine(_folder, "box.gltf");
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, file, ShortFormat.GLTF, false);
+        Assert.Equal(animationWritten, File.ReadAllText(file).Contains("\"animations\""));
+    }
+
     [Fact]
     public void MissingCompilerWritesNothing()
     {
