@@ -96,6 +96,9 @@ namespace EvviRex.Object.Writer {
 			int nNewParts = model.ModelPartList.Count;
 
 			xWriter.Write( filename_mcx_temp, model, format == ShortFormat.MDL_9_AIRCRAFT ? ShortFormat.X_9_AIRCRAFT : ShortFormat.X_9_SCENERY );
+			// An aircraft is written as one X file per representation and LOD; MakeMDL starts from the highest LOD.
+			if( format == ShortFormat.MDL_9_AIRCRAFT )
+				filename_mcx_temp = XWriter.GetHighestLodFileName( filename_mcx_temp, model );
 
 			#region MakeMDL
 			using( var makeMDL = new Process() ) {
@@ -126,7 +129,7 @@ namespace EvviRex.Object.Writer {
 
 				// The output and input paths are quoted so that directories containing spaces stay
 				// single arguments. "/batch" comes last among the switches, before the paths.
-				makeMDL.StartInfo.Arguments += "/batch /out:\"" + sFS2004_MDL_File + "\" \"" + ( format == ShortFormat.MDL_9_AIRCRAFT ? XWriter.GetHighestLodFileName( filename_mcx_temp, model ) : filename_mcx_temp ) + "\"";
+				makeMDL.StartInfo.Arguments += "/batch /out:\"" + sFS2004_MDL_File + "\" \"" + filename_mcx_temp + "\"";
 
 				makeMDL.StartInfo.CreateNoWindow = true;
 
