@@ -33,7 +33,12 @@ public class WriterTests : IDisposable
         ObjectWriterSettingsWrapper.Msfs2020FsPackageToolPath = Path.Combine(Tools, "FSPackageTool.exe");
     }
 
-    public void Dispose() => Directory.Delete(_folder, true);
+    public void Dispose()
+    {
+        Directory.Delete(_folder, true);
+        // The All*Writer instances stay registered on the hub (they unregister when finalized).
+        Interfaces.Events.EventDistributor.ResetInstance();
+    }
 
     /// <summary>Export errors fail the test instead of going to the crash report.</summary>
     private class Rethrow : IErrorReporter
