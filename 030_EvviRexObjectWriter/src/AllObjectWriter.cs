@@ -27,7 +27,7 @@ namespace EvviRex.Object.Writer
         private void RaiseEventLogMessage(string message, EventLogLevel level)
         {
             // Each message is wrapped in its own one-element list.
-            EventLogMessages?.Invoke(new List<EventLogMessage> { new EventLogMessage(message, nameof(AllObjectWriter), DateTime.Now, level) });
+            EventLogMessages?.Invoke(new List<EventLogMessage> { new EventLogMessage(message, nameof(AllObjectWriter), DateTime.Now, level, string.Empty) });
         }
 
         #endregion
@@ -155,7 +155,7 @@ namespace EvviRex.Object.Writer
             // exception.
             if (!FolderCanWrite.HasWriteAccessToFolder(folderName))
             {
-                RaiseEventLogMessage("No permission to write in folder " + folderName, EventLogLevel.Critical);
+                RaiseEventLogMessage("No permission to write in folder " + folderName, EventLogLevel.Error);
                 return;
             }
             
@@ -171,14 +171,14 @@ namespace EvviRex.Object.Writer
                         var objectToWriteNoShadow = objectToWrite;
                         // Formats that cannot hold a shadow model get a copy without it, which
                         // also lowers the representation count checked below.
-                        if(!writer.SupportsShadowModel(param.Format) && objectToWrite.HasRepresentation(DataModel.NodeRepresentation.ShadowModel))
+                        if(!writer.SupportsShadowModel(param.Format) && objectToWrite.HasRepresentation(DataModel.NodeRepresentation.Shadow))
                         {
-                            objectToWriteNoShadow = objectToWrite.RemoveRepresentation(DataModel.NodeRepresentation.ShadowModel);
+                            objectToWriteNoShadow = objectToWrite.RemoveRepresentation(DataModel.NodeRepresentation.Shadow);
                         }
 
                         if(objectToWriteNoShadow.GetNumberOfRepresentations().Equals(0))
                         {
-                            RaiseEventLogMessage("Object is empty, nothing to export", EventLogLevel.Warn);
+                            RaiseEventLogMessage("Object is empty, nothing to export", EventLogLevel.Warning);
                         }
                         else if (objectToWriteNoShadow.GetNumberOfRepresentations().Equals(1) || writer.SupportsMultipleRepresentations(param.Format).Equals(MultipleRepresentationSupport.Full))
                         {
@@ -194,14 +194,14 @@ namespace EvviRex.Object.Writer
                             // to have external - if not, check the preferences
                             if(writer.SupportsMultipleRepresentations(param.Format).Equals(MultipleRepresentationSupport.ExternalShadow) &&
                                ((ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferActive &&
-                                  (objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.NativeModel ||
-                                  objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.ShadowModel)) ||
+                                  (objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.External ||
+                                  objectToWriteNoShadow.ActiveRepresentation == DataModel.NodeRepresentation.Shadow)) ||
                                  ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferExternalModel
                                )
                               )
                             {
                                // choose external, strip the converted model
-                               writer.Write(param.FileName, objectToWriteNoShadow.RemoveRepresentation(EvviRex.Object.DataModel.NodeRepresentation.ConvertedModel), param.Format);
+                               writer.Write(param.FileName, objectToWriteNoShadow.RemoveRepresentation(EvviRex.Object.DataModel.NodeRepresentation.Internal), param.Format);
                             }
                             else
                             {
@@ -213,22 +213,22 @@ namespace EvviRex.Object.Writer
                                 }
                                 else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferExternalModel)
                                 {
-                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.NativeModel), param.Format);
+                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.External), param.Format);
                                 }
                                 else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.PreferInternalModel)
                                 {
-                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.ConvertedModel), param.Format);
+                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.Internal), param.Format);
                                 }
-                                else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.Both)
+                                else if (ObjectWriterSettings.Default.MultipleRepresentationPreference == MultipleRepresentationPreference.SeparateFiles)
                                 {
-                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.NativeModel), param.Format);
+                                    writer.Write(param.FileName, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.External), param.Format);
                                     var extension = System.IO.Path.GetExtension(param.FileName);
                                     // Replace changes every occurrence of the extension text in
                                     // the path, not just the final one. For example, "a.obj"
                                     // becomes "a_internal.obj".
                                     var newFilename = param.FileName.Replace(extension, "_internal" + extension);
 
-                                    writer.Write(newFilename, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.ConvertedModel), param.Format);
+                                    writer.Write(newFilename, objectToWriteNoShadow.GetOnlyRepresentation(EvviRex.Object.DataModel.NodeRepresentation.Internal), param.Format);
                                 }
 
                             }
@@ -264,7 +264,7 @@ namespace EvviRex.Object.Writer
             }
             else
             {
-                RaiseEventLogMessage("Background worker still busy, failed to start reading " + param.FileName, Interfaces.Events.EventLogLevel.Critical);
+                RaiseEventLogMessage("Background worker still busy, failed to start reading " + param.FileName, Interfaces.Events.EventLogLevel.Error);
             }
         }
 

@@ -14,6 +14,11 @@ public class M3DsWriter : ObjectWriter
     private string _sourceLocation;
     private ITextureSearcher _textureSearcher;
 
+    public M3DsWriter(ITextureSearcher textureSearcher) : base(["3ds"], ["3DS Max (old)"], [ShortFormat.M3DS], new MultipleRepresentationSupport[1])
+    {
+        _textureSearcher = textureSearcher;
+    }
+
     protected override void WriteFormat(string filename, ObjectModel objectModel, ShortFormat format)
     {
         // Get the source location
@@ -30,7 +35,7 @@ public class M3DsWriter : ObjectWriter
         operat.Perform(tmpModel, null);
         // Splits parts to at most 32767 vertices and triangles because vertex and face counts and
         // indices are written as 16-bit values.
-        ModelPartSplitter.SplitParts(tmpModel, 32767, 32767, MaterialChangeMode.MaterialChange);
+        ModelPartSplitter.SplitParts(tmpModel, 32767, 32767, MaterialChangeMode.FSX);
         WriteObjectModel(tmpModel);
         _m3dsFile.Close();
     }

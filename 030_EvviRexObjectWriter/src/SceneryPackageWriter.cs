@@ -46,19 +46,11 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     /// Default constructor
     /// </summary>
     public SceneryPackageWriter()
-      : base(["", ""], ["MSFS 2020 scenery package", "MSFS 2024 scenery package"], [ShortFormat.MSFS2020Package, ShortFormat.MSFS2024Package], [
+      : base(["", ""], ["MSFS 2020 scenery package", "MSFS 2024 scenery package"], [ShortFormat.MSFS_2020_PACKAGE, ShortFormat.MSFS_2024_PACKAGE], [
                                           MultipleRepresentationSupport.None,
                                           MultipleRepresentationSupport.None])
     {
-        EventDistributor.Instance.RegisterComponent(this);
-    }
-
-    /// <summary>
-    /// Default destructor
-    /// </summary>
-    ~SceneryPackageWriter()
-    {
-        EventDistributor.Instance.UnRegisterComponent(this);
+        // The base constructor registers this writer with the EventDistributor.
     }
 
     /// <summary>
@@ -116,15 +108,15 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     /// <param name="format">Package format</param>
     private void SetVersion(ShortFormat format)
     {
-        if (format == ShortFormat.MSFS2020Package)
+        if (format == ShortFormat.MSFS_2020_PACKAGE)
         {
             // Any format other than the 2020 package maps to V13, which selects the 2024 packaging
             // tool.
-            MsfsVersion = FsVersion.V12;
+            MsfsVersion = FsVersion.MSFS2020;
         }
         else
         {
-            MsfsVersion = FsVersion.V13;
+            MsfsVersion = FsVersion.MSFS2024;
         }
     }
 
@@ -164,7 +156,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
             // when PackageName was set beforehand.
             string sceneDataFile = Path.Combine(_sceneFolder, packageName + "_scene.xml");
             XmlWriter xmlWriter = new XmlWriter();
-            xmlWriter.Write(sceneDataFile, scenery, ShortFormat.EvviRexSceneXML);
+            xmlWriter.Write(sceneDataFile, scenery, ShortFormat.XML_MSFS);
         }
 
         if (hasModelLib)
@@ -181,7 +173,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
             // Set texture output folder and output origin
             ObjectWriterSettings.Default.WriteTextureFolder = Path.Combine(_modelLibFolder, "texture");
             // Textures for all models go into one shared texture folder below the model library.
-            ObjectWriterSettings.Default.WriteTextureOrigin = TextureOrigin.ToPackageRoot;
+            ObjectWriterSettings.Default.WriteTextureOrigin = TextureOrigin.Top;
 
             foreach (ObjectModel model in scenery.ObjectModelList)
             {
@@ -203,11 +195,11 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
                 // file.
                 switch (format)
                 {
-                    case ShortFormat.MSFS2020Package:
-                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS2020IntermediateGltf);
+                    case ShortFormat.MSFS_2020_PACKAGE:
+                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS_2020_GLTF);
                         break;
-                    case ShortFormat.MSFS2024Package:
-                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS2024IntermediateGltf);
+                    case ShortFormat.MSFS_2024_PACKAGE:
+                        gltfWriter.Write(objectFile, clonedModel, ShortFormat.MSFS_2024_GLTF);
                         break;
                 }
             }
@@ -231,12 +223,12 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     private bool CheckFsPackageToolPresent()
     {
         // Versions other than V12 and V13 pass this check, so no tool path is tested for them.
-        if (MsfsVersion == FsVersion.V12 && !File.Exists(ObjectWriterSettings.Default.Msfs2020FSPackageToolPath))
+        if (MsfsVersion == FsVersion.MSFS2020 && !File.Exists(ObjectWriterSettings.Default.Msfs2020FSPackageToolPath))
         {
             RaiseLogEvent("MSFS 2020 FSPackageTool not found, please set the path in the options.", EventLogLevel.Error);
             return false;
         }
-        else if (MsfsVersion == FsVersion.V13 && !File.Exists(ObjectWriterSettings.Default.Msfs2024FSPackageToolPath))
+        else if (MsfsVersion == FsVersion.MSFS2024 && !File.Exists(ObjectWriterSettings.Default.Msfs2024FSPackageToolPath))
         {
             RaiseLogEvent("MSFS 2024 FSPackageTool not found, please set the path in the options.", EventLogLevel.Error);
             return false;
@@ -251,7 +243,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
     /// <returns>Path to FSPackageTool</returns>
     private string GetFsPackageToolPath()
     {
-        if (MsfsVersion == FsVersion.V12)
+        if (MsfsVersion == FsVersion.MSFS2020)
         {
             return ObjectWriterSettings.Default.Msfs2020FSPackageToolPath;
         }
@@ -395,7 +387,7 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
         if (scenery.ActiveObjectModel is not null && GenerateImage is not null)
         {
             // The file name has no extension; the JPEG format argument decides the saved type.
-            GenerateImage(scenery.ActiveObjectModel, GetThumbnailWidth(), GetThumbnailHeight(), Path.Combine(_contentInfoFolder, "thumbnail"), TextureFormatWrite.JpgFormat, 0.0);
+            GenerateImage(scenery.ActiveObjectModel, GetThumbnailWidth(), GetThumbnailHeight(), Path.Combine(_contentInfoFolder, "thumbnail"), TextureFormatWrite.JPG, 0.0);
         }
         else
         {
@@ -419,10 +411,10 @@ public class SceneryPackageWriter : SceneryWriter, ITransmitGenerateImage
             {
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
-                    g.Clear(Color.White);
+                    g.Clear(System.Drawing.Color.White);
                     using (Font font = new Font("Arial", 48))
                     {
-                        using (Brush brush = new SolidBrush(Color.Black))
+                        using (Brush brush = new SolidBrush(System.Drawing.Color.Black))
                         {
                             var text = "To be created";
                             var textSize = g.MeasureString(text, font);
