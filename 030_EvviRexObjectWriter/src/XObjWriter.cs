@@ -1,91 +1,34 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Windows.Forms;
 using EvviRex.Geometry;
-using EvviRex.Interfaces;
-using EvviRex.ObjectEditor;
-using EvviRex.ObjectModel3D;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
 using EvviRex.Utils;
 
-namespace EvviRex.ObjectWriter
+namespace EvviRex.Object.Writer
 {
-    public class XOBJWriter : IObjectWriter , TransmitEventLogMessage, TransmitProgressMessage
+    public class XObjWriter : ObjectWriter
     {
         private StreamWriter outFile;
-        List<ObjectModel3D.ObjectModel> splitObjs;
+        List<ObjectModel> splitObjs;
         private ObjectModel obj;
 
         //we need these dicts to convert the meshpart indices back to absolute indices
         private Dictionary<ModelPart, int> lodStartIndexDict;
         private Dictionary<ModelPart, int> lodstartVertexDict;
 
-        public event EventLogMessage EventLogMessage;
-        public event ProgressMessage ProgressMessage;
-
-        public XOBJWriter()
+        public XObjWriter() : base(["obj"], ["X-Plane OBJ"], [ShortFormat.XOBJ], new MultipleRepresentationSupport[1])
         {
-            EventDistributor.Instance.RegisterComponent(this);
         }
 
-        /// <summary>
-        /// The finalizer removes this writer from the event distributor. It cannot run while the
-        /// distributor still holds a strong reference to the writer.
-        /// </summary>
-        ~XOBJWriter()
+        protected override void WriteFormat(String fileName, ObjectModel objectModel, ShortFormat format)
         {
-            EventDistributor.Instance.UnRegisterComponent(this);
-        }
-
-        /************************************************************************/
-        /* interface implementation                                             */
-        /************************************************************************/
-        public string[] GetDescription()
-        {
-            string[] temp = { "X-Plane OBJ" };
-            return temp;
-        }
-
-        public string[] GetExtension()
-        {
-            string[] temp = { "obj" };
-            return temp;
-        }
-
-        private void RaiseLogEvent(string message, EventLogLevel level)
-        {
-            if (EventLogMessage != null)
-            {
-                EventLogMessage(message, "XOBJWriter", DateTime.Now, level);
-            }
-        }
-
-        private void RaiseProgressEvent(double progress)
-        {
-            if (ProgressMessage != null)
-            {
-                ProgressMessage(progress, "Writing X-Plane OBJ");
-            }
-        }
-
-        public bool CheckSettingsCorrectForUsage(bool visualFeedback, int subWriterIndex)
-        {
-            return true;
-        }
-
-        public void Write(String fileName, ObjectModel3D.ObjectModel objectModel, int subWriterIndex)
-        {
-            //is source file being written by another object?
-            if (FileLocked.IsFileLocked(fileName, FileAccess.ReadWrite))
-            {
-                RaiseLogEvent("The file is in use by another process and can't be written now: " + fileName, EventLogLevel.ERROR);
-                return;
-            }
-            RaiseLogEvent("Starting writing of file " + fileName, EventLogLevel.INFO);
-            RaiseProgressEvent(0);
             //setup
             if (objectModel.MaterialList.Count > 1)
-                RaiseLogEvent("This file uses more than 1 material, it will be split in multiple X-Plane OBJ files", EventLogLevel.WARNING);
+                RaiseLogEvent("This file uses more than 1 material, it will be split in multiple X-Plane OBJ files", EventLogLevel.Warning);
             // This must run before the loop, because GetFileName reads splitObjs to decide whether
             // suffixes are added.
             PrepareObject(objectModel);
@@ -103,8 +46,6 @@ namespace EvviRex.ObjectWriter
                 WriteLights();
                 outFile.Close();
             }
-            RaiseLogEvent("Finished writing of file " + fileName, EventLogLevel.INFO);
-            RaiseProgressEvent(1);
         }
 
         private string GetFileName(string fileName, ObjectModel objectModel)
@@ -117,9 +58,9 @@ namespace EvviRex.ObjectWriter
             //change the filename
             string path = Path.GetDirectoryName(fileName);
             string nwFileName = Path.GetFileNameWithoutExtension(fileName);
-            // Example: "C:\a\house.obj" with the second split becomes "C:\a\house_01.obj". The
-            // index comes from the position in splitObjs.
-            return string.Format("{0}_{1}.obj", Path.Combine(path, nwFileName), splitObjs.IndexOf(objectModel).ToString("00"));
+            // Example: "C:\a\house.obj" with the second split becomes "C:\a\house_001.obj" (the
+            // name DsfWriter lists). The index comes from the position in splitObjs.
+            return string.Format("{0}_{1}.obj", Path.Combine(path, nwFileName), splitObjs.IndexOf(objectModel).ToString("000"));
         }
 
         private void PrepareObject(ObjectModel objectModel)
@@ -134,7 +75,7 @@ namespace EvviRex.ObjectWriter
                 // with no materials writes no files.
                 var nwObjectModel = objectModel.Clone();
                 //calculate the animated (uv) coordinates and ignore all animations
-                AnimationFixer fixer = new AnimationFixer();
+                AnimationFixer fixer = new AnimationFixer(null);
                 // The model is baked at frame 0, which fixes animated texture coordinates and
                 // discards every animation.
                 fixer.AnimationFrame = 0;
@@ -146,10 +87,10 @@ namespace EvviRex.ObjectWriter
                 // This rotation maps (x, y, z) to (x, z, -y), so the model's axes match the
                 // simulator's. The cloned tree is attached under the new root, and the new root
                 // carries the rotation.
-                transformation.SetRotationByMatrix(1, 0, 0, 0, 0, 1, 0, -1, 0);
+                transformation.SetRotation(1, 0, 0, 0, 0, 1, 0, -1, 0);
                 root.TransformItems.Add(transformation);
                 root.AddChild(nwObjectModel.RootNode);
-                var nwObj1 = new ObjectModel(UpAxis.Z_UP, -999);
+                var nwObj1 = new ObjectModel(UpAxis.RightHandedZUp, -999);
                 nwObj1.RootNode = root;
 
                 //delete all materials except the one we need from the new model class
@@ -179,17 +120,17 @@ namespace EvviRex.ObjectWriter
                 {
                     AttachedLight light = attachedObject as AttachedLight;
                     // Lights that are not directional are skipped and produce no output.
-                    if (light.Type != AttachedLight.LightType.Directional)
+                    if (light.Type != LightType.Spot)
                         continue;
                     Transformation trans = light.GetTransformation();
                     // The direction is the second column of the light's transform matrix.
-                    var dir = new Vector3d(trans.Matrix.Data[0, 1], trans.Matrix.Data[1, 1], trans.Matrix.Data[2, 1]);
+                    var dir = new Vector3D(trans.Matrix.Data[0, 1], trans.Matrix.Data[1, 1], trans.Matrix.Data[2, 1]);
                     // Argument {12} comes first, so the halo type precedes the position. The outer
                     // cone angle is given in degrees and written as its cosine. Example: 60
                     // degrees is written as 0.5.
-                    outFile.WriteLine("LIGHT_PARAM {12} {0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10} {11}", light.Position.x, light.Position.y, light.Position.z,
+                    outFile.WriteLine("LIGHT_PARAM {12} {0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10} {11}", light.Position.X, light.Position.Y, light.Position.Z,
                                     light.Color.r, light.Color.g, light.Color.b, light.Color.a,
-                                    light.Range, dir.x, dir.y, dir.z,
+                                    light.Range, dir.X, dir.Y, dir.Z,
                                     Math.Cos(light.OuterConeAngle * Math.PI / 180), light.ShowDuringDay ? "full_custom_halo" : "full_custom_halo_night");
                 }
             }
@@ -201,14 +142,14 @@ namespace EvviRex.ObjectWriter
             List<ModelPart> parts = obj.ModelPartList;
             // LOD values are sorted in descending order and parts are grouped by them. Parts whose
             // LOD is not in this list are never written.
-            var lods = obj.GetLODs(true);
+            var lods = obj.GetLods(true);
             lods.Sort();
             lods.Reverse();
             foreach (int lod in lods)
             {
                 foreach (ModelPart modelPart in parts)
                 {
-                    if (modelPart.LOD != lod) continue;
+                    if (modelPart.Lod != lod) continue;
                     ProcessModelPart(modelPart);
                 }
             }
@@ -225,7 +166,7 @@ namespace EvviRex.ObjectWriter
 
             // ATTR_no_blend is written only when both flags are set. The threshold is scaled from
             // 0..255 to 0..1.
-            if (part.Material.ZTestAlpha && part.Material.AlphaMode == Material.EAlphaMode.TESTING)
+            if (part.Material.ZTestAlpha && part.Material.AlphaMode == Material.EAlphaMode.Mask)
                 outFile.WriteLine("ATTR_no_blend {0}", part.Material.AlphaTestThreshold / 255.0);
             if (part.Material.Draped)
             {
@@ -248,8 +189,8 @@ namespace EvviRex.ObjectWriter
             {
                 //xplane can handle a single lod, so only add these attributes if needed,
                 //so the object will still be valid in xplane 9
-                LODCalculator lodCalc = new LODCalculator(obj);
-                outFile.WriteLine("ATTR_LOD {0} {1}", lodCalc.GetSwitchOutDistance(part.LOD), lodCalc.GetSwitchInDistance(part.LOD));
+                LodCalculator lodCalc = new LodCalculator(obj);
+                outFile.WriteLine("ATTR_LOD {0} {1}", lodCalc.GetSwitchOutDistance(part.Lod), lodCalc.GetSwitchInDistance(part.Lod));
             }
             // This lookup requires that WriteVerticesAndIndices already ran for the current
             // object; otherwise the dictionary is stale or null.
@@ -372,7 +313,7 @@ namespace EvviRex.ObjectWriter
                 outFile.WriteLine("TEXTURE_LIT {0}", material.EmissiveTexture);
             if (material.BumpTexture.Length > 0)
                 outFile.WriteLine("TEXTURE_NORMAL {0}", material.BumpTexture);
-            if (material.NormalMetalness)
+            if (material.IsPbrMaterial)
                 outFile.WriteLine("NORMAL_METALNESS");
             outFile.WriteLine("");
         }
