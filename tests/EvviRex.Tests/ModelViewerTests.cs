@@ -69,7 +69,22 @@ public class ModelViewerTests
     [Fact]
     public void ModelOnTheCommandLineIsShownWithItsLodStatistics()
     {
-        RunViewer([Path.Combine(Data, "quad9.mdl")], _ => { },
+        // Named as typed in its own folder (a bare name has no parent folders to search for a cfg).
+        string folder = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = Data;
+        try
+        {
+            ShowQuad9();
+        }
+        finally
+        {
+            Environment.CurrentDirectory = folder;
+        }
+    }
+
+    private static void ShowQuad9()
+    {
+        RunViewer(["quad9.mdl"], _ => { },
             form => Label(form, "ToolStripStatusLabel6_ModelInfo") != "no model",
             form =>
             {

@@ -520,7 +520,7 @@ public class CfgReader : ObjectReader
         };
 
         var pathsToCheck = new List<string>();
-        var parent = Path.GetDirectoryName(Path.GetDirectoryName(filename));
+        var parent = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetFullPath(filename)));
         for (var i = 0; i < 4; i++)
         {
             if (parent == null) break;
