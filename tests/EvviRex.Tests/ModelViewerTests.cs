@@ -47,6 +47,8 @@ public class ModelViewerTests
             using var form = new Form1();
             form.CommandLineArgs = new ReadOnlyCollection<string>(args);
             before(form);
+            // Mono puts its own context in place when the handle is made, before Load starts the read.
+            form.HandleCreated += (_, _) => SynchronizationContext.SetSynchronizationContext(context);
             form.Show();
             var watch = Stopwatch.StartNew();
             while (!done(form) && watch.Elapsed < TimeSpan.FromSeconds(30))
