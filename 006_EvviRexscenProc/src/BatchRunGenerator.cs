@@ -4,15 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using System.Diagnostics;
-using EvviRex.ObjectEditor.UI.ObjectWriter;
-using EvviRex.ObjectEditor.UI;
-using EvviRex.ObjectEditor;
-using EvviRex.EventLog.UI;
-using EvviRex.EventLog;
-using EvviRex.ObjectModel3D;
 using EvviRex.Coordinates;
-using EvviRex.ObjectWriter;
-using EvviRex.TextureLoader;
 using EvviRex.Utils;
 
 namespace EvviRex.scenProc
@@ -78,7 +70,7 @@ namespace EvviRex.scenProc
 		private void LoadFormPosition()
 		{
 			scenProcSettings settings = new scenProcSettings();
-			if (MultiMonitor.IsVisibleOnAnyScreen(new Rectangle(settings.MainFormLocation, settings.MainFormSize)))
+			if (MultiMonitor.IsVisibleOnAnyScreen(new Rectangle(settings.BatchFormLocation, Size)))
 			{
 				Location = settings.BatchFormLocation;
 			}

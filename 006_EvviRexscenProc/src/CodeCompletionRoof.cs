@@ -50,7 +50,7 @@ namespace EvviRex.scenProc
         /// The whole list is returned for every request, whatever text has been typed. Filtering is
         /// left to the editor.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> snippetList = new List<ICompletionData>();
             foreach (Snippet s in agnRoofs)

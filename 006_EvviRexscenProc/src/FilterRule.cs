@@ -43,7 +43,7 @@ namespace EvviRex.scenProc
         /// </summary>
         internal string GetAttribute(BaseFeature feat)
         {
-            string val = feat.GetAttribute(Attribute);
+            string val = feat.GetAttribute(Attribute).StringValue();
             if (val.Contains(";"))
             {
                // the first number
@@ -66,7 +66,7 @@ namespace EvviRex.scenProc
     {
         public override bool Matches(BaseFeature feat)
         {
-            if (!feat.HasAttribute(this.Attribute) && !feat.IsSpecialCategory(Attribute)) return false;
+            if (!feat.HasAttribute(this.Attribute) && !BaseFeature.IsSpecialCategory(Attribute)) return false;
             string attr = GetAttribute(feat);
             if (Value.Contains("*"))
             {
@@ -90,7 +90,7 @@ namespace EvviRex.scenProc
         public override bool Matches(BaseFeature feat)
         {
             // A missing attribute counts as not equal, so such features pass this rule.
-            if (!feat.HasAttribute(this.Attribute) && !feat.IsSpecialCategory(Attribute)) return true;
+            if (!feat.HasAttribute(this.Attribute) && !BaseFeature.IsSpecialCategory(Attribute)) return true;
             string attr = GetAttribute(feat);
             if (Value.Contains("*"))
             {
@@ -114,7 +114,7 @@ namespace EvviRex.scenProc
     {
         public override bool Matches(BaseFeature feat)
         {
-            if (!feat.HasAttribute(this.Attribute) && !feat.IsSpecialCategory(Attribute)) return false;
+            if (!feat.HasAttribute(this.Attribute) && !BaseFeature.IsSpecialCategory(Attribute)) return false;
             string strAttr = GetAttribute(feat);
 
             Double val = Converter.ToDouble(Value);
@@ -129,7 +129,7 @@ namespace EvviRex.scenProc
     {
         public override bool Matches(BaseFeature feat)
         {
-            if (!feat.HasAttribute(this.Attribute) && !feat.IsSpecialCategory(Attribute)) return false;
+            if (!feat.HasAttribute(this.Attribute) && !BaseFeature.IsSpecialCategory(Attribute)) return false;
             string strAttr = GetAttribute(feat);
 
             Double val = Converter.ToDouble(Value);

@@ -61,15 +61,15 @@ namespace EvviRex.scenProc
         /// This method is called when the user presses CTRL+SPACE. The method has to return the
         /// completion data that should be displayed in the completion window.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> lst = new List<ICompletionData>();
 
-            DigitalRune.Windows.TextEditor.Caret caret = textArea.Caret;
+            DigitalRune.Windows.TextEditor.GUI.Caret caret = textArea.Caret;
             int currentLine = caret.Line;
             int currentColumn = caret.Column;
 
-            DigitalRune.Windows.TextEditor.Document.LineSegment line = textArea.Document.GetLineSegment(currentLine);
+            DigitalRune.Windows.TextEditor.Document.LineManager.LineSegment line = textArea.Document.GetLineSegment(currentLine);
 
             string text = textArea.Document.GetText(line);
 
@@ -220,7 +220,7 @@ namespace EvviRex.scenProc
             // new provider is built.
             scenProcSetting setting = new scenProcSetting();
 
-            System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
+            System.Reflection.Assembly asm = typeof(ProcStep).Assembly;
             Type excelObjectType = typeof(ProcStep);
 
             foreach (Type t in asm.GetTypes())
@@ -240,9 +240,9 @@ namespace EvviRex.scenProc
 
                         // Deprecated steps are never offered. Experimental steps are offered only
                         // when the setting allows them.
-                        if (s.Status() != ProcStepStatus.Deprecated)
+                        if (s.Status != ProcStepStatus.Deprecated)
                         {
-                            if (s.Status() != ProcStepStatus.Experimental || (s.Status() == ProcStepStatus.Experimental && setting.UseExperimentalSteps))
+                            if (s.Status != ProcStepStatus.Experimental || (s.Status == ProcStepStatus.Experimental && setting.UseExperimentalSteps))
                             {
                                 string snippet = s.SampleLine();
 
@@ -258,7 +258,7 @@ namespace EvviRex.scenProc
                                     snippet = snippet.Insert(splitPos, "|");
                                 }
 
-                                snippets.Add(new Snippet(s.Name(), snippet, s.DescriptionText()));
+                                snippets.Add(new Snippet(s.Name, snippet, s.Purpose));
                             }
                         }
                     }
@@ -270,7 +270,7 @@ namespace EvviRex.scenProc
         /// This method is called when the user presses CTRL+SPACE. The method has to return the
         /// completion data that should be displayed in the completion window.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> lst = new List<ICompletionData>();
 
@@ -328,7 +328,7 @@ namespace EvviRex.scenProc
         /// This method is called when the user presses CTRL+SPACE. The method has to return the
         /// completion data that should be displayed in the completion window.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> lst = new List<ICompletionData>();
 
@@ -383,7 +383,7 @@ namespace EvviRex.scenProc
         /// This method is called when the user presses CTRL+SPACE. The method has to return the
         /// completion data that should be displayed in the completion window.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> lst = new List<ICompletionData>();
 
@@ -437,7 +437,7 @@ namespace EvviRex.scenProc
         /// This method is called when the user presses CTRL+SPACE. The method has to return the
         /// completion data that should be displayed in the completion window.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> lst = new List<ICompletionData>();
 
@@ -491,7 +491,7 @@ namespace EvviRex.scenProc
         /// This method is called when the user presses CTRL+SPACE. The method has to return the
         /// completion data that should be displayed in the completion window.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> lst = new List<ICompletionData>();
 
@@ -533,7 +533,7 @@ namespace EvviRex.scenProc
         /// This method is called when the user presses CTRL+SPACE. The method has to return the
         /// completion data that should be displayed in the completion window.
         /// </summary>
-        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.TextArea textArea, char charTyped)
+        public override ICompletionData[] GenerateCompletionData(string fileName, DigitalRune.Windows.TextEditor.GUI.TextArea textArea, char charTyped)
         {
             List<ICompletionData> lst = new List<ICompletionData>();
 
