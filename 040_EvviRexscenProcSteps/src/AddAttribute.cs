@@ -53,7 +53,7 @@ namespace EvviRex.scenProc.Steps
             string attrName = Attributes.GetCategoryName(arguments[1]);
             AttributeType attrType = Attributes.GetCategoryAttributeType(arguments[1]);
             string value = arguments[2];
-            RaiseEventLogMessage($"Adding attribute {attrName} with value {value} to features {arguments[0]}", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Adding attribute {attrName} with value {value} to features {arguments[0]}", EvviRex.Interfaces.Events.EventLogLevel.Information);
             int count = 0;
 
             int curCell = 0;
@@ -96,7 +96,7 @@ namespace EvviRex.scenProc.Steps
                 curCell++;
             });
 
-            RaiseEventLogMessage($"Added attribute to {count} features", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Added attribute to {count} features", EvviRex.Interfaces.Events.EventLogLevel.Information);
         }
     }
 }

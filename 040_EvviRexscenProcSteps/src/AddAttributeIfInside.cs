@@ -58,7 +58,7 @@ namespace EvviRex.scenProc.Steps
                 copy_attr = arguments[4].Contains("COPY_ATTR");
                 add_poly = arguments[4].Contains("ADD_POLYGON");
             }
-            RaiseEventLogMessage($"Adding attribute {attrName} with value {value} to features {filterFeature} that are inside {filterPoly}", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Adding attribute {attrName} with value {value} to features {filterFeature} that are inside {filterPoly}", EvviRex.Interfaces.Events.EventLogLevel.Information);
             int count = 0;
 
             int curCell = 0;
@@ -156,7 +156,7 @@ namespace EvviRex.scenProc.Steps
                 curCell++;
             });
 
-            RaiseEventLogMessage($"Added attribute to {count} features", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Added attribute to {count} features", EvviRex.Interfaces.Events.EventLogLevel.Information);
         }
     }
 }

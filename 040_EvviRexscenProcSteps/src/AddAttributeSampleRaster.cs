@@ -38,7 +38,7 @@ namespace EvviRex.scenProc.Steps
             List<string> attrTypes = ["_0", "_1", "_2", "_3"];
             foreach (string type in attrTypes)
             {
-                attributeSummaries.TryAdd(arguments[3] + type, new AttributeSummary(arguments[3] + type, AttributeType.Number));
+                attributeSummaries.TryAdd(arguments[3] + type, new AttributeSummary(arguments[3] + type, AttributeType.Double));
             }
         }
 
@@ -64,7 +64,7 @@ namespace EvviRex.scenProc.Steps
             double radius = 0;
             if (arguments.Length > 5) { radius = Converter.ToDouble(arguments[5]); }
 
-            RaiseEventLogMessage($"Adding attribute {attrName} based on rasters {filterPoly} to features {filterFeature}", EventLogLevel.Info);
+            RaiseEventLogMessage($"Adding attribute {attrName} based on rasters {filterPoly} to features {filterFeature}", EventLogLevel.Information);
             int count = 0;
 
             int curCell = 0;
@@ -126,7 +126,7 @@ namespace EvviRex.scenProc.Steps
                             else
                             {
                                 // Center value
-                                samples = raster.SamplePixel(feature.GetBoundingBox().Center, ref success, false, false, offset);
+                                samples = raster.SamplePixel(feature.GetBoundingBox().Center, out success, false, false, offset);
                                 if (!success) { RaiseEventLogMessage("Failed to read texture image", EventLogLevel.Error); }
                             }
 
@@ -146,7 +146,7 @@ namespace EvviRex.scenProc.Steps
                 curCell++;
             }
 
-            RaiseEventLogMessage($"Added attribute to {count} features", EventLogLevel.Info);
+            RaiseEventLogMessage($"Added attribute to {count} features", EventLogLevel.Information);
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace EvviRex.scenProc.Steps
                     appendValue = true;
                 }
             }
-            RaiseEventLogMessage($"Adding attribute {attrName} with value {value} to cells {filter}", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Adding attribute {attrName} with value {value} to cells {filter}", EvviRex.Interfaces.Events.EventLogLevel.Information);
             int count = 0;
 
             int curCell = 0;
@@ -89,7 +89,7 @@ namespace EvviRex.scenProc.Steps
                 curCell++;
             });
 
-            RaiseEventLogMessage($"Added attribute to {count} cells", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Added attribute to {count} cells", EvviRex.Interfaces.Events.EventLogLevel.Information);
         }
     }
 }

@@ -44,7 +44,7 @@ namespace EvviRex.scenProc.Steps
             string filterFeature = arguments[1];
             string attrName = arguments[2];
 
-            RaiseEventLogMessage($"Adding cell attribute {attrName} to cells {filterCell} with feature count of {filterFeature}", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Adding cell attribute {attrName} to cells {filterCell} with feature count of {filterFeature}", EvviRex.Interfaces.Events.EventLogLevel.Information);
             int count = 0;
 
             int curCell = 0;
@@ -71,7 +71,7 @@ namespace EvviRex.scenProc.Steps
                 curCell++;
             });
 
-            RaiseEventLogMessage($"Added attribute to {count} cells", EvviRex.Interfaces.Events.EventLogLevel.Info);
+            RaiseEventLogMessage($"Added attribute to {count} cells", EvviRex.Interfaces.Events.EventLogLevel.Information);
         }
 	}
 }

@@ -51,12 +51,12 @@ internal class AddCellAttributeIfInside : ProcStep
         string name = Attributes.GetCategoryName(arguments[2]);
         AttributeType attrType = Attributes.GetCategoryAttributeType(arguments[2]);
         string value = arguments[3];
-        RaiseEventLogMessage($"Adding attribute {name} with value {value} to cells {filterCell} that are inside {filterFeature}", EventLogLevel.Info);
+        RaiseEventLogMessage($"Adding attribute {name} with value {value} to cells {filterCell} that are inside {filterFeature}", EventLogLevel.Information);
         int count = 0;
 
         int curCell = 0;
         int numCells = cells.Count;
-        FilterEvaluator filterEvalCell = new(filterCell, FilterEvaluator.FilterObjectType.GridCell);
+        FilterEvaluator filterEvalCell = new(filterCell, FilterEvaluator.FilterObjectType.Cell);
         FilterEvaluator filterEvalFeature = new(filterFeature, FilterEvaluator.FilterObjectType.Feature);
         Parallel.ForEach(cells,
             cell =>
@@ -84,7 +84,7 @@ internal class AddCellAttributeIfInside : ProcStep
                 ++curCell;
             });
 
-        RaiseEventLogMessage($"Added attribute to {count} cells", EventLogLevel.Info);
+        RaiseEventLogMessage($"Added attribute to {count} cells", EventLogLevel.Information);
     }
 
 }

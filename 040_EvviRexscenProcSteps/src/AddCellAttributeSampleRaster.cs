@@ -38,7 +38,7 @@ internal class AddCellAttributeSampleRaster : ProcStep
         List<string> outCategories = [arguments[3] + "_0", arguments[3] + "_1", arguments[3] + "_2", arguments[3] + "_3"];
         foreach (string cat in outCategories)
         {
-            attrDict.TryAdd(cat, new(cat, AttributeType.RasterSample));
+            attrDict.TryAdd(cat, new(cat, AttributeType.Double));
         }
     }
 
@@ -55,13 +55,13 @@ internal class AddCellAttributeSampleRaster : ProcStep
             mode = RasterSampleMode.CENTER;
         }
         string name = arguments[3];
-        RaiseEventLogMessage($"Adding attribute {name} based on rasters {filterRaster} to cells {filterCell}", EventLogLevel.Info);
+        RaiseEventLogMessage($"Adding attribute {name} based on rasters {filterRaster} to cells {filterCell}", EventLogLevel.Information);
 
         // Process
         int count = 0;
         int curCell = 0;
         int numCells = cells.Count;
-        FilterEvaluator filterEvalCell = new(filterCell, FilterEvaluator.FilterObjectType.GridCell);
+        FilterEvaluator filterEvalCell = new(filterCell, FilterEvaluator.FilterObjectType.Cell);
         FilterEvaluator filterEvalFeature = new(filterRaster, FilterEvaluator.FilterObjectType.Feature);
 
         // This loop runs sequentially, so count and curCell need no atomic updates.
@@ -90,7 +90,7 @@ internal class AddCellAttributeSampleRaster : ProcStep
                         PolygonFeature poly = cell.GetAsPolygon();
                         // Reads the raster region covering the cell's bounding box; the mean is
                         // taken per channel over that region.
-                        IInputArray? texData = raster.GetRasterData(poly.GetBoundingBox(), out _, out _, false);
+                        IInputArray? texData = raster.GetRasterData(poly.GetBoundingBox());
                         if (texData is null)
                         {
                             RaiseEventLogMessage("Failed to read texture image", EventLogLevel.Error);
@@ -128,6 +128,6 @@ internal class AddCellAttributeSampleRaster : ProcStep
             ++curCell;
         }
 
-        RaiseEventLogMessage($"Added attribute to {count} cells", EventLogLevel.Info);
+        RaiseEventLogMessage($"Added attribute to {count} cells", EventLogLevel.Information);
     }
 }

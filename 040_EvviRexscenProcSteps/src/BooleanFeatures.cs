@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
@@ -53,7 +54,7 @@ public class BooleanFeatures : ProcStep
         double scale = Converter.ToDouble(arguments[3]);
         // The option is only read when a fifth argument exists.
         bool minAreaPoly = arguments.Length > 4 && arguments[4] == "MINAREAPOLY";
-        RaiseEventLogMessage($"Boolean features that match {filterSubtract} from {filterFrom}", EventLogLevel.Info);
+        RaiseEventLogMessage($"Boolean features that match {filterSubtract} from {filterFrom}", EventLogLevel.Information);
         RaiseProgressMessage(0.0, "Boolean features");
 
         int curCell = 0;
@@ -119,7 +120,7 @@ public class BooleanFeatures : ProcStep
                                     // Catch failures and skip this feature
                                     catch (Exception e)
                                     {
-                                        RaiseEventLogMessage($"Boolean failed, skipping feature: {e.Message}", EventLogLevel.Warn);
+                                        RaiseEventLogMessage($"Boolean failed, skipping feature: {e.Message}", EventLogLevel.Warning);
                                     }
                                 }
                                 else
@@ -140,7 +141,7 @@ public class BooleanFeatures : ProcStep
                 ++curCell;
             });
         int newCount = CountFeatures(cells, inFilterEvaluator);
-        RaiseEventLogMessage($"Applied boolean to {oldCount} features, resulting in {newCount} features", EventLogLevel.Info);
+        RaiseEventLogMessage($"Applied boolean to {oldCount} features, resulting in {newCount} features", EventLogLevel.Information);
         RaiseProgressMessage(1, "Boolean features");
     }
 

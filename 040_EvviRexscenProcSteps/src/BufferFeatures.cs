@@ -44,7 +44,7 @@ public class BufferFeatures : ProcStep
         string name = Attributes.GetCategoryName(arguments[2]);
         AttributeType attrType = Attributes.GetCategoryAttributeType(arguments[2]);
         string value = arguments[3];
-        RaiseEventLogMessage($"Buffering features {filter}", EventLogLevel.Info);
+        RaiseEventLogMessage($"Buffering features {filter}", EventLogLevel.Information);
 
         int count = 0;
         int curCell = 0;
@@ -71,6 +71,6 @@ public class BufferFeatures : ProcStep
                 RaiseProgressMessage(Convert.ToDouble(curCell) / Convert.ToDouble(numCells), "Buffering features");
                 ++curCell;
             });
-        RaiseEventLogMessage($"Buffered {count} features", EventLogLevel.Info);
+        RaiseEventLogMessage($"Buffered {count} features", EventLogLevel.Information);
     }
 }

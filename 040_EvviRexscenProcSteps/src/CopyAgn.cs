@@ -15,7 +15,7 @@ namespace EvviRex.scenProc.Steps
     {
         public CopyAgn()
             : base("CopyAGN", "Copy the AGN file for this gridcell from one folder to another.",
-                new [] { 3 }, SplitGridRequirement.None, Interfaces.ProcStepStatus.Normal, "None")
+                new [] { 3 }, SplitGridRequirement.None, ProcStepStatus.Normal, "None")
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select cells to process");
             AddArgumentDefinition(StepArgumentType.Folder, "from", "The folder to copy the AGN files from.");

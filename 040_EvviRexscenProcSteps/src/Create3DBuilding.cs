@@ -24,7 +24,7 @@ namespace EvviRex.scenProc.Steps
 
         public Create3DBuilding()
             : base("Create3DBuilding", "Create 3D MDL objects from footprints.", new[] { 9, 13, 14 },
-                SplitGridRequirement.None, Interfaces.ProcStepStatus.Normal, "None")
+                SplitGridRequirement.None, ProcStepStatus.Normal, "None")
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select features to create 3D buildings from.");
             AddArgumentDefinition(StepArgumentType.String, "height", "The attribute that contains the height of the building. If the attribute does not exist the value will be parsed as height. If you specify two height values a random value between them will be selected.");
@@ -348,7 +348,7 @@ namespace EvviRex.scenProc.Steps
                 return TextureConfiguration.Load(name);
             }
 
-            RaiseEventLogMessage("The file " + name + " is not a valid BT2 file", Interfaces.Events.EventLogLevel.Fatal);
+            RaiseEventLogMessage("The file " + name + " is not a valid BT2 file", Interfaces.Events.EventLogLevel.Error);
             return null;
         }
 

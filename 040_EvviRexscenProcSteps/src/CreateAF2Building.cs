@@ -46,7 +46,7 @@ public class CreateAF2Building : BuildingStep
             ParseMaxRatio(arguments[8], out doMaxRatio, out maxRatio);
         }
 
-        RaiseEventLogMessage($"Creating AF2 buildings from features using filter: {filter}", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Creating AF2 buildings from features using filter: {filter}", Interfaces.Events.EventLogLevel.Information);
 
         int numBuilding = 0;
         int numCells = cells.Count;
@@ -114,7 +114,7 @@ public class CreateAF2Building : BuildingStep
 
             curCell++;
         });
-        RaiseEventLogMessage($"Created {numBuilding} buildings", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Created {numBuilding} buildings", Interfaces.Events.EventLogLevel.Information);
 
     }
 }

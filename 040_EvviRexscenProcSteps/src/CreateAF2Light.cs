@@ -35,7 +35,7 @@ public class CreateAF2Light : ProcStep
 
         string altAttr = arguments[4];
 
-        RaiseEventLogMessage($"Creating AF2 lights from features using filter: {filter}", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Creating AF2 lights from features using filter: {filter}", Interfaces.Events.EventLogLevel.Information);
 
         int numLight = 0;
         int numCells = cells.Count;
@@ -77,6 +77,6 @@ public class CreateAF2Light : ProcStep
 
             curCell++;
         });
-        RaiseEventLogMessage($"Created {numLight} lights", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Created {numLight} lights", Interfaces.Events.EventLogLevel.Information);
     }
 }

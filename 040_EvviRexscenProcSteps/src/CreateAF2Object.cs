@@ -49,7 +49,7 @@ public class CreateAF2Object : ProcStep
         string objName = arguments[1];
         string hdgAttr = arguments[2];
 
-        RaiseEventLogMessage($"Creating AF2 objects from features using filter: {filter}", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Creating AF2 objects from features using filter: {filter}", Interfaces.Events.EventLogLevel.Information);
 
         int numObject = 0;
         int numCells = cells.Count;
@@ -97,6 +97,6 @@ public class CreateAF2Object : ProcStep
 
             curCell++;
         });
-        RaiseEventLogMessage($"Created {numObject} objects", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Created {numObject} objects", Interfaces.Events.EventLogLevel.Information);
     }
 }

@@ -40,7 +40,7 @@ public class CreateAF2Plant : ProcStep
             plantSpecies = arguments[4];
         }
 
-        RaiseEventLogMessage($"Creating AF2 plants from features using filter: {filter}", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Creating AF2 plants from features using filter: {filter}", Interfaces.Events.EventLogLevel.Information);
 
         int numPlant = 0;
         int numCells = cells.Count;
@@ -76,7 +76,7 @@ public class CreateAF2Plant : ProcStep
 
             curCell++;
         });
-        RaiseEventLogMessage($"Created {numPlant} plants", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Created {numPlant} plants", Interfaces.Events.EventLogLevel.Information);
 
     }
 }

@@ -22,7 +22,7 @@ public class CreateAF2XRef : ProcStep
         string objName = arguments[1];
         string hdgAttr = arguments[2];
 
-        RaiseEventLogMessage($"Creating AF2 XRef objects from features using filter: {filter}", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Creating AF2 XRef objects from features using filter: {filter}", Interfaces.Events.EventLogLevel.Information);
 
         int numObject = 0;
         int numCells = cells.Count;
@@ -57,6 +57,6 @@ public class CreateAF2XRef : ProcStep
 
             curCell++;
         });
-        RaiseEventLogMessage($"Created {numObject} XRef objects", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Created {numObject} XRef objects", Interfaces.Events.EventLogLevel.Information);
     }
 }

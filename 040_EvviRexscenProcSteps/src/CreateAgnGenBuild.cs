@@ -53,7 +53,7 @@ public class CreateAgnGenBuild : BuildingStep
             roofAttr = arguments[3];
         }
 
-        RaiseEventLogMessage($"Creating autogen generic buildings with filter {filter}...", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Creating autogen generic buildings with filter {filter}...", Interfaces.Events.EventLogLevel.Information);
         RaiseProgressMessage(0, "Creating AGNGenBuild");
 
         int numCells = cells.Count;
@@ -120,10 +120,10 @@ public class CreateAgnGenBuild : BuildingStep
 
             curCell++;
         });
-        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", Interfaces.Events.EventLogLevel.NORMAL);
+        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", Interfaces.Events.EventLogLevel.Information);
         if (fallbackCount > 0)
         {
-            RaiseEventLogMessage($"For {fallbackCount} features reverted to default GUID instead of attribute", Interfaces.Events.EventLogLevel.WARNING);
+            RaiseEventLogMessage($"For {fallbackCount} features reverted to default GUID instead of attribute", Interfaces.Events.EventLogLevel.Warning);
         }
     }
 

@@ -57,11 +57,11 @@ internal class CreateAgnLibObject : ProcStep
         int fallbackCount = 0;
 
         // Execute
-        RaiseEventLogMessage($"Creating autogen library objects with filter {filter}", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Creating autogen library objects with filter {filter}", EventLogLevel.Information);
         RaiseProgressMessage(0, "Creating autogen library objects");
         var numCells = cells.Count;
         var curCell = 0;
-        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Land);
+        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
         // Cells run in parallel, so the counters are changed only through Interlocked.
         Parallel.ForEach(cells, cell =>
         {
@@ -132,7 +132,7 @@ internal class CreateAgnLibObject : ProcStep
             curCell++;
         });
 
-        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Information);
 
         if (fallbackCount > 0)
         {

@@ -45,7 +45,7 @@ internal class CreateAgnPolyBuild : ProcStep
             buildGuids.Add(GuidConverter.ParseGuid(buildingGuidStr));
         }
 
-        var width = ((string)arguments[2]).ToDouble();
+        var width = Converter.ToDouble((string)arguments[2]);
         bool useAttr = false;
         string buildAttr = string.Empty;
         // The fourth argument is optional. When it is present, the GUID is read from that
@@ -57,12 +57,12 @@ internal class CreateAgnPolyBuild : ProcStep
         }
 
         // Execute step
-        RaiseEventLogMessage($"Creating autogen polygon building with filter {filter}...", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Creating autogen polygon building with filter {filter}...", EventLogLevel.Information);
         var numCells = cells.Count;
         var curCell = 0;
         var createdAutogen = 0;
         var fallbackCount = 0;
-        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Land);
+        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
         Parallel.ForEach(cells, cell =>
         {
             var features = cell.FilteredFeatures(filterEval);
@@ -108,7 +108,7 @@ internal class CreateAgnPolyBuild : ProcStep
             RaiseProgressMessage(Convert.ToDouble(curCell) / Convert.ToDouble(numCells), "Creating AGNPolyBuild");
             curCell++;
         });
-        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Information);
         if (fallbackCount > 0)
         {
             RaiseEventLogMessage($"For {fallbackCount} features reverted to default GUID instead of attribute", EventLogLevel.Warning);

@@ -50,12 +50,12 @@ internal class CreateAgnPolyVeg : ProcStep
         }
 
         // Execute step
-        RaiseEventLogMessage("Creating autogen polygon vegetation with filter " + filter + "...", EventLogLevel.Normal);
+        RaiseEventLogMessage("Creating autogen polygon vegetation with filter " + filter + "...", EventLogLevel.Information);
         var numCells = cells.Count;
         var curCell = 0;
         var createdAutogen = 0;
         var fallbackCount = 0;
-        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Land);
+        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
         Parallel.ForEach(cells, cell =>
         {
             var features = cell.FilteredFeatures(filterEval);
@@ -138,7 +138,7 @@ internal class CreateAgnPolyVeg : ProcStep
             RaiseProgressMessage(Convert.ToDouble(curCell) / Convert.ToDouble(numCells), "Creating AGNPolyVeg");
             curCell++;
         });
-        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Information);
         if (fallbackCount > 0)
         {
             RaiseEventLogMessage($"For {fallbackCount} features reverted to default GUID instead of attribute", EventLogLevel.Warning);

@@ -61,12 +61,12 @@ internal class CreateAgnRectVeg : ProcStep
         }
 
         // Execute step
-        RaiseEventLogMessage($"Creating autogen rectangular vegetation with filter {filter}...", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Creating autogen rectangular vegetation with filter {filter}...", EventLogLevel.Information);
         var numCells = cells.Count;
         var curCell = 0;
         var createdAutogen = 0;
         var fallbackCount = 0;
-        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Land);
+        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
         Parallel.ForEach(cells, cell =>
         {
             var features = cell.FilteredFeatures(filterEval);
@@ -149,7 +149,7 @@ internal class CreateAgnRectVeg : ProcStep
             RaiseProgressMessage(Convert.ToDouble(curCell) / Convert.ToDouble(numCells), "Creating AGNRectVeg");
             curCell++;
         });
-        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Created {createdAutogen} autogen objects", EventLogLevel.Information);
         if (fallbackCount > 0)
         {
             RaiseEventLogMessage($"For {fallbackCount} features reverted to default GUID instead of attribute", EventLogLevel.Warning);

@@ -22,11 +22,11 @@ internal class CreateAgnRowHouse : ProcStep
         // The extra FWIDTH>1 and FLENGTH>1 conditions leave out polygons too small for row houses.
         var filter = FilterEvaluator.LimitFilterToFeatureType(arguments[0], "POLYGON", "FWIDTH>1", "FLENGTH>1");
         var createdAutogen = 0;
-        RaiseEventLogMessage($"Creating autogen row houses with filter {filter}...", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Creating autogen row houses with filter {filter}...", EventLogLevel.Information);
         RaiseProgressMessage(0, "Creating autogen rowhouses");
         var numCells = cells.Count;
         var curCell = 0;
-        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Land);
+        var filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
         Parallel.ForEach(cells, cell =>
         {
             var features = cell.FilteredFeatures(filterEval);
@@ -60,6 +60,6 @@ internal class CreateAgnRowHouse : ProcStep
             RaiseProgressMessage(Convert.ToDouble(curCell) / Convert.ToDouble(numCells), "Creating autogen rowhouses");
             curCell++;
         });
-        RaiseEventLogMessage($"Created {createdAutogen} rowhouse objects", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Created {createdAutogen} rowhouse objects", EventLogLevel.Information);
     }
 }

@@ -27,6 +27,6 @@ public class CreateDirectory : ProcStep
 
         // Create folder if not already available
         Directory.CreateDirectory(folder);
-        RaiseEventLogMessage($"Created folder {folder}", EventLogLevel.Normal);
+        RaiseEventLogMessage($"Created folder {folder}", EventLogLevel.Information);
     }
 }

@@ -57,7 +57,7 @@ namespace EvviRex.scenProc.Steps
 			if (featureExclusionOptions.Contains(MsfsExcludeOptionsValues.EXCLUDE_TIN.ToString()))
 				excludeTin = 1;
 
-			RaiseEventLogMessage($"Creating MSFS exclude polyons from features {featureFilter}", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Creating MSFS exclude polyons from features {featureFilter}", EventLogLevel.Information);
 
 			var nFeaturesAdded = 0;
 			var curCell = 0;
@@ -99,7 +99,7 @@ namespace EvviRex.scenProc.Steps
 				curCell++;
 			});
 
-			RaiseEventLogMessage($"Added {nFeaturesAdded} MSFS exlcude polygons", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Added {nFeaturesAdded} MSFS exlcude polygons", EventLogLevel.Information);
 		}
 	}
 }

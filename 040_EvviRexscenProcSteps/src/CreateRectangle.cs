@@ -63,7 +63,7 @@ namespace EvviRex.scenProc.Steps
 
 			cell.Features.Add(feature);
 
-			RaiseEventLogMessage($"Created rectangle", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Created rectangle", EventLogLevel.Information);
 		}
 	}
 }

@@ -40,7 +40,7 @@ namespace EvviRex.scenProc.Steps
 			var guid = arguments[1];
 			var elevAttr = arguments[2];
 
-			RaiseEventLogMessage($"Creating terrain vector airport bounds with guid {guid} to features {featureFilter}", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Creating terrain vector airport bounds with guid {guid} to features {featureFilter}", EventLogLevel.Information);
 
 			var nFeaturesAdded = 0;
 			var curCell = 0;
@@ -84,7 +84,7 @@ namespace EvviRex.scenProc.Steps
 				curCell++;
 			});
 
-			RaiseEventLogMessage($"Added {nFeaturesAdded} terrain vector airport bounds", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Added {nFeaturesAdded} terrain vector airport bounds", EventLogLevel.Information);
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace EvviRex.scenProc.Steps
 			var lcFeatureName = featureName.ToLower();
 			var pluralLcFeatureName = MakePlural(lcFeatureName);
 
-			RaiseEventLogMessage($"Creating terrain vector {pluralLcFeatureName} with guid {guid} to features {featureFilter}", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Creating terrain vector {pluralLcFeatureName} with guid {guid} to features {featureFilter}", EventLogLevel.Information);
 
 			var nFeaturesAdded = 0;
 			var curCell = 0;
@@ -61,7 +61,7 @@ namespace EvviRex.scenProc.Steps
 				curCell++;
 			});
 
-			RaiseEventLogMessage($"Added {nFeaturesAdded} terrain vector {pluralLcFeatureName}", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Added {nFeaturesAdded} terrain vector {pluralLcFeatureName}", EventLogLevel.Information);
 		}
 
 		private static string MakePlural(string name)

@@ -51,7 +51,7 @@ namespace EvviRex.scenProc.Steps
 				lanesAttr = arguments[3];
 			}
 
-			RaiseEventLogMessage($"Creating terrain vector freeway traffic with {numLanes} lanes and direction {direction} to features {featureFilter}", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Creating terrain vector freeway traffic with {numLanes} lanes and direction {direction} to features {featureFilter}", EventLogLevel.Information);
 
 			var nFeaturesAdded = 0;
 			var curCell = 0;
@@ -98,12 +98,12 @@ namespace EvviRex.scenProc.Steps
 				curCell++;
 			});
 
-			RaiseEventLogMessage($"Added {nFeaturesAdded} terrain vector freeway traffic", EventLogLevel.DEBUG);
+			RaiseEventLogMessage($"Added {nFeaturesAdded} terrain vector freeway traffic", EventLogLevel.Information);
 			// The warning is logged only when at least one feature had to use the default lane
 			// count.
 			if (fallbackCount > 0)
 			{
-				RaiseEventLogMessage($"For {fallbackCount} features reverted to default lane count instead of attribute", EventLogLevel.WARNING);
+				RaiseEventLogMessage($"For {fallbackCount} features reverted to default lane count instead of attribute", EventLogLevel.Warning);
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 namespace EvviRex.scenProc.Steps
 {
     using EvviRex.Geometry;
+    using BoundingBox = EvviRex.Geometry.BoundingBox;
     using EvviRex.scenProc.DataModel;
     using EvviRex.scenProc.Steps.Arguments;
     using Emgu.CV;
@@ -20,7 +21,7 @@ namespace EvviRex.scenProc.Steps
                    "Create water terrain vector polygons from the selected features.",
                    new[] { 6 },
                    SplitGridRequirement.None,
-                   ProcStepStatus.Normal, RuntimeRequirements.None)
+                   ProcStepStatus.Normal, "None")
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select the features to create terrain vectors from.");
             AddArgumentDefinition(StepArgumentType.TerrainTextureGUID, "guid", "The GUID of the terrain vector type to use.");
@@ -63,18 +64,18 @@ namespace EvviRex.scenProc.Steps
             int curCell = 0;
             int numCells = cells.Count;
 
-            FilterEvaluator filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.FEATURE);
+            FilterEvaluator filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
             FilterEvaluator? filterEvalRaster = null;
             FilterEvaluator? filterEvalLine = null;
             // The raster and line evaluators are built only when their filter is not NONE. The
             // per-cell code repeats the same test before it uses the null-forgiving operator.
             if (rasterFilter != "NONE")
             {
-                filterEvalRaster = new FilterEvaluator(FilterEvaluator.LimitFilterToFeatureType(rasterFilter, "RASTER"), FilterEvaluator.FilterObjectType.FEATURE);
+                filterEvalRaster = new FilterEvaluator(FilterEvaluator.LimitFilterToFeatureType(rasterFilter, "RASTER"), FilterEvaluator.FilterObjectType.Feature);
             }
             if (lineFilter != "NONE")
             {
-                filterEvalLine = new FilterEvaluator(FilterEvaluator.LimitFilterToFeatureType(lineFilter, "LINE"), FilterEvaluator.FilterObjectType.FEATURE);
+                filterEvalLine = new FilterEvaluator(FilterEvaluator.LimitFilterToFeatureType(lineFilter, "LINE"), FilterEvaluator.FilterObjectType.Feature);
             }
 
             // Cells run in parallel, so the shared count is only changed through Interlocked. Each
@@ -308,7 +309,7 @@ namespace EvviRex.scenProc.Steps
                     // centre is used instead of the area mean.
                     if (data == null)
                     {
-                        RaiseEventLogMessage("Failed to read texture image", Interfaces.Events.EventLogLevel.ERROR);
+                        RaiseEventLogMessage("Failed to read texture image", Interfaces.Events.EventLogLevel.Error);
                         bool srgb = false;
                         avg = Convert.ToDouble((raster as RasterFeature)!.SamplePixel(bb.Center, out srgb, true)[0]);
                     }

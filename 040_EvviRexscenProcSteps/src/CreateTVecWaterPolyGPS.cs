@@ -18,7 +18,7 @@ namespace EvviRex.scenProc.Steps
                    "Create water GPS terrain vector polygons from the selected features.",
                    new[] { 1 },
                    SplitGridRequirement.None,
-                   ProcStepStatus.Normal, RuntimeRequirements.None
+                   ProcStepStatus.Normal, "None"
             )
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select the features to create terrain vectors from.");
@@ -40,7 +40,7 @@ namespace EvviRex.scenProc.Steps
             int curCell = 0;
             int numCells = cells.Count;
 
-            FilterEvaluator filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.FEATURE);
+            FilterEvaluator filterEval = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
 
             // Cells are processed in parallel. The count is updated atomically, and each cell
             // appends only to its own Features list.

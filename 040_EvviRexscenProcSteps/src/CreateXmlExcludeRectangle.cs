@@ -68,50 +68,50 @@ public class CreateXmlExcludeRectangle : ProcStep
     /// </summary>
     private static ExclusionRectangle.EExclusionFlags SetExcludeFlags(string excludeType)
     {
-        var result = ExclusionRectangle.EExclusionFlags.NONE;
+        var result = ExclusionRectangle.EExclusionFlags.None;
         if (excludeType.Contains("EXCLUDE_ALL"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_ALL;
+            result |= ExclusionRectangle.EExclusionFlags.All;
         }
         if (excludeType.Contains("EXCLUDE_BEACON"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_BEACON;
+            result |= ExclusionRectangle.EExclusionFlags.Beacon;
         }
         if (excludeType.Contains("EXCLUDE_CAR_PARKING"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_CAR_PARKING;
+            result |= ExclusionRectangle.EExclusionFlags.CarParking;
         }
         if (excludeType.Contains("EXCLUDE_EFFECTS"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_EFFECTS;
+            result |= ExclusionRectangle.EExclusionFlags.Effects;
         }
         if (excludeType.Contains("EXCLUDE_EXTRUSION_BRIDGES"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_EXTRUSION_BRIDGES;
+            result |= ExclusionRectangle.EExclusionFlags.ExtrusionBridges;
         }
         if (excludeType.Contains("EXCLUDE_GENERIC_BUILDINGS"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_GENERIC_BUILDINGS;
+            result |= ExclusionRectangle.EExclusionFlags.GenericBuilding;
         }
         if (excludeType.Contains("EXCLUDE_LIBRARY_OBJECTS"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_LIBRARY_OBJECTS;
+            result |= ExclusionRectangle.EExclusionFlags.LibraryObjects;
         }
         if (excludeType.Contains("EXCLUDE_SIM_OBJECTS"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_SIM_OBJECTS;
+            result |= ExclusionRectangle.EExclusionFlags.SimObjects;
         }
         if (excludeType.Contains("EXCLUDE_TAXIWAY_SIGNS"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_TAXIWAY_SIGNS;
+            result |= ExclusionRectangle.EExclusionFlags.TaxiwaySigns;
         }
         if (excludeType.Contains("EXCLUDE_TRIGGER_OBJECTS"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_TRIGGER_OBJECTS;
+            result |= ExclusionRectangle.EExclusionFlags.TriggerObjects;
         }
         if (excludeType.Contains("EXCLUDE_WINDSOCK_OBJECTS"))
         {
-            result |= ExclusionRectangle.EExclusionFlags.EXCLUDE_WINDSOCK_OBJECTS;
+            result |= ExclusionRectangle.EExclusionFlags.WindsockObjects;
         }
         return result;
     }

@@ -56,7 +56,7 @@ public class CreateXmlLibObj : ProcStep
         bool altIsMsl = false;
         bool snapToGround = false;
         bool snapToNormal = false;
-        ImageComplexity complexity = ImageComplexity.Normal;
+        ImageComplexity complexity = ImageComplexity.NORMAL;
 
         // Options and the GUID attribute are optional trailing arguments. Without them every flag
         // stays false, complexity stays Normal and no GUID attribute is looked up.

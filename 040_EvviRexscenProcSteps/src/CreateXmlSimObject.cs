@@ -48,7 +48,7 @@ namespace EvviRex.scenProc.Steps
             bool altIsMsl = false;
             bool snapToGround = false;
             bool snapToNormal = false;
-            ImageComplexity complexity = ImageComplexity.Normal;
+            ImageComplexity complexity = ImageComplexity.NORMAL;
 
             // The options argument is optional. Without it every flag stays false, complexity
             // stays Normal and altitude is treated as above ground.

@@ -1,4 +1,5 @@
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.DataModel.TextureFilter;
@@ -58,7 +59,7 @@ namespace EvviRex.scenProc.Steps
                 }
             }
 
-            RaiseEventLogMessage("Starting feature detection...", EventLogLevel.Message);
+            RaiseEventLogMessage("Starting feature detection...", EventLogLevel.Information);
             int nDetectedFeatures = 0;
             TextureFilterChain tfc = TextureFilterChain.Load(textureFilter, false, "textureFilter");
             // Each failed check logs and skips detection, but the temp folder is still removed and
@@ -71,11 +72,11 @@ namespace EvviRex.scenProc.Steps
             {
                 RaiseEventLogMessage("The texture filter could not be validated " + textureFilter, EventLogLevel.Error);
             }
-            else if ( tfc.GetMlStepsTrainingStatus() == MlStepTrainingStatus.NotReady)
+            else if ( tfc.GetMlStepsTrainingStatus() == MlStepTrainingStatus.Untrained)
             {
                 RaiseEventLogMessage("The machine learning step is not trained, please train the step in the texture editor first", EventLogLevel.Error);
             }
-            else if (tfc.GetMlStepsTrainingStatus() == MlStepTrainingStatus.Outdated)
+            else if (tfc.GetMlStepsTrainingStatus() == MlStepTrainingStatus.OutdatedTraining)
             {
                 RaiseEventLogMessage("The machine learning step training is outdated, you probably want to retrain it in the texture editor first", EventLogLevel.Warning);
             }
@@ -174,7 +175,7 @@ namespace EvviRex.scenProc.Steps
             // Runs on every path, including the failed loads, to drop the files extracted under
             // the textureFilter temp name.
             TempFolder.Remove("textureFilter");
-            RaiseEventLogMessage($"Added {nDetectedFeatures} features", EventLogLevel.Message);
+            RaiseEventLogMessage($"Added {nDetectedFeatures} features", EventLogLevel.Information);
         }
     }
 }

@@ -25,27 +25,27 @@ namespace EvviRex.scenProc.Steps
         {
             if (agnStats.NumberOfBuildings > 0)
             {
-                RaiseEventLogMessage("Created " + agnStats.NumberOfBuildings + " generic buildings objects", EventLogLevel.Message);
+                RaiseEventLogMessage("Created " + agnStats.NumberOfBuildings + " generic buildings objects", EventLogLevel.Information);
             }
             if (agnStats.NumberOfRectVegetation > 0)
             {
-                RaiseEventLogMessage("Created " + agnStats.NumberOfRectVegetation + " rectangular vegetation objects", EventLogLevel.Message);
+                RaiseEventLogMessage("Created " + agnStats.NumberOfRectVegetation + " rectangular vegetation objects", EventLogLevel.Information);
             }
             if (agnStats.NumberOfPolyVegetation > 0)
             {
-                RaiseEventLogMessage("Created " + agnStats.NumberOfPolyVegetation + " polygonal vegetation objects", EventLogLevel.Message);
+                RaiseEventLogMessage("Created " + agnStats.NumberOfPolyVegetation + " polygonal vegetation objects", EventLogLevel.Information);
             }
             if (agnStats.NumberOfPolyBuilding > 0)
             {
-                RaiseEventLogMessage("Created " + agnStats.NumberOfPolyBuilding + " polygonal building objects", EventLogLevel.Message);
+                RaiseEventLogMessage("Created " + agnStats.NumberOfPolyBuilding + " polygonal building objects", EventLogLevel.Information);
             }
             if (agnStats.NumberOfLibObject > 0)
             {
-                RaiseEventLogMessage("Created " + agnStats.NumberOfLibObject + " library objects", EventLogLevel.Message);
+                RaiseEventLogMessage("Created " + agnStats.NumberOfLibObject + " library objects", EventLogLevel.Information);
             }
             if (agnStats.NumberOfRowHouse > 0)
             {
-                RaiseEventLogMessage("Created " + agnStats.NumberOfRowHouse + " row house objects", EventLogLevel.Message);
+                RaiseEventLogMessage("Created " + agnStats.NumberOfRowHouse + " row house objects", EventLogLevel.Information);
             }
         }
 
@@ -54,7 +54,7 @@ namespace EvviRex.scenProc.Steps
             string fsversion = arguments[0];
             string outputFolder = StripQuotes(arguments[1]);
 
-            RaiseEventLogMessage($"Writing AGN files to folder {outputFolder}", EventLogLevel.Message);
+            RaiseEventLogMessage($"Writing AGN files to folder {outputFolder}", EventLogLevel.Information);
 
             if (FolderCanWrite.HasWriteAccessToFolder(outputFolder) == false)
             {
@@ -101,7 +101,7 @@ namespace EvviRex.scenProc.Steps
                 }
             });
             PrintAGNStats(agnStats);
-            RaiseEventLogMessage($"Written {createdAutogen} autogen files", EventLogLevel.Message);
+            RaiseEventLogMessage($"Written {createdAutogen} autogen files", EventLogLevel.Information);
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace EvviRex.scenProc.Steps
             ObjectWriterSettingsWrapper.DrawcallBatching = (nodrawcallbatching == false);
             ObjectWriterSettingsWrapper.NoCrash = noCrash;
 
-            RaiseEventLogMessage("Exporting with basename " + outputBasename + " to folder " + outputFolder, EventLogLevel.Message);
+            RaiseEventLogMessage("Exporting with basename " + outputBasename + " to folder " + outputFolder, EventLogLevel.Information);
             Parallel.ForEach(cells, cell =>
             {
                 if (cell.Scenery.NumberOfItems() > 0)

@@ -36,7 +36,7 @@ namespace EvviRex.scenProc.Steps
             string filter = arguments[0];
             string basename = arguments[1];
 
-            RaiseEventLogMessage($"Writing BLN file {basename}", EventLogLevel.Message);
+            RaiseEventLogMessage($"Writing BLN file {basename}", EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Exporting BLN");
 
 
@@ -64,7 +64,7 @@ namespace EvviRex.scenProc.Steps
                     }
                 }
             }
-            RaiseEventLogMessage($"Written {nfeatures} features to file", EventLogLevel.Message);
+            RaiseEventLogMessage($"Written {nfeatures} features to file", EventLogLevel.Information);
             RaiseProgressMessage(1, "Exporting BLN");
         }
 

@@ -1,4 +1,5 @@
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.DataModel.TextureFilter;
@@ -42,7 +43,7 @@ namespace EvviRex.scenProc.Steps
                 textureFilter = arguments[5];
             }
 
-            RaiseEventLogMessage($"Exporting images with basename {basename} for all features that match filter {filter}", EventLogLevel.Message);
+            RaiseEventLogMessage($"Exporting images with basename {basename} for all features that match filter {filter}", EventLogLevel.Information);
 
             int nCells = cells.Count;
             int cellIndex = 0;
@@ -68,7 +69,7 @@ namespace EvviRex.scenProc.Steps
                     RaiseEventLogMessage("The texture filter could not be validated " + textureFilter, EventLogLevel.Error);
                     return;
                 }
-                RaiseEventLogMessage("Applying texture filter " + textureFilter + " to image before export", EventLogLevel.Message);
+                RaiseEventLogMessage("Applying texture filter " + textureFilter + " to image before export", EventLogLevel.Information);
             }
 
 
@@ -155,7 +156,7 @@ namespace EvviRex.scenProc.Steps
                 RaiseProgressMessage((Convert.ToDouble(cellIndex) / Convert.ToDouble(nCells)), "Exporting image");
                 cellIndex++;
             }
-            RaiseEventLogMessage($"Exported {nFeatures} images" , EventLogLevel.Message);
+            RaiseEventLogMessage($"Exported {nFeatures} images" , EventLogLevel.Information);
         }
     }
 }

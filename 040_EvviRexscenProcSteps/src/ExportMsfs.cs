@@ -50,7 +50,7 @@ public class ExportMsfs : ProcStep
             return;
         }
 
-        this.RaiseEventLogMessage($"Exporting for {msfsVersion} with basename {outputBasename} to folder {outputFolder}", EventLogLevel.Info);
+        this.RaiseEventLogMessage($"Exporting for {msfsVersion} with basename {outputBasename} to folder {outputFolder}", EventLogLevel.Information);
 
         int numCells = cells.Count;
 
@@ -62,7 +62,7 @@ public class ExportMsfs : ProcStep
         {
             List<BaseFeature> exclude =
                 cell.FilteredFeatures(new FilterEvaluator("TVECTYPE=MSFS_EXCLUDE",
-                    FilterEvaluator.FilterObjectType.Features));
+                    FilterEvaluator.FilterObjectType.Feature));
             // A cell with only exclusion polygons still needs a project file, so either condition
             // is enough; the non-short-circuit | evaluates both sides but gives the same result
             // here.
@@ -110,7 +110,7 @@ public class ExportMsfs : ProcStep
             }
 
             // write exclude polygons, can be in cells without any other objects.
-            List<BaseFeature> exclude = cell.FilteredFeatures(new FilterEvaluator("TVECTYPE=MSFS_EXCLUDE", FilterEvaluator.FilterObjectType.Features));
+            List<BaseFeature> exclude = cell.FilteredFeatures(new FilterEvaluator("TVECTYPE=MSFS_EXCLUDE", FilterEvaluator.FilterObjectType.Feature));
             if (exclude.Count > 0)
             {
                 // Exclusion files go under PackageSources/scene inside the output folder, not next

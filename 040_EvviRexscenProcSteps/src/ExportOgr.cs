@@ -106,7 +106,7 @@ public class ExportOgr : ProcStep
         // Counts features written across all layers, including the cell outline layer.
         this.count = 0;
 
-        this.RaiseEventLogMessage($"Writing {this.format} file: {filename}", EventLogLevel.Info);
+        this.RaiseEventLogMessage($"Writing {this.format} file: {filename}", EventLogLevel.Information);
 
         // A failure while writing is logged instead of thrown, so the feature count is still
         // reported afterwards.
@@ -119,7 +119,7 @@ public class ExportOgr : ProcStep
             this.RaiseEventLogMessage(exc.Message, EventLogLevel.Error);
         }
 
-        this.RaiseEventLogMessage($"Written {this.count} features to file", EventLogLevel.Info);
+        this.RaiseEventLogMessage($"Written {this.count} features to file", EventLogLevel.Information);
     }
 
     void DeleteDataSource(string dsPath)
@@ -219,12 +219,12 @@ public class ExportOgr : ProcStep
             this.AddLayer(cellPolygons, this.layerBaseName + "_c", cellAttributes);
         }
 
-        FilterEvaluator baseFilter = new FilterEvaluator(this.filter, FilterEvaluator.FilterObjectType.Features);
+        FilterEvaluator baseFilter = new FilterEvaluator(this.filter, FilterEvaluator.FilterObjectType.Feature);
         Dictionary<FeatureLayers, FilterEvaluator> layerFilters = new Dictionary<FeatureLayers, FilterEvaluator>();
         foreach (FeatureLayers featureLayer in Enum.GetValues<FeatureLayers>())
         {
             // One filter per geometry type is built once, not once per cell.
-            layerFilters.Add(featureLayer, new FilterEvaluator(FilterEvaluator.LimitFilterToFeatureType(this.filter, GetFilter(featureLayer)), FilterEvaluator.FilterObjectType.Features));
+            layerFilters.Add(featureLayer, new FilterEvaluator(FilterEvaluator.LimitFilterToFeatureType(this.filter, GetFilter(featureLayer)), FilterEvaluator.FilterObjectType.Feature));
         }
 
         foreach (GridCell cell in cells)

@@ -69,20 +69,20 @@ namespace EvviRex.scenProc.Steps
             // missing.
             if(!System.IO.File.Exists(ObjectWriterSettingsWrapper.resamplePath)) {
                 RaiseEventLogMessage("Resample path not specified, please set it in the options",
-                                     EventLogLevel.L_ERROR);
+                                     EventLogLevel.Error);
                 return;
             }
 
             RaiseEventLogMessage("Creating resample elevation BGL" +
                                  " for raster features with filter " + rasterFilter,
-                                 EventLogLevel.L_DEBUG);
+                                 EventLogLevel.Information);
             RaiseProgressMessage(0, "Exporting resample elevation bgl");
 
-            FilterEvaluator rasterEval = new FilterEvaluator(rasterFilter, FilterEvaluator.FilterObjectType.FT_Raster);
+            FilterEvaluator rasterEval = new FilterEvaluator(rasterFilter, FilterEvaluator.FilterObjectType.Feature);
             FilterEvaluator maskEval = null;
             if(maskFilter != "NONE")
             {
-                maskEval = new FilterEvaluator(maskFilter, FilterEvaluator.FilterObjectType.FT_Raster);
+                maskEval = new FilterEvaluator(maskFilter, FilterEvaluator.FilterObjectType.Feature);
             }
 
             //Process all cells
@@ -162,7 +162,7 @@ namespace EvviRex.scenProc.Steps
                 }
             }
             RaiseEventLogMessage("Finished exporting resample elevation BGL",
-                                 EventLogLevel.L_DEBUG);
+                                 EventLogLevel.Information);
         }
 
         /// <summary>

@@ -155,11 +155,11 @@ namespace EvviRex.scenProc.Steps
 
             if (!File.Exists(ObjectWriterSettingsWrapper.resamplePath))
             {
-                RaiseEventLogMessage("Resample path not specified, please set it in the options", Interfaces.Events.EventLogLevel.ErrorEvent);
+                RaiseEventLogMessage("Resample path not specified, please set it in the options", Interfaces.Events.EventLogLevel.Error);
                 return;
             }
 
-            RaiseEventLogMessage("Creating resample photoreal BGL for raster features with filter " + rasterFilter, Interfaces.Events.EventLogLevel.InfoEvent);
+            RaiseEventLogMessage("Creating resample photoreal BGL for raster features with filter " + rasterFilter, Interfaces.Events.EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Exporting photoreal resample BGL");
 
             _buildFolder = CreateTempFolder(0);
@@ -168,13 +168,13 @@ namespace EvviRex.scenProc.Steps
             _textureFilter = TextureFilterChain.Load(textureFilterFilename, false, "textureFilter", userVar);
             if (_textureFilter == null)
             {
-                RaiseEventLogMessage("Failed to load texture filter configuration file " + textureFilterFilename, Interfaces.Events.EventLogLevel.ErrorEvent);
+                RaiseEventLogMessage("Failed to load texture filter configuration file " + textureFilterFilename, Interfaces.Events.EventLogLevel.Error);
                 return;
             }
 
             if (!_textureFilter.Validate())
             {
-                RaiseEventLogMessage("The texture filter could not be validated " + textureFilterFilename, Interfaces.Events.EventLogLevel.ErrorEvent);
+                RaiseEventLogMessage("The texture filter could not be validated " + textureFilterFilename, Interfaces.Events.EventLogLevel.Error);
                 return;
             }
 
@@ -183,14 +183,14 @@ namespace EvviRex.scenProc.Steps
             int requiredNumberSeasonDef = GetNumberSeasonOutputs() + 1; // Plus one for the main output
             if (requiredNumberSeasonDef > _seasonDefinitions.Count)
             {
-                RaiseEventLogMessage($"Not enough seasons are defined in the season definition argument, {requiredNumberSeasonDef} seasons expected", Interfaces.Events.EventLogLevel.ErrorEvent);
+                RaiseEventLogMessage($"Not enough seasons are defined in the season definition argument, {requiredNumberSeasonDef} seasons expected", Interfaces.Events.EventLogLevel.Error);
                 return;
             }
 
             FilterEvaluator? evaluator = null;
             if (!rasterFilter.StartsWith("EMPTY"))
             {
-                evaluator = new FilterEvaluator(rasterFilter, FilterEvaluator.FilterObjectType.Raster);
+                evaluator = new FilterEvaluator(rasterFilter, FilterEvaluator.FilterObjectType.Feature);
             }
 
             int rasterCount = 0;
@@ -268,7 +268,7 @@ namespace EvviRex.scenProc.Steps
                 RemoveTempFolder(0);
             }
 
-            RaiseEventLogMessage("Finished exporting resample photoreal BGL", Interfaces.Events.EventLogLevel.InfoEvent);
+            RaiseEventLogMessage("Finished exporting resample photoreal BGL", Interfaces.Events.EventLogLevel.Information);
         }
 
         /// <summary>
@@ -338,7 +338,7 @@ namespace EvviRex.scenProc.Steps
             IInputArray? rasterImage = raster.GetRasterData();
             if (rasterImage == null)
             {
-                RaiseEventLogMessage("Failed to read raster data, skipping", Interfaces.Events.EventLogLevel.WarningEvent);
+                RaiseEventLogMessage("Failed to read raster data, skipping", Interfaces.Events.EventLogLevel.Warning);
                 // Unreadable raster data is replaced by a 256×256 placeholder with alpha 0.
                 rasterImage = new Image<Rgba, byte>(256, 256, new Rgba(1.0, 1.0, 1.0, 0.0));
             }
@@ -362,7 +362,7 @@ namespace EvviRex.scenProc.Steps
             Image<Gray, byte>? maskImgage = null;
             if (maskFilter != string.Empty)
             {
-                FilterEvaluator maskEvaluator = new FilterEvaluator(maskFilter, FilterEvaluator.FilterObjectType.Raster);
+                FilterEvaluator maskEvaluator = new FilterEvaluator(maskFilter, FilterEvaluator.FilterObjectType.Feature);
                 maskImgage = FeatureMasker.GetMaskImage(cell.FilteredFeatures(maskEvaluator), raster.Width, raster.Height, extents, 255, 0);
 
                 if (inverseMask)

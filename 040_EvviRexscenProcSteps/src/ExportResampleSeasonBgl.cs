@@ -82,14 +82,14 @@ namespace EvviRex.scenProc.Steps
                 return;
             }
 
-            RaiseEventLogMessage("Creating resample season BGL for features with filter " + filter, EventLogLevel.Info);
+            RaiseEventLogMessage("Creating resample season BGL for features with filter " + filter, EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Exporting season resample BGL");
 
-            FilterEvaluator evaler = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Other);
+            FilterEvaluator evaler = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
             FilterEvaluator hwEvaler = null;
             if (hardWinterFilter != "NONE")
             {
-                hwEvaler = new FilterEvaluator(hardWinterFilter, FilterEvaluator.FilterObjectType.Other);
+                hwEvaler = new FilterEvaluator(hardWinterFilter, FilterEvaluator.FilterObjectType.Feature);
             }
             foreach (var cell in cells)
             {

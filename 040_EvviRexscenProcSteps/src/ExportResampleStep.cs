@@ -99,7 +99,7 @@ namespace EvviRex.scenProc.Steps
                     var msg = outLine.Data;
                     // Any other output is logged, as an error only when it mentions resample
                     // failed.
-                    RaiseEventLogMessage(msg, msg.Contains("resample failed", StringComparison.OrdinalIgnoreCase) ? EventLogLevel.Error : EventLogLevel.Info);
+                    RaiseEventLogMessage(msg, msg.Contains("resample failed", StringComparison.OrdinalIgnoreCase) ? EventLogLevel.Error : EventLogLevel.Information);
                 }
             }
         }

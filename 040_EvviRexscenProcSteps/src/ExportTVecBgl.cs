@@ -4,7 +4,6 @@ using EvviRex.Autogen;
 using EvviRex.Interfaces.Events;
 using EvviRex.Object.Writer;
 using EvviRex.scenProc.DataModel;
-using EvviRex.scenProc.Steps.AbstractSteps;
 using EvviRex.scenProc.Steps.Arguments;
 using EvviRex.Utils;
 using System;
@@ -111,7 +110,7 @@ public class ExportTVecBgl : ProcStep
 		// Selects features that have any TVECTYPE. A cell with none of them is skipped entirely,
 		// so it gets no temp folder and no BGL.
 		var filterEmpty = new FilterEvaluator("TVECTYPE=\"*\"",
-			FilterEvaluator.FilterObjectType.FEATURE);
+			FilterEvaluator.FilterObjectType.Feature);
 		var individualFilters = new Dictionary<VectorType, FilterEvaluator>();
 		// MSFS_ types get no filter here and are skipped in the per-type loop too. _prefixDict has
 		// no entry for them, so a lookup would throw.
@@ -120,7 +119,7 @@ public class ExportTVecBgl : ProcStep
 			if (!vType.ToString().StartsWith("MSFS_"))
 			{
 				individualFilters.Add(vType, new FilterEvaluator($"TVECTYPE={vType}",
-					FilterEvaluator.FilterObjectType.FEATURE));
+					FilterEvaluator.FilterObjectType.Feature));
 			}
 		}
 		foreach (GridCell cell in cells)

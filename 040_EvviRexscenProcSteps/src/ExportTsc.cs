@@ -28,12 +28,12 @@ namespace EvviRex.scenProc.Steps
         {
             string folder = arguments[0];
             string basename = arguments[1];
-            RaiseEventLogMessage(string.Format("Writing TSC files to folder {0} with basename {1}", folder, basename), EventLogLevel.Info);
+            RaiseEventLogMessage(string.Format("Writing TSC files to folder {0} with basename {1}", folder, basename), EventLogLevel.Information);
 
-            FilterEvaluator filterEvalPlant = new FilterEvaluator("_AF2_VEC=\"PLANT\"", FilterEvaluator.FilterObjectType.Other);
-            FilterEvaluator filterEvalBuilding = new FilterEvaluator("_AF2_VEC=\"BUILDING\"", FilterEvaluator.FilterObjectType.Other);
-            FilterEvaluator filterEvalLight = new FilterEvaluator("_AF2_VEC=\"LIGHT\"", FilterEvaluator.FilterObjectType.Other);
-            FilterEvaluator filterEvalXRef = new FilterEvaluator("_AF2_VEC=\"XREF\"", FilterEvaluator.FilterObjectType.Other);
+            FilterEvaluator filterEvalPlant = new FilterEvaluator("_AF2_VEC=\"PLANT\"", FilterEvaluator.FilterObjectType.Feature);
+            FilterEvaluator filterEvalBuilding = new FilterEvaluator("_AF2_VEC=\"BUILDING\"", FilterEvaluator.FilterObjectType.Feature);
+            FilterEvaluator filterEvalLight = new FilterEvaluator("_AF2_VEC=\"LIGHT\"", FilterEvaluator.FilterObjectType.Feature);
+            FilterEvaluator filterEvalXRef = new FilterEvaluator("_AF2_VEC=\"XREF\"", FilterEvaluator.FilterObjectType.Feature);
 
             // Cells are written in parallel, so every file name must be unique per cell; the min
             // and max corner coordinates in the name provide that when there is more than one
@@ -65,7 +65,7 @@ namespace EvviRex.scenProc.Steps
                 }
             });
 
-            RaiseEventLogMessage("Finished writing TSC files.", EventLogLevel.Info);
+            RaiseEventLogMessage("Finished writing TSC files.", EventLogLevel.Information);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using EvviRex.Coordinates;
 using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
-using EvviRex.scenProc.Steps.AbstractSteps;
 using EvviRex.scenProc.Steps.Arguments;
 using EvviRex.Utils;
 using System;
@@ -74,9 +73,9 @@ public class FilterFeatures : ProcStep
 
 		int removeCount = 0;
 		var filterEvalCheck = new FilterEvaluator(filterString,
-			FilterEvaluator.FilterObjectType.FEATURE);
+			FilterEvaluator.FilterObjectType.Feature);
 		var filterEvalAgainst = new FilterEvaluator(filterAgainstString,
-			FilterEvaluator.FilterObjectType.FEATURE);
+			FilterEvaluator.FilterObjectType.Feature);
 		// Cells run in parallel. Each iteration changes only its own cell's feature list, and the
 		// shared counters are updated through Interlocked.
 		Parallel.ForEach(cells, cell =>

@@ -70,7 +70,7 @@ namespace EvviRex.scenProc.Steps
                                 boundingBox.Min = new Vector3D(Converter.ToDouble(s[2], 0.0, true), Converter.ToDouble(s[0], 0.0, true));
                                 boundingBox.Max = new Vector3D(Converter.ToDouble(s[3], 0.0, true), Converter.ToDouble(s[1], 0.0, true));
                             }
-                            RaiseEventLogMessage($"Found bounding box {boundingBox.Min.X};{boundingBox.Max.X};{boundingBox.Min.Y};{boundingBox.Max.Y} for {bbox}", EventLogLevel.Normal);
+                            RaiseEventLogMessage($"Found bounding box {boundingBox.Min.X};{boundingBox.Max.X};{boundingBox.Min.Y};{boundingBox.Max.Y} for {bbox}", EventLogLevel.Information);
                         }
                     }
                     catch
@@ -89,7 +89,7 @@ namespace EvviRex.scenProc.Steps
             // transformation is rebuilt on every call.
             if (!projMessage)
             {
-                RaiseEventLogMessage($"Initializing input projection to {projString}", EventLogLevel.Normal);
+                RaiseEventLogMessage($"Initializing input projection to {projString}", EventLogLevel.Information);
                 projMessage = true;
             }
 

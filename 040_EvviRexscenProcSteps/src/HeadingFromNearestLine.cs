@@ -36,7 +36,7 @@ namespace EvviRex.scenProc.Steps
             string lineFilter = FilterEvaluator.LimitFilterToFeatureType(arguments[1], "LINE");
             string attributeName = arguments[2];
             
-            RaiseEventLogMessage($"Adding heading to objects {filter} matching closest line from {lineFilter}...", EventLogLevel.Normal);
+            RaiseEventLogMessage($"Adding heading to objects {filter} matching closest line from {lineFilter}...", EventLogLevel.Information);
             int numCells = cells.Count;
             int curCell = 0;            
             int addedHeading = 0;
@@ -95,7 +95,7 @@ namespace EvviRex.scenProc.Steps
                 Interlocked.Increment(ref curCell);
             });
             
-            RaiseEventLogMessage($"Added {addedHeading} heading attributes", EventLogLevel.Normal);
+            RaiseEventLogMessage($"Added {addedHeading} heading attributes", EventLogLevel.Information);
         }
     }
 }

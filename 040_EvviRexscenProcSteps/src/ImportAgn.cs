@@ -106,7 +106,7 @@ namespace EvviRex.scenProc.Steps
             int totalFeatures = 0;
             int totalObjects = 0;
 
-            RaiseEventLogMessage($"Import AGN files from {folder}", EventLogLevel.Normal);
+            RaiseEventLogMessage($"Import AGN files from {folder}", EventLogLevel.Information);
             AgnDecoder decoder = new AgnDecoder();
             // The decoder flags are set only when at least one type option is given. With none,
             // the decoder keeps its own defaults, which the help text describes as importing every
@@ -150,8 +150,8 @@ namespace EvviRex.scenProc.Steps
             }
 
             
-            RaiseEventLogMessage($"Loaded {totalObjects} autogen objects", EventLogLevel.Normal);
-            RaiseEventLogMessage($"Loaded {totalFeatures} features", EventLogLevel.Normal);
+            RaiseEventLogMessage($"Loaded {totalObjects} autogen objects", EventLogLevel.Information);
+            RaiseEventLogMessage($"Loaded {totalFeatures} features", EventLogLevel.Information);
         }
         
         List<BaseFeature> ConvertToFeatures(AgnTile tile)

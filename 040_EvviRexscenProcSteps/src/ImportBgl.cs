@@ -122,7 +122,7 @@ namespace EvviRex.scenProc.Steps
 
             var numRead = 0;
 
-            RaiseEventLogMessage("Starting reading objects from " + filename, EventLogLevel.Info);
+            RaiseEventLogMessage("Starting reading objects from " + filename, EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Importing BGL");
 
             foreach (var file in files)
@@ -182,7 +182,7 @@ namespace EvviRex.scenProc.Steps
                     }
             }
 
-            RaiseEventLogMessage("Read " + numRead + " features from BGL file", EventLogLevel.Info);
+            RaiseEventLogMessage("Read " + numRead + " features from BGL file", EventLogLevel.Information);
             RaiseProgressMessage(1.0, "Importing BGL");
         }
 

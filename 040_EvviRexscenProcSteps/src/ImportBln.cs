@@ -38,7 +38,7 @@ namespace EvviRex.scenProc.Steps
             var outputCell = GridCell.FindLocation(cells, "all", false, false);
             var ninit = outputCell.Features.Count;
 
-            RaiseEventLogMessage(String.Format("Reading BLN file {0}", filename), EventLogLevel.Info);
+            RaiseEventLogMessage(String.Format("Reading BLN file {0}", filename), EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Reading BLN");
 
             // Each record is a header line, "count[,name]", followed by exactly count lines of
@@ -107,7 +107,7 @@ namespace EvviRex.scenProc.Steps
             // The count is the growth of the cell, because the cell may already hold features from
             // earlier steps.
             var n2 = outputCell.Features.Count;
-            RaiseEventLogMessage(String.Format("Read {0} features from file", n2 - ninit), EventLogLevel.Info);
+            RaiseEventLogMessage(String.Format("Read {0} features from file", n2 - ninit), EventLogLevel.Information);
             RaiseProgressMessage(1.0, "Reading BLN");
 
             CheckValidProjection(outputCell);

@@ -45,7 +45,7 @@ namespace EvviRex.scenProc.Steps
 
             var setAttribute = false;
             var attrName = string.Empty;
-            var attrType = AttributeType.StringType;
+            var attrType = AttributeType.String;
             var attrValue = String.Empty;
 
             // Giving a category without a value adds the attribute with an empty string.
@@ -63,7 +63,7 @@ namespace EvviRex.scenProc.Steps
 
             var outputCell = GridCell.FindLocation(cells, "all", false, false);
 
-            RaiseEventLogMessage(String.Format("Reading file {0}", arguments[0]), EventLogLevel.Info);
+            RaiseEventLogMessage(String.Format("Reading file {0}", arguments[0]), EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Importing GDAL");
 
             var k = 0;
@@ -97,7 +97,7 @@ namespace EvviRex.scenProc.Steps
                 }
             }
 
-            RaiseEventLogMessage(String.Format("Read {0} features from file", k), EventLogLevel.Info);
+            RaiseEventLogMessage(String.Format("Read {0} features from file", k), EventLogLevel.Information);
             RaiseProgressMessage(1.0, "Importing GDAL");
             CheckValidProjection(outputCell);
         }

@@ -24,7 +24,7 @@ namespace EvviRex.scenProc.Steps
             var infname = ProcStep.StripQuotes(arguments[0]);
             var outputCell = GridCell.FindLocation(cells, "all", false, false);
 
-            RaiseEventLogMessage("Reading resample INF file " + infname, EventLogLevel.Info);
+            RaiseEventLogMessage("Reading resample INF file " + infname, EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Reading INF");
 
             var config = new ResampleConfiguration(infname);
@@ -75,7 +75,7 @@ namespace EvviRex.scenProc.Steps
                     }
                 }
             }
-            RaiseEventLogMessage($"Read {j} features from file", EventLogLevel.Info);
+            RaiseEventLogMessage($"Read {j} features from file", EventLogLevel.Information);
             RaiseProgressMessage(1.0, "Reading INF");
         }
 

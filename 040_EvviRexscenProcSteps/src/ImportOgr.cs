@@ -8,7 +8,6 @@ using OSGeo.GDAL;
 using OSGeo.OGR;
 using BoundingBox = EvviRex.Geometry.BoundingBox;
 using OGR = OSGeo.OGR;
-using Point = EvviRex.scenProc.DataModel.Point;
 
 namespace EvviRex.scenProc.Steps;
 
@@ -76,10 +75,10 @@ public class ImportOgr : GenericImporter
       foreach (var file in files)
       {
          int numberOfFeaturesOld = cell.Features.Count;
-         RaiseEventLogMessage($"Reading file {file}", EvviRex.Interfaces.Events.EventLogLevel.High);
+         RaiseEventLogMessage($"Reading file {file}", EvviRex.Interfaces.Events.EventLogLevel.Information);
          ReadFile(file, cell, addAttr, attrName, attrType, attrValue);
          int numberOfFeaturesNew = cell.Features.Count;
-         RaiseEventLogMessage($"Read {numberOfFeaturesNew - numberOfFeaturesOld} features from file", EvviRex.Interfaces.Events.EventLogLevel.High);
+         RaiseEventLogMessage($"Read {numberOfFeaturesNew - numberOfFeaturesOld} features from file", EvviRex.Interfaces.Events.EventLogLevel.Information);
       }
       CheckValidProjection(cell);
    }
@@ -143,7 +142,7 @@ public class ImportOgr : GenericImporter
          {
             if (e.Message.Contains("OSM_USE_CUSTOM_INDEXING=NO"))
             {
-               Gdal.SetConfigOption("OSM_USE_CUSTOM_INDEXING", "NO");
+               OSGeo.GDAL.Gdal.SetConfigOption("OSM_USE_CUSTOM_INDEXING", "NO");
             }
          }
 
@@ -171,7 +170,7 @@ public class ImportOgr : GenericImporter
                      if (!discovered.ContainsKey(fieldName) || !discovered[fieldName].Contains(type))
                      {
                         RaiseEventLogMessage($"Attribute {fieldName} was defined as {attributeDefinition[fieldName].AttributeType} before, but is now used as {type}.",
-                           EvviRex.Interfaces.Events.EventLogLevel.Medium);
+                           EvviRex.Interfaces.Events.EventLogLevel.Warning);
                         if (!discovered.ContainsKey(fieldName))
                            discovered.Add(fieldName, []);
                         discovered[fieldName].Add(type);
@@ -233,7 +232,7 @@ public class ImportOgr : GenericImporter
                               attributeDefinition.Add(fieldName, new AttributeSummary(fieldName, type));
                            if (type == AttributeType.Integer)
                               attributeDefinition[fieldName].AddValue(feat.GetFieldAsInteger(j));
-                           else if (type == AttributeType.Float)
+                           else if (type == AttributeType.Double)
                               attributeDefinition[fieldName].AddValue(feat.GetFieldAsDouble(j));
                            else
                            {
@@ -349,7 +348,7 @@ public class ImportOgr : GenericImporter
          DataSource ds = Ogr.Open(filename, 0);
          if (ds == null)
          {
-            RaiseEventLogMessage("Failed to open file " + filename, EvviRex.Interfaces.Events.EventLogLevel.Low);
+            RaiseEventLogMessage("Failed to open file " + filename, EvviRex.Interfaces.Events.EventLogLevel.Error);
             return;
          }
          // _nonEmpty is set by ReadFeaturesFromLayer whenever a layer yields a feature. Passes
@@ -376,7 +375,7 @@ public class ImportOgr : GenericImporter
                   OSGeo.OSR.SpatialReference spatialRef = layer.GetSpatialRef();
                   if (spatialRef == null)
                   {
-                     RaiseEventLogMessage("Failed to auto detect projection, please specify it manually", EvviRex.Interfaces.Events.EventLogLevel.Low);
+                     RaiseEventLogMessage("Failed to auto detect projection, please specify it manually", EvviRex.Interfaces.Events.EventLogLevel.Error);
                      return;
                   }
                   InitProjections(spatialRef);
@@ -408,19 +407,19 @@ public class ImportOgr : GenericImporter
             // before the exception stay in the cell, so the cell may end up with duplicates.
             if (e.Message.Contains("OSM_USE_CUSTOM_INDEXING=NO"))
             {
-               Gdal.SetConfigOption("OSM_USE_CUSTOM_INDEXING", "NO");
+               OSGeo.GDAL.Gdal.SetConfigOption("OSM_USE_CUSTOM_INDEXING", "NO");
                ReadFile(filename, cell, addAttribute, name, attrType, value);
                return;
             }
 
-            RaiseEventLogMessage(e.Message, EvviRex.Interfaces.Events.EventLogLevel.Low);
+            RaiseEventLogMessage(e.Message, EvviRex.Interfaces.Events.EventLogLevel.Error);
             return;
          }
       }
       catch (Exception e)
       {
-         RaiseEventLogMessage("Failed to open file " + filename, EvviRex.Interfaces.Events.EventLogLevel.Low);
-         RaiseEventLogMessage(e.Message, EvviRex.Interfaces.Events.EventLogLevel.Low);
+         RaiseEventLogMessage("Failed to open file " + filename, EvviRex.Interfaces.Events.EventLogLevel.Error);
+         RaiseEventLogMessage(e.Message, EvviRex.Interfaces.Events.EventLogLevel.Error);
       }
    }
    /// <summary>
@@ -480,7 +479,7 @@ public class ImportOgr : GenericImporter
          }
          catch (Exception e)
          {
-            RaiseEventLogMessage("Skipping feature: " + e.Message, EvviRex.Interfaces.Events.EventLogLevel.Medium);
+            RaiseEventLogMessage("Skipping feature: " + e.Message, EvviRex.Interfaces.Events.EventLogLevel.Warning);
             feat = layer.GetNextFeature();
          }
       }
@@ -497,7 +496,7 @@ public class ImportOgr : GenericImporter
          case OGR.FieldType.OFTInteger64:
             return AttributeType.Integer;
          case OGR.FieldType.OFTReal:
-            return AttributeType.Float;
+            return AttributeType.Double;
          default:
             return AttributeType.String;
       }
@@ -522,7 +521,7 @@ public class ImportOgr : GenericImporter
             int value = feat.GetFieldAsInteger(j);
             newFeat.AddAttribute(fieldName, value);
          }
-         else if (type == AttributeType.Float)
+         else if (type == AttributeType.Double)
          {
             double value = feat.GetFieldAsDouble(j);
             newFeat.AddAttribute(fieldName, value);
@@ -598,7 +597,7 @@ public class ImportOgr : GenericImporter
             }
 
          default:
-            RaiseEventLogMessage("Unsupported geometry type " + geomType, EvviRex.Interfaces.Events.EventLogLevel.Medium);
+            RaiseEventLogMessage("Unsupported geometry type " + geomType, EvviRex.Interfaces.Events.EventLogLevel.Warning);
             break;
       }
       return feats;
@@ -635,8 +634,8 @@ public class ImportOgr : GenericImporter
          }
          catch (Exception e)
          {
-            RaiseEventLogMessage("Failed to read feature, skipping", EvviRex.Interfaces.Events.EventLogLevel.Medium);
-            RaiseEventLogMessage(e.Message, EvviRex.Interfaces.Events.EventLogLevel.Medium);
+            RaiseEventLogMessage("Failed to read feature, skipping", EvviRex.Interfaces.Events.EventLogLevel.Warning);
+            RaiseEventLogMessage(e.Message, EvviRex.Interfaces.Events.EventLogLevel.Warning);
          }
       }
       return features;

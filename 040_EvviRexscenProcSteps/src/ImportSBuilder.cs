@@ -2,6 +2,7 @@ using System.IO;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Utils;
 
 namespace EvviRex.scenProc.Steps;
@@ -24,7 +25,7 @@ public class ImportSBuilder : GenericImporter
       int numberNotRead = 0;
       var cell = GridCell.FindLocation(cells, "all", false, false);
 
-      RaiseEventLogMessage("Reading SBuilder images " + filename, EvviRex.Interfaces.Events.EventLogLevel.High);
+      RaiseEventLogMessage("Reading SBuilder images " + filename, EvviRex.Interfaces.Events.EventLogLevel.Information);
       RaiseProgressMessage(0, "Reading SBuilder");
       foreach (var file in files)
       {
@@ -47,17 +48,17 @@ public class ImportSBuilder : GenericImporter
             }
             else
             {
-               RaiseEventLogMessage("Failed to parse TXT file with geo-referencing, skipping image " + file, EvviRex.Interfaces.Events.EventLogLevel.Medium);
+               RaiseEventLogMessage("Failed to parse TXT file with geo-referencing, skipping image " + file, EvviRex.Interfaces.Events.EventLogLevel.Warning);
                numberNotRead++;
             }
          }
          else
          {
-            RaiseEventLogMessage("Missing TXT file with geo-referencing, skipping image " + file, EvviRex.Interfaces.Events.EventLogLevel.Medium);
+            RaiseEventLogMessage("Missing TXT file with geo-referencing, skipping image " + file, EvviRex.Interfaces.Events.EventLogLevel.Warning);
             numberNotRead++;
          }
       }
-      RaiseEventLogMessage($"Read {files.Count - numberNotRead} features", EvviRex.Interfaces.Events.EventLogLevel.High);
+      RaiseEventLogMessage($"Read {files.Count - numberNotRead} features", EvviRex.Interfaces.Events.EventLogLevel.Information);
       RaiseProgressMessage(1, "Reading SBuilder");
    }
 

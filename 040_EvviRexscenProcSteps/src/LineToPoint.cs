@@ -79,7 +79,7 @@ namespace EvviRex.scenProc.Steps
             this.hdgAttr = arguments[7];
             if (!seen.ContainsKey(this.hdgAttr))
             {
-                seen.Add(this.hdgAttr, new AttributeSummary(this.hdgAttr, AttributeType.FLOAT));
+                seen.Add(this.hdgAttr, new AttributeSummary(this.hdgAttr, AttributeType.Double));
             }
 
             if (arguments.Length > 8)
@@ -89,7 +89,7 @@ namespace EvviRex.scenProc.Steps
                 {
                     if (!seen.ContainsKey("FMOD"))
                     {
-                        seen.Add("FMOD", new AttributeSummary("FMOD", AttributeType.INT));
+                        seen.Add("FMOD", new AttributeSummary("FMOD", AttributeType.Integer));
                     }
                 }
             }
@@ -99,7 +99,7 @@ namespace EvviRex.scenProc.Steps
             {
                 if (!seen.ContainsKey("FNUMINT"))
                 {
-                    seen.Add("FNUMINT", new AttributeSummary("FNUMINT", AttributeType.INT));
+                    seen.Add("FNUMINT", new AttributeSummary("FNUMINT", AttributeType.Integer));
                 }
             }
         }
@@ -187,7 +187,7 @@ namespace EvviRex.scenProc.Steps
             this.remainderDict = new Dictionary<Vector3D, double>();
             this.coorConv = new CoordinateConverter();
 
-            this.RaiseEventLogMessage(string.Format("Creating point features from line with mode {0} and filter {1}...", method, filter), EventLogLevel.High);
+            this.RaiseEventLogMessage(string.Format("Creating point features from line with mode {0} and filter {1}...", method, filter), EventLogLevel.Information);
 
             int numGridCells = cells.Count;
             int i = 0;

@@ -53,7 +53,7 @@ namespace EvviRex.scenProc.Steps
                 noFog = arguments[1].Contains("NOFOG");
             }
 
-            RaiseEventLogMessage("Starting merging scene", EventLogLevel.Info);
+            RaiseEventLogMessage("Starting merging scene", EventLogLevel.Information);
             RaiseProgressMessage(0, "Merging scene");
 
             Parallel.ForEach(cells, cell =>
@@ -88,7 +88,7 @@ namespace EvviRex.scenProc.Steps
 
                     RaiseEventLogMessage(
                         string.Format("Merged {0} objects into scene, {1} objects skipped.", newSceneBuilder.PlacedObjects(),
-                            newSceneBuilder.MissingObjects()), EventLogLevel.Info);
+                            newSceneBuilder.MissingObjects()), EventLogLevel.Information);
 
                     // The cell's items are cleared before the merged result is inserted, so the
                     // cell ends up holding only the merged scenery.
@@ -97,7 +97,7 @@ namespace EvviRex.scenProc.Steps
                 }
             });
 
-            RaiseEventLogMessage("Finished merging scene", EventLogLevel.Info);
+            RaiseEventLogMessage("Finished merging scene", EventLogLevel.Information);
             RaiseProgressMessage(1, "Merging scene");
         }
 

@@ -24,29 +24,29 @@ namespace EvviRex.scenProc.Steps
         /// <returns>ImageComplexity enum value.</returns>
         public static EvviRex.Object.DataModel.ImageComplexity ParseComplexity(string options)
         {
-            // Each option maps one level lower in name, for example COMPLEXITY_NORMAL gives Thin;
-            // with no option the result is VeryVeryThin.
-            var complexity = EvviRex.Object.DataModel.ImageComplexity.VeryVeryThin; // Default value
+            // Each option maps to the level of the same name, for example COMPLEXITY_NORMAL gives NORMAL;
+            // with no option the result is VERY_SPARSE.
+            var complexity = EvviRex.Object.DataModel.ImageComplexity.VERY_SPARSE; // Default value
 
             if (options.Contains("COMPLEXITY_SPARSE"))
             {
-                complexity = EvviRex.Object.DataModel.ImageComplexity.VeryThin;
+                complexity = EvviRex.Object.DataModel.ImageComplexity.SPARSE;
             }
             else if (options.Contains("COMPLEXITY_NORMAL"))
             {
-                complexity = EvviRex.Object.DataModel.ImageComplexity.Thin;
+                complexity = EvviRex.Object.DataModel.ImageComplexity.NORMAL;
             }
             else if (options.Contains("COMPLEXITY_DENSE"))
             {
-                complexity = EvviRex.Object.DataModel.ImageComplexity.Normal;
+                complexity = EvviRex.Object.DataModel.ImageComplexity.DENSE;
             }
             else if (options.Contains("COMPLEXITY_VERY_DENSE"))
             {
-                complexity = EvviRex.Object.DataModel.ImageComplexity.Thick;
+                complexity = EvviRex.Object.DataModel.ImageComplexity.VERY_DENSE;
             }
             else if (options.Contains("COMPLEXITY_EXTREMELY_DENSE"))
             {
-                complexity = EvviRex.Object.DataModel.ImageComplexity.VeryThick;
+                complexity = EvviRex.Object.DataModel.ImageComplexity.EXTREMELY_DENSE;
             }
 
             return complexity;

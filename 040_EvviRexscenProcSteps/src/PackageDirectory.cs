@@ -2,7 +2,7 @@ using System.IO.Compression;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
-using EvviRex.scenProc.Steps.EventLogMessage;
+using EvviRex.Interfaces.Events;
 
 // ReSharper disable once CheckNamespace
 namespace EvviRex.scenProc.Steps;
@@ -18,7 +18,7 @@ public class PackageDirectory : ProcStep
     /// Initializes a new instance of the ProcStep class.
     /// </summary>
     public PackageDirectory() : base("PackageDirectory", "Package a directory as a ZIP file.",
-        [ProcStepTypes.FinalStep], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
+        [5], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
     {
         AddArgumentDefinition(StepArgumentType.Folder, "inFolder", "The folder to pack.");
         AddArgumentDefinition(StepArgumentType.Folder, "outFolder", "The folder to place the packed ZIP file.");

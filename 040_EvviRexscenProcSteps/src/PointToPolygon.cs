@@ -3,7 +3,7 @@ using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
-using EvviRex.scenProc.Steps.EventLogMessage;
+using EvviRex.Interfaces.Events;
 using EvviRex.Utils;
 
 // ReSharper disable once CheckNamespace
@@ -20,7 +20,7 @@ public class PointToPolygon : ProcStep
     /// Initializes a new instance of the ProcStep class.
     /// </summary>
     public PointToPolygon() : base("PointToPolygon", "Create polygons from point features.",
-        [ProcStepTypes.PreProcessing], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
+        [6], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
     {
         AddArgumentDefinition(StepArgumentType.Filter, "filter",
             "Filter to select features to create polygons from.");
@@ -61,7 +61,7 @@ public class PointToPolygon : ProcStep
         if (attributeSummaryDict.ContainsKey(hdgAttr) == false)
         {
             attributeSummaryDict.Add(hdgAttr,
-                new AttributeSummary(hdgAttr, AttributeType.Number));
+                new AttributeSummary(hdgAttr, AttributeType.Double));
         }
     }
     /// <summary>

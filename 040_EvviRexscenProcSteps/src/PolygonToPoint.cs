@@ -2,7 +2,7 @@ using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
-using EvviRex.scenProc.Steps.EventLogMessage;
+using EvviRex.Interfaces.Events;
 using EvviRex.Utils;
 
 // ReSharper disable once CheckNamespace
@@ -18,7 +18,7 @@ public class PolygonToPoint : ProcStep
     /// Initializes a new instance of the ProcStep class.
     /// </summary>
     public PolygonToPoint() : base("PolygonToPoint", "Create point features from polygon features.",
-        [ProcStepTypes.PreProcessing, ProcStepTypes.PostProcessing], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
+        [7, 8], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
     {
         AddArgumentDefinition(StepArgumentType.Filter, "filter",
             "Filter to select features to place points in.");

@@ -1,7 +1,7 @@
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
-using EvviRex.scenProc.Steps.EventLogMessage;
+using EvviRex.Interfaces.Events;
 
 // ReSharper disable once CheckNamespace
 namespace EvviRex.scenProc.Steps;
@@ -17,7 +17,7 @@ public class PrintCellAttributes : ProcStep
     /// Initializes a new instance of the ProcStep class.
     /// </summary>
     public PrintCellAttributes() : base("PrintCellAttributes", "Print cell attributes to event log.",
-        [ProcStepTypes.Starting, ProcStepTypes.PreProcessing], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
+        [1, 2], SplitGridRequirement.None, ProcStepStatus.Normal, "None")
     {
         AddArgumentDefinition(StepArgumentType.Filter, "filter",
             "Filter to select cells to print.");

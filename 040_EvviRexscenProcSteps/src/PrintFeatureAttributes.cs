@@ -1,7 +1,7 @@
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
-using EvviRex.scenProc.Steps.EventLogMessage;
+using EvviRex.Interfaces.Events;
 // ReSharper disable once CheckNamespace
 namespace EvviRex.scenProc.Steps;
 
@@ -16,7 +16,7 @@ public class PrintFeatureAttributes : ProcStep
     /// Initializes a new instance of the ProcStep class.
     /// </summary>
     public PrintFeatureAttributes() : base("PrintFeatureAttributes", "Print feature attributes to event log.",
-        [ProcStepTypes.Starting, ProcStepTypes.PreProcessing], SplitGridRequirement.None, ProcStepStatus.Normal,
+        [1, 2], SplitGridRequirement.None, ProcStepStatus.Normal,
         "None")
     {
         AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select features to print.");

@@ -331,7 +331,7 @@ namespace EvviRex.scenProc.Steps
         /// </summary>
         /// <param name="message">Log message</param>
         /// <param name="level"><see cref="EventLogLevel">Log level></param>
-        public void RaiseEventLogMessage(string message, EventLogLevel level)
+        public void RaiseEventLogMessage(string message, EventLogLevel level = EventLogLevel.Information)
         {
             if (EventLogMessages == null)
             {

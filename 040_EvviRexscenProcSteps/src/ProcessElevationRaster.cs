@@ -1,7 +1,7 @@
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
-using EvviRex.scenProc.Steps.EventLogMessage;
+using EvviRex.Interfaces.Events;
 using EvviRex.Utils;
 
 // ReSharper disable once CheckNamespace
@@ -19,10 +19,10 @@ public class ProcessElevationRaster : ProcStep
     /// </summary>
     private readonly Dictionary<ProcessElevationOptionsValues, GdalDemProcessing> _processingDict = new()
     {
-        { ProcessElevationOptionsValues.SLOPE, GdalDemProcessing.Slope },
-        { ProcessElevationOptionsValues.ASPECT, GdalDemProcessing.Aspect },
-        { ProcessElevationOptionsValues.ROUGHNESS, GdalDemProcessing.Roughness },
-        { ProcessElevationOptionsValues.HILLSHADE, GdalDemProcessing.Hillshade },
+        { ProcessElevationOptionsValues.SLOPE, GdalDemProcessing.slope },
+        { ProcessElevationOptionsValues.ASPECT, GdalDemProcessing.aspect },
+        { ProcessElevationOptionsValues.ROUGHNESS, GdalDemProcessing.roughness },
+        { ProcessElevationOptionsValues.HILLSHADE, GdalDemProcessing.hillshade },
         { ProcessElevationOptionsValues.TPI, GdalDemProcessing.TPI },
         { ProcessElevationOptionsValues.TRI, GdalDemProcessing.TRI },
     };
@@ -33,7 +33,7 @@ public class ProcessElevationRaster : ProcStep
     /// Initializes a new instance of the ProcStep class.
     /// </summary>
     public ProcessElevationRaster() : base("ProcessElevationRaster", "Process elevation rasters to generate derived data from them.",
-        [ProcStepTypes.Starting, ProcStepTypes.FinalStep], SplitGridRequirement.Before, ProcStepStatus.Normal, "None")
+        [4, 5], SplitGridRequirement.Before, ProcStepStatus.Normal, "None")
     {
         AddArgumentDefinition(StepArgumentType.Filter, "filter",
             "Filter to select the elevation raster features.");

@@ -1,4 +1,6 @@
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
+using Polygon = NetTopologySuite.Geometries.Polygon;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
@@ -59,12 +61,12 @@ namespace EvviRex.scenProc.Steps
             string name = Attributes.GetCategoryName(arguments[2]);
             AttributeType type = Attributes.GetCategoryAttributeType(arguments[2]);
             string value = arguments[3];
-            RaiseEventLogMessage(string.Format("Creating polygons from raster features {0} with attribute {1} and value {2}", filter, name, value), EventLogLevel.Info);
+            RaiseEventLogMessage(string.Format("Creating polygons from raster features {0} with attribute {1} and value {2}", filter, name, value), EventLogLevel.Information);
             int numFeatures = 0;
             int currentCell = 0;
             int gridCellCount = cells.Count;
 
-            FilterEvaluator evaluate = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Raster);
+            FilterEvaluator evaluate = new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Feature);
             foreach (GridCell cell in cells)
             {
                 foreach (BaseFeature baseFeature in cell.FilteredFeatures(evaluate))
@@ -111,7 +113,7 @@ namespace EvviRex.scenProc.Steps
                 currentCell++;
             }
 
-            RaiseEventLogMessage(string.Format("Created {0} polygons", numFeatures), EventLogLevel.Info);
+            RaiseEventLogMessage(string.Format("Created {0} polygons", numFeatures), EventLogLevel.Information);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace EvviRex.scenProc.Steps
             string attributeNames = arguments[0];
             string[] names = attributeNames.Split(';');
 
-            RaiseEventLogMessage(string.Format("Removing attributes with names: {0}", attributeNames), EventLogLevel.Info);
+            RaiseEventLogMessage(string.Format("Removing attributes with names: {0}", attributeNames), EventLogLevel.Information);
 
             foreach (GridCell cell in cells)
             {

@@ -51,7 +51,7 @@ namespace EvviRex.scenProc.Steps
             string attrValue = arguments[4];
 
             int numRect = 0;
-            RaiseEventLogMessage($"Replacing polygons with building rectangles for polygons that match filter {filter}", EventLogLevel.Info);
+            RaiseEventLogMessage($"Replacing polygons with building rectangles for polygons that match filter {filter}", EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Creating building rectangles");
             int curCell = 0;
             int numCells = cells.Count;
@@ -78,7 +78,7 @@ namespace EvviRex.scenProc.Steps
             });
 
             RaiseProgressMessage(1.0, "Creating building rectangles");
-            RaiseEventLogMessage($"Created {numRect} building rectangles", EventLogLevel.Info);
+            RaiseEventLogMessage($"Created {numRect} building rectangles", EventLogLevel.Information);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Interfaces.Events;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
@@ -33,7 +34,7 @@ namespace EvviRex.scenProc.Steps
             double random = Converter.ToDouble(arguments[3]);
 
             int numRect = 0;
-            RaiseEventLogMessage($"Replacing polygons with vegetation rectangles for polygons that match filter {filter}", EventLogLevel.Info);
+            RaiseEventLogMessage($"Replacing polygons with vegetation rectangles for polygons that match filter {filter}", EventLogLevel.Information);
             RaiseProgressMessage(0.0, "Creating vegetation rectangles");
             int curCell = 0;
             int numCells = cells.Count;
@@ -106,7 +107,7 @@ namespace EvviRex.scenProc.Steps
             });
 
             RaiseProgressMessage(1.0, "Creating vegetation rectangles");
-            RaiseEventLogMessage($"Created {numRect} vegetation rectangles", EventLogLevel.Info);
+            RaiseEventLogMessage($"Created {numRect} vegetation rectangles", EventLogLevel.Information);
         }
     }
 }

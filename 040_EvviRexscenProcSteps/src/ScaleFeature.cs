@@ -29,7 +29,7 @@ namespace EvviRex.scenProc.Steps
             string filter = FilterEvaluator.LimitFilterToFeatureType(arguments[0], "POLYGON");
             double factor = Converter.ToDouble(arguments[1]);
 
-            RaiseEventLogMessage($"Scaling features that match {filter} with factor {factor}", EventLogLevel.Info);
+            RaiseEventLogMessage($"Scaling features that match {filter} with factor {factor}", EventLogLevel.Information);
             int scaled = 0;
 
             int curCell = 0;
@@ -50,7 +50,7 @@ namespace EvviRex.scenProc.Steps
                 curCell++;
             });
 
-            RaiseEventLogMessage($"Scaled {scaled} features", EventLogLevel.Info);
+            RaiseEventLogMessage($"Scaled {scaled} features", EventLogLevel.Information);
         }
     }
 }

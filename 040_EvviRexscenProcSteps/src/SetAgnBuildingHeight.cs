@@ -31,12 +31,12 @@ namespace EvviRex.scenProc.Steps
             string[] buildingSettings = buildingHeight.Split(';');
 
             int numCell = 0;
-            RaiseEventLogMessage("Setting autogen building height...", EventLogLevel.Info);
+            RaiseEventLogMessage("Setting autogen building height...", EventLogLevel.Information);
             Parallel.ForEach(cells, cell =>
             {
                 // A new evaluator is built per cell inside the parallel loop instead of being
                 // shared.
-                if (new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Segment).MatchesFilter(cell))
+                if (new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Cell).MatchesFilter(cell))
                 {
                     Interlocked.Increment(ref numCell);
                     // The four shares are stored as given; nothing checks that they lie in 0..1 or
@@ -48,7 +48,7 @@ namespace EvviRex.scenProc.Steps
                 }
             });
 
-            RaiseEventLogMessage($"Set autogen building height for {numCell} cells", EventLogLevel.Info);
+            RaiseEventLogMessage($"Set autogen building height for {numCell} cells", EventLogLevel.Information);
         }
     }
 }

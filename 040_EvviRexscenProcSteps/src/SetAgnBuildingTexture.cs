@@ -28,19 +28,19 @@ namespace EvviRex.scenProc.Steps
             string buildingTex = arguments[1];
 
             int numTex = 0;
-            RaiseEventLogMessage($"Setting autogen building texture to {buildingTex}", EventLogLevel.Info);
+            RaiseEventLogMessage($"Setting autogen building texture to {buildingTex}", EventLogLevel.Information);
             Parallel.ForEach(cells, cell =>
             {
                 // A new evaluator is built per cell inside the parallel loop instead of being
                 // shared.
-                if (new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Segment).MatchesFilter(cell) == true)
+                if (new FilterEvaluator(filter, FilterEvaluator.FilterObjectType.Cell).MatchesFilter(cell) == true)
                 {
                     Interlocked.Increment(ref numTex);
                     cell.AutogenTile.GenericBuildingTexture = buildingTex;
                 }
             });
 
-            RaiseEventLogMessage($"Set autogen texture for {numTex} cells", EventLogLevel.Info);
+            RaiseEventLogMessage($"Set autogen texture for {numTex} cells", EventLogLevel.Information);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EvviRex.scenProc.DataModel;
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Coordinates;
 using EvviRex.scenProc.Steps.Arguments;
 using EvviRex.Utils;

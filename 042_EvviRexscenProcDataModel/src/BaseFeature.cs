@@ -36,7 +36,7 @@ public abstract class BaseFeature : Attributes
 
     public abstract int NumberOfHoles();
 
-    public abstract Vector3D GetVertex(int index, int hole = -1);
+    public abstract Vector3D GetVertex(int index = 0, int hole = -1);
 
     public abstract BaseFeature Copy(bool copyAttributes = true);
 

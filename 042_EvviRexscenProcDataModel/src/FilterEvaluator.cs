@@ -38,7 +38,7 @@ public class FilterEvaluator : ITransmitEventLogMessages
         });
     }
 
-    public FilterEvaluator(string filter, FilterObjectType type)
+    public FilterEvaluator(string filter, FilterObjectType type = FilterObjectType.Feature)
     {
         EventDistributor.Instance.RegisterComponent(this);
         // "*" compiles nothing and matches everything.

@@ -64,7 +64,7 @@ public class Vector3D
         Z = 0.0;
         W = (type == VectorType.Normal) ? 0.0 : 1.0;
     }
-    public Vector3D(double x, double y, double z)
+    public Vector3D(double x, double y, double z = 0.0)
     {
         X = x;
         Y = y;

@@ -21,7 +21,7 @@ public sealed class Vertex(Vector3D pos, Vector3D normal, Vector2D texcoor, Vect
     /// The texture coordinate defaults to the planar X, Y projection of the position, and the
     /// normal defaults to a zero normal with W = 0.
     /// </summary>
-    public Vertex(double x, double y, double z)
+    public Vertex(double x, double y, double z = 0.0)
         : this(new Vector3D(x, y, z), new Vector3D(Vector3D.VectorType.Normal), new Vector2D(x, y))
     {
     }

@@ -1,4 +1,3 @@
-using EvviRex.scenProc.Steps.Arguments.Types;
 using DigitalRune.Windows.TextEditor.GUI.Completion;
 using DigitalRune.Windows.TextEditor.GUI;
 using System.Collections.Generic;

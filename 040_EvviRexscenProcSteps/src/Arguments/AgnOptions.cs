@@ -1,4 +1,3 @@
-using EvviRex.scenProc.Steps.Arguments.Types;
 using DigitalRune.Windows.TextEditor;
 using DigitalRune.Windows.TextEditor.GUI;
 using DigitalRune.Windows.TextEditor.GUI.Completion;

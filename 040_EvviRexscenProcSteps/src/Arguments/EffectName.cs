@@ -37,7 +37,7 @@ namespace EvviRex.scenProc.Steps.Arguments
         {
             // Only a full configuration reload rescans the folder. Other kinds of change leave the
             // list as it is.
-            if (change == ConfigurationChange.Entire) FillEffectList();
+            if (change == ConfigurationChange.ReloadSteps) FillEffectList();
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace EvviRex.scenProc.Steps.Arguments
         /// Called when the configuration is reloaded.
         /// </summary>
         /// <param name="change">Specifies what part of the configuration was changed.</param> 
-        public void OnTriggerConfigurationReload(ConfigurationChange change) { if (change == ConfigurationChange.FSVersion) FillAttributes(); }
+        public void OnTriggerConfigurationReload(ConfigurationChange change) { if (change == ConfigurationChange.AttributeDictChanged) FillAttributes(); }
 
         /// <summary>
         /// Returns whether a given value is valid for an attribute.
@@ -64,7 +64,7 @@ namespace EvviRex.scenProc.Steps.Arguments
             if (translator.IsOldSyntax(value))
             {
                 translatedFilter = translator.UpdateSyntax(value);
-                RaiseEventLogMessage("Old filter synthax found, interpreting as: " + translatedFilter, EventLogLevel.Info);
+                RaiseEventLogMessage("Old filter synthax found, interpreting as: " + translatedFilter, EventLogLevel.Information);
             }
             else translatedFilter = value;
             // The translated text is what gets checked, so error messages show the new-syntax form

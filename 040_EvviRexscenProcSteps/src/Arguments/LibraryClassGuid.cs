@@ -31,7 +31,7 @@ namespace EvviRex.scenProc.Steps.Arguments
         /// </summary>
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
-            if (change == ConfigurationChange.Reload)
+            if (change == ConfigurationChange.ReloadSteps)
                 FillDictionary();
         }
 
@@ -56,10 +56,10 @@ namespace EvviRex.scenProc.Steps.Arguments
             // An empty result is logged as a read failure, because an empty dictionary and a
             // missing file look the same here.
             if (objectClassDict.Count == 0) {
-                RaiseEventLogMessage("Failed to read Default.xml", EventLogLevel.warning);
+                RaiseEventLogMessage("Failed to read Default.xml", EventLogLevel.Warning);
             }
             else {
-                RaiseEventLogMessage("Read Default.xml", EventLogLevel.info);
+                RaiseEventLogMessage("Read Default.xml", EventLogLevel.Information);
             }
         }
 

@@ -25,7 +25,7 @@ namespace EvviRex.scenProc.Steps.Arguments
 
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
-            if (change == ConfigurationChange.Reload)
+            if (change == ConfigurationChange.ReloadSteps)
                 FillExutrsionDict();
         }
 
@@ -45,7 +45,7 @@ namespace EvviRex.scenProc.Steps.Arguments
                 return;
 
             // For Fs2024 no extrusions are loaded and the dictionary stays empty.
-            if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Fs2024)
+            if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.MSFS2024)
                 return;
 
             BuildingExtrusions extrusions = new BuildingExtrusions(FsUtilsSettingsWrapper.PreferredFsVersion);
@@ -53,15 +53,15 @@ namespace EvviRex.scenProc.Steps.Arguments
 
             // An empty dictionary is logged as a failed read.
             if (extrusionDict.Count == 0) {
-                RaiseEventLogMessage("Failed to read building Extrusions", EventLogLevel.warning);
+                RaiseEventLogMessage("Failed to read building Extrusions", EventLogLevel.Warning);
             }
             else {
                 // FromSPB shows whether the data came from the .spb or the .xml file, and only the
                 // log text changes.
                 if(extrusions.FromSPB)
-                    RaiseEventLogMessage("Read buildings from Extrusions.spb", EventLogLevel.info);
+                    RaiseEventLogMessage("Read buildings from Extrusions.spb", EventLogLevel.Information);
                 else
-                    RaiseEventLogMessage("Read buildings from Extrusions.xml", EventLogLevel.info);
+                    RaiseEventLogMessage("Read buildings from Extrusions.xml", EventLogLevel.Information);
             }
         }
 

@@ -25,7 +25,7 @@ namespace EvviRex.scenProc.Steps.Arguments
 
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
-            if (change == ConfigurationChange.Reload)
+            if (change == ConfigurationChange.ReloadSteps)
                 FillDictionary();
         }
 
@@ -44,7 +44,7 @@ namespace EvviRex.scenProc.Steps.Arguments
             if (scenProc.DataModel.scenProcDataModelSettings.Default.NoGUIMode)
                 return;
 
-            if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Fs2024)
+            if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.MSFS2024)
                 return;
 
             RoofDescriptions roofDescriptions = new RoofDescriptions(FsUtilsSettingsWrapper.PreferredFsVersion);
@@ -52,14 +52,14 @@ namespace EvviRex.scenProc.Steps.Arguments
 
             // An empty result is reported as a read failure.
             if (roofDictionary.Count == 0) {
-                RaiseEventLogMessage("Failed to read RoofDescriptions", EventLogLevel.warning);
+                RaiseEventLogMessage("Failed to read RoofDescriptions", EventLogLevel.Warning);
             }
             else {
                 // FromSPB only changes the log message.
                 if(roofDescriptions.FromSPB)
-                    RaiseEventLogMessage("Read RoofDescriptions.spb", EventLogLevel.info);
+                    RaiseEventLogMessage("Read RoofDescriptions.spb", EventLogLevel.Information);
                 else
-                    RaiseEventLogMessage("Read RoofDescriptions.xml", EventLogLevel.info);
+                    RaiseEventLogMessage("Read RoofDescriptions.xml", EventLogLevel.Information);
             }
         }
 

@@ -32,7 +32,7 @@ public class TerrainTextureGuid : StepArgument, IReceiveTriggerConfigurationRelo
     /// <inheritdoc />
     public void OnTriggerConfigurationReload(ConfigurationChange change)
     {
-        if (change == ConfigurationChange.FsVersion)
+        if (change == ConfigurationChange.FSVersionChanged)
         {
             FillDictionary();
         }
@@ -42,15 +42,15 @@ public class TerrainTextureGuid : StepArgument, IReceiveTriggerConfigurationRelo
     {
         // The Prepar3D versions keep terrain.cfg under ProgramData, while the other versions read
         // it from the simulator install folder.
-        if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.P3Dv4)
+        if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.Prepar3Dv4)
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lockheed Martin\\Prepar3D v4\\terrain.cfg");
         }
-        else if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.P3Dv5)
+        else if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.Prepar3Dv5)
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lockheed Martin\\Prepar3D v5\\terrain.cfg");
         }
-        else if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.P3Dv6)
+        else if (FsUtilsSettingsWrapper.PreferredFsVersion == EvviRex.Utils.FS.FsVersion.Prepar3Dv6)
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lockheed Martin\\Prepar3D v6\\terrain.cfg");
         }

@@ -31,7 +31,7 @@ public class VegetationGuid : StepArgument, IReceiveTriggerConfigurationReload
     /// <inheritdoc />
     public void OnTriggerConfigurationReload(ConfigurationChange change)
     {
-        if (change == ConfigurationChange.FsVersion)
+        if (change == ConfigurationChange.FSVersionChanged)
         {
             FillDictionary();
         }

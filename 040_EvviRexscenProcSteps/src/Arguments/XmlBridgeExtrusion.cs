@@ -31,7 +31,7 @@ public class XmlBridgeExtrusion : StepArgument, IReceiveTriggerConfigurationRelo
     /// <inheritdoc />
     public void OnTriggerConfigurationReload(ConfigurationChange change)
     {
-        if (change == ConfigurationChange.FsVersion)
+        if (change == ConfigurationChange.FSVersionChanged)
         {
             FillExtrusionDict();
         }

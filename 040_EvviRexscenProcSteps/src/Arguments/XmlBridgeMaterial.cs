@@ -43,7 +43,7 @@ namespace EvviRex.scenProc.Steps.Arguments
 
             // Only object configuration changes reload the list; other change kinds leave the
             // current dictionary in place.
-            if (change == ConfigurationChange.OBJECTS)
+            if (change == ConfigurationChange.ReloadSteps)
             {
                 FillDictionary();
             }
@@ -80,7 +80,7 @@ namespace EvviRex.scenProc.Steps.Arguments
             }
 
             // For FS2004 no material set is read and the dictionary stays empty.
-            if (FsUtilsSettingsWrapper.PreferredFsVersion != FsVersion.FS2004)
+            if (FsUtilsSettingsWrapper.PreferredFsVersion != EvviRex.Utils.FS.FsVersion.FS2004)
             {
 
                 MaterialSets materialSetsDataModel = new MaterialSets(FsUtilsSettingsWrapper.PreferredFsVersion);
@@ -91,7 +91,7 @@ namespace EvviRex.scenProc.Steps.Arguments
                 if (materialDictionary.Count == 0)
                 {
 
-                    RaiseEventLogMessage("Failed to read materials", EventLogLevel.ERROR);
+                    RaiseEventLogMessage("Failed to read materials", EventLogLevel.Error);
 
                     return;
 
@@ -101,13 +101,13 @@ namespace EvviRex.scenProc.Steps.Arguments
                 if (materialSetsDataModel.FromSPB == true)
                 {
 
-                    RaiseEventLogMessage("Read Materials.spb", EventLogLevel.INFO);
+                    RaiseEventLogMessage("Read Materials.spb", EventLogLevel.Information);
 
                     return;
 
                 }
 
-                RaiseEventLogMessage("Read Materials.xml", EventLogLevel.INFO);
+                RaiseEventLogMessage("Read Materials.xml", EventLogLevel.Information);
 
             }
 

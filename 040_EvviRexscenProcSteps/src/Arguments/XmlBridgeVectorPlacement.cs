@@ -44,7 +44,7 @@ namespace EvviRex.scenProc.Steps.Arguments
 
             // Only object configuration changes reload the list; other change kinds keep the
             // current dictionary.
-            if (change == ConfigurationChange.OBJECTS)
+            if (change == ConfigurationChange.ReloadSteps)
             {
                 FillDictionary();
             }
@@ -81,7 +81,7 @@ namespace EvviRex.scenProc.Steps.Arguments
             }
 
             // For FS2004 no placements are read and the dictionary stays empty.
-            if (FsUtilsSettingsWrapper.PreferredFsVersion != FsVersion.FS2004)
+            if (FsUtilsSettingsWrapper.PreferredFsVersion != EvviRex.Utils.FS.FsVersion.FS2004)
             {
 
                 BridgeVectorPlacement bridgeVectorPlacementDataModel = new BridgeVectorPlacement(FsUtilsSettingsWrapper.PreferredFsVersion);
@@ -92,7 +92,7 @@ namespace EvviRex.scenProc.Steps.Arguments
                 if (vectorPlacementDict.Count == 0)
                 {
 
-                    RaiseEventLogMessage("Failed to read bridge vector placement", EventLogLevel.ERROR);
+                    RaiseEventLogMessage("Failed to read bridge vector placement", EventLogLevel.Error);
 
                     return;
 
@@ -101,13 +101,13 @@ namespace EvviRex.scenProc.Steps.Arguments
                 if (bridgeVectorPlacementDataModel.FromSPB == true)
                 {
 
-                    RaiseEventLogMessage("Read bridge vector placements from Extrusions.spb", EventLogLevel.INFO);
+                    RaiseEventLogMessage("Read bridge vector placements from Extrusions.spb", EventLogLevel.Information);
 
                     return;
 
                 }
 
-                RaiseEventLogMessage("Read brdige vector placements from Extrusions.xml", EventLogLevel.INFO);
+                RaiseEventLogMessage("Read brdige vector placements from Extrusions.xml", EventLogLevel.Information);
 
             }
 

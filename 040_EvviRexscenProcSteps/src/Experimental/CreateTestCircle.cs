@@ -55,7 +55,7 @@ namespace EvviRex.scenProc.Steps.Experimental
             string attrValue = arguments[4];
             string attrHdg = arguments[5];
 
-            RaiseEventLogMessage("Starting creating test circle", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage("Starting creating test circle", Interfaces.Events.EventLogLevel.Information);
 
             // Every point goes into the one cell this call returns, whichever cell its coordinates
             // fall in.
@@ -80,7 +80,7 @@ namespace EvviRex.scenProc.Steps.Experimental
                 angle += angleStep;
             }
 
-            RaiseEventLogMessage($"Created {numPoint} test points", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage($"Created {numPoint} test points", Interfaces.Events.EventLogLevel.Information);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace EvviRex.scenProc.Steps.Experimental
             // example, 10 gives a 3 by 3 grid of 9 points per cell.
             int numPoints = Convert.ToInt32(Math.Floor(Math.Sqrt(Convert.ToInt32(arguments[0]))));
             int pos = 0;
-            RaiseEventLogMessage("Starting creating test grid", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage("Starting creating test grid", Interfaces.Events.EventLogLevel.Information);
 
             foreach (GridCell cell in cells)
             {
@@ -65,7 +65,7 @@ namespace EvviRex.scenProc.Steps.Experimental
                 }
             }
 
-            RaiseEventLogMessage($"Created {pos} test points", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage($"Created {pos} test points", Interfaces.Events.EventLogLevel.Information);
 
         }
     }

@@ -44,7 +44,7 @@ namespace EvviRex.scenProc.Steps.Experimental
             pf.AddAttribute("obj", "test");
             cell.Features.Add(pf);           
 
-            RaiseEventLogMessage($"Created test point at {lon} {lat}", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage($"Created test point at {lon} {lat}", Interfaces.Events.EventLogLevel.Information);
 
         }
     }

@@ -26,11 +26,11 @@ namespace EvviRex.scenProc.Steps.Experimental
         /// </summary>
         public override void Process(List<GridCell> cells, string[] arguments)
         {
-            RaiseEventLogMessage("Filtering duplicate lines...", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage("Filtering duplicate lines...", Interfaces.Events.EventLogLevel.Information);
 
             int beforeCount = 0;
             int afterCount = 0;
-            var filterEvalLine = new FilterEvaluator("FTYPE=\"LINE\"", FilterEvaluator.FilterObjectType.Expression);
+            var filterEvalLine = new FilterEvaluator("FTYPE=\"LINE\"", FilterEvaluator.FilterObjectType.Feature);
             // Cells are processed in parallel, so the two running totals are updated with
             // Interlocked rather than plain additions.
             Parallel.ForEach(cells, (cell) =>
@@ -70,7 +70,7 @@ namespace EvviRex.scenProc.Steps.Experimental
 
             });
 
-            RaiseEventLogMessage($"Reduced amount of features from {beforeCount} to {afterCount}", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage($"Reduced amount of features from {beforeCount} to {afterCount}", Interfaces.Events.EventLogLevel.Information);
 
         }
         

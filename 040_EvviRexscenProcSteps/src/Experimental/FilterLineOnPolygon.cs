@@ -26,12 +26,12 @@ namespace EvviRex.scenProc.Steps.Experimental
         /// </summary>
         public override void Process(List<GridCell> cells, string[] arguments)
         {
-            RaiseEventLogMessage("Filtering out lines that are on polygons...", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage("Filtering out lines that are on polygons...", Interfaces.Events.EventLogLevel.Information);
 
             int beforeCount = 0;
             int afterCount = 0;
-            var filterEvalLine = new FilterEvaluator("FTYPE=\"LINE\"", FilterEvaluator.FilterObjectType.Expression);
-            var filterEvalPoly = new FilterEvaluator("FTYPE=\"POLYGON\"", FilterEvaluator.FilterObjectType.Expression);
+            var filterEvalLine = new FilterEvaluator("FTYPE=\"LINE\"", FilterEvaluator.FilterObjectType.Feature);
+            var filterEvalPoly = new FilterEvaluator("FTYPE=\"POLYGON\"", FilterEvaluator.FilterObjectType.Feature);
             Parallel.ForEach(cells, (cell) =>
             {
                 Interlocked.Add(ref beforeCount, cell.Features.Count);
@@ -65,7 +65,7 @@ namespace EvviRex.scenProc.Steps.Experimental
 
             });
 
-            RaiseEventLogMessage($"Reduced amount of features from {beforeCount} to {afterCount}", Interfaces.Events.EventLogLevel.Verbose);
+            RaiseEventLogMessage($"Reduced amount of features from {beforeCount} to {afterCount}", Interfaces.Events.EventLogLevel.Information);
         }
 
         private static bool FeaturesMatch(BaseFeature line, BaseFeature poly)
