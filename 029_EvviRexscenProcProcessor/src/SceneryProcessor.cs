@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using EvviRex.Interfaces.Events;
+using Events = EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps;
@@ -53,7 +54,7 @@ namespace EvviRex.scenProc.Processor
 
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
-            if (change == ConfigurationChange.ScenProcSteps)
+            if (change == ConfigurationChange.ReloadSteps)
                 InitSteps();
         }
 
@@ -79,11 +80,11 @@ namespace EvviRex.scenProc.Processor
                         // Invoke throws.
                         ProcStep step = (ProcStep)constructors[0].Invoke(args);
                         // experimental steps are only added when enabled in the settings file
-                        if (step.Status == ProcStepStatus.Publish ||
-                            step.Status == ProcStepStatus.Depricated ||
-                            step.Status == ProcStepStatus.Unlisted ||
-                            step.Status == ProcStepStatus.Forbidden ||
-                            (step.Status == ProcStepStatus.Test && scenProcDataModelSettings.Default.UseExperimentalSteps))
+                        if (step.Status == ProcStepStatus.Normal ||
+                            step.Status == ProcStepStatus.ToBeDeprecated ||
+                            step.Status == ProcStepStatus.Deprecated ||
+                            step.Status == ProcStepStatus.Hidden ||
+                            (step.Status == ProcStepStatus.Experimental && scenProcDataModelSettings.Default.UseExperimentalSteps))
                         {
                             // Add throws if two steps share a Name.
                             _stepDict.Add(step.Name, step);
@@ -260,7 +261,7 @@ namespace EvviRex.scenProc.Processor
                 // Test steps are in the dictionary only when the setting was on at load time; this
                 // also rejects them if the setting was turned off since, reporting them as
                 // unknown.
-                if (_stepDict[cmdLineToken].Status==ProcStepStatus.Test && !scenProcDataModelSettings.Default.UseExperimentalSteps)
+                if (_stepDict[cmdLineToken].Status==ProcStepStatus.Experimental && !scenProcDataModelSettings.Default.UseExperimentalSteps)
                 {
                     RaiseEventLogMessage($"Failed to find processing step {cmdLineArgs[0]}", EventLogLevel.Error);
                     return false;
@@ -269,11 +270,11 @@ namespace EvviRex.scenProc.Processor
                 // Deprecated steps still run with a warning, whereas Unlisted steps fail
                 // validation. Forbidden steps pass this check and are left to the step's own
                 // Validate.
-                if (_stepDict[cmdLineToken].Status == ProcStepStatus.Depricated)
+                if (_stepDict[cmdLineToken].Status == ProcStepStatus.ToBeDeprecated)
                 {
                     RaiseEventLogMessage($"Step {cmdLineArgs[0]} will be deprecated, please use step {_stepDict[cmdLineToken].DepricatedReplacedBy}", EventLogLevel.Warning);
                 }
-                else if (_stepDict[cmdLineToken].Status == ProcStepStatus.Unlisted)
+                else if (_stepDict[cmdLineToken].Status == ProcStepStatus.Deprecated)
                 {
                     RaiseEventLogMessage($"Step {cmdLineArgs[0]} is deprecated, please use step {_stepDict[cmdLineToken].DepricatedReplacedBy}", EventLogLevel.Error);
                     return false;
@@ -377,7 +378,7 @@ namespace EvviRex.scenProc.Processor
                     if (_stepDict.ContainsKey(cmdLineToken))
                     {
                         SplitGridRequirement requirement = _stepDict[cmdLineToken].SplitGridRequirement;
-                        if (requirement == SplitGridRequirement.RequiresSplitted)
+                        if (requirement == SplitGridRequirement.After)
                         {
                             int splitGridIndex = FindSplitGridIndex(cmds, index);
                             int mergeGridIndex = FindMergeGridIndex(cmds, index);
@@ -389,7 +390,7 @@ namespace EvviRex.scenProc.Processor
                                     $"{cmdLineArgs[0]} should only be used after the SplitGrid step", EventLogLevel.Error);
                             }
                         }
-                        else if (requirement == SplitGridRequirement.RequiresJoined)
+                        else if (requirement == SplitGridRequirement.Before)
                         {
                             int splitGridIndex = FindSplitGridIndex(cmds, index);
                             // Any earlier SplitGrid rejects the step, even when a MergeGrid
@@ -640,16 +641,16 @@ namespace EvviRex.scenProc.Processor
         private void PrintTimeUsage()
         {
             double total = 0.0;
-            RaiseEventLogMessage("scenProc finished processing", EventLogLevel.Info);
+            RaiseEventLogMessage("scenProc finished processing", EventLogLevel.Information);
             foreach (KeyValuePair<string, double> pair in _timeDict)
             {
                 // Values are right-aligned in eight characters, for example "    1.25 seconds for
                 // SplitGrid".
-                RaiseEventLogMessage($"{pair.Value.ToString("0.00"),8} seconds for {pair.Key}", EventLogLevel.Info);
+                RaiseEventLogMessage($"{pair.Value.ToString("0.00"),8} seconds for {pair.Key}", EventLogLevel.Information);
                 total += pair.Value;
             }
 
-            RaiseEventLogMessage($"{total.ToString("0.00"),8} seconds total", EventLogLevel.Info);
+            RaiseEventLogMessage($"{total.ToString("0.00"),8} seconds total", EventLogLevel.Information);
         }
 
         public void AddBatchVariable(int num, string batchVar)
@@ -675,7 +676,7 @@ namespace EvviRex.scenProc.Processor
             {
                 string variableName = $"@{i}@";
                 AddBatchVariable(variableName, variables[i]);
-                RaiseEventLogMessage($"Variable {variableName} Value {variables[i]}", EventLogLevel.Info);
+                RaiseEventLogMessage($"Variable {variableName} Value {variables[i]}", EventLogLevel.Information);
             }
         }
 
@@ -702,7 +703,7 @@ namespace EvviRex.scenProc.Processor
             {
                 // Unlisted and Forbidden steps are still validated but never offered for
                 // completion.
-                if (pair.Value.Status != ProcStepStatus.Unlisted && pair.Value.Status != ProcStepStatus.Forbidden)
+                if (pair.Value.Status != ProcStepStatus.Deprecated && pair.Value.Status != ProcStepStatus.Hidden)
                 {
                     string sampleLine = pair.Value.SampleLine();
                     // The first "|" is doubled, so the snippet text holds "||" where the sample
