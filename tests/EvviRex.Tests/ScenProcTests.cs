@@ -1,0 +1,263 @@
+using EvviRex.Interfaces.Events;
+using EvviRex.scenProc.DataModel;
+using EvviRex.scenProc.Processor;
+using OSGeo.OGR;
+using Xunit;
+
+namespace EvviRex.Tests;
+
+/// <summary>Scenery processor (029) running .spc scripts with the steps of 040 on the small files in data/040.</summary>
+public class ScenProcTests : IReceiveEventLogMessages
+{
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "040");
+    private const string Guid1 = "{12345678-1234-1234-1234-123456789abc}";
+    private readonly List<EventLogMessage> _log = new();
+
+    public void OnEventLogMessages(List<EventLogMessage> logMessages)
+    {
+        lock (_log) _log.AddRange(logMessages);
+    }
+
+    /// <summary>Copies the data into a new folder with an empty "out" folder, writes the script there and runs it; returns the folder.</summary>
+    private string Run(string script, bool experimental = false, Action<SceneryProcessor, string> run = null)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "scenproc040", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(dir, "out"));
+        foreach (string file in Directory.GetFiles(Data))
+            File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+        string spc = Path.Combine(dir, "test.spc");
+        File.WriteAllText(spc, script.Replace("\r", ""));
+        string cwd = Directory.GetCurrentDirectory();
+        Gdal.Initialize();
+        scenProcDataModelSettings.Default.UseExperimentalSteps = experimental;
+        EventDistributor.Instance.RegisterComponent(this);
+        try
+        {
+            var processor = new SceneryProcessor();
+            (run ?? ((p, f) => p.ProcessConfig(f)))(processor, spc);
+        }
+        finally
+        {
+            EventDistributor.Instance.UnRegisterComponent(this);
+            scenProcDataModelSettings.Default.UseExperimentalSteps = false;
+            Directory.SetCurrentDirectory(cwd);
+        }
+        return dir;
+    }
+
+    private bool Logged(string text, EventLogLevel level = EventLogLevel.Information) =>
+        _log.Any(m => m.Level == level && m.Message.Contains(text));
+
+    private static long FeatureCount(string file)
+    {
+        using DataSource ds = Ogr.Open(file, 0);
+        long n = 0;
+        for (int i = 0; i < ds.GetLayerCount(); i++) n += ds.GetLayerByIndex(i).GetFeatureCount(1);
+        return n;
+    }
+
+    [Fact]
+    public void ImportsVectorsAddsAttributesSplitsAndExportsOgr()
+    {
+        string dir = Run("""
+            #@out@=out
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            ImportOGR|roads.shp|*|*|AUTODETECT|String;SRC|shp
+            AddAttribute|FTYPE="POLYGON" And building<>""|Double;HX|7.5
+            SplitGrid|0.005|*
+            BufferFeatures|highway="primary"|5|String;ROADPOLY|yes
+            ExportOGR|HX>7|GPKG|b.gpkg|b
+            ExportOGR|*|ESRI Shapefile|@out@|all
+            ExportBLN|building<>""|bln
+            """);
+        Assert.True(Logged("Read 7 features from file") && Logged("Read 2 features from file"));
+        Assert.True(Logged("Features divided in 4 cells"));
+        Assert.Equal(2, FeatureCount(Path.Combine(dir, "b.gpkg")));
+        // the 9 features cut into 17 pieces by the four cells, one layer per cell and feature type
+        Assert.True(Logged("Written 17 features to file"));
+        Assert.Equal(17, Directory.GetFiles(Path.Combine(dir, "out"), "*.shp").Sum(FeatureCount));
+        Assert.NotEmpty(Directory.GetFiles(dir, "bln*.bln"));
+    }
+
+    [Fact]
+    public void ConvertsFiltersAndCombinesGeometry()
+    {
+        Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            AddAttributeIfInside|natural="tree"|landuse="forest"|String;OUT|yes|NOT_INSIDE
+            SplitGrid|AGN|*
+            AddCellAttributeFeatureCount|*|building<>""|NBUILD
+            PrintCellAttributes|NBUILD>0
+            SimplifyFeature|highway="residential"|0.00001
+            LineToPolygon|highway="residential"|6|String;ROADAREA|yes
+            LineToPoint|highway="primary"|SINGLE|20|5|0|String;LAMP|yes|HDG
+            PolygonToPoint|building="house"|CENTER|0;0|0;0|String;CENTRE|yes|HDG
+            PointToPolygon|natural="tree"|4;4|0|0|String;TREEPOLY|yes
+            HeadingFromNearestLine|LAMP="yes"|highway<>""|HDG2
+            BooleanFeatures|DIFFERENCE|landuse="forest"|building<>""|1
+            OffsetLine|highway="primary"|10
+            FilterFeatures|LAMP="yes"|building<>""|DISTANCE_CENTER_SMALLER|1000
+            RemoveAttribute|lanes
+            MergeGrid
+            UnloadFeatures|natural="tree"
+            PrintFeatureAttributes|OUT="yes"
+            """);
+        Assert.True(Logged("Added attribute to 2 features"));
+        Assert.True(Logged("NBUILD:2"));
+        Assert.True(Logged("Extruded 1 polygons"));
+        Assert.True(Logged("Created 1 point features") && Logged("Created 2 polygon features"));
+        Assert.True(Logged("Filtered out 42 features") && Logged("Removed 4 features"));
+        Assert.DoesNotContain(_log, m => m.Message.StartsWith("OUT:"));
+    }
+
+    [Fact]
+    public void ReadsSamplesProcessesAndWritesRasters()
+    {
+        string dir = Run("""
+            ImportGDAL|photo.tif|*|NOREPROJ|String;RTYPE|photo
+            ImportGDAL|dem.tif|*|AUTODETECT|String;RTYPE|dem
+            ImportINF|photo.inf
+            ImportSBuilder|sbimage.bmp
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            ProcessElevationRaster|RTYPE="dem"|SLOPE|String;RTYPE|slope|1;0
+            SplitGrid|AGN|*
+            AddAttributeSampleRaster|building="house"|RTYPE="photo"|CENTER|PIX
+            RasterToPolygon|RTYPE="photo"|0;100|String;DARK|yes
+            MergeRasterFeatures|RTYPE="photo"|FROMFILE="sbimage.bmp"|A0;A1;B0;-1|String;MERGED|yes
+            ExportGDAL|RTYPE="slope"|GTiff|slope|out|NONE
+            ExportGDAL|MERGED="yes"|GTiff|merged|out|NONE
+            PrintFeatureAttributes|building="house"
+            """);
+        Assert.Equal(3, _log.Count(m => m.Message == "Read 1 features from file"));
+        Assert.True(Logged("Read 1 features") && Logged("Created 1 SLOPE rasters"));
+        // the house lies in the blue half of the photo
+        Assert.True(Logged("PIX_0:20|PIX_1:60|PIX_2:200"));
+        Assert.True(Logged("Created 1 polygons") && Logged("Merged 1 raster features"));
+        Assert.Single(Directory.GetFiles(Path.Combine(dir, "out"), "slope*.tif"));
+        using var merged = OSGeo.GDAL.Gdal.Open(Directory.GetFiles(Path.Combine(dir, "out"), "merged*.tif").Single(), OSGeo.GDAL.Access.GA_ReadOnly);
+        Assert.Equal(3, merged.RasterCount);
+    }
+
+    [Fact]
+    public void CreatesExportsAndReadsBackAutogen()
+    {
+        string dir = Run($"""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            SplitGrid|AGN|*
+            CreateAGNGenBuild|building="house"|{Guid1}
+            CreateAGNPolyBuild|building="shed"|{Guid1}|0.1
+            CreateAGNPolyVeg|landuse="forest"|{Guid1}
+            CreateAGNRectVeg|landuse="forest"
+            SetAGNBuildingHeight|*|0.5;0.3;0.1;0.1
+            SetAGNVegetationSettings|*|1|2|0.5|0.8|2;5|6;12
+            ExportAGN|FSX|out
+            """);
+        Assert.True(Logged("Created 1 polygonal vegetation objects") && Logged("Written 1 autogen files"));
+        Assert.Single(Directory.GetFiles(Path.Combine(dir, "out"), "*.agn"));
+        _log.Clear();
+        Run($"""
+            ImportAGN|{Path.Combine(dir, "out")}|CREATEFEATURES
+            SplitGrid|AGN|*
+            PrintFeatureAttributes|AGNTYPE="AGNPolyBuilding"
+            """);
+        Assert.True(Logged("Loaded 4 autogen objects"));
+        Assert.True(Logged("EXTRUSION:0.1000|AGNTYPE:AGNPolyBuilding"));
+    }
+
+    [Fact]
+    public void CreatesSceneryObjectsAndTerrainVectors()
+    {
+        Run($"""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            SplitGrid|AGN|*
+            CreateXMLLibObj|natural="tree"|{Guid1}|0|0|0|1|NOSHADOW
+            CreateXMLExcludeRectangle|landuse="forest"|EXCLUDE_ALL
+            CreateXMLBridge|highway="primary"|highway="residential"|8|lanes|2|0.1|{Guid1}|{Guid1}|{Guid1}
+            CreateAF2Building|building<>""|NONE|height|0.33|1;3|flat|residential|0
+            CreateAF2Plant|natural="tree"|5;10|0|trees|oak
+            CreateTVecRoad|highway="residential"|{Guid1}
+            CreateTVecFreewayTraffic|highway="primary"|2|F|lanes
+            PrintFeatureAttributes|TVECTYPE<>""
+            """);
+        Assert.True(Logged("Created 2 XML objects") && Logged("Created 1 XML exclude rectangles") && Logged("Created 1 XML bridges"));
+        Assert.True(Logged("Created 2 buildings") && Logged("Created 2 plants"));
+        Assert.True(Logged("TVECTYPE:ROAD|Guid:" + Guid1) && Logged("TVECTYPE:FREEWAYTRAFFIC|NumberOfLanes:4|TrafficDirection:F"));
+    }
+
+    [Fact]
+    public void PacksADirectoryLeavingOutExcludedFoldersAndFiles()
+    {
+        string dir = Run("PackageDirectory|in|out|pack|sub|.tif", run: (p, f) =>
+        {
+            string folder = Path.Combine(Path.GetDirectoryName(f), "in");
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            foreach (string name in new[] { "a.txt", "b.tif", "sub/c.txt" }) File.WriteAllText(Path.Combine(folder, name), name);
+            p.ProcessConfig(f);
+        });
+        using var zip = System.IO.Compression.ZipFile.OpenRead(Path.Combine(dir, "out", "pack.zip"));
+        var names = zip.Entries.Select(e => e.Name).ToList();
+        Assert.Equal(new[] { "a.txt" }, names);
+    }
+
+    [Fact]
+    public void RefusesUnknownStepsBadArgumentsDeprecatedStepsAndMissingSplitGrid()
+    {
+        string dir = Run($"""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            ImportFoo|x
+            AddAttribute|*|Bogus;X|1
+            ImportSHP
+            CreateAGNGenBuild|building<>""|{Guid1}
+            CreateTestPoint|5.001;52.001
+            ExportBLN|*|never
+            """);
+        Assert.True(Logged("Failed to find processing step ImportFoo", EventLogLevel.Error));
+        Assert.True(Logged("Bogus is not a valid attribute type", EventLogLevel.Error));
+        Assert.True(Logged("Step ImportSHP is deprecated, please use step ImportOGR", EventLogLevel.Error));
+        Assert.True(Logged("CreateAGNGenBuild should only be used after the SplitGrid step", EventLogLevel.Error));
+        // experimental steps are unknown unless the setting is on
+        Assert.True(Logged("Failed to find processing step CreateTestPoint", EventLogLevel.Error));
+        Assert.False(Logged("Read 7 features"));
+        Assert.Empty(Directory.GetFiles(dir, "never*"));
+
+        _log.Clear();
+        Run("""
+            CreateTestPoint|5.001;52.001
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            """, experimental: true);
+        Assert.True(Logged("Created test point at 5.001 52.001") && Logged("Read 7 features"));
+    }
+
+    [Fact]
+    public void SubstitutesVariablesAndSkipsIfBlocks()
+    {
+        Run("""
+            #@file@=features.geojson
+            #@mode@=trees
+            ImportOGR|@file@|*|*|NOREPROJ
+            %if(@mode@=trees)
+            AddAttribute|natural="tree"|String;T|tree
+            %ifend
+            %if(@mode@=roads)
+            AddAttribute|highway<>""|String;T|road
+            %ifend
+            """);
+        Assert.True(Logged("Read 7 features"));
+        Assert.True(Logged("Adding attribute T with value tree"));
+        Assert.False(Logged("with value road"));
+    }
+
+    [Fact]
+    public void AttributeScanCollectsTheAttributesOfTheImportedFiles()
+    {
+        Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            AddAttribute|*|Integer;NEWATTR|1
+            """, run: (p, f) => p.ScanAttributesFile(f, null, false));
+        var attributes = AttributeSummaryDictionary.Instance.Dictionary;
+        Assert.Contains("building", attributes.Keys);
+        Assert.Contains("lanes", attributes.Keys);
+        Assert.Equal(AttributeType.Integer, attributes["NEWATTR"].AttributeType);
+        AttributeSummaryDictionary.Instance.Clear();
+    }
+}
