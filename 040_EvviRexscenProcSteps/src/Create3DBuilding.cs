@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using EvviRex.Coordinates;
 using EvviRex.Geometry;
 using EvviRex.Object.Building;
+using RoofType = EvviRex.Object.Building.RoofType;
 using EvviRex.Object.DataModel;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;

@@ -1,5 +1,6 @@
 using System;
 using EvviRex.Object.Building;
+using RoofType = EvviRex.Object.Building.RoofType;
 using EvviRex.scenProc.Steps.Arguments;
 
 namespace EvviRex.scenProc.Steps
@@ -44,7 +45,7 @@ namespace EvviRex.scenProc.Steps
         /// <summary>
         /// Only ParseRoofType sets this; unparsed cases never occur since unknown roof types throw.
         /// </summary>
-        public GableMode AutoGableMode { get; private set; } = GableMode.NoGables;
+        public GableMode AutoGableMode { get; private set; } = GableMode.NoGable;
             
         public string WallTextureConfig { get; } = string.Empty;
         public string WallGroupAttr { get; } = string.Empty;
@@ -176,7 +177,7 @@ namespace EvviRex.scenProc.Steps
                         break;
                     case "ADD_DORMER_GABLED":
                         AddDormer = true;
-                        DormerRoofType = DormerRoofType.Gabled;
+                        DormerRoofType = DormerRoofType.GabledHipped;
                         break;
                 }
             }
@@ -188,32 +189,32 @@ namespace EvviRex.scenProc.Steps
             {
                 case "FLAT":
                     RoofType = RoofType.Flat;
-                    AutoGableMode = GableMode.NoGables;
+                    AutoGableMode = GableMode.NoGable;
                     break;
                 case "HIPPED":
                     // HIPPED uses the gabled roof type without gable edges.
-                    RoofType = RoofType.Gabled;
-                    AutoGableMode = GableMode.NoGables;
+                    RoofType = RoofType.Hipped;
+                    AutoGableMode = GableMode.NoGable;
                     break;
                 case "GABLED":
-                    RoofType = RoofType.Gabled;
-                    AutoGableMode = GableMode.AutoRegular;
+                    RoofType = RoofType.Hipped;
+                    AutoGableMode = GableMode.FullGable;
                     break;
                 case "MANSARD":
                     RoofType = RoofType.Mansard;
-                    AutoGableMode = GableMode.NoGables;
+                    AutoGableMode = GableMode.NoGable;
                     break;
                 case "MANSARD_GABLED":
                     RoofType = RoofType.Mansard;
-                    AutoGableMode = GableMode.AutoRegular;
+                    AutoGableMode = GableMode.FullGable;
                     break;
                 case "MANSARD_HALFGABLED":
                     RoofType = RoofType.Mansard;
-                    AutoGableMode = GableMode.AutoHalf;
+                    AutoGableMode = GableMode.HalfGable;
                     break;
                 case "PARAPETS":
                     RoofType = RoofType.Parapets;
-                    AutoGableMode = GableMode.NoGables;
+                    AutoGableMode = GableMode.NoGable;
                     break;
                 default:
                     // An unknown roof type stops the step while settings are built, before any

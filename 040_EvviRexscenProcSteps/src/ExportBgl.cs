@@ -31,14 +31,14 @@ namespace EvviRex.scenProc.Steps
             string outputBasename = arguments[1];
             string outputFolder = arguments[2];
 
-            // Unrecognized version strings fall back to FS98.
+            // Unrecognized version strings, FS2004 among them, fall back to the FS2004 BGL.
             EvviRex.Interfaces.Interfaces.ShortFormat format = inputformat switch
             {
-                "FSX" => ShortFormat.FSX,
-                "P3D v2" => ShortFormat.P3Dv2,
-                "P3D v4" => ShortFormat.P3Dv4,
-                "P3D v4.4" => ShortFormat.P3Dv4_4,
-                _ => ShortFormat.FS98
+                "FSX" => ShortFormat.BGL_X,
+                "P3D v2" => ShortFormat.BGL_P2,
+                "P3D v4" => ShortFormat.BGL_P4,
+                "P3D v4.4" => ShortFormat.BGL_P44,
+                _ => ShortFormat.BGL_9
             };
 
             if (FolderCanWrite.HasWriteAccessToFolder(outputFolder) == false)
@@ -51,7 +51,7 @@ namespace EvviRex.scenProc.Steps
             if (new BglXWriter(null)
             {
                 CheckSubWriterSettings = false,
-            }.CheckSettingsCorrectForUsage(checkAC: false, format) == false)
+            }.CheckSettingsCorrectForUsage(visualFeedback: false, format) == false)
             {
                 return;
             }

@@ -8,6 +8,9 @@ using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
+using FsVersion = EvviRex.Utils.FS.FsVersion;
+using ShortFormat = EvviRex.Interfaces.Interfaces.ShortFormat;
+using EventLogLevel = EvviRex.Interfaces.Events.EventLogLevel;
 
 /// <summary>
 /// Export to the MSFS XML and glTF format, optionally starts the packager.
@@ -154,7 +157,7 @@ public class ExportMsfs : ProcStep
 
     static ShortFormat GetShortFormat(MsfsVersionValues msfsVersion)
     {
-        return msfsVersion == MsfsVersionValues.MSFS2024 ? ShortFormat.glTFMSFS2020 : ShortFormat.glTF;
+        return msfsVersion == MsfsVersionValues.MSFS2024 ? ShortFormat.MSFS_2024_PACKAGE : ShortFormat.MSFS_2020_PACKAGE;
     }
 
     // setting a name here so the model writer knows where to save it.

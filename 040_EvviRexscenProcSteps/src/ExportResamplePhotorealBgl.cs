@@ -1,4 +1,5 @@
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.Processor;
 using EvviRex.Object.Reader;
@@ -285,7 +286,7 @@ namespace EvviRex.scenProc.Steps
             double height = 90.0 / Math.Pow(2.0, level);
 
             // Add the buffer
-            BoundingBox ext = extends.Buffer(buffer, buffer);
+            BoundingBox ext = extends.Buffer(buffer, buffer, 0);
 
             int size_x = Convert.ToInt32((ext.Size.X / width) * 256);
             int size_y = Convert.ToInt32((ext.Size.Y / height) * 256);

@@ -1,4 +1,5 @@
 using EvviRex.Geometry;
+using BoundingBox = EvviRex.Geometry.BoundingBox;
 using EvviRex.Interfaces.Events;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.Writer;

@@ -36,7 +36,7 @@ namespace EvviRex.scenProc.Steps
             // The factory gets null for both of its arguments; only the BglXml reader is taken
             // from it.
             var factory = new ObjectReaderFactory(null, null);
-            _bglXReader = factory.CreateReader(ObjectReaderType.BglXml);
+            _bglXReader = factory.CreateReader(ObjectReaderType.BglX);
         }
 
 
@@ -51,15 +51,15 @@ namespace EvviRex.scenProc.Steps
             var dict = AttributeSummaryDictionary.Instance.Dictionary;
 
             if (!dict.ContainsKey("GUID"))
-                dict.Add("GUID", new AttributeSummary("GUID", AttributeType.StringType));
+                dict.Add("GUID", new AttributeSummary("GUID", AttributeType.String));
             if (!dict.ContainsKey("HEADING"))
-                dict.Add("HEADING", new AttributeSummary("HEADING", AttributeType.FloatType));
+                dict.Add("HEADING", new AttributeSummary("HEADING", AttributeType.Double));
             if (!dict.ContainsKey("SCALE"))
-                dict.Add("SCALE", new AttributeSummary("SCALE", AttributeType.FloatType));
+                dict.Add("SCALE", new AttributeSummary("SCALE", AttributeType.Double));
             if (!dict.ContainsKey("ALT"))
-                dict.Add("ALT", new AttributeSummary("ALT", AttributeType.FloatType));
+                dict.Add("ALT", new AttributeSummary("ALT", AttributeType.Double));
             if (!dict.ContainsKey("ALTISAGL"))
-                dict.Add("ALTISAGL", new AttributeSummary("ALTISAGL", AttributeType.StringType));
+                dict.Add("ALTISAGL", new AttributeSummary("ALTISAGL", AttributeType.String));
             return;
         }
 
@@ -186,6 +186,34 @@ namespace EvviRex.scenProc.Steps
             RaiseProgressMessage(1.0, "Importing BGL");
         }
 
+
+        /// <summary>
+        /// Footprint of a placed object: the rectangle of the model's bounding box on the ground
+        /// (X east, Y north, in metres), scaled and turned clockwise by the placement heading about
+        /// the placement position. It carries the same attributes as the point of a placement.
+        /// </summary>
+        private static List<BaseFeature> PlacementToPolygon(ObjectPlacement place, ObjectModel model)
+        {
+            BoundingBox bbox = model.GetBoundingBox();
+            double hdg = place.Heading * Math.PI / 180.0;
+            double cos = Math.Cos(hdg), sin = Math.Sin(hdg);
+            var origin = new Vector3D(place.Longitude, place.Latitude, 0.0);
+            var converter = new EvviRex.Coordinates.CoordinateConverter();
+            var vertices = new List<Vector3D>();
+            foreach (var (x, y) in new[] { (bbox.Min.X, bbox.Min.Y), (bbox.Max.X, bbox.Min.Y), (bbox.Max.X, bbox.Max.Y), (bbox.Min.X, bbox.Max.Y), (bbox.Min.X, bbox.Min.Y) })
+            {
+                var local = new Vector3D(place.Scale * (x * cos + y * sin), place.Scale * (y * cos - x * sin), 0.0);
+                vertices.Add(converter.FlatEarthXYZtoLatLongWGS84(local, origin));
+            }
+            var feat = new PolygonFeature(vertices);
+            feat.AddAttribute("BGLOBJTYPE", "LIBRARYOBJECT");
+            feat.AddAttribute("GUID", place.GUID.ToString());
+            feat.AddAttribute("HEADING", place.Heading);
+            feat.AddAttribute("SCALE", place.Scale);
+            feat.AddAttribute("ALT", place.Altitude);
+            feat.AddAttribute("ALTISAGL", place.AltIsAgl.ToString());
+            return [feat];
+        }
 
         private static PointFeature PlacementToPoint(ObjectPlacement place)
         {

@@ -104,7 +104,7 @@ namespace EvviRex.scenProc.Steps
         private static EvviRex.Interfaces.Interfaces.IAllObjectReader GetAllObjectReader()
         {
             var textureCache = new TextureCache(new AllTextureReader(), new DdsLoader(), new TextureSearcher());
-            return new ObjectReaderFactory(new ObjectProcessorFactory(textureCache)).CreateAllReader();
+            return new ObjectReaderFactory(new ObjectProcessorFactory(textureCache), textureCache).CreateAllReader();
         }
     }
 }
