@@ -136,7 +136,7 @@ namespace EvviRex.scenProc.Steps
 
                     // Without QMID naming, several cells get the cell index as a suffix: basename
                     // Scen with 3 cells gives Scen_0.bgl, Scen_1.bgl and Scen_2.bgl.
-                    string outputfilename = (qmidBasename > 0 ? $"{outputfoldername}\\{basename}.bgl" : (cells.Count > 1 ? $"{outputfoldername}\\{basename}_{cells.IndexOf(cell)}.bgl" : $"{outputfoldername}\\{basename}.bgl"));
+                    string outputfilename = (qmidBasename > 0 ? $"{outputfoldername}{Path.DirectorySeparatorChar}{basename}.bgl" : (cells.Count > 1 ? $"{outputfoldername}{Path.DirectorySeparatorChar}{basename}_{cells.IndexOf(cell)}.bgl" : $"{outputfoldername}{Path.DirectorySeparatorChar}{basename}.bgl"));
 
                     if (outputfoldername != null)
                     {

@@ -126,6 +126,8 @@ public class ScenProcTests : IReceiveEventLogMessages
             MergeRasterFeatures|RTYPE="photo"|FROMFILE="sbimage.bmp"|A0;A1;B0;-1|String;MERGED|yes
             ExportGDAL|RTYPE="slope"|GTiff|slope|out|NONE
             ExportGDAL|MERGED="yes"|GTiff|merged|out|NONE
+            DetectFeatures|RTYPE="photo"|detect.tf2|String;DETECTED|yes|NONE
+            ExportGDAL|RTYPE="photo"|GTiff|mask|out|NONE|detect.tf2
             PrintFeatureAttributes|building="house"
             """);
         Assert.Equal(3, _log.Count(m => m.Message == "Read 1 features from file"));
@@ -136,6 +138,12 @@ public class ScenProcTests : IReceiveEventLogMessages
         Assert.Single(Directory.GetFiles(Path.Combine(dir, "out"), "slope*.tif"));
         using var merged = OSGeo.GDAL.Gdal.Open(Directory.GetFiles(Path.Combine(dir, "out"), "merged*.tif").Single(), OSGeo.GDAL.Access.GA_ReadOnly);
         Assert.Equal(3, merged.RasterCount);
+        // detect.tf2 thresholds the photo at 25: only the green half passes in the first band
+        Assert.True(Logged("Added 1 features"));
+        using var mask = OSGeo.GDAL.Gdal.Open(Directory.GetFiles(Path.Combine(dir, "out"), "mask*.tif").Single(), OSGeo.GDAL.Access.GA_ReadOnly);
+        var row = new byte[16];
+        mask.GetRasterBand(1).ReadRaster(0, 0, 16, 1, row, 16, 1, 0, 0);
+        Assert.Equal(Enumerable.Repeat((byte)0, 8).Concat(Enumerable.Repeat((byte)255, 8)), row);
     }
 
     [Fact]
