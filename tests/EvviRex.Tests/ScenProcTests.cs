@@ -193,6 +193,22 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void MatchesTheLibraryObjectOfABglToPolygonsOfItsShape()
+    {
+        // objects.bgl holds one 12 x 10 m model; the house (13.7 x 11.1 m) matches it at scale 1.11
+        Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            MatchLibObjectToPolygon|building="house"|objects.bgl|0.2|0.5;2|String;MATCHED|yes|MGUID|MSCALE|MHDG
+            MatchLibObjectToPolygon|landuse="forest"|objects.bgl|0.2|0.5;2|String;MATCHED|yes|MGUID|MSCALE|MHDG
+            PrintFeatureAttributes|MATCHED="yes"
+            """);
+        Assert.True(Logged("Found 1 library objects in the BGL files"));
+        Assert.True(Logged("MGUID:12345678-1234-1234-1234-123456789abc|MSCALE:1.11"));
+        Assert.Equal(1, _log.Count(m => m.Message.StartsWith("building:") && m.Message.Contains("MATCHED:yes")));
+        Assert.True(Logged("Unable to match library object to 1 polygons"));
+    }
+
+    [Fact]
     public void PacksADirectoryLeavingOutExcludedFoldersAndFiles()
     {
         string dir = Run("PackageDirectory|in|out|pack|sub|.tif", run: (p, f) =>

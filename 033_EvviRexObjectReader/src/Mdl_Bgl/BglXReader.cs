@@ -48,7 +48,7 @@ public class BglXReader : ObjectReader
         }
 
         _binReader.Close();
-        return sceneryId == 0x201 && version == 0x199A;
+        return sceneryId == 0x201 && version == 0x1992;
     }
 
     internal override void CleanUp()
