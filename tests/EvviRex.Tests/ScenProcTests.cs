@@ -272,6 +272,22 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void CompletionOffersListedStepsAndArgumentValues()
+    {
+        SceneryProcessor processor = null;
+        Run("", run: (p, f) => processor = p);
+        var steps = processor.GenerateCompletionData("test.spc", null, ' ').Select(c => c.Text).ToList();
+        Assert.Contains("ImportOGR", steps);
+        Assert.DoesNotContain("ImportSHP", steps);   // deprecated
+        Assert.DoesNotContain("ExportMap", steps);   // hidden
+        Assert.DoesNotContain("CreateTestPoint", steps);
+        Assert.StartsWith("SplitGrid|size|lonmin;lonmax;latmin;latmax", processor.GetTooltipText("SplitGrid"));
+        Assert.Equal("", processor.GetTooltipText("ImportFoo"));
+        var modes = processor.GetAttribute("PolygonToPoint", 1).GenerateCompletionData("test.spc", null, ' ').Select(c => c.Text);
+        Assert.Equal(new[] { "VERTEX", "CENTER", "INSIDE" }, modes);
+    }
+
+    [Fact]
     public void AttributeScanCollectsTheAttributesOfTheImportedFiles()
     {
         Run("""
