@@ -140,6 +140,7 @@ public class ExportMsfs : ProcStep
             {
                 // The project file name is derived from the project name, e.g. "MyProject" gives
                 // "MyProject_Project.xml".
+                sceneryPackageWriter.MsfsVersion = MsfsVersionToFsVersion(msfsVersion);
                 sceneryPackageWriter.CompilePackage(outputProjectName + "_Project.xml", outputFolder);
 
             }
