@@ -89,9 +89,9 @@ namespace EvviRex.scenProc.Steps
             {
                 int nv = feat.NumberOfVertices();
 
-                blnWriter!.WriteLine(nv.ToString() + ",0");
-                // Polygons write one vertex more than the header count, which closes the ring by
-                // reading index nv.
+                blnWriter!.WriteLine((nv + 1).ToString() + ",0");
+                // Polygons repeat the first vertex at the end (index nv wraps round), so the ring
+                // is closed and counted in the header.
                 for (int i = 0; i < nv + 1; i++)
                 {
                     WriteVertex(feat.GetVertex(i));

@@ -63,20 +63,38 @@ public class ScenProcTests : IReceiveEventLogMessages
             #@out@=out
             ImportOGR|features.geojson|*|*|NOREPROJ
             ImportOGR|roads.shp|*|*|AUTODETECT|String;SRC|shp
+            ImportOGR|tiny.osm|*|*|NOREPROJ|String;SRC|osm
             AddAttribute|FTYPE="POLYGON" And building<>""|Double;HX|7.5
             SplitGrid|0.005|*
             BufferFeatures|highway="primary"|5|String;ROADPOLY|yes
             ExportOGR|HX>7|GPKG|b.gpkg|b
             ExportOGR|*|ESRI Shapefile|@out@|all
-            ExportBLN|building<>""|bln
             """);
-        Assert.True(Logged("Read 7 features from file") && Logged("Read 2 features from file"));
+        Assert.True(Logged("Read 7 features from file") && Logged("Read 2 features from file") && Logged("Read 3 features from file"));
         Assert.True(Logged("Features divided in 4 cells"));
-        Assert.Equal(2, FeatureCount(Path.Combine(dir, "b.gpkg")));
-        // the 9 features cut into 17 pieces by the four cells, one layer per cell and feature type
-        Assert.True(Logged("Written 17 features to file"));
-        Assert.Equal(17, Directory.GetFiles(Path.Combine(dir, "out"), "*.shp").Sum(FeatureCount));
-        Assert.NotEmpty(Directory.GetFiles(dir, "bln*.bln"));
+        Assert.Equal(3, FeatureCount(Path.Combine(dir, "b.gpkg")));
+        // the 12 features cut into 20 pieces by the four cells, one layer per cell and feature type
+        Assert.True(Logged("Written 20 features to file"));
+        Assert.Equal(20, Directory.GetFiles(Path.Combine(dir, "out"), "*.shp").Sum(FeatureCount));
+    }
+
+    [Fact]
+    public void WritesAndReadsBackBln()
+    {
+        string dir = Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            ExportBLN|*|all
+            """);
+        _log.Clear();
+        Run($"""
+            ImportBLN|{Path.Combine(dir, "all_0.bln")}|*|NOREPROJ
+            AddAttribute|FTYPE="POLYGON"|String;KIND|area
+            AddAttribute|FTYPE="LINE"|String;KIND|line
+            AddAttribute|FTYPE="POINT"|String;KIND|point
+            """);
+        Assert.True(Logged("Read 7 features from file"));
+        // the three polygons come back closed, the two roads as lines and the trees as points
+        Assert.Equal(new[] { 3, 2, 2 }, _log.Where(m => m.Message.StartsWith("Added attribute to")).Select(m => int.Parse(m.Message.Split(' ')[3])));
     }
 
     [Fact]
