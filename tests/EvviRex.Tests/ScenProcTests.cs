@@ -211,9 +211,29 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void ImportsBglPlacementsAsPointsOrFootprints()
+    {
+        string dir = Run("""
+            ImportBGL|objects.bgl|*
+            ImportBGL|objects.bgl|*|GENERATE_FOOTPRINT
+            AddAttribute|FTYPE="POINT" And BGLOBJTYPE="LIBRARYOBJECT"|String;KIND|point
+            ExportOGR|FTYPE="POLYGON" And BGLOBJTYPE="LIBRARYOBJECT"|GeoJSON|bgl.geojson|bgl
+            """);
+        Assert.Equal(2, _log.Count(m => m.Message == "Read 2 features from BGL file"));
+        Assert.True(Logged("Added attribute to 1 features"));
+        // the model's 1 x 1 m quad turned to heading 90: its far corner 1 m east and 1 m south of the placement
+        using DataSource ds = Ogr.Open(Path.Combine(dir, "bgl.geojson"), 0);
+        var ring = ds.GetLayerByIndex(0).GetNextFeature().GetGeometryRef().GetGeometryRef(0);
+        var corner = new double[3];
+        ring.GetPoint(2, corner);
+        Assert.Equal(5.005 + 1 / 68_500.0, corner[0], 2e-6);
+        Assert.Equal(52.005 - 1 / 111_250.0, corner[1], 2e-6);
+    }
+
+    [Fact]
     public void MatchesTheLibraryObjectOfABglToPolygonsOfItsShape()
     {
-        // objects.bgl holds one 12 x 10 m model; the house (13.7 x 11.1 m) matches it at scale 1.11
+        // objects.bgl holds one model whose statistics give 12 x 10 m; the house (13.7 x 11.1 m) matches it at scale 1.11
         Run("""
             ImportOGR|features.geojson|*|*|NOREPROJ
             MatchLibObjectToPolygon|building="house"|objects.bgl|0.2|0.5;2|String;MATCHED|yes|MGUID|MSCALE|MHDG
