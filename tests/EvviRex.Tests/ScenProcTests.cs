@@ -79,12 +79,16 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
-    public void WritesAndReadsBackBln()
+    public void WritesAndReadsBackBlnAndWritesTheMap()
     {
         string dir = Run("""
             ImportOGR|features.geojson|*|*|NOREPROJ
             ExportBLN|*|all
+            ExportMap|map.bin
             """);
+        // the map holds the three polygons, the first with its four corners
+        using (var map = new BinaryReader(File.OpenRead(Path.Combine(dir, "map.bin"))))
+            Assert.Equal(new[] { 3, 4 }, new[] { map.ReadInt32(), map.ReadInt32() });
         _log.Clear();
         Run($"""
             ImportBLN|{Path.Combine(dir, "all_0.bln")}|*|NOREPROJ
