@@ -150,8 +150,8 @@ namespace EvviRex.scenProc.Steps
         }
 
         /// <summary>
-        /// Approximates a circle with a closed 32-segment ring. Index 32 has an angle of 2π and
-        /// lands back on the first point to close the ring. For example, a radius of 10 around
+        /// Approximates a circle with a closed 32-segment ring. Index 32 repeats the angle of index
+        /// 0, so the ring ends exactly on its first point. For example, a radius of 10 around
         /// (0,0) gives a first and last vertex of (10,0).
         /// </summary>
         private static BaseFeature CreateCircle(Vector3D center, double radius)
@@ -161,7 +161,7 @@ namespace EvviRex.scenProc.Steps
 
             for (int i = 0; i <= 32; i++)
             {
-                double angle = i * angleStep;
+                double angle = (i % 32) * angleStep;
                 double newX = center.X + (radius * Math.Cos(angle));
                 double newY = center.Y + (radius * Math.Sin(angle));
                 // The circle only bounds a 2D mask, so Z is left at 0.

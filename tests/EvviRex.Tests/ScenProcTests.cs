@@ -144,6 +144,7 @@ public class ScenProcTests : IReceiveEventLogMessages
             ProcessElevationRaster|RTYPE="dem"|SLOPE|String;RTYPE|slope|1;0
             SplitGrid|AGN|*
             AddAttributeSampleRaster|building="house"|RTYPE="photo"|CENTER|PIX
+            AddAttributeSampleRaster|building="house"|RTYPE="photo"|RADIUS|RAD|0|0.0004
             RasterToPolygon|RTYPE="photo"|0;100|String;DARK|yes
             MergeRasterFeatures|RTYPE="photo"|FROMFILE="sbimage.bmp"|A0;A1;B0;-1|String;MERGED|yes
             ExportGDAL|RTYPE="slope"|GTiff|slope|out|NONE
@@ -155,7 +156,7 @@ public class ScenProcTests : IReceiveEventLogMessages
         Assert.Equal(3, _log.Count(m => m.Message == "Read 1 features from file"));
         Assert.True(Logged("Read 1 features") && Logged("Created 1 SLOPE rasters"));
         // the house lies in the blue half of the photo
-        Assert.True(Logged("PIX_0:20|PIX_1:60|PIX_2:200"));
+        Assert.True(Logged("PIX_0:20|PIX_1:60|PIX_2:200|RAD_0:20|RAD_1:60|RAD_2:200"));
         Assert.True(Logged("Created 1 polygons") && Logged("Merged 1 raster features"));
         Assert.Single(Directory.GetFiles(Path.Combine(dir, "out"), "slope*.tif"));
         using var merged = OSGeo.GDAL.Gdal.Open(Directory.GetFiles(Path.Combine(dir, "out"), "merged*.tif").Single(), OSGeo.GDAL.Access.GA_ReadOnly);
