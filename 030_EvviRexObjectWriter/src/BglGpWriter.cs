@@ -26,8 +26,8 @@ namespace EvviRex.Object.Writer
         ///     Initializes an instance of the BglGpWriter class, which is used to write ground polygon scenery files.
         /// </summary>
         public BglGpWriter() : base(new[] { "bgl" },
-            new[] { "FS2002 style ground polygon BGL file" }, new[] { ShortFormat.BglGp },
-            new[] { MultipleRepresentationSupport.NotSupported })
+            new[] { "FS2002 style ground polygon BGL file" }, new[] { ShortFormat.BGL_GP },
+            new[] { MultipleRepresentationSupport.None })
         {
         }
 
@@ -39,7 +39,7 @@ namespace EvviRex.Object.Writer
         {
             if (string.IsNullOrEmpty(outLine.Data) == false)
             {
-                var messageLevel = EventLogLevel.Verbose;
+                var messageLevel = EventLogLevel.Information;
                 string message = outLine.Data;
                 // Any output line containing "Error" is logged as an error. All other tool output
                 // is logged as verbose.
@@ -72,10 +72,10 @@ namespace EvviRex.Object.Writer
             }
 
             // Get the BGL name
-            string bglName = $@"{Path.GetDirectoryName(filename)}\{Path.GetFileNameWithoutExtension(filename)}.bgl";
+            string bglName = Path.Combine(Path.GetDirectoryName(filename), $"{Path.GetFileNameWithoutExtension(filename)}.bgl");
 
             // Get the SCA file name.
-            string scaName = $@"{Path.GetDirectoryName(filename)}\{Path.GetFileNameWithoutExtension(filename)}.sca";
+            string scaName = Path.Combine(Path.GetDirectoryName(filename), $"{Path.GetFileNameWithoutExtension(filename)}.sca");
 
             // Get the temporary SCA name
             string tempScaName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -84,7 +84,7 @@ namespace EvviRex.Object.Writer
             string path = Path.GetDirectoryName(filename);
 
             // Use the SCA writer to write the SCA file, and then use the scasm class to assemble the SCA file.
-            _scaWriter.Write(tempScaName, scenery, ShortFormat.ScaGp);
+            _scaWriter.Write(tempScaName, scenery, ShortFormat.SCA_GP);
 
             // Both output streams are redirected and read asynchronously, so the tool cannot block
             // on a full pipe while WaitForExit waits.

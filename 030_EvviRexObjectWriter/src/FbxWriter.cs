@@ -22,7 +22,7 @@ namespace EvviRex.Object.Writer
         /// <summary>
         /// One format is registered: the fbx extension with the ASCII FBX description.
         /// </summary>
-        public FbxWriter() : base(new[] { "fbx" }, new[] { "Autodesk FBX (ASCII)" }, new[] { ShortFormat.FBXASCII }, new MultipleRepresentationSupport[1])
+        public FbxWriter() : base(new[] { "fbx" }, new[] { "Autodesk FBX (ASCII)" }, new[] { ShortFormat.FBX_ASCII }, new MultipleRepresentationSupport[1])
         {
         }
 
@@ -484,7 +484,7 @@ namespace EvviRex.Object.Writer
                 Vector3D translation = transformation.GetTranslation();
                 // The rotation is taken in XYZ order, which matches the RotationOrder 0 default in
                 // the Model template.
-                Vector3D rotation = transformation.GetRotation(AxisRotationOrder.XYZ);
+                Vector3D rotation = transformation.GetRotation(AxisRotationOrder.XYZ_Intrinsic);
                 Vector3D scale = transformation.GetScales();
                 // The key uses the node's list position. WriteConnections rebuilds the same key
                 // for parent, child and part links.

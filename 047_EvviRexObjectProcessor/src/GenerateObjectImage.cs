@@ -80,10 +80,10 @@ namespace EvviRex.Object.Processor
         {
             // No extension is added here. The path is passed without one, together with Format, to
             // the handler.
-            string filepath = OutputFolder + "\\";
+            string filepath = OutputFolder + Path.DirectorySeparatorChar;
             if (FilenameSubFolder)
             {
-                filepath += Path.GetFileName(obj.FilePath) + "\\";
+                filepath += Path.GetFileName(obj.FilePath) + Path.DirectorySeparatorChar;
             }
 
             if (ImageName == ImageNameClass.FSXGUID)
@@ -93,7 +93,7 @@ namespace EvviRex.Object.Processor
             }
             else if (ImageName == ImageNameClass.FS2004GUID)
             {
-                filepath += GuidConverter.FSXtoFS2004(obj.Guid);
+                filepath += EvviRex.Utils.FS.GuidConverter.FSXtoFS2004(obj.Guid);
             }
             else if (ImageName == ImageNameClass.ObjectName)
             {

@@ -1,4 +1,5 @@
 using EvviRex.Interfaces.Events;
+using EvviRex.Object.Writer;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Processor;
 using OSGeo.OGR;
@@ -342,5 +343,99 @@ public class ScenProcTests : IReceiveEventLogMessages
         Assert.Contains("lanes", attributes.Keys);
         Assert.Equal(AttributeType.Integer, attributes["NEWATTR"].AttributeType);
         AttributeSummaryDictionary.Instance.Clear();
+    }
+
+    /// <summary>Points the writers and the export steps at the SDK tool stand-ins beside the tests.</summary>
+    private static void UseSdkToolStandIns()
+    {
+        string tools = Path.Combine(AppContext.BaseDirectory, "Tools");
+        ObjectWriterSettingsWrapper.Reset();
+        ObjectWriterSettingsWrapper.WriteTextures = false;
+        ObjectWriterSettingsWrapper.FSX_XtoMDLPath = Path.Combine(tools, "XtoMDL.exe");
+        ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(tools, "BGLComp.exe");
+        ObjectWriterSettingsWrapper.shp2vecPath = Path.Combine(tools, "shp2vec.exe");
+        ObjectWriterSettingsWrapper.resamplePath = Path.Combine(tools, "resample.exe");
+        ObjectWriterSettingsWrapper.Msfs2020FsPackageToolPath = Path.Combine(tools, "FSPackageTool.exe");
+    }
+
+    [Fact]
+    public void ExportsObjectsToBglTscTerrainVectorsAndMsfsPackages()
+    {
+        UseSdkToolStandIns();
+        string dir = Run($"""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            SplitGrid|AGN|*
+            CreateXMLLibObj|natural="tree"|{Guid1}|0|0|0|1|NOSHADOW
+            CreateXMLExcludeRectangle|landuse="forest"|EXCLUDE_ALL
+            ExportBGL|FSX|objs|out|KEEPXML
+            CreateAF2Object|natural="tree"|tree01|hdg
+            CreateAF2Plant|natural="tree"|5;10|0|trees|oak
+            ExportTSC|out|area
+            CreateTVecRoad|highway="residential"|{Guid1}
+            ExportTVecBGL|out|vec
+            CreateMSFSExclude|landuse="forest"|EXCLUDE_ROAD
+            ExportMSFS|MSFS2020|scene|proj|out|COMPILE_PACKAGE
+            """);
+        string @out = Path.Combine(dir, "out");
+        Assert.True(File.Exists(Path.Combine(@out, "objs.bgl")));
+        Assert.Contains("LibraryObject", File.ReadAllText(Path.Combine(@out, "objs.xml")));
+        string tsc = File.ReadAllText(Path.Combine(@out, "area.tsc"));
+        Assert.Contains("<[string8][cultivation][area_cultivation.toc]>", tsc);
+        Assert.Contains("<[string8][geometry][tree01]>", tsc);
+        Assert.Contains("<[string8][species][oak]>", File.ReadAllText(Path.Combine(@out, "area_cultivation.toc")));
+        Assert.True(Logged("stand-in shp2vec wrote"));
+        Assert.True(File.Exists(Path.Combine(@out, "Packages", "proj", "layout.json")));
+        Assert.NotEmpty(Directory.GetFiles(Path.Combine(@out, "PackageSources", "scene"), "*.xml"));
+    }
+
+    [Fact]
+    public void ExportsRastersThroughResample()
+    {
+        UseSdkToolStandIns();
+        string dir = Run("""
+            ImportGDAL|photo.tif|*|NOREPROJ|String;RTYPE|photo
+            ImportGDAL|dem.tif|*|NOREPROJ|String;RTYPE|dem
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            ExportResampleElevationBGL|RTYPE="dem"|NONE|out|elev
+            ExportResampleSeasonBGL|landuse="forest"|3-5|6-8|9-11|12|1-2|NONE|out|season
+            SplitGrid|AGN|*
+            ExportResamplePhotorealBGL|pass.tf2|RTYPE="photo"|NONE|85|-1;-1;-1|-1;-1|-1;-1|DAY|*|out|photo
+            """);
+        foreach (string bgl in new[] { "elev.bgl", "season.bgl", "photo.bgl" })
+            Assert.True(File.Exists(Path.Combine(dir, "out", bgl)), bgl);
+
+        _log.Clear();
+        ObjectWriterSettingsWrapper.resamplePath = "";
+        Run("""
+            ImportGDAL|dem.tif|*|NOREPROJ
+            ExportResampleElevationBGL|*|NONE|out|elev
+            """);
+        Assert.True(Logged("Resample path not specified", EventLogLevel.Error));
+    }
+
+    [Fact]
+    public void Builds3DBuildingsIntoBgl()
+    {
+        UseSdkToolStandIns();
+        string dir = Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            SplitGrid|AGN|*
+            Create3DBuilding|building<>""|height|0|GABLED|30|0|0|0|NONE|tex.bt2|walls|tex.bt2|walls
+            ExportBGL|FSX|bld|out|KEEPXML;KEEPMDL
+            """);
+        Assert.True(Logged("Created 2 buildings"));
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(Path.Combine(dir, "out", "bld.xml")), "<ModelData ").Count);
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "out"), "bld_*.mdl").Length);
+
+        // MergeScene joins the two buildings into one model with one placement
+        dir = Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            SplitGrid|AGN|*
+            Create3DBuilding|building<>""|height|0|GABLED|30|0|0|0|NONE|tex.bt2|walls|tex.bt2|walls
+            MergeScene
+            ExportBGL|FSX|bld|out|KEEPMDL
+            """);
+        Assert.True(Logged("Merged 2 objects into scene, 0 objects skipped."));
+        Assert.Single(Directory.GetFiles(Path.Combine(dir, "out"), "bld_*.mdl"));
     }
 }
