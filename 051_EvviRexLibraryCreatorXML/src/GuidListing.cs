@@ -31,16 +31,16 @@ namespace EvviRex.LibraryCreatorXML
         {
             if (objectRef.HasStatistics())
             {
-                // Only FS6 entries get their GUID converted before writing; every other version
+                // Only FS2004 entries get their GUID converted before writing; every other version
                 // keeps it as stored.
-                if (objectRef.Statistics.Version == FsVersion.FS6)
+                if (objectRef.Statistics.Version == FsVersion.FS2004)
                 {
                     txtFile.WriteLine("{0} {1}", GuidConverter.FSXtoFS2004(objectRef.GUID), objectRef.Statistics.Name);
                 }
                 else
                 {
                     // Doubled braces in the format string emit literal braces, so the GUID is
-                    // written wrapped as {guid}. The FS6 branch above writes the converted GUID
+                    // written wrapped as {guid}. The FS2004 branch above writes the converted GUID
                     // with no braces.
                     txtFile.WriteLine("{{{0}}} {1}", objectRef.GUID, objectRef.Statistics.Name);
                 }

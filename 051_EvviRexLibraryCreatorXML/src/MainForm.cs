@@ -10,6 +10,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Color = System.Drawing.Color;
+using GuidConverter = EvviRex.Utils.FS.GuidConverter;
 
 namespace EvviRex.LibraryCreatorXML
 {
@@ -89,7 +91,7 @@ namespace EvviRex.LibraryCreatorXML
             // still appears in it. Settings reach disk only on close.
             LibraryCreatorXMLSettings.Default.RecentFiles = LastOpenedFiles.SetRecentlyUsedFile(filename, sourceCollection);
 
-            var reader = _objectReaderFactory.CreateReader(ObjectReaderType.LibraryCreatorEx) as XmlReader;
+            var reader = _objectReaderFactory.CreateReader(ObjectReaderType.Xml) as XmlReader;
             reader.ReadModelDataAsReference = true;
             activeScenery = reader.Read(filename, null);
 
@@ -121,7 +123,7 @@ namespace EvviRex.LibraryCreatorXML
 
                 // FS2004 libraries show GUIDs in the form GuidConverter produces for FS2004. Other
                 // versions show the standard Guid string.
-                if (activeScenery.Version == FsVersion.Fs2004)
+                if (activeScenery.Version == FsVersion.FS2004)
                     AddTreeNode(Path.GetFileNameWithoutExtension(objRef.Path), GuidConverter.FSXtoFS2004(guid), objRef.Path, name, modelFound);
                 else
                     AddTreeNode(Path.GetFileNameWithoutExtension(objRef.Path), guid.ToString(), objRef.Path, name, modelFound);
@@ -165,15 +167,15 @@ namespace EvviRex.LibraryCreatorXML
             }
 
             // When there is no library, or the version is not one listed here, the label is blank.
-            if (activeScenery != null && activeScenery.Version == FsVersion.Fsx)
+            if (activeScenery != null && activeScenery.Version == FsVersion.FSX)
                 lblVersion.Text = "FSX";
-            else if (activeScenery != null && activeScenery.Version == FsVersion.Fs2004)
+            else if (activeScenery != null && activeScenery.Version == FsVersion.FS2004)
                 lblVersion.Text = "FS2004";
-            else if (activeScenery != null && activeScenery.Version == FsVersion.P3DV2)
+            else if (activeScenery != null && activeScenery.Version == FsVersion.Prepar3Dv2)
                 lblVersion.Text = "P3D v2";
-            else if (activeScenery != null && activeScenery.Version == FsVersion.P3DV4)
+            else if (activeScenery != null && activeScenery.Version == FsVersion.Prepar3Dv4)
                 lblVersion.Text = "P3D v4";
-            else if (activeScenery != null && activeScenery.Version == FsVersion.P3DV442)
+            else if (activeScenery != null && activeScenery.Version == FsVersion.Prepar3Dv44)
                 lblVersion.Text = "P3D v4.4";
             else
                 lblVersion.Text = "";
@@ -217,7 +219,7 @@ namespace EvviRex.LibraryCreatorXML
         private bool CheckValidMDL(ObjectReference objRef)
         {
             // Check that valid MDL
-            if (objRef.Statistics.Version == FsVersion.None)
+            if (objRef.Statistics.Version == FsVersion.Unknown)
             {
                 MessageBox.Show(objRef.Path + " is not a valid MDL file", Application.ProductName,
                                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -226,12 +228,12 @@ namespace EvviRex.LibraryCreatorXML
             }
 
             // An FS2004 library accepts only FS2004 models.
-            bool mixedFs2004 = activeScenery.Version == FsVersion.Fs2004 &&
+            bool mixedFs2004 = activeScenery.Version == FsVersion.FS2004 &&
                                 activeScenery.Version != objRef.Statistics.Version;
             // A library at FSX or any later version rejects FS2004 models. This depends on later
             // simulator versions having higher enum values than Fsx.
-            bool mixedFsx = ((int)activeScenery.Version >= (int)FsVersion.Fsx) &&
-                            objRef.Statistics.Version == FsVersion.Fs2004;
+            bool mixedFsx = ((int)activeScenery.Version >= (int)FsVersion.FSX) &&
+                            objRef.Statistics.Version == FsVersion.FS2004;
 
             if (mixedFs2004 || mixedFsx)
             {
@@ -257,7 +259,7 @@ namespace EvviRex.LibraryCreatorXML
             objRef.Path = filename;
             objRef.Statistics = reader.GetStatistics(filename);
 
-            if (objRef.Statistics.Version == FsVersion.Fs2004)
+            if (objRef.Statistics.Version == FsVersion.FS2004)
                 objRef.Statistics.Guid = Guid.NewGuid(); // Get new GUID
 
             // The reference GUID and the statistics GUID are kept equal. Replace and Edit GUID set
@@ -388,7 +390,7 @@ namespace EvviRex.LibraryCreatorXML
             // Once the library is empty it returns to None, so the version check starts over with
             // the next model added.
             if (activeScenery.ObjectReferenceList.Count == 0)
-                activeScenery.Version = FsVersion.None;
+                activeScenery.Version = FsVersion.Unknown;
         }
 
         private void mnuFileNew_Click(object sender, EventArgs e)
@@ -397,7 +399,7 @@ namespace EvviRex.LibraryCreatorXML
             activeScenery = new Scenery();
             // A new library has no version until its first model is added. "unnamed" is what
             // appears in the title bar.
-            activeScenery.Version = FsVersion.None;
+            activeScenery.Version = FsVersion.Unknown;
             activeScenery.Path = "unnamed";
 
             PopulateTree();
@@ -464,7 +466,7 @@ namespace EvviRex.LibraryCreatorXML
                 EnsureParentSelected();
 
                 // if Fs2004 reference already exists, then preserve GUID of existing node
-                if (activeScenery.Version == FsVersion.Fs2004)
+                if (activeScenery.Version == FsVersion.FS2004)
                 {
                     ObjectReference existingObjRef = activeScenery.ObjectReferenceList[this.tvwMDL.SelectedNode.Index];
                     objRef.GUID = existingObjRef.GUID;
@@ -496,7 +498,7 @@ namespace EvviRex.LibraryCreatorXML
                     SBuilderListing sbuilderListing = new SBuilderListing(activeScenery);
                     // The SBuilder list is always written in the FS2004 format, whatever the
                     // library version.
-                    sbuilderListing.Create(fileDialog.FileName, FsVersion.Fs2004);
+                    sbuilderListing.Create(fileDialog.FileName, FsVersion.FS2004);
                 }
             }
         }
@@ -542,7 +544,7 @@ namespace EvviRex.LibraryCreatorXML
                 ObjectReference objRef = activeScenery.ObjectReferenceList[tvwMDL.SelectedNode.Index];
                 // The format follows the model's version, not the library's, and matches the GUID
                 // form shown in the tree.
-                if (objRef.Statistics.Version == FsVersion.Fs2004)
+                if (objRef.Statistics.Version == FsVersion.FS2004)
                     Clipboard.SetDataObject(GuidConverter.FSXtoFS2004(objRef.GUID));
                 else
                     Clipboard.SetDataObject(objRef.GUID.ToString());
@@ -591,7 +593,7 @@ namespace EvviRex.LibraryCreatorXML
                     SBuilderListing sbuilderListing = new SBuilderListing(activeScenery);
                     // The SBuilderX list is always written in the FSX format, whatever the library
                     // version.
-                    sbuilderListing.Create(fileDialog.FileName, FsVersion.Fsx);
+                    sbuilderListing.Create(fileDialog.FileName, FsVersion.FSX);
                 }
             }
         }
@@ -664,7 +666,7 @@ namespace EvviRex.LibraryCreatorXML
             // GUIDs can be edited only in FS2004 libraries. Other versions take the GUID from the
             // model file. The menu is attached only to tree nodes, which exist only while a
             // library is loaded.
-            editGUIDToolStripMenuItem.Enabled = activeScenery.Version == FsVersion.Fs2004;
+            editGUIDToolStripMenuItem.Enabled = activeScenery.Version == FsVersion.FS2004;
         }
 
         private void editGUIDToolStripMenuItem_Click(object sender, EventArgs e)

@@ -50,7 +50,7 @@ namespace EvviRex.LibraryCreatorXML
             radiusY = Math.Max(Math.Abs(objectRef.Statistics.BoundingBox.Min.Y), Math.Abs(objectRef.Statistics.BoundingBox.Max.Y));            
             depth = (int)Math.Round(2 * radiusY);
             width = (int)Math.Round(2 * radiusX);
-            if (version == FsVersion.Fs9)
+            if (version == FsVersion.FS2004)
             {
                 // Older format: the identifier is converted from the GUID and written without
                 // braces, with a 1 before the width.

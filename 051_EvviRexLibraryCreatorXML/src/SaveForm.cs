@@ -203,13 +203,13 @@ namespace EvviRex.LibraryCreatorXML
             var xmlWriter = new XmlWriter();
             xmlWriter.UseRelativePaths = useRelativePaths;
             // Only FS2002 gets its own XML dialect. Every other version is written as FS2004 XML.
-            if (activeScenery.Version == FsVersion.Fs2002)
+            if (activeScenery.Version == FsVersion.FS2002 || activeScenery.Version == FsVersion.FS2004)
             {
-                xmlWriter.Write(txtXMLName.Text, activeScenery, ShortFormat.XmlFs2002);
+                xmlWriter.Write(txtXMLName.Text, activeScenery, ShortFormat.XML_9);
             }
             else
             {
-                xmlWriter.Write(txtXMLName.Text, activeScenery, ShortFormat.XmlFs2004);
+                xmlWriter.Write(txtXMLName.Text, activeScenery, ShortFormat.XML_X);
             }
         }
 
@@ -222,20 +222,20 @@ namespace EvviRex.LibraryCreatorXML
             // before anything is written.
             switch (activeScenery.Version)
             {
-                case FsVersion.Fs2002:
-                    bglVersion = ShortFormat.Fs2002;
+                case FsVersion.FS2002:
+                    bglVersion = ShortFormat.BGL_9;
                     break;
-                case FsVersion.Fs2004:
-                    bglVersion = ShortFormat.Fs2004;
+                case FsVersion.FS2004:
+                    bglVersion = ShortFormat.BGL_9;
                     break;
-                case FsVersion.Fsx:
-                    bglVersion = ShortFormat.Fsx;
+                case FsVersion.FSX:
+                    bglVersion = ShortFormat.BGL_X;
                     break;
-                case FsVersion.Fs2006:
-                    bglVersion = ShortFormat.Fs2006;
+                case FsVersion.FSX_SteamEdition:
+                    bglVersion = ShortFormat.BGL_X;
                     break;
-                case FsVersion.Fs2008:
-                    bglVersion = ShortFormat.Fs2008;
+                case FsVersion.Prepar3D:
+                    bglVersion = ShortFormat.BGL_X;
                     break;
                 default:
                     throw new NotSupportedException(string.Format("FS version {0} is not supported", activeScenery.Version));
