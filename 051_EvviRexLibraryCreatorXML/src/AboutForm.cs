@@ -18,7 +18,7 @@ namespace EvviRex.LibraryCreatorXML
             MaximizeBox = false;
             MinimizeBox = false;
             var lblName = new Label { Text = Application.ProductName, Font = new Font(Font, FontStyle.Bold), Location = new Point(12, 12), AutoSize = true };
-            var lblVersion = new Label { Name = "lblVersion", Text = "Version " + Application.ProductVersion, Location = new Point(12, 40), AutoSize = true };
+            var lblVersion = new Label { Name = "lblVersion", Text = "Version " + GetType().Assembly.GetName().Version, Location = new Point(12, 40), AutoSize = true };
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(213, 75) };
             Controls.AddRange(new Control[] { lblName, lblVersion, ok });
             AcceptButton = ok;

@@ -32,7 +32,8 @@ namespace EvviRex.LibraryCreatorXML
             // XML path (see the end of cmdSave_Click), so reopening for the same library finds the
             // earlier BGL location.
             var path = CheckPreviousBGLPath(activeScenery.Path);            
-            eventLog.Visible = false;
+            // hidden once shown: under Mono the event log, created hidden, never maps when shown later
+            Shown += (sender, e) => eventLog.Visible = false;
             // The stored entry may name any file, so only its extension is forced to .bgl.
             txtBGLName.Text = Path.ChangeExtension(path, ".bgl");
             txtXMLName.Text = Path.ChangeExtension(activeScenery.Path, ".xml");
