@@ -111,9 +111,9 @@ public class XmlReader : ObjectReader
         // than being skipped.
         var mdlFile = modelData.Attributes!.GetNamedItem("sourceFile").Value;
 
-        // A path with no drive colon counts as relative and is joined to the XML file's own folder
+        // A path that is not rooted (no drive colon, no leading slash) is joined to the XML file's own folder
         // with a backslash, e.g. "models\a.mdl" beside "C:\s\x.xml" becomes "C:\s\models\a.mdl".
-        if (!mdlFile.Contains(":"))
+        if (!Path.IsPathRooted(mdlFile))
             mdlFile = string.Format("{0}\\{1}", Path.GetDirectoryName(filename), mdlFile);
 
         var mdlGuid = Guid.Empty;
