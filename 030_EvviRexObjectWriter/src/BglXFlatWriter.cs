@@ -22,8 +22,8 @@ namespace EvviRex.Object.Writer
         ///     Initializes an instance of the BglXFlatWriter class, which can write FSX flatten BGL scenery files.
         /// </summary>
         public BglXFlatWriter() : base(new[] { "bgl" },
-            new[] { "FSX flatten BGL file" }, new[] { ShortFormat.BglFlat },
-            new[] { MultipleRepresentationSupport.NotSupported })
+            new[] { "FSX flatten BGL file" }, new[] { ShortFormat.BGL_FLATTEN },
+            new[] { MultipleRepresentationSupport.None })
         {
         }
 
@@ -36,7 +36,7 @@ namespace EvviRex.Object.Writer
             var message = outLine.Data;
             if (string.IsNullOrEmpty(message) == false)
             {
-                RaiseLogEvent(message, EventLogLevel.Verbose, "shp2vec");
+                RaiseLogEvent(message, EventLogLevel.Information, "shp2vec");
             }
         }
 
@@ -94,8 +94,8 @@ namespace EvviRex.Object.Writer
             string filenameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
 
             // The name of the temporary SHP and XML files.
-            string shpFileName = $"{path}\\FLX_{filenameWithoutExtension}.shp";
-            string xmlFileName = $"{path}\\FLX_{filenameWithoutExtension}.xml";
+            string shpFileName = Path.Combine(path, $"FLX_{filenameWithoutExtension}.shp");
+            string xmlFileName = Path.Combine(path, $"FLX_{filenameWithoutExtension}.xml");
 
             // Check if all models in the scenery have a valid placement assigned
             foreach (ObjectModel model in scenery.ObjectModelList)
@@ -108,7 +108,7 @@ namespace EvviRex.Object.Writer
             }
 
             // Call the shp2vec exporter
-            _shpWriter.Write(shpFileName, scenery, ShortFormat.ShpFlat);
+            _shpWriter.Write(shpFileName, scenery, ShortFormat.SHP);
 
             // Write the meta data
             WriteXml(xmlFileName);
