@@ -122,8 +122,7 @@ public class LibraryCreatorTests : IDisposable
     public void SaveCompilesBglAndWritesEzSceneryText()
     {
         var folder = TempFolder();
-        ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-            "../../../../../stubs/sdk-tools/BGLComp/bin/Debug/net48/BGLComp.exe"));
+        ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tools", "BGLComp.exe");
         using var form = NewLibrary(Path.Combine(Data, "house.mdl"));
         using var save = NewSaveForm(form);
         Field<TextBox>(save, "txtBGLName").Text = Path.Combine(folder, "lib.bgl");
