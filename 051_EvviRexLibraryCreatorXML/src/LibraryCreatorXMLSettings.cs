@@ -5,7 +5,6 @@ namespace EvviRex.LibraryCreatorXML {
     /// User settings of the library creator: last used files, previous exports, recent files and
     /// the save options. Kept in memory until Save.
     /// </summary>
-    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal sealed partial class LibraryCreatorXMLSettings : global::System.Configuration.ApplicationSettingsBase {
         
         private static LibraryCreatorXMLSettings defaultInstance = ((LibraryCreatorXMLSettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new LibraryCreatorXMLSettings())));
