@@ -38,7 +38,7 @@ namespace EvviRex.scenProc.Steps
             List<string> attrTypes = ["_0", "_1", "_2", "_3"];
             foreach (string type in attrTypes)
             {
-                attributeSummaries.TryAdd(arguments[3] + type, new AttributeSummary(arguments[3] + type, AttributeType.Number));
+                attributeSummaries.TryAdd(arguments[3] + type, new AttributeSummary(arguments[3] + type, AttributeType.Double));
             }
         }
 
@@ -64,7 +64,7 @@ namespace EvviRex.scenProc.Steps
             double radius = 0;
             if (arguments.Length > 5) { radius = Converter.ToDouble(arguments[5]); }
 
-            RaiseEventLogMessage($"Adding attribute {attrName} based on rasters {filterPoly} to features {filterFeature}", EventLogLevel.Info);
+            RaiseEventLogMessage($"Adding attribute {attrName} based on rasters {filterPoly} to features {filterFeature}", EventLogLevel.Information);
             int count = 0;
 
             int curCell = 0;
@@ -126,7 +126,7 @@ namespace EvviRex.scenProc.Steps
                             else
                             {
                                 // Center value
-                                samples = raster.SamplePixel(feature.GetBoundingBox().Center, ref success, false, false, offset);
+                                samples = raster.SamplePixel(feature.GetBoundingBox().Center, out success, false, false, offset);
                                 if (!success) { RaiseEventLogMessage("Failed to read texture image", EventLogLevel.Error); }
                             }
 
@@ -146,12 +146,12 @@ namespace EvviRex.scenProc.Steps
                 curCell++;
             }
 
-            RaiseEventLogMessage($"Added attribute to {count} features", EventLogLevel.Info);
+            RaiseEventLogMessage($"Added attribute to {count} features", EventLogLevel.Information);
         }
 
         /// <summary>
-        /// Approximates a circle with a closed 32-segment ring. Index 32 has an angle of 2π and
-        /// lands back on the first point to close the ring. For example, a radius of 10 around
+        /// Approximates a circle with a closed 32-segment ring. Index 32 repeats the angle of index
+        /// 0, so the ring ends exactly on its first point. For example, a radius of 10 around
         /// (0,0) gives a first and last vertex of (10,0).
         /// </summary>
         private static BaseFeature CreateCircle(Vector3D center, double radius)
@@ -161,7 +161,7 @@ namespace EvviRex.scenProc.Steps
 
             for (int i = 0; i <= 32; i++)
             {
-                double angle = i * angleStep;
+                double angle = (i % 32) * angleStep;
                 double newX = center.X + (radius * Math.Cos(angle));
                 double newY = center.Y + (radius * Math.Sin(angle));
                 // The circle only bounds a 2D mask, so Z is left at 0.
