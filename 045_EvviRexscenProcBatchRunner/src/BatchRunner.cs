@@ -62,8 +62,7 @@ namespace EvviRex.scenProc.BatchRunner
 			else if (message is JobSucceeded)
 			{
 				Worker? worker = GetWorker(message.Topic);
-				// Assumes the worker has a current job; the outcome is recorded before the worker
-				// is marked idle and its job cleared.
+				// The outcome is recorded before the worker is marked idle and its job cleared.
 				ProcessJobDone(worker.CurrentJob, true);
 				worker.Status = WorkerStatus.Idle;
                 worker.CurrentJob = null;
@@ -112,6 +111,7 @@ namespace EvviRex.scenProc.BatchRunner
 		/// </summary>
 		private void ProcessJobDone(Job job, bool success)
 		{
+			if (job == null) return; // a worker this runner gave no job (e.g. one it had not heard of)
 			_jobsDone.Add(job);
             GuiEvents.Enqueue(new BatchRunnerGuiEvent(BatchRunnerGuiEventType.JobsDoneAddItem, job));
             // The log is saved before the status is set, so a saved log does not depend on the
@@ -172,9 +172,8 @@ namespace EvviRex.scenProc.BatchRunner
 				int	i = 0;
 				if (ProcessRandomOrder)
 				{
-					// The upper bound of Next is exclusive, so the last queued job is never picked
-					// at random while more than one job is queued.
-					i = Utils.RandomHelper.Instance.Next(0, _jobsQueue.Count - 1);
+					// The upper bound of Next is exclusive, so any queued job may be picked.
+					i = Utils.RandomHelper.Instance.Next(0, _jobsQueue.Count);
 				}
 
 				// The job is published before it is removed from the queue, so index i is still
