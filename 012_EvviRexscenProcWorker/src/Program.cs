@@ -7,12 +7,12 @@ using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Messages;
 using EvviRex.scenProc.Processor;
 using EvviRex.Utils;
-using EvviRex.Interfaces;
+using EvviRex.Interfaces.Interfaces;
 // ReSharper disable LocalizableElement
 
 namespace EvviRex.scenProcWorker
 {
-    class Program
+    public class Program
     {
         private enum CtrlType
         {
@@ -57,7 +57,7 @@ namespace EvviRex.scenProcWorker
         {
             var publisherPort = 8000;
             var subscriberPort = 8001;
-            var hostAddress = IpAddress.GetLocalIPAddress();
+            var hostAddress = IpAddress.GetLocalIpAddress();
             if (args.Length > 0)
             {
                 // Positional arguments override the defaults: publisher port, then subscriber
@@ -114,7 +114,9 @@ namespace EvviRex.scenProcWorker
                 // A cancelled or timed-out job leaves the processor in an unknown state, so a
                 // fresh process is started with the same ports and host instead of reusing this
                 // one.
-                Process.Start(Assembly.GetEntryAssembly().Location,$"{publisherPort} {subscriberPort} {hostAddress}");
+                // Started from the batch runner's executable, the first argument selects worker mode.
+                var workerMode = Assembly.GetEntryAssembly() == typeof(Program).Assembly ? "" : "worker ";
+                Process.Start(Assembly.GetEntryAssembly().Location,$"{workerMode}{publisherPort} {subscriberPort} {hostAddress}");
             }
             // Cleanup runs after the replacement has started; the new process recreates its temp
             // folder in its own constructor.

@@ -3,11 +3,12 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading;
 using System.Timers;
-using EvviRex.Interfaces;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Messages;
 using EvviRex.scenProc.Processor;
-using EvviRex.FSUtils;
+using EvviRex.Utils.FS;
 using EvviRex.Object.Writer;
 using EvviRex.Utils;
 
@@ -17,7 +18,7 @@ namespace EvviRex.scenProcWorker
     /// <summary>
     /// Encapsulates the processing of a scenario on the local machine
     /// </summary>
-    public class Worker : IReceiveEventLogMessage
+    public class Worker : IReceiveEventLogMessages
     {
         private readonly ISceneryProcessor _processor;
         private EventLogLevel _highestMessageLevel;
@@ -231,9 +232,9 @@ namespace EvviRex.scenProcWorker
         private void CheckSettings()
         {
             var fSettings = new FsUtilsSettingsWrapper();
-            fSettings.AutoDetectSettings();
+            FsUtilsSettingsWrapper.AutoDetectSettings();
             var oSettings = new ObjectWriterSettingsWrapper();
-            oSettings.AutoDetectSettings();
+            ObjectWriterSettingsWrapper.AutoDetectSettings();
             
             // Experimental processing steps are always enabled for jobs run by this worker.
             scenProcDataModelSettings.Default.UseExperimentalSteps = true;
@@ -324,6 +325,17 @@ namespace EvviRex.scenProcWorker
             {
                 SendWorkerExited();
                 Alive = false;
+            }
+        }
+
+        /// <summary>
+        /// Log messages of the processor and its steps, from the event hub
+        /// </summary>
+        public void OnEventLogMessages(List<EventLogMessage> logMessages)
+        {
+            foreach (var m in logMessages)
+            {
+                OnEventLogMessage(m.Message, m.Sender, m.Time, m.Level, m.Action);
             }
         }
 
