@@ -443,7 +443,7 @@ namespace EvviRex.scenProc.BatchRunner
                 var jobsSerializer = new DataContractSerializer(typeof(List<Job>));
 
                 // serialize jobs list to disk
-                jobsSerializer.WriteObject(fileStream, this.batchRunner.JobsQueue);
+                jobsSerializer.WriteObject(fileStream, this.batchRunner.JobsQueue.ToList());
 
                 // close file
                 fileStream.Close();
