@@ -238,6 +238,8 @@ namespace EvviRex.scenProcWorker
             
             // Experimental processing steps are always enabled for jobs run by this worker.
             scenProcDataModelSettings.Default.UseExperimentalSteps = true;
+            // The processor listed its steps before this: it lists them again with the experimental ones.
+            EventDistributor.Instance.OnTriggerConfigurationReload(ConfigurationChange.ReloadSteps);
         }
 		
         /// <summary>

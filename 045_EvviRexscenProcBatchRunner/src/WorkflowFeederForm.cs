@@ -19,7 +19,7 @@ namespace EvviRex.scenProc.BatchRunner
 
         private Workflow workflow = new Workflow();
         private readonly ToolStripButton cmdFeed = new ToolStripButton("Feed jobs") { CheckOnClick = true };
-        private readonly ToolStripTextBox txtTile = new ToolStripTextBox();
+        private readonly TextBox txtTile = new TextBox { Dock = DockStyle.Top };
         private readonly PictureBox picMap = new PictureBox { Dock = DockStyle.Fill, BackColor = Color.White };
         private readonly PropertyGrid propScript = new PropertyGrid { Dock = DockStyle.Right, Width = 260 };
 
@@ -29,12 +29,12 @@ namespace EvviRex.scenProc.BatchRunner
             toolStrip.Items.Add("Open workflow", null, (s, e) => OpenWorkflow());
             toolStrip.Items.Add("Save workflow", null, (s, e) => SaveWorkflow());
             toolStrip.Items.Add("Add script", null, (s, e) => AddScript());
-            toolStrip.Items.Add(txtTile);
             toolStrip.Items.Add("Add tile", null, (s, e) => { workflow.AddTile(txtTile.Text); picMap.Invalidate(); });
             toolStrip.Items.Add(cmdFeed);
             picMap.Paint += (s, e) => DrawMap(e.Graphics, picMap.Size);
             Controls.Add(picMap);
             Controls.Add(propScript);
+            Controls.Add(txtTile);
             Controls.Add(toolStrip);
             ClientSize = new Size(800, 500);
             Text = "Workflow feeder";
