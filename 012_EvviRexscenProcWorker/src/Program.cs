@@ -6,6 +6,7 @@ using System.Reflection;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Messages;
 using EvviRex.scenProc.Processor;
+using EvviRex.scenProc.Editor;
 using EvviRex.Utils;
 using EvviRex.Interfaces.Interfaces;
 // ReSharper disable LocalizableElement
