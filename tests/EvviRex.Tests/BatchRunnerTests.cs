@@ -9,7 +9,7 @@ using Xunit;
 
 namespace EvviRex.Tests
 {
-    public class BatchRunnerTests
+    public partial class BatchRunnerTests
     {
         private static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
