@@ -52,6 +52,15 @@ namespace EvviRex.Utils
             {
                 text = text.Trim('{', '}').Replace("X=", "").Replace("Y=", "");
             }
+            // PointF and RectangleF have no converter; their ToString() form is read back here.
+            if (propertyType == typeof(PointF))
+            {
+                return PointUtils.FromStringF(text);
+            }
+            if (propertyType == typeof(RectangleF))
+            {
+                return RectangleUtils.FromStringF(text);
+            }
             TypeConverter converter = TypeDescriptor.GetConverter(propertyType);
             try
             {

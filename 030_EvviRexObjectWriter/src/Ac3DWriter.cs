@@ -46,7 +46,7 @@ namespace EvviRex.Object.Writer
       private static ObjectModel PrepareObject(ObjectModel objectModel)
       {
          var objectModelClone = objectModel.Clone();
-         new AnimationFixer() { AnimationFrame = 0.0 }.Perform(objectModelClone);
+         new AnimationFixer(null) { AnimationFrame = 0.0 }.Perform(objectModelClone, null);
          
          SceneGraphNode rootNode = new SceneGraphNode();
 
@@ -76,7 +76,7 @@ namespace EvviRex.Object.Writer
 
                rootNode.AddChild(objectModelClone.RootNode);
 
-               ObjectModel output = new ObjectModel(UpAxis.Z_UP, -999);
+               ObjectModel output = new ObjectModel(UpAxis.RightHandedZUp, -999);
                output.RootNode = rootNode;
 
                output.OptimizeSceneGraph();

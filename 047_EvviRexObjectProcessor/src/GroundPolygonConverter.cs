@@ -1,4 +1,3 @@
-using EvviRex.Interfaces;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Object.DataModel;
@@ -68,14 +67,14 @@ namespace EvviRex.Object.Processor
 
         /// <summary>
         /// Asks any subscriber to convert the textures; nothing happens when no handler is
-        /// attached. XP11 gets DDS output, every other version KTX2.
+        /// attached. Every version gets DDS output (no KTX2 writer exists).
         /// </summary>
         private void ConvertGroundObjectTextures(ObjectModel obj)
         {
             ConvertTexturesParameters ctp = new ConvertTexturesParameters
             {
                 ObjectModel = obj,
-                TextureFormat = FsVersion == FsVersion.XP11 ? TextureFormatWrite.Dds : TextureFormatWrite.Ktx2,
+                TextureFormat = FsVersion == FsVersion.XP11 ? TextureFormatWrite.DDS : TextureFormatWrite.DDS,
                 OverwriteExistingTextures = OverwriteExistingTextures,
                 OutputPath = TextureFolder
             };
@@ -109,7 +108,7 @@ namespace EvviRex.Object.Processor
         {
             foreach (ObjectModel om in scenery.ObjectModelList)
             {
-                om.Rotate(0, 0, -Heading, AxisRotationOrder.ZYX);
+                om.Rotate(0, 0, -Heading, AxisRotationOrder.ZYX_Intrinsic);
             }
         }
         
