@@ -8,6 +8,9 @@ using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
+using FsVersion = EvviRex.Utils.FS.FsVersion;
+using ShortFormat = EvviRex.Interfaces.Interfaces.ShortFormat;
+using EventLogLevel = EvviRex.Interfaces.Events.EventLogLevel;
 
 /// <summary>
 /// Export to the MSFS XML and glTF format, optionally starts the packager.
@@ -50,7 +53,7 @@ public class ExportMsfs : ProcStep
             return;
         }
 
-        this.RaiseEventLogMessage($"Exporting for {msfsVersion} with basename {outputBasename} to folder {outputFolder}", EventLogLevel.Info);
+        this.RaiseEventLogMessage($"Exporting for {msfsVersion} with basename {outputBasename} to folder {outputFolder}", EventLogLevel.Information);
 
         int numCells = cells.Count;
 
@@ -62,7 +65,7 @@ public class ExportMsfs : ProcStep
         {
             List<BaseFeature> exclude =
                 cell.FilteredFeatures(new FilterEvaluator("TVECTYPE=MSFS_EXCLUDE",
-                    FilterEvaluator.FilterObjectType.Features));
+                    FilterEvaluator.FilterObjectType.Feature));
             // A cell with only exclusion polygons still needs a project file, so either condition
             // is enough; the non-short-circuit | evaluates both sides but gives the same result
             // here.
@@ -110,7 +113,7 @@ public class ExportMsfs : ProcStep
             }
 
             // write exclude polygons, can be in cells without any other objects.
-            List<BaseFeature> exclude = cell.FilteredFeatures(new FilterEvaluator("TVECTYPE=MSFS_EXCLUDE", FilterEvaluator.FilterObjectType.Features));
+            List<BaseFeature> exclude = cell.FilteredFeatures(new FilterEvaluator("TVECTYPE=MSFS_EXCLUDE", FilterEvaluator.FilterObjectType.Feature));
             if (exclude.Count > 0)
             {
                 // Exclusion files go under PackageSources/scene inside the output folder, not next
@@ -137,6 +140,7 @@ public class ExportMsfs : ProcStep
             {
                 // The project file name is derived from the project name, e.g. "MyProject" gives
                 // "MyProject_Project.xml".
+                sceneryPackageWriter.MsfsVersion = MsfsVersionToFsVersion(msfsVersion);
                 sceneryPackageWriter.CompilePackage(outputProjectName + "_Project.xml", outputFolder);
 
             }
@@ -154,7 +158,7 @@ public class ExportMsfs : ProcStep
 
     static ShortFormat GetShortFormat(MsfsVersionValues msfsVersion)
     {
-        return msfsVersion == MsfsVersionValues.MSFS2024 ? ShortFormat.glTFMSFS2020 : ShortFormat.glTF;
+        return msfsVersion == MsfsVersionValues.MSFS2024 ? ShortFormat.MSFS_2024_PACKAGE : ShortFormat.MSFS_2020_PACKAGE;
     }
 
     // setting a name here so the model writer knows where to save it.
