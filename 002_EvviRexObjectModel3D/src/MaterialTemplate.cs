@@ -63,24 +63,6 @@ namespace EvviRex.ObjectModel3D
     }
 
     [Serializable()]
-    public class MaterialTemplateNightTexture : MaterialTemplate
-    {
-        public override string ToString()
-        {
-            return "Add Night Texture";
-        }
-
-        public override void Apply(ObjectModel obj, Material mat)
-        {
-            if (mat.DiffuseTexture != string.Empty && mat.EmissiveTexture == string.Empty)
-            {
-                mat.EmissiveTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.NightTextureSuffix);
-                mat.EmissiveMode = Material.EEmissiveMode.AdditiveNightOnly;
-            }
-        }
-    }
-
-    [Serializable()]
     public class MaterialTemplateTransparent : MaterialTemplate
     {
         public override string ToString()
@@ -212,23 +194,6 @@ namespace EvviRex.ObjectModel3D
                     object o = Convert.ChangeType(properties[info.Name], info.PropertyType);
                     info.SetValue(mat, o, null);
                 }
-            }
-        }
-    }
-
-    [Serializable()]
-    public class MaterialTemplateFresnelTexture : MaterialTemplate
-    {
-        public override string ToString()
-        {
-            return "Add Fresnel Texture";
-        }
-
-        public override void Apply(ObjectModel obj, Material mat)
-        {
-            if (mat.DiffuseTexture != string.Empty && mat.FresnelTexture == string.Empty)
-            {
-                mat.FresnelTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.FresnelTextureSuffix);
             }
         }
     }

@@ -72,4 +72,39 @@ namespace EvviRex.ObjectModel3D
             }
         }
     }
+
+    [Serializable()]
+    public class MaterialTemplateNightTexture : MaterialTemplate
+    {
+        public override string ToString()
+        {
+            return "Add Night Texture";
+        }
+
+        public override void Apply(ObjectModel obj, Material mat)
+        {
+            if (mat.DiffuseTexture != string.Empty && mat.EmissiveTexture == string.Empty)
+            {
+                mat.EmissiveTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.NightTextureSuffix);
+                mat.EmissiveMode = Material.EEmissiveMode.AdditiveNightOnly;
+            }
+        }
+    }
+
+    [Serializable()]
+    public class MaterialTemplateFresnelTexture : MaterialTemplate
+    {
+        public override string ToString()
+        {
+            return "Add Fresnel Texture";
+        }
+
+        public override void Apply(ObjectModel obj, Material mat)
+        {
+            if (mat.DiffuseTexture != string.Empty && mat.FresnelTexture == string.Empty)
+            {
+                mat.FresnelTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.FresnelTextureSuffix);
+            }
+        }
+    }
 }
