@@ -1,11 +1,15 @@
 using System;
 using System.Drawing.Design;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
 
 namespace EvviRex.ObjectModel3D
 {
     [Serializable()]
     public class MaterialTemplateBumpTexture : MaterialTemplate
     {
+        public MaterialTemplateBumpTexture() : base("Add Bump Texture") { }
+
         public override string ToString()
         {
             return "Add Bump Texture";
@@ -17,7 +21,7 @@ namespace EvviRex.ObjectModel3D
             // applying the template again changes nothing.
             if (mat.DiffuseTexture != string.Empty && mat.BumpTexture == string.Empty)
             {
-                mat.BumpTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.BumpTextureSuffix);
+                mat.BumpTexture = mat.SuffixTexture(ObjectProcessorSettingsWrapper.BumpTextureSuffix);
             }
         }
     }
@@ -25,6 +29,8 @@ namespace EvviRex.ObjectModel3D
     [Serializable()]
     public class MaterialTemplateSpecularTexture : MaterialTemplate
     {
+        public MaterialTemplateSpecularTexture() : base("Add Specular Texture") { }
+
         public override string ToString()
         {
             return "Add Specular Texture";
@@ -34,7 +40,7 @@ namespace EvviRex.ObjectModel3D
         {
             if (mat.DiffuseTexture != string.Empty && mat.SpecularTexture == string.Empty)
             {
-                mat.SpecularTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.SpecularTextureSuffix);
+                mat.SpecularTexture = mat.SuffixTexture(ObjectProcessorSettingsWrapper.SpecularTextureSuffix);
             }
         }
     }
@@ -42,6 +48,8 @@ namespace EvviRex.ObjectModel3D
     [Serializable()]
     public class MaterialTemplateMetallicTexture : MaterialTemplate
     {
+        public MaterialTemplateMetallicTexture() : base("Add Metallic/Smoothness/AO Texture") { }
+
         public override string ToString()
         {
             return "Add Metallic/Smoothness/AO Texture";
@@ -49,9 +57,9 @@ namespace EvviRex.ObjectModel3D
 
         public override void Apply(ObjectModel obj, Material mat)
         {
-            if (mat.DiffuseTexture != string.Empty && mat.MetalSmoothAOTexture == string.Empty)
+            if (mat.DiffuseTexture != string.Empty && mat.MetallicSmoothAoTexture == string.Empty)
             {
-                mat.MetalSmoothAOTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.MetallicTextureSuffix);
+                mat.MetallicSmoothAoTexture = mat.SuffixTexture(ObjectProcessorSettingsWrapper.MetallicTextureSuffix);
             }
         }
     }
@@ -59,6 +67,8 @@ namespace EvviRex.ObjectModel3D
     [Serializable()]
     public class MaterialTemplateDetailTexture : MaterialTemplate
     {
+        public MaterialTemplateDetailTexture() : base("Add Detail Texture") { }
+
         public override string ToString()
         {
             return "Add Detail Texture";
@@ -68,7 +78,7 @@ namespace EvviRex.ObjectModel3D
         {
             if (mat.DiffuseTexture != string.Empty && mat.DetailTexture == string.Empty)
             {
-                mat.DetailTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.DetailTextureSuffix);
+                mat.DetailTexture = mat.SuffixTexture(ObjectProcessorSettingsWrapper.DetailTextureSuffix);
             }
         }
     }
@@ -76,6 +86,8 @@ namespace EvviRex.ObjectModel3D
     [Serializable()]
     public class MaterialTemplateNightTexture : MaterialTemplate
     {
+        public MaterialTemplateNightTexture() : base("Add Night Texture") { }
+
         public override string ToString()
         {
             return "Add Night Texture";
@@ -85,8 +97,8 @@ namespace EvviRex.ObjectModel3D
         {
             if (mat.DiffuseTexture != string.Empty && mat.EmissiveTexture == string.Empty)
             {
-                mat.EmissiveTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.NightTextureSuffix);
-                mat.EmissiveMode = Material.EEmissiveMode.AdditiveNightOnly;
+                mat.EmissiveTexture = mat.SuffixTexture(ObjectProcessorSettingsWrapper.NightTextureSuffix);
+                mat.EmissiveMode = EmissiveMode.AdditiveNightOnly;
             }
         }
     }
@@ -94,6 +106,8 @@ namespace EvviRex.ObjectModel3D
     [Serializable()]
     public class MaterialTemplateFresnelTexture : MaterialTemplate
     {
+        public MaterialTemplateFresnelTexture() : base("Add Fresnel Texture") { }
+
         public override string ToString()
         {
             return "Add Fresnel Texture";
@@ -103,7 +117,7 @@ namespace EvviRex.ObjectModel3D
         {
             if (mat.DiffuseTexture != string.Empty && mat.FresnelTexture == string.Empty)
             {
-                mat.FresnelTexture = mat.SuffixTexture(ObjectModel3DSettings.Default.FresnelTextureSuffix);
+                mat.FresnelTexture = mat.SuffixTexture(ObjectProcessorSettingsWrapper.FresnelTextureSuffix);
             }
         }
     }

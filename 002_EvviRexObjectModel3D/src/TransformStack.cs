@@ -1,18 +1,19 @@
 namespace EvviRex.ObjectModel3D
 {
     using System.Collections.Generic;
+    using EvviRex.Geometry;
 
     /// <summary>
     /// A stack of transformations
     /// </summary>
     public class TransformStack
     {
-        private List<TransformItem> transformStack = new List<TransformItem>();
+        private List<ITransformItem> transformStack = new List<ITransformItem>();
 
         /// <summary>
         /// Push a transformation on the stack
         /// </summary>
-        public void Push(TransformItem t)
+        public void Push(ITransformItem t)
         {
             // The end of the list is the top of the stack; items apply in list order, bottom
             // first.
@@ -22,7 +23,7 @@ namespace EvviRex.ObjectModel3D
         /// <summary>
         /// Push a transformation at the bottom of the stack
         /// </summary>
-        public void PushFront(TransformItem t)
+        public void PushFront(ITransformItem t)
         {
             this.transformStack.Insert(0, t);
         }
@@ -49,7 +50,7 @@ namespace EvviRex.ObjectModel3D
                 {
                     // Merges two adjacent static items into one matrix, keeping their order;
                     // animated items are never merged, since their matrix changes with time.
-                    this.transformStack[i - 1] = (TransformItem)this.transformStack[i - 1].GetTransformation().Multiply(this.transformStack[i].GetTransformation());
+                    this.transformStack[i - 1] = (ITransformItem)this.transformStack[i - 1].GetTransformation().Multiply(this.transformStack[i].GetTransformation());
                     this.transformStack.RemoveAt(i);
                 }
             }
@@ -92,7 +93,7 @@ namespace EvviRex.ObjectModel3D
             // 0.
             double length = 0.0;
 
-            foreach(TransformItem item in this.transformStack)
+            foreach(ITransformItem item in this.transformStack)
             {
                 if (item.GetLength() > length)
                 {
