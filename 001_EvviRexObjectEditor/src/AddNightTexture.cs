@@ -1,11 +1,13 @@
 using System;
 using EvviRex.ObjectModel3D;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
 
 namespace EvviRex.ObjectEditor {
     
 	[Serializable]
 	public class AddNightTexture: BatchOperator {
-		public AddNightTexture() {
+		public AddNightTexture() : base("Add night texture") {
 		}
 
 		/// <summary>
@@ -15,7 +17,7 @@ namespace EvviRex.ObjectEditor {
 			return "Add night texture";
 		}
 		
-		public void Perform(ObjectModel obj, Scenery scen) {
+		public override void Perform(ObjectModel obj, Scenery scen) {
 			// One template instance is shared across every material of the object.
 			MaterialTemplateNightTexture mtnt = new MaterialTemplateNightTexture();
 			

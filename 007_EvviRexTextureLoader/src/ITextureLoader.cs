@@ -1,4 +1,4 @@
-using EvviRex.TextureObject;
+using EvviRex.Texture.Object;
 
 namespace EvviRex.TextureLoader
 {

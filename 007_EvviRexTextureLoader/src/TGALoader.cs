@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using EvviRex.TextureObject;
+using EvviRex.Texture.Object;
+using EvviRex.Interfaces.Interfaces;
 using System.IO;
 
 
