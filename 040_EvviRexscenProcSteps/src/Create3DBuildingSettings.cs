@@ -1,5 +1,6 @@
 using System;
 using EvviRex.Object.Building;
+using RoofType = EvviRex.Object.Building.RoofType;
 using EvviRex.scenProc.Steps.Arguments;
 
 namespace EvviRex.scenProc.Steps
