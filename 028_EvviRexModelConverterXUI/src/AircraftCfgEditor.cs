@@ -22,7 +22,7 @@ namespace EvviRex.ModelConverterX.UI
             InitializeComponent();
 
             EventDistributor.Instance.RegisterComponent(this);
-            cfgReader = objectReaderFactory?.CreateReader(ObjectReaderType.MdlAircraftCfg) as EvviRex.Object.Reader.Mdl_Bgl.CfgReader;
+            cfgReader = objectReaderFactory?.CreateReader(ObjectReaderType.Cfg) as EvviRex.Object.Reader.Mdl_Bgl.CfgReader;
 
             activeScenery = scen;
             UpdateCFGAndEnabled();
@@ -36,7 +36,7 @@ namespace EvviRex.ModelConverterX.UI
         void RaiseObjectChanged()
         {
             if (ObjectChanged != null)
-                ObjectChanged(ObjectChangeLevel.Major, activeScenery.ActiveObjectModel,
+                ObjectChanged(ObjectChangeLevel.CfgPointChanged, activeScenery.ActiveObjectModel,
                     this, "Updated CFG points");
         }
 

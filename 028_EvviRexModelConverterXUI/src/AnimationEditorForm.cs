@@ -116,7 +116,7 @@ public partial class AnimationEditorForm
 			lstAnims.Items[i].Checked = true;
 		}
 		_batchSelect = false;
-		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimations, _objectModel, "Active animations changed");
+		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimationChange, _objectModel, "Active animations changed");
 		RaiseHighlightSelectedAnimations();
 	}
 
@@ -167,7 +167,7 @@ public partial class AnimationEditorForm
 		for (int i = 0; i < lstAnims.Items.Count;i++)
 			lstAnims.Items[i].Checked = true;
 		_batchSelect = false;
-		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimations, _objectModel, "Active animations changed");
+		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimationChange, _objectModel, "Active animations changed");
 		RaiseHighlightSelectedAnimations();
 	}
 
@@ -177,7 +177,7 @@ public partial class AnimationEditorForm
 		for (int i = 0; i < lstAnims.Items.Count;i++)
 			lstAnims.Items[i].Checked = false;
 		_batchSelect = false;
-		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimations, _objectModel, "Active animations changed");
+		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimationChange, _objectModel, "Active animations changed");
 		RaiseHighlightSelectedAnimations();
 	}
 
@@ -187,7 +187,7 @@ public partial class AnimationEditorForm
 		for (int i = 0; i < lstAnims.Items.Count; i++)
 			lstAnims.Items[i].Checked = !lstAnims.Items[i].Checked;
 		_batchSelect = false;
-		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimations, _objectModel, "Active animations changed");
+		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimationChange, _objectModel, "Active animations changed");
 		RaiseHighlightSelectedAnimations();
 	}
 
@@ -201,7 +201,7 @@ public partial class AnimationEditorForm
 		fixer.Perform(model);
 		_objectModel = model;
 		UpdateForm();
-		RaiseObjectChanged(ObjectChangeLevel.Vertices, _objectModel, "Fixed selected animations");
+		RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Fixed selected animations");
 	}
 
 	private void cmdSelectNameContaining_Click(object sender, EventArgs e)
@@ -213,7 +213,7 @@ public partial class AnimationEditorForm
 			lstAnims.Items[i].Checked = itemName.Contains(txtSearchText.Text,StringComparison.OrdinalIgnoreCase);
 		}
 		_batchSelect = false;
-		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimations, _objectModel, "Active animations changed");
+		RaiseObjectChanged(ObjectChangeLevel.ActiveAnimationChange, _objectModel, "Active animations changed");
 		RaiseHighlightSelectedAnimations();
 	}
 
@@ -230,7 +230,7 @@ public partial class AnimationEditorForm
 				animation.Name = cmbAnimations.SelectedItem.ToString();
 			}
 		}
-	    RaiseObjectChanged(ObjectChangeLevel.AnimationType, _objectModel, "Changed animation type");
+	    RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, _objectModel, "Changed animation type");
 	}
 
 	private void LstAnimsItemChecked(object sender, ItemCheckedEventArgs e)
@@ -304,7 +304,7 @@ public partial class AnimationEditorForm
 				animation.Reverse();
 			}
 		}
-		RaiseObjectChanged(ObjectChangeLevel.AnimationType, _objectModel, "Reversed animations");
+		RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, _objectModel, "Reversed animations");
 	}
 
     public void OnObjectChanged(ObjectChangeLevel level, object obj, object sender,
@@ -312,7 +312,7 @@ public partial class AnimationEditorForm
     {
         // Only change levels below TextureColorKey rebuild the list; later levels are taken not to
         // affect animations.
-        if (level < ObjectChangeLevel.TextureColorKey) {
+        if (level < ObjectChangeLevel.MinorChange) {
             _objectModel = (ObjectModel)obj;
             UpdateForm();
         }

@@ -83,7 +83,7 @@ namespace EvviRex.ModelConverterX.UI
             {
                 cmbOrder.Items.Add(order);
             }
-            cmbOrder.SelectedItem = AxisRotationOrder.ZXY;
+            cmbOrder.SelectedItem = AxisRotationOrder.ZXY_Intrinsic;
         }
 
         private void SetUpDownLimits()
@@ -626,7 +626,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             // Every change is reported at list level against the whole object model. The restore
             // flag only changes the message.
-            ObjectChanged?.Invoke(ObjectChangeLevel.List, _objectModel, this, restore ? "Cancelled animation edits" : "Animation edited");
+            ObjectChanged?.Invoke(ObjectChangeLevel.AnimationChanged, _objectModel, this, restore ? "Cancelled animation edits" : "Animation edited");
         }
 
         private void RaiseAnimationState(double time)

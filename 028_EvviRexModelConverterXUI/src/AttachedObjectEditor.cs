@@ -27,7 +27,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             // Changes sent by this editor are skipped, since it already refreshed itself.
             // Display-level and higher changes do not alter the attached objects.
-            if (sender != this && level < ObjectChangeLevel.Display)
+            if (sender != this && level < ObjectChangeLevel.MaterialChangedTextureReload)
             {
                 // The object model has changed
                 _objectModel = (ObjectModel) obj;
@@ -175,7 +175,7 @@ namespace EvviRex.ModelConverterX.UI
 
                 // -2 because the previous index may no longer point at the same object.
                 this.UpdateList(-2);
-                RaiseObjectChanged(ObjectChangeLevel.ObjectModelReceivedChanges, _objectModel, "Remove attached object");
+                RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Remove attached object");
             }
         }
 
@@ -273,7 +273,7 @@ namespace EvviRex.ModelConverterX.UI
         private void OptimizeAndRaiseAfterAdd(int index)
         {
             _objectModel.OptimizeSceneGraph();
-            RaiseObjectChanged(ObjectChangeLevel.ObjectModelReceivedChanges, _objectModel, "Add attached object");
+            RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Add attached object");
             UpdateList(index);
         }
 
@@ -334,7 +334,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void grdProperty_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
         {
-            if (e.ChangedItem?.Label == nameof(AttachedLight.AttachPointName))
+            if (e.ChangedItem?.Label == nameof(AttachedLight.Name))
             {
                 if (e.ChangedItem.Value != e.OldValue)
                 {
@@ -361,7 +361,7 @@ namespace EvviRex.ModelConverterX.UI
             // The list is rebound after any property edit so that changed names and
             // representations show up.
             UpdateList();
-            RaiseObjectChanged(ObjectChangeLevel.ObjectModelReceivedChanges, _objectModel, "Change attached object property"); 
+            RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Change attached object property"); 
         }
 
         private void cmdDuplicate_Click(object sender, EventArgs e)
@@ -400,7 +400,7 @@ namespace EvviRex.ModelConverterX.UI
                 PlatformGenerator pg = new PlatformGenerator(_objectModel);
                 pg.CreatePlatforms(aoap.NormalUpwards, aoap.FilterMaterial, aoap.MaterialName);
                 UpdateList();
-                RaiseObjectChanged(ObjectChangeLevel.ObjectModelReceivedChanges, _objectModel, "Add auto platform");
+                RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Add auto platform");
             }
         }
 
@@ -432,7 +432,7 @@ namespace EvviRex.ModelConverterX.UI
                 ap.Parent.RemoveChild(ap);
             }
             UpdateList(-2);
-            RaiseObjectChanged(ObjectChangeLevel.ObjectModelReceivedChanges, _objectModel, "Remove all platforms");
+            RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Remove all platforms");
         }
     }
 }

@@ -280,11 +280,11 @@ namespace EvviRex.ModelConverterX.UI
         {
             if (!chkExportFiles.Checked)
             {
-                _batchConverter.OutputMode = BatchOutputMode.NoOutput;
+                _batchConverter.OutputMode = BatchOutputMode.None;
             }
             else if (optObjects.Checked)
             {
-                _batchConverter.OutputMode = BatchOutputMode.Object;
+                _batchConverter.OutputMode = BatchOutputMode.Objects;
             }
             else
             {
@@ -324,11 +324,11 @@ namespace EvviRex.ModelConverterX.UI
 
         private void UpdateFromBatchConverterOptions()
         {
-            if (_batchConverter.OutputMode == BatchOutputMode.NoOutput)
+            if (_batchConverter.OutputMode == BatchOutputMode.None)
             {
                 chkExportFiles.Checked = false;
             }
-            else if (_batchConverter.OutputMode == BatchOutputMode.Object)
+            else if (_batchConverter.OutputMode == BatchOutputMode.Objects)
             {
                 chkExportFiles.Checked = true;
                 optObjects.Checked = true;

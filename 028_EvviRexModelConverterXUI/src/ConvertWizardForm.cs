@@ -78,47 +78,47 @@ namespace EvviRex.ModelConverterX.UI {
         }
 
         private void SetupOptions() {
-            if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Fsx &&
+            if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FSX &&
                 Directory.Exists(FsUtilsSettingsWrapper.FsxPath)) {
                 optFSX.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.FsxPath + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.P3Dv1 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3D &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3DPath)) {
                 optP3Dv1.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3DPath + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.P3Dv2 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv2 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv2Path)) {
                 optP3Dv2.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv2Path + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.P3Dv3 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv3 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv3Path)) {
                 optP3Dv3.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv3Path + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.P3Dv4 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv4 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv4Path)) {
                 optP3Dv4.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv4Path + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.P3Dv44 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv44 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv4Path)) {
                 optP3Dv44.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv4Path + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.P3Dv45 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv5 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv5Path)) {
                 optP3Dv44.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv5Path + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.P3Dv46 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv6 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv6Path)) {
                 optP3Dv44.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv6Path + "\\Addon scenery";
             }
-            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Fs2004 &&
+            else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FS2004 &&
                      Directory.Exists(FsUtilsSettingsWrapper.Fs2004Path)) {
                 optFS2004.Enabled = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.Fs2004Path + "\\Addon scenery";
@@ -146,7 +146,7 @@ namespace EvviRex.ModelConverterX.UI {
                 txtInput.Text = selectedFile;
                 // Cleared is raised before the import so listeners drop the old object before the
                 // new file is loaded.
-                RaiseObjectChanged(ObjectChangeLevel.Cleared, null, "Clear object");
+                RaiseObjectChanged(ObjectChangeLevel.Clear, null, "Clear object");
                 RaiseImportObject(selectedFile);
             }
         }
@@ -170,7 +170,7 @@ namespace EvviRex.ModelConverterX.UI {
                     ConvertObjectTextures();
                     ConvertObject();
                     // _scenery is non-null here because ValidateInput returned true.
-                    RaiseObjectChanged(ObjectChangeLevel.Converted, _scenery.ActiveObjectModel,
+                    RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _scenery.ActiveObjectModel,
                                        "Convert and place object");
                 }
             }
@@ -223,18 +223,18 @@ namespace EvviRex.ModelConverterX.UI {
         private bool CheckSettings() {
             var writer = new BglXWriter(_textureCache);
             if (optFS2004.Checked) {
-                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.Fs2004);
+                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.BGL_9);
             }
             if (optP3Dv2.Checked || optP3Dv3.Checked) {
-                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.P3Dv2);
+                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.BGL_P2);
             }
             if (optP3Dv4.Checked) {
-                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.P3Dv4);
+                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.BGL_P4);
             }
             if (optP3Dv44.Checked) {
-                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.P3Dv44);
+                return writer.CheckSettingsCorrectForUsage(true, ShortFormat.BGL_P44);
             }
-            return writer.CheckSettingsCorrectForUsage(true, ShortFormat.Fsx);
+            return writer.CheckSettingsCorrectForUsage(true, ShortFormat.BGL_X);
         }
 
         private void ConvertObject() {
@@ -245,19 +245,19 @@ namespace EvviRex.ModelConverterX.UI {
             // P3Dv1, FS2004 and any unlisted option are all written as Fsx. FS2004 differs only in
             // its texture format, which comes from GetTexFormat.
             if (optFSX.Checked || optP3Dv1.Checked) {
-                format = ShortFormat.Fsx;
+                format = ShortFormat.BGL_X;
             }
             else if (optP3Dv2.Checked || optP3Dv3.Checked) {
-                format = ShortFormat.P3Dv2;
+                format = ShortFormat.BGL_P2;
             }
             else if (optP3Dv4.Checked) {
-                format = ShortFormat.P3Dv4;
+                format = ShortFormat.BGL_P4;
             }
             else if (optP3Dv44.Checked) {
-                format = ShortFormat.P3Dv44;
+                format = ShortFormat.BGL_P44;
             }
             else {
-                format = ShortFormat.Fsx;
+                format = ShortFormat.BGL_X;
             }
             // The placement flags are stored on the shared scenery object itself, so they remain
             // set after the export.
@@ -273,7 +273,7 @@ namespace EvviRex.ModelConverterX.UI {
 
         private TextureFormatWrite GetTexFormat() {
             // Only FS2004 gets BmpFs2004. Every other simulator option writes BmpFsx.
-            var texFormat = optFS2004.Checked ? TextureFormatWrite.BmpFs2004 : TextureFormatWrite.BmpFsx;
+            var texFormat = optFS2004.Checked ? TextureFormatWrite.DXTBMP : TextureFormatWrite.DXTBMP;
             return texFormat;
         }
 

@@ -43,7 +43,7 @@ namespace EvviRex.ModelConverterX.UI
             cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.None;
 
             cmbAttachedObjectMode.DataSource = Enum.GetValues(typeof(ProjectionCorrectionModeAttachedObject));
-            cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionMode.None;
+            cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionModeAttachedObject.None;
 
             // Registering lets the form receive object and scenery changes. FormClosing
             // unregisters it again.
@@ -70,17 +70,15 @@ namespace EvviRex.ModelConverterX.UI
 
         private void SetInitialCorrectionOptions()
         {
-            // Fs98 to Fs2002 suggest no correction and MSFS versions use their own rules. Any
+            // FS2002 suggests no correction and MSFS versions use their own rules. Any
             // other value, including FSX and versions not listed, falls through to the FSX rules.
             switch (FsUtilsSettingsWrapper.PreferredFsVersion)
             {
-                case FsVersion.Fs98:
-                case FsVersion.Fs2000:
-                case FsVersion.Fs2002:
+                case FsVersion.FS2002:
                     SetInitialOptionsNone();
                     break;
-                case FsVersion.Msfs2020:
-                case FsVersion.Msfs2024:
+                case FsVersion.MSFS2020:
+                case FsVersion.MSFS2024:
                     SetInitialOptionsMsfs();
                     break;
                 default:
@@ -99,8 +97,8 @@ namespace EvviRex.ModelConverterX.UI
         {
             // For MSFS, each part gets pre-correction if its tag is post-correction, and
             // post-correction otherwise.
-            cmbGeometryMode.SelectedItem = ProjectionCorrection.GetObjectGeometryModeTag(_objectModel) == ProjectionCorrectionMode.PostCorrection ? ProjectionCorrectionMode.PreCorrection : ProjectionCorrectionMode.PostCorrection;
-            cmbAttachedObjectMode.SelectedItem = ProjectionCorrection.GetObjectAttachedObjectModeTag(_objectModel) == ProjectionCorrectionModeAttachedObject.PostCorrection ? ProjectionCorrectionModeAttachedObject.PreCorrection : ProjectionCorrectionModeAttachedObject.PostCorrection;
+            cmbGeometryMode.SelectedItem = ProjectionCorrection.GetObjectGeometryModeTag(_objectModel) == ProjectionCorrectionMode.FlatToRound ? ProjectionCorrectionMode.RoundToFlat : ProjectionCorrectionMode.FlatToRound;
+            cmbAttachedObjectMode.SelectedItem = ProjectionCorrection.GetObjectAttachedObjectModeTag(_objectModel) == ProjectionCorrectionModeAttachedObject.FlatToRound ? ProjectionCorrectionModeAttachedObject.RoundToFlat : ProjectionCorrectionModeAttachedObject.FlatToRound;
         }
 
         /// <summary>
@@ -113,23 +111,23 @@ namespace EvviRex.ModelConverterX.UI
             ProjectionCorrectionMode geomMode = ProjectionCorrection.GetObjectGeometryModeTag(_objectModel);
             ProjectionCorrectionModeAttachedObject attMode = ProjectionCorrection.GetObjectAttachedObjectModeTag(_objectModel);
 
-            if (geomMode == ProjectionCorrectionMode.PostCorrection)
+            if (geomMode == ProjectionCorrectionMode.FlatToRound)
             {
-                cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.PreCorrection;
-                cmbAttachedObjectMode.SelectedItem = attMode == ProjectionCorrectionModeAttachedObject.PostCorrection ? ProjectionCorrectionModeAttachedObject.PreCorrection : ProjectionCorrectionModeAttachedObject.None;
+                cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.RoundToFlat;
+                cmbAttachedObjectMode.SelectedItem = attMode == ProjectionCorrectionModeAttachedObject.FlatToRound ? ProjectionCorrectionModeAttachedObject.RoundToFlat : ProjectionCorrectionModeAttachedObject.None;
             }
-            else if (attMode == ProjectionCorrectionModeAttachedObject.DoubleCorrection)
+            else if (attMode == ProjectionCorrectionModeAttachedObject.FlatToRoundXy)
             {
                 // Double-corrected attachpoints on untouched geometry lead to reverse
                 // pre-correction, which matches the third accepted combination.
                 cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.None;
-                cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionModeAttachedObject.ReversePreCorrection;
+                cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionModeAttachedObject.RoundToFlatXy;
             }
             else
             {
                 // Untouched objects get geometry post-correction without attachpoint changes,
                 // which matches the first accepted combination.
-                cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.PostCorrection;
+                cmbGeometryMode.SelectedItem = ProjectionCorrectionMode.FlatToRound;
                 cmbAttachedObjectMode.SelectedItem = ProjectionCorrectionModeAttachedObject.None;
             }
         }
@@ -141,16 +139,16 @@ namespace EvviRex.ModelConverterX.UI
             // Only four combinations of already-applied tags and chosen modes pass without a
             // warning. This one covers an untouched object getting geometry post-correction, with
             // attachpoints either left alone or post-corrected as well.
-            bool condition1 = geom == ProjectionCorrectionMode.None && att == ProjectionCorrectionModeAttachedObject.None && geometryMode == ProjectionCorrectionMode.PostCorrection && (attachedObjectMode == ProjectionCorrectionModeAttachedObject.None || attachedObjectMode == ProjectionCorrectionModeAttachedObject.PostCorrection);
+            bool condition1 = geom == ProjectionCorrectionMode.None && att == ProjectionCorrectionModeAttachedObject.None && geometryMode == ProjectionCorrectionMode.FlatToRound && (attachedObjectMode == ProjectionCorrectionModeAttachedObject.None || attachedObjectMode == ProjectionCorrectionModeAttachedObject.FlatToRound);
             // This passes when the geometry carries a post-correction and the attachpoints are
             // untouched, and the user picks pre-correction for the geometry alone.
-            bool condition2 = geom == ProjectionCorrectionMode.PostCorrection && att == ProjectionCorrectionModeAttachedObject.None && geometryMode == ProjectionCorrectionMode.PreCorrection && attachedObjectMode == ProjectionCorrectionModeAttachedObject.None;
+            bool condition2 = geom == ProjectionCorrectionMode.FlatToRound && att == ProjectionCorrectionModeAttachedObject.None && geometryMode == ProjectionCorrectionMode.RoundToFlat && attachedObjectMode == ProjectionCorrectionModeAttachedObject.None;
             // This passes when the attachpoints carry a double correction and the geometry is
             // untouched, and the user reverses the pre-correction on the attachpoints only.
-            bool condition3 = geom == ProjectionCorrectionMode.None && att == ProjectionCorrectionModeAttachedObject.DoubleCorrection && geometryMode == ProjectionCorrectionMode.None && attachedObjectMode == ProjectionCorrectionModeAttachedObject.ReversePreCorrection;
+            bool condition3 = geom == ProjectionCorrectionMode.None && att == ProjectionCorrectionModeAttachedObject.FlatToRoundXy && geometryMode == ProjectionCorrectionMode.None && attachedObjectMode == ProjectionCorrectionModeAttachedObject.RoundToFlatXy;
             // This passes when both geometry and attachpoints are post-corrected and the user
             // pre-corrects both.
-            bool condition4 = geom == ProjectionCorrectionMode.PostCorrection && att == ProjectionCorrectionModeAttachedObject.PostCorrection && geometryMode == ProjectionCorrectionMode.PreCorrection && attachedObjectMode == ProjectionCorrectionModeAttachedObject.PreCorrection;
+            bool condition4 = geom == ProjectionCorrectionMode.FlatToRound && att == ProjectionCorrectionModeAttachedObject.FlatToRound && geometryMode == ProjectionCorrectionMode.RoundToFlat && attachedObjectMode == ProjectionCorrectionModeAttachedObject.RoundToFlat;
 
             // Every other combination shows the warning. Only an explicit Yes continues; No or
             // closing the box aborts.
@@ -179,7 +177,7 @@ namespace EvviRex.ModelConverterX.UI
             proj.ApplyCorrection(_scenery, geometryMode, attachedObjectMode);
 
             // Other views are told the vertices changed, with this form as sender.
-            RaiseObjectChanged(ObjectChangeLevel.VertexChanged, _objectModel, "Apply earth curve correction");
+            RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Apply earth curve correction");
         }
     }
 }

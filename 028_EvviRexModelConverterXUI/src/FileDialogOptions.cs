@@ -299,7 +299,7 @@ public abstract class FileDialogOptions : IDisposable
 				bool hasParentValue;
 				if (parentPropertyInfo.PropertyType == typeof(WriteModelXml))
 				{
-					hasParentValue = ((WriteModelXml)parentPropertyInfo.GetValue(_settings)!) != WriteModelXml.None;
+					hasParentValue = ((WriteModelXml)parentPropertyInfo.GetValue(_settings)!) != WriteModelXml.No;
 				}
 				else
 				{

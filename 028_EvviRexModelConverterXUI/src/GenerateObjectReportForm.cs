@@ -46,7 +46,7 @@ namespace EvviRex.ModelConverterX.UI
                 ShowTextures = chkTextures.Checked,
                 ImageHeight = Convert.ToInt32(txtHeight.Value),
                 ImageWidth = Convert.ToInt32(txtWidth.Value),
-                ImageFormat = TextureFormatWrite.Png,
+                ImageFormat = TextureFormatWrite.PNG,
                 EntireScenery = optAllObjectsScenery.Checked
             };
 

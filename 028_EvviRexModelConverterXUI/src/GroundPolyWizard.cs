@@ -353,19 +353,19 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
     {
         if (optP3Dv2.Checked)
         {
-            return ShortFormat.P3Dv2;
+            return ShortFormat.BGL_P2;
         }
 
         if (optP3Dv4.Checked)
         {
-            return ShortFormat.P3Dv4;
+            return ShortFormat.BGL_P4;
         }
 
         if (optP3Dv44.Checked)
         {
-            return ShortFormat.P3Dv44;
+            return ShortFormat.BGL_P44;
         }
-        return ShortFormat.FsXP3D;
+        return ShortFormat.BGL_X;
     }
 
     /// <summary>
@@ -417,7 +417,7 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
 
         if (optFS2004.Checked || optFSX.Checked)
         {
-            bglGpWriter.Write(txtOutput.Text, newScenery, ShortFormat.FS2004);
+            bglGpWriter.Write(txtOutput.Text, newScenery, ShortFormat.BGL_GP);
         }
         else
         {
@@ -453,20 +453,20 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
 
         if (optP3Dv2.Checked)
         {
-            return FsVersion.P3Dv2;
+            return FsVersion.Prepar3Dv2;
         }
 
         if (optP3Dv4.Checked)
         {
-            return FsVersion.P3Dv4;
+            return FsVersion.Prepar3Dv4;
         }
 
         if (optP3Dv44.Checked)
         {
-            return FsVersion.P3Dv44;
+            return FsVersion.Prepar3Dv44;
         }
 
-        return FsVersion.FS9;
+        return FsVersion.FS2004;
 
     }
 
@@ -501,7 +501,7 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
         {
             ObjectFilter objectFilter = new ObjectFilter(_objectModel);
             objectFilter.FilterNonGroundPolygons();
-            RaiseObjectChanged( ObjectChangeLevel.Changed, _objectModel, "Removed non-ground polygons");
+            RaiseObjectChanged( ObjectChangeLevel.GeometryChanged, _objectModel, "Removed non-ground polygons");
             FillMaterialLayerList();
         }
     }
@@ -817,7 +817,7 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
         {
             ObjectFilter objectFilter = new ObjectFilter(_objectModel);
             objectFilter.ProjectPolygonsOnGround(tolerance);
-            RaiseObjectChanged(ObjectChangeLevel.Changed, _objectModel, "Project polygons on ground");
+            RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Project polygons on ground");
             FillMaterialLayerList();
         }
     }

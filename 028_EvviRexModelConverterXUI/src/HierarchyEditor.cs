@@ -50,7 +50,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
     {
         // Only changes at a lower level than Attributes rebuild the tree. Attribute edits made
         // here don't reset the view.
-        if (level < ObjectChangeLevel.Attributes)
+        if (level < ObjectChangeLevel.MinorChange)
         {
             SetObject((ObjectModel) obj);
         }
@@ -344,7 +344,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             {
                 // For a multi-selection the representation combo starts at Visible rather than any
                 // node's value, and NoCrash starts at False.
-                SetRepresentationInformation(NodeRepresentation.Visible);
+                SetRepresentationInformation(NodeRepresentation.External);
             }
 
             if (obj.OfType<ModelPart>().Any())
@@ -826,7 +826,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         var comboBox = (ComboBox) sender;
         ((Animation)((Control) comboBox).Tag).Name = comboBox.SelectedItem.ToString();
 
-        RaiseObjectChanged(ObjectChangeLevel.Attributes, "Changed animation");
+        RaiseObjectChanged(ObjectChangeLevel.MinorChange, "Changed animation");
     }
 
     private void cmbNode_RepresentationComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -840,7 +840,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             }
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.Attributes, "Changed representation");
+        RaiseObjectChanged(ObjectChangeLevel.MinorChange, "Changed representation");
     }
 
     private void cmbNode_VisibilityComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -853,7 +853,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             node.VisibilityCondition = combo?.SelectedItem.ToString() == "None" ? null : combo?.SelectedItem.ToString();
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.Attributes, "Changed visibility condition");
+        RaiseObjectChanged(ObjectChangeLevel.MinorChange, "Changed visibility condition");
     }
 
     private void cmbNode_MaterialComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -867,22 +867,22 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         if (Control.ModifierKeys.HasFlag(Keys.Control))
         {
             var srcMaterial = _objectModel.MaterialList[combo.SelectedIndex];
-            var newMaterial = _objectModel.AlterMaterial(srcMaterial, MaterialChangeMode.Clone);
+            var newMaterial = _objectModel.AlterMaterial(srcMaterial, MaterialChangeMode.FSX);
             if (Control.ModifierKeys.HasFlag(Keys.Shift))
             {
                 _objectModel.UpdateMaterial(srcMaterial, newMaterial, node.Lod);
-                RaiseObjectChanged(ObjectChangeLevel.Materials, "Material cloned for entire LOD");
+                RaiseObjectChanged(ObjectChangeLevel.MaterialChangedTextureRefresh, "Material cloned for entire LOD");
             }
             else
             {
                 node.Material = newMaterial;
-                RaiseObjectChanged(ObjectChangeLevel.Materials, "Material cloned");
+                RaiseObjectChanged(ObjectChangeLevel.MaterialChangedTextureRefresh, "Material cloned");
             }
         }
         else
         {
             node.Material = _objectModel.MaterialList[combo.SelectedIndex];
-            RaiseObjectChanged(ObjectChangeLevel.Materials, "Material changed");
+            RaiseObjectChanged(ObjectChangeLevel.MaterialChangedTextureRefresh, "Material changed");
         }
     }
 
@@ -936,7 +936,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             node.MouseRectangle = combo?.SelectedItem.ToString() == "None" ? null : combo?.SelectedItem.ToString();
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.Attributes, "Changed mouse rectangle");
+        RaiseObjectChanged(ObjectChangeLevel.MinorChange, "Changed mouse rectangle");
     }
 
     private void cmbNode_NoCrash_SelectedIndexChanged(object sender, EventArgs e)
@@ -949,7 +949,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             obj.NoCrash = combo?.SelectedItem.ToString() == "True";
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.Attributes, "Model part NoCrash changed");
+        RaiseObjectChanged(ObjectChangeLevel.MinorChange, "Model part NoCrash changed");
     }
 
     private void SetMouseRectangleInformation(string mouseRectangle)
@@ -1001,7 +1001,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             node.Parent?.RemoveChild(node);
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Removed scenegraph node");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Removed scenegraph node");
     }
 
     private void chkActiveLOD_CheckedChanged(object sender, EventArgs e)
@@ -1035,7 +1035,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         // Replacing the root drops every node that wasn't selected.
         _objectModel.RootNode = newRoot;
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Isolated scenegraph node");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Isolated scenegraph node");
     }
 
     private void CmdClearSearchClick(object sender, EventArgs e)
@@ -1063,7 +1063,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
 
         if (isValidMove)
         {
-            RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Scenegraph node dragged and dropped");
+            RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Scenegraph node dragged and dropped");
         }
     }
 
@@ -1145,7 +1145,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         var selectedNode = tvwNode.SelectedNode;
         var animation = selectedNode.Tag as Animation;
         animation.Reverse();
-        RaiseObjectChanged(ObjectChangeLevel.Animation, "Animation reversed");
+        RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, "Animation reversed");
     }
 
     private void EditAnimationToolStripMenuItemClick(object sender, EventArgs e)
@@ -1170,7 +1170,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         var selectedNode = tvwNode.SelectedNode;
         var animation = selectedNode.Tag as Animation;
         selectedModel.TransformItems.Remove(animation);
-        RaiseObjectChanged(ObjectChangeLevel.Animation, "Animation removed");
+        RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, "Animation removed");
     }
 
     private void DeleteTransformationToolStripMenuItemClick(object sender, EventArgs e)
@@ -1179,7 +1179,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         var selectedNode = tvwNode.SelectedNode;
         var animation = selectedNode.Tag as Transformation;
         selectedModel.TransformItems.Remove(animation);
-        RaiseObjectChanged(ObjectChangeLevel.Animation, "Transformation removed");
+        RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, "Transformation removed");
     }
 
     private void lstSceneGraph_DragOver(object sender, DragEventArgs e)
@@ -1261,7 +1261,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
     {
         var node = lstSceneGraph.SelectedObject as SceneGraphNode;
         node.AddChild(new SceneGraphNode());
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Added scenegraph node");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Added scenegraph node");
     }
 
     private void flatShadeToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1272,7 +1272,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             node?.FlatShade();
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Flat shaded");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Flat shaded");
     }
 
     private void smoothShadeToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1283,7 +1283,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             node?.SmoothShade();
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Smooth shaded");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Smooth shaded");
     }
 
     private void removeVertexColorsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1297,7 +1297,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             }
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Removed vertex colors");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Removed vertex colors");
     }
 
     private void addTransformationToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1305,7 +1305,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         var selectedModel = lstSceneGraph.SelectedObjects[0] as SceneGraphNode;
         var transformation = new Transformation();
         selectedModel.TransformItems.Add(transformation);
-        RaiseObjectChanged(ObjectChangeLevel.Animation, "Transformation added");
+        RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, "Transformation added");
     }
 
     private void addAnimationToolStripMenuItem1_Click(object sender, EventArgs e)
@@ -1313,7 +1313,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         var selectedModel = lstSceneGraph.SelectedObjects[0] as SceneGraphNode;
         var animation = new Animation();
         selectedModel.TransformItems.Add(animation);
-        RaiseObjectChanged(ObjectChangeLevel.Animation, "Animation added");
+        RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, "Animation added");
     }
 
     private void addInvisibleBoxToolStripMenuItem1_Click(object sender, EventArgs e)
@@ -1323,7 +1323,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         if (r != DialogResult.OK) return;
         var selectedModel = lstSceneGraph.SelectedObjects[0] as SceneGraphNode;
 
-        var material = new Material {MaterialType = MaterialType.HDDotNone};
+        var material = new Material {MaterialType = MaterialType.Invisible};
         // A LOD of -1 on the selected node is replaced by the model's highest LOD, so the new part
         // always gets a concrete LOD.
         var part = new ModelPart(material, selectedModel.Lod == -1 ? _objectModel.GetHighestLod() : selectedModel.Lod);
@@ -1331,7 +1331,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         // dialog starts at 1.
         part.AddTriangles(ObjectCreator.Box(selectedModel.GetBoundingBox().Buffer(Convert.ToDouble(scale))));
         selectedModel.AddChild(part);
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Invisible box added");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Invisible box added");
     }
 
     private void copyTransformationToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1354,7 +1354,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         // A clone is pasted, so the copied item can be pasted again and the pasted copies are
         // independent of each other.
         selectedModel.TransformItems.Add(_copyTransformation.Clone());
-        RaiseObjectChanged(ObjectChangeLevel.Animation, "Paste transformation/animation");
+        RaiseObjectChanged(ObjectChangeLevel.AnimationChanged, "Paste transformation/animation");
     }
 
     private void duplicateToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1362,7 +1362,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
         var selectedModel = lstSceneGraph.SelectedObjects[0] as SceneGraphNode;
         // The duplicate is added beside the original under the same parent.
         selectedModel.Parent.AddChild(selectedModel.Clone());
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Duplicate node");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Duplicate node");
     }
 
     private void normalizeTextureCoordinatesToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1372,7 +1372,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             (obj as ModelPart)?.NormalizeTextureCoordinates();
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Texture coordinates normalized");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Texture coordinates normalized");
     }
 
     private void materialColorToVertexColorsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1383,7 +1383,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             node?.MaterialColorToVertexColor();
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Material color to vertex colors");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Material color to vertex colors");
     }
 
     private void addSecondUVChannelToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1397,7 +1397,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             }
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Add second UV channel");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Add second UV channel");
     }
 
     private void editVerticesToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1415,7 +1415,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             node?.FlipUv1();
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Vertically flip UV1");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Vertically flip UV1");
     }
 
     private void flipUV2VerticallyToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1429,7 +1429,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             }
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Vertically flip UV2");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Vertically flip UV2");
     }
 
     private void removeBoneWeightsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1443,7 +1443,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             }
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Remove bone weights");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Remove bone weights");
     }
 
     private void removeUV2ToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1457,7 +1457,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
             }
         }
 
-        RaiseObjectChanged(ObjectChangeLevel.ModelPart, "Removed UV2");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Removed UV2");
     }
 
     private void chkShowVertexDetails_CheckedChanged(object sender, EventArgs e)

@@ -106,7 +106,7 @@ namespace EvviRex.ModelConverterX.UI
         public void OnObjectChanged(ObjectChangeLevel level, object obj, object sender, string changeDescription)
         {
             // Only AZF-file level changes refresh the object; other change levels are ignored.
-            if (level == ObjectChangeLevel.AZFFile)
+            if (level == ObjectChangeLevel.NewObject)
             {
                 SetObject();
             }

@@ -60,7 +60,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
     {
         // Only change levels below OBJECT_SKETCH rebuild the lists. The skipped textures are reset
         // because their names may no longer exist in the new object.
-        if (level < ObjectChangeLevel.OBJECT_SKETCH)
+        if (level < ObjectChangeLevel.MaterialChanged)
         {
             _obj = obj as ObjectModel;
             _objRepresentation = _obj?.GetOnlyActiveRepresentation();
@@ -189,13 +189,12 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         cmbViewMode.ComboBox.Items.Add(MaterialViewMode.All);
         cmbViewMode.ComboBox.Items.Add(MaterialViewMode.FS2004);
         cmbViewMode.ComboBox.Items.Add(MaterialViewMode.FSX);
-        cmbViewMode.ComboBox.Items.Add(MaterialViewMode.P3Dv3);
         cmbViewMode.ComboBox.Items.Add(MaterialViewMode.P3Dv4);
-        cmbViewMode.ComboBox.Items.Add(MaterialViewMode.P3Dv5);
-        cmbViewMode.ComboBox.Items.Add(MaterialViewMode.MSFS);
+        cmbViewMode.ComboBox.Items.Add(MaterialViewMode.P3Dv44_PBR);
+        cmbViewMode.ComboBox.Items.Add(MaterialViewMode.MSFS2020);
         cmbViewMode.ComboBox.Items.Add(MaterialViewMode.MSFS2024);
         cmbViewMode.ComboBox.Items.Add(MaterialViewMode.XPlane);
-        cmbViewMode.ComboBox.Items.Add(MaterialViewMode.Gltf);
+        cmbViewMode.ComboBox.Items.Add(MaterialViewMode.Generic);
         cmbViewMode.ComboBox.SelectedItem = ModelConverterXUISettings.Default.LastMaterialViewMode;
     }
 
@@ -422,7 +421,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         // For MSFS views, properties are also filtered by the MsfsMaterialType attribute against
         // the material type of the first selected material only. Other selected materials may have
         // a different type.
-        if ((viewMode == MaterialViewMode.MSFS || viewMode == MaterialViewMode.MSFS2024) && lstMaterials.SelectedIndices.Count > 0)
+        if ((viewMode == MaterialViewMode.MSFS2020 || viewMode == MaterialViewMode.MSFS2024) && lstMaterials.SelectedIndices.Count > 0)
         {
             MaterialType materialType = _objRepresentation.MaterialList[lstMaterials.SelectedIndices[0]].MaterialType;
             foreach (PropertyInfo property in typeof(Material).GetProperties())
@@ -474,7 +473,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
 
     private void grdProperties_PropertyValueChanged(object? s, PropertyValueChangedEventArgs e)
     {
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Change material property");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Change material property");
     }
 
     /// <summary>
@@ -506,7 +505,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         {
             _obj.RemoveMaterial(material);
         }
-        RaiseObjectChanged(ObjectChangeLevel.OBJECT_STRUCTURE, _obj, "Remove materials");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _obj, "Remove materials");
     }
 
     private void cmdSelectNone_Click(object? sender, EventArgs e)
@@ -595,7 +594,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             WriteMsfsTextureXml = writeMSFS2024XMLFilesToolStripMenuItem.Checked
         };
         ConvertTextures?.Invoke(parameters);
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Textures format changed");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Textures format changed");
         ModelConverterXUISettings.Default.LastTextureSizeMode = sizeType;
         ModelConverterXUISettings.Default.LastOverwriteExistingTextures = overwriteTexturesMenuItem.Checked;
         ModelConverterXUISettings.Default.LastWriteMsfsTextureXml = writeMSFS2024XMLFilesToolStripMenuItem.Checked;
@@ -665,7 +664,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             pair.SetProperty(variance.Property, left ? variance.ValueA : variance.ValueB);
         }
         _obj.OptimizeSceneGraph();
-        RaiseObjectChanged(ObjectChangeLevel.OBJECT_STRUCTURE, _obj, "Material property changed");
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _obj, "Material property changed");
     }
 
     private void UseLeftMenuItemClick(object? sender, EventArgs e)
@@ -771,7 +770,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             // the model nor the files on disk.
             ObjectModel clone = _obj.Clone();
             DrawcallMinimizer minimizer = new(clone, _textureCache, null);
-            minimizer.MinimizeDrawcalls(string.Empty, clone.Name, false, TextureFormatWrite.Original, trySize, chkRepeatingTextures.Checked, Convert.ToInt32(txtBorder.Value), chkSkipAlpha.Checked, chkSkipTextures.Checked ? _dcmSkipTextures : null, chkColorToVertex.Checked);
+            minimizer.MinimizeDrawcalls(string.Empty, clone.Name, false, TextureFormatWrite.PNG, trySize, chkRepeatingTextures.Checked, Convert.ToInt32(txtBorder.Value), chkSkipAlpha.Checked, chkSkipTextures.Checked ? _dcmSkipTextures : null, chkColorToVertex.Checked);
             int drawcalls = clone.GetStatistics().GetStatisticsLod(clone.GetHighestLod(-1)).DrawCalls;
             int textures = clone.DiffuseTextureList.Count;
             int colors = CountColors(clone);
@@ -816,8 +815,8 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         // published as the new object through the change event, instead of changing _obj in place.
         ObjectModel clone = _obj.Clone();
         DrawcallMinimizer minimizer = new(clone, _textureCache, new AllTextureWriter());
-        minimizer.MinimizeDrawcalls(string.Empty, clone.Name, false, TextureFormatWrite.Original, _dcmOptimalSize, chkRepeatingTextures.Checked, Convert.ToInt32(txtBorder.Value), chkSkipAlpha.Checked, chkSkipTextures.Checked ? _dcmSkipTextures : null, chkColorToVertex.Checked);
-        RaiseObjectChanged(ObjectChangeLevel.OBJECT_STRUCTURE, clone, "Minimize drawcalls");
+        minimizer.MinimizeDrawcalls(string.Empty, clone.Name, false, TextureFormatWrite.PNG, _dcmOptimalSize, chkRepeatingTextures.Checked, Convert.ToInt32(txtBorder.Value), chkSkipAlpha.Checked, chkSkipTextures.Checked ? _dcmSkipTextures : null, chkColorToVertex.Checked);
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, clone, "Minimize drawcalls");
     }
 
     private void CmdApplyTemplateClick(object? sender, EventArgs e)
@@ -834,7 +833,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             template.Apply(_obj, _obj.MaterialList[materialIndex]);
         }
         _obj.OptimizeSceneGraph();
-        RaiseObjectChanged(ObjectChangeLevel.OBJECT_STRUCTURE, _obj, "Applied material template: " + template?.ToString());
+        RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _obj, "Applied material template: " + template?.ToString());
     }
 
     private void CmdTemplateEditorClick(object? sender, EventArgs e)
@@ -892,14 +891,14 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             WriteMsfsTextureXml = false
         };
         ConvertSingleTexture?.Invoke(parameters);
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Texture format changed");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Texture format changed");
     }
 
     private void mnuTextures_Opening(object? sender, CancelEventArgs e)
     {
         SetResizeTextureMenuEntries();
         SetTextureConvertMenuEntries(TextureType.Normal, normalMapToolStripMenuItem);
-        SetTextureConvertMenuEntries(TextureType.Comp, pbrCompMapToolStripMenuItem);
+        SetTextureConvertMenuEntries(TextureType.MetallicSmoothAo, pbrCompMapToolStripMenuItem);
     }
 
     private void SetResizeTextureMenuEntries()
@@ -956,7 +955,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         MaterialConverter converter = new(null, null, "") { FromProfile = conversion.From, ToProfile = conversion.To };
         image = converter.ConvertTextureImage(image, conversion.Type);
         TextureHelper.ReplaceTexture(_obj, textureName, textureName, image, _textureCache);
-        RaiseObjectChanged(ObjectChangeLevel.TEXTURE_CONTENT, _obj, "Texture conversion: " + item.Text);
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChangedTextureReload, _obj, "Texture conversion: " + item.Text);
     }
 
     private void resizeToolStripMenuItem_Click(object? sender, EventArgs e)
@@ -970,7 +969,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         TextureSize size = new(Convert.ToInt32(parts[0]), Convert.ToInt32(parts[1]));
         image = image.Resize(size.Width, size.Height, 0);
         TextureHelper.ReplaceTexture(_obj, textureName, textureName, image, _textureCache);
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Texture size changed");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Texture size changed");
     }
 
     private void lstMaterials_DoubleClick(object? sender, EventArgs e)
@@ -1060,7 +1059,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
 
         TextureMatcher matcher = new(_textureCache) { TextureFolder = txtTextureFolder.Text };
         matcher.Perform(_obj, null);
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Matched textures");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Matched textures");
     }
 
     private void MaterialEditorForm_SizeChanged(object? sender, EventArgs e)
@@ -1084,7 +1083,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         // rebuilt. The row then shows the name the model actually uses, upper-cased when the image
         // was found.
         TextureHelper.ReplaceTexture(_obj, oldName, e.Label, image, _textureCache);
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Rename texture");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Rename texture");
         e.CancelEdit = true;
         SetTextures();
     }
@@ -1100,7 +1099,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             string newName = _obj.Name + "_" + Path.GetFileName(textureName);
             TextureHelper.ReplaceTexture(_obj, textureName, newName, image, _textureCache);
         }
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Prefix texture names");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Prefix texture names");
     }
 
     private void cmdChangeFormat_Click(object? sender, EventArgs e)
@@ -1114,7 +1113,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             string newName = Path.ChangeExtension(textureName, TexturePath.GetExtension((TextureFormatWrite)cmbTextureFormats.SelectedItem));
             TextureHelper.ReplaceTexture(_obj, textureName, newName, image, _textureCache);
         }
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Change texture format");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Change texture format");
     }
 
     private void CmdAllPowerOfTwoClick(object? sender, EventArgs e)
@@ -1133,7 +1132,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
                 TextureHelper.ReplaceTexture(_obj, textureName, textureName, image, _textureCache);
             }
         }
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Resize to power of two");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Resize to power of two");
     }
 
     private void txtBorder_ValueChanged(object? sender, EventArgs e)
@@ -1168,7 +1167,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
 
         image = modify(image);
         TextureHelper.ReplaceTexture(_obj, textureName, textureName, image, _textureCache);
-        RaiseObjectChanged(ObjectChangeLevel.TEXTURE_CONTENT, _obj, changeDescription);
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChangedTextureReload, _obj, changeDescription);
     }
 
     private void FlipVerticalToolStripMenuItemClick(object? sender, EventArgs e)
@@ -1197,7 +1196,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         {
             // Setting alpha to 255 everywhere makes the texture fully opaque. The image is changed
             // in place and returned for the replace step.
-            image.SetChannel(TextureChannel.Alpha, 255);
+            image.SetChannel(TextureChannel.A, 255);
             return image;
         }, "Remove alpha channel");
     }
@@ -1235,7 +1234,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         TextureSize size = new TextureSize(image).GetPreferredMultipleOfFour();
         image = image.Resize(size.Width, size.Height, 0);
         TextureHelper.ReplaceTexture(_obj, textureName, textureName, image, _textureCache);
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Texture size changed");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Texture size changed");
     }
 
     private void tlstiAllMultipleFour_Click(object? sender, EventArgs e)
@@ -1254,7 +1253,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
                 TextureHelper.ReplaceTexture(_obj, textureName, textureName, image, _textureCache);
             }
         }
-        RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Resize to multiple of four");
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Resize to multiple of four");
     }
 
     private void tlstiRenameTextures_Click(object? sender, EventArgs e)
@@ -1264,12 +1263,12 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         {
             RenameTextures renamer = new(_textureCache)
             {
-                RenameMode = RenameTextureMode.FindReplace,
+                RenameMode = RenameTextureMode.Replace,
                 FindText = renameForm.FindText,
                 ReplaceWithText = renameForm.ReplaceWithText
             };
             renamer.Perform(_obj, null);
-            RaiseObjectChanged(ObjectChangeLevel.MATERIAL_PROPERTIES, _obj, "Renamed textures");
+            RaiseObjectChanged(ObjectChangeLevel.MaterialChanged, _obj, "Renamed textures");
         }
     }
 
@@ -1278,7 +1277,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         ModifySelectedTexture(image =>
         {
             // A blue channel of 255 everywhere is written into the normal map in place.
-            image.SetChannel(TextureChannel.Blue, 255);
+            image.SetChannel(TextureChannel.B, 255);
             return image;
         }, "Normal map blue channel set to white");
     }
@@ -1316,7 +1315,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
         (string From, string To) conversion = ((string, string))item.Tag;
         MaterialConverter converter = new(_textureCache, null, "") { FromProfile = conversion.From, ToProfile = conversion.To };
         converter.Perform(_obj, null);
-        RaiseObjectChanged(ObjectChangeLevel.TEXTURE_CONTENT, _obj, "Material convert " + item.Text);
+        RaiseObjectChanged(ObjectChangeLevel.MaterialChangedTextureReload, _obj, "Material convert " + item.Text);
     }
 
     private System.ComponentModel.IContainer components = null;

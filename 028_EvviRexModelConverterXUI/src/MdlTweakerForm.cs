@@ -433,7 +433,7 @@ namespace EvviRex.ModelConverterX.UI
 
                     // FS2K2 and FS2K4 files are read with the FS2004 layout. Every other version
                     // is read with the FSX layout.
-                    if (statistics.Version == FsVersion.FS2K2 || statistics.Version == FsVersion.FS2K4)
+                    if (statistics.Version == FsVersion.FS2002 || statistics.Version == FsVersion.FS2004)
                     {
                         this._mdlObject.Read(ofd.FileName, RiffFormatInfo.GetFs2004FormatInfo());
                     }

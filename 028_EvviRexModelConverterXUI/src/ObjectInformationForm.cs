@@ -303,7 +303,7 @@ namespace EvviRex.ModelConverterX.UI
             _scenery.UpdatePlacementGuid(oldGuid, _objectModel.Guid);
 
             UpdateForm();
-            RaiseObjectChanged(ObjectChangeLevel.RenderableObject, _objectModel, "New GUID");
+            RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "New GUID");
         }
 
         private void txtGUID_Validating(object sender, CancelEventArgs e)
@@ -335,7 +335,7 @@ namespace EvviRex.ModelConverterX.UI
                         _objectModel.Guid = guid;
                         _scenery.UpdatePlacementGuid(oldGuid, _objectModel.Guid);
 
-                        RaiseObjectChanged(ObjectChangeLevel.RenderableObject, _objectModel, "Change GUID");
+                        RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Change GUID");
                     }
                 }
                 catch
@@ -357,7 +357,7 @@ namespace EvviRex.ModelConverterX.UI
             {
                 _objectModel.Name = txtName.Text;
 
-                RaiseObjectChanged(ObjectChangeLevel.RenderableObject, _objectModel, "Change name");
+                RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Change name");
             }
         }
 
@@ -373,7 +373,7 @@ namespace EvviRex.ModelConverterX.UI
             if (!_inInit)
             {
                 _objectModel.DoOverrideBoundingBox = chkOverrideBoundingBox.Checked;
-                RaiseObjectChanged(ObjectChangeLevel.RenderableObject, _objectModel, "Bounding box override changed");
+                RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Bounding box override changed");
             }
         }
 
@@ -384,7 +384,7 @@ namespace EvviRex.ModelConverterX.UI
             if (!_inInit)
             {
                 _objectModel.DoRadiusOverride = chkOverrideRadius.Checked;
-                RaiseObjectChanged(ObjectChangeLevel.RenderableObject, _objectModel, "Radius override changed");
+                RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Radius override changed");
             }
         }
 
@@ -393,7 +393,7 @@ namespace EvviRex.ModelConverterX.UI
             if (!_inInit)
             {
                 _objectModel.OverrideRadius = Convert.ToDouble(txtOverrideRadius.Value);
-                RaiseObjectChanged(ObjectChangeLevel.RenderableObject, _objectModel, "Radius override changed");
+                RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Radius override changed");
             }
         }
 
@@ -443,7 +443,7 @@ namespace EvviRex.ModelConverterX.UI
                     Convert.ToDouble(txtOverrideBBoxMaxY.Value),
                     Convert.ToDouble(txtOverrideBBoxMaxZ.Value));
 
-                RaiseObjectChanged(ObjectChangeLevel.RenderableObject, _objectModel, "Bounding box override changed");
+                RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Bounding box override changed");
             }
         }
     }

@@ -231,7 +231,7 @@ namespace EvviRex.ModelConverterX.UI
             mapRenderer.Name = "mapRenderer";
             objectPlacement1.AltIsAgl = true;
             objectPlacement1.Altitude = 0D;
-            objectPlacement1.Complexity = ImageComplexity.VerySparse;
+            objectPlacement1.Complexity = ImageComplexity.VERY_SPARSE;
             objectPlacement1.GUID = new Guid("00000000-0000-0000-0000-000000000000");
             objectPlacement1.Heading = 0D;
             objectPlacement1.InstanceID = new Guid("00000000-0000-0000-0000-000000000000");

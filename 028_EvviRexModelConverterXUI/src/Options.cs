@@ -1076,22 +1076,22 @@ namespace EvviRex.ModelConverterX.UI
                 case FsVersion.FSX:
                     optFsx.Checked = true;
                     break;
-                case FsVersion.P3D1:
+                case FsVersion.Prepar3D:
                     optP3d1.Checked = true;
                     break;
-                case FsVersion.P3D2:
+                case FsVersion.Prepar3Dv2:
                     optP3d2.Checked = true;
                     break;
-                case FsVersion.P3D3:
+                case FsVersion.Prepar3Dv3:
                     optP3d3.Checked = true;
                     break;
-                case FsVersion.P3D4:
+                case FsVersion.Prepar3Dv4:
                     optP3d4.Checked = true;
                     break;
-                case FsVersion.P3D5:
+                case FsVersion.Prepar3Dv5:
                     optP3d5.Checked = true;
                     break;
-                case FsVersion.P3D6:
+                case FsVersion.Prepar3Dv6:
                     optP3d6.Checked = true;
                     break;
                 case FsVersion.MSFS2020:
@@ -1140,27 +1140,27 @@ namespace EvviRex.ModelConverterX.UI
             }
             else if (optP3d1.Checked)
             {
-                return FsVersion.P3D1;
+                return FsVersion.Prepar3D;
             }
             else if (optP3d2.Checked)
             {
-                return FsVersion.P3D2;
+                return FsVersion.Prepar3Dv2;
             }
             else if (optP3d3.Checked)
             {
-                return FsVersion.P3D3;
+                return FsVersion.Prepar3Dv3;
             }
             else if (optP3d4.Checked)
             {
-                return FsVersion.P3D4;
+                return FsVersion.Prepar3Dv4;
             }
             else if (optP3d5.Checked)
             {
-                return FsVersion.P3D5;
+                return FsVersion.Prepar3Dv5;
             }
             else if (optP3d6.Checked)
             {
-                return FsVersion.P3D6;
+                return FsVersion.Prepar3Dv6;
             }
             else if (optMsfs20.Checked)
             {

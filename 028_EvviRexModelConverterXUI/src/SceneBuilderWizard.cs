@@ -90,13 +90,13 @@ namespace EvviRex.ModelConverterX.UI
 
 		void RaiseSceneryChanged(Scenery scen) {
 			if (SceneryChanged != null) {
-				SceneryChanged(SceneryChangeLevel.New, scen);
+				SceneryChanged(SceneryChangeLevel.NewScenery, scen);
 			}
 		}
 
 		void RaiseObjectChanged(ObjectModel obj) {
 			if (ObjectChanged != null) {
-				ObjectChanged(ObjectChangeLevel.New, obj, this, "New object");
+				ObjectChanged(ObjectChangeLevel.NewObject, obj, this, "New object");
 			}
 		}
 

@@ -95,7 +95,7 @@ namespace EvviRex.ModelConverterX.UI
                     ListViewItem item = new ListViewItem { Text = m.Name  };
                     // The identifier column is written in FS2004 form when FS9 is the preferred
                     // version, and double-click copies exactly this text, not the raw Guid string.
-                    item.SubItems.Add(FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FS9 ? GuidConverter.FSXtoFS2004(m.Guid.ToString()) : m.Guid.ToString());
+                    item.SubItems.Add(FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FS2004 ? GuidConverter.FSXtoFS2004(m.Guid.ToString()) : m.Guid.ToString());
 
                     if (m == _currentScenery.ActiveObjectModel)
                     {
@@ -119,7 +119,7 @@ namespace EvviRex.ModelConverterX.UI
                 var selectedItem = _currentScenery.SortedObjectModelList[lstObjects.SelectedIndices[0]];
                 if (selectedItem != _currentScenery.ActiveObjectModel)
                 {
-                    RaiseObjectChanged(ObjectChangeLevel.NewObjectSelected, selectedItem, "Select new object");
+                    RaiseObjectChanged(ObjectChangeLevel.NewObject, selectedItem, "Select new object");
                 }
             }
             UpdateEnabled();
@@ -167,8 +167,8 @@ namespace EvviRex.ModelConverterX.UI
             _currentScenery.ActivateFirstModel();
             // The object event is raised before the scenery event, so listeners see the new active
             // model when they rebuild from the scenery.
-            RaiseObjectChanged(ObjectChangeLevel.NewObjectSelected, _currentScenery.ActiveObjectModel, "Select new object");
-            RaiseSceneryChanged(SceneryChangeLevel.ObjectInsertedOrRemoved);
+            RaiseObjectChanged(ObjectChangeLevel.NewObject, _currentScenery.ActiveObjectModel, "Select new object");
+            RaiseSceneryChanged(SceneryChangeLevel.ObjectRemoved);
         }
 
         private void cmdMerge_Click(object sender, EventArgs e)
@@ -198,8 +198,8 @@ namespace EvviRex.ModelConverterX.UI
                         Scenery sceneryModel = _allReader.ReadObject(fileName) as Scenery;
                         _currentScenery.InsertScenery(sceneryModel);
                     }
-                    RaiseObjectChanged(ObjectChangeLevel.NewObjectSelected, _currentScenery.ActiveObjectModel, "Select new object");
-                    RaiseSceneryChanged(SceneryChangeLevel.Replaced);
+                    RaiseObjectChanged(ObjectChangeLevel.NewObject, _currentScenery.ActiveObjectModel, "Select new object");
+                    RaiseSceneryChanged(SceneryChangeLevel.ObjectAdded);
                 }
             }
         }
@@ -233,8 +233,8 @@ namespace EvviRex.ModelConverterX.UI
                         _currentScenery.RemoveItem(origObj);
                         _currentScenery.AddItem(sceneryModel.ActiveObjectModel);
 
-                        RaiseObjectChanged(ObjectChangeLevel.NewObjectSelected, _currentScenery.ActiveObjectModel, "Replaced object");
-                        RaiseSceneryChanged(SceneryChangeLevel.Replaced);
+                        RaiseObjectChanged(ObjectChangeLevel.NewObject, _currentScenery.ActiveObjectModel, "Replaced object");
+                        RaiseSceneryChanged(SceneryChangeLevel.ObjectAdded);
                     }
                 }
             }

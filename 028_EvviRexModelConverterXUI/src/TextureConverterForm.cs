@@ -302,7 +302,7 @@ namespace EvviRex.ModelConverterX.UI
 			{
 				// The whole texture is written, whichever mip level or channel is currently on
 				// screen.
-				writer.Write(_tex, dlgSave.FileName, (TextureFormatWrite)cmbFormats.SelectedItem, TextureOrigin.Model);
+				writer.Write(_tex, dlgSave.FileName, (TextureFormatWrite)cmbFormats.SelectedItem, TextureOrigin.Default);
 			}
 		}
 
@@ -332,7 +332,7 @@ namespace EvviRex.ModelConverterX.UI
 		{
 			// Both values come from the text boxes. They are filled by the size list or by typed
 			// digits, and the KeyPress handlers let only digits through.
-			_tex = _tex.Resize(Convert.ToInt32(txtWidth.Text), Convert.ToInt32(txtHeight.Text), TextureType.Unknown);
+			_tex = _tex.Resize(Convert.ToInt32(txtWidth.Text), Convert.ToInt32(txtHeight.Text));
 			SetTexture();
 		}
 
@@ -590,11 +590,11 @@ namespace EvviRex.ModelConverterX.UI
 		{
 			// Alpha is the fallback. That is only correct while A is the checked button, which
 			// UpdateEnabled ensures for the channel tools.
-			if (cmdR.Checked) return TextureChannel.Red;
-			if (cmdG.Checked) return TextureChannel.Green;
-			if (cmdB.Checked) return TextureChannel.Blue;
+			if (cmdR.Checked) return TextureChannel.R;
+			if (cmdG.Checked) return TextureChannel.G;
+			if (cmdB.Checked) return TextureChannel.B;
 
-			return TextureChannel.Alpha;
+			return TextureChannel.A;
 		}
 
 		/// <summary>
@@ -616,7 +616,7 @@ namespace EvviRex.ModelConverterX.UI
 				// Exports what is on screen: the selected mip level of the active channel.
 				var img = GetTextureImage();
 				var writer = new AllTextureWriter();
-				writer.Write(img, dlgSave.FileName, TextureFormatWrite.BMP, TextureOrigin.Model);
+				writer.Write(img, dlgSave.FileName, TextureFormatWrite.BMP, TextureOrigin.Default);
 			}
 		}
 
@@ -641,7 +641,7 @@ namespace EvviRex.ModelConverterX.UI
 				var mergedTexture = tr.Read(dlgSave.FileName);
 				// The red channel of the chosen file is always the source, whichever channel it is
 				// copied into. A greyscale image therefore carries its values over directly.
-				_tex.SetChannel(GetActiveChannel(), mergedTexture.GetChannelBytes(TextureChannel.Red), false);
+				_tex.SetChannel(GetActiveChannel(), mergedTexture.GetChannelBytes(TextureChannel.R), false);
 				SetTexture();
 			}
 		}

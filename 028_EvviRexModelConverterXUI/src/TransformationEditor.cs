@@ -50,7 +50,7 @@ namespace EvviRex.ModelConverterX.UI
         #region Usercontrol_Events
         private void RaiseObjectChanged(bool restore = false)
         {
-            this.ObjectChanged?.Invoke(ObjectChangeLevel.Geometry, _objectModel, this, restore ? "Cancelled transformation edits" : "Transformation edited");
+            this.ObjectChanged?.Invoke(ObjectChangeLevel.GeometryChanged, _objectModel, this, restore ? "Cancelled transformation edits" : "Transformation edited");
         }
         #endregion
 

@@ -29,11 +29,11 @@ namespace EvviRex.ModelConverterX.UI
             {
                 // Events this class raises itself on undo or redo come back here and must not be
                 // recorded as new changes.
-                if (sender == this || level == ObjectChangeLevel.None)
+                if (sender == this || level == ObjectChangeLevel.MinorChangeNoUndo)
                     return;
 
                 ObjectModel objectModel = (ObjectModel)obj;
-                if (level == ObjectChangeLevel.New || level == ObjectChangeLevel.Open)
+                if (level == ObjectChangeLevel.NewObject || level == ObjectChangeLevel.NewObjectKeepTextureCache)
                 {
                     _undoStack.Clear();
                     _redoStack.Clear();
@@ -41,7 +41,7 @@ namespace EvviRex.ModelConverterX.UI
                     // an empty state when there is none.
                     _currentState = obj != null ? new UndoRedoState(objectModel.Clone(), _textureCache.Clone(), changeDescription) : new UndoRedoState(null, null, changeDescription);
                 }
-                else if (level != ObjectChangeLevel.Material2) // Completely ignore material changes
+                else if (level != ObjectChangeLevel.MaterialHighlightChange) // Completely ignore material changes
                 {
                     // Always add a checkpoint when we make a change
                     // Drop the oldest undo state when memory use is too high
@@ -104,7 +104,7 @@ namespace EvviRex.ModelConverterX.UI
             _redoStack.Add(_currentState);
             _currentState = _undoStack[_undoStack.Count - 1];
             _undoStack.Remove(_currentState);
-            RaiseObjectChanged(ObjectChangeLevel.Undo, _currentState.ObjectModel, "Undo " + desc);
+            RaiseObjectChanged(ObjectChangeLevel.UndoRedoObjectRestore, _currentState.ObjectModel, "Undo " + desc);
         }
 
         public bool CanRedo() => _redoStack.Count > 0;
@@ -119,7 +119,7 @@ namespace EvviRex.ModelConverterX.UI
             _undoStack.Add(_currentState);
             _currentState = _redoStack[_redoStack.Count - 1];
             _redoStack.Remove(_currentState);
-            RaiseObjectChanged(ObjectChangeLevel.Undo, _currentState.ObjectModel, "Redo " + _currentState.Description);
+            RaiseObjectChanged(ObjectChangeLevel.UndoRedoObjectRestore, _currentState.ObjectModel, "Redo " + _currentState.Description);
         }
     }
 

@@ -43,7 +43,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             // Only changes at allVisual level or higher rebuild the grid; lighter changes leave it
             // alone.
-            if (level < ObjectChangeLevel.allVisual) return;
+            if (level < ObjectChangeLevel.GeometryChanged) return;
 
             // The grid always reflects the object passed with the event, so the form follows
             // whichever model the sender now holds.
@@ -67,7 +67,7 @@ namespace EvviRex.ModelConverterX.UI
             {
                 // allVisual is used so receivers at or above that level, including other open
                 // editors, refresh after an edit.
-                ObjectChanged(ObjectChangeLevel.allVisual, _obj, this, "Edit vertices");
+                ObjectChanged(ObjectChangeLevel.GeometryChanged, _obj, this, "Edit vertices");
             }
         }  
         #endregion
