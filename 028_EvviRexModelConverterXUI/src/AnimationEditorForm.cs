@@ -8,6 +8,7 @@ using EvviRex.Utils.FS;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -60,7 +61,7 @@ public partial class AnimationEditorForm
 	    txtAnimFrame.Value = 0;
 	    lstAnims.Items.Clear();
 	    lstAnims.Clear();
-	    lstAnims.Columns.Add("Animation", lstAnims.Width - this.GetScaledSize(25));
+	    lstAnims.Columns.Add("Animation", lstAnims.Width - DpiScaling.GetScaledSize(this, 25));
 	    if (_objectModel != null) {
             // The handler is detached while items are added with Checked preset from the renderer
             // state; otherwise each Add would raise ItemChecked and write the same state back,
@@ -198,7 +199,7 @@ public partial class AnimationEditorForm
 		// level, so the model given to other listeners is a new instance.
 		ObjectModel model = _objectModel.Clone();
 		AnimationFixer fixer = new AnimationFixer(_rendererState) { AnimationFrame = animationFrame };
-		fixer.Perform(model);
+		fixer.Perform(model, null);
 		_objectModel = model;
 		UpdateForm();
 		RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, _objectModel, "Fixed selected animations");

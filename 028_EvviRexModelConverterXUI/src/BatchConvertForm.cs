@@ -184,7 +184,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             using var dialog = new OpenFileDialog();
             dialog.Filter = _objectReaderInfo.GetFilterString();
-            dialog.FilterIndex = ModelConverterXUISettings.Default.LastReaderIndex;
+            dialog.FilterIndex = ModelConverterXUISettings.Default.LastReaderIndex + 1;
             dialog.Multiselect = true;
             if (File.Exists(ModelConverterXUISettings.Default.BatchLastFile))
             {
@@ -196,7 +196,7 @@ namespace EvviRex.ModelConverterX.UI
                 // The first selected file is remembered. On the next open, the dialog starts in
                 // its folder, provided that file still exists.
                 ModelConverterXUISettings.Default.BatchLastFile = dialog.FileNames[0];
-                ModelConverterXUISettings.Default.LastReaderIndex = dialog.FilterIndex;
+                ModelConverterXUISettings.Default.LastReaderIndex = dialog.FilterIndex - 1;
                 return dialog.FileNames;
             }
 

@@ -412,14 +412,14 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
     private void SetCfgContactPointInformation(CfgContactPoint cfgContactPoint)
     {
         var type = new TreeNode {Text = "Type"};
-        type.Nodes.Add(Enum.GetName(cfgContactPoint.Type));
+        type.Nodes.Add(cfgContactPoint.Type.ToString());
         tvwNode.Nodes.Add(type);
     }
 
     private void SetCfgLightInformation(CfgLight cfgLight)
     {
         var type = new TreeNode {Text = "Type"};
-        type.Nodes.Add(Enum.GetName(cfgLight.Type));
+        type.Nodes.Add(cfgLight.Type.ToString());
         tvwNode.Nodes.Add(type);
         var effectName = new TreeNode {Text = "Effect"};
         effectName.Nodes.Add(cfgLight.EffectName);
@@ -429,7 +429,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
     private void SetCfgExitInformation(CfgExit cfgExit)
     {
         var type = new TreeNode {Text = "Type"};
-        type.Nodes.Add(Enum.GetName(cfgExit.Type));
+        type.Nodes.Add(cfgExit.Type.ToString());
         tvwNode.Nodes.Add(type);
     }
 
@@ -1369,7 +1369,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
     {
         foreach (var obj in lstSceneGraph.SelectedObjects)
         {
-            (obj as ModelPart)?.NormalizeTextureCoordinates();
+            (obj as ModelPart)?.NormalizeTextureCoordinates(false);
         }
 
         RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Texture coordinates normalized");

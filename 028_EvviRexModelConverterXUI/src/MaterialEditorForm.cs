@@ -612,6 +612,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
     private void OverwriteExistingTexturesMenuItemClick(object? sender, EventArgs e)
     {
         overwriteExistingTexturesMenuItem.Checked = !overwriteExistingTexturesMenuItem.Checked;
+        ModelConverterXUISettings.Default.MaterialTemplateOverwriteExistingTextures = overwriteExistingTexturesMenuItem.Checked;
     }
 
     private void tlstiMultipleFour_Click(object? sender, EventArgs e)
@@ -626,7 +627,6 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
     private void OverwriteTexturesMenuItemClick(object? sender, EventArgs e)
     {
         overwriteTexturesMenuItem.Checked = !overwriteTexturesMenuItem.Checked;
-        ModelConverterXUISettings.Default.MaterialTemplateOverwriteExistingTextures = overwriteTexturesMenuItem.Checked;
     }
 
     private void lstOptimize_MouseClick(object? sender, MouseEventArgs e)
@@ -1204,8 +1204,8 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
     private void createUnwrapTextureMenuItem_Click(object? sender, EventArgs e)
     {
         string textureName = _obj.TextureList[lstTextures.SelectedIndices[0]];
-        UnwrapTextureCreator creator = new(_obj, _textureCache, textureName);
-        creator.Show();
+        var image = new UnwrapTextureCreator().Create(_obj, textureName);
+        new TextureConverterForm(image).Show();
     }
 
     private void CmdMenuConvertButtonClick(object? sender, EventArgs e)

@@ -63,10 +63,9 @@ namespace EvviRex.ModelConverterX.UI
         }
 
         [UserScopedSetting]
-        [DefaultSettingValue("")]
-        public string RecentlyUsedFiles
+        public System.Collections.Specialized.StringCollection RecentlyUsedFiles
         {
-            get => (string)this["RecentlyUsedFiles"];
+            get => (System.Collections.Specialized.StringCollection)this["RecentlyUsedFiles"];
             set => this["RecentlyUsedFiles"] = value;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
@@ -216,7 +217,7 @@ namespace EvviRex.ModelConverterX.UI
                     ModelDef bakModel = ModelDef.Instance;
                     try
                     {
-                        ModelDef newModelDef = ModelDef.FromString(xmlEditor.Document.TextContent.ToString());
+                        ModelDef.Instance.FromString(xmlEditor.Document.TextContent.ToString());
                     } 
                     catch (XmlException ex)
                     {

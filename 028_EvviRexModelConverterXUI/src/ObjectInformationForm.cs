@@ -5,6 +5,7 @@ using EvviRex.Utils;
 using EvviRex.Utils.FS;
 using System;
 using System.ComponentModel;
+using GuidConverter = EvviRex.Utils.FS.GuidConverter;
 using System.Windows.Forms;
 
 namespace EvviRex.ModelConverterX.UI

@@ -1325,7 +1325,7 @@ namespace EvviRex.ModelConverterX.UI
                 String? folder = Path.GetDirectoryName(textBox.Text);
                 if (folder != null)
                 {
-                    folderBrowserDialog1.InitialDirectory = folder;
+                    folderBrowserDialog1.SelectedPath = folder;
                 }
             }
 

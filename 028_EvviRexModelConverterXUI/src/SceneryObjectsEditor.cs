@@ -176,7 +176,7 @@ namespace EvviRex.ModelConverterX.UI
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
                 dialog.Filter = _objectReaderInfo.GetFilterString();
-                dialog.FilterIndex = ModelConverterXUISettings.Default.LastReaderIndex;
+                dialog.FilterIndex = ModelConverterXUISettings.Default.LastReaderIndex + 1;
                 dialog.Multiselect = true;
 
                 // InitialDirectory is set only when the remembered file still exists, so a moved
@@ -188,7 +188,7 @@ namespace EvviRex.ModelConverterX.UI
 
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    ModelConverterXUISettings.Default.LastReaderIndex = dialog.FilterIndex;
+                    ModelConverterXUISettings.Default.LastReaderIndex = dialog.FilterIndex - 1;
                     ModelConverterXUISettings.Default.LastFile = dialog.FileName;
 
                     foreach (string fileName in dialog.FileNames)
@@ -209,7 +209,7 @@ namespace EvviRex.ModelConverterX.UI
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
                 dialog.Filter = _objectReaderInfo.GetFilterString();
-                dialog.FilterIndex = ModelConverterXUISettings.Default.LastReaderIndex;
+                dialog.FilterIndex = ModelConverterXUISettings.Default.LastReaderIndex + 1;
 
                 if (File.Exists(ModelConverterXUISettings.Default.LastFile))
                 {
@@ -217,7 +217,7 @@ namespace EvviRex.ModelConverterX.UI
                 }
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    ModelConverterXUISettings.Default.LastReaderIndex = dialog.FilterIndex;
+                    ModelConverterXUISettings.Default.LastReaderIndex = dialog.FilterIndex - 1;
 
                     Scenery sceneryModel = _allReader.ReadObject(dialog.FileName) as Scenery;
                     if (sceneryModel != null)
