@@ -107,4 +107,9 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         protected override FileDialog CreateDialog() => new OpenFileDialog { Multiselect = Multiselect };
     }
+
+    public class CommonSaveFileDialog : CommonFileDialog
+    {
+        protected override FileDialog CreateDialog() => new SaveFileDialog();
+    }
 }
