@@ -104,7 +104,7 @@ namespace EvviRex.ModelConverterX.UI
             _redoStack.Add(_currentState);
             _currentState = _undoStack[_undoStack.Count - 1];
             _undoStack.Remove(_currentState);
-            RaiseObjectChanged(ObjectChangeLevel.UndoRedoObjectRestore, _currentState.ObjectModel, "Undo " + desc);
+            RaiseObjectChanged(ObjectChangeLevel.UndoRedoObjectRestore, _currentState.ObjectModel?.Clone(), "Undo " + desc);
         }
 
         public bool CanRedo() => _redoStack.Count > 0;
@@ -119,7 +119,7 @@ namespace EvviRex.ModelConverterX.UI
             _undoStack.Add(_currentState);
             _currentState = _redoStack[_redoStack.Count - 1];
             _redoStack.Remove(_currentState);
-            RaiseObjectChanged(ObjectChangeLevel.UndoRedoObjectRestore, _currentState.ObjectModel, "Redo " + _currentState.Description);
+            RaiseObjectChanged(ObjectChangeLevel.UndoRedoObjectRestore, _currentState.ObjectModel?.Clone(), "Redo " + _currentState.Description);
         }
     }
 

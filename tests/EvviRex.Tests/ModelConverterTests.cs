@@ -1,0 +1,165 @@
+using System.Reflection;
+using System.Windows.Forms;
+using EvviRex.Interfaces.Events;
+using EvviRex.Interfaces.Interfaces;
+using EvviRex.ModelConverterX.UI;
+using EvviRex.Object.DataModel;
+using EvviRex.Object.Writer;
+using Xunit;
+
+namespace EvviRex.Tests;
+
+/// <summary>
+/// The model converter from its main window: each job opens its tool through the window's menu
+/// and works it through the tool's own handlers; message boxes are answered by a timer.
+/// </summary>
+[Collection("ObjectWriterSettings")]
+public class ModelConverterTests : IDisposable
+{
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data");
+    private static readonly string Tools = Path.Combine(AppContext.BaseDirectory, "Tools");
+    private readonly string _dir = Path.Combine(Path.GetTempPath(), "mcx" + Guid.NewGuid().ToString("N"));
+    private readonly MainForm _main;
+
+    public ModelConverterTests()
+    {
+        Directory.CreateDirectory(_dir);
+        EventDistributor.ResetInstance();
+        ModelConverterXUISettings.Default.Reset();
+        ObjectWriterSettingsWrapper.Reset();
+        ObjectWriterSettingsWrapper.FSX_XtoMDLPath = Path.Combine(Tools, "XtoMDL.exe");
+        ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(Tools, "BGLComp.exe");
+        _main = new MainForm();
+        _main.Show();
+        Application.DoEvents();
+    }
+
+    public void Dispose()
+    {
+        foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+            form.Dispose();
+        EventDistributor.ResetInstance();
+        Directory.Delete(_dir, true);
+    }
+
+    private string Copy(string file)
+    {
+        string target = Path.Combine(_dir, Path.GetFileName(file));
+        File.Copy(Path.Combine(Data, file), target, true);
+        return target;
+    }
+
+    private ObjectModel Open(string file = "033/quad.obj")
+    {
+        _main.OnImportObjects([Copy(file)]);
+        return _main.ActiveModel;
+    }
+
+    /// <summary>Clicks the main window's menu entry and gives the tool window it opened.</summary>
+    private T Tool<T>(string entry) where T : Form
+    {
+        var menu = _main.Controls.OfType<MenuStrip>().Single();
+        menu.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Single(i => i.Text == entry).PerformClick();
+        Application.DoEvents();
+        return Application.OpenForms.OfType<T>().Last();
+    }
+
+    private static object Call(object target, string method, params object[] args) =>
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(target, args);
+
+    private static void Click(object target, string handler) => Call(target, handler, null, EventArgs.Empty);
+
+    private static T Get<T>(object target, string field) =>
+        (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.GetValue(target);
+
+    /// <summary>Runs the action; each message box it shows is answered, and the texts are given back.</summary>
+    private static List<string> Answer(Action action, DialogResult answer = DialogResult.OK)
+    {
+        var texts = new List<string>();
+        using var timer = new Timer { Interval = 100 };
+        timer.Tick += (_, _) =>
+        {
+            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                texts.Add(Get<string>(box, "msgbox_text"));
+                box.DialogResult = answer;
+            }
+        };
+        timer.Start();
+        action();
+        return texts;
+    }
+
+    private static void WaitFor(Func<bool> done)
+    {
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && watch.Elapsed.TotalSeconds < 60)
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(10);
+        }
+        Assert.True(done());
+    }
+
+    private static int Triangles(ObjectModel model) => model.ModelPartList.Sum(p => p.NumberOfTriangles);
+
+    [Fact]
+    public void OpenedModelIsDrawn()
+    {
+        var model = Open();
+        Assert.Equal(2, Triangles(model));
+        string image = Path.Combine(_dir, "view");
+        EventDistributor.Instance.OnGenerateImage(model, 64, 48, image, TextureFormatWrite.PNG, 0);
+        using var bitmap = new System.Drawing.Bitmap(image + ".PNG");
+        Assert.Contains(Enumerable.Range(0, 64), x => bitmap.GetPixel(x, 24).GetBrightness() > 0.9);
+        Assert.Equal(Path.Combine(_dir, "quad.obj"), ModelConverterXUISettings.Default.LastFile);
+    }
+
+    [Fact]
+    public void ExportedObjectReadsBackInTwoFormats()
+    {
+        var model = Open();
+        int finished = 0;
+        var finish = new ExportCounter(() => finished++);
+        EventDistributor.Instance.RegisterComponent(finish);
+        foreach (var (name, format) in new[] { ("out.obj", ShortFormat.OBJ), ("out.gltf", ShortFormat.GLTF) })
+        {
+            EventDistributor.Instance.OnExportObject(new ExporterParametersObject { FileName = Path.Combine(_dir, name), Format = format, Object = model });
+            WaitFor(() => finished > 0);
+            finished = 0;
+            _main.OnImportObjects([Path.Combine(_dir, name)]);
+            Assert.Equal(2, Triangles(_main.ActiveModel));
+        }
+    }
+
+    private class ExportCounter(Action finished) : IReceiveExportFinished
+    {
+        public void OnExportFinished() => finished();
+    }
+
+    [Fact]
+    public void EditIsUndoneAndRedone()
+    {
+        Open();
+        var info = Tool<ObjectInformationForm>("Object information...");
+        Click(info, "cmdEditGUID_Click");
+        Get<TextBox>(info, "txtName").Text = "renamed";
+        Click(info, "txtName_Leave");
+        var edit = _main.Controls.OfType<MenuStrip>().Single().Items.Cast<ToolStripMenuItem>().Single(m => m.Text == "&Edit");
+        edit.DropDownItems[0].PerformClick();
+        Assert.Equal("quad", _main.ActiveModel.Name);
+        edit.DropDownItems[1].PerformClick();
+        Assert.Equal("renamed", _main.ActiveModel.Name);
+        edit.DropDownItems[0].PerformClick();
+        Assert.Equal("quad", _main.ActiveModel.Name);
+        // an edit after an undo leaves the undone state as it was
+        _main.ActiveModel.Name = "second";
+        EventDistributor.Instance.OnObjectChanged(ObjectChangeLevel.MinorChange, _main.ActiveModel, info, "Change name");
+        edit.DropDownItems[0].PerformClick();
+        Assert.Equal("quad", _main.ActiveModel.Name);
+
+        Get<TextBox>(info, "txtGUID").Text = "no guid";
+        Call(info, "txtGUID_Validating", null, new System.ComponentModel.CancelEventArgs());
+        Assert.True(Get<Label>(info, "lblGUIDError").Visible);
+    }
+}
