@@ -105,7 +105,8 @@ namespace EvviRex.ModelConverterX.UI
             };
             var convert = new ToolStripMenuItem("&Convert");
             AddTool(convert, "Convert wizard...", () => new ConvertWizardForm(_textureCache, ObjectReaderInfo, SceneryWriterInfo));
-            AddTool(convert, "Batch convert...", () => new BatchConvertForm(_textureCache, _textureWriter, ObjectReaderInfo, ObjectWriterInfo, SceneryWriterInfo, _rendererState));
+            // modal: while it is open, its converter treats every scenery read as a batch file
+            AddTool(convert, "Batch convert...", () => new BatchConvertForm(_textureCache, _textureWriter, ObjectReaderInfo, ObjectWriterInfo, SceneryWriterInfo, _rendererState), modal: true);
             AddTool(convert, "Ground polygon wizard...", () => new GroundPolyWizard(_textureCache, ObjectReaderInfo));
             AddTool(convert, "Scene builder wizard...", () => new SceneBuilderWizard(_allReader));
             AddTool(convert, "SCA to XML...", () => new SCAtoXMLConverterForm(_readerFactory));
@@ -136,7 +137,7 @@ namespace EvviRex.ModelConverterX.UI
         /// <summary>
         /// A menu entry that opens a tool window; the model tools need an opened model.
         /// </summary>
-        private void AddTool(ToolStripMenuItem menu, string text, Func<Form> create, bool needsModel = false)
+        private void AddTool(ToolStripMenuItem menu, string text, Func<Form> create, bool needsModel = false, bool modal = false)
         {
             menu.DropDownItems.Add(text, null, (_, _) =>
             {
@@ -145,7 +146,11 @@ namespace EvviRex.ModelConverterX.UI
                     MessageBox.Show("Please open a model first", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
-                create().Show(this);
+                var tool = create();
+                if (modal)
+                    using (tool) tool.ShowDialog(this);
+                else
+                    tool.Show(this);
             });
         }
 

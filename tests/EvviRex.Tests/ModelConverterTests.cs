@@ -4,6 +4,7 @@ using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.ModelConverterX.UI;
 using EvviRex.Object.DataModel;
+using EvviRex.Object.Processor;
 using EvviRex.Object.Writer;
 using Xunit;
 
@@ -55,13 +56,22 @@ public class ModelConverterTests : IDisposable
         return _main.ActiveModel;
     }
 
+    /// <summary>Two 10 m ground quads, one with a red and one with a blue texture.</summary>
+    private string TwoQuads()
+    {
+        foreach (var file in Directory.GetFiles(Path.Combine(Data, "028")))
+            Copy("028/" + Path.GetFileName(file));
+        return Path.Combine(_dir, "two.obj");
+    }
+
     /// <summary>Clicks the main window's menu entry and gives the tool window it opened.</summary>
     private T Tool<T>(string entry) where T : Form
     {
+        Application.DoEvents();
         var menu = _main.Controls.OfType<MenuStrip>().Single();
         menu.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Single(i => i.Text == entry).PerformClick();
         Application.DoEvents();
-        return Application.OpenForms.OfType<T>().Last();
+        return Application.OpenForms.OfType<T>().LastOrDefault();
     }
 
     private static object Call(object target, string method, params object[] args) =>
@@ -71,6 +81,25 @@ public class ModelConverterTests : IDisposable
 
     private static T Get<T>(object target, string field) =>
         (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.GetValue(target);
+
+    /// <summary>Opens a modal tool through the menu and works it in the body, then closes it.</summary>
+    private void Modal<T>(string entry, Action<T> body) where T : Form
+    {
+        Exception failure = null;
+        using var timer = new Timer { Interval = 100 };
+        timer.Tick += (_, _) =>
+        {
+            timer.Stop();
+            var form = Application.OpenForms.OfType<T>().Single();
+            try { body(form); }
+            catch (Exception e) { failure = e; }
+            form.Close();
+        };
+        timer.Start();
+        Tool<Form>(entry);
+        if (failure != null)
+            throw new Exception("in " + typeof(T).Name, failure);
+    }
 
     /// <summary>Runs the action; each message box it shows is answered, and the texts are given back.</summary>
     private static List<string> Answer(Action action, DialogResult answer = DialogResult.OK)
@@ -161,5 +190,59 @@ public class ModelConverterTests : IDisposable
         Get<TextBox>(info, "txtGUID").Text = "no guid";
         Call(info, "txtGUID_Validating", null, new System.ComponentModel.CancelEventArgs());
         Assert.True(Get<Label>(info, "lblGUIDError").Visible);
+    }
+
+    [Fact]
+    public void ConvertWizardCompilesTheModelAndItsTexturesIntoAnAddonFolder()
+    {
+        ModelConverterXUISettings.Default.LastLatitude = 47;
+        var wizard = Tool<ConvertWizardForm>("Convert wizard...");
+        Assert.Equal(["You need to load an object first"], Answer(() => Click(wizard, "cmdConvert_Click")));
+        Call(wizard, "RaiseImportObject", TwoQuads());
+        Get<TextBox>(wizard, "txtOutputFolder").Text = _dir;
+        Get<RadioButton>(wizard, "optFSX").Checked = true;
+        Click(wizard, "cmdConvert_Click");
+        WaitFor(() => File.Exists(Path.Combine(_dir, "scenery", "two.bgl")));
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(_dir, "texture")).Length);
+        Assert.Equal(47.0, _main.Scenery.ActiveObjectPlacement.Latitude);
+    }
+
+    [Fact]
+    public void BatchConverterRunsTwoOperatorsOnTwoFilesWithSettingsFromAnMbcFile()
+    {
+        string output = Directory.CreateDirectory(Path.Combine(_dir, "out")).FullName;
+        Modal<BatchConvertForm>("Batch convert...", form =>
+        {
+            Assert.Equal(["Please enter a valid output folder first"], Answer(() => Click(form, "cmdProcess_Click")));
+            string[] files = [Copy("033/quad.obj"), TwoQuads()];
+            Call(form, "lstFiles_DragDrop", null, new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+            var menu = Get<Button>(form, "cmdAddOperator").ContextMenuStrip.Items.Cast<ToolStripItem>();
+            menu.Single(i => i.Text == "Scale object").PerformClick();
+            menu = Get<Button>(form, "cmdAddOperator").ContextMenuStrip.Items.Cast<ToolStripItem>();
+            menu.Single(i => i.Text == "Rename object").PerformClick();
+            var converter = Get<BatchConverter>(form, "_batchConverter");
+            var scale = (ScaleModel)converter.Operators[0];
+            scale.ScaleX = scale.ScaleY = scale.ScaleZ = 2;
+            ((RenameObject)converter.Operators[1]).Name = "renamed";
+            Get<TextBox>(form, "txtOutputFolder").Text = output;
+            var exporter = Get<ComboBox>(form, "cmbExporter");
+            exporter.SelectedIndex = _main.ObjectWriterInfo.GetShortFormats().IndexOf(ShortFormat.OBJ);
+
+            // saved, emptied and loaded again as the form's Save and Load buttons do
+            string mbc = Path.Combine(_dir, "batch.mbc");
+            var serializer = new BatchConverterXmlSerializer(Get<BatchOperatorFactory>(form, "_batchOperatorFactory"));
+            Call(form, "SetBatchConverterOptions");
+            serializer.Save(converter, mbc);
+            converter.ClearOperators();
+            exporter.SelectedIndex = 0;
+            serializer.Load(mbc, converter);
+            Call(form, "UpdateFromBatchConverterOptions");
+            Assert.Equal(2.0, ((ScaleModel)converter.Operators[0]).ScaleY);
+
+            Click(form, "cmdProcess_Click");
+            WaitFor(() => File.Exists(Path.Combine(output, "quad.obj")) && File.Exists(Path.Combine(output, "two.obj")) && converter.Files.Count == 0);
+        });
+        _main.OnImportObjects([Path.Combine(output, "quad.obj")]);
+        Assert.Equal(2.0, _main.ActiveModel.GetBoundingBox(0, false).Size.X, 3);
     }
 }
