@@ -33,7 +33,7 @@ namespace EvviRex.ModelConverterX.UI
                     return;
 
                 ObjectModel objectModel = (ObjectModel)obj;
-                if (level == ObjectChangeLevel.NewObject || level == ObjectChangeLevel.NewObjectKeepTextureCache)
+                if (level == ObjectChangeLevel.NewObject || level == ObjectChangeLevel.Clear)
                 {
                     _undoStack.Clear();
                     _redoStack.Clear();

@@ -26,7 +26,6 @@ public class ModelConverterTests : IDisposable
     {
         Directory.CreateDirectory(_dir);
         EventDistributor.ResetInstance();
-        ModelConverterXUISettings.Default.Reset();
         ObjectWriterSettingsWrapper.Reset();
         ObjectWriterSettingsWrapper.FSX_XtoMDLPath = Path.Combine(Tools, "XtoMDL.exe");
         ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(Tools, "BGLComp.exe");
@@ -244,5 +243,17 @@ public class ModelConverterTests : IDisposable
         });
         _main.OnImportObjects([Path.Combine(output, "quad.obj")]);
         Assert.Equal(2.0, _main.ActiveModel.GetBoundingBox(0, false).Size.X, 3);
+    }
+
+    [Fact]
+    public void GroundPolygonWizardWritesAGroundPolygonBgl()
+    {
+        var wizard = Tool<GroundPolyWizard>("Ground polygon wizard...");
+        Assert.Equal(["Please load an object first"], Answer(() => Click(wizard, "cmdConvert_Click")));
+        Call(wizard, "RaiseImportObject", TwoQuads());
+        Assert.Equal(Path.Combine(_dir, "two.bgl"), Get<TextBox>(wizard, "txtOutput").Text);
+        Get<RadioButton>(wizard, "optFSX").Checked = true;
+        Answer(() => Click(wizard, "cmdConvert_Click"), DialogResult.Yes);
+        WaitFor(() => File.Exists(Path.Combine(_dir, "two.bgl")));
     }
 }
