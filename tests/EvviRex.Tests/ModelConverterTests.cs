@@ -256,4 +256,22 @@ public class ModelConverterTests : IDisposable
         Answer(() => Click(wizard, "cmdConvert_Click"), DialogResult.Yes);
         WaitFor(() => File.Exists(Path.Combine(_dir, "two.bgl")));
     }
+
+    [Fact]
+    public void SceneBuilderWizardMergesPlacedModelsIntoOneObject()
+    {
+        int placedOnce = Triangles(Open("047/quad9.mdl"));
+        var wizard = Tool<SceneBuilderWizard>("Scene builder wizard...");
+        var files = Get<ListBox>(wizard, "lstBGLFiles");
+        files.Items.Add(Copy("049/scenery/places.bgl"));
+        Click(wizard, "CmdGenerateSceneClick");
+        Assert.Equal("Missing objects: 2", Get<Label>(wizard, "lblMissing").Text);
+        Assert.Contains("11111111-2222-3333-4444-555555555555", Answer(() => Click(wizard, "CmdShowMissingGUIDsClick")).Single());
+
+        files.Items.Add(Copy("047/scene.xml"));
+        Click(wizard, "CmdGenerateSceneClick");
+        Assert.Equal("Placed objects: 4", Get<Label>(wizard, "lblPlaced").Text);
+        Assert.Equal(4 * placedOnce, Triangles(_main.ActiveModel));
+        Assert.Same(_main.Scenery.ActiveObjectModel, _main.ActiveModel);
+    }
 }
