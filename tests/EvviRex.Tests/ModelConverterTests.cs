@@ -58,7 +58,7 @@ public class ModelConverterTests : IDisposable
     /// <summary>Two 10 m ground quads, one with a red and one with a blue texture.</summary>
     private string TwoQuads()
     {
-        foreach (var file in Directory.GetFiles(Path.Combine(Data, "028")))
+        foreach (var file in Directory.GetFiles(Path.Combine(Data, "028"), "*.*"))
             Copy("028/" + Path.GetFileName(file));
         return Path.Combine(_dir, "two.obj");
     }
@@ -273,5 +273,35 @@ public class ModelConverterTests : IDisposable
         Assert.Equal("Placed objects: 4", Get<Label>(wizard, "lblPlaced").Text);
         Assert.Equal(4 * placedOnce, Triangles(_main.ActiveModel));
         Assert.Same(_main.Scenery.ActiveObjectModel, _main.ActiveModel);
+    }
+
+    [Fact]
+    public void ScaMacrosBecomeBglCompXmlPlacements()
+    {
+        Copy("033/quadx.mdl");
+        string mdl = Directory.CreateDirectory(Path.Combine(_dir, "mdl")).FullName;
+        File.Move(Path.Combine(_dir, "quadx.mdl"), Path.Combine(mdl, "quadx.mdl"));
+        var form = Tool<SCAtoXMLConverterForm>("SCA to XML...");
+        Assert.Equal(["Please enter valid input in all fields"], Answer(() => Click(form, "cmdConvert_Click")));
+        Get<TextBox>(form, "txtScaFile").Text = Copy("028/sca/places.sca");
+        Get<TextBox>(form, "txtXmlFile").Text = Path.Combine(_dir, "places.xml");
+        Get<TextBox>(form, "txtMDLFolder").Text = mdl;
+        Get<TextBox>(form, "txtAPIFolder").Text = _dir;
+        Click(form, "cmdConvert_Click");
+        var xml = System.Xml.Linq.XDocument.Load(Path.Combine(_dir, "places.xml"));
+        var names = xml.Descendants("LibraryObject").Select(o => (string)o.Attribute("name")).ToList();
+        Assert.Equal(2, names.Count);
+        Assert.Single(names.Distinct(), n => n != "{" + Guid.Empty + "}");
+    }
+
+    [Fact]
+    public void ApronXmlBecomesAScasmSurfaceType()
+    {
+        var form = Tool<Xml2SurfaceTypeForm>("XML to surface type...");
+        Assert.Equal(["Please enter a valid XML and SCA file"], Answer(() => Click(form, "cmdConvert_Click")));
+        Get<TextBox>(form, "txtXmlFile").Text = Copy("028/sca/apron.xml");
+        Get<TextBox>(form, "txtScaFile").Text = Path.Combine(_dir, "apron_surfacetype.sca");
+        Click(form, "cmdConvert_Click");
+        Assert.Single(File.ReadAllLines(Path.Combine(_dir, "apron_surfacetype.sca")), l => l.StartsWith("Area("));
     }
 }
