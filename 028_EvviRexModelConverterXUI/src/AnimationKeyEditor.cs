@@ -374,9 +374,10 @@ namespace EvviRex.ModelConverterX.UI
 
         private void CmdOkClick(object sender, EventArgs e)
         {
-            DialogResult = DialogResult.OK;
-
+            // Set first: under Mono, setting DialogResult on a modal form raises FormClosing at once.
             _properClose = true;
+
+            DialogResult = DialogResult.OK;
 
             Close();
         }

@@ -195,8 +195,9 @@ namespace EvviRex.ModelConverterX.UI
 
         private void CmdOkClick(object sender, EventArgs e)
         {
-            this.DialogResult = DialogResult.OK;
+            // Set first: under Mono, setting DialogResult on a modal form raises FormClosing at once.
             _properClose = true;
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
 

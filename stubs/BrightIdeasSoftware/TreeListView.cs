@@ -5,8 +5,12 @@ using System.Windows.Forms;
 
 namespace BrightIdeasSoftware
 {
-    public class TreeListView : ListView
+    public class TreeListView : ListView, System.ComponentModel.ISupportInitialize
     {
+        /// <summary>The designer brackets its settings with these; nothing waits for them here.</summary>
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public delegate bool CanExpandGetterDelegate(object model);
         public delegate IEnumerable ChildrenGetterDelegate(object model);
 

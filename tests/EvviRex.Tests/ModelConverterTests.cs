@@ -1,5 +1,7 @@
 using System.Reflection;
+using BrightIdeasSoftware;
 using System.Windows.Forms;
+using EvviRex.Geometry;
 using EvviRex.Interfaces.Events;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.ModelConverterX.UI;
@@ -82,20 +84,26 @@ public class ModelConverterTests : IDisposable
         (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.GetValue(target);
 
     /// <summary>Opens a modal tool through the menu and works it in the body, then closes it.</summary>
-    private void Modal<T>(string entry, Action<T> body) where T : Form
+    private void Modal<T>(string entry, Action<T> body) where T : Form => Modal(() => Tool<Form>(entry), body);
+
+    /// <summary>Opens a modal window and works it in the body, then closes it.</summary>
+    private static void Modal<T>(Action open, Action<T> body) where T : Form
     {
         Exception failure = null;
+        bool ran = false;
         using var timer = new Timer { Interval = 100 };
         timer.Tick += (_, _) =>
         {
             timer.Stop();
             var form = Application.OpenForms.OfType<T>().Single();
+            ran = true;
             try { body(form); }
             catch (Exception e) { failure = e; }
             form.Close();
         };
         timer.Start();
-        Tool<Form>(entry);
+        open();
+        Assert.True(ran, "no " + typeof(T).Name);
         if (failure != null)
             throw new Exception("in " + typeof(T).Name, failure);
     }
@@ -303,5 +311,46 @@ public class ModelConverterTests : IDisposable
         Get<TextBox>(form, "txtScaFile").Text = Path.Combine(_dir, "apron_surfacetype.sca");
         Click(form, "cmdConvert_Click");
         Assert.Single(File.ReadAllLines(Path.Combine(_dir, "apron_surfacetype.sca")), l => l.StartsWith("Area("));
+    }
+
+    [Fact]
+    public void HierarchyEditorAddsAnimationAndTransformationAndItsEditorsChangeThemAndTheVertices()
+    {
+        _main.OnImportObjects([TwoQuads()]);
+        var part = (MeshPart)_main.ActiveModel.ModelPartList[0];
+        var editor = Tool<HierarchyEditor>("Hierarchy editor...");
+        var tree = Get<TreeListView>(editor, "lstSceneGraph");
+        tree.SelectedObject = part;
+        Click(editor, "addAnimationToolStripMenuItem1_Click");
+        Click(editor, "addTransformationToolStripMenuItem_Click");
+        var details = Get<TreeView>(editor, "tvwNode");
+        TreeNode Detail<T>() => details.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Prepend(n)).First(n => n.Tag is T);
+
+        details.SelectedNode = Detail<Animation>();
+        Modal<AnimationKeyEditor>(() => Click(editor, "EditAnimationToolStripMenuItemClick"), keys =>
+        {
+            Click(keys, "CmdAddKeyClick");
+            Click(keys, "CmdOkClick");
+        });
+        Assert.Single(part.TransformItems.OfType<Animation>().Single().Keys);
+
+        details.SelectedNode = Detail<Transformation>();
+        Modal<TransformationEditor>(() => Click(editor, "EditTransformationToolStripMenuItemClick"), transformation =>
+        {
+            Get<NumericUpDown>(transformation, "txtTransX").Value = 5;
+            Click(transformation, "CmdOkClick");
+        });
+        Assert.Equal(5.0, part.TransformItems.OfType<Transformation>().Single().Matrix.Data[0, 3], 6);
+
+        tree.SelectedObject = part;
+        Click(editor, "editVerticesToolStripMenuItem_Click");
+        var vertices = Application.OpenForms.OfType<VertexEditor>().Single();
+        var grid = Get<DataGridView>(vertices, "grdData");
+        grid.Rows[0].Cells[1].Value = 3.5f;
+        Click(vertices, "tlstiApply_Click");
+        Assert.Equal(3.5f, part.PositionArray[0]);
+        var wrong = (DataGridViewCellValidatingEventArgs)Activator.CreateInstance(typeof(DataGridViewCellValidatingEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, [1, 0, "x"], null);
+        Call(vertices, "grdData_CellValidating", grid, wrong);
+        Assert.True(wrong.Cancel);
     }
 }
