@@ -145,7 +145,7 @@ namespace EvviRex.ModelConverterX.UI
 
             }
 
-            DynamicTypeDescriptor[] tml = new DynamicTypeDescriptor[lstObjects.SelectedItems.Count];
+            object[] tml = new object[lstObjects.SelectedItems.Count]; // Mono's property grid stores other objects into it
             object[] selectedObjects = new object[lstObjects.SelectedItems.Count];
             int i = 0;
             foreach (var selObj in lstObjects.SelectedItems)

@@ -60,7 +60,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
     {
         // Only change levels below OBJECT_SKETCH rebuild the lists. The skipped textures are reset
         // because their names may no longer exist in the new object.
-        if (level < ObjectChangeLevel.MaterialChanged)
+        if (level < ObjectChangeLevel.MaterialHighlightChange)
         {
             _obj = obj as ObjectModel;
             _objRepresentation = _obj?.GetOnlyActiveRepresentation();
@@ -438,7 +438,8 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             }
         }
 
-        DynamicTypeDescriptor[] selectedObjects = new DynamicTypeDescriptor[lstMaterials.SelectedIndices.Count];
+        // object[]: Mono's property grid stores other objects into the array it is given.
+        object[] selectedObjects = new object[lstMaterials.SelectedIndices.Count];
         int position = 0;
         foreach (int index in lstMaterials.SelectedIndices)
         {

@@ -353,4 +353,51 @@ public class ModelConverterTests : IDisposable
         Call(vertices, "grdData_CellValidating", grid, wrong);
         Assert.True(wrong.Cancel);
     }
+
+    [Fact]
+    public void MaterialEditorConvertsTexturesMinimizesDrawcallsAndAppliesTemplates()
+    {
+        _main.OnImportObjects([TwoQuads()]);
+        _main.ActiveModel.MaterialList[0].AllowBloom = false;
+        var editor = Tool<MaterialEditorForm>("Material editor...");
+        var folder = Get<ToolStripTextBox>(editor, "txtTextureFolder");
+        folder.Text = Path.Combine(_dir, "none");
+        Assert.Equal(["Please select a valid and existing texture folder first"], Answer(() => Click(editor, "CmdUpdateTexturesButtonClick")));
+        folder.Text = Directory.CreateDirectory(Path.Combine(_dir, "textures")).FullName;
+        Get<ToolStripComboBox>(editor, "cmbTextureFormats").ComboBox.SelectedItem = TextureFormatWrite.DDS;
+        Click(editor, "CmdUpdateTexturesButtonClick");
+        Assert.Equal(["blue.dds", "red.dds"], Directory.GetFiles(folder.Text).Select(Path.GetFileName).OrderBy(f => f));
+
+        var tabs = Get<TabControl>(editor, "tabMat");
+        tabs.SelectedIndex = 1;
+        Get<ListView>(editor, "lstTextures").Items[0].Selected = true;
+        Click(editor, "lstTextures_DoubleClick");
+        Assert.Equal(8, Get<ITextureImage>(Application.OpenForms.OfType<TextureConverterForm>().Single(), "_tex").Width);
+
+        // a user template made from the red material's AllowBloom, applied to the blue one
+        Modal<MaterialTemplateEditor>(() => Click(editor, "CmdTemplateEditorClick"), templates =>
+        {
+            Assert.Equal(["Please select a material, tick its properties and enter a name"], Answer(() => Call(templates, "CreateTemplate")));
+            var properties = Get<CheckedListBox>(templates, "_lstProperties");
+            properties.SetItemChecked(properties.Items.IndexOf("AllowBloom"), true);
+            Get<TextBox>(templates, "_txtName").Text = "no bloom";
+            Call(templates, "CreateTemplate");
+        });
+        Get<ToolStripComboBox>(editor, "cmbTemplates").SelectedIndex = Get<List<MaterialTemplate>>(editor, "_templates").FindIndex(t => t.Name == "no bloom");
+        tabs.SelectedIndex = 0;
+        Get<ListView>(editor, "lstMaterials").Items[1].Selected = true;
+        Click(editor, "CmdApplyTemplateClick");
+        Assert.False(_main.ActiveModel.MaterialList[1].AllowBloom);
+        Modal<MaterialTemplateEditor>(() => Click(editor, "CmdTemplateEditorClick"), templates =>
+        {
+            Get<ListBox>(templates, "_lstTemplates").SelectedIndex = 2;
+            Call(templates, "RemoveTemplate");
+        });
+        Assert.False(File.Exists(Path.Combine(MaterialTemplateEditor.TemplateFolder, "no bloom.mcxmat")));
+
+        Click(editor, "cmdPredictDrawcalls_Click");
+        Click(editor, "cmdMinimizeDrawcalls_Click");
+        Assert.Single(_main.ActiveModel.MaterialList);
+        Assert.Single(_main.Scenery.ObjectModelList);
+    }
 }
