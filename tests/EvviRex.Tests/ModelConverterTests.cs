@@ -137,6 +137,16 @@ public class ModelConverterTests : IDisposable
         Assert.True(done());
     }
 
+    /// <summary>The quad with a turn of 90 degrees about Z over 10 frames.</summary>
+    private Animation AnimatedQuad()
+    {
+        var animation = new Animation { Name = "turn", Length = 10 };
+        animation.AddKey(new AnimationKeyRotation(0, 0, 0, 0, 1));
+        animation.AddKey(new AnimationKeyRotation(10, 0, 0, Math.Sqrt(0.5), Math.Sqrt(0.5)));
+        Open().ModelPartList[0].TransformItems.Add(animation);
+        return animation;
+    }
+
     private static int Triangles(ObjectModel model) => model.ModelPartList.Sum(p => p.NumberOfTriangles);
 
     [Fact]
@@ -399,5 +409,26 @@ public class ModelConverterTests : IDisposable
         Click(editor, "cmdMinimizeDrawcalls_Click");
         Assert.Single(_main.ActiveModel.MaterialList);
         Assert.Single(_main.Scenery.ObjectModelList);
+    }
+
+    [Fact]
+    public void AnimationEditorSelectsAndFixesAnimations()
+    {
+        var animation = AnimatedQuad();
+        var editor = Tool<AnimationEditorForm>("Animation editor...");
+        var state = Get<Object.Renderer.RendererState>(_main, "_rendererState");
+        Assert.Equal(["turn"], Get<ListView>(editor, "lstAnims").Items.Cast<ListViewItem>().Select(i => i.Text));
+        Click(editor, "cmdSelectNone_Click");
+        Assert.False(state.GetAnimationState(animation));
+        Get<TextBox>(editor, "txtSearchText").Text = "TU";
+        Click(editor, "cmdSelectNameContaining_Click");
+        Assert.True(state.GetAnimationState(animation));
+
+        Call(editor, "SetAnimationFrame", false, 99.0);   // past the end: back to the first frame
+        Assert.Equal(0, Get<NumericUpDown>(editor, "txtAnimFrame").Value);
+        Get<NumericUpDown>(editor, "txtAnimFrame").Value = 10;
+        Click(editor, "cmdFixSelectedAnimations_Click");
+        Assert.False(_main.ActiveModel.HasAnimation());
+        Assert.Equal(-1.0, _main.ActiveModel.GetBoundingBox(0, false).Min.X, 3);
     }
 }
