@@ -341,13 +341,13 @@ namespace EvviRex.ModelConverterX.UI
                     // Special case: check for unique name of attachpoint
                     foreach (var ao in _objectModel.AttachedObjectList)
                     {
-                        if (ao != (grdProperty.SelectedObject as AttachedObject))
+                        if (ao != (lstObjects.SelectedItem as AttachedObject)) // the grid holds a light only wrapped
                         {
                             if (ao.Name == ((string) e.ChangedItem.Value))
                             {
                                 // The new name is not a unique name
                                 // Set back to old value
-                                var lightObject = (AttachedObject) grdProperty.SelectedObject;
+                                var lightObject = (AttachedObject) lstObjects.SelectedItem;
                                 lightObject.Name = (string)e.OldValue;
                                 MessageBox.Show(@"The attachpoint needs to have an unique name", Application.ProductName, System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 break;

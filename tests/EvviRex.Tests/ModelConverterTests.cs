@@ -99,7 +99,8 @@ public class ModelConverterTests : IDisposable
             ran = true;
             try { body(form); }
             catch (Exception e) { failure = e; }
-            form.Close();
+            if (form.Visible)
+                form.Close();
         };
         timer.Start();
         open();
@@ -430,5 +431,39 @@ public class ModelConverterTests : IDisposable
         Click(editor, "cmdFixSelectedAnimations_Click");
         Assert.False(_main.ActiveModel.HasAnimation());
         Assert.Equal(-1.0, _main.ActiveModel.GetBoundingBox(0, false).Min.X, 3);
+    }
+
+    private class ChangedItem(string label, object value) : GridItem
+    {
+        public override GridItemCollection GridItems => null;
+        public override GridItemType GridItemType => GridItemType.Property;
+        public override string Label => label;
+        public override GridItem Parent => null;
+        public override System.ComponentModel.PropertyDescriptor PropertyDescriptor => null;
+        public override object Value => value;
+        public override bool Select() => true;
+    }
+
+    [Fact]
+    public void AttachedObjectEditorAddsRenamesAndGeneratesPlatforms()
+    {
+        _main.OnImportObjects([TwoQuads()]);
+        var model = _main.ActiveModel;
+        var editor = Tool<AttachedObjectEditor>("Attached object editor...");
+        Click(editor, "menuItemAddLight_Click");
+        Click(editor, "menuItemAddEffect_Click");
+        Assert.Equal(["attpt_effect00", "attpt_light00"], model.AttachedObjectList.Select(a => a.Name));
+
+        var light = model.AttachedObjectList[1];
+        Get<ListBox>(editor, "lstObjects").SelectedItem = light;
+        light.Name = "attpt_effect00";
+        Assert.Equal(["The attachpoint needs to have an unique name"],
+            Answer(() => Call(editor, "grdProperty_PropertyValueChanged", null, new PropertyValueChangedEventArgs(new ChangedItem("Name", "attpt_effect00"), "attpt_light00"))));
+        Assert.Equal("attpt_light00", light.Name);
+
+        Modal<AttachedObjectAutoPlatform>(() => Click(editor, "cmdAutoPlatform_Click"), options => options.DialogResult = DialogResult.OK);
+        Assert.Equal(2, model.AttachedObjectList.OfType<AttachedPlatform>().Count());
+        Click(editor, "CmdRemoveAllPlatformClick");
+        Assert.Empty(model.AttachedObjectList.OfType<AttachedPlatform>());
     }
 }
