@@ -466,4 +466,26 @@ public class ModelConverterTests : IDisposable
         Click(editor, "CmdRemoveAllPlatformClick");
         Assert.Empty(model.AttachedObjectList.OfType<AttachedPlatform>());
     }
+
+    [Fact]
+    public void AircraftCfgEditorEditsTheContactPoints()
+    {
+        Open();
+        var editor = Tool<AircraftCfgEditor>("Aircraft.cfg editor...");
+        var text = Get<DigitalRune.Windows.TextEditor.GUI.TextEditorControl>(editor, "cfgEditor");
+        Assert.False(text.Enabled);   // an object without aircraft.cfg
+        foreach (var file in new[] { "aircraft.cfg", "model/model.cfg", "model/quad9.mdl" })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(_dir, file)));
+            File.Copy(Path.Combine(Data, "033/aircraft", file), Path.Combine(_dir, file));
+        }
+        _main.OnImportObjects([Path.Combine(_dir, "aircraft.cfg")]);
+        Assert.True(text.Enabled);
+        var point = _main.ActiveModel.NodeList.OfType<CfgContactPoint>().Single();
+        double before = point.Position.Z;
+        text.Document.TextContent = text.Document.TextContent.Replace("0.0, 0.0, -3.0,", "0.0, 0.0, -5.0,");
+        Assert.NotEqual(before, _main.ActiveModel.NodeList.OfType<CfgContactPoint>().Single().Position.Z);
+        Click(editor, "TlstiSaveClick");
+        Assert.Contains("0.0, 0.0, -5.0,", File.ReadAllText(Path.Combine(_dir, "aircraft.cfg")));
+    }
 }
