@@ -157,7 +157,12 @@ namespace EvviRex.ModelConverterX.UI
         private void ShowOptions()
         {
             using var options = new Options();
-            if (options.ShowDialog(this) == DialogResult.OK && ActiveModel != null)
+            if (options.ShowDialog(this) == DialogResult.OK)
+            {
+                // saved at once: some parts read only saved paths (ModelDef's definition file)
+                SaveSettings();
+            }
+            if (ActiveModel != null)
             {
                 // The view reads its settings again when the model is sent anew.
                 ObjectChanged?.Invoke(ObjectChangeLevel.MinorChangeNoUndo, ActiveModel, this, "Options changed");

@@ -8,6 +8,8 @@ using EvviRex.ModelConverterX.UI;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.Processor;
 using EvviRex.Object.Writer;
+using EvviRex.Utils;
+using EvviRex.Utils.FS;
 using Xunit;
 
 namespace EvviRex.Tests;
@@ -487,5 +489,26 @@ public class ModelConverterTests : IDisposable
         Assert.NotEqual(before, _main.ActiveModel.NodeList.OfType<CfgContactPoint>().Single().Position.Z);
         Click(editor, "TlstiSaveClick");
         Assert.Contains("0.0, 0.0, -5.0,", File.ReadAllText(Path.Combine(_dir, "aircraft.cfg")));
+    }
+
+    [Fact]
+    public void ModelDefEditorShowsTheUsedDefinitionsAndMarksBrokenXml()
+    {
+        FsUtilsSettingsWrapper.ModelDefPath = Copy("028/sca/modeldef.xml");
+        FsUtilsSettingsWrapper.Save();
+        ModelDef.Instance = null;
+        AnimatedQuad();
+        var editor = Tool<ModelDefEditor>("ModelDef editor...");
+        var text = Get<DigitalRune.Windows.TextEditor.GUI.TextEditorControl>(editor, "xmlEditor");
+        Assert.Contains("\"turn\"", text.Document.TextContent);   // only the names the model uses
+        Assert.DoesNotContain("\"other\"", text.Document.TextContent);
+        Get<ToolStripCheckBox>(editor, "tlstiShowUsedOnly").Checked = false;
+        Click(editor, "TlstiShowUsedOnlyClick");
+        Assert.Contains("\"other\"", text.Document.TextContent);
+
+        Click(editor, "CmdEditModeClick");
+        text.Document.TextContent = "<ModelInfo><Animation name=\"x\"></ModelInfo>";
+        Assert.NotEmpty(Get<System.Collections.IList>(text.Document.MarkerStrategy, "_markers"));
+        Assert.True(ModelDef.Instance.ContainsAnimation("turn"));   // the last good definition stays
     }
 }
