@@ -25,6 +25,7 @@ public class ModelConverterTests : IDisposable
     private static readonly string Tools = Path.Combine(AppContext.BaseDirectory, "Tools");
     private readonly string _dir = Path.Combine(Path.GetTempPath(), "mcx" + Guid.NewGuid().ToString("N"));
     private readonly MainForm _main;
+    private int _exports;
 
     public ModelConverterTests()
     {
@@ -34,6 +35,7 @@ public class ModelConverterTests : IDisposable
         ObjectWriterSettingsWrapper.FSX_XtoMDLPath = Path.Combine(Tools, "XtoMDL.exe");
         ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(Tools, "BGLComp.exe");
         _main = new MainForm();
+        EventDistributor.Instance.RegisterComponent(new ExportCounter(() => _exports++));
         _main.Show();
         Application.DoEvents();
     }
@@ -168,14 +170,11 @@ public class ModelConverterTests : IDisposable
     public void ExportedObjectReadsBackInTwoFormats()
     {
         var model = Open();
-        int finished = 0;
-        var finish = new ExportCounter(() => finished++);
-        EventDistributor.Instance.RegisterComponent(finish);
         foreach (var (name, format) in new[] { ("out.obj", ShortFormat.OBJ), ("out.gltf", ShortFormat.GLTF) })
         {
             EventDistributor.Instance.OnExportObject(new ExporterParametersObject { FileName = Path.Combine(_dir, name), Format = format, Object = model });
-            WaitFor(() => finished > 0);
-            finished = 0;
+            WaitFor(() => _exports > 0);
+            _exports = 0;
             _main.OnImportObjects([Path.Combine(_dir, name)]);
             Assert.Equal(2, Triangles(_main.ActiveModel));
         }
@@ -222,7 +221,8 @@ public class ModelConverterTests : IDisposable
         Get<TextBox>(wizard, "txtOutputFolder").Text = _dir;
         Get<RadioButton>(wizard, "optFSX").Checked = true;
         Click(wizard, "cmdConvert_Click");
-        WaitFor(() => File.Exists(Path.Combine(_dir, "scenery", "two.bgl")));
+        WaitFor(() => _exports > 0);
+        Assert.True(File.Exists(Path.Combine(_dir, "scenery", "two.bgl")));
         Assert.Equal(2, Directory.GetFiles(Path.Combine(_dir, "texture")).Length);
         Assert.Equal(47.0, _main.Scenery.ActiveObjectPlacement.Latitude);
     }
@@ -260,7 +260,8 @@ public class ModelConverterTests : IDisposable
             Assert.Equal(2.0, ((ScaleModel)converter.Operators[0]).ScaleY);
 
             Click(form, "cmdProcess_Click");
-            WaitFor(() => File.Exists(Path.Combine(output, "quad.obj")) && File.Exists(Path.Combine(output, "two.obj")) && converter.Files.Count == 0);
+            WaitFor(() => _exports >= 2 && converter.Files.Count == 0);
+            Assert.True(File.Exists(Path.Combine(output, "quad.obj")) && File.Exists(Path.Combine(output, "two.obj")));
         });
         _main.OnImportObjects([Path.Combine(output, "quad.obj")]);
         Assert.Equal(2.0, _main.ActiveModel.GetBoundingBox(0, false).Size.X, 3);
