@@ -512,4 +512,58 @@ public class ModelConverterTests : IDisposable
         Assert.NotEmpty(Get<System.Collections.IList>(text.Document.MarkerStrategy, "_markers"));
         Assert.True(ModelDef.Instance.ContainsAnimation("turn"));   // the last good definition stays
     }
+
+    [Fact]
+    public void ObjectInformationShowsTheStatisticsAndANewGuidFollowsToThePlacements()
+    {
+        _main.OnImportObjects([TwoQuads()]);
+        var model = _main.ActiveModel;
+        _main.Scenery.AddItem(new ObjectPlacement(47, 8, model.Guid));
+        var info = Tool<ObjectInformationForm>("Object information...");
+        Assert.Equal(["blue.png", "red.png"], Get<ListBox>(info, "lstTextures").Items.Cast<string>().OrderBy(t => t));
+        Assert.Equal("4", Get<ListView>(info, "listView1").Items[0].SubItems[2].Text);   // triangles of the LOD
+        var old = model.Guid;
+        Click(info, "cmdNewGUID_Click");
+        Assert.NotEqual(old, model.Guid);
+        Assert.Equal(model.Guid, _main.Scenery.PlacementList.Single().GUID);
+    }
+
+    [Fact]
+    public void MoveDialogAndEarthCurveEditorChangeTheGeometry()
+    {
+        _main.OnImportObjects([TwoQuads()]);
+        var model = _main.ActiveModel;
+        var move = Tool<MoveDialog>("Move...");
+        Click(move, "cmdCenter_Click");
+        Assert.Equal(-10, Get<NumericUpDown>(move, "txtXMove").Value);
+        Click(move, "cmdMove_Click");
+        Assert.Equal(-10.0, model.GetBoundingBox(0, false).Min.X, 3);
+
+        var curve = Tool<EarthCurveEditorForm>("Earth curve editor...");
+        Assert.NotNull(_main.Scenery.ActiveObjectPlacement);   // made by its location control
+        var geometry = Get<ComboBox>(curve, "cmbGeometryMode");
+        geometry.SelectedItem = ProjectionCorrectionMode.RoundToFlat;   // conflicts with an uncorrected model: declined
+        Assert.Single(Answer(() => Click(curve, "cmdCorrect_Click"), DialogResult.No));
+        Assert.Equal(0.0, model.GetBoundingBox(0, false).Min.Z);
+        geometry.SelectedItem = ProjectionCorrectionMode.FlatToRound;
+        Click(curve, "cmdCorrect_Click");
+        Assert.True(model.GetBoundingBox(0, false).Min.Z < 0);
+    }
+
+    [Fact]
+    public void ObjectPlacementAddsStepsAndRemovesPlacements()
+    {
+        var model = Open();
+        var form = Tool<ObjectPlacementForm>("Object placement...");
+        Assert.False(Get<Button>(form, "cmdRemovePosition").Enabled);   // nothing placed yet
+        Click(form, "cmdAddPosition_Click");
+        Get<CheckBox>(form, "chkRandomHeading").Checked = true;
+        Click(form, "cmdAddPosition_Click");
+        Assert.Equal(2, _main.Scenery.GetPlacementList(model.Guid).Count);
+        var second = _main.Scenery.ActiveObjectPlacement;
+        Click(form, "cmdNextPosition_Click");
+        Assert.NotSame(second, _main.Scenery.ActiveObjectPlacement);
+        Click(form, "cmdRemovePosition_Click");
+        Assert.Same(second, _main.Scenery.PlacementList.Single());
+    }
 }
