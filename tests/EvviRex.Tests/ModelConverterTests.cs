@@ -79,13 +79,37 @@ public class ModelConverterTests : IDisposable
         return Application.OpenForms.OfType<T>().LastOrDefault();
     }
 
+    private static IEnumerable<Type> Types(object target)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+            yield return type;
+    }
+
     private static object Call(object target, string method, params object[] args) =>
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(target, args);
+        Types(target).Select(t => t.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)).First(m => m != null).Invoke(target, args);
 
     private static void Click(object target, string handler) => Call(target, handler, null, EventArgs.Empty);
 
     private static T Get<T>(object target, string field) =>
-        (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.GetValue(target);
+        (T)Types(target).Select(t => t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)).First(f => f != null).GetValue(target);
+
+    /// <summary>Runs the action; the file dialog it opens is answered with the file.</summary>
+    private static void ChooseFile(Action action, string file)
+    {
+        using var timer = new Timer { Interval = 100 };
+        timer.Tick += (_, _) =>
+        {
+            var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
+            if (form == null)
+                return;
+            timer.Stop();
+            var dialog = Get<FileDialog>(form, "owner");
+            Get<ComboBox>(dialog, "fileNameComboBox").Text = file;
+            Call(dialog, "OnClickOpenSaveButton", null, EventArgs.Empty);
+        };
+        timer.Start();
+        action();
+    }
 
     /// <summary>Opens a modal tool through the menu and works it in the body, then closes it.</summary>
     private void Modal<T>(string entry, Action<T> body) where T : Form => Modal(() => Tool<Form>(entry), body);
@@ -565,5 +589,27 @@ public class ModelConverterTests : IDisposable
         Assert.NotSame(second, _main.Scenery.ActiveObjectPlacement);
         Click(form, "cmdRemovePosition_Click");
         Assert.Same(second, _main.Scenery.PlacementList.Single());
+    }
+
+    [Fact]
+    public void SceneryObjectsEditorMergesReplacesAndRemovesModels()
+    {
+        var quad = Open();
+        var editor = Tool<SceneryObjectsEditor>("Scenery objects...");
+        var list = Get<ListView>(editor, "lstObjects");
+        ChooseFile(() => Click(editor, "cmdMerge_Click"), TwoQuads());
+        Assert.Equal(2, _main.Scenery.ObjectModelList.Count);
+        Assert.Equal(2, list.Items.Count);
+
+        list.Items[Get<Scenery>(editor, "_currentScenery").SortedObjectModelList.IndexOf(quad) ^ 1].Selected = true;
+        Assert.NotSame(quad, _main.ActiveModel);   // the selected model is the window's now
+        var guid = _main.ActiveModel.Guid;
+        ChooseFile(() => Click(editor, "cmdReplace_Click"), Copy("047/quad9.mdl"));
+        Assert.Equal(guid, _main.Scenery.ObjectModelList.Last().Guid);
+        Assert.Equal(2, Triangles(_main.Scenery.ObjectModelList.Last()));
+
+        list.Items[0].Selected = true;
+        Click(editor, "cmdRemove_Click");
+        Assert.Single(_main.Scenery.ObjectModelList);
     }
 }
