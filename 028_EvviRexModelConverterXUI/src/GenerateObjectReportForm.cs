@@ -56,6 +56,8 @@ namespace EvviRex.ModelConverterX.UI
 
             _scenery = scenery;
             EventDistributor.Instance.RegisterComponent(this);
+            // the finalizer below never runs while the distributor holds the form
+            Disposed += (_, _) => EventDistributor.Instance.UnRegisterComponent(this);
         }
 
         /// <summary>

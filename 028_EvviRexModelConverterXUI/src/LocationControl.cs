@@ -48,6 +48,8 @@ namespace EvviRex.ModelConverterX.UI
             txtHdg.Value = Convert.ToDecimal(ModelConverterXUISettings.Default.LastHeading);
 
             EventDistributor.Instance.RegisterComponent(this);
+            // the finalizer below never runs while the distributor holds the control
+            Disposed += (_, _) => EventDistributor.Instance.UnRegisterComponent(this);
         }
 
         /// <summary>

@@ -157,11 +157,9 @@ namespace EvviRex.ModelConverterX.UI
         private void ShowOptions()
         {
             using var options = new Options();
-            if (options.ShowDialog(this) == DialogResult.OK)
-            {
-                // saved at once: some parts read only saved paths (ModelDef's definition file)
-                SaveSettings();
-            }
+            options.ShowDialog(this);
+            // saved at once (OK stores, Restore default resets): some parts read only saved paths
+            SaveSettings();
             if (ActiveModel != null)
             {
                 // The view reads its settings again when the model is sent anew.

@@ -76,7 +76,7 @@ namespace EvviRex.Object.Processor
             // For example, a report at C:\out\lib.html puts its images in C:\out\lib_images. The
             // page refers to them through the relative folder "lib_images".
             _imageFolderRelative = Path.GetFileNameWithoutExtension(filename) + "_images";
-            _imageFolder = Path.GetDirectoryName(filename) + "\\" + _imageFolderRelative;
+            _imageFolder = Path.Combine(Path.GetDirectoryName(filename), _imageFolderRelative);
 
             if (!Directory.Exists(_imageFolder))
             {
@@ -185,7 +185,7 @@ namespace EvviRex.Object.Processor
             {
                 // The image cell spans six rows: name, GUID, bounding box, LOD, textures and
                 // attachpoints.
-                _htmlFile!.WriteLine("<td width=\"40%\" rowspan=\"6\" valign=\"top\"><img src=\"{0}\"></td>", $"{_imageFolderRelative}\\{obj.Name}_{obj.Guid}.jpg");
+                _htmlFile!.WriteLine("<td width=\"40%\" rowspan=\"6\" valign=\"top\"><img src=\"{0}\"></td>", $"{_imageFolderRelative}\\{obj.GetCleanedObjectName()}_{obj.Guid}.{ImageFormat}");
             }
             _htmlFile!.WriteLine("</tr>");
 
@@ -194,7 +194,8 @@ namespace EvviRex.Object.Processor
                 string objName = obj.GetCleanedObjectName();
                 // The path has no extension. The handler receives ImageFormat and saves the image
                 // in that format.
-                string imgFile = $"{_imageFolder}\\{objName}_{obj.Guid}";
+                // Joined with the platform's separator; the link above keeps the one a browser reads.
+                string imgFile = Path.Combine(_imageFolder, $"{objName}_{obj.Guid}");
                 RaiseGenerateImage(obj, imgFile);
             }
         }

@@ -93,16 +93,19 @@ public class ModelConverterTests : IDisposable
     private static T Get<T>(object target, string field) =>
         (T)Types(target).Select(t => t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)).First(f => f != null).GetValue(target);
 
-    /// <summary>Runs the action; the file dialog it opens is answered with the file.</summary>
+    /// <summary>Runs the action; the file dialog it opens is answered with the file (and its notes with OK).</summary>
     private static void ChooseFile(Action action, string file)
     {
+        bool chosen = false;
         using var timer = new Timer { Interval = 100 };
         timer.Tick += (_, _) =>
         {
+            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                box.DialogResult = DialogResult.OK;
             var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
-            if (form == null)
+            if (form == null || chosen)
                 return;
-            timer.Stop();
+            chosen = true;
             var dialog = Get<FileDialog>(form, "owner");
             Get<ComboBox>(dialog, "fileNameComboBox").Text = file;
             Call(dialog, "OnClickOpenSaveButton", null, EventArgs.Empty);
@@ -611,5 +614,73 @@ public class ModelConverterTests : IDisposable
         list.Items[0].Selected = true;
         Click(editor, "cmdRemove_Click");
         Assert.Single(_main.Scenery.ObjectModelList);
+    }
+
+    [Fact]
+    public void CoordinateConverterTurnsAFlatOffsetIntoLatitude()
+    {
+        var form = Tool<CoordinateConverterForm>("Coordinate converter...");
+        Get<NumericUpDown>(form, "txtYFlat").Value = 1000;
+        Assert.InRange((double)Get<NumericUpDown>(form, "txtLatPos").Value, 0.0089, 0.0091);   // 1 km north of 0,0
+    }
+
+    [Fact]
+    public void MdlTweakerChangesTheRadiusOfAnMdl()
+    {
+        var tweaker = Tool<MdlTweakerForm>("MDL tweaker...");
+        Click(tweaker, "cmdSaveMDL_Click");   // nothing opened yet: no dialog, nothing written
+        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("033/quadx.mdl"));
+        Get<NumericUpDown>(tweaker, "txtRadius").Value = 50;
+        string saved = Path.Combine(_dir, "tweaked.mdl");
+        ChooseFile(() => Click(tweaker, "cmdSaveMDL_Click"), saved);
+        var again = Tool<MdlTweakerForm>("MDL tweaker...");
+        ChooseFile(() => Click(again, "cmdMDLFile_Click"), saved);
+        Assert.Equal(50, Get<NumericUpDown>(again, "txtRadius").Value);
+    }
+
+    [Fact]
+    public void MissingTextureFinderReportsTheTexturesItCannotFind()
+    {
+        TwoQuads();
+        string library = Path.Combine(Directory.CreateDirectory(Path.Combine(_dir, "scenery")).FullName, "two.obj");
+        File.Move(Path.Combine(_dir, "two.obj"), library);
+        File.Move(Path.Combine(_dir, "two.mtl"), Path.Combine(_dir, "scenery", "two.mtl"));
+        File.Move(Path.Combine(_dir, "red.png"), Path.Combine(Directory.CreateDirectory(Path.Combine(_dir, "texture")).FullName, "red.png"));
+        File.Delete(Path.Combine(_dir, "blue.png"));
+        var finder = Tool<MissingTextureFinder>("Missing texture finder...");
+        Assert.False(Get<ToolStripButton>(finder, "tlstiScan").Enabled);   // no library yet
+        ChooseFile(() => Click(finder, "tlstiAddLibrary_Click"), library);
+        Click(finder, "tlstiScan_Click");
+        string report = Path.Combine(_dir, "report.txt");
+        ChooseFile(() => Click(finder, "tlstiSaveReport_Click"), report);
+        Assert.Equal(["Missing textures for library: two.obj", "  blue.png"], File.ReadAllLines(report));
+    }
+
+    [Fact]
+    public void ObjectReportHasTheRenderersImage()
+    {
+        _main.OnImportObjects([TwoQuads()]);
+        var form = Tool<GenerateObjectReportForm>("Object report...");
+        Assert.Equal(Path.Combine(_dir, "two.html"), Get<TextBox>(form, "txtOutputFile").Text);
+        Get<CheckBox>(form, "chkShowOutput").Checked = false;
+        Click(form, "cmdGenerate_Click");
+        string html = File.ReadAllText(Path.Combine(_dir, "two.html"));
+        var image = System.Text.RegularExpressions.Regex.Match(html, "src=\"([^\"]+)\"").Groups[1].Value;
+        using var bitmap = new System.Drawing.Bitmap(Path.Combine(_dir, image.Replace('\\', '/')));   // browsers read a backslash in a link as /
+        Assert.Contains(Enumerable.Range(0, bitmap.Width), x => bitmap.GetPixel(x, bitmap.Height / 2).R > 200 && bitmap.GetPixel(x, bitmap.Height / 2).B < 80);
+    }
+
+    [Fact]
+    public void OptionsStoreTheSettingsOnOk()
+    {
+        string modelDef = Copy("028/sca/modeldef.xml");
+        Modal<Options>("&Options...", options =>
+        {
+            Get<NumericUpDown>(options, "numUndoMemory").Value = 100;
+            Get<TextBox>(options, "txtModelDefXml").Text = modelDef;
+            Click(options, "tlstiOk_Click");
+        });
+        Assert.Equal(100, ModelConverterXUISettings.Default.MaximumUndoMemory);
+        Assert.Equal(modelDef, FsUtilsSettingsWrapper.ModelDefPath);
     }
 }
