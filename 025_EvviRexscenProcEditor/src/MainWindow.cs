@@ -10,6 +10,7 @@ using EvviRex.scenProc.Steps.Arguments;
 using EvviRex.Utils;
 using EvviRex.Utils.Error;
 using EvviRex.Utils.FS;
+using FsVersion = EvviRex.Utils.FS.FsVersion;
 using DigitalRune.Windows.TextEditor.Document;
 using DigitalRune.Windows.TextEditor.GUI;
 using DigitalRune.Windows.TextEditor.GUI.Completion;
@@ -26,7 +27,7 @@ using System.Windows.Forms;
 
 namespace EvviRex.scenProc.Editor;
 
-public class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLogMessages, ITransmitTriggerConfigurationReload
+public partial class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLogMessages, ITransmitTriggerConfigurationReload
 {
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "FreeConsole")]
     private static extern bool FreeConsole();
@@ -188,17 +189,17 @@ public class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLog
         if (scenProcSettings.Default.FSX_AutoComplete)
             cmbMode.ComboBox.Items.Add(FsVersion.FSX);
         if (scenProcSettings.Default.P3Dv1_AutoComplete)
-            cmbMode.ComboBox.Items.Add(FsVersion.P3Dv1);
+            cmbMode.ComboBox.Items.Add(FsVersion.Prepar3D);
         if (scenProcSettings.Default.P3Dv2_AutoComplete)
-            cmbMode.ComboBox.Items.Add(FsVersion.P3Dv2);
+            cmbMode.ComboBox.Items.Add(FsVersion.Prepar3Dv2);
         if (scenProcSettings.Default.P3Dv3_AutoComplete)
-            cmbMode.ComboBox.Items.Add(FsVersion.P3Dv3);
+            cmbMode.ComboBox.Items.Add(FsVersion.Prepar3Dv3);
         if (scenProcSettings.Default.P3Dv4_AutoComplete)
-            cmbMode.ComboBox.Items.Add(FsVersion.P3Dv4);
+            cmbMode.ComboBox.Items.Add(FsVersion.Prepar3Dv4);
         if (scenProcSettings.Default.P3Dv5_AutoComplete)
-            cmbMode.ComboBox.Items.Add(FsVersion.P3Dv5);
+            cmbMode.ComboBox.Items.Add(FsVersion.Prepar3Dv5);
         if (scenProcSettings.Default.P3Dv6_AutoComplete)
-            cmbMode.ComboBox.Items.Add(FsVersion.P3Dv6);
+            cmbMode.ComboBox.Items.Add(FsVersion.Prepar3Dv6);
 
         if (cmbMode.ComboBox.Items.Count > 0)
         {
@@ -268,7 +269,7 @@ public class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLog
 
     private void SetTitle()
     {
-        var version = VersionInformation.GetExecutingAssemblyVersion(Environment.ProcessPath);
+        var version = VersionInformation.GetExecutingAssemblyVersion(Application.ExecutablePath);
         this.Text = String.Format("scenProc - "+ spcFilename + "{0} - v" + version, unsavedChanges ? "*" : "");
     }
 
@@ -689,7 +690,7 @@ public class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLog
         frmOptions.ShowDialog();
         if (frmOptions.DialogResult == DialogResult.OK)
         {
-            RaiseTriggerConfigurationReload(ConfigurationChange.ScenProcConfiguration);
+            RaiseTriggerConfigurationReload(ConfigurationChange.ReloadSteps);
             SetModeCombobox();
             validateTimer.Enabled = true; //trigger a validation, in case anything changed in the options
         }
@@ -891,7 +892,7 @@ public class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLog
         FsUtilsSettingsWrapper.PreferredFsVersion = (FsVersion)cmbMode.SelectedItem!;
 
         //Cause a signal to be sent out that reloading the data and refreshing the display is needed.
-        RaiseTriggerConfigurationReload(ConfigurationChange.ScenProcFsVersion);
+        RaiseTriggerConfigurationReload(ConfigurationChange.FSVersionChanged);
     }
 
     private void cmdScanAttributes_Click(object sender, EventArgs e)
@@ -903,10 +904,10 @@ public class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLog
     {
         var quickScan = (bool)e.Argument!;
         if(!quickScan)
-            RaiseEventLogMessage("Starting attribute scan", EventLogLevel.Info);
+            RaiseEventLogMessage("Starting attribute scan", EventLogLevel.Information);
         scenProc.ScanAttributesFile(spcFilename!, GetCommands(), quickScan);
         if(!quickScan)
-            RaiseEventLogMessage("Finished attribute scan", EventLogLevel.Info);
+            RaiseEventLogMessage("Finished attribute scan", EventLogLevel.Information);
     }
 
     private void bwScan_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -926,7 +927,7 @@ public class MainWindow : FormMemory, IReceiveProgressMessage, ITransmitEventLog
         // The reload is raised even after a partial scan, so file lists reflect what was found. In
         // autorun mode it is not raised.
         if(!autoRun)
-            RaiseTriggerConfigurationReload(ConfigurationChange.ScenProcScan);//even if we cancel in the middle, update file lists etc. with what we know
+            RaiseTriggerConfigurationReload(ConfigurationChange.AttributeDictChanged);//even if we cancel in the middle, update file lists etc. with what we know
 
         statusStrip.Visible = false;
         if (TaskbarManager.IsPlatformSupported)

@@ -218,22 +218,22 @@ namespace EvviRex.scenProc.Editor {
                 case FsVersion.FSX:
                     optFSX.Checked = true;
                     break;
-                case FsVersion.P3Dv1:
+                case FsVersion.Prepar3D:
                     optP3Dv1.Checked = true;
                     break;
-                case FsVersion.P3Dv2:
+                case FsVersion.Prepar3Dv2:
                     optP3Dv2.Checked = true;
                     break;
-                case FsVersion.P3Dv3:
+                case FsVersion.Prepar3Dv3:
                     optP3Dv3.Checked = true;
                     break;
-                case FsVersion.P3Dv4:
+                case FsVersion.Prepar3Dv4:
                     optP3Dv4.Checked = true;
                     break;
-                case FsVersion.P3Dv5:
+                case FsVersion.Prepar3Dv5:
                     optP3Dv5.Checked = true;
                     break;
-                case FsVersion.P3Dv6:
+                case FsVersion.Prepar3Dv6:
                     optP3Dv6.Checked = true;
                     break;
 
@@ -274,12 +274,12 @@ namespace EvviRex.scenProc.Editor {
             // matching line wins.
             if (optFS2004.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.FS2004;
             if (optFSX.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.FSX;
-            if (optP3Dv1.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.P3Dv1;
-            if (optP3Dv2.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.P3Dv2;
-            if (optP3Dv3.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.P3Dv3;
-            if (optP3Dv4.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.P3Dv4;
-            if (optP3Dv5.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.P3Dv5;
-            if (optP3Dv6.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.P3Dv6;
+            if (optP3Dv1.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.Prepar3D;
+            if (optP3Dv2.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.Prepar3Dv2;
+            if (optP3Dv3.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.Prepar3Dv3;
+            if (optP3Dv4.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.Prepar3Dv4;
+            if (optP3Dv5.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.Prepar3Dv5;
+            if (optP3Dv6.Checked) scenProcSettings.Default.PreferredVersion = FsVersion.Prepar3Dv6;
 
             scenProcDataModelSettings.Default.UseExperimentalSteps = chkExperimentalSteps.Checked;
 

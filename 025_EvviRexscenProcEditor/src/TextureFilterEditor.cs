@@ -14,7 +14,6 @@ using Emgu.CV.UI;
 using Emgu.CV.Util;
 using BoundingBox = EvviRex.Geometry.BoundingBox;
 using Vector3D = EvviRex.Geometry.Vector3D;
-using QColor = EvviRex.scenProc.DataModel.TextureFilter.Color;
 using SColor = System.Drawing.Color;
 
 namespace EvviRex.scenProc.Editor;
@@ -204,7 +203,7 @@ public partial class TextureFilterEditor : FormMemory
         lstSampleImages.Clear();
         lstSampleImages.LargeImageList = new() { ImageSize = new (32, 32) };
         lstSamplePoints.Clear();
-        lstSamplePoints.Columns.Add("Point", this.GetScaledSize(300));
+        lstSamplePoints.Columns.Add("Point", DpiScaling.GetScaledSize(this, 300));
         lstVectors.Items.Clear();
     }
 
@@ -502,10 +501,10 @@ public partial class TextureFilterEditor : FormMemory
         return connectorType switch
         {
             ConnectorType.BlackWhite => "#",
-            ConnectorType.Gray => "1",
-            ConnectorType.Rgb => "3",
-            ConnectorType.Rgba => "4",
-            ConnectorType.Catchment => "L",
+            ConnectorType.OneBand => "1",
+            ConnectorType.ThreeBand => "3",
+            ConnectorType.FourBand => "4",
+            ConnectorType.Labels => "L",
             _ => string.Empty
         };
     }
@@ -686,7 +685,7 @@ public partial class TextureFilterEditor : FormMemory
         if (_selectedStep != null)
         {
             _selectedStep.CheckProperties();
-            _selectedStep.RaiseStepChangedEvent(StepChangeType.Property);
+            _selectedStep.RaiseStepChangedEvent(StepChangeType.Properties);
             picSteps.Invalidate();
             UpdateEnabled();
             UpdateImage();
@@ -1210,12 +1209,12 @@ public partial class TextureFilterEditor : FormMemory
             {
                 ((InputConnector)_newConnectionConnector).ConnectedOutputConnector = _selectedConnector as OutputConnector;
                 ((InputConnector)_newConnectionConnector)!.ConnectedOutputConnector!.DetectionStep = ((OutputConnector)_selectedConnector)!.DetectionStep;
-                _newConnectionConnector.DetectionStep.RaiseStepChangedEvent(StepChangeType.Connection);
+                _newConnectionConnector.DetectionStep.RaiseStepChangedEvent(StepChangeType.Connector);
                 _unsavedChanges = true;
             } else {
                 ((InputConnector)_selectedConnector).ConnectedOutputConnector = _newConnectionConnector as OutputConnector;
                 ((InputConnector)_selectedConnector).ConnectedOutputConnector!.DetectionStep = ((OutputConnector)_newConnectionConnector)!.DetectionStep;
-                _selectedConnector.DetectionStep.RaiseStepChangedEvent(StepChangeType.Connection);
+                _selectedConnector.DetectionStep.RaiseStepChangedEvent(StepChangeType.Connector);
                 _unsavedChanges = true;
             }
             UpdateImage();
