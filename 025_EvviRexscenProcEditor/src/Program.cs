@@ -1,3 +1,5 @@
+using EvviRex.scenProc.DataModel;
+
 namespace EvviRex.scenProc.Editor
 {
     static class Program
@@ -8,6 +10,7 @@ namespace EvviRex.scenProc.Editor
         [STAThread]
         static void Main(string[] args)
         {
+            Gdal.Initialize();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainWindow(args));
