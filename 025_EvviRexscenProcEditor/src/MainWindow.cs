@@ -652,7 +652,9 @@ public partial class MainWindow : FormMemory, IReceiveProgressMessage, ITransmit
 
     private void validateTimer_Tick(object sender, EventArgs e)
     {
-        if (!bwScan.IsBusy)
+        // a file given on the command line starts this timer while the start-up options check may
+        // still hold the constructor, before the processor exists
+        if (!bwScan.IsBusy && scenProc is not null)
         {
             validateTimer.Enabled = false;
             // In autorun mode, the run starts only from this tick, after validation. It requires

@@ -169,7 +169,7 @@ namespace EvviRex.scenProc.Editor {
         }
         
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("600")]
+        [global::System.Configuration.DefaultSettingValueAttribute("375")]
         public int SplitStepsPosition {
             get {
                 return ((int)(this["SplitStepsPosition"]));
@@ -180,7 +180,7 @@ namespace EvviRex.scenProc.Editor {
         }
         
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("250")]
+        [global::System.Configuration.DefaultSettingValueAttribute("241")]
         public int SplitImagesPosition {
             get {
                 return ((int)(this["SplitImagesPosition"]));
@@ -202,7 +202,7 @@ namespace EvviRex.scenProc.Editor {
         }
         
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("120")]
+        [global::System.Configuration.DefaultSettingValueAttribute("405")]
         public int SplitSampleImagesPosition {
             get {
                 return ((int)(this["SplitSampleImagesPosition"]));
