@@ -24,7 +24,8 @@ public class ScenProcEditorTests
     private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
     private static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
-    private static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, Any).Invoke(o, args);
+    private static object Call(object o, string method, params object[] args) =>
+        o.GetType().GetMethods(Any).Single(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(o, args);
 
     private static void Wait(Func<bool> done)
     {
@@ -59,10 +60,21 @@ public class ScenProcEditorTests
         return window;
     }
 
+    /// <summary>Closes the window; its log control leaves the event hub (it would only do so when finalised).</summary>
     private static void Close(MainWindow window)
     {
         window.GetType().GetField("unsavedChanges", Any).SetValue(window, false);
         window.Close();
+        Interfaces.Events.EventDistributor.Instance.UnRegisterComponent(Get<EventLog.EventLog>(window, "eventLog1"));
+    }
+
+    /// <summary>Runs the window as Main does, until it closes itself.</summary>
+    private static void RunBatch(params string[] args)
+    {
+        scenProcSettings.Default.CheckPathAtStartup = false;
+        var window = new MainWindow(args);
+        Application.Run(window);
+        Interfaces.Events.EventDistributor.Instance.UnRegisterComponent(Get<EventLog.EventLog>(window, "eventLog1"));
     }
 
     private static string Log(MainWindow window)
@@ -144,14 +156,14 @@ public class ScenProcEditorTests
     {
         string spc = Script("ImportOGR|features.geojson|*|*|NOREPROJ\nExportOGR|*|GPKG|@0@|all\n");
         string log = Path.Combine(Path.GetDirectoryName(spc), "run.log");
-        scenProcSettings.Default.CheckPathAtStartup = false;
-        typeof(MainWindow).Assembly.EntryPoint.Invoke(null, new object[] { new[] { spc, "/run", "/log", log, "all.gpkg" } });
+        Gdal.Initialize();
+        RunBatch(spc, "/run", "/log", log, "all.gpkg");
         Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(spc), "all.gpkg")));
         Assert.Contains("Read 7 features from file", File.ReadAllText(log));
 
         // too few variables for the placeholders: nothing runs
         File.Delete(log);
-        typeof(MainWindow).Assembly.EntryPoint.Invoke(null, new object[] { new[] { spc, "/run", "/log", log } });
+        RunBatch(spc, "/run", "/log", log);
         Assert.Contains("Not enough batch variables provided", File.ReadAllText(log));
         Assert.DoesNotContain("Read 7 features", File.ReadAllText(log));
     }
