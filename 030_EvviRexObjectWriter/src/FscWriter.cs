@@ -18,6 +18,11 @@ public class FscWriter : ObjectWriter
     /// </summary>
     private ITextureCache _textureCache;
 
+    public FscWriter(ITextureCache textureCache) : base(["fsc"], ["FSDS object"], [ShortFormat.FSC], new MultipleRepresentationSupport[1])
+    {
+        _textureCache = textureCache;
+    }
+
     /// <summary>
     /// The file to write to
     /// </summary>
@@ -371,7 +376,7 @@ public class FscWriter : ObjectWriter
         // image, and the record is written in either case.
         if (tex != string.Empty)
         {
-            var im = _textureCache.GetTextureImage(tex, _objectModel.FilePath);
+            var im = _textureCache.GetTextureImage(tex, _objectModel.FilePath, string.Empty);
             if (im != null)
             {
                 width = im.Width;
