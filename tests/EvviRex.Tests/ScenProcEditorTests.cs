@@ -18,10 +18,13 @@ using Xunit;
 namespace EvviRex.Tests;
 
 /// <summary>The scenery processor editor (025): its window on scripts, the texture filter editor, options and tools.</summary>
-public class ScenProcEditorTests
+public class ScenProcEditorTests : IDisposable
 {
+    private readonly string _cwd = Directory.GetCurrentDirectory(); // the processor works in the script's folder
     private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data");
     private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    public void Dispose() => Directory.SetCurrentDirectory(_cwd);
 
     private static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
     private static object Call(object o, string method, params object[] args) =>
