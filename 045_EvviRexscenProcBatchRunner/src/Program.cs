@@ -16,7 +16,7 @@ namespace EvviRex.scenProc.BatchRunner
         {
             if (args.Length > 0 && args[0] == "worker")
             {
-                // joined once 012 builds (it needs 029, 040, 030 and 025 on main): EvviRex.scenProcWorker.Program.Main(args.Skip(1).ToArray());
+                EvviRex.scenProcWorker.Program.Main(args.Skip(1).ToArray());
                 return;
             }
             Application.EnableVisualStyles();
