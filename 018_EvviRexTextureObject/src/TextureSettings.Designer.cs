@@ -65,6 +65,19 @@ namespace EvviRex.Texture.Object {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("c:\\program files\\microsoft games\\microsoft flight simulator x sdk\\sdk\\environment ki" +
+            "t\\terrain sdk\\imagetool.exe")]
+        public string ImageToolPath {
+            get {
+                return ((string)(this["ImageToolPath"]));
+            }
+            set {
+                this["ImageToolPath"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool PNGDDSEquivalence {
             get {

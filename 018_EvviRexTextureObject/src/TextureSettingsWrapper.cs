@@ -64,6 +64,13 @@ namespace EvviRex.Texture.Object
             set => TextureSettings.Default.PNGDDSEquivalence = value;
         }
 
+        [Description("The folder where ImageTool is installed"), Category("TextureWriter"), Browsable(true), Editor(typeof(System.Windows.Forms.Design.FileNameEditor), typeof(UITypeEditor))]
+        public static string ImageToolPath
+        {
+            get => TextureSettings.Default.ImageToolPath;
+            set => TextureSettings.Default.ImageToolPath = value;
+        }
+
         [Description("The default texture type used for exporting textures"), Category("TextureWriter")]
         public static TextureFormatWrite DefaultType
         {

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
-using BCnEncoder.Shared;
+using System.Windows.Forms;
 using EvviRex.Interfaces.Interfaces;
 using EvviRex.Texture.Object;
 using EvviRex.Utils;
@@ -18,36 +18,69 @@ namespace EvviRex.Texture.Writer
     /// </summary>
     public class AllTextureWriter : TextureWriter
     {
-        private readonly Dictionary<TextureFormatWrite, TextureWriter> mExtensionDict;
+        private readonly Dictionary<TextureFormatWrite, ITextureWriter> mExtensionDict;
 
         private readonly List<TextureFormatWrite> mExtenionList;
 
-        public AllTextureWriter() : this(new GenericWriter(), new DXTWriter(), new RgbWriter())
+        public AllTextureWriter() : base([TextureFormatWrite.BMP, TextureFormatWrite.JPG, TextureFormatWrite.PNG, TextureFormatWrite.TIF,
+                TextureFormatWrite.DDS, TextureFormatWrite.DXTBMP, TextureFormatWrite.RGB],
+            ["Bitmap", "JPEG", "Portable Network Graphics", "TIFF", "DirectDraw Surface", "DXT compressed bitmap", "SGI RGB"],
+            ["bmp", "jpg", "png", "tif", "dds", "bmp", "rgb"])
         {
-        }
-
-        private AllTextureWriter(params TextureWriter[] writers)
-            : base(writers.SelectMany(w => w.SupportedFormats).ToArray(), writers.SelectMany(w => w.Descriptions).ToArray(),
-                writers.SelectMany(w => w.Extensions).ToArray())
-        {
-            mExtensionDict = new Dictionary<TextureFormatWrite, TextureWriter>();
+            mExtensionDict = new Dictionary<TextureFormatWrite, ITextureWriter>();
             mExtenionList = new List<TextureFormatWrite>();
+            GenericWriter genericWriter = new GenericWriter();
             // Dictionary.Add throws if two writers list the same format, so each format must
             // belong to exactly one writer.
-            foreach (TextureWriter writer in writers)
+            foreach (TextureFormatWrite tel in genericWriter.Extension())
             {
-                foreach (TextureFormatWrite tel in writer.SupportedFormats)
+                mExtensionDict.Add(tel, genericWriter);
+                mExtenionList.Add(tel);
+            }
+
+            DXTWriter dxtWriter = new DXTWriter();
+            foreach (TextureFormatWrite tel in dxtWriter.Extension())
+            {
+                mExtensionDict.Add(tel, dxtWriter);
+                mExtenionList.Add(tel);
+            }
+
+            RgbWriter rgbWriter = new RgbWriter();
+            foreach (TextureFormatWrite tel in rgbWriter.Extension())
+            {
+                mExtensionDict.Add(tel, rgbWriter);
+                mExtenionList.Add(tel);
+            }
+        }
+
+        /// <summary>
+        /// Returns true when something is wrong and the save should stop. Only Dds and Mip depend
+        /// on the external tool.
+        /// </summary>
+        public static bool CheckSettingsMessageBox(TextureFormatWrite format)
+        {
+            if (format == TextureFormatWrite.DDS || format == TextureFormatWrite.DXTBMP)
+            {
+                if (!File.Exists(TextureSettingsWrapper.ImageToolPath))
                 {
-                    mExtensionDict.Add(tel, writer);
-                    mExtenionList.Add(tel);
+                    MessageBox.Show("ImageTool not found, please set the correct location in the options",
+                        Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    return true;
                 }
             }
+
+            return false;
         }
 
         public override void Write(ITextureImage texture, string filename, TextureFormatWrite format,
             TextureOrigin textureOrigin = TextureOrigin.Bottom)
         {
             mExtensionDict[format].Write(texture, filename, format, textureOrigin);
+        }
+
+        public bool WriterReady(TextureFormatWrite format)
+        {
+            return mExtensionDict[format].WriterReady();
         }
 
         public List<TextureFormatWrite> GetExtensions()
@@ -58,141 +91,138 @@ namespace EvviRex.Texture.Writer
         }
     }
 
-    /// <summary>
-    /// DDS and FS DXT-BMP files, block-compressed by BCnEncoder.Net (DXT1/DXT3/DXT5) when the settings ask for
-    /// compression, else 32 bit BGRA; with mip maps when the settings ask for them.
-    /// </summary>
-    class DXTWriter : TextureWriter
+    interface ITextureWriter
     {
-        public DXTWriter() : base([TextureFormatWrite.DDS, TextureFormatWrite.DXTBMP],
-            ["DirectDraw Surface", "DXT compressed bitmap"], ["dds", "bmp"])
+        void Write(ITextureImage texture, string filename, TextureFormatWrite format, TextureOrigin textureOrigin);
+
+        bool WriterReady();
+
+        TextureFormatWrite[] Extension();
+    }
+
+
+    class DXTWriter : ITextureWriter
+    {
+        public TextureFormatWrite[] Extension()
         {
+            return new[] {TextureFormatWrite.DDS, TextureFormatWrite.DXTBMP};
         }
 
-        public override void Write(ITextureImage tex, string filename, TextureFormatWrite format,
-            TextureOrigin textureOrigin = TextureOrigin.Bottom)
+        public bool WriterReady()
         {
-            // DDS rows follow the write origin (Default: the one the settings name), as DdsLoader reads them; a
+            if (!File.Exists(TextureSettingsWrapper.ImageToolPath))
+            {
+                MessageBox.Show("Please set the path to ImageTool in the options",
+                    Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return false;
+            }
+
+            return true;
+        }
+
+        public void Write(ITextureImage tex, string filename, TextureFormatWrite format, TextureOrigin textureOrigin)
+        {
+            if (!File.Exists(TextureSettingsWrapper.ImageToolPath))
+            {
+                MessageBox.Show("Please set the path to ImageTool in the options",
+                    Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return;
+            }
+
+            // DDS rows follow the write origin (Default: the one the settings name), as DdsLoader reads them: the
+            // tool writes the picture's top row first (a top origin), so any other origin is flipped first. A
             // DXT-BMP keeps the bitmap's rows as BmpLoader reads them.
             if (textureOrigin == TextureOrigin.Default)
             {
                 textureOrigin = TextureSettingsWrapper.TextureOriginWrite;
             }
 
-            if (format == TextureFormatWrite.DDS && textureOrigin == TextureOrigin.Top)
+            if (format == TextureFormatWrite.DDS && textureOrigin != TextureOrigin.Top)
             {
                 tex = tex.VerticalFlip();
             }
 
-            // With alpha, Dds gets dxt5 and DXT-BMP gets dxt3. Without alpha, both get dxt1, and so does a black
-            // and white alpha when the settings ask for it.
-            CompressionFormat compression = CompressionFormat.Bgra;
-            TextureCompressionType fourCc = TextureCompressionType.None;
-            if (TextureSettingsWrapper.CompressTexture)
+            // The temporary file has a random name and no .bmp extension. GDI+ still writes BMP
+            // because the format is passed in explicitly.
+            string tempBmp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+            GenericWriter bmpWriter = new GenericWriter();
+            bmpWriter.Write(tex, tempBmp, TextureFormatWrite.BMP, textureOrigin);
+
+            using (Process process = new Process())
             {
-                AlphaType alpha = tex.GetAlphaChannelType();
-                if (alpha == AlphaType.White && !TextureSettingsWrapper.IncludeWhiteAlpha)
+                process.StartInfo.WorkingDirectory = Path.GetDirectoryName(tempBmp);
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardOutput = false;
+                process.StartInfo.FileName = TextureSettingsWrapper.ImageToolPath;
+                // Arguments is built up piece by piece. Each flag ends with a space so the next
+                // one stays separate.
+                if (format == TextureFormatWrite.DDS)
                 {
-                    compression = CompressionFormat.Bc1;
-                    fourCc = TextureCompressionType.DXT1;
-                }
-                else if (alpha == AlphaType.BlackWhite && TextureSettingsWrapper.BlackWhiteAlphaAsDxt1)
-                {
-                    compression = CompressionFormat.Bc1WithAlpha;
-                    fourCc = TextureCompressionType.DXT1;
-                }
-                else if (format == TextureFormatWrite.DDS)
-                {
-                    compression = CompressionFormat.Bc3;
-                    fourCc = TextureCompressionType.DXT5_COLOR;
+                    process.StartInfo.Arguments += "-dds ";
                 }
                 else
                 {
-                    compression = CompressionFormat.Bc2;
-                    fourCc = TextureCompressionType.DXT3;
+                    process.StartInfo.Arguments += "-bmp ";
+                }
+
+                // With alpha, Dds gets dxt5 and DXT-BMP gets dxt3. Without alpha, both get dxt1.
+                if (tex.HasAlphaChannel())
+                {
+                    if (format == TextureFormatWrite.DDS)
+                    {
+                        process.StartInfo.Arguments += "-dxt5 ";
+                    }
+                    else
+                    {
+                        process.StartInfo.Arguments += "-dxt3 ";
+                    }
+                }
+                else
+                {
+                    process.StartInfo.Arguments += "-dxt1 ";
+                }
+
+                if (!TextureSettingsWrapper.AddMipMap)
+                {
+                    process.StartInfo.Arguments += "-nomip ";
+                }
+
+                // Both paths are quoted so that spaces in them do not split the arguments.
+                process.StartInfo.Arguments += String.Format("-batch -nogui -o \"{0}\" \"{1}\"", filename, tempBmp);
+                process.StartInfo.CreateNoWindow = true;
+                process.Start();
+
+                // Waits for the tool to finish so the output exists before the rename and the temp
+                // cleanup below.
+                process.WaitForExit();
+            }
+
+            // For DXT-BMP, the tool's result is looked for beside the target with a .mip extension. It
+            // replaces any file already at the requested name and then takes that name.
+            if (format == TextureFormatWrite.DXTBMP)
+            {
+                string mip = Path.ChangeExtension(filename, ".mip");
+                if (File.Exists(filename) && File.Exists(mip))
+                {
+                    File.Delete(filename);
+                }
+
+                if (File.Exists(mip))
+                {
+                    File.Move(mip, filename);
                 }
             }
 
-            var encoder = new BCnEncoder.Encoder.BcEncoder(compression);
-            encoder.OutputOptions.GenerateMipMaps = TextureSettingsWrapper.AddMipMap;
-            encoder.OutputOptions.MaxMipMapLevel = new TextureSize(tex.Width, tex.Height).MaximumNumberOfMips;
-            encoder.OutputOptions.Quality = BCnEncoder.Encoder.CompressionQuality.Balanced;
-            byte[][] mips = encoder.EncodeToRawBytes(tex.Data, tex.Width, tex.Height, BCnEncoder.Encoder.PixelFormat.Bgra32);
-
-            using BinaryWriter writer = new(File.Open(filename, FileMode.Create), Encoding.ASCII);
-            if (format == TextureFormatWrite.DDS)
-            {
-                WriteDdsHeader(writer, tex.Width, tex.Height, mips, fourCc);
-            }
-            else
-            {
-                WriteBmpHeader(writer, tex.Width, tex.Height, mips, fourCc);
-            }
-
-            foreach (byte[] mip in mips)
-            {
-                writer.Write(mip);
-            }
-        }
-
-        /// <summary>
-        /// The 128 byte DDS header: compressed data names its FourCC, uncompressed data is 32 bit A8R8G8B8.
-        /// </summary>
-        private static void WriteDdsHeader(BinaryWriter writer, int width, int height, byte[][] mips, TextureCompressionType fourCc)
-        {
-            bool compressed = fourCc != TextureCompressionType.None;
-            writer.Write(0x20534444);
-            writer.Write(124);
-            writer.Write(0x1007 | (mips.Length > 1 ? 0x20000 : 0) | (compressed ? 0x80000 : 0x8));
-            writer.Write(height);
-            writer.Write(width);
-            writer.Write(compressed ? mips[0].Length : width * 4);
-            writer.Write(0);
-            writer.Write(mips.Length);
-            writer.Write(new byte[44]);
-            writer.Write(32);
-            writer.Write(compressed ? 0x4 : 0x41);
-            writer.Write((int)fourCc);
-            writer.Write(compressed ? 0 : 32);
-            writer.Write(compressed ? 0 : 0x00FF0000);
-            writer.Write(compressed ? 0 : 0x0000FF00);
-            writer.Write(compressed ? 0 : 0x000000FF);
-            writer.Write(compressed ? 0 : unchecked((int)0xFF000000));
-            writer.Write(0x1000 | (mips.Length > 1 ? 0x400008 : 0));
-            writer.Write(new byte[16]);
-        }
-
-        /// <summary>
-        /// The 54 byte bitmap header of an FS DXT-BMP: the FourCC stands as the compression, the size of all mips
-        /// as the image size.
-        /// </summary>
-        private static void WriteBmpHeader(BinaryWriter writer, int width, int height, byte[][] mips, TextureCompressionType fourCc)
-        {
-            int size = mips.Sum(m => m.Length);
-            writer.Write((ushort)19778);
-            writer.Write(54 + size);
-            writer.Write(0);
-            writer.Write(54);
-            writer.Write(40);
-            writer.Write(width);
-            writer.Write(height);
-            writer.Write((ushort)1);
-            writer.Write((ushort)32);
-            writer.Write((int)fourCc);
-            writer.Write(size);
-            writer.Write(new byte[16]);
+            // This cleanup is reached only if nothing above threw, so an exception leaves the temp
+            // bitmap behind.
+            File.Delete(tempBmp);
         }
     }
 
-    class GenericWriter : TextureWriter
+    class GenericWriter : ITextureWriter
     {
-        public GenericWriter() : base([TextureFormatWrite.BMP, TextureFormatWrite.JPG, TextureFormatWrite.PNG, TextureFormatWrite.TIF],
-            ["Bitmap", "JPEG", "Portable Network Graphics", "TIFF"], ["bmp", "jpg", "png", "tif"])
-        {
-        }
-
-        public override void Write(ITextureImage tex, string filename, TextureFormatWrite format,
-            TextureOrigin textureOrigin = TextureOrigin.Bottom)
+        public void Write(ITextureImage tex, string filename, TextureFormatWrite format, TextureOrigin textureOrigin)
         {
             if (format == TextureFormatWrite.BMP)
             {
@@ -228,18 +258,33 @@ namespace EvviRex.Texture.Writer
                 tex.Image.Save(filename, ImageFormat.Tiff);
             }
         }
+
+        public bool WriterReady()
+        {
+            return true;
+        }
+
+        public TextureFormatWrite[] Extension()
+        {
+            return new[] {TextureFormatWrite.BMP, TextureFormatWrite.JPG, TextureFormatWrite.PNG, TextureFormatWrite.TIF};
+        }
     }
 
-    class RgbWriter : TextureWriter
+    class RgbWriter : ITextureWriter
     {
         private BigEndianBinaryWriter rgbWriter;
 
-        public RgbWriter() : base([TextureFormatWrite.RGB], ["SGI RGB"], ["rgb"])
+        public TextureFormatWrite[] Extension()
         {
+            return new[] {TextureFormatWrite.RGB};
         }
 
-        public override void Write(ITextureImage tex, string filename, TextureFormatWrite format,
-            TextureOrigin textureOrigin = TextureOrigin.Bottom)
+        public bool WriterReady()
+        {
+            return true;
+        }
+
+        public void Write(ITextureImage tex, string filename, TextureFormatWrite format, TextureOrigin textureOrigin)
         {
             // FileMode.Create truncates an existing file. All values are written big-endian.
             rgbWriter = new BigEndianBinaryWriter(File.Open(filename, FileMode.Create), Encoding.ASCII);

@@ -6,7 +6,7 @@ namespace EvviRex.Texture.Writer;
 /// Base for savers whose three constructor arrays are parallel: index k of Descriptions and
 /// Extensions belongs to SupportedFormats[k].
 /// </summary>
-public abstract class TextureWriter : ITextureWriter
+public abstract class TextureWriter : EvviRex.Interfaces.Interfaces.ITextureWriter
 {
 	public abstract void Write(ITextureImage texture, string filename,
 	                           TextureFormatWrite format,
