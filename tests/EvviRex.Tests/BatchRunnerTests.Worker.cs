@@ -36,6 +36,7 @@ namespace EvviRex.Tests
             var runnerPs = new MessagePubSub(">tcp://" + ip, pubPort);
             runnerPs.Subscribe(subPort, "", "");
             var runner = new BatchRunner(runnerPs);
+            string cwd = Environment.CurrentDirectory; // the processor changes into the script's folder
             try
             {
                 new scenProcWorker.Worker(new SceneryProcessor(), new MessagePubSub(">tcp://" + ip, pubPort), subPort);
@@ -61,6 +62,7 @@ namespace EvviRex.Tests
             }
             finally
             {
+                Environment.CurrentDirectory = cwd;
                 scenProcDataModelSettings.Default.UseExperimentalSteps = false;
                 runnerPs.Close();
                 NetMQ.NetMQConfig.Cleanup(false); // ends the broker and the receive loops
