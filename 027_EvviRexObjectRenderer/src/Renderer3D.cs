@@ -1265,7 +1265,7 @@ namespace EvviRex.Object.Renderer
 
                 bool isVCTexture = texture.StartsWith("$") && Path.GetExtension(texture) == "";
                 bool validTexture = true;
-                ITextureImage texImg = this._textureCache.GetTextureImage(texture, Path.GetDirectoryName(this.mObject.FilePath), this.mObject.ActiveLivery);
+                ITextureImage texImg = this._textureCache.GetTextureImage(texture, this.mObject.FilePath, this.mObject.ActiveLivery);
                 if (texImg == null)
                 {
                     // Placeholder image for textures that cannot be read: 128 x 128 pixels, with
@@ -1325,7 +1325,7 @@ namespace EvviRex.Object.Renderer
                 GL.GenTextures(1, textID);
                 this.textureDict.Add(texture, textID[0]);
 
-                List<ITextureImage> texImgList = this._textureCache.GetTextureImageCube(texture, Path.GetDirectoryName(this.mObject.FilePath), this.mObject.ActiveLivery);
+                List<ITextureImage> texImgList = this._textureCache.GetTextureImageCube(texture, this.mObject.FilePath, this.mObject.ActiveLivery);
                 if (texImgList != null)
                 {
                     if (texImgList.Count != 6)

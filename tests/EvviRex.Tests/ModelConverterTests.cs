@@ -8,6 +8,7 @@ using EvviRex.ModelConverterX.UI;
 using EvviRex.Object.DataModel;
 using EvviRex.Object.Processor;
 using EvviRex.Object.Writer;
+using EvviRex.Texture.Object;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
 using Xunit;
@@ -30,10 +31,13 @@ public class ModelConverterTests : IDisposable
     public ModelConverterTests()
     {
         Directory.CreateDirectory(_dir);
+        // Mono's file dialog opens at the desktop folder and stops on a message where it is missing
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory, Environment.SpecialFolderOption.DoNotVerify));
         EventDistributor.ResetInstance();
         ObjectWriterSettingsWrapper.Reset();
         ObjectWriterSettingsWrapper.FSX_XtoMDLPath = Path.Combine(Tools, "XtoMDL.exe");
         ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(Tools, "BGLComp.exe");
+        TextureSettingsWrapper.ImageToolPath = Path.Combine(Tools, "ImageTool.exe");
         _main = new MainForm();
         EventDistributor.Instance.RegisterComponent(new ExportCounter(() => _exports++));
         _main.Show();
@@ -184,13 +188,15 @@ public class ModelConverterTests : IDisposable
     [Fact]
     public void OpenedModelIsDrawn()
     {
-        var model = Open();
-        Assert.Equal(2, Triangles(model));
+        _main.OnImportObjects([TwoQuads()]);
+        Assert.Equal(4, Triangles(_main.ActiveModel));
         string image = Path.Combine(_dir, "view");
-        EventDistributor.Instance.OnGenerateImage(model, 64, 48, image, TextureFormatWrite.PNG, 0);
+        EventDistributor.Instance.OnGenerateImage(_main.ActiveModel, 64, 48, image, TextureFormatWrite.PNG, 0);
         using var bitmap = new System.Drawing.Bitmap(image + ".PNG");
-        Assert.Contains(Enumerable.Range(0, 64), x => bitmap.GetPixel(x, 24).GetBrightness() > 0.9);
-        Assert.Equal(Path.Combine(_dir, "quad.obj"), ModelConverterXUISettings.Default.LastFile);
+        var pixels = Enumerable.Range(0, 64 * 48).Select(i => bitmap.GetPixel(i % 64, i / 64)).ToList();
+        Assert.True(pixels.Count(p => p.R > 200 && p.G < 80 && p.B < 80) > 200);   // the red texture, found beside the model
+        Assert.True(pixels.Count(p => p.B > 200 && p.R < 80 && p.G < 80) > 200);
+        Assert.Equal(Path.Combine(_dir, "two.obj"), ModelConverterXUISettings.Default.LastFile);
     }
 
     [Fact]
@@ -629,7 +635,7 @@ public class ModelConverterTests : IDisposable
     {
         var tweaker = Tool<MdlTweakerForm>("MDL tweaker...");
         Click(tweaker, "cmdSaveMDL_Click");   // nothing opened yet: no dialog, nothing written
-        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("033/quadx.mdl"));
+        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("028/mdl/quadx.mdl"));
         Get<NumericUpDown>(tweaker, "txtRadius").Value = 50;
         string saved = Path.Combine(_dir, "tweaked.mdl");
         ChooseFile(() => Click(tweaker, "cmdSaveMDL_Click"), saved);
