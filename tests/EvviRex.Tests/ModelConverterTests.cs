@@ -25,6 +25,7 @@ public class ModelConverterTests : IDisposable
     private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data");
     private static readonly string Tools = Path.Combine(AppContext.BaseDirectory, "Tools");
     private readonly string _dir = Path.Combine(Path.GetTempPath(), "mcx" + Guid.NewGuid().ToString("N"));
+    private readonly TestThreadContext _context = new();
     private readonly MainForm _main;
     private int _exports;
 
@@ -50,6 +51,7 @@ public class ModelConverterTests : IDisposable
             form.Dispose();
         EventDistributor.ResetInstance();
         Directory.Delete(_dir, true);
+        _context.Dispose();
     }
 
     private string Copy(string file)

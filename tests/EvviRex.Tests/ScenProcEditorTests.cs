@@ -24,7 +24,13 @@ public class ScenProcEditorTests : IDisposable
     private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data");
     private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-    public void Dispose() => Directory.SetCurrentDirectory(_cwd);
+    private readonly TestThreadContext _context = new();
+
+    public void Dispose()
+    {
+        Directory.SetCurrentDirectory(_cwd);
+        _context.Dispose();
+    }
 
     private static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
     private static object Call(object o, string method, params object[] args) =>
