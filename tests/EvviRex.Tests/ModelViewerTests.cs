@@ -1,4 +1,3 @@
-using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Threading;
@@ -24,37 +23,22 @@ public class ModelViewerTests
     }
 
     /// <summary>
-    /// Runs what the reader's worker posts back on the test thread's pump (Mono's WinForms context
-    /// posts to the thread that first made one, which may be another test's).
-    /// </summary>
-    private class PumpContext : SynchronizationContext
-    {
-        public readonly ConcurrentQueue<(SendOrPostCallback, object)> Posted = new();
-        public override void Post(SendOrPostCallback d, object state) => Posted.Enqueue((d, state));
-    }
-
-    /// <summary>
     /// Shows Form1 started with the given arguments and pumps messages until done() or 30 s.
     /// </summary>
     private static void RunViewer(string[] args, Action<Form1> before, Func<Form1, bool> done, Action<Form1> check)
     {
-        SynchronizationContext previous = SynchronizationContext.Current;
-        var context = new PumpContext();
-        SynchronizationContext.SetSynchronizationContext(context);
+        using var context = new TestThreadContext();
         EventDistributor.ResetInstance();
         try
         {
             using var form = new Form1();
             form.CommandLineArgs = new ReadOnlyCollection<string>(args);
             before(form);
-            // Mono puts its own context in place when the handle is made, before Load starts the read.
-            form.HandleCreated += (_, _) => SynchronizationContext.SetSynchronizationContext(context);
             form.Show();
             var watch = Stopwatch.StartNew();
             while (!done(form) && watch.Elapsed < TimeSpan.FromSeconds(30))
             {
                 Application.DoEvents();
-                while (context.Posted.TryDequeue(out var posted)) posted.Item1(posted.Item2);
                 Thread.Sleep(10);
             }
             check(form);
@@ -62,7 +46,6 @@ public class ModelViewerTests
         finally
         {
             EventDistributor.ResetInstance();
-            SynchronizationContext.SetSynchronizationContext(previous);
         }
     }
 
