@@ -11,6 +11,7 @@ namespace EvviRex.Utils
         public ToolStripCheckBox() : base(new CheckBox { BackColor = Color.Transparent })
         {
             CheckBoxControl.CheckedChanged += (sender, e) => CheckedChanged?.Invoke(this, e);
+            CheckBoxControl.Click += (sender, e) => OnClick(e); // Mono's ToolStripControlHost does not forward the hosted control's Click
         }
 
         public CheckBox CheckBoxControl => (CheckBox)Control;

@@ -18,6 +18,7 @@ namespace EvviRex.ModelConverterX.UI
     {
         private ObjectModel _objectModel;
         private bool _suppressSelectedNodesChanged;
+        private string _selectedName; // the name before a grid edit: Mono's grid passes the new value as OldValue too
 
         public event SelectedNodesChanged SelectedNodesChanged;
 
@@ -84,6 +85,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void lstObjects_SelectedIndexChanged(object sender, EventArgs e)
         {
+            _selectedName = (lstObjects.SelectedItem as AttachedObject)?.Name;
             AttachedLight selectedLight = this.lstObjects.SelectedItem as AttachedLight;
             if(selectedLight != null)
             {
@@ -336,7 +338,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             if (e.ChangedItem?.Label == nameof(AttachedLight.Name))
             {
-                if (e.ChangedItem.Value != e.OldValue)
+                if ((string) e.ChangedItem.Value != _selectedName)
                 {
                     // Special case: check for unique name of attachpoint
                     foreach (var ao in _objectModel.AttachedObjectList)
@@ -348,7 +350,7 @@ namespace EvviRex.ModelConverterX.UI
                                 // The new name is not a unique name
                                 // Set back to old value
                                 var lightObject = (AttachedObject) lstObjects.SelectedItem;
-                                lightObject.Name = (string)e.OldValue;
+                                lightObject.Name = _selectedName;
                                 MessageBox.Show(@"The attachpoint needs to have an unique name", Application.ProductName, System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 break;
                             }

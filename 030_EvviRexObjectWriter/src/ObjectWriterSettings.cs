@@ -14,7 +14,7 @@ namespace EvviRex.Object.Writer
 
         [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("False")]
         public bool AbsoluteReferencePoint { get => (bool)this["AbsoluteReferencePoint"]; set => this["AbsoluteReferencePoint"] = value; }
-        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("ENU")]
+        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("SUW")]
         public Ac3DWriter.Ac3dAxes Ac3dAxes { get => (Ac3DWriter.Ac3dAxes)this["Ac3dAxes"]; set => this["Ac3dAxes"] = value; }
         [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("")]
         public string AeroFlyContentConverterPath { get => (string)this["AeroFlyContentConverterPath"]; set => this["AeroFlyContentConverterPath"] = value; }
@@ -120,7 +120,7 @@ namespace EvviRex.Object.Writer
         public bool RemoveAllVisibilityConditions { get => (bool)this["RemoveAllVisibilityConditions"]; set => this["RemoveAllVisibilityConditions"] = value; }
         [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("")]
         public string resamplePath { get => (string)this["resamplePath"]; set => this["resamplePath"] = value; }
-        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("False")]
+        [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("True")]
         public bool Rotate180Degrees { get => (bool)this["Rotate180Degrees"]; set => this["Rotate180Degrees"] = value; }
         [UserScopedSetting, DebuggerNonUserCode, DefaultSettingValue("False")]
         public bool RotateToUser { get => (bool)this["RotateToUser"]; set => this["RotateToUser"] = value; }

@@ -471,17 +471,6 @@ public class ModelConverterTests : IDisposable
         Assert.Equal(-1.0, _main.ActiveModel.GetBoundingBox(0, false).Min.X, 3);
     }
 
-    private class ChangedItem(string label, object value) : GridItem
-    {
-        public override GridItemCollection GridItems => null;
-        public override GridItemType GridItemType => GridItemType.Property;
-        public override string Label => label;
-        public override GridItem Parent => null;
-        public override System.ComponentModel.PropertyDescriptor PropertyDescriptor => null;
-        public override object Value => value;
-        public override bool Select() => true;
-    }
-
     [Fact]
     public void AttachedObjectEditorAddsRenamesAndGeneratesPlatforms()
     {
@@ -494,9 +483,12 @@ public class ModelConverterTests : IDisposable
 
         var light = model.AttachedObjectList[1];
         Get<ListBox>(editor, "lstObjects").SelectedItem = light;
-        light.Name = "attpt_effect00";
-        Assert.Equal(["The attachpoint needs to have an unique name"],
-            Answer(() => Call(editor, "grdProperty_PropertyValueChanged", null, new PropertyValueChangedEventArgs(new ChangedItem("Name", "attpt_effect00"), "attpt_light00"))));
+        GridItem root = Get<PropertyGrid>(editor, "grdProperty").SelectedGridItem;
+        while (root.Parent != null)
+            root = root.Parent;
+        var name = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Single(i => i.Label == "Name");
+        // a typed value goes in through Mono's grid item, which reports the new value as OldValue too
+        Assert.Equal(["The attachpoint needs to have an unique name"], Answer(() => name.GetType().GetMethod("SetValue").Invoke(name, ["attpt_effect00", null])));
         Assert.Equal("attpt_light00", light.Name);
 
         Modal<AttachedObjectAutoPlatform>(() => Click(editor, "cmdAutoPlatform_Click"), options => options.DialogResult = DialogResult.OK);
@@ -538,9 +530,11 @@ public class ModelConverterTests : IDisposable
         var text = Get<DigitalRune.Windows.TextEditor.GUI.TextEditorControl>(editor, "xmlEditor");
         Assert.Contains("\"turn\"", text.Document.TextContent);   // only the names the model uses
         Assert.DoesNotContain("\"other\"", text.Document.TextContent);
-        Get<ToolStripCheckBox>(editor, "tlstiShowUsedOnly").Checked = false;
-        Click(editor, "TlstiShowUsedOnlyClick");
+        var usedOnly = Get<ToolStripCheckBox>(editor, "tlstiShowUsedOnly").CheckBoxControl;
+        Call(usedOnly, "OnClick", EventArgs.Empty);   // as Mono's check box takes a mouse click: toggles, then raises Click
         Assert.Contains("\"other\"", text.Document.TextContent);
+        Call(usedOnly, "OnClick", EventArgs.Empty);
+        Assert.DoesNotContain("\"other\"", text.Document.TextContent);
 
         Click(editor, "CmdEditModeClick");
         text.Document.TextContent = "<ModelInfo><Animation name=\"x\"></ModelInfo>";

@@ -91,6 +91,20 @@ public class WriterTests : IDisposable
         Assert.Equal(24, Triangles(Read(reader, file)));
     }
 
+    /// <summary>With the default settings the program's own reader gets the box back where it stood.</summary>
+    [Theory]
+    [InlineData(ShortFormat.AC3D, "box.ac", ObjectReaderType.Ac3d)]
+    [InlineData(ShortFormat.GLTF, "box.gltf", ObjectReaderType.glTf)]
+    public void ExportReadsBackInTheSameOrientation(ShortFormat format, string name, ObjectReaderType reader)
+    {
+        var model = Box();
+        model.Move(5, 10, 0);   // off the origin, so that a half turn shows too
+        var file = Path.Combine(_folder, name);
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, file, format, false);
+        var box = Read(reader, file).ObjectModelList.Single().GetBoundingBox();
+        Assert.Equal([4.0, 8, 0, 6, 12, 6], new[] { box.Min.X, box.Min.Y, box.Min.Z, box.Max.X, box.Max.Y, box.Max.Z }.Select(v => Math.Round(v, 3)));
+    }
+
     [Theory]
     [InlineData(ShortFormat.XML_X, "box.xml", ObjectReaderType.Xml)]
     [InlineData(ShortFormat.SCA_GP, "box.sca", ObjectReaderType.Scasm)]
