@@ -5,7 +5,7 @@ namespace EvviRex.scenProc {
     /// positions and the last inputs of the batch run generator.
     /// </summary>
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal sealed partial class scenProcSettings : global::System.Configuration.ApplicationSettingsBase {
+    internal sealed partial class scenProcSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]

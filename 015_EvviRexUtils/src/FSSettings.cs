@@ -5,7 +5,7 @@ namespace EvviRex.Utils
     /// <summary>
     /// Simulator folders and the preferred simulator for FSSetting and AutogenConfiguration.
     /// </summary>
-    public sealed class FSSettings : ApplicationSettingsBase
+    public sealed class FSSettings : SavedSettingsBase
     {
         [UserScopedSetting]
         [DefaultSettingValue("")]

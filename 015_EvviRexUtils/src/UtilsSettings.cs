@@ -6,7 +6,7 @@ namespace EvviRex.Utils
     /// User settings of this library: the crash reporter's e-mail address, the window places
     /// FormMemory remembers ("name;x;y;width;height;maximized;scale|...") and the redistributable check switch.
     /// </summary>
-    public sealed class UtilsSettings : ApplicationSettingsBase
+    public sealed class UtilsSettings : SavedSettingsBase
     {
         public static UtilsSettings Default { get; } = (UtilsSettings)Synchronized(new UtilsSettings());
 

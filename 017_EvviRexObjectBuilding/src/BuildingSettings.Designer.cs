@@ -3,7 +3,7 @@ namespace EvviRex.Object.Building {
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
-    internal sealed class BuildingSettings : global::System.Configuration.ApplicationSettingsBase {
+    internal sealed class BuildingSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         private static BuildingSettings defaultInstance = ((BuildingSettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new BuildingSettings())));
         

@@ -5,7 +5,7 @@ namespace EvviRex.Texture.Object {
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
-    internal sealed class TextureSettings : global::System.Configuration.ApplicationSettingsBase {
+    internal sealed class TextureSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         private static TextureSettings defaultInstance = ((TextureSettings)(Synchronized(new TextureSettings())));
         

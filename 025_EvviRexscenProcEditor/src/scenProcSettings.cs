@@ -6,7 +6,7 @@ namespace EvviRex.scenProc.Editor {
     /// filter editor.
     /// </summary>
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public sealed partial class scenProcSettings : global::System.Configuration.ApplicationSettingsBase {
+    public sealed partial class scenProcSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         private static scenProcSettings defaultInstance = ((scenProcSettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new scenProcSettings())));
         

@@ -7,7 +7,7 @@ namespace EvviRex.Object.Renderer;
 /// Preview settings, kept per user. Renderer3DSettingsWrapper shows them in a property grid; the
 /// renderer and its control read and write them through Default.
 /// </summary>
-internal sealed class Renderer3DSettings : ApplicationSettingsBase
+internal sealed class Renderer3DSettings : EvviRex.Utils.SavedSettingsBase
 {
     public static Renderer3DSettings Default { get; } = (Renderer3DSettings)Synchronized(new Renderer3DSettings());
 

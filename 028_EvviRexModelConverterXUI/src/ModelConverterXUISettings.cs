@@ -10,7 +10,7 @@ namespace EvviRex.ModelConverterX.UI
     /// material and texture tools' choices. LastReaderIndex is the zero-based index of the reader in
     /// the import filter list; MaximumUndoMemory is in megabytes.
     /// </summary>
-    public sealed class ModelConverterXUISettings : ApplicationSettingsBase
+    public sealed class ModelConverterXUISettings : EvviRex.Utils.SavedSettingsBase
     {
         public static ModelConverterXUISettings Default { get; } = (ModelConverterXUISettings)Synchronized(new ModelConverterXUISettings());
 

@@ -8,7 +8,7 @@ namespace EvviRex.Object.Writer
     /// <summary>
     /// The writers' user settings (ObjectWriterSettingsWrapper shows them in the options grid).
     /// </summary>
-    internal sealed partial class ObjectWriterSettings : ApplicationSettingsBase
+    internal sealed partial class ObjectWriterSettings : EvviRex.Utils.SavedSettingsBase
     {
         public static ObjectWriterSettings Default { get; } = (ObjectWriterSettings)Synchronized(new ObjectWriterSettings());
 

@@ -11,7 +11,7 @@ using Microsoft.Win32;
 namespace EvviRex.Utils.FS
 {
 	[GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
-	internal sealed class FSUtilsSettings : ApplicationSettingsBase
+	internal sealed class FSUtilsSettings : SavedSettingsBase
 	{
 		private static FSUtilsSettings defaultInstance = (FSUtilsSettings)Synchronized(new FSUtilsSettings());
 

@@ -7,7 +7,7 @@ namespace EvviRex.Object.Reader;
 
 [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
-internal sealed partial class ObjectReaderSettings : ApplicationSettingsBase {
+internal sealed partial class ObjectReaderSettings : EvviRex.Utils.SavedSettingsBase {
     
     /// <summary>
     /// A single shared instance, wrapped by Synchronized so that access from several threads is

@@ -3,7 +3,7 @@ namespace EvviRex.Utils.AF2 {
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
-    internal sealed partial class AF2Settings : global::System.Configuration.ApplicationSettingsBase {
+    internal sealed partial class AF2Settings : global::EvviRex.Utils.SavedSettingsBase {
         
         private static AF2Settings defaultInstance = ((AF2Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new AF2Settings())));
         

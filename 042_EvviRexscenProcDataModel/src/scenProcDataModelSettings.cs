@@ -4,7 +4,7 @@ namespace EvviRex.scenProc.DataModel {
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9." +
         "0.0")]
-    public sealed partial class scenProcDataModelSettings : global::System.Configuration.ApplicationSettingsBase {
+    public sealed partial class scenProcDataModelSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         /// <summary>
         /// Synchronized wraps the single shared instance so that property access is thread-safe.

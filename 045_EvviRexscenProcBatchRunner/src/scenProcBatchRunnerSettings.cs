@@ -5,7 +5,7 @@ namespace EvviRex.scenProcBatchRunner {
     /// reports). Defaults lie inside the ranges of the options dialog's spinners.
     /// </summary>
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public sealed partial class scenProcBatchRunnerSettings : global::System.Configuration.ApplicationSettingsBase {
+    public sealed partial class scenProcBatchRunnerSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         private static scenProcBatchRunnerSettings defaultInstance = ((scenProcBatchRunnerSettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new scenProcBatchRunnerSettings())));
         

@@ -2,7 +2,7 @@ namespace EvviRex.Object.Processor
 {
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "17.10.0.0")]
-    internal sealed partial class ObjectProcessorSettings : global::System.Configuration.ApplicationSettingsBase
+    internal sealed partial class ObjectProcessorSettings : global::EvviRex.Utils.SavedSettingsBase
     {
         private static ObjectProcessorSettings defaultInstance = ((ObjectProcessorSettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new ObjectProcessorSettings())));
 

@@ -4,7 +4,7 @@ namespace EvviRex.Object.DataModel {
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9." +
         "0.0")]
-    internal sealed class ObjectModel3DSettings : global::System.Configuration.ApplicationSettingsBase {
+    internal sealed class ObjectModel3DSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         /// <summary>
         /// Synchronized wraps the single instance so reads and writes from several threads go

@@ -5,7 +5,7 @@ namespace EvviRex.LibraryCreatorXML {
     /// User settings of the library creator: last used files, previous exports, recent files and
     /// the save options. Kept in memory until Save.
     /// </summary>
-    internal sealed partial class LibraryCreatorXMLSettings : global::System.Configuration.ApplicationSettingsBase {
+    internal sealed partial class LibraryCreatorXMLSettings : global::EvviRex.Utils.SavedSettingsBase {
         
         private static LibraryCreatorXMLSettings defaultInstance = ((LibraryCreatorXMLSettings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new LibraryCreatorXMLSettings())));
         

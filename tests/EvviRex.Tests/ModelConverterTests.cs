@@ -690,5 +690,14 @@ public class ModelConverterTests : IDisposable
         });
         Assert.Equal(100, ModelConverterXUISettings.Default.MaximumUndoMemory);
         Assert.Equal(modelDef, FsUtilsSettingsWrapper.ModelDefPath);
+        // a setting left at its default comes back from the save with it, not empty (a black 3D view)
+        Assert.Equal(System.Drawing.Color.FromArgb(140, 170, 210), Saved("EvviRex.Object.Renderer.Renderer3DSettings, EvviRex.Object.Renderer", "BackgroundColorDay"));
+    }
+
+    /// <summary>A setting as a fresh instance of its settings class reads it from the saved user settings.</summary>
+    private static object Saved(string settings, string name)
+    {
+        var fresh = Activator.CreateInstance(Type.GetType(settings, true), true);
+        return fresh.GetType().GetProperty(name).GetValue(fresh);
     }
 }

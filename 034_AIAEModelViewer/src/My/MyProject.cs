@@ -23,7 +23,7 @@ internal static class MyProject
 /// <summary>
 /// Window position and size, kept per user; (-1, -1) means nothing saved yet.
 /// </summary>
-internal sealed class MySettings : ApplicationSettingsBase
+internal sealed class MySettings : EvviRex.Utils.SavedSettingsBase
 {
 	[UserScopedSetting, DefaultSettingValue("-1, -1")]
 	public Point WindowLocation { get => (Point)this["WindowLocation"]; set => this["WindowLocation"] = value; }
