@@ -52,6 +52,8 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
         // Registration comes after the table and grid are set up, so that delivered messages
         // always find the columns in place.
         EventDistributor.Instance.RegisterComponent(this);
+        // the finalizer below never runs while the distributor holds the log
+        Disposed += (_, _) => EventDistributor.Instance.UnRegisterComponent(this);
     }
 
     ~EventLog()

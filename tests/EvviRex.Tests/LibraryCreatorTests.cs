@@ -15,11 +15,9 @@ namespace EvviRex.Tests;
 public class LibraryCreatorTests : IDisposable
 {
     private readonly List<string> _folders = new();
-    private readonly List<EventLog.EventLog> _logs = new();
 
     public void Dispose()
     {
-        _logs.ForEach(EvviRex.Interfaces.Events.EventDistributor.Instance.UnRegisterComponent);
         _folders.ForEach(f => Directory.Delete(f, true));
     }
 
@@ -51,16 +49,7 @@ public class LibraryCreatorTests : IDisposable
         return form;
     }
 
-    /// <summary>
-    /// Its event log leaves the hub when the test ends: a never shown log throws on messages from
-    /// other threads (BGLComp's output) for as long as it stays registered.
-    /// </summary>
-    private SaveForm NewSaveForm(MainForm form)
-    {
-        var save = new SaveForm(Field<Scenery>(form, "activeScenery"));
-        _logs.Add(Field<EventLog.EventLog>(save, "eventLog"));
-        return save;
-    }
+    private static SaveForm NewSaveForm(MainForm form) => new(Field<Scenery>(form, "activeScenery"));
 
     private static ObjectReference Reference(string model) =>
         (ObjectReference)Call(typeof(MainForm), "CreateObjectReference", Path.Combine(Data, model));
@@ -124,16 +113,27 @@ public class LibraryCreatorTests : IDisposable
         var folder = TempFolder();
         ObjectWriterSettingsWrapper.FSX_BGLCompPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tools", "BGLComp.exe");
         using var form = NewLibrary(Path.Combine(Data, "house.mdl"));
-        using var save = NewSaveForm(form);
-        Field<TextBox>(save, "txtBGLName").Text = Path.Combine(folder, "lib.bgl");
-        Field<TextBox>(save, "txtXMLName").Text = Path.Combine(folder, "lib.xml");
-        Field<CheckBox>(save, "chkEZTXT").Checked = true;
-        Call(save, "cmdSave_Click", null, EventArgs.Empty);
+        using (var save = NewSaveForm(form))
+        {
+            Field<TextBox>(save, "txtBGLName").Text = Path.Combine(folder, "lib.bgl");
+            Field<TextBox>(save, "txtXMLName").Text = Path.Combine(folder, "lib.xml");
+            Field<CheckBox>(save, "chkEZTXT").Checked = true;
+            Call(save, "cmdSave_Click", null, EventArgs.Empty);
+        }
 
         Assert.True(File.Exists(Path.Combine(folder, "lib.bgl")));
-        Assert.True(File.Exists(Path.Combine(folder, "lib.xml")));
+        Assert.Contains("sourceFile=\"../", File.ReadAllText(Path.Combine(folder, "lib.xml")));   // the library XML, not the BGL writer's
         Assert.Equal("{0123abcd-4567-89ef-0011-223344556677} house", File.ReadAllText(Path.Combine(folder, "lib.txt")).Trim());
         Assert.Equal(Path.Combine(folder, "lib.xml"), Field<Scenery>(form, "activeScenery").Path);
+
+        // A second save in the session, to the remembered names: BGLComp's output reaches no closed dialog's log.
+        File.Delete(Path.Combine(folder, "lib.bgl"));
+        File.Delete(Path.Combine(folder, "lib.txt"));
+        using (var again = NewSaveForm(form))
+            Call(again, "cmdSave_Click", null, EventArgs.Empty);
+        Assert.True(File.Exists(Path.Combine(folder, "lib.bgl")));
+        Assert.Contains("sourceFile=\"../", File.ReadAllText(Path.Combine(folder, "lib.xml")));
+        Assert.True(File.Exists(Path.Combine(folder, "lib.txt")));
     }
 
     [Fact]

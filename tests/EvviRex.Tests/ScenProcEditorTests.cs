@@ -69,12 +69,11 @@ public class ScenProcEditorTests : IDisposable
         return window;
     }
 
-    /// <summary>Closes the window; its log control leaves the event hub (it would only do so when finalised).</summary>
+    /// <summary>Closes the window.</summary>
     private static void Close(MainWindow window)
     {
         window.GetType().GetField("unsavedChanges", Any).SetValue(window, false);
         window.Close();
-        Interfaces.Events.EventDistributor.Instance.UnRegisterComponent(Get<EventLog.EventLog>(window, "eventLog1"));
     }
 
     /// <summary>Runs the window as Main does, until it closes itself.</summary>
@@ -83,7 +82,6 @@ public class ScenProcEditorTests : IDisposable
         scenProcSettings.Default.CheckPathAtStartup = false;
         var window = new MainWindow(args);
         Application.Run(window);
-        Interfaces.Events.EventDistributor.Instance.UnRegisterComponent(Get<EventLog.EventLog>(window, "eventLog1"));
     }
 
     private static string Log(MainWindow window)
