@@ -571,6 +571,13 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
             return;
         }
 
+        // Without ImageTool nothing is written, yet the materials would be renamed to the new files
+        // while the writer's message box repaints the view.
+        if (AllTextureWriter.CheckSettingsMessageBox((TextureFormatWrite)cmbTextureFormats.ComboBox.SelectedItem))
+        {
+            return;
+        }
+
         // Saving writes the textures out, so the unsaved flag is cleared before conversion.
         _unsavedTextureChanges = false;
         // Power of two and multiple of four exclude each other through their menu handlers, so at

@@ -120,9 +120,18 @@ namespace EvviRex.Object.DataModel {
             return this.R + (255 * this.G) + (65025 * this.B);
         }
 
+        // The colour last set is given back while the channels still match it: Mono's property grid
+        // reports an edit only when the property reads back Equal to the value set, and a named
+        // colour (its converter makes "0, 255, 0" Lime) never equals a FromArgb one.
+        private System.Drawing.Color? drawingColor;
+
         public System.Drawing.Color DrawingColor {
-            get => System.Drawing.Color.FromArgb(this.A, this.R, this.G, this.B);
+            get {
+                System.Drawing.Color color = System.Drawing.Color.FromArgb(this.A, this.R, this.G, this.B);
+                return this.drawingColor?.ToArgb() == color.ToArgb() ? this.drawingColor.Value : color;
+            }
             set {
+                this.drawingColor = value;
                 this.R = value.R;
                 this.G = value.G;
                 this.B = value.B;

@@ -414,6 +414,10 @@ public class ModelConverterTests : IDisposable
         Assert.Equal(["Please select a valid and existing texture folder first"], Answer(() => Click(editor, "CmdUpdateTexturesButtonClick")));
         folder.Text = Directory.CreateDirectory(Path.Combine(_dir, "textures")).FullName;
         Get<ToolStripComboBox>(editor, "cmbTextureFormats").ComboBox.SelectedItem = TextureFormatWrite.DDS;
+        TextureSettingsWrapper.ImageToolPath = Path.Combine(_dir, "none.exe");   // no ImageTool: one message, nothing renamed
+        Assert.Equal(["ImageTool not found, please set the correct location in the options"], Answer(() => Click(editor, "CmdUpdateTexturesButtonClick")));
+        Assert.Equal(["blue.png", "red.png"], _main.ActiveModel.TextureList.OrderBy(t => t));
+        TextureSettingsWrapper.ImageToolPath = Path.Combine(Tools, "ImageTool.exe");
         Click(editor, "CmdUpdateTexturesButtonClick");
         Assert.Equal(["blue.dds", "red.dds"], Directory.GetFiles(folder.Text).Select(Path.GetFileName).OrderBy(f => f));
 
@@ -443,6 +447,22 @@ public class ModelConverterTests : IDisposable
             Call(templates, "RemoveTemplate");
         });
         Assert.False(File.Exists(Path.Combine(MaterialTemplateEditor.TemplateFolder, "no bloom.mcxmat")));
+
+        // a colour typed into the grid, set as Mono's grid sets it on Enter: the edit is reported, so
+        // the editor's list follows it and the material can be selected again
+        var materials = Get<ListView>(editor, "lstMaterials");
+        materials.SelectedIndices.Clear();
+        materials.Items[0].Selected = true;
+        GridItem root = Get<PropertyGrid>(editor, "grdProperties").SelectedGridItem;
+        while (root.Parent != null)
+            root = root.Parent;
+        var diffuse = root.GridItems["Colors"].GridItems["Diffuse color"];
+        Assert.True((bool)Call(diffuse, "SetValue", "0, 255, 0", null));
+        var undo = Get<UndoRedo>(_main, "_undoRedo");
+        Assert.Equal("Change material property", undo.NextUndoText());
+        materials.Items[1].Selected = true;
+        materials.Items[0].Selected = true;
+        undo.Undo();   // the two materials alike again for the minimizer
 
         Click(editor, "cmdPredictDrawcalls_Click");
         Click(editor, "cmdMinimizeDrawcalls_Click");
