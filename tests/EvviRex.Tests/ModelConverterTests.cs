@@ -185,6 +185,14 @@ public class ModelConverterTests : IDisposable
         return animation;
     }
 
+    private static GridItem GridRoot(PropertyGrid grid)
+    {
+        GridItem root = grid.SelectedGridItem;
+        while (root.Parent != null)
+            root = root.Parent;
+        return root;
+    }
+
     private static int Triangles(ObjectModel model) => model.ModelPartList.Sum(p => p.NumberOfTriangles);
 
     [Fact]
@@ -453,10 +461,7 @@ public class ModelConverterTests : IDisposable
         var materials = Get<ListView>(editor, "lstMaterials");
         materials.SelectedIndices.Clear();
         materials.Items[0].Selected = true;
-        GridItem root = Get<PropertyGrid>(editor, "grdProperties").SelectedGridItem;
-        while (root.Parent != null)
-            root = root.Parent;
-        var diffuse = root.GridItems["Colors"].GridItems["Diffuse color"];
+        var diffuse = GridRoot(Get<PropertyGrid>(editor, "grdProperties")).GridItems["Colors"].GridItems["Diffuse color"];
         Assert.True((bool)Call(diffuse, "SetValue", "0, 255, 0", null));
         var undo = Get<UndoRedo>(_main, "_undoRedo");
         Assert.Equal("Change material property", undo.NextUndoText());
@@ -503,10 +508,7 @@ public class ModelConverterTests : IDisposable
 
         var light = model.AttachedObjectList[1];
         Get<ListBox>(editor, "lstObjects").SelectedItem = light;
-        GridItem root = Get<PropertyGrid>(editor, "grdProperty").SelectedGridItem;
-        while (root.Parent != null)
-            root = root.Parent;
-        var name = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Single(i => i.Label == "Name");
+        var name = GridRoot(Get<PropertyGrid>(editor, "grdProperty")).GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Single(i => i.Label == "Name");
         // a typed value goes in through Mono's grid item, which reports the new value as OldValue too
         Assert.Equal(["The attachpoint needs to have an unique name"], Answer(() => name.GetType().GetMethod("SetValue").Invoke(name, ["attpt_effect00", null])));
         Assert.Equal("attpt_light00", light.Name);
