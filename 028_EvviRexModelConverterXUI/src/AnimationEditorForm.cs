@@ -123,11 +123,12 @@ public partial class AnimationEditorForm
 
 	/// <summary>
 	/// Closing turns every listed animation back on, so the preview does not keep a partial
-	/// selection once the editor is gone.
+	/// selection once the editor is gone; with no object there is nothing to turn on.
 	/// </summary>
 	private void AnimationEditorForm_FormClosing(object sender, FormClosingEventArgs e)
 	{
-		ResetAllAnimationsActive();
+		if (_objectModel != null)
+			ResetAllAnimationsActive();
 		EventDistributor.Instance.UnRegisterComponent(this);
 	}
 

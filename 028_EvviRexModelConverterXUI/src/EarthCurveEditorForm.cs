@@ -63,9 +63,10 @@ namespace EvviRex.ModelConverterX.UI
         private void SetObject(ObjectModel obj)
         {
             _objectModel = obj;
-            // Correction needs an object, so the button stays disabled while none is set.
+            // Correction needs an object, so the button stays disabled and no options are suggested while none is set.
             cmdCorrect.Enabled = _objectModel != null;
-            SetInitialCorrectionOptions();
+            if (_objectModel != null)
+                SetInitialCorrectionOptions();
         }
 
         private void SetInitialCorrectionOptions()

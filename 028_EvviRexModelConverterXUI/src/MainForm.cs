@@ -17,11 +17,11 @@ namespace EvviRex.ModelConverterX.UI
 {
     /// <summary>
     /// The model converter's main window: builds the shared services once, shows the current
-    /// scenery's active model in the 3D view and opens the tools. Files are read here (File > Open
-    /// and the ImportObjects event of the wizards and the batch converter); the scenery and model
-    /// that wizards and editors send become the current ones.
+    /// scenery's active model in the 3D view and opens the tools. Files are read here from File > Open
+    /// and the command line; the scenery and model that the all-reader (which reads the imports of the
+    /// wizards and the batch converter), wizards and editors send become the current ones.
     /// </summary>
-    public class MainForm : Form, IReceiveImportObjects, ITransmitSceneryChanged, IReceiveSceneryChanged,
+    public class MainForm : Form, ITransmitSceneryChanged, IReceiveSceneryChanged,
         ITransmitObjectChanged, IReceiveObjectChanged, ITransmitExportObject, ITransmitExportScenery,
         ITransmitLoadPreviewState, IReceiveAnimationState
     {
@@ -184,6 +184,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             foreach (var file in filenames)
             {
+                ObjectChanged?.Invoke(ObjectChangeLevel.Clear, null, this, "Clear object");
                 LoadPreviewState?.Invoke(true);
                 var scenery = _allReader.ReadObject(file) as Scenery ?? new Scenery();
                 LoadPreviewState?.Invoke(false);

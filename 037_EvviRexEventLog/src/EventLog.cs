@@ -172,8 +172,8 @@ public partial class EventLog : UserControl, IReceiveEventLogMessages, IReceiveO
     /// <param name="changeDescription">Text to inform about the state of the change.</param>
     public void OnObjectChanged(ObjectChangeLevel level, object obj, object sender, string? changeDescription)
     {
-        // Only a new arrangement clears the entries; every other change level is ignored.
-        if (level != ObjectChangeLevel.NewObject)
+        // Only a Clear, sent before a file is imported, clears the entries; every other change level is ignored.
+        if (level != ObjectChangeLevel.Clear)
         {
             return;
         }

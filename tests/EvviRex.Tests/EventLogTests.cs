@@ -31,7 +31,7 @@ namespace EvviRex.Tests
             grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[2].Value).ToArray();
 
         [Fact]
-        public void ShowsMessagesFromTheHubRaisesTheHighestLevelAndClearsOnANewObject()
+        public void ShowsMessagesFromTheHubRaisesTheHighestLevelAndClearsOnAClear()
         {
             var (form, log, hub, grid, _) = Show();
             using (form)
@@ -46,9 +46,9 @@ namespace EvviRex.Tests
                 Assert.Equal(new[] { "read a.shp", "no height", "bad ring", "more" }, Shown(grid));
                 Assert.Equal(new List<EventLogLevel> { EventLogLevel.Information, EventLogLevel.Warning, EventLogLevel.Error }, levels);
 
-                sender.Change(ObjectChangeLevel.MaterialChanged);
-                Assert.Equal(4, grid.RowCount);
                 sender.Change(ObjectChangeLevel.NewObject);
+                Assert.Equal(4, grid.RowCount);
+                sender.Change(ObjectChangeLevel.Clear);
                 Assert.Equal(0, grid.RowCount);
                 hub.UnRegisterComponent(sender);
                 hub.UnRegisterComponent(log);

@@ -210,6 +210,24 @@ public class ModelConverterTests : IDisposable
     }
 
     [Fact]
+    public void ReadersErrorStaysInTheLogUntilTheNextOpen()
+    {
+        var log = Get<System.Data.DataTable>(_main.Controls.OfType<SplitContainer>().Single().Panel2.Controls.OfType<EventLog.EventLog>().Single(), "_eventLog");
+        File.WriteAllText(Path.Combine(_dir, "junk.xyz"), "no model");
+        // the open tools hear the Clear and the empty scenery's missing model
+        _main.OnImportObjects([TwoQuads()]);
+        Tool<EarthCurveEditorForm>("Earth curve editor...");
+        var animations = Tool<AnimationEditorForm>("Animation editor...");
+        _main.OnImportObjects([Path.Combine(_dir, "junk.xyz")]);
+        Application.DoEvents();
+        Assert.Contains(log.Rows.Cast<System.Data.DataRow>(), r => ((string)r[2]).StartsWith("No reader supports reading object"));
+        animations.Close();
+        _main.OnImportObjects([TwoQuads()]);
+        Application.DoEvents();
+        Assert.DoesNotContain(log.Rows.Cast<System.Data.DataRow>(), r => ((string)r[2]).StartsWith("No reader supports reading object"));
+    }
+
+    [Fact]
     public void ExportedObjectReadsBackInTwoFormats()
     {
         var model = Open();
@@ -260,7 +278,12 @@ public class ModelConverterTests : IDisposable
         ModelConverterXUISettings.Default.LastLatitude = 47;
         var wizard = Tool<ConvertWizardForm>("Convert wizard...");
         Assert.Equal(["You need to load an object first"], Answer(() => Click(wizard, "cmdConvert_Click")));
+        int sceneries = 0;
+        EventDistributor.Instance.SceneryChanged += (level, _) => sceneries += level == SceneryChangeLevel.NewScenery ? 1 : 0;
         Call(wizard, "RaiseImportObject", TwoQuads());
+        var reader = Get<System.ComponentModel.BackgroundWorker>(_main.ObjectReaderInfo, "bw");
+        WaitFor(() => _main.ActiveModel != null && !reader.IsBusy);
+        Assert.Equal(1, sceneries);
         Get<TextBox>(wizard, "txtOutputFolder").Text = _dir;
         Get<RadioButton>(wizard, "optFSX").Checked = true;
         Click(wizard, "cmdConvert_Click");
@@ -316,6 +339,7 @@ public class ModelConverterTests : IDisposable
         var wizard = Tool<GroundPolyWizard>("Ground polygon wizard...");
         Assert.Equal(["Please load an object first"], Answer(() => Click(wizard, "cmdConvert_Click")));
         Call(wizard, "RaiseImportObject", TwoQuads());
+        WaitFor(() => _main.ActiveModel != null);
         Assert.Equal(Path.Combine(_dir, "two.bgl"), Get<TextBox>(wizard, "txtOutput").Text);
         Get<RadioButton>(wizard, "optFSX").Checked = true;
         Answer(() => Click(wizard, "cmdConvert_Click"), DialogResult.Yes);
