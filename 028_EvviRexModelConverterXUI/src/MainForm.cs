@@ -73,6 +73,9 @@ namespace EvviRex.ModelConverterX.UI
             _renderer.InitializeHandlers(_textureCache, _errorReporter, _rendererState, _allReader);
 
             FormClosing += (_, _) => SaveSettings();
+            // Mono neither closes nor disposes the tools with their owner; left to the finalizer, their
+            // controls are disposed after the X connection is gone and the exit ends in an exception.
+            FormClosed += (_, _) => { foreach (var tool in OwnedForms) tool.Dispose(); };
         }
 
         /// <summary>The current scenery; files read and sceneries sent by the tools replace it.</summary>
