@@ -129,12 +129,15 @@ public class ScenProcEditorTests : IDisposable
         string spc = Script("ImportOGR|features.geojson|*|*|NOREPROJ\nSplitGrid|0.005|*\nAddAttribute|building<>\"\"|String;B|yes\nExportOGR|B=\"yes\"|GPKG|b.gpkg|b\n");
         var window = Open(spc);
         var run = Get<ToolStripButton>(window, "cmdRun");
+        // the bar takes only the progress that arrives while the worker is busy, which a short run may have left
+        int progress = 0;
+        Get<System.ComponentModel.BackgroundWorker>(window, "bwRun").ProgressChanged += (_, e) => progress = Math.Max(progress, e.ProgressPercentage);
         Call(window, "cmdRun_Click", window, EventArgs.Empty);
         Wait(() => run.Enabled);
         Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(spc), "b.gpkg")));
         Assert.Contains("Read 7 features from file", Log(window));
         Assert.Contains("scenProc finished processing", Log(window));
-        Assert.True(Get<ToolStripProgressBar>(window, "pgbProgress").Value > 0);
+        Assert.True(progress > 0);
 
         AttributeSummaryDictionary.Instance.Clear();
         Call(window, "cmdScanAttributes_Click", window, EventArgs.Empty);
