@@ -171,8 +171,8 @@ namespace EvviRex.ObjectEditor
         {
             int currValue = startValue;
             // Entry count is capped by maxEntries. For example, length 2047 with factor 4 gives
-            // ceil(65536 / 2047 / 4) = 9 entries.
-            int entries = Convert.ToInt32(Math.Min(maxEntries, Math.Ceiling(65536D / animLen[animIndex] / factor)));
+            // ceil(65536 / (2047 + 1) / 4) = 8 entries.
+            int entries = Convert.ToInt32(Math.Min(maxEntries, Math.Ceiling(65536D / (animLen[animIndex] + 1) / factor)));
             // Write number of table entries
             AddLine(index++, "dw " + (entries * 2).ToString());
             // Each entry covers (length + 1) * factor values, e.g. (2047 + 1) * 4 = 8192.
