@@ -462,6 +462,7 @@ namespace EvviRex.ObjectEditor
         private Edge GetNextEdge(Edge prev, BooleanType btype)
         {
             List<Edge> elegible = new List<Edge>();
+            List<Edge> reversed = new List<Edge>();
             foreach (Edge e in connectionDict[prev.EndVertex.Coor])
             {
                 // Excluding the reverse of prev prevents bouncing straight back along the same
@@ -474,9 +475,10 @@ namespace EvviRex.ObjectEditor
                     {
                         if (e.StartVertex.Coor != prev.EndVertex.Coor)
                         {
-                            // Orients the candidate so it starts where prev ends; this mutates the
-                            // shared edge object for later walks too.
+                            // Orients the candidate so it starts where prev ends; candidates not
+                            // chosen are turned back below.
                             e.Reverse();
+                            reversed.Add(e);
                         }
                         elegible.Add(e);
                     }
@@ -515,6 +517,13 @@ namespace EvviRex.ObjectEditor
                 {
                     worstAngle = angle;
                     worst = el;
+                }
+            }
+            foreach (Edge r in reversed)
+            {
+                if (r != worst)
+                {
+                    r.Reverse();
                 }
             }
             return worst;

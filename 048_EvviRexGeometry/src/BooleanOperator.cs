@@ -259,12 +259,13 @@ namespace EvviRex.Geometry
         }
 
         /// <summary>
-        /// The candidate edge is reversed in place so that it starts where prev ends; this changes
-        /// the edge stored in every dictionary.
+        /// A candidate edge is reversed in place so that it starts where prev ends; this changes
+        /// the edge stored in every dictionary. Candidates not chosen are turned back.
         /// </summary>
         private Edge GetNextEdge(Edge prev, BooleanType btype)
         {
             var nextEdges = new List<Edge>();
+            var reversed = new List<Edge>();
             foreach (var edge in _connectionDict[prev.EndVertex.Coor])
                 if (!_visitedDict[edge])
                     if (!edge.IsReverseOf(prev))
@@ -272,7 +273,11 @@ namespace EvviRex.Geometry
                             _edgeDict[edge] == _preferedEdges[btype][2])
                         {
                             if (edge.StartVertex.Coor != prev.EndVertex.Coor)
+                            {
                                 edge.Reverse();
+                                reversed.Add(edge);
+                            }
+
                             nextEdges.Add(edge);
                         }
 
@@ -300,6 +305,9 @@ namespace EvviRex.Geometry
                 e = ed;
             }
 
+            foreach (var ed in reversed)
+                if (ed != e)
+                    ed.Reverse();
             return e;
         }
 
