@@ -31,8 +31,11 @@ namespace EvviRex.Object.Building
             // 0.25 and allowed 0.6 gives 0.8.
             double num = mappingZoneX.GetAllowedLength();
             double val = 1.0 - width;
-            // A width of 1 or more makes the divisor zero or negative, so the result depends on
-            // IEEE division and then Min clamps it.
+            // A width of 1 or more leaves only the start 0 (the zone is then not restricted).
+            if (val <= 0.0)
+            {
+                return mappingZoneX.IsAllowed(0f, width) ? 1.0 : 0.0;
+            }
             return Math.Min(1.0, num / val);
         }
         private double GetMappingPercentageGableNoSemantics(float width, float height)

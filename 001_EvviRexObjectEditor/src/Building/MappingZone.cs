@@ -99,8 +99,8 @@ namespace EvviRex.ObjectEditor.Building
 
 		/// <summary>
 		/// Turns "allowed positions for a texture" into "allowed start positions for a texture of
-		/// this size". Shifting left by the size and then disallowing the old gaps again means a
-		/// start is kept only if start..start+size fits. Example: allowed 0..0.6, size 0.2 gives
+		/// this size". Shifting left by the size and then disallowing each old gap widened left by
+		/// the size means a start is kept only if start..start+size fits. Example: allowed 0..0.6, size 0.2 gives
 		/// starts 0..0.4.
 		/// </summary>
 		public void RestrictTextureSize(float size)
@@ -112,7 +112,7 @@ namespace EvviRex.ObjectEditor.Building
 
 			foreach(MappingZoneSegment segment in disallowedInverted)
 			{
-				DisallowZone(segment.Start, segment.End);
+				DisallowZone(segment.Start - size, segment.End);
 			}
 
 			RemoveEmptySegments();
@@ -158,14 +158,14 @@ namespace EvviRex.ObjectEditor.Building
 				}
 			}
 
-			if(suitableSegments.Count == 1)
+			if(suitableSegments.Count == 1 || start < suitableSegments[0].Start || start > suitableSegments[suitableSegments.Count - 1].End)
 			{
 				if(start < suitableSegments[0].Start)
 				{
 					optimal_start = suitableSegments[0].Start;
 					return true;
 				}
-				optimal_start = suitableSegments[0].End - width;
+				optimal_start = suitableSegments[suitableSegments.Count - 1].End - width;
 				return true;
 			}
 
@@ -511,7 +511,9 @@ namespace EvviRex.ObjectEditor.Building
 				Offset = this.Offset,
 				WindowOffset = this.WindowOffset,
 				File = this.File,
-				MaximumSegmentLength = this.MaximumSegmentLength
+				MaximumSegmentLength = this.MaximumSegmentLength,
+				GroundFloorHeight = this.GroundFloorHeight,
+				WindowedGablePercentage = this.WindowedGablePercentage
 			};
 
 			newTex.Windows.AddRange(Windows);
@@ -842,8 +844,12 @@ namespace EvviRex.ObjectEditor.Building
 					possible = zone.GetAllowedLength();
 
 					// The fraction of all possible start positions that avoid windows, capped at
-					// 1. A width of 1 divides by zero.
+					// 1. A width of 1 leaves only the start 0.
 					double textureLen = 1.0 - width;
+					if(textureLen == 0.0)
+					{
+						return GetMappingZoneX(y, height).IsAllowed(0.0f, width) ? 1.0 : 0.0;
+					}
 
 					return Math.Min(1.0, possible / textureLen);
 				case MappingMode.Gable_Window:

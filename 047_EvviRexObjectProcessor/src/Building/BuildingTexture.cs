@@ -563,8 +563,12 @@ namespace EvviRex.Object.Processor.Building
 					zone.RestrictTextureSize(width);
 					percentage = zone.GetAllowedLength();
 					// Example: width 0.25 leaves at most 0.75 of start range, so 0.75 allowed
-					// gives 1.0. A width of 1 makes this 0.
+					// gives 1.0. A width of 1 leaves only the start 0.
 					double maxLen = 1 - width;
+					if (maxLen == 0)
+					{
+						return GetMappingZoneX(y, height).IsAllowed(0, width) ? 1 : 0;
+					}
 					return Math.Min(1.0, percentage/maxLen);
 
 				case MappingMode.Gable_Window:

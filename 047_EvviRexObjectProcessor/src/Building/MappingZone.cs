@@ -92,14 +92,14 @@ namespace EvviRex.Object.Processor.Building
 		public void RestrictTextureSize(float size)
 		{
 			// The gaps are taken before shifting, so they can be blocked again afterwards at their
-			// original place.
+			// original place, widened left by the size so no start spans a gap.
 			List<MappingZoneSegment> disallowedSements = GetDisallowedSegments();
 
 			Shift(-size);
 
 			foreach (MappingZoneSegment segment in disallowedSements)
 			{
-				DisallowZone(segment.Start, segment.End);
+				DisallowZone(segment.Start - size, segment.End);
 			}
 
 			RemoveEmptySegments();
@@ -147,8 +147,9 @@ namespace EvviRex.Object.Processor.Building
 				}
 			}
 
-			// With only one segment wide enough, start snaps to its nearer end.
-			if (suitableSegments.Count == 1)
+			// With only one segment wide enough, or a start before the first or after the last,
+			// start snaps to the nearer end.
+			if (suitableSegments.Count == 1 || start < suitableSegments[0].Start || start > suitableSegments[suitableSegments.Count - 1].End)
 			{
 				if (start < suitableSegments[0].Start)
 				{
@@ -157,7 +158,7 @@ namespace EvviRex.Object.Processor.Building
 				}
 				else
 				{
-					optimal_start = suitableSegments[0].End - width;
+					optimal_start = suitableSegments[suitableSegments.Count - 1].End - width;
 					return true;
 				}
 
