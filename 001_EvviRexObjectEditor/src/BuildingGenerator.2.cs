@@ -309,12 +309,14 @@ namespace EvviRex.ObjectEditor
             double minDir = double.MaxValue;
             double minDirRot = double.MaxValue;
             double minUp = double.MaxValue;
+            double maxUp = double.MinValue;
 
             foreach (KeyValuePair<Vertex, int> v in part.VertexList)
             {
                 minDir = Math.Min(minDir, dir.Dot(v.Key.Coor));
                 minDirRot = Math.Min(minDirRot, dirRot.Dot(v.Key.Coor));
                 minUp = Math.Min(minUp, Vector3d.Up.Dot(v.Key.Coor));
+                maxUp = Math.Max(maxUp, Vector3d.Up.Dot(v.Key.Coor));
             }
 
             // store the texture file
@@ -335,7 +337,7 @@ namespace EvviRex.ObjectEditor
 
                     // Faces mostly across dir take u from dirRot, the others from dir, so each
                     // face uses its horizontal extent.
-                    if (rot1 > rot2)
+                    if (rot1 > rot2 && maxUp > minUp)
                     {
                         t.Vertices[n].TexCoor.x += ((dirRot.Dot(t.Vertices[n].Coor) - minDirRot) / texture.Resolution);
                     }
@@ -344,7 +346,12 @@ namespace EvviRex.ObjectEditor
                         t.Vertices[n].TexCoor.x += ((dir.Dot(t.Vertices[n].Coor) - minDir) / texture.Resolution);
                     }
 
-                    if (slope > 0)
+                    if (maxUp == minUp)
+                    {
+                        // flat part
+                        t.Vertices[n].TexCoor.y += ((dirRot.Dot(t.Vertices[n].Coor) - minDirRot) / texture.Resolution);
+                    }
+                    else if (slope > 0)
                     {
                         // roof
                         t.Vertices[n].TexCoor.y += (
@@ -592,9 +599,9 @@ namespace EvviRex.ObjectEditor
 
         private void CreateFlatRoof(Polygon footprint, double height)
         {
-            // The outline is set to face up before triangulation; the triangles are raised to the
+            // The outline is set to face down before triangulation; the triangles are raised to the
             // roof height and then flipped.
-            footprint.SetNormal(AutoNormalOptions.Up, false);
+            footprint.SetNormal(AutoNormalOptions.Down, false);
 
             // create flat roof
             var triangles = Triangulator.TriangulatePolygon(footprint);
