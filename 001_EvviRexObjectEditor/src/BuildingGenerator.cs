@@ -117,7 +117,7 @@ namespace EvviRex.ObjectEditor
 				// The loop starts at 1 and reads NumVertices as the clone grows, so inserted
 				// vertices are visited again. Their edges are already short enough and are not
 				// split further.
-				for (int e = 1; e < footprintClone.NumVertices; e++)
+				for (int e = 1; e <= footprintClone.NumVertices; e++)
 				{
 					Vector3d v0 = footprintClone.GetVertex(e - 1).Coor;
 					Vector3d v1 = footprintClone.GetVertex(e).Coor;
@@ -148,6 +148,14 @@ namespace EvviRex.ObjectEditor
 				// split footprint edges which are longer than texture
 				//
 				Polygon footprintClone = SplitFootprintByMaximumLength(footprint, texture);
+				if (texture == null)
+				{
+					for (int f = 0; f < footprintClone.NumVertices; f++)
+					{
+						wallTriangles.AddRange(ConstructTriangles(footprintClone.GetVertex(f), footprintClone.GetVertex(f + 1), 0, height, RectangleF.Empty, texture));
+					}
+					return;
+				}
 				//
 				// determine how big segments in z-direction can be maximal
 				// and how many segments have to initially created
@@ -242,10 +250,14 @@ namespace EvviRex.ObjectEditor
 
 				// The bottom vertices take tcArea.Top and the top vertices take tcArea.Bottom, so
 				// V grows with the height of the wall.
-				Vertex v0b = new Vertex(v0.Coor + bottomOffset) { TexCoor = { x = texture.OffsetX + tcArea.Left * texture.SizeX, y = texture.OffsetY + tcArea.Top * texture.SizeY } };
-				Vertex v1b = new Vertex(v1.Coor + bottomOffset) { TexCoor = { x = texture.OffsetX + tcArea.Right * texture.SizeX, y = texture.OffsetY + tcArea.Top * texture.SizeY } };
-				Vertex v0t = new Vertex(v0.Coor + topOffset) { TexCoor = { x = texture.OffsetX + tcArea.Left * texture.SizeX, y = texture.OffsetY + tcArea.Bottom * texture.SizeY } };
-				Vertex v1t = new Vertex(v1.Coor + topOffset) { TexCoor = { x = texture.OffsetX + tcArea.Right * texture.SizeX, y = texture.OffsetY + tcArea.Bottom * texture.SizeY } };
+				var offX = texture == null ? 0 : texture.OffsetX;
+				var offY = texture == null ? 0 : texture.OffsetY;
+				var sizeX = texture == null ? 0 : texture.SizeX;
+				var sizeY = texture == null ? 0 : texture.SizeY;
+				Vertex v0b = new Vertex(v0.Coor + bottomOffset) { TexCoor = { x = offX + tcArea.Left * sizeX, y = offY + tcArea.Top * sizeY } };
+				Vertex v1b = new Vertex(v1.Coor + bottomOffset) { TexCoor = { x = offX + tcArea.Right * sizeX, y = offY + tcArea.Top * sizeY } };
+				Vertex v0t = new Vertex(v0.Coor + topOffset) { TexCoor = { x = offX + tcArea.Left * sizeX, y = offY + tcArea.Bottom * sizeY } };
+				Vertex v1t = new Vertex(v1.Coor + topOffset) { TexCoor = { x = offX + tcArea.Right * sizeX, y = offY + tcArea.Bottom * sizeY } };
 				//
 				// build triangles
 				//
@@ -539,9 +551,9 @@ namespace EvviRex.ObjectEditor
 						modFootprint.AddVertex(new Vertex(off1));
 						modFootprint.AddVertex(new Vertex(off2));
 						modFootprint.AddVertex(new Vertex(off3));
-						// GetEdge is called with NumVertices, which wraps to the index of the
-						// current last vertex.
-						modifiedEdge = modFootprint.GetEdge(modFootprint.NumVertices);
+						// NumVertices - 3 selects the edge from off1 to off2, which is the front
+						// face of the ledge, as in ModifyFootprintExtraGableRectangle.
+						modifiedEdge = modFootprint.GetEdge(modFootprint.NumVertices - 3);
 					}
 					else
 					{
@@ -592,6 +604,11 @@ namespace EvviRex.ObjectEditor
 					flatRoofTriangles.Add(tri);
 				}
 
+				if (texture == null)
+				{
+					roofTriangles.AddRange(flatRoofTriangles);
+					return;
+				}
 				double uScale = 1 / texture.MaximumSegmentLength;
 				// The UV scale normally covers one tile per MaximumSegmentLength. A roof wider
 				// than that is squeezed to fit a single tile.
@@ -933,10 +950,11 @@ namespace EvviRex.ObjectEditor
 					actPol.AddVertex(missingEdges[0].EndVertex);
 					Vertex currentVertex = missingEdges[0].EndVertex;
 					missingEdges.RemoveAt(0);
-					// The chain is followed from vertex to vertex. Only one polygon is built, so
-					// every unused edge is expected to connect into a single loop.
+					// The chain is followed from vertex to vertex. When no unused edge continues
+					// the chain, the polygon is closed and a new one is started.
 					while (missingEdges.Count > 0)
 					{
+						bool found = false;
 						for (int i = 0; i < missingEdges.Count; i++)
 						{
 							Edge e = missingEdges[i];
@@ -947,6 +965,7 @@ namespace EvviRex.ObjectEditor
 								actPol.AddVertex(e.EndVertex);
 								currentVertex = e.EndVertex;
 								missingEdges.RemoveAt(i);
+								found = true;
 								break;
 							}
 							else if (e.EndVertex == currentVertex)
@@ -954,8 +973,17 @@ namespace EvviRex.ObjectEditor
 								actPol.AddVertex(e.StartVertex);
 								currentVertex = e.StartVertex;
 								missingEdges.RemoveAt(i);
+								found = true;
 								break;
 							}
+						}
+						if (!found)
+						{
+							polys.Add(actPol);
+							actPol = new Polygon();
+							actPol.AddVertex(missingEdges[0].EndVertex);
+							currentVertex = missingEdges[0].EndVertex;
+							missingEdges.RemoveAt(0);
 						}
 					}
 					polys.Add(actPol);
@@ -1090,11 +1118,11 @@ namespace EvviRex.ObjectEditor
 					Vertex testVert = null;
 					foreach (Vertex v in matchingTriangle.Vertices)
 					{
-						if (v.Coor == bv1.Coor)
+						if ((v.Coor - bv1.Coor).Length() < 0.001)
 						{
 							bv1.TexCoor = v.TexCoor.Clone();
 						}
-						else if (v.Coor == bv2.Coor)
+						else if ((v.Coor - bv2.Coor).Length() < 0.001)
 						{
 							bv2.TexCoor = v.TexCoor.Clone();
 						}
@@ -1114,7 +1142,7 @@ namespace EvviRex.ObjectEditor
 					RectangleF srcRect = new RectangleF(
 						Convert.ToSingle((Math.Min(bv1.TexCoor.x, bv2.TexCoor.x) - texture.OffsetX) / (texture.SizeX)),
 						Convert.ToSingle((bv1.TexCoor.y - texture.OffsetY) / (texture.SizeY)),
-						Convert.ToSingle((Math.Abs(bv1.TexCoor.x - bv2.TexCoor.x) - texture.OffsetX) / (texture.SizeX)),
+						Convert.ToSingle(Math.Abs(bv1.TexCoor.x - bv2.TexCoor.x) / (texture.SizeX)),
 						Convert.ToSingle(a1 / (texture.SizeY))
 					);
 
@@ -1170,6 +1198,10 @@ namespace EvviRex.ObjectEditor
 					minY = Math.Min(minY, vert.TexCoor.y);
 				}
 
+				if (texture == null)
+				{
+					return;
+				}
 				double uScale = 1;
 				if ((maxX - minX) > texture.MaximumSegmentLength)
 				{

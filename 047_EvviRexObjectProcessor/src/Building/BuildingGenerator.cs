@@ -170,9 +170,9 @@ namespace EvviRex.Object.Processor.Building
         private Polygon SplitFootprintByMaximumLength(Polygon footprint, BuildingTexture buildingTexture)
         {
             Polygon newFootprint = footprint.Clone();
-            // Starting at 1 skips the closing edge from the last vertex back to the first, so that
-            // edge is never subdivided.
-            for (int i = 1; i < newFootprint.NumVertices; ++i)
+            // Running to NumVertices includes the closing edge from the last vertex back to the
+            // first, which GetVertex reaches by wrapping.
+            for (int i = 1; i <= newFootprint.NumVertices; ++i)
             {
                 Vector3D p1 = newFootprint.GetVertex(i - 1).Coor;
                 Vector3D p2 = newFootprint.GetVertex(i).Coor;
@@ -580,9 +580,9 @@ namespace EvviRex.Object.Processor.Building
                     newFootprint.AddVertex(new Vertex(gf0new));
                     newFootprint.AddVertex(new Vertex(gf1new));
                     newFootprint.AddVertex(new Vertex(gf2new));
-                    // The counter intuitive +1 because of the missing
-                    // initial vertex unlike the footprint that has it doubled.
-                    modifiedEdge = newFootprint.GetEdge(newFootprint.NumVertices);
+                    // The new gable edge is the one between gf0new and gf1new, the third from the
+                    // end after adding the three vertices.
+                    modifiedEdge = newFootprint.GetEdge(newFootprint.NumVertices - 3);
                 }
                 else
                 {
@@ -1252,11 +1252,11 @@ namespace EvviRex.Object.Processor.Building
             Vertex vOpposite = null;
             foreach (Vertex wallVertex in matchingTriangle.Vertices)
             {
-                if (wallVertex.Coor == vBottom1.Coor)
+                if ((wallVertex.Coor - vBottom1.Coor).Length() < 0.001)
                 {
                     vBottom1.TexCoor = wallVertex.TexCoor.Clone();
                 }
-                else if (wallVertex.Coor == vBottom2.Coor)
+                else if ((wallVertex.Coor - vBottom2.Coor).Length() < 0.001)
                 {
                     vBottom2.TexCoor = wallVertex.TexCoor.Clone();
                 }
@@ -1274,7 +1274,7 @@ namespace EvviRex.Object.Processor.Building
                     (
                     Convert.ToSingle((Math.Min(vBottom1.TexCoor.x, vBottom2.TexCoor.x) - buildingTexture.OffsetX) / buildingTexture.SizeX),
                     Convert.ToSingle((vBottom1.TexCoor.y - buildingTexture.OffsetY) / buildingTexture.SizeY),
-                    Convert.ToSingle((Math.Abs(vBottom1.TexCoor.x - vBottom2.TexCoor.x) - buildingTexture.OffsetX) / buildingTexture.SizeX),
+                    Convert.ToSingle(Math.Abs(vBottom1.TexCoor.x - vBottom2.TexCoor.x) / buildingTexture.SizeX),
                     Convert.ToSingle(height / buildingTexture.SizeY)
                     );
                 BuildingTexture.MappingMode mappingMode = BuildingTexture.MappingMode.Gable_NoWindow;
