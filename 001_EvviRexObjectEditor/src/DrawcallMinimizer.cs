@@ -144,9 +144,9 @@ namespace EvviRex.ObjectEditor
                 RaiseProgressMessage(0.25+Convert.ToDouble(a) / Convert.ToDouble(mObj.ModelPartList.Count) / 4);
                 if (!mat.HasTextures())
                 {
-                    // The clone is compared by reference in ReplaceMaterial, so only parts holding
-                    // that exact object are switched.
-                    Material old_mat = mat.Clone();
+                    // The material itself is compared with == in ReplaceMaterial, so parts
+                    // holding it or an equal material are switched.
+                    Material old_mat = mat;
                     Material new_mat = CreateColorTexture(mat);
                     ReplaceMaterial(old_mat, new_mat);
                     // The new texture is a single colour, so existing UVs are reset to cover it
@@ -302,10 +302,14 @@ namespace EvviRex.ObjectEditor
             Vector3d offsetCompensation = new Vector3d((double)border / texSize.Width, (double)border / texSize.Height, 0);
 
             int texIndex = textureCombiner.AddTexture(img.AddBorder(border), repeat, out scale, out offset, out rotated);
+            string texExt = texFormat.ToString().ToLower();
+            // DXT output stored as BMP gets the .bmp extension.
+            if (texExt == "dxtbmp")
+                texExt = "bmp";
             // -1 means the image did not fit; the texture then keeps its own name and mapping.
             if (texIndex != -1)
             {
-                nameDict.Add(tname, string.Format("__mcx_temp_{0}.{1}", texIndex, texFormat.ToString().ToLower()));
+                nameDict.Add(tname, string.Format("__mcx_temp_{0}.{1}", texIndex, texExt));
                 scaleDict.Add(tname, new Vector3d(scale.X*scalCompensation.x, scale.Y* scalCompensation.y, 0));
                 offsetDict.Add(tname, new Vector3d(offset.X+ offsetCompensation.x, offset.Y+ offsetCompensation.y, 0));
                 rotatedDict.Add(tname, rotated);
@@ -314,14 +318,14 @@ namespace EvviRex.ObjectEditor
                 {
                     string subTexname = texPair.Value;
                     TextureImage subImage = mObj.GetTextureImage(subTexname);
-                    if (subImage != null)
+                    if (subImage != null && subTexDict.ContainsKey(texPair.Key))
                     {
                         subImage = subImage.Repeat(repeat.X,repeat.Y);
                         // A secondary texture shared by several diffuse textures keeps the mapping
                         // of the first one placed.
                         if (!nameDict.ContainsKey(subTexname))
                         {
-                            nameDict.Add(subTexname, string.Format("__mcx_temp_{0}_{1}.{2}", texIndex, texSuffix[texPair.Key], texFormat.ToString().ToLower()));
+                            nameDict.Add(subTexname, string.Format("__mcx_temp_{0}_{1}.{2}", texIndex, texSuffix[texPair.Key], texExt));
                             scaleDict.Add(subTexname, new Vector3d(scale.X* scalCompensation.x, scale.Y* scalCompensation.y, 0));
                             offsetDict.Add(subTexname, new Vector3d(offset.X+ offsetCompensation.x, offset.Y+ offsetCompensation.y, 0));
                             rotatedDict.Add(subTexname, rotated);
@@ -347,10 +351,10 @@ namespace EvviRex.ObjectEditor
                                 new TextureImage(texSize.Width, texSize.Height, System.Drawing.Color.FromArgb(255, 0, 0, 0)));
                         }
 
-                        // Placed at the diffuse slot's pixel offset, for example offset 0.25 on a
-                        // 1024 sheet gives 256.
+                        // Placed at the diffuse image's pixel position inside its border, for example
+                        // offset 0.25 on a 1024 sheet with border 2 gives 258.
                         subTexDict[texPair.Key][texIndex].Insert(subImage,
-                            new Point((int) (offset.X*texSize.Width),(int)( offset.Y*texSize.Height)));
+                            new Point((int) (offset.X*texSize.Width) + border,(int)( offset.Y*texSize.Height) + border));
                     }
                 }
             }
