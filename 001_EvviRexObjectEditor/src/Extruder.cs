@@ -39,10 +39,11 @@ namespace EvviRex.ObjectEditor
                 // generate rotateMatrix for every point
                 Vector3d dirLine = line.Direction.Normalize();
                 // A line nearly parallel to up would give a zero cross product, so the X axis is
-                // used instead. This replacement stays in use for later lines.
+                // used instead. This replacement applies to the current line only.
+                Vector3d lineUp = localUp;
                 if (Math.Abs(dirLine.Dot(localUp)) > 1.0 - eps)
-                    localUp = new Vector3d(1, 0, 0);
-                Vector3d base3Alt = localUp.Cross(dirLine);
+                    lineUp = new Vector3d(1, 0, 0);
+                Vector3d base3Alt = lineUp.Cross(dirLine).Normalize();
                 Vector3d base3 = dirLine.Cross(base3Alt);
                
                 for (int i = 0; i < count+1; i++)
