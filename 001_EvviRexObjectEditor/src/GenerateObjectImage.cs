@@ -70,6 +70,9 @@ namespace EvviRex.ObjectEditor
         [System.NonSerialized]
         private Scenery currentScenery;
 
+        [System.NonSerialized]
+        private Scenery indexScenery;
+
         public GenerateObjectImage(Scenery scen) : this()
         {
             currentScenery = scen;
@@ -133,9 +136,9 @@ namespace EvviRex.ObjectEditor
                 filepath += System.IO.Path.GetFileNameWithoutExtension(obj.FilePath);
                 if (scenery)
                 {
-                    // Uses currentScenery, which comes from the constructor or OnSceneryChanged,
-                    // not the scen passed to Perform.
-                    filepath += "_" + currentScenery.ObjectModelList.IndexOf(obj).ToString("000");
+                    // Uses the scen passed to Perform when called from there, otherwise
+                    // currentScenery, which comes from the constructor or OnSceneryChanged.
+                    filepath += "_" + (indexScenery ?? currentScenery).ObjectModelList.IndexOf(obj).ToString("000");
                 }
             }
 
@@ -153,13 +156,21 @@ namespace EvviRex.ObjectEditor
         {
             // More than one object in the scenery turns on the index suffix for filename-based
             // names.
-            if (scen.ObjectModelList.Count > 1)
+            indexScenery = scen;
+            try
             {
-                GenerateImageFile(obj, true);
+                if (scen.ObjectModelList.Count > 1)
+                {
+                    GenerateImageFile(obj, true);
+                }
+                else
+                {
+                    GenerateImageFile(obj, false);
+                }
             }
-            else
+            finally
             {
-                GenerateImageFile(obj, false);
+                indexScenery = null;
             }
         }
 

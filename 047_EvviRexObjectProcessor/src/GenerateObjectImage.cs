@@ -76,7 +76,7 @@ namespace EvviRex.Object.Processor
             currentScenery = scenery as Scenery;
         }
 
-        private void GenerateImageFile(ObjectModel obj, bool scenery)
+        private void GenerateImageFile(ObjectModel obj, bool scenery, Scenery? indexScenery = null)
         {
             // No extension is added here. The path is passed without one, together with Format, to
             // the handler.
@@ -112,9 +112,9 @@ namespace EvviRex.Object.Processor
                 filepath += Path.GetFileNameWithoutExtension(obj.FilePath);
                 if (scenery)
                 {
-                    // Needs currentScenery to be set. The index is zero-padded to three digits, so
-                    // the model at index 7 gets the suffix "_007".
-                    filepath += "_" + currentScenery!.ObjectModelList.IndexOf(obj).ToString("000");
+                    // Uses the scenery passed to Perform, otherwise currentScenery. The index is
+                    // zero-padded to three digits, so the model at index 7 gets the suffix "_007".
+                    filepath += "_" + (indexScenery ?? currentScenery)!.ObjectModelList.IndexOf(obj).ToString("000");
                 }
             }
 
@@ -124,7 +124,7 @@ namespace EvviRex.Object.Processor
         public override void Perform(ObjectModel objectModel, Scenery? scenery)
         {
             // A null scenery or a single-model scenery gives false, so no index suffix is added.
-            GenerateImageFile(objectModel, scenery?.ObjectModelList.Count > 1);
+            GenerateImageFile(objectModel, scenery?.ObjectModelList.Count > 1, scenery);
         }
 
         public void GenerateImageActiveObject()

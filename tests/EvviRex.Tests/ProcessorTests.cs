@@ -59,6 +59,22 @@ public class ProcessorTests : IDisposable
     }
 
     [Fact]
+    public void GenerateObjectImageNumbersFileNamesInTheSceneryGivenToPerform()
+    {
+        var scenery = new Scenery();
+        var second = Model();
+        scenery.AddItem(Model());
+        scenery.AddItem(second);
+        var op = new GenerateObjectImage { OutputFolder = _dir, ImageName = ImageNameClass.Filename };
+        string file = null;
+        op.GenerateImage += (obj, width, height, path, format, step) => file = path;
+
+        op.Perform(second, scenery);
+
+        Assert.Equal(Path.Combine(_dir, "cube_001"), file);
+    }
+
+    [Fact]
     public void BatchOperatorFactoryFindsEveryOperator()
     {
         var operators = new BatchOperatorFactory(_cache, new AllTextureWriter(), null).GetAvailableOperators();
