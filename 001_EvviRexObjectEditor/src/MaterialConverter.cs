@@ -238,6 +238,7 @@ namespace EvviRex.ObjectEditor
 
         private void SplitSpecularFromBump()
         {
+            List<string> splitBumps = new List<string>();
             foreach (Material mat in mObj.MaterialList)
             {
                 if (mat.BumpTexture.Length > 0)
@@ -254,11 +255,23 @@ namespace EvviRex.ObjectEditor
                         // The specular file is written to disk now, next to the bump texture and
                         // in its source format, rather than held in the model.
                         SaveTexture(specTexture, bumpTexture);
-                        // Bump alpha is cleared only after the specular copy is saved, because
-                        // that copy reads it.
-                        bumpTexture.SetChannel(TextureChannel.Alpha, 0);
-                        mObj.UpdateTextures(mat.BumpTexture, mat.BumpTexture, bumpTexture);
+                        // Bump alpha is cleared only after all specular copies are saved,
+                        // because those copies read it.
+                        if (!splitBumps.Contains(mat.BumpTexture))
+                        {
+                            splitBumps.Add(mat.BumpTexture);
+                        }
                     }
+                }
+            }
+
+            foreach (string bumpName in splitBumps)
+            {
+                TextureImage bumpTexture = mObj.GetTextureImage(bumpName);
+                if (bumpTexture != null)
+                {
+                    bumpTexture.SetChannel(TextureChannel.Alpha, 0);
+                    mObj.UpdateTextures(bumpName, bumpName, bumpTexture);
                 }
             }
         }
