@@ -238,9 +238,9 @@ namespace EvviRex.ObjectEditor
                         AttachedPlatform ap = platform as AttachedPlatform;
                         Transformation totTransPlatform = model.RootNode.GetTotalTransformation(platform);
 
-                        // Platforms are always taken from flat to geocentric, whatever the value
-                        // of reverse, and only the translation of the platform transformation is
-                        // used.
+                        // Platforms are taken in the same direction as the rest of the object,
+                        // following reverse, and only the translation of the platform
+                        // transformation is used.
                         foreach (Triangle tri in ap.TriangleList)
                         {
                             foreach (Vertex vert in tri.Vertices)
@@ -249,9 +249,25 @@ namespace EvviRex.ObjectEditor
 
                                 Vector3d vertPos1 = rot1.Apply(vertPos);
 
-                                Vector3d latlong = converter.FlatEarthXYZtoLatLongWGS84(vertPos1, worldCenterPos);
+                                Vector3d latlong;
+                                if (reverse)
+                                {
+                                    latlong = converter.RelativeGeoCentricXYZtoLatLongWGS84(vertPos1, worldCenterPos);
+                                }
+                                else
+                                {
+                                    latlong = converter.FlatEarthXYZtoLatLongWGS84(vertPos1, worldCenterPos);
+                                }
                                 latlong.z = latlong.z + place.Altitude;
-                                Vector3d vertPos2 = converter.LatLongWGS84toRelativeGeoCentricXYZ(latlong, worldCenterPos);
+                                Vector3d vertPos2;
+                                if (reverse)
+                                {
+                                    vertPos2 = converter.LatLongWGS84toFlatEarthXYZ(latlong, worldCenterPos);
+                                }
+                                else
+                                {
+                                    vertPos2 = converter.LatLongWGS84toRelativeGeoCentricXYZ(latlong, worldCenterPos);
+                                }
 
                                 Vector3d vertDiffPos = rot2.Apply(vertPos2) - vertPos;
 
