@@ -253,7 +253,7 @@ namespace EvviRex.ObjectEditor
                     
                 }
                 
-                // Only one endpoint of an edge is rewritten because of the else-if. The error is
+                // Each endpoint of an edge that matches a collapsed vertex is rewritten. The error is
                 // recomputed from the merged quadrics plus the edge's own material boundary term.
                 foreach (QEMEdge edge in mEdgeList)
                 {
@@ -264,7 +264,7 @@ namespace EvviRex.ObjectEditor
                         edge.Vertices[0] = newPos.Clone();
 
                     }
-                    else if (edge.Vertices[1] == vertex1 || edge.Vertices[1] == vertex2)
+                    if (edge.Vertices[1] == vertex1 || edge.Vertices[1] == vertex2)
                     {
                         update = true;
                         edge.Vertices[1] = newPos.Clone();
