@@ -30,9 +30,9 @@ namespace EvviRex.ObjectModel3D
 			newObj.Pitch = Pitch;
 			newObj.Bank = Bank;
 			newObj.Heading = Heading;
-			// Bias is cloned so the copy and the source do not share one vector; this throws if
-			// Bias was never set.
-			newObj.Bias = Bias.Clone();
+			// Bias is cloned so the copy and the source do not share one vector; an unset
+			// Bias stays unset.
+			newObj.Bias = Bias?.Clone();
 			newObj.InstanceId = InstanceId;
 			newObj.Probability = Probability;
 			newObj.Randomness = Randomness;

@@ -61,8 +61,8 @@ public abstract class BglXAttachedObject
         newObj.Pitch = Pitch;
         newObj.Bank = Bank;
         newObj.Heading = Heading;
-        // Bias is cloned so the copies do not share one vector; a null Bias throws here.
-        newObj.Bias = Bias.Clone();
+        // Bias is cloned so the copies do not share one vector; an unset Bias stays unset.
+        newObj.Bias = Bias?.Clone();
         newObj.InstanceId = InstanceId;
         newObj.Probability = Probability;
         newObj.Randomness = Randomness;
