@@ -79,10 +79,12 @@ namespace EvviRex.ObjectModel3D
 		/// </summary>
 		public static bool operator ==( Bone lhs, Bone rhs )
 		{
-			// Checking rhs first lets null == null be true; a null lhs with a non-null rhs throws
-			// when Index is read.
+			// Checking rhs first lets null == null be true; a null lhs with a non-null rhs is
+			// not equal.
 			if( rhs is null )
 				return lhs is null;
+			if( lhs is null )
+				return false;
 
 			if( lhs.Index == rhs.Index )
 				return true;
