@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using EvviRex.Geometry;
 using EvviRex.FSUtils;
 using EvviRex.Utils;
@@ -83,7 +84,7 @@ namespace EvviRex.ObjectModel3D
             result.Position = CFGPoint.ParseVector(line, 1) + datum;
             // The type code is read as a double first so that a value written as "1.0" still
             // converts; a code outside the enum range is cast without any check.
-            result.Type = (ContactPointType)Convert.ToInt32((Convert.ToDouble(items[0])));
+            result.Type = (ContactPointType)Convert.ToInt32((Convert.ToDouble(items[0], CultureInfo.InvariantCulture)));
             return result;
         }
     }

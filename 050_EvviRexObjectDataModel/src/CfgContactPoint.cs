@@ -30,7 +30,7 @@ namespace EvviRex.Object.DataModel {
             return new CfgContactPoint() {
                 Name = line.Name,
                 Position = ParseVector(line, 1) + datum,
-                Type = (ContactPointType)Convert.ToInt32(Convert.ToDouble(values[0]))
+                Type = (ContactPointType)Convert.ToInt32(Convert.ToDouble(values[0], System.Globalization.CultureInfo.InvariantCulture))
             };
         }
     }
