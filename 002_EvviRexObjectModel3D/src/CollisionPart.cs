@@ -102,9 +102,17 @@ namespace EvviRex.ObjectModel3D
 
         public ExtrusionBridge Clone()
         {
-            // Only the pillars are copied; width, profile, material, placement GUID, probability
-            // and the platform flag keep their defaults.
-            var clone = new ExtrusionBridge();
+            // The pillars are copied together with width, profile, material, placement GUID,
+            // probability and the platform flag.
+            var clone = new ExtrusionBridge
+            {
+                Width = this.Width,
+                ExtrusionProfile = this.ExtrusionProfile,
+                MaterialSet = this.MaterialSet,
+                ObjectPlacementGUID = this.ObjectPlacementGUID,
+                Probability = this.Probability,
+                SuppressPlatform = this.SuppressPlatform
+            };
             foreach (var p in Pilars)
             {
                 clone.AddPilar(p);

@@ -9,7 +9,17 @@ public class ExtrusionBridge : ISceneryItem
 
     public ExtrusionBridge Clone()
     {
-        ExtrusionBridge node = new();
+        // The pillars are copied together with width, profile, material, placement GUID,
+        // probability and the platform flag.
+        ExtrusionBridge node = new()
+        {
+            Width = Width,
+            ExtrusionProfile = ExtrusionProfile,
+            MaterialSet = MaterialSet,
+            ObjectPlacementGUID = ObjectPlacementGUID,
+            Probability = Probability,
+            SuppressPlatform = SuppressPlatform
+        };
         foreach (Vector3D pilar in Pilars)
         {
             node.AddPilar(pilar);
