@@ -12,6 +12,8 @@ namespace EvviRex.ObjectModel3D
         {
             CrashTree clone = new CrashTree();
             CopyAttributesChildrenTransforms(clone, true, true);
+            clone.Position = this.Position;
+            clone.Size = this.Size;
             foreach (int[] node in this.nodes)
             {
                 clone.nodes.Add((int[])node.Clone());

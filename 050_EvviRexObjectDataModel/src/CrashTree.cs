@@ -6,6 +6,8 @@ namespace EvviRex.Object.DataModel {
         public override SceneGraphNode Clone() {
             CrashTree clone = new CrashTree();
             this.CopyAttributesChildrenTransforms(clone, true, true);
+            clone.Position = this.Position;
+            clone.Size = this.Size;
             foreach (int[] n in this.nodes) {
                 clone.nodes.Add(n.Clone() as int[]);
             }
