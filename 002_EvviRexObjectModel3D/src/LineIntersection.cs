@@ -210,7 +210,7 @@ namespace EvviRex.ObjectModel3D
 				// The point on A is returned. Within the threshold it lies close to the point on
 				// B.
 				if(doIntersect)
-					return closestsPointOnA;
+					return areCoaligned ? a.StartPoint + a.Direction * 0.0 : closestsPointOnA;
 				else return null;
 			}
 		}
@@ -321,9 +321,9 @@ namespace EvviRex.ObjectModel3D
 			{
 				// When the start points coincide, this difference has zero length before it is
 				// normalized.
-				Vector3d Pab = (a.StartPoint - b.StartPoint).Normalize();
+				Vector3d Pab = a.StartPoint - b.StartPoint;
 
-				if(Math.Abs(Pa.Dot(Pab)) == 1)
+				if(Pab.Length() == 0 || Math.Abs(Pa.Dot(Pab.Normalize())) == 1)
 				{
 					areCoaligned = true;
 				}

@@ -155,7 +155,8 @@ namespace EvviRex.Geometry
 
         /// <summary>
         /// Returns the closest point on line A only, even when it lies outside the segment; check
-        /// IntersectsOnA or IntersectsOnB for the segment range.
+        /// IntersectsOnA or IntersectsOnB for the segment range. Co-aligned lines give the start
+        /// point of line A.
         /// </summary>
         public Vector3D Intersection
         {
@@ -166,7 +167,7 @@ namespace EvviRex.Geometry
                     return null;
                 }
 
-                return _closestsPointOnA;
+                return _areCoaligned ? _lineA.StartPoint.Clone() : _closestsPointOnA;
             }
         }
 
@@ -235,10 +236,9 @@ namespace EvviRex.Geometry
             // not treated as co-aligned.
             if (Math.Abs(dir1.Dot(dir2)) == 1)
             {
-                // Identical start points give a zero vector here, which normalizes to a non-finite
-                // result.
-                Vector3D pointDir = (_lineA.StartPoint - _lineB.StartPoint).Normalize();
-                if (Math.Abs(dir1.Dot(pointDir)) == 1)
+                // Identical start points give a zero vector here, and such lines are co-aligned.
+                Vector3D pointDir = _lineA.StartPoint - _lineB.StartPoint;
+                if (pointDir.Length() == 0 || Math.Abs(dir1.Dot(pointDir.Normalize())) == 1)
                 {
                     _areCoaligned = true;
                 }
