@@ -86,6 +86,7 @@ namespace EvviRex.ObjectModel3D
                     img.SetChannel(TextureChannel.Alpha, Convert.ToByte(c.A));
                     mat.SetDefaultTransparent(c.A);
                     c = Color.FromArgb(255, c);
+                    mat.DiffuseColor = c;
                 }
                 else
                 {
