@@ -37,12 +37,12 @@ namespace EvviRex.ObjectModel3D
             positions[offset * 24 + 3] = x_max;
             positions[offset * 24 + 4] = y_min;
             positions[offset * 24 + 5] = z_min;
-            // vertex 3 - x_min, y_max, z_min
-            positions[offset * 24 + 6] = x_min;
+            // vertex 3 - x_max, y_max, z_min
+            positions[offset * 24 + 6] = x_max;
             positions[offset * 24 + 7] = y_max;
             positions[offset * 24 + 8] = z_min;
-            // vertex 4 - x_max, y_max, z_min
-            positions[offset * 24 + 9] = x_max;
+            // vertex 4 - x_min, y_max, z_min
+            positions[offset * 24 + 9] = x_min;
             positions[offset * 24 + 10] = y_max;
             positions[offset * 24 + 11] = z_min;
             // vertex 5 - x_min, y_min, z_max
@@ -53,12 +53,12 @@ namespace EvviRex.ObjectModel3D
             positions[offset * 24 + 15] = x_max;
             positions[offset * 24 + 16] = y_min;
             positions[offset * 24 + 17] = z_max;
-            // vertex 7 - x_min, y_max, z_max
-            positions[offset * 24 + 18] = x_min;
+            // vertex 7 - x_max, y_max, z_max
+            positions[offset * 24 + 18] = x_max;
             positions[offset * 24 + 19] = y_max;
             positions[offset * 24 + 20] = z_max;
-            // vertex 8 - x_max, y_max, z_max
-            positions[offset * 24 + 21] = x_max;
+            // vertex 8 - x_min, y_max, z_max
+            positions[offset * 24 + 21] = x_min;
             positions[offset * 24 + 22] = y_max;
             positions[offset * 24 + 23] = z_max;
 
