@@ -227,15 +227,15 @@ namespace EvviRex.ObjectModel3D
             aatT.Data[2, 2] = z * z;
 
             // The sign layout of this skew matrix sets the turning direction. For example, axis
-            // (0,0,1) with angle 90 gives rows (0,1,0), (-1,0,0), (0,0,1), which maps (1,0,0) to
-            // (0,-1,0).
+            // (0,0,1) with angle 90 gives rows (0,-1,0), (1,0,0), (0,0,1), which maps (1,0,0) to
+            // (0,1,0).
             Matrix a = new Matrix(3, 3);
-            a.Data[0, 1] = z;
-            a.Data[0, 2] = -y;
-            a.Data[1, 0] = -z;
-            a.Data[1, 2] = x;
-            a.Data[2, 0] = +y;
-            a.Data[2, 1] = -x;
+            a.Data[0, 1] = -z;
+            a.Data[0, 2] = y;
+            a.Data[1, 0] = z;
+            a.Data[1, 2] = -x;
+            a.Data[2, 0] = -y;
+            a.Data[2, 1] = x;
 
             // Cos, sin and 1 - cos weight the identity, skew and outer-product terms.
             Matrix m = I * Math.Cos(angle) + a * Math.Sin(angle) + aatT * (1 - Math.Cos(angle));
