@@ -218,7 +218,7 @@ namespace EvviRex.Object.Reader
 			// after the texture line.
 			textureOffset = new Vector3D();
 			textureRepeat = new Vector3D(1, 1, 0);
-			currentTexture = s[1];
+			currentTexture = s[1].Trim('\"');
 		}
 
 		private void ProcessColor(List<string> s, Color col)
