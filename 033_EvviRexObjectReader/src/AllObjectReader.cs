@@ -80,9 +80,11 @@ namespace EvviRex.Object.Reader
 		/// <param name="e"></param>
 		private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// Result is null when DoWork threw; reading Result then rethrows, so this path depends
-			// on ReadScenery catching its own errors.
-			Scenery o = e.Result as Scenery;
+			// Result is not read when DoWork threw, since reading it would rethrow; the error is
+			// logged and the empty-scenery path is taken.
+			if (e.Error != null)
+				RaiseLogEvent(e.Error.Message, EventLogLevel.Error);
+			Scenery o = e.Error == null ? e.Result as Scenery : null;
 			if (o == null)
 			{
 				// An empty scenery is still broadcast, so listeners always get a change after an
