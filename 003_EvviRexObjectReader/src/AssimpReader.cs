@@ -135,8 +135,11 @@ namespace EvviRex.ObjectReader
 						break;
 					}
 				}
-				lod = Convert.ToInt32(lodSub);
-				newNode.LOD = lod;
+				if (int.TryParse(lodSub, out int parsedLod))
+				{
+					lod = parsedLod;
+					newNode.LOD = lod;
+				}
 			}
 
 			Transformation transform = new Transformation();
