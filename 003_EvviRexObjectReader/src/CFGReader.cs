@@ -131,7 +131,7 @@ namespace EvviRex.ObjectReader
 				string interiorModel = modelCfg.GetInteriorModel();
 				if (interiorModel.Length > 0)
 				{
-					string panelModelPath = modelCfg.GetPath() + "\\" + interiorModel + ".mdl";
+					string panelModelPath = modelCfg.GetPath() + "\\" + interiorModel + (Path.GetExtension(interiorModel) == string.Empty ? ".mdl" : string.Empty);
 					// only read one model if only one is requested
 					if (onlyReadModelPath == null || onlyReadModelPath.ToLower() == panelModelPath.ToLower())
 					{
