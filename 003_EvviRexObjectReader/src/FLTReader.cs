@@ -573,7 +573,8 @@ namespace EvviRex.ObjectReader
             // handle node active
             maskStack.Pop();
             // handle light active
-            lightActive = isLightStack.Pop();
+            isLightStack.Pop();
+            lightActive = isLightStack.Count > 0 && isLightStack.Peek();
         }
 
         private void PushTree()
