@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 
@@ -466,6 +467,8 @@ namespace EvviRex.ObjectReader
             // 1. Cleanup and combine vertices into dictionary
             foreach(KeyValuePair<int, List<Triangle>> smoothingDict in smoothingList)
             {
+                vertexTriDict.Clear();
+
                 foreach(Triangle tri in smoothingDict.Value)
                 {
                     foreach(Vertex vertex in tri.Vertices)
@@ -754,13 +757,13 @@ namespace EvviRex.ObjectReader
             {
                 if (keyReader.Name == "AnimKey")
                 {
-                    key = Convert.ToDouble((keyReader.GetAttribute("Frame")));
+                    key = Convert.ToDouble((keyReader.GetAttribute("Frame")), CultureInfo.InvariantCulture);
                 }
                 else if (keyReader.Name == "Coord")
                 {
-                    double xloc = Convert.ToDouble((keyReader.GetAttribute("X")));
-                    double yloc = Convert.ToDouble((keyReader.GetAttribute("Y")));
-                    double zloc = Convert.ToDouble((keyReader.GetAttribute("Z")));
+                    double xloc = Convert.ToDouble((keyReader.GetAttribute("X")), CultureInfo.InvariantCulture);
+                    double yloc = Convert.ToDouble((keyReader.GetAttribute("Y")), CultureInfo.InvariantCulture);
+                    double zloc = Convert.ToDouble((keyReader.GetAttribute("Z")), CultureInfo.InvariantCulture);
                     // Get delta to actual translation
                     Vector3d loc = new Vector3d(xloc, yloc, zloc) - axisLocation;
                     
@@ -768,9 +771,9 @@ namespace EvviRex.ObjectReader
                 }
                 else if (keyReader.Name == "Rot")
                 {
-                    double xrot = Convert.ToDouble((keyReader.GetAttribute("X")));
-                    double yrot = Convert.ToDouble((keyReader.GetAttribute("Y")));
-                    double zrot = Convert.ToDouble((keyReader.GetAttribute("Z")));
+                    double xrot = Convert.ToDouble((keyReader.GetAttribute("X")), CultureInfo.InvariantCulture);
+                    double yrot = Convert.ToDouble((keyReader.GetAttribute("Y")), CultureInfo.InvariantCulture);
+                    double zrot = Convert.ToDouble((keyReader.GetAttribute("Z")), CultureInfo.InvariantCulture);
                     // Get delta to actual rotation
                     Vector3d rot = new Vector3d(xrot, yrot, zrot) + axisRotation;
                     rot.x = -rot.x;
