@@ -41,8 +41,9 @@ public JObject json
     /// </summary>
     public static Object LoadGltf(string fileName)
     {
-      var glbStream = File.OpenRead(fileName);
-      var brGlb = new BinaryReader(glbStream);
+      using (var glbStream = File.OpenRead(fileName))
+      using (var brGlb = new BinaryReader(glbStream))
+      {
       var magic = brGlb.ReadBytes(4);
       if (BitConverter.ToUInt32(magic, 0) == 1179937895)
       {
@@ -66,6 +67,7 @@ public JObject json
       }
       // Any file whose first four bytes differ yields null, so callers must check for it.
       return null;
+      }
     }
 
     /// <summary>
