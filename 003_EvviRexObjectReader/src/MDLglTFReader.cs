@@ -125,7 +125,7 @@ namespace EvviRex.ObjectReader
         {
             scen = new Scenery();
             this.binReader = read;
-            ReadMDL(len);
+            ReadMDL(binReader.BaseStream.Position + len);
             return scen.ActiveObjectModel;
         }
 

@@ -75,15 +75,14 @@ namespace EvviRex.Object.Reader
         }
 
         /// <summary>
-        /// The caller must leave the stream at the start of the RIFF header; len is compared
-        /// against the absolute stream position, so this only lines up when the model starts at
-        /// offset zero.
+        /// The caller must leave the stream at the start of the RIFF header; len counts from
+        /// there, so the model may start at any offset.
         /// </summary>
         public ObjectModel ReadStream(System.IO.BinaryReader read, uint len)
         {
             scen = new Scenery();
             binReader = read;
-            ReadMDL((long)len);
+            ReadMDL(binReader.BaseStream.Position + len);
             return scen.ActiveObjectModel;
         }
 

@@ -91,7 +91,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
         {
             _scenery = new Scenery();
             _binReader = read;
-            ReadMdl(len);
+            ReadMdl(_binReader.BaseStream.Position + len);
             return _scenery.ActiveObjectModel;
         }
 
