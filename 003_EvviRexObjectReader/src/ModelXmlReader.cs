@@ -4,6 +4,7 @@ using EvviRex.ObjectModel3D;
 using EvviRex.Utils;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -150,11 +151,11 @@ namespace EvviRex.ObjectReader
                     XmlNode MinSizeNode = lodNode.Attributes.GetNamedItem("MinSize");
                     if (minSizeNode != null)
                     {
-                        minSize = LODCalculator.MinimumSizeToLOD(Convert.ToDouble(minSizeNode.Value), LODResolution);                        
+                        minSize = LODCalculator.MinimumSizeToLOD(Convert.ToDouble(minSizeNode.Value, CultureInfo.InvariantCulture), LODResolution);                        
                     }
                     else if (MinSizeNode != null)
                     {
-                        minSize = LODCalculator.MinimumSizeToLOD(Convert.ToDouble(MinSizeNode.Value), LODResolution);
+                        minSize = LODCalculator.MinimumSizeToLOD(Convert.ToDouble(MinSizeNode.Value, CultureInfo.InvariantCulture), LODResolution);
                     }
                     AddObjectModel(gltfFile, minSize);
                     index++;
@@ -162,7 +163,7 @@ namespace EvviRex.ObjectReader
             }
             // Visibility is applied after every LOD has been merged, so that node names from all
             // LODs can be matched.
-            if (modelInfo != null && modelInfo.SelectSingleNode("Behaviors") != null)
+            if (modelInfo != null && modelInfo.SelectSingleNode("Behaviors") != null && scenery.ActiveObjectModel != null)
             {
                 ProcessVisibilityConditions(modelInfo.SelectSingleNode("Behaviors"));
             }
@@ -309,17 +310,22 @@ namespace EvviRex.ObjectReader
         private static XmlDocument GetDummyXml(string filename)
         {
             // The whole file is read into memory line by line, with each line trimmed and joined
-            // without separators.
+            // with line breaks.
             StreamReader sr = new StreamReader(filename);
             string xmlData = string.Empty;
+            bool inComment = false;
             while (!sr.EndOfStream)
             {
                 string line = sr.ReadLine().Trim();
                 // Remove comment lines, these can sometimes contain characters that the XML parser does not accept
                 // such as an ampersand
-                if (!line.StartsWith("<!--"))
+                if (inComment || line.StartsWith("<!--"))
                 {
-                    xmlData += line;
+                    inComment = !line.Contains("-->");
+                }
+                else
+                {
+                    xmlData += line + "\n";
                 }
             }
             sr.Close();
