@@ -585,7 +585,7 @@ namespace EvviRex.ObjectReader
         {
             // The top entry counts every node pushed since the matching ANIM_begin: the begin node
             // itself plus one for each animation root added inside the block.
-            int count = this.animationCountSinceBegin.Pop();
+            int count = this.animationCountSinceBegin.Count > 0 ? this.animationCountSinceBegin.Pop() : int.MaxValue;
             // At least one node must remain after popping, so the root node pushed by
             // SetupRootNode is never removed; a surplus ANIM_end is only logged.
             if (this.attachNodeStack.Count > count)

@@ -378,10 +378,10 @@ namespace EvviRex.Object.Reader
         private void ProcessAnimationEnd()
         {
             //Pop animations until we reach the last non-animation node
-            var numAnimationSinceBegin = animationCountSinceBegin.Pop();
+            var numAnimationSinceBegin = animationCountSinceBegin.Count > 0 ? animationCountSinceBegin.Pop() : int.MaxValue;
             // The count on top is how many nodes this ANIM_begin block pushed. The check keeps the
-            // root node from being popped. An ANIM_end with no matching ANIM_begin makes Pop on
-            // the empty count stack throw.
+            // root node from being popped. An ANIM_end with no matching ANIM_begin finds the count
+            // stack empty and is only logged.
             if (attachNodeStack.Count > numAnimationSinceBegin)
             {
                 for (var i = 0; i < numAnimationSinceBegin; i++)

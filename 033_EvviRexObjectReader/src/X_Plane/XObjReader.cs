@@ -400,9 +400,9 @@ namespace EvviRex.Object.Reader.X_Plane
         private void ProcessAnimationEnd()
         {
             // Pops as many attach nodes as this ANIM_begin block pushed, which is one plus one per
-            // transform added inside it. Pop throws if ANIM_end has no ANIM_begin at all, since
-            // the counter stack is then empty.
-            int stackCount = _animationCountSinceBegin.Pop();
+            // transform added inside it. An ANIM_end with no ANIM_begin at all finds the counter
+            // stack empty and is only logged.
+            int stackCount = _animationCountSinceBegin.Count > 0 ? _animationCountSinceBegin.Pop() : int.MaxValue;
             // Strictly greater so the root node always stays on the stack.
             if (_attachNodeStack.Count > stackCount)
             {

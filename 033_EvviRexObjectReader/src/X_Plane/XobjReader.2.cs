@@ -280,7 +280,7 @@ namespace EvviRex.Object.Reader.X_Plane
         //--------------------------------------------------------------------
         private void ProcessAnimationEnd()
         {
-            int count = _animationCountSinceBegin.Pop();
+            int count = _animationCountSinceBegin.Count > 0 ? _animationCountSinceBegin.Pop() : int.MaxValue;
             if (_attachNodeStack.Count > count)
             {
                 for (int i = 0; i < count; i++)
