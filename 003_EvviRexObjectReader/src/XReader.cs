@@ -395,6 +395,7 @@ namespace EvviRex.ObjectReader
                 else if (child.Command.ToLower() == "pbrmaterial")
                 {
                     ProcessPbrMaterial(child);
+                    materialList.RemoveAt(materialList.Count - 1);
                 }
             }
         }
@@ -1123,8 +1124,8 @@ namespace EvviRex.ObjectReader
             }
 
             // Trailing arguments are taken as inline blocks or names of materials. Inline Material
-            // and PbrMaterial children are parsed first, into the global table and the list
-            // respectively, then the names are looked up.
+            // children are parsed first into the global table, PbrMaterial children are appended
+            // to the list by the children loop, and the names are looked up.
             if (index < command.Arguments.Count)
             {
                 CheckChildMaterials(command);
@@ -1536,14 +1537,14 @@ namespace EvviRex.ObjectReader
             uint[] materialIndexList = new uint[NumberOfMeshIndices];
             // Only faces that have an entry in the material list are walked, so a material list
             // shorter than the face list leaves the trailing faces out of every material.
-            for (int i = 0; i < meshMaterialArray.Length; i++)
+            for (int i = 0; i < (meshMaterialArray != null ? meshMaterialArray.Length : meshIndexList.Count); i++)
             {
                 int numPolygonVertices = meshIndexList[i].Length;
                 // This must agree with the count TriangulateGeometry produces for the same face,
                 // or every later face shifts. DetermineTriangleIndices pads with zeros to keep
                 // that count.
                 int numVertexIndices = 3 * (numPolygonVertices - 2);
-                if (meshMaterialArray[i] == materialIndex)
+                if ((meshMaterialArray != null ? meshMaterialArray[i] : -1) == materialIndex)
                 {
                     for (int index2 = 0; index2 < numVertexIndices; index2++)
                     {
@@ -1623,7 +1624,7 @@ namespace EvviRex.ObjectReader
             float[] result = new float[3 * NumberOfMeshIndices];
             int newIndex = 0;
             int totalIndex = 0;
-            for (int faceIndex = 0; faceIndex < meshNormalIndexList.Count; faceIndex++)
+            for (int faceIndex = 0; faceIndex < (meshNormalIndexList != null ? meshNormalIndexList.Count : 0); faceIndex++)
             {
                 // IndexOf returns the first occurrence, so a vertex repeated within a polygon
                 // always takes the first corner's normal.

@@ -394,6 +394,7 @@ namespace EvviRex.Object.Reader
                 else if (child.Command.ToLower() == "pbrmaterial")
                 {
                     ProcessPbrMaterial(child);
+                    _materialList.RemoveAt(_materialList.Count - 1);
                 }
             }
         }
@@ -1663,7 +1664,7 @@ namespace EvviRex.Object.Reader
             else
             {
                 // A mesh without a material list gets the single pseudo index -1. GetMeshMaterial
-                // maps it to a default material, and GetIndicesMaterial returns no indices for it.
+                // maps it to a default material, and BuildPart gives every face that index.
                 return new List<int> { -1 };
             }
         }
@@ -1799,7 +1800,7 @@ namespace EvviRex.Object.Reader
             int i = 0;
             int faceIndexCount = 0;
             //Normals might be ordered in a different way
-            for (int normalFaceIndex = 0; normalFaceIndex < _meshNormalIndexList.Count; normalFaceIndex++)
+            for (int normalFaceIndex = 0; normalFaceIndex < (_meshNormalIndexList != null ? _meshNormalIndexList.Count : 0); normalFaceIndex++)
             {
                 // Despite its name, this holds the untriangulated face, which is used only to find
                 // a vertex's slot within the face.
@@ -1968,6 +1969,7 @@ namespace EvviRex.Object.Reader
         private void BuildPart()
         {
             SceneGraphNode attachNode = _attachNodeStack.Peek();
+            _meshMaterialArray ??= Enumerable.Repeat(-1, _meshIndexList.Count).ToArray();
             //X files follow the same convention with having a potentially multi-face mesh with a material index per face,
             //basically being the same as in FS2020 gamepack meshes.
             //Process all materials

@@ -38,6 +38,8 @@ public class ReaderTests
     [InlineData(ObjectReaderType.XObj, "quad_xp.obj", 4, 2)]
     [InlineData(ObjectReaderType.Assimp, "quad.dae", 4, 2)]
     [InlineData(ObjectReaderType.X, "quad.x", 4, 2)]
+    [InlineData(ObjectReaderType.X, "quad_nomateriallist.x", 4, 2)]
+    [InlineData(ObjectReaderType.X, "quad_nonormals.x", 4, 2)]
     [InlineData(ObjectReaderType.Scasm, "quad.sca", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad9.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad7.mdl", 4, 2)]

@@ -353,6 +353,7 @@ namespace EvviRex.Object.Reader.X
                 else if (string.Equals(child.Command, "pbrmaterial", StringComparison.OrdinalIgnoreCase))
                 {
                     ProcessPbrMaterial(child);
+                    _materialList.RemoveAt(_materialList.Count - 1);
                 }
             }
         }
@@ -1226,8 +1227,8 @@ namespace EvviRex.Object.Reader.X
             }
 
             // Any arguments left after the indices are taken as names of global materials. Inline
-            // child materials are added first, so they come ahead of references in _materialList.
-            // This order decides what each index points to.
+            // child materials, PbrMaterial ones too, reach _materialList through the children loop,
+            // after the references. This order decides what each index points to.
             if (index < command.Arguments.Count)
             {
                 CheckChildMaterials(command);
@@ -1706,8 +1707,8 @@ namespace EvviRex.Object.Reader.X
         }
 
         /// <summary>
-        /// With no material list, one pass runs with the sentinel -1. GetIndicesMaterial then
-        /// returns no indices for it.
+        /// With no material list, one pass runs with the sentinel -1, which BuildPart gives every
+        /// face, so GetIndicesMaterial returns the whole mesh for it.
         /// </summary>
         private IEnumerable<int> GetUsedMaterials()
         {
@@ -1780,7 +1781,7 @@ namespace EvviRex.Object.Reader.X
             }
 
             // The buffer was sized for the whole mesh and is cut down to the slots this material
-            // used. With no material list it ends up empty.
+            // used.
             Array.Resize(ref materialIndices, materialIndexBufferUsed);
             return materialIndices;
         }
@@ -1838,7 +1839,7 @@ namespace EvviRex.Object.Reader.X
             var materialNormalArray = new float[3 * NumberOfMeshIndices];
             var index = 0;
             var indexPosBase = 0;
-            for (var i = 0; i < _meshNormalIndexList.Count; i++)
+            for (var i = 0; i < (_meshNormalIndexList != null ? _meshNormalIndexList.Count : 0); i++)
             {
                 var meshIndex = _meshIndexList[i].ToList();
                 var indexNormalList = _meshNormalIndexList[i];
@@ -1984,6 +1985,7 @@ namespace EvviRex.Object.Reader.X
             // its share of those corners by index. The index buffers and the per-corner arrays
             // must therefore stay in the same corner order.
             var attach = _attachNodeStack.Peek();
+            _meshMaterialArray ??= Enumerable.Repeat(-1, _meshIndexList.Count).ToArray();
             var materialPositionArray = ConstructPositions();
             var materialNormalArray = ConstructNormals();
             var materialTextureArray = ConstructTexCoords(_meshTexCoordArray, false);
