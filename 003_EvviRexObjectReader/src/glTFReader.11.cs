@@ -12,7 +12,7 @@ namespace EvviRex.ObjectReader
     /// Reads glTF scenery files; each glTF material is mapped to one render material type by
     /// DetermineMaterialType.
     /// </summary>
-    public class glTFReader : ISceneryReader, TransmitEventLogMessage, TransmitProgressMessage
+    public partial class glTFReader : ISceneryReader, TransmitEventLogMessage, TransmitProgressMessage
     {
         /// <summary>
         /// The material is a dynamic parsed glTF node, so members are bound at runtime; the first
