@@ -10,12 +10,14 @@ namespace EvviRex.Object.Reader
         {
             // With Newtonsoft's dynamic objects a missing property reads as null, so these checks
             // let a material without this extension, or without the texture entry, pass through
-            // unchanged.
-            if (material.extensions.ASOBO_material_anisotropic != null
-                && material.extensions.ASOBO_material_anisotropic.wetnessAOTexture != null)
+            // unchanged. The texture is anisotropicTexture; files from the glTF writer (030) name
+            // it wetnessAOTexture, which is read when anisotropicTexture is missing.
+            dynamic anisotropicTexture = material.extensions.ASOBO_material_anisotropic?.anisotropicTexture
+                ?? material.extensions.ASOBO_material_anisotropic?.wetnessAOTexture;
+            if (anisotropicTexture != null)
             {
                 // The cast turns the dynamic JSON value into the int index that GetTexture takes.
-                mat.AnisotropicDirectionTexture = GetTexture((int)material.extensions.ASOBO_material_anisotropic.wetnessAOTexture.index);
+                mat.AnisotropicDirectionTexture = GetTexture((int)anisotropicTexture.index);
             }
         }
         private void ProcessMaterialClearCoat(dynamic material, Material mat)
