@@ -40,13 +40,13 @@ namespace EvviRex.ObjectReader
                 {
                     mat.NormalBlendFactor = (double)material.extensions.ASOBO_material_blend_gbuffer.normalBlendFactor;
                 }
-                if (material.extensions.ASOBO_material_blend_gbuffer.EmissiveBlendFactor != null)
+                if (material.extensions.ASOBO_material_blend_gbuffer.emissiveBlendFactor != null)
                 {
-                    mat.EmissiveBlendFactor = (double)material.extensions.ASOBO_material_blend_gbuffer.EmissiveBlendFactor;
+                    mat.EmissiveBlendFactor = (double)material.extensions.ASOBO_material_blend_gbuffer.emissiveBlendFactor;
                 }
-                if (material.extensions.ASOBO_material_blend_gbuffer.OcclusionBlendFactor != null)
+                if (material.extensions.ASOBO_material_blend_gbuffer.occlusionBlendFactor != null)
                 {
-                    mat.OcclusionBlendFactor = (double)material.extensions.ASOBO_material_blend_gbuffer.OcclusionBlendFactor;
+                    mat.OcclusionBlendFactor = (double)material.extensions.ASOBO_material_blend_gbuffer.occlusionBlendFactor;
                 }
             }
         }
