@@ -25,7 +25,7 @@ namespace EvviRex.ObjectReader
             catch (Exception ex)
             {
                 // A parse failure is logged and ends processing instead of throwing.
-                RaiseLogEvent($"Failed to parse glTF file: {ex.Message}", EventLogLevel.ERROR);
+                RaiseLogEvent($"Failed to parse glTF file: {ex.Message}", EventLogLevel.Error);
                 return;
             }
             this.CheckExtensions();
@@ -44,7 +44,7 @@ namespace EvviRex.ObjectReader
             }
             else
             {
-                RaiseLogEvent("No buffers specified in glTF file", EventLogLevel.WARNING);
+                RaiseLogEvent("No buffers specified in glTF file", EventLogLevel.Warning);
             }
 
 
