@@ -290,7 +290,8 @@ namespace EvviRex.ObjectReader
 
           binarycontent = GetGlBufferViewData(modelOne, primitive.indices);
 
-          foreach (var v in (binarycontent as ushort[]))
+          var shortIndices = binarycontent as ushort[];
+          foreach (var v in (shortIndices != null ? shortIndices.Select(i => (int)i) : (binarycontent as uint[]).Select(i => (int)i)))
           {
             ifull.TriangleVertexMap.Add(ifull.ModelVertexMap[v]);
           }
@@ -349,6 +350,12 @@ namespace EvviRex.ObjectReader
         System.Buffer.BlockCopy(gltfBuffer, byteOffset, words, 0, byteLength);
 
         return words;
+        case 5125:
+        var dwords = new uint[byteLength / 4];
+
+        System.Buffer.BlockCopy(gltfBuffer, byteOffset, dwords, 0, byteLength);
+
+        return dwords;
         case 5126:
         default:
         var floats = new float[byteLength / 4];
