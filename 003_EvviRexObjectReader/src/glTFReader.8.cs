@@ -107,7 +107,7 @@ namespace EvviRex.ObjectReader
                 if (i == 1 && flipY)
                 {
                     // Mirrors the vertical texture coordinate: 0.25 becomes 0.75, 0 becomes 1.
-                    vec[i] = 1.0 - (float)vec[i];
+                    vec[i] = 1.0 - Convert.ToDouble(vec[i]);
                 }
             }
             return vec;
