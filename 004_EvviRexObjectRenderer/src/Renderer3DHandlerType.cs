@@ -627,6 +627,7 @@ namespace EvviRex.ObjectRenderer
                 activeShaderProgram.SetUniformIntValue("uHasSpecularTexture",  0);
                 activeShaderProgram.SetUniformIntValue("uHasEmissiveTexture",  0);
                 activeShaderProgram.SetUniformIntValue("uHasFresnelTexture",   0);
+                activeShaderProgram.SetUniformIntValue("uHasEnvTexture",       0);
             }
         }
 

@@ -466,7 +466,7 @@ namespace EvviRex.Object.Renderer
 
             // The axis lines are coloured blue for Z, green for Y and red for X, each running from
             // the origin to lastVal.
-            int displacement = 8 * gridNumSteps;
+            int displacement = 4 * numLines;
             SetArrayData(posArr, displacement, 0.0, 0.0, 0.0);
             SetArrayData(posArr, displacement + 1, 0.0, 0.0, lastVal);
 
@@ -886,6 +886,8 @@ namespace EvviRex.Object.Renderer
                 this.activeShaderProgram.SetUniformIntValue("uHasSpecularTexture", 0);
                 this.activeShaderProgram.SetUniformIntValue("uHasEmissiveTexture", 0);
                 this.activeShaderProgram.SetUniformIntValue("uHasFresnelTexture", 0);
+                this.activeShaderProgram.SetUniformIntValue("uHasEnvTexture", 0);
+                this.activeShaderProgram.SetUniformIntValue("uHasMetalSmoothAOTexture", 0);
             }
         }
 
@@ -1577,7 +1579,8 @@ namespace EvviRex.Object.Renderer
             }
 
             // With ForceSimpleShader, the inspect modes are routed to the simple shader.
-            // normalVisShaderProgram and symbolsShaderProgram are not created in this case.
+            // normalVisShaderProgram is not created in this case, and symbolsShaderProgram uses the
+            // simple shader.
             if (Renderer3DSettings.Default.ForceSimpleShader)
             {
                 // Make all shaders the same simple shader
@@ -1586,6 +1589,7 @@ namespace EvviRex.Object.Renderer
                 this.normalInspectShaderProgram = this.simpleShaderProgram;
                 this.texMapInspectShaderProgram = this.simpleShaderProgram;
                 this.boneWeightInspectShaderProgram = this.simpleShaderProgram;
+                this.symbolsShaderProgram = this.simpleShaderProgram;
             }
             else
             {

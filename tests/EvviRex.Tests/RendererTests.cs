@@ -60,4 +60,31 @@ public class RendererTests
 
         control.UnRegisterEventDistributor();
     }
+
+    [Fact]
+    public void GenerateImageDrawsTheModelWithTheForcedSimpleShader()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "renderer_simple_test");
+        Renderer3DSettingsWrapper.ForceSimpleShader = true;
+        try
+        {
+            using var form = new Form { Width = 320, Height = 240 };
+            var control = new Renderer3DControl { Dock = DockStyle.Fill };
+            form.Controls.Add(control);
+            form.Show();
+            Application.DoEvents();
+            control.InitializeHandlers(new TextureCache(null, null, new TextureSearcher()), null, new RendererState(), null);
+            ObjectModel model = TwoLodModel();
+            control.OnObjectChanged(ObjectChangeLevel.NewObject, model, null, "test");
+
+            System.Drawing.Color shown = CentreOfImage(control, model, file);
+            Assert.True(shown.R > 100 && shown.B < 60, $"red box expected, got {shown}");
+
+            control.UnRegisterEventDistributor();
+        }
+        finally
+        {
+            Renderer3DSettingsWrapper.ForceSimpleShader = false;
+        }
+    }
 }
