@@ -550,7 +550,11 @@ namespace EvviRex.ObjectRenderer
 
         private void tlstiAnimationFrame_Validated(object sender, EventArgs e)
         {
-            this.SetAnimationFrame(Convert.ToDouble((sender.ToString())));
+            double frame;
+            if (double.TryParse(sender.ToString(), out frame))
+            {
+                this.SetAnimationFrame(frame);
+            }
         }
 
         private void tmAnimFw_Tick(object sender, EventArgs e)
