@@ -1203,6 +1203,11 @@ namespace EvviRex.ObjectRenderer
             // data.
             gl.glGetTexImage(GL_TEXTURE_2D, 0, GL_BGRA, GL_UNSIGNED_BYTE, resultImage.Data);
             gl.glBindFramebufferEXT(GL_FRAMEBUFFER_EXT, 0);
+            gl.glBindTexture(GL_TEXTURE_2D, 0);
+            gl.glBindRenderbufferEXT(GL_RENDERBUFFER_EXT, 0);
+            gl.glDeleteFramebuffersEXT(1, fboID);
+            gl.glDeleteRenderbuffersEXT(1, rboID);
+            gl.glDeleteTextures(1, textureID);
             return resultImage;
         }
 

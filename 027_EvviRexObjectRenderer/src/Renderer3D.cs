@@ -1757,6 +1757,11 @@ namespace EvviRex.Object.Renderer
             GL.GetTexImage(
                 TextureTarget.Texture2D, 0, PixelFormat.Bgra, PixelType.UnsignedByte, textureImageToBitmap.Data);
             GL.BindFramebuffer(FramebufferTarget.Framebuffer, 0);
+            GL.BindTexture(TextureTarget.Texture2D, 0);
+            GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
+            GL.DeleteFramebuffers(1, framebuffer);
+            GL.DeleteRenderbuffers(1, rboDepth);
+            GL.DeleteTextures(1, texture);
 
             return textureImageToBitmap;
         }
