@@ -588,9 +588,9 @@ namespace EvviRex.ObjectWriter
 				// For example, 204 becomes 0.8.
 				outFile.WriteLine("               P: \"AmbientColor\", \"ColorRGB\", \"Color\", \"\",{0},{1},{2}", Converter.ToString(mat.AmbientColor.R / 255.0, false), Converter.ToString(mat.AmbientColor.G / 255.0, false), Converter.ToString(mat.AmbientColor.B / 255.0, false));
 				outFile.WriteLine("               P: \"DiffuseColor\", \"ColorRGB\", \"Color\", \"\",{0},{1},{2}", Converter.ToString(mat.DiffuseColor.R / 255.0, false), Converter.ToString(mat.DiffuseColor.G / 255.0, false), Converter.ToString(mat.DiffuseColor.B / 255.0, false));
-				// Transparency and opacity both take the ambient color's alpha, so the same value
-				// is written for both.
-				outFile.WriteLine("               P: \"TransparencyFactor\", \"double\", \"Number\", \"\",{0}", Converter.ToString(mat.AmbientColor.A / 255.0, false));
+				// Transparency and opacity both come from the ambient color's alpha. Opacity is the
+				// alpha itself and transparency is its complement.
+				outFile.WriteLine("               P: \"TransparencyFactor\", \"double\", \"Number\", \"\",{0}", Converter.ToString(1.0 - mat.AmbientColor.A / 255.0, false));
 				outFile.WriteLine("               P: \"SpecularColor\", \"ColorRGB\", \"Color\", \"\",{0},{1},{2}", Converter.ToString(mat.SpecularColor.R / 255.0, false), Converter.ToString(mat.SpecularColor.G / 255.0, false), Converter.ToString(mat.SpecularColor.B / 255.0, false));
 				outFile.WriteLine("               P: \"ShininessExponent\", \"double\", \"Number\", \"\",{0}", Converter.ToString(mat.SpecularPower, false));
 				outFile.WriteLine("               P: \"Emissive\", \"Vector3D\", \"Vector\", \"\",{0},{1},{2}", Converter.ToString(mat.EmissiveColor.R / 255.0, false), Converter.ToString(mat.EmissiveColor.G / 255.0, false), Converter.ToString(mat.EmissiveColor.B / 255.0, false));

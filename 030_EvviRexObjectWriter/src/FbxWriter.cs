@@ -523,8 +523,9 @@ namespace EvviRex.Object.Writer
                 _outFile.WriteLine("               P: \"AmbientColor\", \"ColorRGB\", \"Color\", \"\",{0},{1},{2}", Converter.ToString(mat.AmbientColor.R / 255.0, false), Converter.ToString(mat.AmbientColor.G / 255.0, false), Converter.ToString(mat.AmbientColor.B / 255.0, false));
                 _outFile.WriteLine("               P: \"DiffuseColor\", \"ColorRGB\", \"Color\", \"\",{0},{1},{2}", Converter.ToString(mat.DiffuseColor.R / 255.0, false), Converter.ToString(mat.DiffuseColor.G / 255.0, false), Converter.ToString(mat.DiffuseColor.B / 255.0, false));
                 // TransparencyFactor and, further down, Opacity are both taken from the alpha of
-                // the ambient colour.
-                _outFile.WriteLine("               P: \"TransparencyFactor\", \"double\", \"Number\", \"\",{0}", Converter.ToString(mat.AmbientColor.A / 255.0, false));
+                // the ambient colour: Opacity is the alpha itself and TransparencyFactor is its
+                // complement.
+                _outFile.WriteLine("               P: \"TransparencyFactor\", \"double\", \"Number\", \"\",{0}", Converter.ToString(1.0 - mat.AmbientColor.A / 255.0, false));
                 _outFile.WriteLine("               P: \"SpecularColor\", \"ColorRGB\", \"Color\", \"\",{0},{1},{2}", Converter.ToString(mat.SpecularColor.R / 255.0, false), Converter.ToString(mat.SpecularColor.G / 255.0, false), Converter.ToString(mat.SpecularColor.B / 255.0, false));
                 _outFile.WriteLine("               P: \"ShininessExponent\", \"double\", \"Number\", \"\",{0}", Converter.ToString(mat.SpecularPower, false));
                 // The Vector3D entries Emissive, Ambient, Diffuse, Specular and Shininess repeat
