@@ -484,11 +484,10 @@ namespace EvviRex.ObjectWriter
 			fltFile.Write(Convert.ToUInt16(80));   //Length
 			fltFile.Write(this.LimitString(name, 8));  //ID
 			fltFile.Write(Convert.ToInt32 (0));    //flags = none
-			// mat is used without a null check, so every part that reaches WriteModelPart must
-			// carry a Material.
-			fltFile.Write(Convert.ToInt16 (mat.ZBias)); //Priority
+			// mat may be null for parts without a Material; defaults are written then.
+			fltFile.Write(Convert.ToInt16 (mat != null ? mat.ZBias : 0)); //Priority
 
-			if (mat.DoubleSided)
+			if (mat != null && mat.DoubleSided)
 				fltFile.Write(Convert.ToByte (1)); //Draw Type = 1, i.e. draw solid, double sided
 			else
 				fltFile.Write(Convert.ToByte (0)); //Draw Type = 0, i.e. draw solid with backface culling
@@ -498,7 +497,7 @@ namespace EvviRex.ObjectWriter
 			fltFile.Write(Convert.ToUInt16(0));   //Alt Color Name Index = unused
 			fltFile.Write(Convert.ToByte (0));    //reserved
 
-			if (mat.HasTransparency())
+			if (mat != null && mat.HasTransparency())
 				fltFile.Write(Convert.ToByte (1));    //2=transparent, 0=opaque, 1=blend
 			else
 				fltFile.Write(Convert.ToByte (0));    //2=transparent, 0=opaque, 1=blend
