@@ -456,9 +456,13 @@ namespace EvviRex.ObjectWriter {
       if (m.HasTextures()) {
         // This must resolve the same DOS name as writeMaterial, otherwise the declared length and
         // the bytes written disagree.
+        TextureSettingsWrapper settings = new TextureSettingsWrapper();
+        bool previousConvert = settings.BMPDDSEquivalence;
+        settings.BMPDDSEquivalence = false;
         string diffuse = DOSFilenameGenerator.GetDOSFilename(
                           TextureSearcher.Instance.FindTexture(m.DiffuseTexture, sourceLocation),
                           m.DiffuseTexture);
+        settings.BMPDDSEquivalence = previousConvert;
         // Each texture block is 6 header + 8 percentage + (6 + name + 1) map name + 8 tiling + 10
         // blur = name length + 39.
         l += diffuse.Length + 39;
