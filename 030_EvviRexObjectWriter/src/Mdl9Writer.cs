@@ -188,9 +188,10 @@ namespace EvviRex.Object.Writer {
 				// move mcx_temp file to target name
 				if( File.Exists( asm_mcx_temp_name ) ) {
 
-					// File.Move throws if an .asm file already exists at the target name, unlike
-					// the overwriting copies used elsewhere here.
-					File.Move( asm_mcx_temp_name, asm_full_name );
+					// An .asm file already present at the target name is overwritten, like the
+					// org file above.
+					File.Copy( asm_mcx_temp_name, asm_full_name, true );
+					File.Delete( asm_mcx_temp_name );
 
 					// change include to correct filename
 					ChangeASMInclude( asm_full_name, asm_org_target_name );

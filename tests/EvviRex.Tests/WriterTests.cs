@@ -123,6 +123,18 @@ public class WriterTests : IDisposable
             Assert.Equal(12, Triangles(Read(ObjectReaderType.XObj, Path.Combine(_folder, "objects", "box_000.obj"))));
     }
 
+    /// <summary>Exporting again with the kept .asm there already overwrites it.</summary>
+    [Fact]
+    public void Mdl9KeepsTheAsmOfASecondExport()
+    {
+        ObjectWriterSettingsWrapper.KeepASMFile = true;
+        var writer = new AllObjectWriter(Factory, new Rethrow());
+        writer.Write(Box(), Path.Combine(_folder, "box.mdl"), ShortFormat.MDL_9_SCENERY, false);
+        writer.Write(Box(), Path.Combine(_folder, "box.mdl"), ShortFormat.MDL_9_SCENERY, false);
+        Assert.Contains("   include box_0.asm", File.ReadAllLines(Path.Combine(_folder, "box.asm")));
+        Assert.False(File.Exists(Path.Combine(_folder, "_MCX_temp.asm")));
+    }
+
     [Theory]
     [InlineData(MultipleRepresentationPreference.PreferExternalModel, "box.ac", 12)]
     [InlineData(MultipleRepresentationPreference.PreferInternalModel, "box.ac", 1)]
