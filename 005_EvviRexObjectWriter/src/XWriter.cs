@@ -846,9 +846,9 @@ namespace EvviRex.ObjectWriter
 
             material = new Material();
 
-            string name = ao.Name;
-            // Backquotes and single quotes are replaced with "_" in the mesh name. ao.Name must
-            // not be null here.
+            string name = !String.IsNullOrEmpty(ao.Name) ? ao.Name : "attachpoint" + index;
+            // Backquotes and single quotes are replaced with "_" in the mesh name. A null or
+            // empty ao.Name falls back to "attachpoint" plus the frame number.
             name = name.Replace('`', '_');
             name = name.Replace('\'', '_');
 
