@@ -123,8 +123,8 @@ namespace EvviRex.ObjectWriter
             // => This needs to happen in such a way that it doesn't affect the later ENU <=> EDN conversion
             // => Apply this transform to all lights
             Transformation postLightConversionFix = new Transformation();
-            // This matrix maps y to -z and z to y, a 180-degree turn about x for the light's
-            // z-pointing direction.
+            // This matrix maps y to -z and z to y, a quarter turn about x; the glTF reader turns
+            // each light back by the inverse matrix.
             postLightConversionFix.SetRotationByMatrix(   1,    0,    0,
                                                           0,    0,    1,
                                                           0,   -1,    0);
@@ -464,7 +464,7 @@ namespace EvviRex.ObjectWriter
                     partDictionary.Add(sgn as ModelPart, partCount);
                     partCount++;
                 }
-                else if (sgn is AttachedPlatform)
+                else if (sgn is AttachedPlatform && settings.UseMSFSExtensions)
                 {
                     //Will need a model part in order to calculate, but the platform itself lacks this explicitly
                     ModelPart runwayEquivalent = (sgn as AttachedPlatform).AsModelPart(0, 0, 0);
