@@ -152,8 +152,13 @@ namespace EvviRex.scenProc
                 {
                     // An edge joins the first group that matches, and the group key stays the
                     // first direction seen in it.
-                    if (pair.Key.Dot(d) > 0.98)
+                    double dot = pair.Key.Dot(d);
+                    if (Math.Abs(dot) > 0.98)
                     {
+                        // Near the flip boundary an opposite edge can land on the other side, so it
+                        // is reversed to face the same way as the group key.
+                        if (dot < 0)
+                            L = L.Direction.Dot(t2 - t1) > 0 ? new Line(t2, t1) : new Line(t1, t2);
                         normalsDict[pair.Key].Add(L);
                         done = true;
                         break;

@@ -408,8 +408,15 @@ public abstract class BaseFeature : Attributes
             bool flag = false;
             foreach (KeyValuePair<Vector3D, List<Line>> item in dictionary)
             {
-                if (item.Key.Dot(vector3D4) > 0.98)
+                double dot = item.Key.Dot(vector3D4);
+                if (Math.Abs(dot) > 0.98)
                 {
+                    // Near the flip boundary an opposite edge can land on the other side, so it
+                    // is reversed to face the same way as the group key.
+                    if (dot < 0.0)
+                    {
+                        line = new Line(line.EndPoint, line.StartPoint);
+                    }
                     dictionary[item.Key].Add(line);
                     flag = true;
                     break;
