@@ -102,6 +102,8 @@ namespace EvviRex.scenProc
 
                 foreach (BaseFeature feat in features)
                 {
+                    if (!(feat is PolygonFeature))
+                        continue;
                     ObjectModel3D.ObjectModel obj = CreateBuilding(feat as PolygonFeature, height, r, g, b, cell.Scenery);
                     // The returned model is only named here. It is already in cell.Scenery because
                     // CreateBuilding adds it.

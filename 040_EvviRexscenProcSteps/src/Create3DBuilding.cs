@@ -51,7 +51,8 @@ namespace EvviRex.scenProc.Steps
             _buildingGenerator = GetBuildingGenerator();
             int numBuild = 0;
             int numCells = cells.Count;
-            var filterEval = new FilterEvaluator(_stepSettings.Filter, FilterEvaluator.FilterObjectType.Feature);
+            // Only polygons are selected, since the footprint is read from a PolygonFeature.
+            var filterEval = new FilterEvaluator(FilterEvaluator.LimitFilterToFeatureType(_stepSettings.Filter, "POLYGON"), FilterEvaluator.FilterObjectType.Feature);
             RaiseEventLogMessage("Creating 3D buildings using filter " + _stepSettings.Filter);
 
             Parallel.ForEach(cells, (cell) =>
@@ -228,7 +229,7 @@ namespace EvviRex.scenProc.Steps
         {
             Vector3D pos = feat.GetBoundingBox().Center;
 
-            // A feature that is not a PolygonFeature becomes null here.
+            // The filter selects polygons only, so the cast does not yield null.
             var footprint = CreateLocalFootprint(feat as PolygonFeature, pos);
             BuildingDefinition buildingDefinition = new BuildingDefinition();
             var buildingPolygon = new BuildingPolygon(footprint, false);

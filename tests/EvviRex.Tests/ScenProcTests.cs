@@ -438,4 +438,15 @@ public class ScenProcTests : IReceiveEventLogMessages
         Assert.True(Logged("Merged 2 objects into scene, 0 objects skipped."));
         Assert.Single(Directory.GetFiles(Path.Combine(dir, "out"), "bld_*.mdl"));
     }
+
+    [Fact]
+    public void Create3DBuildingSkipsLinesItsFilterMatches()
+    {
+        Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            SplitGrid|AGN|*
+            Create3DBuilding|building<>"" OR highway<>""|height|0|GABLED|30|0|0|0|NONE|tex.bt2|walls|tex.bt2|walls
+            """);
+        Assert.True(Logged("Created 2 buildings"));
+    }
 }
