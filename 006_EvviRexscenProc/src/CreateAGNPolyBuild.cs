@@ -110,9 +110,13 @@ namespace EvviRex.scenProc
 
                     foreach (BaseFeature bf in features)
                     {
-                        // Every matching feature is assumed to be a PolygonFeature; its winding is
+                        // Features that are not a PolygonFeature are skipped; a polygon's winding is
                         // made counter-clockwise in place before vertices are copied.
                         PolygonFeature pf = bf as PolygonFeature;
+                        if (pf == null)
+                        {
+                            continue;
+                        }
                         pf.EnsureCCW();
 
                         AGNPolyBuilding building = new AGNPolyBuilding();
