@@ -82,9 +82,8 @@ namespace EvviRex.scenProc
             Parallel.ForEach(cells, (cell) =>
             {
                 List<BaseFeature> polyFeats;
-                // Unlike generic buildings there is no polygon-type condition here, yet each
-                // feature is still used as a PolygonFeature, so the filter must select only
-                // polygons.
+                // Unlike generic buildings there is no polygon-type condition here, so
+                // features that are not polygons are skipped below.
                 if (filter == "*")
                 {
                     polyFeats = cell.FilteredFeatures("FWIDTH>1;FLENGTH>1");
@@ -101,6 +100,10 @@ namespace EvviRex.scenProc
                     foreach (BaseFeature bf in polyFeats)
                     {
                         PolygonFeature pf = bf as PolygonFeature;
+                        if (pf == null)
+                        {
+                            continue;
+                        }
                         Polygon minAreaRect = pf.GetMinimumAreaPolygon();
 
                         // The rotation offset is taken from the rectangle and applied before
