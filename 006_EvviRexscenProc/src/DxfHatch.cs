@@ -86,7 +86,9 @@ namespace EvviRex.scenProc
           {
             CreateArcEdge(i);
           }
-          else if (Convert.ToInt32(c.Value) != 3)
+          else if (Convert.ToInt32(c.Value) == 3)
+            CreateEllipseEdge(i);
+          else
             Console.WriteLine("Unsupported DXF hatch type {0}", 
               c.Value);
         }
@@ -243,7 +245,7 @@ namespace EvviRex.scenProc
         {
           // The bulge is never reset, so it also applies to every later vertex until another 42 is
           // read.
-          bulge = Convert.ToDouble(c.Value);
+          bulge = Converter.ToDouble(c.Value);
         }
 
       }
