@@ -87,8 +87,8 @@ namespace EvviRex.scenProc
 
     private void CheckClosedPolyline()
     {
-      // Only the exact value "1" closes the line; other flag bit combinations leave it open.
-      if (GetAttributeValue(70) == "1")
+      // Bit 1 of the flag closes the line, whatever other flag bits are set.
+      if (((int)Converter.ToDouble(GetAttributeValue(70), 0) & 1) == 1)
         feature.AddVertex(feature.GetVertex(0));
     }
 
