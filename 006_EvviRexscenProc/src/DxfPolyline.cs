@@ -19,8 +19,9 @@ namespace EvviRex.scenProc
     {
       List<BaseFeature> res = new List<BaseFeature>();
 
-      // Only the exact flag "1" gives a polygon, and polylineAsPolygon is ignored.
-      if (GetAttributeValue(70) == "1")
+      // A set closed bit (1) in flag 70 gives a polygon, and polylineAsPolygon is ignored.
+      int flags;
+      if (int.TryParse(GetAttributeValue(70), out flags) && (flags & 1) == 1)
         feature = new PolygonFeature(); // explicitly defined to be a polygon
       else
         feature = new LineFeature();
