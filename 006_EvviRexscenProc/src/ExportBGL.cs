@@ -58,7 +58,7 @@ KEEPXML: Keep the XML files"; }
             string basename = arguments[1];
 
             // Parse the folder where the bgl will be stored
-            string folder = arguments[2];
+            string folder = arguments[2].Trim('"');
 
             // Check if we want to keep the XML
             bool keepXML = false;

@@ -38,7 +38,7 @@ namespace EvviRex.scenProc.Steps
         {
             string versionString = arguments[0];
             string outputBasename = arguments[1];
-            string outputFolder = arguments[2];
+            string outputFolder = arguments[2].Trim('"');
 
             // Any version string other than the three named ones keeps index 0; the same index is
             // passed to the settings check and to every cell writer.

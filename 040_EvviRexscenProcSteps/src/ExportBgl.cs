@@ -29,7 +29,7 @@ namespace EvviRex.scenProc.Steps
         {
             string inputformat = arguments[0];
             string outputBasename = arguments[1];
-            string outputFolder = arguments[2];
+            string outputFolder = StripQuotes(arguments[2]);
 
             // Unrecognized version strings, FS2004 among them, fall back to the FS2004 BGL.
             EvviRex.Interfaces.Interfaces.ShortFormat format = inputformat switch
