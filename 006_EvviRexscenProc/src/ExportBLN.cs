@@ -108,14 +108,14 @@ a BLN file with the given base filename."; }
             else
             {
                 int num = feat.NumberOfVertices();
-                // The header gives the polygon's vertex count, but the loop writes count+1
+                // The header gives the polygon's vertex count plus one, as the loop writes count+1
                 // vertices and repeats the first one at the end to close the ring; ImportBLN sees
                 // a closed ring as a polygon.
-                blnWriter.WriteLine(num + ",0");
+                blnWriter.WriteLine((num + 1) + ",0");
 
                 for (int i = 0; i < num + 1; i++)
                 {
-                    WriteVertex(feat.GetVertex(i));
+                    WriteVertex(feat.GetVertex(i < num ? i : 0));
                 }
             }
         }

@@ -91,10 +91,10 @@ namespace EvviRex.scenProc.Steps
             }
             else //polygon
             {
-                // The header gives n, but n + 1 vertices follow: the extra vertex index closes the
-                // ring back onto the first vertex.
+                // The header gives n + 1, as n + 1 vertices follow: the extra vertex index closes
+                // the ring back onto the first vertex.
                 int n = feat.NumberOfVertices(-1);
-                blnWriter.WriteLine(n.ToString() + ",0");
+                blnWriter.WriteLine((n + 1).ToString() + ",0");
                 for (int j = 0; j < n + 1; j++)
                 {
                     WriteVertex(feat.GetVertex(j, -1));
