@@ -98,7 +98,9 @@ additional attribute and value will be addded.";
                 List<BaseFeature> filteredFeatures = cell.FilteredFeatures(filter);
                 foreach (BaseFeature bf in filteredFeatures)
                 {
-                    PolygonFeature pf = ExtrudeFeature(bf as LineFeature, lineWidth);
+                    LineFeature lf = bf as LineFeature;
+                    if (lf == null) continue;
+                    PolygonFeature pf = ExtrudeFeature(lf, lineWidth);
                     bf.CopyAttributesTo(pf);
                     pf.AddAttribute(attribute, value);
                     // The polygon is added to the same cell, so later filters in the script can
@@ -145,8 +147,8 @@ additional attribute and value will be addded.";
 
                 // Both offsets are inserted at index i. The vertex from the '+' side lands before
                 // the '-' side, and both sit ahead of those from earlier vertices.
-                verts.Insert(i, l[i] - width * (direction.Cross(Vector3d.Up)));
-                verts.Insert(i, l[i] + width * (direction.Cross(Vector3d.Up)));
+                verts.Insert(i, l[i] - radius * (direction.Normalize().Cross(Vector3d.Up)));
+                verts.Insert(i, l[i] + radius * (direction.Normalize().Cross(Vector3d.Up)));
             }
 
             // The first vertex is the origin for converting local offsets back to WGS84
