@@ -5,9 +5,8 @@ using EvviRex.Utils;
 namespace EvviRex.scenProc
 {
     /// <summary>
-    /// Filter expression "attribute op value". The operator is chosen by priority: '=' over '!',
-    /// over '&gt;', with '&lt;' as the fallback. So "a!=b" becomes not-equal only if no '='
-    /// appears, but "!=" contains '=' and therefore parses as equal.
+    /// Filter expression "attribute op value". The operator is chosen by priority: '!' over '=',
+    /// over '&gt;', with '&lt;' as the fallback. So both "a!=b" and "a!b" parse as not-equal.
     /// </summary>
     public abstract class FilterRule
     {
@@ -17,17 +16,17 @@ namespace EvviRex.scenProc
         public static FilterRule Parse(string ruleString)
         {
             FilterRule result;
-            if (ruleString.Contains("="))
-                result = new FilterRuleEqual();
-            else if (ruleString.Contains("!"))
+            if (ruleString.Contains("!"))
                 result = new FilterRuleNotEqual();
+            else if (ruleString.Contains("="))
+                result = new FilterRuleEqual();
             else if (ruleString.Contains(">"))
                 result = new FilterRuleGreater();
             else
                 result = new FilterRuleSmaller();
-            // Splitting on every operator character leaves Value null when the string yields other
-            // than two tokens, for example "a!=b" gives three tokens.
-            string[] tokenized = ruleString.Split(new char[] { '>', '<', '!', '=' });
+            // Splitting on every operator ("!=" taken as one) leaves Value null when the string
+            // yields other than two tokens.
+            string[] tokenized = ruleString.Split(new string[] { "!=", ">", "<", "!", "=" }, StringSplitOptions.None);
             result.Attribute = tokenized[0].Trim();
             if (tokenized.Length == 2)
             {

@@ -67,9 +67,9 @@ public class FilterTranslator
             {
                 text += " AND ";
             }
-            string[] array2 = text2.Split('=', '!', '<', '>');
-            // "=" is tested before "!", so a term containing both is handled as equality.
-            if (text2.Contains("="))
+            string[] array2 = text2.Split(new string[] { "!=", "=", "!", "<", ">" }, StringSplitOptions.None);
+            // "!" is tested before "=", so a term written with "!=" is handled as not-equal.
+            if (text2.Contains("=") && !text2.Contains("!"))
             {
                 if (IsNumeric(array2[1]))
                 {

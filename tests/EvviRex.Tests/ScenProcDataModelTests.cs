@@ -164,4 +164,10 @@ public class ScenProcDataModelTests
         svm.C = 2;
         Assert.Equal(MlStepTrainingStatus.OutdatedTraining, chain.GetMlStepsTrainingStatus());
     }
+
+    [Fact]
+    public void OldSyntaxNotEqualWrittenAsExclamationEqualsStaysNotEqual()
+    {
+        Assert.Equal("lanes<>2 AND highway<>\"primary\"", new FilterTranslator().UpdateSyntax("lanes!=2;highway!=primary"));
+    }
 }
