@@ -163,8 +163,8 @@ namespace EvviRex.scenProc
                 // Each band is written into every fourth byte with row pitch Stride, interleaving
                 // into the BGRX layout of Format32bppRgb: blue at offset 0, green +1, red +2.
                 blue_band.ReadRaster(ll.X, ur.Y, w, h, Scan0, w, h, DataType.GDT_Byte, 4, s);
-                green_band.ReadRaster(ll.X, ur.Y, w, h, new IntPtr(Scan0.ToInt32() + 1), w, h, DataType.GDT_Byte, 4, s);
-                red_band.ReadRaster(ll.X, ur.Y, w, h, new IntPtr(Scan0.ToInt32() + 2), w, h, DataType.GDT_Byte, 4, s);
+                green_band.ReadRaster(ll.X, ur.Y, w, h, new IntPtr(Scan0.ToInt64() + 1), w, h, DataType.GDT_Byte, 4, s);
+                red_band.ReadRaster(ll.X, ur.Y, w, h, new IntPtr(Scan0.ToInt64() + 2), w, h, DataType.GDT_Byte, 4, s);
             }
             finally
             {
@@ -184,14 +184,14 @@ namespace EvviRex.scenProc
         {
             // Pixel Y grows downward, so the full-image lower-left is (0, RasterYSize) and the
             // upper-right is (RasterXSize, 0).
-            return GetImage(new Point(0, 0),
-                     new Point(ds.RasterXSize, ds.RasterYSize));
+            return GetImage(new Point(0, ds.RasterYSize),
+                     new Point(ds.RasterXSize, 0));
         }
 
         public TextureImage GetTextureImage()
         {
-            return GetTextureImage(new Point(0, 0),
-                     new Point(ds.RasterXSize, ds.RasterYSize));
+            return GetTextureImage(new Point(0, ds.RasterYSize),
+                     new Point(ds.RasterXSize, 0));
         }
 
         public TextureImage GetTextureImage(LatLonPosition ll, LatLonPosition ur)
