@@ -221,10 +221,9 @@ namespace EvviRex.scenProc
                 PolygonFeature poly;
                 foreach (BaseFeature feat in polys)
                 {
-                    // Assumes the filter returns only polygons; any other feature type gives null
-                    // here and a NullReferenceException.
+                    // Features that are not polygons give null here and are skipped.
                     poly = (feat as PolygonFeature);
-                    if (poly.IsInside(centre))
+                    if (poly != null && poly.IsInside(centre))
                     {
                         isWithin = true;
                         break;
