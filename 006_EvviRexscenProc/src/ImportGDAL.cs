@@ -70,6 +70,8 @@ namespace EvviRex.scenProc
             if (rawFilename.Contains("*"))
             {
                 String wildcardDirName = System.IO.Path.GetDirectoryName(filename);
+                if (String.IsNullOrEmpty(wildcardDirName))
+                    wildcardDirName = ".";
                 // GetFiles also accepts the ? pattern, but only * triggers the wildcard branch.
                 foreach (var wildcardFilenames in System.IO.Directory.GetFiles(wildcardDirName, rawFilename))
                 {
