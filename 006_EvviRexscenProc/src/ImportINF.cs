@@ -108,7 +108,13 @@ namespace EvviRex.scenProc
                     continue;
                 }
 				RasterFeature rasterFeature = new RasterFeature();
-                rasterFeature.SetRasterFile(file);
+                // A GeoTIFF takes its extent from the file, so it must load; other sources take
+                // theirs from the INF and need no WGS84 georeference.
+                if (!rasterFeature.SetRasterFile(file) && source.Type == "GeoTIFF")
+                {
+                    this.RaiseEventLogMessage("Failed to load raster file " + file, EvviRex.Interfaces.EventLogLevel.Error);
+                    continue;
+                }
 				
 				// Non-GeoTIFF sources carry no georeference of their own, so the extent is built
 				// from the INF origin and per-pixel size. The raster must be loaded first because

@@ -65,7 +65,11 @@ namespace EvviRex.scenProc.Steps
                     if (File.Exists(filename))
                     {
                         RasterFeature rf = new RasterFeature();
-                        rf.SetRasterFile(filename);
+                        if (!rf.SetRasterFile(filename))
+                        {
+                            RaiseEventLogMessage("Failed to load raster file " + filename, EventLogLevel.elError);
+                            continue;
+                        }
                         // Sources other than GeoTIFF carry no georeference, so the corners are
                         // built from the INF origin and pixel size.
                         if (source.Type != "GeoTIFF")

@@ -53,9 +53,13 @@ namespace EvviRex.scenProc.Steps
                     if (File.Exists(fname))
                     {
                         var raster = new RasterFeature();
-                        // The raster is loaded without clipping or projection, and its return
-                        // value is not checked.
-                        raster.SetRasterFile(fname, false, null, "");
+                        // The raster is loaded without clipping or projection; a file that does
+                        // not open is skipped.
+                        if (!raster.SetRasterFile(fname, false, null, ""))
+                        {
+                            RaiseEventLogMessage("Failed to load raster file " + fname, EventLogLevel.Error);
+                            continue;
+                        }
                         // Non-GeoTIFF sources get their corners from the INF values. For example,
                         // Lat 50, Lon 4, yDim and xDim of 0.001, and a raster of 1000 by 2000 give
                         // a lower-right corner of 49, 6.
