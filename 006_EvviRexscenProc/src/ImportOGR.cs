@@ -253,8 +253,8 @@ namespace EvviRex.scenProc
                 ScanLayerAttributes(attributes, ds);
 
                 // With interleaved reading, one pass over the layers can return only part of each
-                // layer. The pass repeats while nonEmpty is true, but this loop never sets it to
-                // true itself, so it ends after one pass unless the field is changed elsewhere.
+                // layer. The pass repeats while nonEmpty is true, which is set whenever any
+                // feature is read, so passes continue until a complete pass is empty.
                 do
                 {
                     nonEmpty = false;
@@ -277,6 +277,7 @@ namespace EvviRex.scenProc
                             while (null != f)
                             {
 
+                                nonEmpty = true;
                                 counter++;
 
                                 if (oldCounter + 50 < counter)

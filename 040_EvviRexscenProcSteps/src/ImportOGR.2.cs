@@ -225,8 +225,8 @@ namespace EvviRex.scenProc.Steps
                     return;
                 }
 
-                // Loops like ReadFile until a pass reads nothing, but here nonEmpty is never set
-                // to true, so only a single pass is made.
+                // Loops like ReadFile until a pass reads nothing; nonEmpty is set whenever a
+                // feature is read.
                 do
                 {
                     //read features
@@ -247,6 +247,7 @@ namespace EvviRex.scenProc.Steps
                             Feature feat = layer.GetNextFeature();
                             while (feat != null)
                             {
+                                nonEmpty = true;
                                 count++;
 
                                 // Reports progress about every 50 features; when the count is

@@ -191,8 +191,8 @@ public class ImportOgr : GenericImporter
          if (quick)
             return;
 
-         // This repeats while _nonEmpty is set, but nothing in this loop sets it to true, so it
-         // runs once.
+         // This repeats while _nonEmpty is set, which any feature read sets, so passes continue
+         // until a complete pass is empty.
          do
          {
             _nonEmpty = false;
@@ -210,6 +210,7 @@ public class ImportOgr : GenericImporter
                   Feature feat = layer.GetNextFeature();
                   while (feat != null)
                   {
+                     _nonEmpty = true;
                      currentCount++;
                      // Reports progress about every 50 features. When the count is unknown (-1),
                      // the value cycles within 0..1 and does not show real progress.
