@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using EvviRex.Interfaces;
 using EvviRex.Coordinates;
 using EvviRex.ObjectModel3D;
@@ -92,7 +93,7 @@ namespace EvviRex.scenProc
                 {
                     // Vertex x holds longitude and y latitude, so the argument order is lon then
                     // lat.
-                    center = new Vector3d(Convert.ToDouble(coords[0]), Convert.ToDouble(coords[1]), 0);
+                    center = new Vector3d(Convert.ToDouble(coords[0], CultureInfo.InvariantCulture), Convert.ToDouble(coords[1], CultureInfo.InvariantCulture), 0);
                     
                 }
                 else
