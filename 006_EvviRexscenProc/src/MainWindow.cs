@@ -1005,6 +1005,8 @@ namespace EvviRex.scenProc
                         RaiseEventLogMessage("More batch variables provided than expected, only " + numVariables + " will be used", EventLogLevel.Warning);
                     }
                     scenProc.SetBatchVariables(batchVariables);
+                    SetTempRunFile();
+                    SaveConfiguration(spcRunFilename);
                     RunConfiguration(false);
                 }
                 
@@ -1200,6 +1202,7 @@ namespace EvviRex.scenProc
                 Array a = (Array)e.Data.GetData(DataFormats.FileDrop);
                 // Only the first dropped path is used, and any exception while reading the drop or
                 // loading is ignored.
+                CheckUnsavedChanges();
                 spcFilename = a.GetValue(0).ToString();
                 LoadConfiguration();
             }
@@ -1256,8 +1259,15 @@ namespace EvviRex.scenProc
         {
             // The scan result becomes the source for filter completion and takes effect only
             // through the rebuilt providers.
-            attributesDict = (Dictionary<string, List<string>>) e.Result;
-            PrepareCompletionData();
+            if (e.Error == null)
+            {
+                attributesDict = (Dictionary<string, List<string>>) e.Result;
+                PrepareCompletionData();
+            }
+            else
+            {
+                RaiseEventLogMessage(e.Error.Message, EventLogLevel.Error);
+            }
             statusStrip.Visible = false;
             SetEnabled(false);
             RemoveTempRunFile();

@@ -875,6 +875,7 @@ public partial class MainWindow : FormMemory, IReceiveProgressMessage, ITransmit
             // Only the first dropped file is opened. Any failure while reading the drop data, or
             // while loading, is swallowed.
             var files = e.Data!.GetData(DataFormats.FileDrop) as Array;
+            CheckUnsavedChanges();
             spcFilename = files!.GetValue(0)!.ToString();
             LoadConfiguration();
         }
