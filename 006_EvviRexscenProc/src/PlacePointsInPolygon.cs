@@ -93,8 +93,12 @@ randomly be shifted (range 0.0-1.0)"; }
                             for (double y = boundingBox.min.y; y < boundingBox.max.y; y += sizey)
                             {
                                 // Shift the point from the center
-                                double tx = x + randomx * sizex * (rand.NextDouble() - 0.5);
-                                double ty = y + randomy * sizey * (rand.NextDouble() - 0.5);
+                                double tx, ty;
+                                lock (rand)
+                                {
+                                    tx = x + randomx * sizex * (rand.NextDouble() - 0.5);
+                                    ty = y + randomy * sizey * (rand.NextDouble() - 0.5);
+                                }
 
                                 // Check if the point is "inside"
                                 Vector3d vertex = new Vector3d(tx, ty, 0.0);
