@@ -336,12 +336,13 @@ namespace EvviRex.scenProc
                 }
 
                 FilterRule rule = FilterRule.Parse(filterRule);
-                // A rule on a named attribute with no value is logged as an error, but that alone
-                // does not make the result false.
+                // A rule on a named attribute with no value is logged as an error and makes the
+                // result false.
                 if (rule.Attribute != "*")
                 {
                     if (rule.Value == null || rule.Value.Length == 0)
                     {
+                        validated = false;
                         RaiseEventLogMessage(string.Format("{0} is not a valid filter component", filterRule), EventLogLevel.Error);
                     }
                 }
