@@ -4,6 +4,7 @@ using EvviRex.scenProc;
 using EvviRex.Utils;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -88,11 +89,11 @@ namespace EvviRex.scenProc
         public override void Process(List<GridCell> cells, string[] arguments)
         {
             string filter = arguments[0];
-            double size = Convert.ToDouble(arguments[1]);
-            double overlap = Convert.ToDouble(arguments[2]);
-            double random = Convert.ToDouble(arguments[3]);
+            double size = Convert.ToDouble(arguments[1], CultureInfo.InvariantCulture);
+            double overlap = Convert.ToDouble(arguments[2], CultureInfo.InvariantCulture);
+            double random = Convert.ToDouble(arguments[3], CultureInfo.InvariantCulture);
             // One Random shared by all parallel cells; System.Random is not thread-safe, so calls
-            // from several cells can interleave.
+            // to it are made under a lock.
             Random rand = new Random();
             int numRect = 0;
 
@@ -110,6 +111,10 @@ namespace EvviRex.scenProc
                     // own 0..1 fraction, so the overall progress value jumps between cells.
                     RaiseProgressMessage(Convert.ToDouble(features.IndexOf(feat))/Convert.ToDouble(features.Count), "Creating vegetation rectangles");
                     PolygonFeature poly = feat as PolygonFeature;
+                    if (poly == null)
+                    {
+                        continue;
+                    }
                     BoundingBox bb = feat.GetBoundingBox();
                     double xSize = bb.Size.x;
                     double ySize = bb.Size.y;
@@ -121,10 +126,12 @@ namespace EvviRex.scenProc
                     double numY = ySize / yOverlapSize;
                     // Spreads the centres so the first and last squares touch the box edges: (0.01
                     // - 0.001) / floor(11.5) = 0.009 / 11 gives about 0.000818. When numX is 2 or
-                    // less the divisor is 0 or negative, which gives an infinite or non-positive
-                    // step.
+                    // less the divisor is 0 or negative; a resulting non-positive step falls back
+                    // to the unstretched grid step.
                     double xSpace = (xSize - size) / (Math.Floor(numX - 1));
                     double ySpace = (ySize - size) / (Math.Floor(numY - 1));
+                    if (xSpace <= 0) xSpace = overlapSize;
+                    if (ySpace <= 0) ySpace = yOverlapSize;
 
                     for (double x = bb.min.x + 0.5 * size; x < bb.max.x; x += xSpace)
                     {
@@ -132,13 +139,16 @@ namespace EvviRex.scenProc
                         {
 							// Jitter is up to plus or minus half of random times the spacing, so
 							// random 1.0 can move a centre by half a step.
-							double xx = x + xSpace * random * (rand.NextDouble() - 0.5);
-							double yy = y + ySpace * random * (rand.NextDouble() - 0.5);
+							double xx, yy;
+							lock (rand)
+							{
+								xx = x + xSpace * random * (rand.NextDouble() - 0.5);
+								yy = y + ySpace * random * (rand.NextDouble() - 0.5);
+							}
 
                             Vector3d pos = new Vector3d(xx, yy, 0);
-                            // The cast above yields null for non-polygon features that match the
-                            // filter, so this call needs every filtered feature to be a
-                            // PolygonFeature.
+                            // Non-polygon features that match the filter are skipped above, so
+                            // poly is a PolygonFeature here.
                             if (poly.IsInside(pos))
                             {
                                 PolygonFeature rect = new PolygonFeature();
