@@ -3,6 +3,7 @@ using EvviRex.scenProc;
 using EvviRex.Utils;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -113,14 +114,14 @@ namespace EvviRex.scenProc
 					// set.
 					cell.AutogenTile.VegetationClass1 = Convert.ToInt32(vegClass1);
 					cell.AutogenTile.VegetationClass2 = Convert.ToInt32(vegClass2);
-					cell.AutogenTile.PercentageVegetationClass1 = Convert.ToDouble(percentVeg1);
-					cell.AutogenTile.MaximumVegetationDensity = Convert.ToDouble(density);
+					cell.AutogenTile.PercentageVegetationClass1 = Convert.ToDouble(percentVeg1, CultureInfo.InvariantCulture);
+					cell.AutogenTile.MaximumVegetationDensity = Convert.ToDouble(density, CultureInfo.InvariantCulture);
 					// Each height argument needs both "min;max" parts, otherwise indexing [1]
 					// throws.
-					cell.AutogenTile.VegetationClass1MinHeight = Convert.ToDouble(class1Heights[0]);
-					cell.AutogenTile.VegetationClass1MaxHeight = Convert.ToDouble(class1Heights[1]);
-					cell.AutogenTile.VegetationClass2MinHeight = Convert.ToDouble(class2Heights[0]);
-					cell.AutogenTile.VegetationClass2MaxHeight = Convert.ToDouble(class2Heights[1]);
+					cell.AutogenTile.VegetationClass1MinHeight = Convert.ToDouble(class1Heights[0], CultureInfo.InvariantCulture);
+					cell.AutogenTile.VegetationClass1MaxHeight = Convert.ToDouble(class1Heights[1], CultureInfo.InvariantCulture);
+					cell.AutogenTile.VegetationClass2MinHeight = Convert.ToDouble(class2Heights[0], CultureInfo.InvariantCulture);
+					cell.AutogenTile.VegetationClass2MaxHeight = Convert.ToDouble(class2Heights[1], CultureInfo.InvariantCulture);
 				}
 			});
 
