@@ -3,6 +3,7 @@ using EvviRex.ObjectModel3D;
 using EvviRex.scenProc;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace EvviRex.scenProc.Steps
@@ -134,8 +135,8 @@ namespace EvviRex.scenProc.Steps
 
             Vector3d v = new Vector3d()
             {
-                x = Convert.ToDouble(xy[0]),
-                y = Convert.ToDouble(xy[1])
+                x = Convert.ToDouble(xy[0], CultureInfo.InvariantCulture),
+                y = Convert.ToDouble(xy[1], CultureInfo.InvariantCulture)
             };
 
             return (v);
