@@ -234,7 +234,7 @@ namespace EvviRex.scenProc
                 bool allowed = assemblyShortName.StartsWith("EvviRex", StringComparison.Ordinal)
                     || (assemblyShortName == "mscorlib"
                         && typeName != null
-                        && (typeName.StartsWith("System.Collections.Generic.List`1", StringComparison.Ordinal)
+                        && (IsAllowedListArgument(typeName)
                             || typeName == "System.String"
                             || typeName == "System.Double"
                             || typeName == "System.Int32"
@@ -247,6 +247,24 @@ namespace EvviRex.scenProc
                 // Returning null tells the formatter to resolve the type as usual, once it has
                 // been allowed.
                 return null;
+            }
+
+            private bool IsAllowedListArgument(string typeName)
+            {
+                const string prefix = "System.Collections.Generic.List`1[[";
+                if (!typeName.StartsWith(prefix, StringComparison.Ordinal) || !typeName.EndsWith("]]", StringComparison.Ordinal))
+                {
+                    return false;
+                }
+                string inner = typeName.Substring(prefix.Length, typeName.Length - prefix.Length - 2);
+                int comma = inner.IndexOf(',', inner.LastIndexOf(']') + 1);
+                if (comma < 0)
+                {
+                    return false;
+                }
+                // Throws when the element type is not allowed either.
+                BindToType(inner.Substring(comma + 1), inner.Substring(0, comma).Trim());
+                return true;
             }
         }
     }
