@@ -132,7 +132,7 @@ namespace EvviRex.scenProc
             {
                 TextureImage image = texs[lstImages.SelectedIndex];
                 Point p = e.Location;
-                if (pictureBox1.SizeMode == PictureBoxSizeMode.StretchImage)
+                if (pictureBox1.SizeMode == PictureBoxSizeMode.StretchImage && pictureBox1.Image != null)
                 {
                     // In stretch mode the box is panel-sized, so mouse coordinates are scaled to
                     // image pixels; a 1024-wide image in a 512-wide box gives ratioX 2, and mouse
@@ -143,8 +143,8 @@ namespace EvviRex.scenProc
                     p.Y = Convert.ToInt32(p.Y * ratioY);
                 }
                 // Pixel rows are counted from the bottom of the image, so the screen row is
-                // flipped; for an image 512 high, a mouse y of 12 becomes row 500.
-                p.Y = image.Size.Height - p.Y;
+                // flipped; for an image 512 high, a mouse y of 12 becomes row 499.
+                p.Y = image.Size.Height - 1 - p.Y;
 
                 // Arguments are row first, then column, the same order GetPixel and SetPixel use
                 // throughout this form.
@@ -239,7 +239,7 @@ namespace EvviRex.scenProc
                     }
                     // Uses the same coordinate mapping as the mouse move handler, so a click
                     // stores the statistics the user was just shown.
-                    p.Y = image.Size.Height - p.Y;
+                    p.Y = image.Size.Height - 1 - p.Y;
                     HistogramStats stats = image.GetStatistics(p.Y, p.X, textureFilter.SampleSize);
                     if (e.Button == MouseButtons.Left)
                     {
@@ -403,8 +403,22 @@ namespace EvviRex.scenProc
         private void tlstiRemoveImage_Click(object sender, EventArgs e)
         {
             int index = lstImages.SelectedIndex;
+            string name = lstImages.Items[index].ToString();
             texs.RemoveAt(index);
             lstImages.Items.RemoveAt(index);
+            string removedPath = null;
+            foreach (string path in textureFilter.TestImages)
+            {
+                if (Path.GetFileNameWithoutExtension(path) == name)
+                {
+                    removedPath = path;
+                    break;
+                }
+            }
+            if (removedPath != null)
+            {
+                textureFilter.TestImages.Remove(removedPath);
+            }
             // trees and merges stay empty until the first detection, so they may be shorter than
             // texs.
             if (trees.Count > index)
