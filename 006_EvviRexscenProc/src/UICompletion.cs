@@ -77,8 +77,8 @@ namespace EvviRex.scenProc
             int segmentEnd;
 
             // When the caret sits right after a ';', the clause to complete starts at the caret.
-            // This reads text[currentColumn - 1], so a caret in column 0 would index -1.
-            if (text[currentColumn - 1] == ';')
+            // A caret in column 0 is treated the same way, since there is no character before it.
+            if (currentColumn == 0 || text[currentColumn - 1] == ';')
             {
                 segmentStart = currentColumn;
                 segmentEnd = text.IndexOf(';', currentColumn);
@@ -92,17 +92,16 @@ namespace EvviRex.scenProc
                 segmentEnd = text.IndexOf(';', currentColumn - 1);
             }
 
-            // With no ';' after the caret, the end is the last character index, so Substring drops
-            // the final character: "FTYPE=PO" yields "FTYPE=P". The split below still leaves
-            // "FTYPE" as the name.
+            // With no ';' after the caret, the clause runs to the end of the line: "FTYPE=PO"
+            // yields "FTYPE=PO". The split below leaves "FTYPE" as the name.
             if (segmentEnd == -1)
             {
-                segmentEnd = text.Length - 1;
+                segmentEnd = text.Length;
             }
 
             string segment = string.Empty;
 
-            // An empty or reversed range, such as a caret at the end of the line, leaves the
+            // An empty or reversed range, such as a caret right after a final ';', leaves the
             // clause empty, which later falls through to offering names.
             if (segmentStart < segmentEnd)
             {
