@@ -200,6 +200,7 @@ namespace EvviRex.scenProc
                     // Index -1 appends a new shape; the returned index is then the DBF record
                     // number for its attributes.
                     int shapeIdxA = ShapeLib.SHPWriteObject(hShpA, -1, hObjA);
+                    ShapeLib.SHPDestroyObject(hObjA);
                     foreach (string attr in feat.GetAttributes(specialAttributes))
                     {
                         // Every attribute is written as a string into the 64-character field
@@ -213,6 +214,7 @@ namespace EvviRex.scenProc
                     IntPtr hObjL = ShapeLib.SHPCreateSimpleObject(ShapeLib.ShapeType.ArcShape, ifvs, x, y, z);
 
                     int shapeIdxL = ShapeLib.SHPWriteObject(hShpL, -1, hObjL);
+                    ShapeLib.SHPDestroyObject(hObjL);
                     foreach (string attr in feat.GetAttributes(specialAttributes))
                     {
                         ShapeLib.DBFWriteStringAttribute(hDbfL, shapeIdxL, attributeIndexDict[attr],
@@ -224,6 +226,7 @@ namespace EvviRex.scenProc
                     IntPtr hObjR = ShapeLib.SHPCreateSimpleObject(ShapeLib.ShapeType.PolygonShape, ifvs, x, y, z);
 
                     int shapeIdxR = ShapeLib.SHPWriteObject(hShpR, -1, hObjR);
+                    ShapeLib.SHPDestroyObject(hObjR);
                     foreach (string attr in feat.GetAttributes(specialAttributes))
                     {
                         ShapeLib.DBFWriteStringAttribute(hDbfR, shapeIdxR, attributeIndexDict[attr],
@@ -235,6 +238,7 @@ namespace EvviRex.scenProc
                     IntPtr hObjP = ShapeLib.SHPCreateSimpleObject(ShapeLib.ShapeType.PointShape, ifvs, x, y, z);
 
                     int shapeIdxP = ShapeLib.SHPWriteObject(hShpP, -1, hObjP);
+                    ShapeLib.SHPDestroyObject(hObjP);
                     foreach (string attr in feat.GetAttributes(specialAttributes))
                     {
                         ShapeLib.DBFWriteStringAttribute(hDbfP, shapeIdxP, attributeIndexDict[attr],
@@ -318,7 +322,7 @@ namespace EvviRex.scenProc
         /// </summary>
         private IntPtr OpenSHPFile(string filename, ShapeLib.ShapeType type, bool append)
         {
-            if (append && File.Exists(filename))
+            if (append && File.Exists(filename + ".shp"))
             {
                 return ShapeLib.SHPOpen(filename, "rb+");
             }
@@ -330,7 +334,7 @@ namespace EvviRex.scenProc
 
         private IntPtr OpenDBFFile(string filename, bool append)
         {
-            if (append && File.Exists(filename))
+            if (append && File.Exists(filename + ".dbf"))
             {
                 return ShapeLib.DBFOpen(filename, "rb+");
             }
