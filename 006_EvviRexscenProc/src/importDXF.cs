@@ -255,14 +255,15 @@ namespace EvviRex.scenProc
                     {
                         foreach (BaseFeature feat2 in blockDict[blockName])
                         {
-                            // Block features are optimized and reprojected in place each time they
-                            // are inserted; the copy is taken afterwards.
-                            feat2.Optimize();
-                            if (feat2.NumberOfVertices() > 0)
+                            // Each insert takes its own copy of the block features, which is then
+                            // optimized and reprojected.
+                            BaseFeature placed = feat2.Copy(offset, rotAngle, scale);
+                            placed.Optimize();
+                            if (placed.NumberOfVertices() > 0)
                             {
-                                ReProjectFeature(feat2);
-                                feat2.SetFileAttribute(fromFile);
-                                cell.Features.Add(feat2.Copy(offset, rotAngle, scale));
+                                ReProjectFeature(placed);
+                                placed.SetFileAttribute(fromFile);
+                                cell.Features.Add(placed);
                             }
                         }
                     }
