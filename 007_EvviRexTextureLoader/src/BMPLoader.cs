@@ -158,6 +158,8 @@ namespace EvviRex.TextureLoader
                         int a = mBMPReader.ReadByte();
                         mTex.SetPixel(i, j, mColors[a, 2], mColors[a, 1], mColors[a, 0], mColors[a, 3]);
                     }
+
+                    mBMPReader.ReadBytes((4 - mBMPHeader.width % 4) % 4);
                 }
 
                 if (!mTex.HasAlphaChannel())
@@ -211,6 +213,8 @@ namespace EvviRex.TextureLoader
 
                         mTex.SetPixel(i, j, r, g, b, a);
                     }
+
+                    mBMPReader.ReadBytes((4 - (mBMPHeader.width * 2) % 4) % 4);
                 }
 
                 if (alphas == 0)
@@ -222,11 +226,11 @@ namespace EvviRex.TextureLoader
             }
             else if (mBMPHeader.n_bits_pixel == 24)
             {
-                int padding = (int)((mBMPReader.BaseStream.Length - (mBMPHeader.width * mBMPHeader.height * 3) - 54) / mBMPHeader.height);
+                int padding = (4 - (mBMPHeader.width * 3) % 4) % 4;
                 int heigth = mBMPHeader.height;
                 int width = mBMPHeader.width;
 
-                byte[] data = mBMPReader.ReadBytes(Convert.ToInt32(mBMPReader.BaseStream.Length - 54));
+                byte[] data = mBMPReader.ReadBytes((3 * width + padding) * heigth);
 
                 int size = 4 * width * heigth;
                 byte[] colors = new byte[size];

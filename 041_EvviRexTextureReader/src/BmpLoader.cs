@@ -228,7 +228,9 @@ public class BmpLoader : ITextureFormatReader
         var eShift = 0;
         if (extra > 0) eShift = (int)Math.Floor(Math.Log(extra) / Math.Log(2.0)) - 7;
 
-        if (RemainingBytes(bmpReader) < 2L * width * height) throw new EndOfStreamException();
+        // Rows of the top level are padded to four bytes, as in ReadBmpData24Bit.
+        var rowSize = mipLevel == 0 ? (4 - 2 * width % 4) % 4 : 0;
+        if (RemainingBytes(bmpReader) < (2L * width + rowSize) * height - rowSize) throw new EndOfStreamException();
 
         var dataList = new byte[4 * width * height];
         for (var y = 0; y < height; y++)
@@ -249,6 +251,7 @@ public class BmpLoader : ITextureFormatReader
             dataList[4 * (y * width + x) + 1] = g;
             dataList[4 * (y * width + x) + 2] = r;
             dataList[4 * (y * width + x) + 3] = a;
+            if (x == width - 1) bmpReader.ReadBytes(rowSize);
         }
 
         SetAlphaWhiteWhenZero(dataList);
@@ -260,7 +263,9 @@ public class BmpLoader : ITextureFormatReader
     private static bool ReadBmpData8Bit(BinaryReader bmpReader, int width, int height, int mipLevel, TextureImage tex, byte[,]? colors)
     {
         // Bitpix 8
-        if (RemainingBytes(bmpReader) < (long)width * height) throw new EndOfStreamException();
+        // Rows of the top level are padded to four bytes, as in ReadBmpData24Bit.
+        var rowSize = mipLevel == 0 ? (4 - width % 4) % 4 : 0;
+        if (RemainingBytes(bmpReader) < ((long)width + rowSize) * height - rowSize) throw new EndOfStreamException();
 
         var data = new byte[4 * width * height];
         for (var y = 0; y < height; y++)
@@ -271,6 +276,7 @@ public class BmpLoader : ITextureFormatReader
             data[4 * (y * width + x) + 1] = colors[number, 1];
             data[4 * (y * width + x) + 2] = colors[number, 2];
             data[4 * (y * width + x) + 3] = colors[number, 3];
+            if (x == width - 1) bmpReader.ReadBytes(rowSize);
         }
 
         tex.SetMipData(mipLevel, data);
