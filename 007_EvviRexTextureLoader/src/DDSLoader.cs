@@ -116,18 +116,25 @@ namespace EvviRex.TextureLoader
                 for (int i = 0; i < numImage; i++)
                 {
                     bool storeData = i == numImage - 1;
+                    int levels = storeData ? 1 : System.Math.Max(1, mDDSHeader.mipmap_count);
 
-                    if (mDDSHeader.pixel_format.four_cc != 0)
+                    for (int level = 0; level < levels; level++)
                     {
-                        DXTDecompressor.ReadDXTData(mDDSReader, mTex, mDDSHeader.pixel_format.four_cc,
-                                                    mDDSHeader.width, mDDSHeader.height, storeData);
+                        int levelWidth = System.Math.Max(1, mDDSHeader.width >> level);
+                        int levelHeight = System.Math.Max(1, mDDSHeader.height >> level);
 
-                        mTex.ColorDepthBit = 16;
-                    }
-                    else
-                    {
-                        ReadUncompressedPixelData(mDDSHeader.width, mDDSHeader.height, storeData);
-                        mTex.ColorDepthBit = mDDSHeader.pixel_format.rgb_bit_count;
+                        if (mDDSHeader.pixel_format.four_cc != 0)
+                        {
+                            DXTDecompressor.ReadDXTData(mDDSReader, mTex, mDDSHeader.pixel_format.four_cc,
+                                                        levelWidth, levelHeight, storeData);
+
+                            mTex.ColorDepthBit = 16;
+                        }
+                        else
+                        {
+                            ReadUncompressedPixelData(levelWidth, levelHeight, storeData);
+                            mTex.ColorDepthBit = mDDSHeader.pixel_format.rgb_bit_count;
+                        }
                     }
                 }
 

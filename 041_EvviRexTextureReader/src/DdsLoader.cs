@@ -91,9 +91,10 @@ public class DdsLoader : ITextureFormatReader, ICubeTextureReader
             ITextureImage tex = new TextureImage(_ddsHeader.Width, _ddsHeader.Height);
             var decomp = new DxtDecompressor();
             tex.NumberOfMips = Math.Max(1, _ddsHeader.MipmapCount);
-            for (var i = 0; i < tex.NumberOfMips; i++)
+            // Faces are stored one after the other, each with all its mip levels.
+            for (var j = 0; j < numImage; j++)
             {
-                for (var j = 0; j < numImage; j++)
+                for (var i = 0; i < tex.NumberOfMips; i++)
                 {
                     var store = j == numImage - 1;
                     if ((int)_ddsHeader.PixelFormat.FourCc > 0)
