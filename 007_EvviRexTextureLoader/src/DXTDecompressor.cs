@@ -98,6 +98,9 @@ namespace EvviRex.TextureLoader
                                 int k = 4 * w + h;
                                 int j = (int)((c & (3 * (uint)Math.Pow(4, k))) >> (2 * k));
 
+                                if (y + w >= height || x + h >= width)
+                                    continue;
+
                                 int dstPos = 4 * (width * (y + w) + x + h);
 
                                 if (compression > BMPLoader.BMPCompression.DXT3)
