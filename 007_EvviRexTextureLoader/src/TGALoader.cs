@@ -113,6 +113,10 @@ namespace EvviRex.TextureLoader
             // Read the first header
             mTGAHeader = ReadHeader();
 
+            // Skip the image ID field and any colour map to reach the pixel data
+            int colourMapBytes = mTGAHeader.colourmaptype == 1 ? (ushort)mTGAHeader.colourmaplength * ((mTGAHeader.colourmapbits + 7) / 8) : 0;
+            mTGAReader.BaseStream.Seek(mTGAHeader.identsize + colourMapBytes, SeekOrigin.Current);
+
             // Setup the loaded tex info
             mTex = new TextureImage(mTGAHeader.width, mTGAHeader.height);
             mTex.SourceFormat = TextureFormatRead.TGA;
@@ -121,9 +125,9 @@ namespace EvviRex.TextureLoader
 
             // If we have trouble reading the data mark a failure and
             // throw away the image
-            bool success = ReadTGAData(mTGAHeader.bits);
+            bool success = (mTGAHeader.imagetype & 8) == 0 && ReadTGAData(mTGAHeader.bits);
 
-            // On an unsupported depth the half-built texture is dropped, but the stream below is
+            // On an unsupported depth or run-length packed data the half-built texture is dropped, but the stream below is
             // still closed.
             if (success == false)
             {
@@ -198,7 +202,7 @@ namespace EvviRex.TextureLoader
         private TGAHeader ReadHeader()
         {
             // Fields are read in file order, little-endian as BinaryReader reads them, which adds
-            // up to the 18-byte header (3+5+10). Pixel reading starts straight after, so the order
+            // up to the 18-byte header (3+5+10). The ID field and colour map are skipped straight after, so the order
             // and sizes here must not change.
             TGAHeader header = new TGAHeader
             {
