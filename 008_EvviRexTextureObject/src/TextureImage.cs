@@ -467,14 +467,14 @@ namespace EvviRex.TextureObject
         public static readonly Comparison<TextureImage> SizeComparison = delegate (TextureImage t1, TextureImage t2)
         {
             int t1longlenth = Math.Max(t1.Size.Width, t1.Size.Height);
-            int t1shortlenth = Math.Max(t1.Size.Width, t1.Size.Height);
+            int t1shortlenth = Math.Min(t1.Size.Width, t1.Size.Height);
             int t2longlenth = Math.Max(t2.Size.Width, t2.Size.Height);
-            int t2shortlenth = Math.Max(t2.Size.Width, t2.Size.Height);
+            int t2shortlenth = Math.Min(t2.Size.Width, t2.Size.Height);
             if (t1shortlenth == t2shortlenth && t1longlenth == t2longlenth)
             {
                 return 0;
             }
-            if (t1longlenth > t2longlenth || t1shortlenth > t2shortlenth)
+            if (t1longlenth > t2longlenth || (t1longlenth == t2longlenth && t1shortlenth > t2shortlenth))
             {
                 return -1;
             }
@@ -547,10 +547,10 @@ namespace EvviRex.TextureObject
             byte[] data = new byte[4 * mWidth * mHeight];
             for (int i = 0; i < mData.Length; i += 4)
             {
-                data[i] = (byte)((byte)(mData[i] * b));
-                data[i + 1] = (byte)((byte)(mData[i + 1] * g));
-                data[i + 2] = (byte)((byte)(mData[i + 2] * r));
-                data[i + 3] = (byte)((byte)(mData[i + 3] * a));
+                data[i] = (byte)Math.Min(255.0, mData[i] * b);
+                data[i + 1] = (byte)Math.Min(255.0, mData[i + 1] * g);
+                data[i + 2] = (byte)Math.Min(255.0, mData[i + 2] * r);
+                data[i + 3] = (byte)Math.Min(255.0, mData[i + 3] * a);
             }
             texImg.Data = data;
             return texImg;
