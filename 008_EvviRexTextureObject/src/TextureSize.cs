@@ -134,6 +134,10 @@ namespace EvviRex.TextureObject
       double pHeight = Math.Log(Convert.ToDouble(Height), 2);
       double tWidth = Math.Floor(pWidth);
       double tHeight = Math.Floor(pHeight);
+      if (IsSizePowerOfTwo() && Width > 0 && Height > 0)
+      {
+        return new TextureSize(Width, Height);
+      }
       // It rounds up only when both sides are more than 0.6 of the way through their exponent,
       // otherwise down. For 900x900, log2 is about 9.81, so the result is 1024x1024; for 700x700,
       // about 9.45, the result is 512x512.
