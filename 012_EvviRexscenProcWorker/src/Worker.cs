@@ -190,11 +190,14 @@ namespace EvviRex.scenProcWorker
                     StartJob(running);
                     break;
                 }
-                // An explicit cancel always requests a restart, but the worker only exits when a
-                // job was busy; an idle worker stays alive with Restart set.
+                // An explicit cancel requests a restart only when a job was busy, since the worker
+                // only exits then; an idle worker stays alive without Restart set.
                 case CancelJob _:
+                    if (_bwProcessor.IsBusy)
+                    {
+                        Restart = true;
+                    }
                     CancelJob(false, false);
-                    Restart = true;
                     break;
             }
         }

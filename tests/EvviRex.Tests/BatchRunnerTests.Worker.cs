@@ -11,6 +11,32 @@ namespace EvviRex.Tests
 {
     public partial class BatchRunnerTests
     {
+        private class LocalPubSub : IMessagePubSub
+        {
+            public event WorkerMessageReceived MessageReceived;
+            public void Subscribe(int subPort, string topic = "", string topic2 = "") { }
+            public void PublishMessage(WorkerMessage message) { }
+            public void Send(WorkerMessage message) => MessageReceived(message);
+        }
+
+        [Fact]
+        public void IdleWorkerQuitsWithoutRestartAfterACancel()
+        {
+            var ps = new LocalPubSub();
+            try
+            {
+                var worker = new scenProcWorker.Worker(new SceneryProcessor(), ps, 0);
+                ps.Send(new CancelJob("ALL"));
+                ps.Send(new ExitWorker("ALL"));
+                Assert.False(worker.Alive);
+                Assert.False(worker.Restart);
+            }
+            finally
+            {
+                scenProcDataModelSettings.Default.UseExperimentalSteps = false;
+            }
+        }
+
         [Fact]
         public void RunnerHandsScriptsToAWorkerOverLoopbackAndShowsResultsWithLogs()
         {
