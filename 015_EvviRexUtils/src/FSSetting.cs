@@ -74,7 +74,7 @@ namespace EvviRex.Utils
 
         [DescriptionAttribute("The folder where FS2004 is installed"),
         BrowsableAttribute(true), Category("FS"),
-        Editor(typeof(FileNameEditor), typeof(UITypeEditor))]
+        Editor(typeof(FolderNameEditor), typeof(UITypeEditor))]
         public string FS2004Path
         {
             get { return m_settings.FS2004Path; }
@@ -83,7 +83,7 @@ namespace EvviRex.Utils
 
         [DescriptionAttribute("The folder where FSX is installed"),
         BrowsableAttribute(true), Category("FS"),
-        Editor(typeof(FileNameEditor), typeof(UITypeEditor))]
+        Editor(typeof(FolderNameEditor), typeof(UITypeEditor))]
         public string FSXPath
         {
             get { return m_settings.FSXPath; }
@@ -92,7 +92,7 @@ namespace EvviRex.Utils
 
         [DescriptionAttribute("The folder where P3D v1 is installed"),
         BrowsableAttribute(true), Category("FS"),
-        Editor(typeof(FileNameEditor), typeof(UITypeEditor))]
+        Editor(typeof(FolderNameEditor), typeof(UITypeEditor))]
         public string P3DPath
         {
             get { return m_settings.P3DPath; }
@@ -101,7 +101,7 @@ namespace EvviRex.Utils
 
         [DescriptionAttribute("The folder where P3D v2 is installed"),
         BrowsableAttribute(true), Category("FS"),
-        Editor(typeof(FileNameEditor), typeof(UITypeEditor))]
+        Editor(typeof(FolderNameEditor), typeof(UITypeEditor))]
         public string P3Dv2Path
         {
             get { return m_settings.P3Dv2Path; }
