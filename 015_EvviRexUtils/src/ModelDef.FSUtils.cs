@@ -1286,8 +1286,9 @@ namespace EvviRex.Utils
         }
 
         /// <summary>
-        /// The condition must contain '#', as in "LIGHT NAV#bool". Both variable and units are
-        /// matched exactly and case-sensitively, and only Sim visibilities are searched.
+        /// The condition must contain '#', as in "LIGHT NAV#bool". Variable, units, scale and bias
+        /// are matched exactly and case-sensitively, where a missing scale or bias only matches
+        /// another missing one, and only Sim visibilities are searched.
         /// </summary>
         public string FindVisibilitySim(string condition)
         {
@@ -1295,6 +1296,10 @@ namespace EvviRex.Utils
 
             string variable = splitted[0];
             string units = splitted[1];
+            // Scale and bias are taken as AddSimCondition stores them, without empty parts.
+            string[] stored = condition.Split(new[] {'#'}, StringSplitOptions.RemoveEmptyEntries);
+            string scale = stored.Length > 2 ? stored[2] : null;
+            string bias = stored.Length > 3 ? stored[3] : null;
 
             foreach (XmlNode partInfo in _modelDefRoot.SelectNodes("PartInfo")) {
                 XmlNode xmlVisParameter = partInfo.SelectSingleNode("Visibility/Parameter/Sim");
@@ -1303,7 +1308,8 @@ namespace EvviRex.Utils
                     XmlNode xmlVariable = xmlVisParameter.SelectSingleNode("Variable");
                     XmlNode xmlUnits = xmlVisParameter.SelectSingleNode("Units");
 
-                    if (xmlVariable != null && xmlVariable.InnerText == variable && xmlUnits != null && xmlUnits.InnerText == units) {
+                    if (xmlVariable != null && xmlVariable.InnerText == variable && xmlUnits != null && xmlUnits.InnerText == units &&
+                        GetSubNodeText(xmlVisParameter, "Scale") == scale && GetSubNodeText(xmlVisParameter, "Bias") == bias) {
                         return partInfo.SelectSingleNode("Name")?.InnerText;
                     }
                 }

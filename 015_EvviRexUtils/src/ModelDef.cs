@@ -54,9 +54,8 @@ namespace EvviRex.Utils
         }
 
         /// <summary>
-        /// Only the document, the root and the visibility counter are copied. The clone's animation
-        /// and mouse rect counters start at zero, and its mouse rect map comes from its own
-        /// constructor, which read the file from disk rather than this document.
+        /// The document, the root, all three counters and the mouse rect map are copied, so names
+        /// generated through the clone do not repeat names already in this document.
         /// </summary>
         public ModelDef Clone()
         {
@@ -64,6 +63,9 @@ namespace EvviRex.Utils
             modelDef.modelDefXML = (XmlDocument)modelDefXML.Clone();
             modelDef.modelDefRoot = modelDef.modelDefXML.DocumentElement;
             modelDef.numCustomVisibility = numCustomVisibility;
+            modelDef.numCustomAnimation = numCustomAnimation;
+            modelDef.numCustomMouseRect = numCustomMouseRect;
+            modelDef.mouseRectList = new Dictionary<MouseRect, string>(mouseRectList);
 
             return modelDef;
         }
@@ -654,14 +656,16 @@ namespace EvviRex.Utils
         }
 
         /// <summary>
-        /// Matches on variable and units only, so conditions that differ only in scale or bias
-        /// reuse the first entry found. Every Sim node must contain both Variable and Units.
+        /// Matches on variable, units, scale and bias, where a missing scale or bias only matches
+        /// another missing one. Every Sim node must contain both Variable and Units.
         /// </summary>
         private string FindVisibilitySim(string condition)
         {
             string[] parts = condition.Split(new char[] { '#' });
             string svar = parts[0];
             string units = parts[1];
+            string sscale = parts.Length > 2 ? parts[2] : null;
+            string sbias = parts.Length > 3 ? parts[3] : null;
 
             foreach (XmlNode partInfoNode in modelDefRoot.SelectNodes("PartInfo"))
             {
@@ -670,7 +674,8 @@ namespace EvviRex.Utils
                 {
                     string cvar = simNode.SelectSingleNode("Variable").InnerText;
                     string cunits = simNode.SelectSingleNode("Units").InnerText;
-                    if (cvar == svar && cunits == units)
+                    if (cvar == svar && cunits == units &&
+                        GetSubNodeText(simNode, "Scale") == sscale && GetSubNodeText(simNode, "Bias") == sbias)
                     {
                         return partInfoNode.SelectSingleNode("Name").InnerText;
                     }
