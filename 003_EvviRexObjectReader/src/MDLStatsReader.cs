@@ -23,7 +23,7 @@ namespace EvviRex.ObjectReader
             // Any tag missing from this table is treated as a leaf and skipped by its declared
             // length.
             this.sectionInfoDict = new Dictionary<string, RIFFSectionInfo>();
-            this.sectionInfoDict.Add("RIFF", new RIFFSectionInfo(true,0));
+            this.sectionInfoDict.Add("RIFF", new RIFFSectionInfo(true,4));
             this.sectionInfoDict.Add("MDLH", new RIFFSectionInfo(false,0));
             this.sectionInfoDict.Add("MDLG", new RIFFSectionInfo(false,0));
             this.sectionInfoDict.Add("MDLN", new RIFFSectionInfo(false,0));

@@ -23,7 +23,7 @@ namespace EvviRex.Utils
             // when a RIFF chunk appears nested.
             formatInfo.Add(
                 "RIFF",  // RIFF
-                new RIFFSectionInfo(true, 0));
+                new RIFFSectionInfo(true, 4));
             formatInfo.Add(
                 "MDLH",  // Model Header
                 new RIFFSectionInfo(false, 0));
@@ -125,7 +125,7 @@ namespace EvviRex.Utils
             formatInfo.Add(
                 "LODT",  // CityScript Lod Table
                 new RIFFSectionInfo(true, 0));
-            // LODE is the only container with its own data: its first 4 bytes are kept as Data and
+            // LODE, like a nested RIFF, is a container with its own data: its first 4 bytes are kept as Data and
             // the rest is read as child chunks.
             formatInfo.Add(
                 "LODE",  // CityScript LOD Table Entry

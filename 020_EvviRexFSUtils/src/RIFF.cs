@@ -13,7 +13,7 @@ namespace EvviRex.FSUtils
         {
             return new Dictionary<string, RIFFSectionInfo>()
             {
-                {"RIFF", new RIFFSectionInfo(true, 0)},
+                {"RIFF", new RIFFSectionInfo(true, 4)},
                 {"MDLH", new RIFFSectionInfo(false, 0)},
                 {"ISFT", new RIFFSectionInfo(false, 0)},
                 {"CRAS", new RIFFSectionInfo(false, 0)},
@@ -42,7 +42,7 @@ namespace EvviRex.FSUtils
         public static Dictionary<string, RIFFSectionInfo> GetFSXFormatInfo(bool mdlReader = true)
         {
             Dictionary<string, RIFFSectionInfo> rileInfo = new Dictionary<string, RIFFSectionInfo>();
-            rileInfo.Add("RIFF", new RIFFSectionInfo(true, 0));
+            rileInfo.Add("RIFF", new RIFFSectionInfo(true, 4));
             rileInfo.Add("MDLH", new RIFFSectionInfo(false, 0));
             rileInfo.Add("MDLG", new RIFFSectionInfo(false, 0));
             rileInfo.Add("MDLN", new RIFFSectionInfo(false, 0));

@@ -22,7 +22,7 @@ namespace EvviRex.FSUtils
             // EXTE are marked as holding nested sections.
             Dictionary<string, RiffSectionInfo> dict = new Dictionary<string, RiffSectionInfo>
             {
-                { "RIFF", new RiffSectionInfo(true, 0)},
+                { "RIFF", new RiffSectionInfo(true, 4)},
                 { "MDLH", new RiffSectionInfo(false, 0)},
                 { "ISFT", new RiffSectionInfo(false, 0)},
                 { "CRAS", new RiffSectionInfo(false, 0)},
@@ -58,7 +58,7 @@ namespace EvviRex.FSUtils
             // that this block shares with the branches below must not be added again there.
             Dictionary<string, RiffSectionInfo> dict = new Dictionary<string, RiffSectionInfo>
             {
-                { "RIFF", new RiffSectionInfo(true, 0)},
+                { "RIFF", new RiffSectionInfo(true, 4)},
                 { "MDLH", new RiffSectionInfo(false, 0)},
                 { "MDLG", new RiffSectionInfo(false, 0)},
                 { "MDLN", new RiffSectionInfo(false, 0)},

@@ -19,7 +19,7 @@ public static class RiffFormatInfo
         {
             {
                 "RIFF",
-                new RiffSectionInfo(true)
+                new RiffSectionInfo(true, 4)
             },
             {
                 "MDLH",
@@ -106,7 +106,7 @@ public static class RiffFormatInfo
         // Add throws on a duplicate key, so a tag listed both before and inside the branch would
         // fail at runtime.
         Dictionary<string, RiffSectionInfo> dictionary = new Dictionary<string, RiffSectionInfo>();
-        dictionary.Add("RIFF", new RiffSectionInfo(hasSubSection: true));
+        dictionary.Add("RIFF", new RiffSectionInfo(hasSubSection: true, dataLength: 4));
         dictionary.Add("MDLH", new RiffSectionInfo());
         dictionary.Add("MDLG", new RiffSectionInfo());
         dictionary.Add("MDLN", new RiffSectionInfo());

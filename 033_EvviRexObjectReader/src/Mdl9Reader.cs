@@ -42,7 +42,7 @@ namespace EvviRex.Object.Reader
 			_scaRead = scasmReader;
 			_sectionInfoDict = new Dictionary<string, RiffSectionInfo>
 			{
-				{"RIFF", new RiffSectionInfo(true, 0)},
+				{"RIFF", new RiffSectionInfo(true, 4)},
 				{"MDLH", new RiffSectionInfo(false, 0)},
 				{"ISFT", new RiffSectionInfo(false, 0)},
 				{"CRAS", new RiffSectionInfo(false, 0)},

@@ -49,7 +49,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
             _scaRead = scasmReader;
             _sectionInfoDict = new Dictionary<string, RiffSectionInfo>
             {
-                {"RIFF", new RiffSectionInfo(true)},
+                {"RIFF", new RiffSectionInfo(true, 4)},
                 {"MDLH", new RiffSectionInfo()},
                 {"ISFT", new RiffSectionInfo()},
                 {"CRAS", new RiffSectionInfo()},
