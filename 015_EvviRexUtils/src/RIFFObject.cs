@@ -102,7 +102,7 @@ namespace EvviRex.Utils
         public void Read(string filename, Dictionary<string, RIFFSectionInfo> formatInfo)
         {
             this.riffFormatInfo = formatInfo;
-            using (this.riffReader = new BinaryReader(new FileStream(filename, FileMode.Open)))
+            using (this.riffReader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read)))
             {
                 // read master header
                 string riffName = new string(this.riffReader.ReadChars(4));

@@ -134,7 +134,7 @@ namespace EvviRex.FSUtils
         {
             riffFormatInfo = formatInfo;
 
-            riffReader = new BinaryReader(new FileStream(filename, FileMode.Open));
+            riffReader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read));
             string name = new string(riffReader.ReadChars(4));
             int length = riffReader.ReadInt32();
             // The 4-byte form type is kept as the root's Data, so Write can put it back.

@@ -24,7 +24,7 @@ namespace EvviRex.Utils.FS
             riffFormatInfo = formatInfo;
 
             // File header: 4-char name, int32 length, then 4 bytes kept as this section's Data.
-            riffReader = new BinaryReader(new FileStream(filename, FileMode.Open));
+            riffReader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read));
 
             var name = new string(riffReader.ReadChars(4));
 
