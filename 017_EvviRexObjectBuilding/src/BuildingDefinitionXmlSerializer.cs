@@ -104,7 +104,7 @@ public class BuildingDefinitionXmlSerializer : BaseXmlSerializer
 				}
 				else
 				{
-					object value = GetNodeObject(typeof(BuildingPolygon), node.Name, node.InnerText);
+					object value = GetNodeObject(typeof(Dormer), node.Name, node.InnerText);
 					info.SetValue(dormer, value);
 				}
 			}
@@ -274,6 +274,7 @@ public class BuildingDefinitionXmlSerializer : BaseXmlSerializer
 	{
 		XmlNode vertexNode = AddChildNode(node, propertyName, null);
 
+		// Polygon.Vertices repeats the first vertex at the end; that closing copy is not written.
 		for (int i = 0; i < list.Count-1; i++)
 			AddChildNode(vertexNode, "Vertex", list[i].ToString());
 	}

@@ -64,6 +64,21 @@ public class BuildingTests : IDisposable
     }
 
     [Fact]
+    public void SavedBuildingWithDormerLoadsBack()
+    {
+        var polygon = Footprint(RoofType.Hipped);
+        var definition = new BuildingDefinition(polygon);
+        definition.AddFeature(new DormerPlacer().PlaceDormer(polygon, DormerRoofType.Sloped));
+        string file = Path.Combine(_dir, "building.xml");
+        new BuildingDefinitionXmlSerializer().Save(definition, file);
+
+        var loaded = new BuildingDefinitionXmlSerializer().Load(file);
+
+        Assert.Equal(4, loaded.GetPolygon(0).NumberOfVertices);
+        Assert.Equal(DormerRoofType.Sloped, Assert.IsType<Dormer>(Assert.Single(loaded.GetFeatures())).RoofType);
+    }
+
+    [Fact]
     public void BtcToBt2ConvertsABuildingTextureConfiguration()
     {
         var configuration = new EvviRex.Object.Processor.Building.TextureConfiguration();
