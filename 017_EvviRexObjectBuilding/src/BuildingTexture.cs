@@ -37,7 +37,7 @@ namespace EvviRex.Object.Building
                 // A value with no folder part is taken as a bare file name and keeps the folder of
                 // the current File. A value with a folder replaces File entirely. For example,
                 // File "C:\tex\a.png" set to "b.png" becomes "C:\tex\b.png".
-                File = string.IsNullOrEmpty(Path.GetDirectoryName(value)) ? Path.Combine(Path.GetDirectoryName(File), value) : value;
+                File = string.IsNullOrEmpty(value) || string.IsNullOrEmpty(File) || !string.IsNullOrEmpty(Path.GetDirectoryName(value)) ? value : Path.Combine(Path.GetDirectoryName(File) ?? string.Empty, value);
             }
         }
 

@@ -37,8 +37,9 @@ namespace EvviRex.Object.Processor.Building
 			}
 			set
 			{
-				// A bare file name keeps the directory of the current File.
-				if (System.IO.Path.GetDirectoryName(value) == string.Empty)
+				// A bare file name keeps the directory of the current File; an empty value or an
+				// unset File is taken as it is.
+				if (!string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(File) && System.IO.Path.GetDirectoryName(value) == string.Empty)
 				{
 					File = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(File), value);
 				}
