@@ -228,7 +228,7 @@ public class BuildingTextureConfigEditor : FormMemory {
     }
 
     private void picWindows_Paint(object sender, PaintEventArgs e) {
-        if (_currentBuildingTexture == null) {
+        if (_currentBuildingTexture == null || picWindows.Image == null) {
             return;
         }
 
@@ -336,7 +336,7 @@ public class BuildingTextureConfigEditor : FormMemory {
         _mouseDownLocation = _editMode == WindowEditMode.None ? Point.Empty : e.Location;
 
         // Remove mode is immediately applied on the clicked position
-        if (_editMode != WindowEditMode.Remove) {
+        if (_editMode != WindowEditMode.Remove || _currentBuildingTexture == null || picWindows.Image == null) {
             return;
         }
 
@@ -360,7 +360,7 @@ public class BuildingTextureConfigEditor : FormMemory {
     }
 
     private void picWindows_MouseUp(object sender, MouseEventArgs e) {
-        if (_editMode == WindowEditMode.Draw) {
+        if (_editMode == WindowEditMode.Draw && _currentBuildingTexture != null && picWindows.Image != null) {
             RectangleF rect = GetDrawRectangle();
             // A click without a drag has zero width or height and adds no region.
             if (rect.Width > 0.0f && rect.Height > 0.0f) {
@@ -518,7 +518,9 @@ public class BuildingTextureConfigEditor : FormMemory {
     private void lstTextures_SelectedIndexChanged(object sender, EventArgs e) {
         if (lstTextures.SelectedItems.Count > 0) {
             pgdTextureConfig.SelectedObject = lstTextures.SelectedItems[0].Tag;
+            txtGroupName.TextChanged -= txtGroupName_TextChanged;
             txtGroupName.Text = lstTextures.SelectedItems[0].Group.Header;
+            txtGroupName.TextChanged += txtGroupName_TextChanged;
             _currentBuildingTexture = lstTextures.SelectedItems[0].Tag as BuildingTexture;
         }
         else {
