@@ -7,8 +7,11 @@ public class ChimneyPlacer
 {
     private BuildingPolygon _polygon;
 
+    private const int MaxSampleAttempts = 1000;
+
     /// <summary>
-    /// Returns null when a sloped roof has no usable peak edge.
+    /// Returns null when a sloped roof has no usable peak edge, or when no chimney position is
+    /// found inside the shrunk footprint of a flat roof.
     /// </summary>
     public Chimney PlaceChimney(BuildingPolygon polygon)
     {
@@ -32,10 +35,16 @@ public class ChimneyPlacer
         var box = shrunkPolygon.GetBoundingBox();
 
         Vector3D pos;
-        // Rejection sampling in the bounding box; this never ends if the shrunk polygon has no
-        // interior point.
+        var attempts = 0;
+        // Rejection sampling in the bounding box; gives up if no interior point of the shrunk
+        // polygon is found.
         do
         {
+            if (attempts++ >= MaxSampleAttempts)
+            {
+                return null;
+            }
+
             var x = box.Min.X + RandomHelper.Instance.NextDouble() * box.Size.X;
             var y = box.Min.Y + RandomHelper.Instance.NextDouble() * box.Size.Y;
             pos = new Vector3D(x, y, 0);

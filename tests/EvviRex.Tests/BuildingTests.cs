@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Reflection;
+using System.Threading.Tasks;
 using EvviRex.Geometry;
 using EvviRex.Object.Building;
 using EvviRex.Object.DataModel;
@@ -61,6 +62,22 @@ public class BuildingTests : IDisposable
         var model = new BuildingGenerator().CreateBuilding(definition);
 
         Assert.True(model.ModelPartList.Sum(p => p.NumberOfTriangles) > plain.ModelPartList.Sum(p => p.NumberOfTriangles));
+    }
+
+    [Fact]
+    public void ChimneyOnANarrowFlatRoofIsLeftOut()
+    {
+        var polygon = new Polygon();
+        polygon.AddVertex(new Vertex(0, 0, 0));
+        polygon.AddVertex(new Vertex(2, 0, 0));
+        polygon.AddVertex(new Vertex(2, 10, 0));
+        polygon.AddVertex(new Vertex(0, 10, 0));
+        var building = new BuildingPolygon(polygon) { Height = 3, RoofType = RoofType.Flat };
+
+        var placing = Task.Run(() => new ChimneyPlacer().PlaceChimney(building));
+
+        Assert.True(placing.Wait(TimeSpan.FromSeconds(30)));
+        Assert.Null(placing.Result);
     }
 
     [Fact]
