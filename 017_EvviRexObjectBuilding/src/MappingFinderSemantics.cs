@@ -96,7 +96,7 @@ namespace EvviRex.Object.Building
             DisallowRequiredSemanticsNotPresent(zone, zoneRect, mappingMode);
         }
         /// <summary>
-        /// Forbids every start whose region would end inside or touch a semantic of a type the mode
+        /// Forbids every start whose region would overlap or touch a semantic of a type the mode
         /// does not allow. Only semantics that overlap the region's vertical band count.
         /// </summary>
         private void DisallowNotAllowedSemantics(MappingZone zone, RectangleF zoneRect, TextureMappingMode mappingMode)
@@ -110,9 +110,9 @@ namespace EvviRex.Object.Building
                 {
                     if (IsDisallowedSemanticInMappingMode(semantic.Type, mappingMode))
                     {
-                        // A start in [Right - width, Right] puts the region's right edge across
-                        // the semantic's right edge. Bounds are clamped to [0, 1] by DisallowZone.
-                        zone.DisallowZone(r2.Right - zoneRect.Width, r2.Right);
+                        // A start in [Left - width, Right] puts the region across part of the
+                        // semantic. Bounds are clamped to [0, 1] by DisallowZone.
+                        zone.DisallowZone(r2.Left - zoneRect.Width, r2.Right);
                     }
                 }
             }
