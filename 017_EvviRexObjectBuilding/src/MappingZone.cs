@@ -46,7 +46,7 @@ namespace EvviRex.Object.Building
             for (int i = 0; i < _segments.Count; i++)
             {
                 MappingZoneSegment mappingZoneSegment = _segments[i];
-                if (allow.Start < mappingZoneSegment.Start && allow.End < mappingZoneSegment.End)
+                if (allow.Start < mappingZoneSegment.Start && allow.End < mappingZoneSegment.End && allow.End >= mappingZoneSegment.Start)
                 {
                     mappingZoneSegment.Start = allow.Start;
                 }
@@ -165,7 +165,7 @@ namespace EvviRex.Object.Building
                 Shift(0f - size);
                 foreach (MappingZoneSegment item in disallowedSegments)
                 {
-                    DisallowZone(item.Start, item.End);
+                    DisallowZone(item.Start - size, item.End);
                 }
                 RemoveEmptySegments();
             }

@@ -81,6 +81,18 @@ public class BuildingTests : IDisposable
     }
 
     [Fact]
+    public void TextureStartsDoNotSpanAGapNarrowerThanTheTexture()
+    {
+        var zone = new MappingZone();
+        zone.DisallowZone(0.3f, 0.4f);
+
+        zone.RestrictTextureSize(0.2f);
+
+        Assert.False(zone.IsAllowed(0.25f, 0.25f));
+        Assert.True(zone.IsAllowed(0.05f, 0.05f));
+    }
+
+    [Fact]
     public void SavedBuildingWithDormerLoadsBack()
     {
         var polygon = Footprint(RoofType.Hipped);
