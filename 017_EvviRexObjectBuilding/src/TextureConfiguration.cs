@@ -89,6 +89,11 @@ public class TextureConfiguration
             return null;
         }
 
+        if (requestedIndex == -1 && TextureCount(group) == 0)
+        {
+            return null;
+        }
+
         int index = requestedIndex != -1 ? requestedIndex : GetRandomIndex(group);
         return Textures[group][index];
     }

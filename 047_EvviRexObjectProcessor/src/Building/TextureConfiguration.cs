@@ -167,12 +167,12 @@ namespace EvviRex.Object.Processor.Building
 		}
 
 		/// <summary>
-		/// Returns null for an unknown group; a group that exists but is empty, or an index out of
-		/// range, throws.
+		/// Returns null for an unknown group, and for a random pick from a group that exists but
+		/// is empty; an index out of range throws.
 		/// </summary>
 		public BuildingTexture GetTexture(string group, int requestedIndex = -1)
 		{
-			if (!Textures.ContainsKey(group))
+			if (!Textures.ContainsKey(group) || (requestedIndex == -1 && TextureCount(group) == 0))
 			{
 				return null;
 			}
