@@ -16,6 +16,13 @@ public class TextureMapperWall
 
     private double _totalLength;
 
+    private bool _hasPrevious;
+    private double _previousStart;
+    private double _previousMinX;
+    private double _previousMinY;
+    private double _previousSizeX;
+    private double _previousSizeY;
+
     public TextureMapperWall(Polygon[] polygons, BuildingTexture wallTexture)
     {
         _polygons = polygons;
@@ -36,16 +43,30 @@ public class TextureMapperWall
     {
         double length = GetPolygonProjectedLength(polygon);
         BoundingBox boundingBox = polygon.GetBoundingBox();
-        // u starts where the previous panel ended, wrapped to one segment. Panels above ground
+        // u starts where the previous panel ended, wrapped to one segment; a panel stacked on the
+        // same footprint reuses the start of the panel below. Panels above ground
         // start at the ground-floor height in v, so they skip the ground-floor band.
+        bool stacked = _hasPrevious && boundingBox.Min.X == _previousMinX && boundingBox.Min.Y == _previousMinY &&
+                       boundingBox.Size.X == _previousSizeX && boundingBox.Size.Y == _previousSizeY;
+        double start = stacked ? _previousStart : _totalLength;
         RectangleF texCoor = new RectangleF(
-            Convert.ToSingle(_totalLength % _wallTexture.MaximumSegmentLength / _wallTexture.MaximumSegmentLength),
+            Convert.ToSingle(start % _wallTexture.MaximumSegmentLength / _wallTexture.MaximumSegmentLength),
             Convert.ToSingle(boundingBox.Min.Z > 0 ? _wallTexture.GroundFloorHeight / _wallTexture.MaximumSegmentHeight : 0),
             Convert.ToSingle(length / _wallTexture.MaximumSegmentLength),
             Convert.ToSingle(boundingBox.Size.Z / _wallTexture.MaximumSegmentHeight)
         );
     
-        _totalLength += length;
+        if (!stacked)
+        {
+            _previousStart = _totalLength;
+            _totalLength += length;
+        }
+
+        _hasPrevious = true;
+        _previousMinX = boundingBox.Min.X;
+        _previousMinY = boundingBox.Min.Y;
+        _previousSizeX = boundingBox.Size.X;
+        _previousSizeY = boundingBox.Size.Y;
         return texCoor;
     }
     
