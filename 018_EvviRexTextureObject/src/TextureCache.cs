@@ -242,12 +242,15 @@ namespace EvviRex.Texture.Object
                 var tex = _textureReader.Read(path);
                 if (tex != null)
                 {
+                    lock (_inProgressList)
+                    {
                     _cacheData.Add(new()
                     {
                         Name = textureName,
                         Image = tex,
                         Count = 1
                     });
+                    }
 
 					// The in-progress mark is cleared before the alpha overwrite is applied, so a
 					// waiting thread can get the image before its alpha has been changed.
