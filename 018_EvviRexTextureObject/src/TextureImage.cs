@@ -617,6 +617,11 @@ public class TextureImage : ITextureImage
         TextureImage flipped = new(this);
         for (var mipLevel = 0; mipLevel < NumberOfMips; mipLevel++)
         {
+            if (!_mipData.ContainsKey(mipLevel))
+            {
+                continue;
+            }
+
             var width = Width / Convert.ToInt32(Math.Pow(2, mipLevel));
             var height = Height / Convert.ToInt32(Math.Pow(2, mipLevel));
             var flippedData = new byte[4 * width * height];
@@ -644,6 +649,11 @@ public class TextureImage : ITextureImage
         TextureImage rotated = new(Height, Width, this);
         for (var mipLevel = 0; mipLevel < NumberOfMips; mipLevel++)
         {
+            if (!_mipData.ContainsKey(mipLevel))
+            {
+                continue;
+            }
+
             var width = Width / Convert.ToInt32(Math.Pow(2, mipLevel));
             var height = Height / Convert.ToInt32(Math.Pow(2, mipLevel));
             var newWidth = height;
@@ -678,6 +688,11 @@ public class TextureImage : ITextureImage
         TextureImage rotated = new(Height, Width, this);
         for (var mipLevel = 0; mipLevel < NumberOfMips; mipLevel++)
         {
+            if (!_mipData.ContainsKey(mipLevel))
+            {
+                continue;
+            }
+
             var width = Width / Convert.ToInt32(Math.Pow(2, mipLevel));
             var height = Height / Convert.ToInt32(Math.Pow(2, mipLevel));
             var newWidth = height;
