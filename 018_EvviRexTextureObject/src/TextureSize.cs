@@ -231,7 +231,7 @@ namespace EvviRex.Texture.Object
                 return lhs is null;
             }
 
-            return lhs.Width == rhs.Width && lhs.Height == rhs.Height;
+            return lhs is not null && lhs.Width == rhs.Width && lhs.Height == rhs.Height;
         }
 
         public static bool operator !=(TextureSize lhs, TextureSize rhs)
