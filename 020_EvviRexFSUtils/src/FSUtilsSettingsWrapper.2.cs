@@ -113,9 +113,13 @@ namespace EvviRex.FSUtils
                     {
                         return MSFSPath;
                     }
+                case FSVersion.FSX_SteamEdition:
+                    {
+                        return FSXSEPath;
+                    }
                 default:
                     {
-                        // FSX Steam Edition has no case here, so it also gets an empty string.
+                        // Any other version gets an empty string.
                         return string.Empty;
                     }
             }
