@@ -112,8 +112,7 @@ namespace EvviRex.FSUtils
 
         }
         /// <summary>
-        /// FSX Steam Edition has no branch here, so asking for it gives an empty string even when
-        /// FsxSePath is set; any version without a branch gets an empty string.
+        /// Any version without a branch here gets an empty string.
         /// </summary>
         public string GetFsFolder(FsVersion version)
         {
@@ -124,6 +123,10 @@ namespace EvviRex.FSUtils
             if (version == FsVersion.FSX)
             {
                 return FsxPath;
+            }
+            if (version == FsVersion.FSX_SteamEdition)
+            {
+                return FsxSePath;
             }
             if (version == FsVersion.Prepar3D)
             {
