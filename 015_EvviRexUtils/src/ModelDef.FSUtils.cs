@@ -576,8 +576,8 @@ namespace EvviRex.Utils
                 AddChildNode("Code", components[0].Replace("_MCXTMP_", "'#'"), newParam);
             }
             else {
-                AddChildNode("Code", components[1].Replace("_MCXTMP_", "'#'"), newParam);
-                AddChildNode("Lag", components[0], newParam);
+                AddChildNode("Code", components[components.Length - 1].Replace("_MCXTMP_", "'#'"), newParam);
+                AddChildNode("Lag", components[components.Length - 2], newParam);
             }
 
             return name;
@@ -587,21 +587,24 @@ namespace EvviRex.Utils
         {
             XmlNode param = UpdateAnimation(aGuid, aLength, aType, aTypeParam);
 
+            // Escape
+            aCondition = aCondition.Replace("'#'", "_MCXTMP_");
+
             string[] components = aCondition.Split(new[] {'#'}, StringSplitOptions.RemoveEmptyEntries);
 
             if (components.Length == 1) {
-                AddChildNode("Code", components[0], param);
+                AddChildNode("Code", components[0].Replace("_MCXTMP_", "'#'"), param);
                 return true;
             }
 
             if (components.Length == 2) {
-                AddChildNode("Code", components[1], param);
+                AddChildNode("Code", components[1].Replace("_MCXTMP_", "'#'"), param);
                 AddChildNode("Lag", components[0], param);
                 return true;
             }
 
             // Three or more parts keep only the last one as Code, drop any Lag, and return false.
-            AddChildNode("Code", components[components.Length - 1], param);
+            AddChildNode("Code", components[components.Length - 1].Replace("_MCXTMP_", "'#'"), param);
             return false;
         }
 

@@ -71,5 +71,17 @@ namespace EvviRex.Tests
             Assert.Equal("unknown", modelDef.FindAnimationName(Guid.Empty));
             Assert.Equal(new[] { "sample_door", "sample_gear" }, modelDef.GetAnimationNames());
         }
+
+        [Fact]
+        public void ModelDefFindsAnAnimationCodeAddedWithLag()
+        {
+            ModelDef.Instance.FromString(File.ReadAllText(Path.Combine("data", "015", "modeldef.xml")));
+            ModelDef modelDef = ModelDef.Instance;
+            string condition = "door#0.5#(L:DoorOpen, number) 100 *";
+
+            string name = modelDef.AddAnimationCode(Guid.NewGuid(), 100, "Sim", "AutoPlay", condition);
+
+            Assert.Equal(name, modelDef.FindAnimationCode(condition));
+        }
     }
 }
