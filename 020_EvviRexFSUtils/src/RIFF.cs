@@ -166,7 +166,7 @@ namespace EvviRex.FSUtils
                     {
                         ss.Data = this.riffReader.ReadBytes(riffFormatInfo[name].DataLength);
                     }
-                    this.ReadChildren(ss, length);
+                    this.ReadChildren(ss, length - riffFormatInfo[name].DataLength);
                 }
                 else
                 {
