@@ -66,8 +66,9 @@ namespace EvviRex.Utils.FS
                         child.Data = riffReader.ReadBytes(riffFormatInfo[name].DataLength);
                     }
 
-                    // and read the sub-sections if any
-                    ReadChildren(child, length);
+                    // and read the sub-sections if any; the length covers the fixed bytes already
+                    // read, and ReadChildren takes off 4 of those itself
+                    ReadChildren(child, length - riffFormatInfo[name].DataLength + 4);
                 }
                 else
                 {
