@@ -1220,7 +1220,7 @@ namespace EvviRex.scenProc
 			txtAF2Path.Size = new System.Drawing.Size(465, 20);
 			txtAF2Path.TabIndex = 17;
 			optP3Dv6.AutoSize = true;
-			optP3Dv6.Location = new System.Drawing.Point(18, 213);
+			optP3Dv6.Location = new System.Drawing.Point(6, 201);
 			optP3Dv6.Name = "optP3Dv6";
 			optP3Dv6.Size = new System.Drawing.Size(14, 13);
 			optP3Dv6.TabIndex = 32;
@@ -1247,7 +1247,7 @@ namespace EvviRex.scenProc
 			base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
 			base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			base.ClientSize = new System.Drawing.Size(538, 731);
-			base.Controls.Add(optP3Dv6);
+			grpAutoCompletion.Controls.Add(optP3Dv6);
 			base.Controls.Add(groupBox2);
 			base.Controls.Add(cmdP3Dv6);
 			base.Controls.Add(txtP3Dv6);
