@@ -492,9 +492,9 @@ namespace EvviRex.LibraryCreatorXML
 
 			ObjectReference modRef = _activeScenery.ObjectReferenceList[tvwMDL.SelectedNode.Index];
 
-			// The format follows the model's own version, not the library's. It matches the tree
-			// for FS2004.
-			if (modRef.Statistics.Version == FsVersion.FS2004)
+			// The format follows the model's own version, or the library's when the model was not
+			// read. It matches the tree for FS2004.
+			if ((modRef.Statistics != null ? modRef.Statistics.Version : _activeScenery.Version) == FsVersion.FS2004)
 			{
 				Clipboard.SetDataObject(GuidConverter.FSXtoFS2004(modRef.GUID));
 			}
@@ -627,9 +627,13 @@ namespace EvviRex.LibraryCreatorXML
                 if (f.ShowDialog() == DialogResult.OK)
                 {
                     objRef.GUID = f.GUID;
-                    objRef.Statistics.Guid = f.GUID;
+                    if (objRef.Statistics != null)
+                    {
+                        objRef.Statistics.Guid = f.GUID;
+                    }
 
                     PopulateTree();
+                    this.UpdateFormEnabled();
                 }
             }
         }

@@ -542,9 +542,9 @@ namespace EvviRex.LibraryCreatorXML
             {
                 EnsureParentSelected();
                 ObjectReference objRef = activeScenery.ObjectReferenceList[tvwMDL.SelectedNode.Index];
-                // The format follows the model's version, not the library's, and matches the GUID
-                // form shown in the tree.
-                if (objRef.Statistics.Version == FsVersion.FS2004)
+                // The format follows the model's version, or the library's when the model was not
+                // read, and matches the GUID form shown in the tree.
+                if ((objRef.Statistics != null ? objRef.Statistics.Version : activeScenery.Version) == FsVersion.FS2004)
                     Clipboard.SetDataObject(GuidConverter.FSXtoFS2004(objRef.GUID));
                 else
                     Clipboard.SetDataObject(objRef.GUID.ToString());
@@ -681,9 +681,11 @@ namespace EvviRex.LibraryCreatorXML
                     // Both are set because the tree shows the statistics GUID when present, while
                     // the reference GUID is what gets stored.
                     objRef.GUID = editForm.GUID;
-                    objRef.Statistics.Guid = editForm.GUID;
+                    if (objRef.Statistics != null)
+                        objRef.Statistics.Guid = editForm.GUID;
 
                     PopulateTree();
+                    UpdateFormEnabled();
                 }
             }
         }

@@ -108,6 +108,29 @@ public class LibraryCreatorTests : IDisposable
     }
 
     [Fact]
+    public void GuidOfAModelNotFoundIsCopiedAsTheTreeShowsIt()
+    {
+        var folder = TempFolder();
+        var model = Path.Combine(folder, "shed.mdl");
+        var xml = Path.Combine(folder, "lib.xml");
+        File.Copy(Path.Combine(Data, "shed.mdl"), model);
+        using (var form = NewLibrary(model))
+        using (var save = NewSaveForm(form))
+        {
+            Field<TextBox>(save, "txtXMLName").Text = xml;
+            Call(save, "SaveXML", true);
+        }
+        File.Delete(model);
+
+        using var opened = new MainForm(new[] { xml });
+        var tree = Field<TreeView>(opened, "tvwMDL");
+        tree.SelectedNode = tree.Nodes[0];   // drawn red: no statistics
+        Call(opened, "mnuCopyClip_Click", null, EventArgs.Empty);
+
+        Assert.Equal(tree.Nodes[0].Nodes[1].Text, "GUID: " + Clipboard.GetText());
+    }
+
+    [Fact]
     public void SaveCompilesBglAndWritesEzSceneryText()
     {
         var folder = TempFolder();
