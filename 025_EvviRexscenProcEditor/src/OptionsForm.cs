@@ -1472,7 +1472,7 @@ namespace EvviRex.scenProc.Editor {
             // optP3Dv6
             //
             optP3Dv6.AutoSize = true;
-            optP3Dv6.Location = new Point(18, 213);
+            optP3Dv6.Location = new Point(6, 201);
             optP3Dv6.Name = "optP3Dv6";
             optP3Dv6.Size = new Size(14, 13);
             optP3Dv6.TabIndex = 32;
@@ -1511,7 +1511,7 @@ namespace EvviRex.scenProc.Editor {
             AutoScaleDimensions = new SizeF(96F, 96F);
             AutoScaleMode = AutoScaleMode.Dpi;
             ClientSize = new Size(538, 811);
-            Controls.Add(optP3Dv6);
+            grpAutoCompletion.Controls.Add(optP3Dv6);
             Controls.Add(groupBox2);
             Controls.Add(cmdP3Dv6);
             Controls.Add(txtP3Dv6);
