@@ -95,7 +95,7 @@ public partial class TextureFilterEditor : FormMemory
     private void PicStepsOnMouseWheel(object sender, MouseEventArgs e)
     {
         // Wheel zoom moves in steps of 0.05 and stops near 0.1 and 2.0. The toolbar buttons call
-        // UpdateStepZoom directly in steps of 0.1 and do not check these limits.
+        // UpdateStepZoom directly in steps of 0.1, and zoom out stops before reaching zero.
         if (e.Delta > 0 && _stepZoom < 1.99f
             || e.Delta < 0 && _stepZoom > 0.1f)
         {
@@ -1201,7 +1201,8 @@ public partial class TextureFilterEditor : FormMemory
     {
         // A drag that ends on the connector it started from, or on empty space, makes no
         // connection. The pending connector is still cleared below.
-        if (_newConnectionConnector != null && _selectedConnector != null && _newConnectionConnector!=_selectedConnector)
+        if (_newConnectionConnector != null && _selectedConnector != null && _newConnectionConnector!=_selectedConnector
+            && (_newConnectionReverse ? _selectedConnector is OutputConnector : _selectedConnector is InputConnector))
         {
             // The reverse case started on an input, so the drop target is taken as the output. The
             // other case started on an output, so the drop target is cast as an input.
@@ -1473,18 +1474,22 @@ public partial class TextureFilterEditor : FormMemory
 
     private void tlstiRemoveSamplePoint_Click(object sender, EventArgs e)
     {
-        foreach (MlStep mlStep in _textureFilter.GetMlSteps())
+        // Iterates backwards because removing an item also removes it from SelectedItems.
+        for (int i = lstSamplePoints.SelectedItems.Count-1; i >=0; i--)
         {
-            // Iterates backwards because removing an item also removes it from SelectedItems.
-            for (int i = lstSamplePoints.SelectedItems.Count-1; i >=0; i--)
+            ListViewItem item = lstSamplePoints.SelectedItems[i];
+            SamplePoint point = (SamplePoint)item.Tag;
+            foreach (MlStep mlStep in _textureFilter.GetMlSteps())
             {
-                ListViewItem item = lstSamplePoints.SelectedItems[i];
-                mlStep.RemoveSamplePoint(item.Group.Header, (SamplePoint)item.Tag);
-                lstSamplePoints.Items.Remove(item);
+                // Each ML step holds its own copy of the point, so it is found by value.
+                SamplePoint? own = mlStep.Samples[item.Group.Header].Find(p => p.X == point.X && p.Y == point.Y && p.Class == point.Class);
+                if (own != null)
+                    mlStep.RemoveSamplePoint(item.Group.Header, own);
             }
-            InvalidatePicImage();
-            UpdateEnabled();
+            lstSamplePoints.Items.Remove(item);
         }
+        InvalidatePicImage();
+        UpdateEnabled();
     }
 
     private void tlstiRemoveAllSamplePoints_Click(object sender, EventArgs e)
@@ -1597,7 +1602,10 @@ public partial class TextureFilterEditor : FormMemory
 
     private void cmdStepZoomOut_ButtonClick(object sender, EventArgs e)
     {
-        UpdateStepZoom(-0.1f);
+        if (_stepZoom > 0.15f)
+        {
+            UpdateStepZoom(-0.1f);
+        }
     }
 
     private void cmdStepZoomIn_ButtonClick(object sender, EventArgs e)

@@ -222,6 +222,25 @@ public class ScenProcEditorTests : IDisposable
     }
 
     [Fact]
+    public void RemovingASamplePointRemovesItFromEveryMlStep()
+    {
+        Gdal.Initialize();
+        using var editor = new TextureFilterEditor();
+        editor.Show();
+        var chain = Get<TextureFilterChain>(editor, "_textureFilter");
+        Call(editor, "AddImageToList", chain.AddTestImage(Path.Combine(Data, "042", "ml.tif"), true));
+        for (int i = 0; i < 2; i++)
+            Call(editor, "MnuStepsItemClicked", editor, new ToolStripItemClickedEventArgs(new ToolStripMenuItem(new Svm().StepName())));
+        Get<ListView>(editor, "lstImages").Items[0].Selected = true;
+        Get<TabControl>(editor, "tabControl1").SelectedTab = Get<TabPage>(editor, "tabSamplePoints");
+        Wait(() => Get<bool>(editor, "_hasMlStep"));
+        Call(editor, "picImage_MouseClick", Get<Emgu.CV.UI.ImageBox>(editor, "picImage"), new MouseEventArgs(MouseButtons.Left, 1, 3, 1, 0));
+        Get<ListView>(editor, "lstSamplePoints").Items[0].Selected = true;
+        Call(editor, "tlstiRemoveSamplePoint_Click", editor, EventArgs.Empty);
+        Assert.Equal(new[] { 0, 0 }, chain.GetMlSteps().Select(s => s.Samples.Values.Sum(l => l.Count)));
+    }
+
+    [Fact]
     public void OptionsSavePathsAndSettingsOnlyWhenValid()
     {
         string sim = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scenproc025", "fsx")).FullName;
