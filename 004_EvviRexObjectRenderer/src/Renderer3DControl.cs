@@ -677,6 +677,12 @@ namespace EvviRex.ObjectRenderer
 
         private void tlstiAnimSlider_ValueChanged(object sender, EventArgs e)
         {
+            // A slider value that already matches the current time was set from code, not by the user.
+            if (this.currentObject != null && (int)this.previewHandler.Time == this.tlstiAnimSlider.Value)
+            {
+                return;
+            }
+
             this.SetAnimationFrame(this.tlstiAnimSlider.Value);
             this.RaiseAnimationStateChanged(this.animationRunning, this.tlstiAnimSlider.Value);
         }

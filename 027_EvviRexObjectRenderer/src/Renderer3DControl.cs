@@ -541,9 +541,13 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
             RaiseRepresentationChanged((int)representation);
         }
 
-        // A current object is required, and this is also reached from OnRepresentationChanged. A
-        // value without a matching button leaves all three unchecked but is still stored.
-        _currentObject.ActiveRepresentation = representation;
+        // Nothing is stored without a current object, and this is also reached from
+        // OnRepresentationChanged. A value without a matching button leaves all three unchecked
+        // but is still stored.
+        if (_currentObject != null)
+        {
+            _currentObject.ActiveRepresentation = representation;
+        }
         UpdateLodList();
         RefreshPreview();
     }
@@ -958,7 +962,10 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
 
     private void TxtAnimationFrameValidated(object sender, EventArgs e)
     {
-        SetAnimationFrame(Convert.ToDouble(sender.ToString()));
+        if (double.TryParse(sender.ToString(), out var frame))
+        {
+            SetAnimationFrame(frame);
+        }
     }
 
     /// <summary>
@@ -1112,6 +1119,12 @@ public partial class Renderer3DControl : UserControl, IReceiveObjectChanged, IRe
 
     private void SldAnimationValueChanged(object sender, EventArgs e)
     {
+        // A slider value that already matches the current time was set from code, not by the user.
+        if (_currentObject != null && (Int32)_previewHandler.Time == sldAnimation.Value)
+        {
+            return;
+        }
+
         SetAnimationFrame(sldAnimation.Value);
         // The broadcast carries the slider's integer value.
         RaiseAnimationStateChanged(_animationRunning, sldAnimation.Value);
