@@ -150,7 +150,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void TlstiSaveClick(object sender, EventArgs e)
         {
-            if (null == activeScenery)
+            if (null == activeScenery || !this.tlstiSave.Enabled)
                 return;
             this.cfgEditor.SaveFile(activeScenery.AircraftCfgPath);
         }
