@@ -224,10 +224,10 @@ public partial class AnimationEditorForm
 		for (int i = 0; i < lstAnims.Items.Count; i++)
 		{
 			Animation animation = lstAnims.Items[i].Tag as Animation;
-			// Only animations currently switched on in the renderer state are renamed; this relies
-			// on cmbAnimations having a selection, which FillAnimationCombo sets only when
+			// Only animations currently switched on in the renderer state are renamed; nothing is
+			// renamed without a selection in cmbAnimations, which FillAnimationCombo sets only when
 			// ModelDef has names.
-			if (_rendererState.GetAnimationState(animation))
+			if (cmbAnimations.SelectedItem != null && _rendererState.GetAnimationState(animation))
 			{
 				animation.Name = cmbAnimations.SelectedItem.ToString();
 			}
@@ -286,7 +286,7 @@ public partial class AnimationEditorForm
 		// follow; e.g. with min 10 and max 50, a time of 70 becomes 10.
 		if (time > sldAnimFrame.Maximum || time < sldAnimFrame.Minimum) {
 			time = sldAnimFrame.Minimum;
-			RaiseAnimationStateChanged(_animationRunning, time);
+			RaiseAnimationStateChanged(running, time);
 		}
 		_animationRunning = running;
 	    txtAnimFrame.Value = Convert.ToDecimal(time);
