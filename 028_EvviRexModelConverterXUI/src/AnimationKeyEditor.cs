@@ -582,6 +582,10 @@ namespace EvviRex.ModelConverterX.UI
             quat.Data[3] = Convert.ToDouble(txtW.Value);
 
             double length = quat.Length();
+            if (length == 0)
+            {
+                return;
+            }
             DisableKeyUpdate();
             txtX.Value = Convert.ToDecimal(quat.Data[0] / length);
             txtY.Value = Convert.ToDecimal(quat.Data[1] / length);
@@ -590,6 +594,7 @@ namespace EvviRex.ModelConverterX.UI
 
             DecomposeQuaternion();
             CheckNormalization();
+            UpdateKey();
 
             EnableKeyUpdate();
         }
