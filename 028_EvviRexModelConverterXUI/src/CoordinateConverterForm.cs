@@ -64,14 +64,17 @@ public class CoordinateConverterForm : FormMemory
     {
         // Each assignment that changes a value raises ValueChanged, because the designer has
         // already attached the handlers, so every line recalculates all fields once.
-        txtLatRef.Value = Convert.ToDecimal(ModelConverterXUISettings.Default.LastLatitude);
-        txtLonRef.Value = Convert.ToDecimal(ModelConverterXUISettings.Default.LastLongitude);
-        txtAltRef.Value = Convert.ToDecimal(ModelConverterXUISettings.Default.LastAltitude);
+        var lastLatitude = Convert.ToDecimal(ModelConverterXUISettings.Default.LastLatitude);
+        var lastLongitude = Convert.ToDecimal(ModelConverterXUISettings.Default.LastLongitude);
+        var lastAltitude = Convert.ToDecimal(ModelConverterXUISettings.Default.LastAltitude);
+        txtLatRef.Value = lastLatitude;
+        txtLonRef.Value = lastLongitude;
+        txtAltRef.Value = lastAltitude;
 
         // Reference and secondary start equal, so flat and geocentric offsets begin at zero.
-        txtLatPos.Value = Convert.ToDecimal(ModelConverterXUISettings.Default.LastLatitude);
-        txtLonPos.Value = Convert.ToDecimal(ModelConverterXUISettings.Default.LastLongitude);
-        txtAltPos.Value = Convert.ToDecimal(ModelConverterXUISettings.Default.LastAltitude);
+        txtLatPos.Value = lastLatitude;
+        txtLonPos.Value = lastLongitude;
+        txtAltPos.Value = lastAltitude;
     }
 
     private void UpdateCoordinates(UpdateSource updateFrom)
@@ -79,6 +82,8 @@ public class CoordinateConverterForm : FormMemory
         // Unhooks every ValueChanged handler so that writing the result fields below does not
         // raise those handlers again and start a recursive update.
         DisableValueChanged();
+        try
+        {
 
         // Vector3D holds longitude in X, latitude in Y and altitude in Z, the reverse of the
         // on-screen order.
@@ -145,9 +150,13 @@ public class CoordinateConverterForm : FormMemory
         ModelConverterXUISettings.Default.LastLatitude = point.Y;
         ModelConverterXUISettings.Default.LastAltitude = point.Z;
 
-        // Handlers are re-attached only here, so an exception anywhere above leaves all fields
-        // unhooked and the form stops recalculating.
-        EnableValueChanged();
+        }
+        finally
+        {
+            // Handlers are re-attached here even when an exception is thrown above, so the form
+            // keeps recalculating.
+            EnableValueChanged();
+        }
     }
 
     /// <summary>
