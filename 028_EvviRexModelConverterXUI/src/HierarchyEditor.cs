@@ -1361,6 +1361,7 @@ public partial class HierarchyEditor : FormMemory, IReceiveObjectChanged, ITrans
     {
         var selectedModel = lstSceneGraph.SelectedObjects[0] as SceneGraphNode;
         // The duplicate is added beside the original under the same parent.
+        if (selectedModel.Parent == null) return;
         selectedModel.Parent.AddChild(selectedModel.Clone());
         RaiseObjectChanged(ObjectChangeLevel.GeometryChanged, "Duplicate node");
     }
