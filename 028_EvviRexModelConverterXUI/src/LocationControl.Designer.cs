@@ -171,7 +171,7 @@ namespace EvviRex.ModelConverterX.UI
             txtScale.Name = "txtScale";
             txtScale.Size = new System.Drawing.Size(111, 23);
             txtScale.TabIndex = 11;
-            txtScale.Value = new decimal(new int[] { 1, 0, 0, 327680 });
+            txtScale.Value = new decimal(new int[] { 1, 0, 0, 0 });
             txtScale.ValueChanged += new System.EventHandler(txtScale_ValueChanged);
             // 
             // cmdSaveLocation
