@@ -71,6 +71,7 @@ public class MaterialEditorForm : FormMemory, IReceiveObjectChanged,
 
     public void OnRepresentationChanged(int representation)
     {
+        _objRepresentation = _obj?.GetOnlyActiveRepresentation();
         UpdateList();
         ResetSkipTextures();
     }
