@@ -495,6 +495,7 @@ namespace EvviRex.ModelConverterX.UI
             // The six assignments below each fire UpdateBoundingBox, which rebuilds BBOX from all
             // six controls. Early calls mix new and old values, but after the last one the section
             // holds exactly the six values read here.
+            if (bboxSection != null)
             using (BinaryReader br = new BinaryReader(new MemoryStream(bboxSection.Data)))
             {
                 this.txtBBoxXmin.Value = Convert.ToDecimal(br.ReadSingle());
@@ -589,6 +590,7 @@ namespace EvviRex.ModelConverterX.UI
             }
 
             RiffSection bboxSection = this._mdlObject.FindChild("BBOX");
+            if (bboxSection != null)
             using (MemoryStream ms = new MemoryStream())
             {
                 BinaryWriter br = new BinaryWriter(ms);

@@ -687,6 +687,15 @@ public class ModelConverterTests : IDisposable
     }
 
     [Fact]
+    public void MdlTweakerOpensAnMdlWithoutBoundingBox()
+    {
+        var tweaker = Tool<MdlTweakerForm>("MDL tweaker...");
+        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("047/quad9.mdl"));   // FS2004: no BBOX section
+        Get<NumericUpDown>(tweaker, "txtBBoxXmax").Value = 5;
+        Assert.Equal(Path.Combine(_dir, "quad9.mdl"), Get<TextBox>(tweaker, "txtMDLFile").Text);
+    }
+
+    [Fact]
     public void MissingTextureFinderReportsTheTexturesItCannotFind()
     {
         TwoQuads();
