@@ -54,8 +54,10 @@ namespace EvviRex.ModelConverterX.UI
 		public void AddLibrary(string filename)
 		{
 			string name = Path.GetFileName(filename);
-			// Keys are file names without folders, so adding two libraries with the same file name
-			// from different folders throws on Add.
+			// Keys are file names without folders. A file already listed is not added again; another
+			// library with a file name already listed is listed by its full path.
+			if (this.libraryPaths.ContainsValue(filename)) { return; }
+			if (this.libraryPaths.ContainsKey(name)) { name = filename; }
 			this.libraryPaths.Add(name, filename);
 			this.lstLibraries.Items.Add(name);
 
