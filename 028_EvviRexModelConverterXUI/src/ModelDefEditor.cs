@@ -117,7 +117,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             // The +1 starts the search past the caret. Otherwise a caret already on a match would
             // find that same match again.
-            FindAndGotoText(tlstiSearchText.Text, xmlEditor.ActiveTextAreaControl.Caret.Offset + 1, false);
+            FindAndGotoText(tlstiSearchText.Text, Math.Min(xmlEditor.ActiveTextAreaControl.Caret.Offset + 1, xmlEditor.Document.TextLength), false);
         }
 
         private void FindAndGotoText(string findText, int startIndex, bool backwards)
