@@ -63,6 +63,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void cmdMove_Click(object sender, EventArgs e)
         {
+            if (_objectModel == null) return;
            
             double dx = Convert.ToDouble(this.txtXMove.Value);
             double dy = Convert.ToDouble(this.txtYMove.Value);
@@ -87,6 +88,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void cmdCenter_Click(object sender, EventArgs e)
         {
+            if (_objectModel == null) return;
             // The fields get the negated bounding-box centre, so Move brings the centre to the
             // origin. With "Ignore Z" checked the Z field keeps its current value.
             var objBox = _objectModel.GetBoundingBox(0, false);
@@ -101,6 +103,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void cmdSnapToGround_Click(object sender, EventArgs e)
         {
+            if (_objectModel == null) return;
             // Only Z is set, to the negated lowest point. Example: min Z of -2.5 gives 2.5,
             // placing the bottom at zero.
             var objBox = _objectModel.GetBoundingBox(0, false);
@@ -124,8 +127,8 @@ namespace EvviRex.ModelConverterX.UI
 		
 		public void OnObjectChanged(ObjectChangeLevel level, object obj, object sender, string changeDescription)
         {
-            // Non-ObjectModel senders leave this null, and later button clicks would then fail on
-            // it.
+            // Non-ObjectModel senders, such as a cleared object, leave this null, and the buttons
+            // then do nothing.
             _objectModel = obj as ObjectModel;
         }
 
