@@ -371,7 +371,7 @@ namespace EvviRex.ModelConverterX.UI
             txtOverrideBBoxMaxY.Enabled = chkOverrideBoundingBox.Checked;
             txtOverrideBBoxMaxZ.Enabled = chkOverrideBoundingBox.Checked;
 
-            if (!_inInit)
+            if (!_inInit && _objectModel != null)
             {
                 _objectModel.DoOverrideBoundingBox = chkOverrideBoundingBox.Checked;
                 RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Bounding box override changed");
@@ -382,7 +382,7 @@ namespace EvviRex.ModelConverterX.UI
         {
             txtOverrideRadius.Enabled = chkOverrideRadius.Checked;
 
-            if (!_inInit)
+            if (!_inInit && _objectModel != null)
             {
                 _objectModel.DoRadiusOverride = chkOverrideRadius.Checked;
                 RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Radius override changed");
@@ -391,7 +391,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void txtOverrideRadius_ValueChanged(object sender, EventArgs e)
         {
-            if (!_inInit)
+            if (!_inInit && _objectModel != null)
             {
                 _objectModel.OverrideRadius = Convert.ToDouble(txtOverrideRadius.Value);
                 RaiseObjectChanged(ObjectChangeLevel.MinorChange, _objectModel, "Radius override changed");
@@ -430,7 +430,7 @@ namespace EvviRex.ModelConverterX.UI
 
         private void UpdateOverrideBoundingBox()
         {
-            if (!_inInit)
+            if (!_inInit && _objectModel != null)
             {
                 // Both corners are rebuilt from all six fields on any single change, so editing
                 // one axis also writes the current values of the other five.
