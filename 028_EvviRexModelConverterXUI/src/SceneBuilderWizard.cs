@@ -168,28 +168,32 @@ namespace EvviRex.ModelConverterX.UI
 			lblMissing.Text = "Missing objects: ?";
 			UpdateEnabled(true);
 			processing = true;
-			foreach (string s in lstBGLFiles.Items) {
-				builder.AddBglFile(s);
+			Scenery scen;
+			try {
+				foreach (string s in lstBGLFiles.Items) {
+					builder.AddBglFile(s);
+				}
+				if (chkLimitArea.Checked) {
+					BoundingBox bb = new BoundingBox();
+					// The box holds longitude as X and latitude as Y, with Z left at 0.
+					bb.Min = new Vector3D(Convert.ToDouble(txtMinLon.Value),Convert.ToDouble(txtMinLat.Value),0);
+					bb.Max = new Vector3D(Convert.ToDouble(txtMaxLon.Value),Convert.ToDouble(txtMaxLat.Value),0);
+					builder.LimitArea(bb);
+				}
+				scen = builder.GenerateScene(chkRoundEarthInput.Checked, chkRoundEarthOutput.Checked, chkOnlyHighestLOD.Checked);
+				lblPlaced.Text = "Placed objects: " + builder.PlacedObjects();
+				lblMissing.Text = "Missing objects: " + builder.MissingObjects();
+				// The file list is emptied after each run, so the next run starts from a fresh list of
+				// files.
+				lstBGLFiles.Items.Clear();
+			} finally {
+				progressBar.Value = 0;
+				lblProgress.Text = "";
+				UpdateEnabled(false);
+				// processing is cleared only after the bar has been reset, so late messages cannot
+				// refill it.
+				processing = false;
 			}
-			if (chkLimitArea.Checked) {
-				BoundingBox bb = new BoundingBox();
-				// The box holds longitude as X and latitude as Y, with Z left at 0.
-				bb.Min = new Vector3D(Convert.ToDouble(txtMinLon.Value),Convert.ToDouble(txtMinLat.Value),0);
-				bb.Max = new Vector3D(Convert.ToDouble(txtMaxLon.Value),Convert.ToDouble(txtMaxLat.Value),0);
-				builder.LimitArea(bb);
-			}
-			var scen = builder.GenerateScene(chkRoundEarthInput.Checked, chkRoundEarthOutput.Checked, chkOnlyHighestLOD.Checked);
-			lblPlaced.Text = "Placed objects: " + builder.PlacedObjects();
-			lblMissing.Text = "Missing objects: " + builder.MissingObjects();
-			// The file list is emptied after each run, so the next run starts from a fresh list of
-			// files.
-			lstBGLFiles.Items.Clear();
-			progressBar.Value = 0;
-			lblProgress.Text = "";
-			UpdateEnabled(false);
-			// processing is cleared only after the bar has been reset, so late messages cannot
-			// refill it.
-			processing = false;
 			// A model must be active before ObjectChanged is raised, because that event passes
 			// scen.ActiveObjectModel.
 			scen.ActivateFirstModel();
