@@ -282,6 +282,7 @@ namespace EvviRex.ModelConverterX.UI
 			var tr = new AllTextureReader();
 			_tex = tr.Read(filename);
 			SetTexture();
+			UpdateEnabled();
 		}
 
 		/// <summary>
@@ -528,10 +529,11 @@ namespace EvviRex.ModelConverterX.UI
 		private void UpdateEnabled()
 		{
 			// Invert, export and import all act on a single channel, so they are off while the
-			// combined RGB view is selected.
-			cmdInvertChannel.Enabled = cmdRGB.Checked == false;
-			cmdExportChannel.Enabled = cmdRGB.Checked == false;
-			cmdImportChannel.Enabled = cmdRGB.Checked == false;
+			// combined RGB view is selected or no texture is loaded. Invert and import change the
+			// texture, so they also stay off in view-only mode.
+			cmdInvertChannel.Enabled = cmdRGB.Checked == false && _tex != null && _viewOnlyMode == false;
+			cmdExportChannel.Enabled = cmdRGB.Checked == false && _tex != null;
+			cmdImportChannel.Enabled = cmdRGB.Checked == false && _tex != null && _viewOnlyMode == false;
 		}
 
 		/// <summary>
@@ -608,7 +610,7 @@ namespace EvviRex.ModelConverterX.UI
 			using var dlgSave = new SaveFileDialog
 			{
 				Title = "Select file to save channel to",
-				FileName = Path.ChangeExtension(_lastFile, ".bmp").Replace(".bmp", "_" + GetActiveChannel() + ".bmp")
+				FileName = Path.ChangeExtension(_lastFile ?? _tex.Path, ".bmp")?.Replace(".bmp", "_" + GetActiveChannel() + ".bmp")
 			};
 
 			if (dlgSave.ShowDialog() == DialogResult.OK)
