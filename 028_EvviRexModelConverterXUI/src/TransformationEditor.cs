@@ -221,6 +221,7 @@ namespace EvviRex.ModelConverterX.UI
             // changes while the angles stay the same.
             this.ComposeMatrix();
             this.UpdateFormMatrix();
+            this.RaiseObjectChanged();
         }
 
         #endregion
