@@ -53,6 +53,7 @@ namespace EvviRex.ModelConverterX.UI
             if (_obj.ModelPartList.Contains(_part) == false)
             {
                 this.Close();
+                return;
             }
             this.FillGrid();
         }
@@ -296,14 +297,16 @@ namespace EvviRex.ModelConverterX.UI
         #endregion
 
         /// <summary>
-        /// Every edited cell must parse as a float. Cancelling the event keeps focus in the cell
+        /// Every edited cell must parse as a float, and bone index cells as an integer. Cancelling the event keeps focus in the cell
         /// until the value is fixed, and the row's error text shows why. Parsing uses the current
         /// culture.
         /// </summary>
         private void grdData_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
         {
             float result = 0;
-            if (!float.TryParse(e.FormattedValue.ToString(), out result))
+            int intResult = 0;
+            if (!float.TryParse(e.FormattedValue.ToString(), out result) ||
+                (this.grdData.Columns[e.ColumnIndex].Name.StartsWith("bi") && !int.TryParse(e.FormattedValue.ToString(), out intResult)))
             {
                 e.Cancel = true;
                 this.grdData.Rows[e.RowIndex].ErrorText = "Value not valid";
