@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using EvviRex.Coordinates;
 using EvviRex.Geometry;
 using EvviRex.Interfaces.Interfaces;
@@ -94,9 +95,9 @@ namespace EvviRex.Object.Writer
          WriteMaterials(obj.MaterialList);
 
          _outFile.WriteLine("OBJECT WORLD");
-         // The kid count includes parts skipped below as empty LODs, so it can exceed the number
+         // The kid count leaves out parts skipped below as empty LODs, so it matches the number
          // of POLY objects written.
-         _outFile.WriteLine("kids {0}", obj.ModelPartList.Count);
+         _outFile.WriteLine("kids {0}", obj.ModelPartList.Count(x => !x.EmptyLod));
 
          foreach(var p in obj.ModelPartList)
          {
@@ -129,7 +130,7 @@ namespace EvviRex.Object.Writer
             var sc = m.SpecularColor;
                 // Material names come from their list position, which is also the index written
                 // after "mat" on each surface.
-                _outFile.WriteLine("MATERIAL \"mat{0}\" rgb {1} {2} {3} amb {4} {5} {6} emis {7} {8} {9} spec {10} {11} {12} shi {13} trans {14}"
+                _outFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "MATERIAL \"mat{0}\" rgb {1} {2} {3} amb {4} {5} {6} emis {7} {8} {9} spec {10} {11} {12} shi {13} trans {14}"
                                    , materialList.IndexOf(m)
                                    , dc.r, dc.g, dc.b
                                    , ac.r, ac.g, ac.b
@@ -137,7 +138,7 @@ namespace EvviRex.Object.Writer
                                    , sc.r, sc.g, sc.b
                                    , 0
                                    , (1.0 - dc.a)
-                                   );
+                                   ));
          }
       }
 

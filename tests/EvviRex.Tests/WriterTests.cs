@@ -135,6 +135,17 @@ public class WriterTests : IDisposable
         Assert.False(File.Exists(Path.Combine(_folder, "_MCX_temp.asm")));
     }
 
+    /// <summary>An empty LOD writes no object, so the WORLD's kid count leaves it out.</summary>
+    [Fact]
+    public void Ac3dCountsNoKidForAnEmptyLod()
+    {
+        var model = Box();
+        model.RootNode.AddChild(new ModelPart { Lod = 5, EmptyLod = true });
+        var file = Path.Combine(_folder, "box.ac");
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, file, ShortFormat.AC3D, false);
+        Assert.Equal("kids 2", File.ReadAllLines(file).First(l => l.StartsWith("kids")));
+    }
+
     [Theory]
     [InlineData(MultipleRepresentationPreference.PreferExternalModel, "box.ac", 12)]
     [InlineData(MultipleRepresentationPreference.PreferInternalModel, "box.ac", 1)]
