@@ -166,9 +166,9 @@ namespace EvviRex.Object.Writer
 
         private void CreateInterpolationTable(int index, int animIndex, int factor, int startValue, int maxValue, int maxEntries)
         {
-            // Roughly 65536 divided by length and factor, rounded up and capped; for example
+            // Roughly 65536 divided by length + 1 and factor, rounded up and capped; for example
             // length 2047 with factor 4 gives ceil(8.0) = 8 entries.
-            int tableEntries = Convert.ToInt32(Math.Min(maxEntries, Math.Ceiling(65536 / _animationLength[animIndex] / factor)));
+            int tableEntries = Convert.ToInt32(Math.Min(maxEntries, Math.Ceiling(65536 / (_animationLength[animIndex] + 1) / factor)));
             // The count word is twice the entry count, which ReadNumberOfTableEntries divides back
             // by 2.
             _subAsm.AddLine(index++, "dw " + (tableEntries * 2).ToString());
