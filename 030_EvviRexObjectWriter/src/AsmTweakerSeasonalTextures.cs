@@ -113,10 +113,10 @@ public class AsmTweakerSeasonalTextures
                         {
                             var from = _seasonSettings.GetStartDay(season);
                             var to = _seasonSettings.GetEndDay(season);
-                            written.Add($"IFIN1 seasTex_{textureIndex}_{conditionCount}, 038Ah, {from}, {to}");
+                            written.Add($"IFIN1 seasTex_{textureIndex}_{i}_{conditionCount}, 038Ah, {from}, {to}");
                             written.Add($"MATERIAL {split[1]}, {_textureIndices[season]}");
-                            written.Add($"JUMP seasTex_{textureIndex}_continue");
-                            written.Add($"seasTex_{textureIndex}_{conditionCount} label word");
+                            written.Add($"JUMP seasTex_{textureIndex}_{i}_continue");
+                            written.Add($"seasTex_{textureIndex}_{i}_{conditionCount} label word");
                             conditionCount++;
                         }
                     }
@@ -126,7 +126,7 @@ public class AsmTweakerSeasonalTextures
                         written.Add($"MATERIAL {split[1]}, {_textureIndices[_crossOverSeason]}");
                     }
 
-                    written.Add($"seasTex_{textureIndex}_continue label word");
+                    written.Add($"seasTex_{textureIndex}_{i}_continue label word");
                     _asmFile.Lines.RemoveAt(i);
                     _asmFile.Lines.InsertRange(i, written);
                     // Skips past the inserted block so its own MATERIAL lines are not processed
@@ -202,9 +202,9 @@ public class AsmTweakerSeasonalTextures
                 _seasons.Add(season);
             }
 
-            // Checked for every season, active or not; a later wrapping season overwrites an
+            // Checked for active seasons only; a later wrapping season overwrites an
             // earlier one.
-            if (seasonSettings.GetEndDay(season) < seasonSettings.GetStartDay(season))
+            if (seasonSettings.IsActive(season) && seasonSettings.GetEndDay(season) < seasonSettings.GetStartDay(season))
             {
                 _crossOverSeason = season;
             }
