@@ -41,6 +41,15 @@ public class AsmTweakerUnlimitedExport
     {
         int fromIndex = _asmFile.FindFirstLineContaining("model_shadow label BGLCODE", true);
         int toIndex = _asmFile.FindFirstLineContaining("LOD_0L label BGLCODE", true);
+        foreach (var endLabel in new[] { "crash_model", "Landing_Lights" })
+        {
+            int otherIndex = _asmFile.FindFirstLineContaining($"{endLabel} label BGLCODE", true);
+            if (otherIndex != -1)
+            {
+                toIndex = Math.Min(toIndex, otherIndex);
+            }
+        }
+
         int callCount = 0;
         for (int i = fromIndex; i < toIndex; i++)
         {
