@@ -321,8 +321,8 @@ namespace EvviRex.Object.Writer
                     animChannel.ScalingKeys.Add(new VectorKey(0, new Vector3(1)));
                     break;
                 case AnimationType.Scale:
-                    // This fallback uses the origin rather than the node's translation as it is.
-                    animChannel.PositionKeys.Add(new VectorKey(0, new Vector3(0)));
+                    // This fallback uses the node's translation as it is.
+                    animChannel.PositionKeys.Add(new VectorKey(0, new Vector3(translation.X, translation.Y, translation.Z)));
                     animChannel.RotationKeys.Add(new QuaternionKey(0, new System.Numerics.Quaternion(0, 0, 0, 1)));
                     animChannel.ScalingKeys.AddRange(GetScaleKeys(animation, scale));
                     break;
