@@ -115,12 +115,12 @@ namespace EvviRex.Object.Writer
             const double unit = 1.0 / 32.0; // 0.03125
 
             var lonMin = Convert.ToInt32(Math.Floor(bbox.Min.X / unit));
-            var lonMax = Convert.ToInt32(Math.Ceiling(bbox.Max.X / unit));
+            var lonMax = Convert.ToInt32(Math.Floor(bbox.Max.X / unit)) + 1;
             var latMin = Convert.ToInt32(Math.Floor(bbox.Min.Y / unit));
-            var latMax = Convert.ToInt32(Math.Ceiling(bbox.Max.Y / unit));
+            var latMax = Convert.ToInt32(Math.Floor(bbox.Max.Y / unit)) + 1;
             int poolIndex = -1;
-            // The upper bounds are exclusive and come from Ceiling, so a placement lying exactly
-            // on a max edge that is a multiple of 1/32 falls outside every cell.
+            // The upper bounds are exclusive and lie one past the cell holding the max edge, so a
+            // placement lying exactly on a max edge that is a multiple of 1/32 still falls in a cell.
             for (var lat = latMin; lat < latMax; ++lat)
             {
                 for (var lon = lonMin; lon < lonMax; ++lon)

@@ -123,6 +123,18 @@ public class WriterTests : IDisposable
             Assert.Equal(12, Triangles(Read(ObjectReaderType.XObj, Path.Combine(_folder, "objects", "box_000.obj"))));
     }
 
+    /// <summary>A placement on a 1/32 degree grid line, so on the top edge of the placements' box, is written.</summary>
+    [Fact]
+    public void DsfKeepsAPlacementOnAGridLine()
+    {
+        var scenery = PlacedBox();
+        scenery.PlacementList[0].Latitude = 52.125;
+        scenery.PlacementList[0].Longitude = 4.25;
+        new AllSceneryWriter(new SceneryWriterFactory(new TextureSearcher(), Cache), new Rethrow()).Write(scenery, Path.Combine(_folder, "box.dsf"), ShortFormat.DSF, false);
+        var file = Directory.GetFiles(_folder, "*.dsf", SearchOption.AllDirectories).Single();
+        Assert.Equal(2, Read(ObjectReaderType.Dsf, file).PlacementList.Count);
+    }
+
     /// <summary>Exporting again with the kept .asm there already overwrites it.</summary>
     [Fact]
     public void Mdl9KeepsTheAsmOfASecondExport()
