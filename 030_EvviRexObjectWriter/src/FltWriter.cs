@@ -332,8 +332,8 @@ public class FltWriter : ObjectWriter
         _fltFile.Write((ushort)80);
         _fltFile.Write(LimitString(name, 8));
         _fltFile.Write(0);
-        _fltFile.Write((short)mat.ZBias);
-        if (mat.DoubleSided)
+        _fltFile.Write((short)(mat?.ZBias ?? 0));
+        if (mat?.DoubleSided == true)
         {
             _fltFile.Write((byte)1);
         }
@@ -345,7 +345,7 @@ public class FltWriter : ObjectWriter
         _fltFile.Write((ushort)0);
         _fltFile.Write((ushort)0);
         _fltFile.Write((byte)0);
-        if (mat.HasTransparency())
+        if (mat?.HasTransparency() == true)
         {
             _fltFile.Write((byte)1);
         }

@@ -158,6 +158,17 @@ public class WriterTests : IDisposable
         Assert.Equal("kids 2", File.ReadAllLines(file).First(l => l.StartsWith("kids")));
     }
 
+    /// <summary>A part without a material is written with the default face settings.</summary>
+    [Fact]
+    public void FltWritesAPartWithoutMaterial()
+    {
+        var model = Box();
+        ObjectModel.GetPart(model.RootNode, null, 100)!.AddTriangles(ObjectCreator.Box(1, 1, 1));
+        var file = Path.Combine(_folder, "box.flt");
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, file, ShortFormat.FLT, false);
+        Assert.Equal(36, Triangles(Read(ObjectReaderType.Flt, file)));
+    }
+
     [Theory]
     [InlineData(MultipleRepresentationPreference.PreferExternalModel, "box.ac", 12)]
     [InlineData(MultipleRepresentationPreference.PreferInternalModel, "box.ac", 1)]
