@@ -352,7 +352,7 @@ public class GlTfWriter : ObjectWriter
         xmlFile.WriteLine(@"  <LODS>");
         foreach (var lod in model.GetLods())
         {
-            xmlFile.WriteLine("    <LOD minSize=\"" + LodCalculator.LodToMinimumSize(lod, limitSizeBasedOnVertexCount, statistics.GetStatisticsLod(lod).Vertices).ToString(System.Globalization.NumberFormatInfo.InvariantInfo) + "\" ModelFile=\"" + GetLodModelName(objFilename, lodNum) + @""">");
+            xmlFile.WriteLine("    <LOD minSize=\"" + LodCalculator.LodToMinimumSize(lod, limitSizeBasedOnVertexCount, statistics.GetStatisticsLod(lod).Vertices).ToString(System.Globalization.NumberFormatInfo.InvariantInfo) + "\" ModelFile=\"" + (model.GetNumberOfLods() > 1 ? GetLodModelName(objFilename, lodNum) : objFilename) + @""">");
             for (var i = 0; i < attachObjects.Count; i++)
             {
                 if (attachObjects[i].Lod == lod) {
@@ -428,7 +428,7 @@ public class GlTfWriter : ObjectWriter
                     skinIndex++;
                 }
             }
-            else if (node is AttachedPlatform platform)
+            else if (_msfsVersion != FsVersion.Unknown && node is AttachedPlatform platform)
             {
                 var runwayAsPart = platform.AsModelPart(0, 0, 0, MaterialType.Invisible);
                 _meshDictionary.Add(runwayAsPart, meshIndex);
@@ -1684,7 +1684,7 @@ public class GlTfWriter : ObjectWriter
         skin.Add(new JProperty("inverseBindMatrices", WriteBonePoseMatrices(part)));
 
         var poseIndices = part.GetBonePoseIndices();
-        skin.Add(new JProperty("skeleton", poseIndices[0]));
+        skin.Add(new JProperty("skeleton", GetBoneNodes(poseIndices)[0]));
         skin.Add(new JProperty("joints", new JArray(GetBoneNodes(poseIndices))));
     }
 

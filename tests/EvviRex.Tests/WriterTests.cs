@@ -135,6 +135,26 @@ public class WriterTests : IDisposable
         Assert.Equal(2, Read(ObjectReaderType.Dsf, file).PlacementList.Count);
     }
 
+    /// <summary>A plain glTF has no platform mesh, so the parts after a platform keep their meshes.</summary>
+    [Fact]
+    public void GltfPartsAfterAPlatformKeepTheirMeshes()
+    {
+        var model = new ObjectModel(UpAxis.RightHandedZUp, 100) { Name = "box" };
+        // The platform rides on a lift, so it stays ahead of the parts in the scene graph.
+        var lift = new SceneGraphNode();
+        var animation = new Geometry.Animation { Name = "lift", Type = Geometry.AnimationType.Position, Length = 10 };
+        animation.AddKey(new Geometry.AnimationKeyTranslation(0, 0, 0, 0));
+        animation.AddKey(new Geometry.AnimationKeyTranslation(10, 0, 0, 5));
+        lift.TransformItems.Add(animation);
+        lift.AddChild(new AttachedPlatform(false) { Name = "deck", Width = 4, Length = 4 });
+        model.RootNode.AddChild(lift);
+        model.GetPart(model.RootNode, new Material(1, 0, 0))!.AddTriangles(ObjectCreator.Box(2, 4, 3));
+        model.GetPart(model.RootNode, new Material(0, 1, 0))!.AddTriangles(ObjectCreator.Box(1, 1, 6));
+        var file = Path.Combine(_folder, "box.gltf");
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, file, ShortFormat.GLTF, false);
+        Assert.Equal(24, Triangles(Read(ObjectReaderType.glTf, file)));
+    }
+
     /// <summary>Exporting again with the kept .asm there already overwrites it.</summary>
     [Fact]
     public void Mdl9KeepsTheAsmOfASecondExport()
