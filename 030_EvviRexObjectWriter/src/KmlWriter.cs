@@ -36,6 +36,7 @@ public class KmlWriter : SceneryWriter
         _kmlWriter = new StreamWriter(filename);
         _kmlWriter.WriteLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
         _kmlWriter.WriteLine("<kml xmlns=\"http://www.opengis.net/kml/2.2\">");
+        _kmlWriter.WriteLine("<Document>");
         // Write the scenery object list
         foreach (var objModel in scenery.ObjectModelList)
         {
@@ -57,6 +58,7 @@ public class KmlWriter : SceneryWriter
             }
         }
 
+        _kmlWriter.WriteLine("</Document>");
         _kmlWriter.WriteLine("</kml>");
         _kmlWriter.Close();
         ObjectWriterSettings.Default.WriteTextures = oldWriteTextures;
@@ -99,22 +101,21 @@ public class KmlWriter : SceneryWriter
         }
 
         _kmlWriter.WriteLine($"      <Location>");
-        // Numbers are formatted with the current culture; under a culture with a decimal comma the
-        // values would not parse as KML numbers.
-        _kmlWriter.WriteLine($"        <longitude>{placement.Longitude}</longitude>");
-        _kmlWriter.WriteLine($"        <latitude>{placement.Latitude}</latitude>");
-        _kmlWriter.WriteLine($"        <altitude>{placement.Altitude}</altitude>");
+        // Numbers are formatted with the invariant culture so they parse as KML numbers.
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <longitude>{placement.Longitude}</longitude>"));
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <latitude>{placement.Latitude}</latitude>"));
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <altitude>{placement.Altitude}</altitude>"));
         _kmlWriter.WriteLine($"      </Location>");
         _kmlWriter.WriteLine($"      <Orientation>");
-        _kmlWriter.WriteLine($"        <heading>{placement.Heading}</heading>");
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <heading>{placement.Heading}</heading>"));
         // Pitch is written as KML tilt, and one uniform Scale value is used for all three axes.
-        _kmlWriter.WriteLine($"        <tilt>{placement.Pitch}</tilt>");
-        _kmlWriter.WriteLine($"        <roll>{placement.Roll}</roll>");
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <tilt>{placement.Pitch}</tilt>"));
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <roll>{placement.Roll}</roll>"));
         _kmlWriter.WriteLine($"      </Orientation>");
         _kmlWriter.WriteLine($"      <Scale>");
-        _kmlWriter.WriteLine($"        <x>{placement.Scale}</x>");
-        _kmlWriter.WriteLine($"        <y>{placement.Scale}</y>");
-        _kmlWriter.WriteLine($"        <z>{placement.Scale}</z>");
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <x>{placement.Scale}</x>"));
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <y>{placement.Scale}</y>"));
+        _kmlWriter.WriteLine(FormattableString.Invariant($"        <z>{placement.Scale}</z>"));
         _kmlWriter.WriteLine($"      </Scale>");
         _kmlWriter.WriteLine($"    </Model>");
         _kmlWriter.WriteLine($"  </Placemark>");
