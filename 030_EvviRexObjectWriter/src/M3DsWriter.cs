@@ -55,8 +55,8 @@ public class M3DsWriter : ObjectWriter
         _m3dsFile.Write((float)39.37008);
         foreach (var part in obj.ModelPartList)
         {
-            // Empty-LOD parts are not written, but GetEditLength still counts their length, so the
-            // declared size would then differ from the written bytes.
+            // Empty-LOD parts are not written, and GetEditLength skips them as well, so the
+            // declared size matches the written bytes.
             if (part.EmptyLod) continue;
             // IndexOf is used for the index so the generated two-letter object name follows the
             // part's position in the list.
@@ -223,7 +223,7 @@ public class M3DsWriter : ObjectWriter
         if (m.HasTextures())
         {
             // DDS/BMP equivalence is turned off only for the diffuse lookup; the emissive and bump
-            // lookups and GetMaterialLength run with the setting as it was.
+            // lookups run with the setting as it was, and GetMaterialLength does the same.
             var oldBmpDdsEquivalence = TextureSettingsWrapper.BMPDDSEquivalence;
             TextureSettingsWrapper.BMPDDSEquivalence = false;
             string texFile =
@@ -303,9 +303,12 @@ public class M3DsWriter : ObjectWriter
         {
                 // Texture file names are looked up again here and must give the same lengths as in
                 // WriteMaterial, or the chunk length will be off.
+                var oldBmpDdsEquivalence = TextureSettingsWrapper.BMPDDSEquivalence;
+                TextureSettingsWrapper.BMPDDSEquivalence = false;
                 string texFile =
                     DosFilenameGenerator.GetDosFilename(_textureSearcher.FindTexture(m.DiffuseTexture, _sourceLocation, "", false),
                         m.DiffuseTexture);
+                TextureSettingsWrapper.BMPDDSEquivalence = oldBmpDdsEquivalence;
             tmp += texFile.Length + 39;
             if (m.EmissiveTexture != string.Empty)
             {
@@ -351,6 +354,7 @@ public class M3DsWriter : ObjectWriter
         total += 10;
         foreach (var m in obj.ModelPartList)
         {
+            if (m.EmptyLod) continue;
             total += GetObjectLength(m);
         }
         foreach (var m in obj.MaterialList)

@@ -178,6 +178,18 @@ public class WriterTests : IDisposable
         Assert.Equal("kids 2", File.ReadAllLines(file).First(l => l.StartsWith("kids")));
     }
 
+    /// <summary>An empty LOD writes no object, so the main chunk's length leaves it out.</summary>
+    [Fact]
+    public void M3dsLengthLeavesOutAnEmptyLod()
+    {
+        var model = Box();
+        model.RootNode.AddChild(new ModelPart { Lod = 5, EmptyLod = true });
+        var file = Path.Combine(_folder, "box.3ds");
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, file, ShortFormat.M3DS, false);
+        var bytes = File.ReadAllBytes(file);
+        Assert.Equal(bytes.Length, BitConverter.ToInt32(bytes, 2));
+    }
+
     /// <summary>A part without a material is written with the default face settings.</summary>
     [Fact]
     public void FltWritesAPartWithoutMaterial()
