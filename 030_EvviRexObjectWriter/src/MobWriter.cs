@@ -351,7 +351,7 @@ namespace EvviRex.Object.Writer
                     $"{(textureCorrdinates2 != null? $"{textureCorrdinates2[2 * i]:+000.000000;-000.000000;+000.000000} {textureCorrdinates2[2 * i + 1]:+000.000000;-000.000000;+000.000000} " : "+000.000000 +000.000000 ")}" +
                     $"{(colors != null? $"{colors[4 * i]:+0.000000;-0.000000} {colors[4 * i + 1]:+0.000000;-0.000000} {colors[4 * i + 2]:+0.000000;-0.000000} {colors[4 * i + 3]:+0.000000;-0.000000} " : "+0.000000 +0.000000 +0.000000 +0.000000 ")}" +
                     $"{(boneIndices != null? $"{boneIndices[4 * i]:000} {boneIndices[4 * i + 1]:000} {boneIndices[4 * i + 2]:000} {boneIndices[4 * i + 3]:000} {boneWeights[4 * i]:0.000000} {boneWeights[4 * i + 1]:0.000000} {boneWeights[4 * i + 2]:0.000000} {boneWeights[4 * i + 3]:0.000000}" : 
-                        "000 000 000 000 0 0.000000 0.000000 0.000000 0.000000")}");
+                        "000 000 000 000 0.000000 0.000000 0.000000 0.000000")}");
             }
             uint[] indicies = part.IndexArray;
             for (int i = 0; i < numTris; i++)
