@@ -7,6 +7,7 @@ namespace EvviRex.Utils.FS;
 /// </summary>
 public class AircraftCfg : CfgParser
 {
+    private bool stationNamesAppended;
     /// <summary>
     /// Parses the file only if it exists. Otherwise the instance has no groups, and every getter
     /// returns an empty list or null.
@@ -111,6 +112,10 @@ public class AircraftCfg : CfgParser
         // names. A load with no matching name keeps its content unchanged. For example, load
         // content "x" with name "pilot" becomes "x, pilot".
         List<CfgLine> nameList = GetItemListFromGroup("weight_and_balance", "station_name");
+        if (stationNamesAppended)
+        {
+            return loadList;
+        }
         for (int i = 0; i < loadList.Count; i++)
         {
             if (nameList.Count > i)
@@ -121,6 +126,7 @@ public class AircraftCfg : CfgParser
                 line.Content = $"{line.Content}, {nameList[i].Content}";
             }
         }
+        stationNamesAppended = true;
         return loadList;
     }
 
