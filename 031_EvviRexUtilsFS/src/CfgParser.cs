@@ -93,7 +93,7 @@ public class CfgParser
             {
                 iMin = Math.Min(indexSlashes, indexSemiColon); 
             }
-            line = line.Substring(0, iMin - 1);
+            line = line.Substring(0, iMin).TrimEnd(' ', '\t');
         }
 
         return line;

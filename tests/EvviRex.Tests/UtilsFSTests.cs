@@ -136,6 +136,13 @@ public class UtilsFSTests
     }
 
     [Fact]
+    public void ACommentRightAfterAValueLeavesTheValueWhole()
+    {
+        var aircraft = new AircraftCfg("aircraft.cfg", new[] { "[airplane_geometry]", "elevator_up_limit=20.5;degrees" });
+        Assert.Equal(20.5, aircraft.GetDeflectionLimits()["elevator_up_limit"]);
+    }
+
+    [Fact]
     public void SettingsTellTheSimulatorOfAFolder()
     {
         FsUtilsSettingsWrapper.P3Dv4Path = "/sims/p3d4";
