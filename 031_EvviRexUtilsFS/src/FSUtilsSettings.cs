@@ -191,6 +191,7 @@ namespace EvviRex.Utils.FS
 			{
 				FsVersion.FS2004 => Fs2004Path,
 				FsVersion.FSX => FsxPath,
+				FsVersion.FSX_SteamEdition => FsxSePath,
 				FsVersion.Prepar3D => P3DPath,
 				FsVersion.Prepar3Dv2 => P3Dv2Path,
 				FsVersion.Prepar3Dv3 => P3Dv3Path,

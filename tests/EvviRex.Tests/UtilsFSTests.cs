@@ -143,6 +143,13 @@ public class UtilsFSTests
     }
 
     [Fact]
+    public void SteamEditionGivesItsOwnFolder()
+    {
+        FsUtilsSettingsWrapper.FsxSePath = "/sims/fsxse";
+        Assert.Equal("/sims/fsxse", FsUtilsSettingsWrapper.GetFsFolder(FsVersion.FSX_SteamEdition));
+    }
+
+    [Fact]
     public void SettingsTellTheSimulatorOfAFolder()
     {
         FsUtilsSettingsWrapper.P3Dv4Path = "/sims/p3d4";
