@@ -171,8 +171,7 @@ public class AssimpReader : ObjectReader
   
   /// <summary>
   /// Names without "_lod_" get level 100. Otherwise the digits right after the marker are the
-  /// level, e.g. "wheel_lod_2_left" gives 2. If no digit follows, Convert.ToInt32 gets an empty
-  /// string and throws.
+  /// level, e.g. "wheel_lod_2_left" gives 2. If no digit follows, the level stays 100.
   /// </summary>
   private static int DetermineLod(string name)
   {
@@ -190,7 +189,10 @@ public class AssimpReader : ObjectReader
           break;
         }
       }
-      lod = Convert.ToInt32(lodString);
+      if (lodString.Length > 0)
+      {
+        lod = Convert.ToInt32(lodString);
+      }
     }
     return lod;
   }
