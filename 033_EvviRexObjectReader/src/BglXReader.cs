@@ -368,6 +368,7 @@ namespace EvviRex.Object.Reader
                                     memStream.Read(byteArray, 0, Convert.ToInt32(dataLength));
                                     writer.Write(byteArray);
                                     writer.Close();
+                                    memStream.Position = 0;
                                     // With import disabled the model is only saved, so the stream
                                     // position is restored and parsing skipped.
                                     if (!ObjectReaderSettings.Default.ImportWhileSaveMDLFiles)

@@ -64,6 +64,28 @@ public class ReaderTests
     }
 
     [Fact]
+    public void BglModelsSavedAsMdlFilesAreImportedToo()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "bglx-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        File.Copy(Path.Combine(Data, "quadx.bgl"), Path.Combine(folder, "quadx.bgl"));
+        bool save = ObjectReaderSettingsWrapper.SaveMDLFiles, import = ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles;
+        ObjectReaderSettingsWrapper.SaveMDLFiles = ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = true;
+        try
+        {
+            var scenery = new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Bgl).Read(Path.Combine(folder, "quadx.bgl"));
+            Assert.Single(Directory.GetFiles(folder, "*.mdl"));
+            Assert.Equal((1, 4, 2), Counts(scenery));
+        }
+        finally
+        {
+            ObjectReaderSettingsWrapper.SaveMDLFiles = save;
+            ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = import;
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void DsfPlacesItsObject()
     {
         var scenery = Read(ObjectReaderType.Dsf, "xp/a/b/quad.dsf");

@@ -272,6 +272,7 @@ public class BglXReader : ObjectReader
         mdlMemStream.ReadExactly(byteArray, 0, Convert.ToInt32(mdlSize));
         mdlBinStream.Write(byteArray);
         mdlBinStream.Close();
+        mdlMemStream.Position = 0;
     }
 
     private void ReadPlacementRecord()
