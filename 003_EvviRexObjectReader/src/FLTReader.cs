@@ -20,6 +20,7 @@ namespace EvviRex.ObjectReader
         private Stack<byte[]> maskStack;
         private Stack<int> childCountStack;
         private Stack<bool> isLightStack;
+        private Stack<int> lodStack;
         private List<Color> colorPalette;
         private Dictionary<int, Material> materialPalette;
         private Dictionary<int, string> texturePalette;
@@ -187,6 +188,7 @@ namespace EvviRex.ObjectReader
             lodList = new List<List<double>>();
             childCountStack = new Stack<int>();
             isLightStack = new Stack<bool>();
+            lodStack = new Stack<int>();
             childCountStack.Push(0);
             maskStack = new Stack<byte[]>();
             currentMask = new byte[0];
@@ -306,6 +308,8 @@ namespace EvviRex.ObjectReader
         {
             string filename = new string(fltReader.ReadChars(200));
             filename = RemoveAfterFirstNull(filename);
+            if (!File.Exists(filename) && File.Exists(Path.Combine(Path.GetDirectoryName(currentFile), filename)))
+                filename = Path.Combine(Path.GetDirectoryName(currentFile), filename);
             fltReader.ReadBytes(length - 200 - 4);
 
             AddNewNode();
@@ -575,6 +579,8 @@ namespace EvviRex.ObjectReader
             // handle light active
             isLightStack.Pop();
             lightActive = isLightStack.Count > 0 && isLightStack.Peek();
+            lodStack.Pop();
+            activeLOD = lodStack.Count > 0 ? lodStack.Peek() : 0;
         }
 
         private void PushTree()
@@ -588,6 +594,7 @@ namespace EvviRex.ObjectReader
             currentMask = new byte[0];
             // handle lightstack
             isLightStack.Push(lightActive);
+            lodStack.Push(activeLOD);
         }
 
         private Vertex ReadVertexColorNormalUVRecord()

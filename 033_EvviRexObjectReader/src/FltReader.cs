@@ -23,6 +23,7 @@ namespace EvviRex.Object.Reader
         private Stack<byte[]> maskStack;
         private Stack<int> childCountStack;
         private Stack<bool> isLightStack;
+        private Stack<int> lodStack;
         private List<Color> colorPalette;
         private Dictionary<int, Material> materialPalette;
         private Dictionary<int, string> texturePalette;
@@ -33,6 +34,7 @@ namespace EvviRex.Object.Reader
         private byte[] currentMask;
         private bool lightActive;
         private int numAttach;
+        private string modelFolder;
 
         /// <summary>
         /// Create file reader for the given file
@@ -85,6 +87,7 @@ namespace EvviRex.Object.Reader
         override internal Scenery ReadFormat(string filename, List<string> liveries = null)
         {
             currentObject = new ObjectModel(ObjectReaderSettings.Default.UpAxis, -999);
+            modelFolder = Path.GetDirectoryName(filename) ?? string.Empty;
             attachTo = new Stack<SceneGraphNode>();
             attachTo.Push(currentObject.RootNode);
 
@@ -198,6 +201,7 @@ namespace EvviRex.Object.Reader
 
             childCountStack = new Stack<int>();
             isLightStack = new Stack<bool>();
+            lodStack = new Stack<int>();
             childCountStack.Push(0);
             maskStack = new Stack<byte[]>();
             currentMask = new byte[] { };
@@ -305,6 +309,10 @@ namespace EvviRex.Object.Reader
         {
             string filename = new string(fltReader.ReadChars(200));
             filename = RemoveAfterFirstNull(filename);
+            if (!File.Exists(filename) && File.Exists(modelFolder + Path.DirectorySeparatorChar + filename))
+            {
+                filename = modelFolder + Path.DirectorySeparatorChar + filename;
+            }
             fltReader.ReadBytes(length - 200 - 4);
 
             AddNewNode();
@@ -703,7 +711,10 @@ namespace EvviRex.Object.Reader
             attachTo.Pop();
             childCountStack.Pop();
             maskStack.Pop();
-            lightActive = isLightStack.Pop();
+            isLightStack.Pop();
+            lightActive = isLightStack.Count > 0 && isLightStack.Peek();
+            lodStack.Pop();
+            activeLOD = lodStack.Count > 0 ? lodStack.Peek() : 0;
         }
 
         private void PushTree()
@@ -713,6 +724,7 @@ namespace EvviRex.Object.Reader
             maskStack.Push(currentMask);
             currentMask = new byte[] { };
             isLightStack.Push(lightActive);
+            lodStack.Push(activeLOD);
         }
 
         private Vertex ReadVertexColorNormalUVRecord()

@@ -54,6 +54,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.Mob, "quad.mob", 4, 2)]
     [InlineData(ObjectReaderType.Fsc, "quad.fsp", 4, 2)]
     [InlineData(ObjectReaderType.Flt, "quad.flt", 4, 2)]
+    [InlineData(ObjectReaderType.Flt, "quad_light.flt", 4, 2)]
     [InlineData(ObjectReaderType.Cfg, "aircraft/aircraft.cfg", 4, 2)]
     [InlineData(ObjectReaderType.All, "quad.3mf", 4, 2)]
     [InlineData(ObjectReaderType.Kml, "block.kml", 20, 10)]

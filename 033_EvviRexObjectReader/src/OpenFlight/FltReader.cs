@@ -23,6 +23,7 @@ namespace EvviRex.Object.Reader.OpenFlight
         private Stack<byte[]> maskStack;
         private Stack<int> childCountStack;
         private Stack<bool> isLightStack;
+        private Stack<int> lodStack;
         private List<Color> colorPalette;
         private Dictionary<int, Material> materialPalette;
         private Dictionary<int, string> texturePalette;
@@ -174,6 +175,7 @@ namespace EvviRex.Object.Reader.OpenFlight
             lodList = [];
             childCountStack = new Stack<int>();
             isLightStack = new Stack<bool>();
+            lodStack = new Stack<int>();
             childCountStack.Push(0);
             maskStack = new Stack<byte[]>();
             currentMask = [];
@@ -325,6 +327,10 @@ namespace EvviRex.Object.Reader.OpenFlight
             string filename = new string(fltReader.ReadChars(200));
             // Position 204
             filename = RemoveAfterFirstNull(filename);
+            if (!File.Exists(filename) && File.Exists(Path.Combine(Path.GetDirectoryName(currentFile), filename)))
+            {
+                filename = Path.Combine(Path.GetDirectoryName(currentFile), filename);
+            }
             fltReader.ReadBytes(length - 204);
             AddNewNode();
             if (System.IO.File.Exists(filename))
@@ -741,7 +747,10 @@ namespace EvviRex.Object.Reader.OpenFlight
             attachTo.Pop();
             childCountStack.Pop();
             maskStack.Pop();
-            lightActive = isLightStack.Pop();
+            isLightStack.Pop();
+            lightActive = isLightStack.Count > 0 && isLightStack.Peek();
+            lodStack.Pop();
+            activeLOD = lodStack.Count > 0 ? lodStack.Peek() : 0;
         }
 
         private void PushTree()
@@ -751,6 +760,7 @@ namespace EvviRex.Object.Reader.OpenFlight
             maskStack.Push(currentMask);
             currentMask = new byte[0];
             isLightStack.Push(lightActive);
+            lodStack.Push(activeLOD);
         }
 
         private Vertex ReadVertexColorNormalUVRecord()
