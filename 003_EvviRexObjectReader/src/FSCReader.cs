@@ -432,8 +432,9 @@ namespace EvviRex.ObjectReader
             else if (ResPolyMetric != 0 && ResPolyStandard != 0)
             {
                 // Example: ResPolyStandard 3 and ResPolyMetric 2 give 1,500,000, with integer
-                // division truncating. Only LODs from this branch are collected for UpdateLODs.
-                activeLOD = (1000000 * ResPolyStandard) / ResPolyMetric;
+                // division truncating; the product is computed in 64-bit math. Only LODs from this
+                // branch are collected for UpdateLODs.
+                activeLOD = (int)((1000000L * ResPolyStandard) / ResPolyMetric);
 
                 // Store the active LOD for Region generation later on
                 // Every LOD that can have an index different from the default size is relevant, to speed up the Region creation

@@ -326,9 +326,9 @@ namespace EvviRex.Object.Reader
             else if (lodFar != 0 && lodNear != 0)
             {
                 // LOD value is the near/far ratio scaled by 1,000,000, so near 50 and far 1000
-                // gives 50000. Integer math, so the product overflows int once lodNear exceeds
-                // about 2147; each distinct value is kept once for UpdateLods.
-                _activeLod = 1000000 * lodNear / lodFar;
+                // gives 50000. The product is computed in 64-bit math; each distinct value is kept
+                // once for UpdateLods.
+                _activeLod = (int)(1000000L * lodNear / lodFar);
                 if (!_lodValues.Contains(_activeLod))
                 {
                     _lodValues.Add(_activeLod);
