@@ -13,7 +13,7 @@ namespace EvviRex.Object.Reader
         /// </summary>
         private static void ProcessMaterialGlass(dynamic material, Material? mat)
         {
-            if (material.extensions == null)
+            if (material.extensions == null || material.extensions.ASOBO_material_glass == null)
                 return;
             else
             {
