@@ -40,8 +40,13 @@ namespace EvviRex.Object.Reader
             var skin = _glTf.skins[skinIndex];
             // The accessor holds one 4x4 inverse bind matrix per joint, in the same order as
             // skin.joints.
-            int invIndex = (int)skin.inverseBindMatrices;
-            object[] invMat = ReadAccessor(invIndex, false, false);
+            // Without the accessor every joint uses the identity matrix.
+            object[] invMat = null;
+            if (skin.inverseBindMatrices != null)
+            {
+                int invIndex = (int)skin.inverseBindMatrices;
+                invMat = ReadAccessor(invIndex, false, false);
+            }
             var boneJoins = new List<int>();
             var k = 0;
             foreach (var join in skin.joints)
@@ -49,7 +54,9 @@ namespace EvviRex.Object.Reader
                 int join1 = (int)join;
                 // k pairs each joint with its own matrix, so the joint list and the matrix
                 // accessor must have equal length.
-                var invMatVal = ConvertTransformation((object[])invMat[k]);
+                var invMatVal = invMat == null
+                    ? ConvertTransformation(new object[] { 1.0, 0.0, 0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0, 0.0, 1.0 })
+                    : ConvertTransformation((object[])invMat[k]);
                 ((MeshPart)part).SetBonePoseTransformation(_boneIndexMapping[join1], invMatVal);
                 boneJoins.Add(join1);
                 k++;
