@@ -48,8 +48,9 @@ namespace EvviRex.ObjectReader
             }
 
 
-            // The top-level scene value is an index into the scenes array.
-            int node = this.glTF.scene;
+            // The top-level scene value is an index into the scenes array; without one the first
+            // scene is used.
+            int node = (int?)this.glTF.scene ?? 0;
             this.ProcessScene(this.glTF.scenes[node]);
             this.ProcessAttachedPlatforms();
             this.ProcessCollisionParts();

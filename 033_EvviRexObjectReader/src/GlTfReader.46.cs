@@ -47,8 +47,8 @@ public partial class GlTfReader : ObjectReader
         }
 
         ScanBones();
-        // The scene index is cast from _glTf.scene, so the document must name a default scene.
-        var sceneIndex = (int)_glTf.scene;
+        // The scene index is cast from _glTf.scene; when no default scene is named, the first scene is used.
+        var sceneIndex = (int?)_glTf.scene ?? 0;
         ProcessScene(_glTf.scenes[sceneIndex], false);
         if (_boneIndexMapping.Count > 0)
         {

@@ -27,6 +27,7 @@ public class ReaderTests
     [InlineData("quad.glb")]
     [InlineData("quad_meshopt.glb")]
     [InlineData("quad_msfs.gltf")]
+    [InlineData("quad_noscene.gltf")]
     public void GlTfReadsTheQuad(string file)
     {
         Assert.Equal((1, 4, 2), Counts(Read(ObjectReaderType.glTf, file)));
