@@ -163,7 +163,7 @@ class KmlReader : ObjectReader
         // KML coordinates are whitespace-separated "lon,lat,alt" tuples. All three values are
         // read, so a tuple without altitude throws on values[2]. A boundary without coordinates
         // throws at this line.
-        foreach (string vertexString in coordinates!.InnerText.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+        foreach (string vertexString in coordinates!.InnerText.Split(new[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
         {
             string[] values = vertexString.Split(',');
             polygon.AddVertex(new (new (Converter.ToDouble(values[0], 0, true), Converter.ToDouble(values[1], 0, true),

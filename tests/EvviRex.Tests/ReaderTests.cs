@@ -59,6 +59,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.Cfg, "aircraft/aircraft.cfg", 4, 2)]
     [InlineData(ObjectReaderType.All, "quad.3mf", 4, 2)]
     [InlineData(ObjectReaderType.Kml, "block.kml", 20, 10)]
+    [InlineData(ObjectReaderType.Kml, "block_lines.kml", 20, 10)]
     [InlineData(ObjectReaderType.All, "block.kmz", 20, 10)]
     public void FormatsReadTheModel(ObjectReaderType type, string file, int vertices, int triangles)
     {
