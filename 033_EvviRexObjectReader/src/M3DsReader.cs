@@ -169,11 +169,11 @@ public class M3DsReader : ObjectReader
         for (int i = 0; i < mesh.nfaces; i++)
         {
             // Consecutive faces that share a material are batched, and the batch is flushed
-            // whenever the material changes. A face without a material (index -1) would fail on
-            // materialList.
+            // whenever the material changes. A face without a material (index -1) gets a default
+            // material.
             if (currentMaterial != mesh.faces[i].material) { if (triangles.Count > 0) { part.AddTriangles(triangles); triangles = []; } 
                 currentMaterial = mesh.faces[i].material;
-                part = ObjectModel.GetPart(attachToStack.Peek(), materialList[currentMaterial], lod); }
+                part = ObjectModel.GetPart(attachToStack.Peek(), currentMaterial < 0 ? new Material() : materialList[currentMaterial], lod); }
             Triangle triangle = new();
             triangles.Add(triangle);
             for (int j = 0; j < 3; j++) { triangle.Vertices[j] = vertices[(int)mesh.faces[i].index[j]].Clone();
