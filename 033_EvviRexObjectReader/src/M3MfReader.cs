@@ -193,7 +193,7 @@ internal class M3MfReader : ObjectReader
 
     private void ParseScale(System.Xml.XmlNode modelNode)
     {
-        var unit = modelNode.Attributes.GetNamedItem("unit").Value;
+        var unit = modelNode.Attributes.GetNamedItem("unit")?.Value ?? "millimeter";
         var scale = GetScale(unit);
         var transform = new Transformation();
         transform.SetScale(scale);
@@ -275,8 +275,8 @@ internal class M3MfReader : ObjectReader
         var i = 0;
         foreach (System.Xml.XmlNode node in textureGroupNode.ChildNodes)
         {
-            t[2 * i] = Convert.ToSingle(node.Attributes.GetNamedItem("u").Value);
-            t[2 * i + 1] = Convert.ToSingle(node.Attributes.GetNamedItem("v").Value);
+            t[2 * i] = Convert.ToSingle(node.Attributes.GetNamedItem("u").Value, System.Globalization.CultureInfo.InvariantCulture);
+            t[2 * i + 1] = Convert.ToSingle(node.Attributes.GetNamedItem("v").Value, System.Globalization.CultureInfo.InvariantCulture);
             i++;
         }
 
@@ -384,9 +384,9 @@ internal class M3MfReader : ObjectReader
         var i = 0;
         foreach (System.Xml.XmlNode vertexNode in verticesNode.ChildNodes)
         {
-            v[3 * i] = Convert.ToSingle(vertexNode.Attributes.GetNamedItem("x").Value);
-            v[3 * i + 1] = Convert.ToSingle(vertexNode.Attributes.GetNamedItem("y").Value);
-            v[3 * i + 2] = Convert.ToSingle(vertexNode.Attributes.GetNamedItem("z").Value);
+            v[3 * i] = Convert.ToSingle(vertexNode.Attributes.GetNamedItem("x").Value, System.Globalization.CultureInfo.InvariantCulture);
+            v[3 * i + 1] = Convert.ToSingle(vertexNode.Attributes.GetNamedItem("y").Value, System.Globalization.CultureInfo.InvariantCulture);
+            v[3 * i + 2] = Convert.ToSingle(vertexNode.Attributes.GetNamedItem("z").Value, System.Globalization.CultureInfo.InvariantCulture);
             i++;
         }
 
@@ -428,9 +428,7 @@ internal class M3MfReader : ObjectReader
                 matList[i] = pid;
                 if (_texCoordDict.ContainsKey(pid))
                 {
-                    var pid1 = Convert.ToInt32(triangleNode.Attributes.GetNamedItem("p1").Value);
-                    var pid2 = Convert.ToInt32(triangleNode.Attributes.GetNamedItem("p2").Value);
-                    var pid3 = Convert.ToInt32(triangleNode.Attributes.GetNamedItem("p3").Value);
+                    ParsePIndices(triangleNode, out var pid1, out var pid2, out var pid3);
                     var texCount = _texCoordDict[pid].Length / 2;
                     if (!IsValidIndex(pid1, texCount) || !IsValidIndex(pid2, texCount) ||
                         !IsValidIndex(pid3, texCount))
@@ -455,8 +453,7 @@ internal class M3MfReader : ObjectReader
                 }
                 else if (_vertexColorDict.ContainsKey(pid))
                 {
-                    // p2 and p3 default to p1, so a triangle with only p1 is one flat color;
-                    // texture triangles, by contrast, read all three.
+                    // p2 and p3 default to p1, so a triangle with only p1 is one flat color.
                     ParsePIndices(triangleNode, out var cid1, out var cid2, out var cid3);
                     var colorCount = _vertexColorDict[pid].Length / 4;
                     if (!IsValidIndex(cid1, colorCount) || !IsValidIndex(cid2, colorCount) ||
@@ -483,6 +480,7 @@ internal class M3MfReader : ObjectReader
                 else
                 {
                     RaiseLogEvent($"No element found with pid {pid}", EventLogLevel.Warning);
+                    matList[i] = 0;
                 }
             }
 

@@ -58,6 +58,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.Flt, "quad_light.flt", 4, 2)]
     [InlineData(ObjectReaderType.Cfg, "aircraft/aircraft.cfg", 4, 2)]
     [InlineData(ObjectReaderType.All, "quad.3mf", 4, 2)]
+    [InlineData(ObjectReaderType.All, "quad_nounit.3mf", 4, 2)]
     [InlineData(ObjectReaderType.Kml, "block.kml", 20, 10)]
     [InlineData(ObjectReaderType.Kml, "block_lines.kml", 20, 10)]
     [InlineData(ObjectReaderType.All, "block.kmz", 20, 10)]
