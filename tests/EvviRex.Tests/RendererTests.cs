@@ -37,18 +37,24 @@ public class RendererTests
         return image.GetPixel(32, 26);
     }
 
-    [Fact]
-    public void GenerateImageDrawsTheModelAndDisplayLodChangesIt()
+    private static Renderer3DControl ShownRenderer(Form form, out ObjectModel model)
     {
-        string file = Path.Combine(Path.GetTempPath(), "renderer_test");
-        using var form = new Form { Width = 320, Height = 240 };
         var control = new Renderer3DControl { Dock = DockStyle.Fill };
         form.Controls.Add(control);
         form.Show();
         Application.DoEvents();
         control.InitializeHandlers(new TextureCache(null, null, new TextureSearcher()), null, new RendererState(), null);
-        ObjectModel model = TwoLodModel();
+        model = TwoLodModel();
         control.OnObjectChanged(ObjectChangeLevel.NewObject, model, null, "test");
+        return control;
+    }
+
+    [Fact]
+    public void GenerateImageDrawsTheModelAndDisplayLodChangesIt()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "renderer_test");
+        using var form = new Form { Width = 320, Height = 240 };
+        var control = ShownRenderer(form, out ObjectModel model);
 
         System.Drawing.Color shown = CentreOfImage(control, model, file);
         Assert.True(shown.R > 100 && shown.B < 60, $"red box expected, got {shown}");
@@ -69,13 +75,7 @@ public class RendererTests
         try
         {
             using var form = new Form { Width = 320, Height = 240 };
-            var control = new Renderer3DControl { Dock = DockStyle.Fill };
-            form.Controls.Add(control);
-            form.Show();
-            Application.DoEvents();
-            control.InitializeHandlers(new TextureCache(null, null, new TextureSearcher()), null, new RendererState(), null);
-            ObjectModel model = TwoLodModel();
-            control.OnObjectChanged(ObjectChangeLevel.NewObject, model, null, "test");
+            var control = ShownRenderer(form, out ObjectModel model);
 
             System.Drawing.Color shown = CentreOfImage(control, model, file);
             Assert.True(shown.R > 100 && shown.B < 60, $"red box expected, got {shown}");
