@@ -111,7 +111,9 @@ namespace EvviRex.Object.Reader
             //Create dictionary with commands to be decoded
             _binReader.Close();
             BglDecoder dec = new BglDecoder();
-            return dec.DecodeMemoryStream(mem);
+            List<ScasmCommand> comDict = dec.DecodeMemoryStream(mem);
+            comDict.InsertRange(0, this._varDict);
+            return comDict;
         }
 
         #region Internal methods

@@ -102,7 +102,9 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
       stream.Write(_binReader.ReadBytes(objectLength), 0, objectLength);
       _binReader.Close();
       BglDecoder decoder = new BglDecoder();
-      return decoder.DecodeMemoryStream(stream);
+      var sca = decoder.DecodeMemoryStream(stream);
+      sca.InsertRange(0, _varDict!);
+      return sca;
     }
 
     internal override Scenery ReadFormat(string filename,
