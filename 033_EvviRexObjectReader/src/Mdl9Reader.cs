@@ -350,7 +350,8 @@ namespace EvviRex.Object.Reader
 			var maxZ = _binReader.ReadSingle();
 			if (length - 24 > 0) _binReader.ReadBytes(length - 24);
 
-			return new ScasmCommand($"OverrideBoundingBox( {minX} {minY} {minZ} {maxX} {maxY} {maxZ} )");
+			return new ScasmCommand(string.Format(CultureInfo.InvariantCulture, "OverrideBoundingBox( {0} {1} {2} {3} {4} {5} )",
+				minX, minY, minZ, maxX, maxY, maxZ));
 		}
 
 		private ScasmCommand ReadCras(int length)
@@ -602,7 +603,7 @@ namespace EvviRex.Object.Reader
 						if (_translationDict != null && _animationDict != null && _animationDict.TryGetValue(ix, out var anim))
 						{
 							var trans = ((ITransformItem) _translationDict[ix]).GetTransformation(0).GetTranslation();
-							using (var cout = new StringWriter())
+							using (var cout = new StringWriter(CultureInfo.InvariantCulture))
 							{
 								cout.Write("AnimationData( {0} {1} {2} {3} {4} {5} ", anim.Name, anim.Keys.Count,
 									anim.Type == AnimationType.Translation ? 1 : 3, trans.x, trans.y, trans.z);
@@ -654,7 +655,8 @@ namespace EvviRex.Object.Reader
 
 					// we do not know what animations are what, we can only store offsets
 					// BUT we have a fixed VarDictionary, so we can determine the correct offset names here
-					_offsetVarLengthDict.Add(offset, offsetVarLen);
+					if (!_offsetVarLengthDict.ContainsKey(offset))
+						_offsetVarLengthDict.Add(offset, offsetVarLen);
 					var offSetAnimationName = FsVariableInfo.Instance.GetNameFromGuid(animType);
 					if (offSetAnimationName != null && !_offsetAnimationNameDict.ContainsKey(offset))
 						_offsetAnimationNameDict.Add(offset, offSetAnimationName);
@@ -727,7 +729,7 @@ namespace EvviRex.Object.Reader
 				var count2 = _binReader.ReadInt16();
 				var type = _binReader.ReadInt16();
 
-				using (var cout = new StringWriter())
+				using (var cout = new StringWriter(CultureInfo.InvariantCulture))
 				{
 					// Always outputs non the less, not sure what this is or does
 					cout.Write("Platform( platform{0:00} {1} ", j, type);
