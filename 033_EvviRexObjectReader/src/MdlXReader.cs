@@ -165,6 +165,7 @@ namespace EvviRex.Object.Reader
 			boneIndexBuffer = new List<int[]>();
 			animationList = new Dictionary<int, List<Animation>>();
 		    partList = new List<SceneGraphNode>();
+		    materialList = new List<Material>();
             partSceneRefList = new List<int>();
             platformSceneGraphDict = new Dictionary<AttachedPlatform, int>();
 		    conditionList = new List<string>();
@@ -1346,7 +1347,8 @@ namespace EvviRex.Object.Reader
 
 	    private void ReadMate(int count, bool p3dv2)
 		{
-            materialList = new List<Material>();
+            if (materialList == null)
+                materialList = new List<Material>();
 			for (int i = 0; i < count; i++)
 			{
 			    string texture = string.Empty;
