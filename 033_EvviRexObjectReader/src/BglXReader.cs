@@ -361,9 +361,8 @@ namespace EvviRex.Object.Reader
                                 if (ObjectReaderSettings.Default.SaveMDLFiles)
                                 {
                                     // Each model is saved as <GUID>.mdl next to the package;
-                                    // FileMode.OpenOrCreate leaves trailing bytes if an older,
-                                    // longer file exists.
-                                    BinaryWriter writer = new BinaryWriter(new FileStream(Path.Combine(Path.GetDirectoryName(filename), $"{objectId}.mdl"), FileMode.OpenOrCreate));
+                                    // FileMode.Create truncates an older, longer file.
+                                    BinaryWriter writer = new BinaryWriter(new FileStream(Path.Combine(Path.GetDirectoryName(filename), $"{objectId}.mdl"), FileMode.Create));
                                     byte[] byteArray = new byte[(int)dataLength];
                                     memStream.Read(byteArray, 0, Convert.ToInt32(dataLength));
                                     writer.Write(byteArray);

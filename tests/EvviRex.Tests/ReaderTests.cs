@@ -90,6 +90,33 @@ public class ReaderTests
     }
 
     [Fact]
+    public void SavedMdlFileReplacesALongerOldOne()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "bglx-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        string bgl = Path.Combine(folder, "quadx.bgl");
+        File.Copy(Path.Combine(Data, "quadx.bgl"), bgl);
+        bool save = ObjectReaderSettingsWrapper.SaveMDLFiles, import = ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles;
+        ObjectReaderSettingsWrapper.SaveMDLFiles = true;
+        ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = false;
+        try
+        {
+            new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Bgl).Read(bgl);
+            string mdl = Assert.Single(Directory.GetFiles(folder, "*.mdl"));
+            byte[] saved = File.ReadAllBytes(mdl);
+            File.WriteAllBytes(mdl, saved.Concat(new byte[64]).ToArray());
+            new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Bgl).Read(bgl);
+            Assert.Equal(saved, File.ReadAllBytes(mdl));
+        }
+        finally
+        {
+            ObjectReaderSettingsWrapper.SaveMDLFiles = save;
+            ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = import;
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void DsfPlacesItsObject()
     {
         var scenery = Read(ObjectReaderType.Dsf, "xp/a/b/quad.dsf");

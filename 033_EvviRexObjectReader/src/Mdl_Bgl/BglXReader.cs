@@ -267,7 +267,7 @@ public class BglXReader : ObjectReader
     private void SaveMdlFile(Guid guid, uint mdlSize, MemoryStream mdlMemStream)
     {
         var modelPathFileName = Path.Combine(Path.GetDirectoryName(_filename), $"{guid}.mdl");
-        var mdlBinStream = new BinaryWriter(new FileStream(modelPathFileName, FileMode.OpenOrCreate));
+        var mdlBinStream = new BinaryWriter(new FileStream(modelPathFileName, FileMode.Create));
         var byteArray = new byte[mdlSize];
         mdlMemStream.ReadExactly(byteArray, 0, Convert.ToInt32(mdlSize));
         mdlBinStream.Write(byteArray);
