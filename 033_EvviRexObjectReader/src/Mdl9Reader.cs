@@ -400,7 +400,7 @@ namespace EvviRex.Object.Reader
 			if (deflectionLimits != null)
 				foreach (var deflectionLimit in deflectionLimits)
 				{
-					var defCommand = $"DeflectionLimit( {deflectionLimit.Key} {deflectionLimit.Value} )";
+					var defCommand = FormattableString.Invariant($"DeflectionLimit( {deflectionLimit.Key} {deflectionLimit.Value} )");
 					scaCommands.Insert(0, new ScasmCommand(defCommand)); // Insert at head here, so XP14 part is intact
 				}
 		}

@@ -317,7 +317,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
             float maxy = _binReader.ReadSingle();
             float maxz = _binReader.ReadSingle();
             if (length > 24) _binReader.ReadBytes(length - 24);
-            return new ScasmCommand($"OverrideBoundingBox( {minx} {miny} {minz} {maxx} {maxy} {maxz} )");
+            return new ScasmCommand(FormattableString.Invariant($"OverrideBoundingBox( {minx} {miny} {minz} {maxx} {maxy} {maxz} )"));
         }
 
         private ScasmCommand ReadCras(int length)
@@ -357,7 +357,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
             {
                 foreach (KeyValuePair<string, double> t in deflectionLimits)
                 {
-                    string command = $"DeflectionLimit( {t.Key} {t.Value} )";
+                    string command = FormattableString.Invariant($"DeflectionLimit( {t.Key} {t.Value} )");
                     scaCommands.Insert(0, new ScasmCommand(command));
                 }
 
@@ -530,7 +530,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                         if (_translationDict != null && _animationDict != null && _animationDict.TryGetValue(ptr, out var value))
                         {
                             Vector3D translation = _translationDict[ptr].GetTransformation(0).GetTranslation();
-                            using (StringWriter sw = new StringWriter())
+                            using (StringWriter sw = new StringWriter(CultureInfo.InvariantCulture))
                             {
                                 sw.Write("AnimationData( {0} {1} {2} {3} {4} {5} ",
                                         value.Name,
@@ -582,7 +582,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                     currentStart = offset;
                     var verLen = _binReader.ReadInt32();
                     var guid = new Guid(_binReader.ReadBytes(16));
-                    _offsetVarLengthDict.Add(offset, verLen);
+                    _offsetVarLengthDict.TryAdd(offset, verLen);
                     string name = FsVariableInfo.Instance.GetNameFromGuid(guid);
                     if (name != null && !_offsetAnimationNameDict.ContainsKey(offset))
                         _offsetAnimationNameDict.Add(offset, name);
@@ -668,7 +668,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                     _binReader.BaseStream.Position += mysteryLength - 8;
                     for (int i = 0; i < nrVectors; i++)
                     {
-                        sw.Write("{0} {1} {2} ", _binReader.ReadSingle(), _binReader.ReadSingle(), _binReader.ReadSingle());
+                        sw.Write(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} ", _binReader.ReadSingle(), _binReader.ReadSingle(), _binReader.ReadSingle()));
                     }
                     sw.Write(")");
                     scaCommands.Add(new ScasmCommand(sw.ToString()));
