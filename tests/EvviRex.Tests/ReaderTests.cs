@@ -47,6 +47,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.Mdl, "quad7.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quadx.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad_msfs.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quad_msfs_nogxml.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Bgl, "quad9.bgl", 4, 2)]
     [InlineData(ObjectReaderType.Bgl, "quadx.bgl", 4, 2)]
     [InlineData(ObjectReaderType.M3ds, "quad.3ds", 4, 2)]

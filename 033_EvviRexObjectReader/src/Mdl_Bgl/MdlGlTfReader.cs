@@ -295,7 +295,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
         {
             // Combines every object read so far into one model with the Y axis up, carrying the
             // GUID and name from the GXML block.
-            ObjectModel om = new ObjectModel(UpAxis.RightHandedYUp, -999){ TextureLayoutStyle = TextureLayoutStyle.MSFS, Guid = _activeGuid, Name = _activeName};
+            ObjectModel om = new ObjectModel(UpAxis.RightHandedYUp, -999){ TextureLayoutStyle = TextureLayoutStyle.MSFS, Guid = _activeGuid, Name = _activeName ?? string.Empty};
             var index = 0;
             foreach (var nodeOm in _scenery.ObjectModelList)
             {
@@ -303,7 +303,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                 // With zero or one LOD size every object stays at 100. Otherwise the nth object
                 // takes the nth size, which assumes the GXML lists at least as many LODs as there
                 // are objects.
-                if (_lodSizes.Count > 1)
+                if (_lodSizes != null && _lodSizes.Count > 1)
                 {
                     minSize = LodCalculator.MinimumSizeToLod(_lodSizes[index]);
                 }
