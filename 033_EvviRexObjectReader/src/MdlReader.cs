@@ -44,8 +44,8 @@ namespace EvviRex.Object.Reader
 
         internal override Scenery ReadFormat(string filename, List<string> liveries = null)
         {
-            // The liveries argument is dropped and an empty list is passed on.
-            return ReadFormat(filename, false, new List<string>());
+            // The liveries argument is passed on (an empty list when none is given).
+            return ReadFormat(filename, false, liveries ?? new List<string>());
         }
 
         #endregion Override Methods

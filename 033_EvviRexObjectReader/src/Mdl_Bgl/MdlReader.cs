@@ -67,9 +67,9 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
 
         internal override Scenery ReadFormat(string filename, List<string> liveries = null)
         {
-            // The liveries argument is dropped and an empty list is passed, and the cfg check is
-            // always applied on this path.
-            return ReadFormat(filename, false, new List<string>());
+            // The liveries argument is forwarded (an empty list when none is given), and the cfg
+            // check is always applied on this path.
+            return ReadFormat(filename, false, liveries ?? new List<string>());
         }
 
         /// <summary>
