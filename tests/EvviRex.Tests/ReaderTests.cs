@@ -46,6 +46,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.Mdl, "quad9_dict.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad7.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quadx.mdl", 4, 2)]
+    [InlineData(ObjectReaderType.Mdl, "quadx_pbr.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad_msfs.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad_msfs_nogxml.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Bgl, "quad9.bgl", 4, 2)]

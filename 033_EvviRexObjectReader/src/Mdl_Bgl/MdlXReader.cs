@@ -1310,6 +1310,7 @@ public class MdlXReader : ObjectReader
 
     private void ReadPbrm(int count)
     {
+        _materialList ??= new List<Material>();
         for (var i = 0; i < count; i++)
         {
             var mat = new Material { IsPbrMaterial = true };
