@@ -99,7 +99,7 @@ public class MsfsProject : ObjectReader
         using FileStream fs = new(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         XmlDocument document = new XmlDocument();
         document.Load(fs);
-        XmlNodeList packageNodes = document.DocumentElement!.SelectNodes("Packages")!;
+        XmlNodeList packageNodes = document.DocumentElement!.SelectNodes("Packages/*|Packages[not(*)]")!;
         foreach (XmlNode packageNode in packageNodes)
         {
             ProcessPackageXml(packageNode.InnerText);

@@ -55,6 +55,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.Xml, "quad_bglcomp.xml", 4, 2)]
     [InlineData(ObjectReaderType.All, "msfs/quad.xml", 4, 2)]
     [InlineData(ObjectReaderType.ProjectXml, "project.xml", 4, 2)]
+    [InlineData(ObjectReaderType.ProjectXml, "project_packages.xml", 4, 2)]
     [InlineData(ObjectReaderType.Mob, "quad.mob", 4, 2)]
     [InlineData(ObjectReaderType.Fsc, "quad.fsp", 4, 2)]
     [InlineData(ObjectReaderType.Flt, "quad.flt", 4, 2)]
