@@ -386,7 +386,8 @@ namespace EvviRex.Object.Reader
             }
             else if (_colorList.Count > 0 && _colors == null)
             {
-                InitGeometryArrays(_partCount);
+                _colors = new float[_indices.Length * 4];
+                for (int c = 0; c < _colors.Length; c++) _colors[c] = 1.0F;
             }
 
             if (s.Count == 4)

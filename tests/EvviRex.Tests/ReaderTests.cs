@@ -35,6 +35,7 @@ public class ReaderTests
 
     [Theory]
     [InlineData(ObjectReaderType.Obj, "quad.obj", 6, 2)]
+    [InlineData(ObjectReaderType.Obj, "quad_colors.obj", 6, 2)]
     [InlineData(ObjectReaderType.Ac3d, "quad.ac", 4, 2)]
     [InlineData(ObjectReaderType.XObj, "quad_xp.obj", 4, 2)]
     [InlineData(ObjectReaderType.Assimp, "quad.dae", 4, 2)]
