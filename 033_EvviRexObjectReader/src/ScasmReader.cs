@@ -689,7 +689,7 @@ namespace EvviRex.Object.Reader
             for (int i = 0; i < sca.Arguments.Count; i++)
             {
                 // Each argument is stored as a four-byte single-precision float.
-                byte[] bytes = BitConverter.GetBytes(Convert.ToSingle(sca.Arguments[i]));
+                byte[] bytes = BitConverter.GetBytes(Convert.ToSingle(sca.Arguments[i], System.Globalization.CultureInfo.InvariantCulture));
                 for (int j = 0; j < 4; j++)
                 {
                     cmd[4 * i + j] = bytes[j];
@@ -756,7 +756,7 @@ namespace EvviRex.Object.Reader
                 int value = Convert.ToInt32(sca.Arguments[i]);
                 if (value > 32767)
                 {
-                    value = value - 65535;
+                    value = value - 65536;
                 }
                 byte[] bytes = BitConverter.GetBytes(Convert.ToInt16(value));
                 for (int j = 0; j < 2; j++)
@@ -818,7 +818,7 @@ namespace EvviRex.Object.Reader
                         s = ScasmCommand.StripAfterBracket(s);
                         writer.Write(s + " ");
                     }
-                } while (!ScasmCommand.ValidCommand(writer.ToString()));
+                } while (!ScasmCommand.ValidCommand(writer.ToString()) && !reader.EndOfStream);
 
                 if (writer.ToString().Trim().Length > 0)
                 {
@@ -1854,7 +1854,7 @@ namespace EvviRex.Object.Reader
                         Extruder e = new Extruder();
                         // The radius is divided by _scale because the whole model is multiplied by
                         // _scale at the end, which gives a constant width in metres.
-                        _modelPartTex.AddTriangles(e.ExtrudeAlongLine(ls,
+                        (_modelPartTex ?? _modelPartNoTex)?.AddTriangles(e.ExtrudeAlongLine(ls,
                         ObjectReaderSettings.Default.LineExtrudeRadius / _scale,
                         ObjectReaderSettings.Default.LineExtrudeVertexCount));
                     }
@@ -2164,9 +2164,9 @@ namespace EvviRex.Object.Reader
                         Vector3D coor = new Vector3D(ToDouble(sca.Arguments[0]), ToDouble(sca.Arguments[1]), ToDouble(sca.Arguments[2]));
                         Vertex vertex = new Vertex(coor.x, coor.y, coor.z);
                         poly.AddVertex(vertex);
-                        while (cmdList[currentLine + 1].Command.ToLower() == "drawtopt")
+                        while (cmdList[currentLine + 1].Command.ToLower() == "drawto")
                         {
-                            coor = new Vector3D(ToDouble(sca.Arguments[0]), ToDouble(sca.Arguments[1]), ToDouble(sca.Arguments[2]));
+                            coor = new Vector3D(ToDouble(cmdList[currentLine + 1].Arguments[0]), ToDouble(cmdList[currentLine + 1].Arguments[1]), ToDouble(cmdList[currentLine + 1].Arguments[2]));
                             vertex = new Vertex(coor.x, coor.y, coor.z);
                             poly.AddVertex(vertex);
                             currentLine++;
@@ -2667,7 +2667,7 @@ namespace EvviRex.Object.Reader
 
         private double Argument2Double(string arg, double defaultValue)
         {
-            if (double.TryParse(arg, out double dblValue))
+            if (double.TryParse(arg, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.NumberFormatInfo.InvariantInfo, out double dblValue))
             {
                 return dblValue;
             }

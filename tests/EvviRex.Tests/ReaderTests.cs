@@ -43,6 +43,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.X, "quad_nomateriallist.x", 4, 2)]
     [InlineData(ObjectReaderType.X, "quad_nonormals.x", 4, 2)]
     [InlineData(ObjectReaderType.Scasm, "quad.sca", 4, 2)]
+    [InlineData(ObjectReaderType.Scasm, "quad_unfinished.sca", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad9.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad9_dict.mdl", 4, 2)]
     [InlineData(ObjectReaderType.Mdl, "quad7.mdl", 4, 2)]

@@ -742,9 +742,9 @@ public class ScasmReader : ObjectReader
         var output = new byte[4 * sca.Arguments.Count];
         for (var i = 0; i < sca.Arguments.Count; i++)
         {
-            // Convert.ToSingle parses with the current culture, so the decimal separator depends
-            // on the machine settings.
-            var arr1 = BitConverter.GetBytes(Convert.ToSingle(sca.Arguments[i]));
+            // Convert.ToSingle parses with the invariant culture, so the decimal separator is
+            // always a point.
+            var arr1 = BitConverter.GetBytes(Convert.ToSingle(sca.Arguments[i], CultureInfo.InvariantCulture));
             for (var j = 0; j < 4; j++) output[4 * i + j] = arr1[j];
         }
 
@@ -846,7 +846,7 @@ public class ScasmReader : ObjectReader
                     line = ScasmCommand.StripAfterBracket(line);
                     sw.Write(line + " ");
                 }
-            } while (!ScasmCommand.ValidCommand(sw.ToString()));
+            } while (!ScasmCommand.ValidCommand(sw.ToString()) && !sr.EndOfStream);
 
             if (sw.ToString().Trim().Length > 0)
             {
@@ -1843,7 +1843,7 @@ public class ScasmReader : ObjectReader
                     Extruder extr = new();
                     // The radius is divided by _scale because the whole object is scaled by _scale
                     // at the end.
-                    _modelPartTex.AddTriangles(extr.ExtrudeAlongLine(l, ObjectReaderSettings.Default.LineExtrudeRadius / _scale, ObjectReaderSettings.Default.LineExtrudeVertexCount));
+                    (_modelPartTex ?? _modelPartNoTex)?.AddTriangles(extr.ExtrudeAlongLine(l, ObjectReaderSettings.Default.LineExtrudeRadius / _scale, ObjectReaderSettings.Default.LineExtrudeVertexCount));
                 }
 
                 cmdLine++;
@@ -2656,7 +2656,7 @@ public class ScasmReader : ObjectReader
 
     private static double Argument2Double(string arg, double defaultValue)
     {
-        return !double.TryParse(arg, out var value) ? defaultValue : value;
+        return !double.TryParse(arg, NumberStyles.Float | NumberStyles.AllowThousands, NumberFormatInfo.InvariantInfo, out var value) ? defaultValue : value;
     }
 
     /// <summary>
