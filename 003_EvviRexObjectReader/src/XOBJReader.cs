@@ -707,7 +707,7 @@ namespace EvviRex.ObjectReader
 
             if (s.Count > 1)
             {
-                newMaterial.AlphaTestThreshold = ToDouble(s[1]);
+                newMaterial.AlphaTestThreshold = ToDouble(s[1]) * 255;
             }
             else
             {

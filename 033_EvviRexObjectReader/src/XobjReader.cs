@@ -454,7 +454,7 @@ namespace EvviRex.Object.Reader
             newMat.AlphaMode = Material.EAlphaMode.Value;
             if (s.Count > 1)
             {
-                newMat.AlphaTestThreshold = ToDouble(s[1]);
+                newMat.AlphaTestThreshold = ToDouble(s[1]) * 255;
             }
             else
             {

@@ -134,6 +134,13 @@ public class ReaderTests
     }
 
     [Fact]
+    public void XPlaneNoBlendCutoffIsScaledToTheAlphaTestRange()
+    {
+        var model = Assert.Single(Read(ObjectReaderType.XObj, "quad_xp_noblend.obj").ObjectModelList);
+        Assert.Equal(127.5, Assert.Single(model.ModelPartList).Material.AlphaTestThreshold, 3);
+    }
+
+    [Fact]
     public void Fs2004ConditionBecomesTheVisibilityOfThePartItGuards()
     {
         var model = Assert.Single(Read(ObjectReaderType.Mdl, "quad9_condition.mdl").ObjectModelList);

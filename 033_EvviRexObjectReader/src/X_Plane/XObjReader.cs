@@ -477,9 +477,9 @@ namespace EvviRex.Object.Reader.X_Plane
             mat.AlphaTestFunction = Material.EAlphaTest.GreaterEqual;
             mat.ZTestAlpha = true;
             mat.AlphaMode = Material.EAlphaMode.Mask;
-            // The default threshold of 127 is on the 0..255 scale; an explicit value is taken as
-            // written.
-            mat.AlphaTestThreshold = s.Count > 1 ? Converter.ToDouble(s[1]) : 127;
+            // The default threshold of 127 is on the 0..255 scale; an explicit 0..1 value is
+            // scaled to it.
+            mat.AlphaTestThreshold = s.Count > 1 ? Converter.ToDouble(s[1]) * 255 : 127;
             _activePart = ObjectModel.GetPart(_attachNodeStack.Peek(), mat, _currentLod);
         }
 
@@ -1294,9 +1294,11 @@ namespace EvviRex.Object.Reader.X_Plane
             _vertexTableIndex = 0;
             _animationCountSinceBegin = null;
             _prevWasNone = false;
-            // The mapping is loaded only in the constructor, so after this the same instance no
-            // longer maps any animation names.
+            // The mapping is reloaded after clearing, so the same instance keeps mapping
+            // animation names.
             _animationMapping.Clear();
+            foreach (var entry in IniReader.ReadSectionDictionary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "animation_mapping.ini"), "XPLANE_FSX"))
+                _animationMapping[entry.Key] = entry.Value;
         }
     }
 }

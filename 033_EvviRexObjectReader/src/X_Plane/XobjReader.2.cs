@@ -357,7 +357,7 @@ namespace EvviRex.Object.Reader.X_Plane
             mat.AlphaTestFunction = EAlphaTest.GREATER;
             mat.ZTestAlpha = true;
             mat.AlphaMode = EAlphaMode.Clip;
-            mat.AlphaTestThreshold = s.Count <= 1 ? 127.0 : Converter.ToDouble(s[1], 0.0);
+            mat.AlphaTestThreshold = s.Count <= 1 ? 127.0 : Converter.ToDouble(s[1], 0.0) * 255;
             _activePart = _objectModel.GetPart(_attachNodeStack.Peek(), mat, _currentLod, false);
         }
         //--------------------------------------------------------------------
@@ -899,6 +899,8 @@ namespace EvviRex.Object.Reader.X_Plane
             _animationCountSinceBegin = null;
             _prevWasNone = false;
             _animationMapping.Clear();
+            foreach (var entry in IniReader.ReadSectionDictionary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "animation_mapping.ini"), "XPLANE_FSX"))
+                _animationMapping[entry.Key] = entry.Value;
         }
         //--------------------------------------------------------------------
         #region Attribute Fields
