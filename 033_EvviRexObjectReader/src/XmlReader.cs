@@ -238,17 +238,17 @@ namespace EvviRex.Object.Reader
 			{
 				return defaultValue;
 			}
-			// The upper-cased copy only chooses the unit; the original value is trimmed, so a
-			// lowercase suffix such as "12m" is not stripped and goes to the converter as is.
+			// The upper-cased copy chooses the unit and is the one trimmed, so a lowercase
+			// suffix such as "12m" is stripped as well.
 			string text = xmlNode.Value.ToUpper();
 			if (text.EndsWith("M"))
 			{
-				return EvviRex.Utils.Converter.ToDouble(xmlNode.Value.Trim('M'), 0.0);
+				return EvviRex.Utils.Converter.ToDouble(text.Trim('M'), 0.0);
 			}
 			if (text.EndsWith("F"))
 			{
 				// A trailing F means feet; 0.3048 converts to metres, so "100F" gives 30.48.
-				return 0.3048 * EvviRex.Utils.Converter.ToDouble(xmlNode.Value.Trim('F'), 0.0);
+				return 0.3048 * EvviRex.Utils.Converter.ToDouble(text.Trim('F'), 0.0);
 			}
 			// No unit suffix is taken as metres already.
 			return EvviRex.Utils.Converter.ToDouble(xmlNode.Value, 0.0);
