@@ -1051,9 +1051,14 @@ namespace EvviRex.Object.Reader
             animationCountSinceBegin = null;
             prevWasNone = false;
 
-            // The animation mapping is read only once, in the constructor, so clearing it here
-            // leaves later reads on this instance without name mapping.
+            // The animation mapping is read again from the ini file after clearing it here, so
+            // later reads on this instance keep their name mapping.
             animationMapping.Clear();
+            var aniMapFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "animation_mapping.ini");
+            foreach (var pair in IniReader.ReadSectionDictionary(aniMapFile, "XPLANE_FSX"))
+            {
+                animationMapping[pair.Key] = pair.Value;
+            }
         }
     }
 }
