@@ -25,8 +25,9 @@ namespace EvviRex.scenProc.Steps.Arguments
         /// <returns>Whether the given value is valid for the attribute, and false otherwise.</returns> 
         public override ValidationState Validate(string value, out string errorMessage)
         {
-            // Unlike Filename and FilenameWildcardMayNotExist, this class does not strip quotes,
-            // so a quoted path is checked with its quotes still in place.
+            // Like Filename and FilenameWildcardMayNotExist, this class strips surrounding quotes,
+            // so a quoted path is checked without its quotes.
+            value = value.Trim('"');
             if (Path.GetFileName(value).Contains("*"))
             {
                 string dir = Path.GetDirectoryName(value);
