@@ -30,7 +30,7 @@ public abstract class BuildingStep(string name, string purpose, int[] numberAllo
     {
         doMaxRatio = argument.Contains("MAXRATIO");
         string[] vals = argument.Split('=');
-        maxRatio = Converter.ToDouble(vals[1]);
+        maxRatio = doMaxRatio ? Converter.ToDouble(vals[1]) : 0;
     }
 
     internal static List<BaseFeature> GetBuildingPolygons(List<BaseFeature> polyFeats, bool doMaxRatio, double maxRatio)
