@@ -90,11 +90,9 @@ public class CreateAgnGenBuild : BuildingStep
                     Vector3D position = terLod.ToLocalCoordinatesCenter(bbCenter) - 0.5 * offset.X * up - 0.5 * offset.Y * direction;
 
                     Guid guid;
-                    if (useAttr && poly.HasAttribute(roofAttr))
+                    if (useAttr && poly.HasAttribute(roofAttr) && Guid.TryParse(poly.GetAttribute(roofAttr).StringValue(), out Guid attrGuid))
                     {
-                        // The attribute must hold a valid GUID string, or the Guid constructor
-                        // throws and stops the step.
-                        guid = new Guid(Convert.ToString(poly.GetAttribute(roofAttr)!)!);
+                        guid = attrGuid;
                     }
                     else
                     {

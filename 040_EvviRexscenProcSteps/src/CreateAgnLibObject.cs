@@ -101,11 +101,9 @@ internal class CreateAgnLibObject : ProcStep
                     var target = cellLod.ToLocalCoordinatesCenter(pos) - 0.5 * size.X * right - 0.5 * size.Y * front;
                     var libObj = new AgnLibraryObject();
                     cell.AutogenTile.AddObject(libObj);
-                    if (useAttr && feature.HasAttribute(libAttr))
+                    if (useAttr && feature.HasAttribute(libAttr) && Guid.TryParse(feature.GetAttribute(libAttr).StringValue(), out Guid attrGuid))
                     {
-                        // A malformed GUID in the attribute throws here, because this path has no
-                        // catch.
-                        libObj.GUID = new Guid(Convert.ToString(feature.GetAttribute(libAttr))!);
+                        libObj.GUID = attrGuid;
                     }
                     else
                     {

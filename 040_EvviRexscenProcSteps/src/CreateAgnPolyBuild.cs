@@ -75,9 +75,9 @@ internal class CreateAgnPolyBuild : ProcStep
                     feature!.EnsureCcw();
                     var agnObj = new AgnPolyBuilding();
                     cell.AutogenTile.AddObject(agnObj);
-                    if (useAttr && feature.HasAttribute(buildAttr))
+                    if (useAttr && feature.HasAttribute(buildAttr) && Guid.TryParse(feature.GetAttribute(buildAttr).StringValue(), out Guid attrGuid))
                     {
-                        agnObj.GUID = new Guid(Convert.ToString(feature.GetAttribute(buildAttr))!);
+                        agnObj.GUID = attrGuid;
                     }
                     else
                     {

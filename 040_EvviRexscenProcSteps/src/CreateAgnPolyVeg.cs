@@ -104,10 +104,8 @@ internal class CreateAgnPolyVeg : ProcStep
                             }
                             else if (feature.HasAttribute(vegAttr))
                             {
-                                // Feature attributes have no try/catch, so an invalid GUID here
-                                // stops the step.
-                                agnObj.GUID = new Guid(Convert.ToString(feature.GetAttribute(vegAttr))!);
-                                hasAttr = true;
+                                hasAttr = Guid.TryParse(feature.GetAttribute(vegAttr).StringValue(), out var featureGuid);
+                                if (hasAttr) agnObj.GUID = featureGuid;
                             }
                         }
 

@@ -122,8 +122,8 @@ internal class CreateAgnRectVeg : ProcStep
                         }
                         else if (feature.HasAttribute(vegAttr))
                         {
-                            agnObj.GUID = new Guid(Convert.ToString(feature.GetAttribute(vegAttr))!);
-                            hasAttr = true;
+                            hasAttr = Guid.TryParse(feature.GetAttribute(vegAttr).StringValue(), out var featureGuid);
+                            if (hasAttr) agnObj.GUID = featureGuid;
                         }
                     }
 

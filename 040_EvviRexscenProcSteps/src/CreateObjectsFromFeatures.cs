@@ -108,10 +108,8 @@ namespace EvviRex.scenProc.Steps
                                 }
                                 else if (poly.HasAttribute(vegAttr))
                                 {
-                                    // Unlike the cell branch, a feature attribute that is not a
-                                    // valid GUID is not caught here and throws out of the loop.
-                                    newPoly.GUID = new Guid(Convert.ToString(poly.GetAttribute(vegAttr)));
-                                    usedAttr = true;
+                                    usedAttr = Guid.TryParse(poly.GetAttribute(vegAttr).StringValue(), out Guid featureGuid);
+                                    if (usedAttr) newPoly.GUID = featureGuid;
                                 }
                             }
 
@@ -257,8 +255,8 @@ namespace EvviRex.scenProc.Steps
                             }
                             else if (feat.HasAttribute(vegAttr))
                             {
-                                newPoly.GUID = new Guid(Convert.ToString(feat.GetAttribute(vegAttr)));
-                                usedAttr = true;
+                                usedAttr = Guid.TryParse(feat.GetAttribute(vegAttr).StringValue(), out Guid featureGuid);
+                                if (usedAttr) newPoly.GUID = featureGuid;
                             }
                         }
 

@@ -449,4 +449,37 @@ public class ScenProcTests : IReceiveEventLogMessages
             """);
         Assert.True(Logged("Created 2 buildings"));
     }
+
+    [Fact]
+    public void AutogenVegetationFallsBackOnlyForAnAttributeThatIsNoGuid()
+    {
+        Run($"""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            AddAttribute|landuse="forest"|String;VEG|87654321-4321-4321-4321-cba987654321
+            AddAttribute|natural="tree" OR building="house"|String;VEG|oak
+            SplitGrid|AGN|*
+            CreateAGNRectVeg|landuse="forest" OR natural="tree"|{Guid1}|VEG
+            CreateAGNPolyVeg|landuse="forest" OR building="house"|{Guid1}|VEG
+            """);
+        // the forest's own GUID is used; the trees and the house, whose VEG is no GUID, get the default
+        Assert.True(Logged("Created 3 autogen objects") && Logged("Created 2 autogen objects"));
+        Assert.True(Logged("For 2 features reverted to default GUID instead of attribute", EventLogLevel.Warning));
+        Assert.True(Logged("For 1 features reverted to default GUID instead of attribute", EventLogLevel.Warning));
+    }
+
+    [Fact]
+    public void AutogenBuildingsTakeTheGuidOfTheirAttribute()
+    {
+        Run($"""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            AddAttribute|building="house"|String;ROOF|87654321-4321-4321-4321-cba987654321
+            AddAttribute|building="shed"|String;ROOF|oak
+            SplitGrid|AGN|*
+            CreateAGNGenBuild|building="house"|{Guid1}|MAXRATIO=10|ROOF
+            CreateAGNPolyBuild|building<>""|{Guid1}|0.1|ROOF
+            """);
+        // only the shed, whose ROOF is no GUID, gets the default
+        Assert.True(Logged("Created 1 autogen objects") && Logged("Created 2 autogen objects"));
+        Assert.Single(_log, m => m.Message == "For 1 features reverted to default GUID instead of attribute");
+    }
 }
