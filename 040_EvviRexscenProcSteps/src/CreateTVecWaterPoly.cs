@@ -30,15 +30,15 @@ namespace EvviRex.scenProc.Steps
                 "mode",
                 "The elevation sample mode. " +
                 "Use ATTR_VALUE to get the elevation from the provided attribute or value. " +
-                "Use RASTER_CENTER to sample the elevation at the center of the feature from the given raster files and use it for any vertex. " +
+                "Use RASTER_AVERAGE to sample the average elevation of the feature from the given raster files and use it for any vertex. " +
                 "Use RASTER_VERTEX to sample the elevation of each vertex from the given raster files. " +
                 "Use RASTER_LINE to sample the elevation along a line that matches the polygon and define each vertex elevation based on that line, " +
-                "when no line matches the RASTER_CENTER mode is used instead for the feature."
+                "when no line matches the RASTER_AVERAGE mode is used instead for the feature."
             );
             AddArgumentDefinition(StepArgumentType.String, "elevAttr", "The attribute containing the elevation of the water polygon. " +
                                                                                   "If an attribute with this name does not exist, the value will be parsed as elevation. " +
                                                                                   "This value is only used in ATTR_VALUE mode.");
-            AddArgumentDefinition(StepArgumentType.FilterOrNone, "rasterFilter", "The filter to select the elevation raster files to use in RASTER_CENTER, RASTER_VERTEX and RASTER_LINE mode. " +
+            AddArgumentDefinition(StepArgumentType.FilterOrNone, "rasterFilter", "The filter to select the elevation raster files to use in RASTER_AVERAGE, RASTER_VERTEX and RASTER_LINE mode. " +
                                                                                   "Use NONE when in ATTR_VALUE mode.");
             AddArgumentDefinition(StepArgumentType.FilterOrNone, "lineFilter", "The filter to select the line features to be used to define the river elevation and slope in raster-line mode.");
         }
@@ -112,9 +112,8 @@ namespace EvviRex.scenProc.Steps
                     newfeat.AddAttribute("SlopeY", 0.0);
 
                     Interlocked.Increment(ref count);
-                    // The mode strings are compared exactly. RASTER_AVERAGE is handled here
-                    // although the argument help text names RASTER_CENTER. Any other string leaves
-                    // the polygon with the elevation it had when it was copied.
+                    // The mode strings are compared exactly. Any other string leaves the polygon with
+                    // the elevation it had when it was copied.
                     if (mode == "ATTR_VALUE")
                     {
                         double elevation;
@@ -364,7 +363,7 @@ namespace EvviRex.scenProc.Steps
                 // The point lies on segment i when dist0 + dist1 is no more than dist01 plus
                 // 1e-12, which is the triangle inequality collapsing to equality. The first
                 // segment that matches is used.
-                if (dist01 - dist0 - dist1 < 1e-12)
+                if (dist0 + dist1 - dist01 < 1e-12)
                 {
                     Vector3D elev0 = lineElev.GetVertex(i);
                     Vector3D elev1 = lineElev.GetVertex(i + 1);
