@@ -33,8 +33,8 @@ namespace EvviRex.scenProc.Steps
             // The argument must hold two values separated by a semicolon, longitude first; a
             // missing part throws.
             string[] tmp = arguments[0].Split(';');
-            double lon = Convert.ToDouble(tmp[0]);
-            double lat = Convert.ToDouble(tmp[1]);
+            double lon = Convert.ToDouble(tmp[0], System.Globalization.CultureInfo.InvariantCulture);
+            double lat = Convert.ToDouble(tmp[1], System.Globalization.CultureInfo.InvariantCulture);
 
             // The point goes into the single cell found for "all", whatever location the
             // coordinates name.
