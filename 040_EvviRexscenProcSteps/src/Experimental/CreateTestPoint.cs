@@ -2,6 +2,7 @@ using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Steps.Arguments;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace EvviRex.scenProc.Steps.Experimental
 {
@@ -35,8 +36,8 @@ namespace EvviRex.scenProc.Steps.Experimental
         public override void Process(List<GridCell> cells, string[] arguments)
         {
             string[] lonlat = arguments[0].Split(';');
-            double lon = Convert.ToDouble(lonlat[0]);
-            double lat = Convert.ToDouble(lonlat[1]);
+            double lon = Convert.ToDouble(lonlat[0], CultureInfo.InvariantCulture);
+            double lat = Convert.ToDouble(lonlat[1], CultureInfo.InvariantCulture);
 
             // The point goes into the cell this call returns, whatever the given coordinates are.
             GridCell cell = GridCell.FindLocation(cells, "all", false, false);
