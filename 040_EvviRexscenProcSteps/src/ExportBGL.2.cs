@@ -104,10 +104,14 @@ namespace EvviRex.scenProc.Steps
                 if (cell.Scenery.NumberOfItems() > 0)
                 {
                     string outputBasename1; //store the modified basename here per cell
-                    // The QMID name comes from the cell's bounding box centre, so two cells whose
-                    // centres fall in the same QMID cell get the same file name.
+                    // The QMID name comes from the cell's bounding box centre; cells whose centres
+                    // fall in the same QMID cell and folder also get the cell index.
                     if (qmidBasename > 0) outputBasename1 = outputBasename + TerrainLOD.QMIDName(cell.GetBoundingBox().Center, qmidBasename);
                     else outputBasename1 = outputBasename;
+                    if (qmidBasename > 0 && cells.Exists(other => other != cell && other.Scenery.NumberOfItems() > 0
+                        && TerrainLOD.QMIDName(other.GetBoundingBox().Center, qmidBasename) == TerrainLOD.QMIDName(cell.GetBoundingBox().Center, qmidBasename)
+                        && (qmidFolder <= 0 || TerrainLOD.QMIDName(other.GetBoundingBox().Center, qmidFolder) == TerrainLOD.QMIDName(cell.GetBoundingBox().Center, qmidFolder))))
+                        outputBasename1 += "_" + cells.IndexOf(cell);
 
                     string outputFolder1;
                     if (qmidFolder > 0) outputFolder1 = String.Format(@"{0}\{1}\scenery", outputFolder, TerrainLOD.QMIDName(cell.GetBoundingBox().Center, qmidFolder));

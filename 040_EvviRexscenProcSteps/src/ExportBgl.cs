@@ -123,9 +123,16 @@ namespace EvviRex.scenProc.Steps
                     string basename;
                     if (qmidBasename > 0)
                     {
-                        // A QMID name is added per cell, so cells in the same QMID cell get the
-                        // same file name.
+                        // A QMID name is added per cell; cells that share a QMID cell and folder
+                        // also get the cell index so each writes its own file.
                         basename = outputBasename + TerrainLod.QMIDName(cell.GetBoundingBox().Center, qmidBasename);
+                        bool sharedName = cells.Exists(other => other != cell && other.Scenery.NumberOfItems() > 0
+                            && TerrainLod.QMIDName(other.GetBoundingBox().Center, qmidBasename) == TerrainLod.QMIDName(cell.GetBoundingBox().Center, qmidBasename)
+                            && (qmidFolder <= 0 || TerrainLod.QMIDName(other.GetBoundingBox().Center, qmidFolder) == TerrainLod.QMIDName(cell.GetBoundingBox().Center, qmidFolder)));
+                        if (sharedName)
+                        {
+                            basename += "_" + cells.IndexOf(cell);
+                        }
                     }
                     else
                     {

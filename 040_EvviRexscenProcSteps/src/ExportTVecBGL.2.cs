@@ -129,7 +129,7 @@ namespace EvviRex.scenProc.Steps
                 {
                     string cellBaseName;
                     // A QMID level above zero names the output after the QMID cell at the cell
-                    // centre, which already differs per cell, so no index suffix is added.
+                    // centre; cells that share it and their folder get an index suffix below.
                     if (qmid7Index > 0)
                     {
                         cellBaseName = TerrainLOD.QMIDName(cell.GetBoundingBox().Center, qmid7Index);
@@ -152,7 +152,9 @@ namespace EvviRex.scenProc.Steps
                     string buildFolder = CreateTempFolder(cellIndex);
 
                     string cellOutputBaseName = cellBaseName;
-                    if (qmid7Index == 0 && cells.Count > 1)
+                    if ((qmid7Index == 0 && cells.Count > 1) || (qmid7Index > 0 && cells.Exists(other => other != cell && other.FilteredFeatures(filter).Count > 0
+                        && TerrainLOD.QMIDName(other.GetBoundingBox().Center, qmid7Index) == cellBaseName
+                        && (qmid4Index <= 0 || TerrainLOD.QMIDName(other.GetBoundingBox().Center, qmid4Index) == TerrainLOD.QMIDName(cell.GetBoundingBox().Center, qmid4Index)))))
                     {
                         cellOutputBaseName += "_" + cellIndex.ToString();
                     }

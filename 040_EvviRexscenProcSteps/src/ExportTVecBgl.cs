@@ -147,8 +147,12 @@ public class ExportTVecBgl : ProcStep
 				string bglBasename = bglName;
 				// Without QMID naming, several cells would all produce the same basename, so the
 				// cell index is appended; for example "roads" for cell 3 becomes "roads_3". A
-				// single cell keeps the bare basename.
-				if ((nameQmidLevel == 0) && (cells.Count > 1))
+				// single cell keeps the bare basename. With QMID naming, cells that share a QMID
+				// cell and folder also get the index so each keeps its own BGL.
+				bool sharedName = nameQmidLevel > 0 && cells.Exists(other => other != cell && other.FilteredFeatures(filterEmpty).Count > 0
+					&& TerrainLod.QMIDName(other.GetBoundingBox().Center, nameQmidLevel) == bglName
+					&& (folderQmidLevel <= 0 || TerrainLod.QMIDName(other.GetBoundingBox().Center, folderQmidLevel) == TerrainLod.QMIDName(cell.GetBoundingBox().Center, folderQmidLevel)));
+				if (((nameQmidLevel == 0) && (cells.Count > 1)) || sharedName)
 				{
 					bglBasename += "_" + cellIdx;
 				}

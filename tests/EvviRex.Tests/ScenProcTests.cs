@@ -389,6 +389,20 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void ExportBglGivesCellsInOneQmidCellFilesOfTheirOwn()
+    {
+        UseSdkToolStandIns();
+        string dir = Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            SplitGrid|0.005|*
+            CreateXMLExcludeRectangle|building<>""|EXCLUDE_ALL
+            ExportBGL|FSX|objs|out|KEEPXML;QMID9NAME
+            """);
+        // the house and the shed lie in two cells of one QMID 9 cell
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(dir, "out"), "objs*.bgl").Length);
+    }
+
+    [Fact]
     public void ExportsRastersThroughResample()
     {
         UseSdkToolStandIns();
