@@ -70,7 +70,7 @@ namespace EvviRex.scenProc.Steps
 
                 List<BaseFeature> featuresA = c.FilteredFeatures(filterEvalA);
                 List<BaseFeature> featuresB = c.FilteredFeatures(filterEvalB);
-                for (int i = 0; i < featuresA.Count; i++)
+                for (int i = 0; i < Math.Min(featuresA.Count, featuresB.Count); i++)
                 {
                     // The counter runs across all cells, so with two cells of two rasters each,
                     // files are named basename_1 to basename_4.
@@ -93,8 +93,8 @@ namespace EvviRex.scenProc.Steps
 
                     // Get rasters and raster features
                     RasterFeature rasterA = featuresA[i] as RasterFeature;
-                    // Pairing is by index, so featuresB must hold at least as many rasters as
-                    // featuresA, and in matching order. Both casts assume the filters matched only
+                    // Pairing is by index, so rasters without a partner at the same index are
+                    // skipped, and both lists must be in matching order. Both casts assume the filters matched only
                     // RasterFeature objects.
                     RasterFeature rasterB = featuresB[i] as RasterFeature;
                     Image<Gray, byte>[] bandsA = SplitImage(rasterA.GetRasterData());
