@@ -69,7 +69,7 @@ namespace EvviRex.scenProc.Steps
                 {
                     var rastersA = cell.FilteredFeatures(filterEvalA);
                     var rastersB = cell.FilteredFeatures(filterEvalB);
-                    for (int i=0; i < rastersA.Count; i++)
+                    for (int i=0; i < rastersA.Count && i < rastersB.Count; i++)
                     {
                         imgNum++;
                         string extension = Gdal.GetExtension(format);
@@ -90,8 +90,8 @@ namespace EvviRex.scenProc.Steps
                         }
 
                         RasterFeature rasterA = rastersA[i] as RasterFeature;
-                        // The B list is indexed by the same i as A, so it must hold at least as
-                        // many rasters as A.
+                        // The B list is indexed by the same i as A; A rasters without a matching
+                        // B raster are not exported.
                         RasterFeature rasterB = rastersB[i] as RasterFeature;
                         Image<Gray, byte>[] bandsA = SplitImage(rasterA.GetRasterData());
                         Image<Gray, byte>[] bandsB = SplitImage(rasterB.GetRasterData());
