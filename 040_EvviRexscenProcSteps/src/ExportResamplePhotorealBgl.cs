@@ -96,7 +96,7 @@ namespace EvviRex.scenProc.Steps
             if (r != -1 && g != -1 && b != -1)
             {
                 _hasNullValue = true;
-                // This converts bytes to 0..1 for Color. The INF writes these scaled values.
+                // This converts bytes to 0..1 for Color. The INF writes them back as byte values.
                 _nullValue = new Color(r / 255.0, g / 255.0, b / 255.0);
             }
 
@@ -726,7 +726,7 @@ namespace EvviRex.scenProc.Steps
                 {
                     current += _textureFilter.StepTypeCount(GetOutputType(layer));
                 }
-                else if ((layer == ResampleLayer.Blend) && (_maskFilter.Length > 0))
+                else if ((layer == ResampleLayer.Blend) && (_maskFilter.Length > 0) && (_blendMask == -1) && (_waterMask == -1))
                 {
                     current++;
                 }
