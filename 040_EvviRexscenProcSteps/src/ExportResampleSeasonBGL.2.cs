@@ -133,6 +133,7 @@ namespace EvviRex.scenProc.Steps
 
                 // The header needs the number of sources before any image is written, so the
                 // defined seasons are counted first.
+                InfSourceCount = 1;
                 InitINF(CountSeasons());
                 foreach (var sd in SeasonDefinitions)
                 {
@@ -279,9 +280,9 @@ namespace EvviRex.scenProc.Steps
         private void WriteINFFooter(string sceneryFolder, string baseName)
         {
             InfWriter.WriteLine("[Destination]");
-            // The destination is built from the current working directory plus the output folder,
-            // so it is only correct when the output folder is a relative path.
-            InfWriter.WriteLine("DestDir             = \"" + Directory.GetCurrentDirectory() + "\\" + sceneryFolder + "\"");
+            // A relative output folder is resolved against the current working directory; an
+            // absolute one is used as is.
+            InfWriter.WriteLine("DestDir             = \"" + Path.Combine(Directory.GetCurrentDirectory(), sceneryFolder) + "\"");
             InfWriter.WriteLine("DestBaseFileName    = \"" + baseName + "\"");
             InfWriter.WriteLine("DestFileType        = BGL");
             InfWriter.WriteLine("LOD                 = Auto");
