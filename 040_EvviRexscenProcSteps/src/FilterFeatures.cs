@@ -258,7 +258,7 @@ public class FilterFeatures : ProcStep
 	private double DistanceBetweenPointPoint(BaseFeature feat1, BaseFeature feat2)
 	{
 		var pnt1 = feat1.GetVertex();
-		var pnt2 = feat2.GetVertex(1);
+		var pnt2 = feat2.GetVertex();
 		return _coordinateConverter.LatLongWGS84toFlatEarthXYZ(pnt1, pnt2).Length();
 	}
 
