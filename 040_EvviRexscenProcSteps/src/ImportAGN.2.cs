@@ -98,7 +98,7 @@ NOINVERSEDISTORTION: Do not correct the imported features for the distortion cor
 
                 do_genbuilds  = options.Contains("IMPORTGENBUILDS");
                 do_libobjs    = options.Contains("IMPORTLIBOBJS");
-                do_rectvegs   = options.Contains("IMPORTRECTVEGS");
+                do_rectvegs   = options.Contains("IMPORTRECTVEGS") || options.Contains("IMPORTRECVEGS");
                 do_polyvegs   = options.Contains("IMPORTPOLYVEGS");
                 do_polybuilds = options.Contains("IMPORTPOLYBUILDS");
                 do_rowhouses  = options.Contains("IMPORTROWHOUSES");
