@@ -30,7 +30,7 @@ namespace EvviRex.scenProc.Steps
                 "If none of the options below are specified all autogen objects are imported. With the options below only certain types of autogen can be imported: " +
                 "IMPORTGENBUILDS:   Import generic autogen buildings. " +
                 "IMPORTLIBOBJS:     Import library objects. " +
-                "IMPORTRECVEGS:     Import rectangular vegetation objects. " +
+                "IMPORTRECTVEGS:    Import rectangular vegetation objects. " +
                 "IMPORTPOLYVEGS:    Import polygonal vegetation objects. " +
                 "IMPORTPOLYBUILDS:  Import polygonal building objects. " +
                 "IMPORTROWHOUSES:   Import row house objects. " +
@@ -95,8 +95,6 @@ namespace EvviRex.scenProc.Steps
                 onlyExistingCells = options.Contains("EXISTINGCELLSONLY");
                 importGenBuilds = options.Contains("IMPORTGENBUILDS");
                 importLibObjs = options.Contains("IMPORTLIBOBJS");
-                // The check is for "IMPORTRECTVEGS", while the option help text above spells it
-                // IMPORTRECVEGS.
                 importRectVegs = options.Contains("IMPORTRECTVEGS");
                 importPolyVegs = options.Contains("IMPORTPOLYVEGS");
                 importPolyBuilds = options.Contains("IMPORTPOLYBUILDS");
