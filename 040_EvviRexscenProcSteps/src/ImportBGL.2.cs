@@ -88,6 +88,7 @@ namespace EvviRex.scenProc.Steps
             BGLXReader reader = new BGLXReader();
             foreach (string file in files)
             {
+                if (!reader.CanRead(file)) { continue; }
                 Scenery scen = reader.Read(file);
                 overal.InsertScenery(scen);
             }

@@ -72,6 +72,12 @@ namespace EvviRex.scenProc.Steps
             var lib = new Scenery();
             foreach (var file in files)
             {
+                if (!_bglXReader.CanRead(file))
+                {
+                    RaiseEventLogMessage("Unsupported BGL file: " + file, EventLogLevel.Warning);
+                    continue;
+                }
+
                 var sc = _bglXReader.Read(file, null);
                 lib.InsertScenery(sc);
             }

@@ -237,6 +237,16 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void ImportBglSkipsLibraryFilesThatAreNoBgl()
+    {
+        Run("""
+            ImportBGL|objects.bgl|*|GENERATE_FOOTPRINT|features.geojson
+            """);
+        Assert.True(Logged("Read 2 features from BGL file"));
+        Assert.True(Logged("Unsupported BGL file: features.geojson", EventLogLevel.Warning));
+    }
+
+    [Fact]
     public void MatchesTheLibraryObjectOfABglToPolygonsOfItsShape()
     {
         // objects.bgl holds one model whose statistics give 12 x 10 m; the house (13.7 x 11.1 m) matches it at scale 1.11
