@@ -669,8 +669,8 @@ namespace EvviRex.scenProc.Steps
                 case wkbGeometryType.wkbLineString25D:
                 case wkbGeometryType.wkbMultiLineStringZM:
                 case wkbGeometryType.wkbLineStringZM:
-                    // Multi line strings reaching here, for example the ZM variants not split by
-                    // ReadFeature, are read by point index of the outer geometry.
+                    // Multi line strings reaching here are read by point index of the outer
+                    // geometry.
                     Coordinate[] coords = new Coordinate[geom.GetPointCount()];
                     for (int i = 0; i < geom.GetPointCount(); i++)
                     {
@@ -703,8 +703,8 @@ namespace EvviRex.scenProc.Steps
         }
 
         /// <summary>
-        /// Recursively splits multi geometries into parts; only the plain and 25D multi types are
-        /// split, other multi types go straight to CreateFeatures.
+        /// Recursively splits multi geometries into parts; only the plain and 25D multi types and
+        /// ZM multi line strings are split, other multi types go straight to CreateFeatures.
         /// </summary>
         private List<BaseFeature> ReadFeature(Geometry geom, wkbGeometryType geomType)
         {
@@ -714,6 +714,9 @@ namespace EvviRex.scenProc.Steps
                 geomType == wkbGeometryType.wkbMultiPolygon25D ||
                 geomType == wkbGeometryType.wkbMultiLineString ||
                 geomType == wkbGeometryType.wkbMultiLineString25D ||
+                geomType == wkbGeometryType.wkbMultiLineStringZM ||
+                geomType == wkbGeometryType.wkbMultiPoint ||
+                geomType == wkbGeometryType.wkbMultiPoint25D ||
                 geomType == wkbGeometryType.wkbGeometryCollection ||
                 geomType == wkbGeometryType.wkbGeometryCollection25D)
             {

@@ -538,8 +538,8 @@ public class ImportOgr : GenericImporter
       }
    }
    /// <summary>
-   /// Z values are dropped: lines and points are built with 2D coordinates only. For multipoints
-   /// only point 0 is read.
+   /// Z values are dropped: lines and points are built with 2D coordinates only. For a multipoint
+   /// reaching here only point 0 is read.
    /// </summary>
    private List<BaseFeature> CreateFeatures(OGR.Geometry geom, OSGeo.OGR.wkbGeometryType geomType)
    {
@@ -572,9 +572,8 @@ public class ImportOgr : GenericImporter
          case OSGeo.OGR.wkbGeometryType.wkbMultiLineString25D:
          case OSGeo.OGR.wkbGeometryType.wkbMultiLineStringZM:
             {
-               // Multi-line types reaching here are flattened by GetPointCount/GetPoint, which
-               // only cover simple lines. Plain multi and collection types are split in
-               // ReadFeature first.
+               // Multi-line types reaching here would be flattened by GetPointCount/GetPoint,
+               // which only cover simple lines; they are split in ReadFeature first.
                var positions = new CoordinateZ[geom.GetPointCount()];
                for (int i = 0; i < geom.GetPointCount(); i++)
                {
@@ -610,6 +609,8 @@ public class ImportOgr : GenericImporter
       //natively, so we must iterate over each sub geometry
       if (geomType == OGR.wkbGeometryType.wkbMultiPolygon || geomType == OGR.wkbGeometryType.wkbMultiPolygon25D ||
          geomType == OGR.wkbGeometryType.wkbMultiLineString || geomType == OGR.wkbGeometryType.wkbMultiLineString25D ||
+         geomType == OGR.wkbGeometryType.wkbMultiLineStringZM ||
+         geomType == OGR.wkbGeometryType.wkbMultiPoint || geomType == OGR.wkbGeometryType.wkbMultiPoint25D ||
          geomType == OGR.wkbGeometryType.wkbGeometryCollection || geomType == OGR.wkbGeometryType.wkbGeometryCollection25D)
       {
          for (int j = 0; j < geom.GetGeometryCount(); j++)

@@ -80,6 +80,18 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void ImportOgrKeepsEveryPointOfAMultiPoint()
+    {
+        Run("ImportOGR|multi.geojson|*|*|NOREPROJ", run: (p, f) =>
+        {
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(f), "multi.geojson"),
+                """{"type":"FeatureCollection","features":[{"type":"Feature","properties":{},"geometry":{"type":"MultiPoint","coordinates":[[5.001,52.001],[5.002,52.002]]}}]}""");
+            p.ProcessConfig(f);
+        });
+        Assert.True(Logged("Read 2 features from file"));
+    }
+
+    [Fact]
     public void WritesAndReadsBackBlnAndWritesTheMap()
     {
         string dir = Run("""
