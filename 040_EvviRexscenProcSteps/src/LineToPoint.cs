@@ -558,7 +558,7 @@ namespace EvviRex.scenProc.Steps
 
                 while (!complete)
                 {
-                    if (d > this.distance)
+                    if (d >= this.distance)
                     {
                         Vector3D newPoint;
                         if (createdPoint)
