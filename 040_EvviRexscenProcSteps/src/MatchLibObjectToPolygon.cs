@@ -38,7 +38,7 @@ namespace EvviRex.scenProc.Steps
         {
             AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select polygon features to match the library objects to.");
             AddArgumentDefinition(StepArgumentType.FilenameWildcard, "bglLibs", "BGL file(s) containing the library objects to match.");
-            AddArgumentDefinition(StepArgumentType.Number, "ratioError", "The maximum percentage difference of the dimension ratio.");
+            AddArgumentDefinition(StepArgumentType.Number, "ratioError", "The maximum difference of the dimension ratio (length / width).");
             AddArgumentDefinition(StepArgumentType.Number2, "scaleThreshold", "The minimum and maximum scale values for the library objects.");
             AddArgumentDefinition(StepArgumentType.AttributeCategory, "type;category", "The attribute to add to features that have a matching library object.");
             AddArgumentDefinition(StepArgumentType.String, "value", "Value for the attribute to add.");
