@@ -54,7 +54,7 @@ namespace EvviRex.scenProc.Steps
                 List<BaseFeature> rasterBList = cell.FilteredFeatures(feFilterB);
 
                 // Iterate over the raster features in the cell
-                for (int i = 0; i < rasterAList.Count; i++)
+                for (int i = 0; i < rasterAList.Count && i < rasterBList.Count; i++)
                 {
                     rasterCount++;
 

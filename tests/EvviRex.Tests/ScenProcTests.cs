@@ -183,6 +183,18 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void MergeRasterFeaturesSkipsRastersWithoutAPartner()
+    {
+        Run("""
+            ImportGDAL|photo.tif|*|NOREPROJ|String;RTYPE|photo
+            ImportGDAL|photo.tif|*|NOREPROJ|String;RTYPE|photo
+            ImportSBuilder|sbimage.bmp
+            MergeRasterFeatures|RTYPE="photo"|FROMFILE="sbimage.bmp"|A0;A1;B0;-1|String;MERGED|yes
+            """);
+        Assert.True(Logged("Merged 1 raster features"));
+    }
+
+    [Fact]
     public void CreatesExportsAndReadsBackAutogen()
     {
         string dir = Run($"""
