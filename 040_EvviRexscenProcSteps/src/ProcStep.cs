@@ -147,10 +147,10 @@ namespace EvviRex.scenProc.Steps
                 while (temp.Length > maxLen)
                 {
                     // This looks for the last space at or before index maxLen. A word longer than
-                    // maxLen with no earlier space gives -1, and the rest of the line is then kept
-                    // unbroken.
+                    // maxLen with no earlier space gives -1 (or 0 for the leading space), and the
+                    // rest of the line is then kept unbroken.
                     int pos = temp.LastIndexOf(' ', maxLen);
-                    if (pos == -1)
+                    if (pos <= 0)
                     {
                         break;
                     }
@@ -192,10 +192,9 @@ namespace EvviRex.scenProc.Steps
                 // With "RND(x,y)" the maximum is y, e.g. "RND(2,5)" gives 5.
                 return Converter.ToDouble(randomNumberString.Split(',')[1]);
             }
-            // With a single bound the maximum is already randomised, x times a random fraction.
-            // GetRandomValue then scales by a second random fraction, so the result is not spread
+            // With a single bound "RND(x)" the maximum is x, so GetRandomValue spreads the result
             // evenly over 0..x.
-            return Convert.ToDouble(randomNumberString) * RandomHelper.Instance.NextDouble();
+            return Convert.ToDouble(randomNumberString);
         }
 
         public static double GetMinimumRandomValue(string argument)
