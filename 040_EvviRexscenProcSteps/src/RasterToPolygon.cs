@@ -95,6 +95,10 @@ namespace EvviRex.scenProc.Steps
 
 
                     List<PolygonFeature> polygonFeatures = VectorizePolygons(thresholded8, rasterBBox, true);
+                    thresholdedLower.Dispose();
+                    thresholdedHigher.Dispose();
+                    thresholded.Dispose();
+                    thresholded8.Dispose();
 
                     foreach (PolygonFeature polygonFeature in polygonFeatures)
                     {
