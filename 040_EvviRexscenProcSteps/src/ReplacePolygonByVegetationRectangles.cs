@@ -65,7 +65,7 @@ namespace EvviRex.scenProc.Steps
                     // rectangle touches the box side.
                     double x = bb.Min.X + 0.5 * size;
 
-                    while (x < bb.Max.X)
+                    while (x < bb.Max.X && xStep > 0 && yStep > 0)
                     {
                         double y = bb.Min.Y + 0.5 * size;
                         while (y < bb.Max.Y)
