@@ -24,7 +24,7 @@ namespace EvviRex.TextureLoader
                 throw new Exception($"Unexpected bits per pixel: {textureImage.BitsPerPixel}");
 
             for (int i = 0; i < textureImage.Width * textureImage.Height; i++)
-                Buffer.BlockCopy(textureImage.Data, (i * tex.ColorDepthBit / 8), tex.Data, i * 4, tex.ColorDepthBit / 8);
+                Buffer.BlockCopy(textureImage.Data, (i / textureImage.Width) * textureImage.Stride + (i % textureImage.Width) * tex.ColorDepthBit / 8, tex.Data, i * 4, tex.ColorDepthBit / 8);
 
             if (textureImage.BitsPerPixel == 8)
             {

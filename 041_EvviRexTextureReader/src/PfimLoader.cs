@@ -62,7 +62,7 @@ public class PfimLoader : ITextureFormatReader
 
         for (int i = 0; i < image.Width * image.Height; ++i)
         {
-            Buffer.BlockCopy(image.Data, i * tex.ColorDepthBit / 8, tex.Data, i * 4, tex.ColorDepthBit / 8);
+            Buffer.BlockCopy(image.Data, (i / image.Width) * image.Stride + (i % image.Width) * tex.ColorDepthBit / 8, tex.Data, i * 4, tex.ColorDepthBit / 8);
         }
 
         if (image.BitsPerPixel == 8)
