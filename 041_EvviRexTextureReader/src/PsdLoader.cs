@@ -141,8 +141,8 @@ public class PsdLoader : ITextureFormatReader
     private void ReadUncompressedData(ITextureImage tex)
     {
         byte[] r = _psdReader.ReadBytes(_psdHeader.Width * _psdHeader.Height);
-        byte[] g = _psdReader.ReadBytes(_psdHeader.Width * _psdHeader.Height);
-        byte[] b = _psdReader.ReadBytes(_psdHeader.Width * _psdHeader.Height);
+        byte[] g = _psdHeader.NumberOfChannels >= 3 ? _psdReader.ReadBytes(_psdHeader.Width * _psdHeader.Height) : r;
+        byte[] b = _psdHeader.NumberOfChannels >= 3 ? _psdReader.ReadBytes(_psdHeader.Width * _psdHeader.Height) : r;
         byte[] a = null;
         if (_psdHeader.NumberOfChannels > 3)
         {
@@ -192,8 +192,8 @@ public class PsdLoader : ITextureFormatReader
 
         int count = 0;
         byte[] r = DecompressChannel(byteCounts, ref count);
-        byte[] g = DecompressChannel(byteCounts, ref count);
-        byte[] b = DecompressChannel(byteCounts, ref count);
+        byte[] g = _psdHeader.NumberOfChannels >= 3 ? DecompressChannel(byteCounts, ref count) : r;
+        byte[] b = _psdHeader.NumberOfChannels >= 3 ? DecompressChannel(byteCounts, ref count) : r;
         byte[] a = null;
         if (_psdHeader.NumberOfChannels > 3)
         {
