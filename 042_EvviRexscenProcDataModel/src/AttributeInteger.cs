@@ -239,6 +239,9 @@ namespace EvviRex.scenProc.DataModel
             if (rhs is AttributeDouble)
                 return new AttributeDouble(lhs.DoubleValue() / ((AttributeDouble)rhs).DoubleValue());
 
+            if (rhs is int)
+                return new AttributeDouble(lhs.DoubleValue() / (int)rhs);
+
             return new AttributeDouble(lhs.DoubleValue() / (double)rhs);
         }
 

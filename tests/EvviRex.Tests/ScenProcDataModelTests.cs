@@ -117,6 +117,16 @@ public class ScenProcDataModelTests
     }
 
     [Fact]
+    public void IntegerAttributeIsDividedByAnIntegerInAFilter()
+    {
+        var feature = new PointFeature(0, 0);
+        feature.AddAttribute("divLanes", 3);
+        var cell = new GridCell();
+        cell.Features.Add(feature);
+        Assert.Single(cell.FilteredFeatures(new FilterEvaluator("divLanes / 2 > 1", FilterEvaluator.FilterObjectType.Feature)));
+    }
+
+    [Fact]
     public void GeoTiffIsReadAndWarpedToWgs84()
     {
         Gdal.Initialize();
