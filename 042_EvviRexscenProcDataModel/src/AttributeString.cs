@@ -55,6 +55,8 @@ namespace EvviRex.scenProc.DataModel
         
         public static bool operator ==(AttributeString lhs, object rhs)
         {
+            if (lhs is null)
+                return rhs is null;
             if (lhs._isNull)
                 return false;
 
@@ -88,6 +90,8 @@ namespace EvviRex.scenProc.DataModel
         public static bool operator !=(AttributeString lhs, object rhs)
         {
             // Unlike the numeric types, a null text value counts as unequal to "*".
+            if (lhs is null)
+                return rhs is not null;
             if (lhs._isNull)
             {
                 if (rhs is string && (string)rhs == "*")
