@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace EvviRex.scenProc.DataModel
 {
@@ -15,8 +16,8 @@ namespace EvviRex.scenProc.DataModel
 
         public override double DoubleValue(double def = 0)
         {
-            // Parses with the current culture and returns def on failure.
-            if (!double.TryParse(_value, out double value))
+            // Parses with the invariant culture and returns def on failure.
+            if (!double.TryParse(_value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value))
                 value = def;
             return value;
         }

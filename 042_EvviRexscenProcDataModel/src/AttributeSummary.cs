@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace EvviRex.scenProc.DataModel;
 
@@ -101,7 +102,7 @@ public class AttributeSummary {
                 double dvalue = 0;
                 // Unparsable text counts as 0.0 and widens the range to include it.
                 if (value is string sval)
-                    double.TryParse(sval, out dvalue);
+                    double.TryParse(sval, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dvalue);
                 else
                     dvalue = Convert.ToDouble(value);
 

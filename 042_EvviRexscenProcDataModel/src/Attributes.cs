@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace EvviRex.scenProc.DataModel
 {
@@ -37,7 +38,7 @@ namespace EvviRex.scenProc.DataModel
                 // Parsing as decimal and flooring accepts "12.7" as 12 and "-1.5" as -2.
                 // Unparsable text stores 0. A value outside the int range makes the cast throw
                 // OverflowException.
-                if (decimal.TryParse(value, out var dvalue))
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out var dvalue))
                 {
                     var ivalue = (int)Math.Floor(dvalue);
                     SetAttributeValue(category, ivalue);
@@ -49,8 +50,8 @@ namespace EvviRex.scenProc.DataModel
             }
             else if (type == AttributeType.Double)
             {
-                // Unparsable text stores 0.0. Parsing uses the current culture.
-                if (double.TryParse(value, out var dvalue))
+                // Unparsable text stores 0.0. Parsing uses the invariant culture.
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var dvalue))
                     SetAttributeValue(category, dvalue);
                 else
                     SetAttributeValue(category, 0.0);

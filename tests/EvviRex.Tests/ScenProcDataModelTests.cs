@@ -176,6 +176,50 @@ public class ScenProcDataModelTests
     }
 
     [Fact]
+    public void NumericAttributeTextWithDotIsReadOnACommaCultureMachine()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            var feature = new PointFeature(0, 0);
+            feature.AddAttribute("cultureHeight", "12.5", AttributeType.Double);
+            feature.AddAttribute("cultureText", "12.5");
+            Assert.Equal(12.5, feature.GetAttribute("cultureHeight").DoubleValue());
+            Assert.Equal(12.5, feature.GetAttribute("cultureText").DoubleValue());
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void IntensityDifferenceOfOneBandImageIsZero()
+    {
+        var chain = new TextureFilterChain("tfIntensity");
+        var difference = new IntensityDifference();
+        chain.AddDetectionStep(difference);
+        Connect(chain.InputImage, difference);
+        Connect(difference, chain.OutputImage);
+        Assert.Equal(new byte[] { 0, 0 }, Run(chain, 10, 200));
+    }
+
+    [Fact]
+    public void TgdiChainRunsTwiceOnTheStoredInputImage()
+    {
+        var chain = new TextureFilterChain("tfTgdi");
+        var tgdi = new Tgdi();
+        chain.AddDetectionStep(tgdi);
+        Connect(chain.InputImage, tgdi, 0);
+        Connect(chain.InputImage, tgdi, 1);
+        Connect(tgdi, chain.OutputImage);
+        // 255 gives ln(1) = 0, so 255; 128 gives 255 * 0.502 * ln(0.502) + 255 = 167
+        Assert.Equal(new byte[] { 255, 167 }, Run(chain, 255, 128));
+        Assert.Equal(new byte[] { 255, 167 }, chain.OutputImage.GetImage(0, new GridCell(), new BoundingBox()).GetRawData());
+    }
+
+    [Fact]
     public void OldSyntaxNotEqualWrittenAsExclamationEqualsStaysNotEqual()
     {
         Assert.Equal("lanes<>2 AND highway<>\"primary\"", new FilterTranslator().UpdateSyntax("lanes!=2;highway!=primary"));
