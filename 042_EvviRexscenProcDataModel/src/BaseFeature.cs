@@ -1,3 +1,4 @@
+using System.Globalization;
 using EvviRex.Coordinates;
 using EvviRex.Geometry;
 using OSGeo.OSR;
@@ -491,9 +492,9 @@ public abstract class BaseFeature : Attributes
         {
             return GetAttribute(attrName).DoubleValue();
         }
-        // A non-attribute name is parsed as a number in the current culture, e.g. "12.5" gives
+        // A non-attribute name is parsed as a number in the invariant culture, e.g. "12.5" gives
         // 12.5. Anything else gives 0.
-        if (!double.TryParse(attrName, out var result))
+        if (!double.TryParse(attrName, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
         {
             return 0.0;
         }
