@@ -71,8 +71,11 @@ namespace EvviRex.scenProc.DataModel
             for (int i = 0; i < Gdal.GetDriverCount(); i++)
             {
                 Driver drv = Gdal.GetDriver(i);
-                // Every registered raster driver is added, with no check that it can write.
-                ret.Add(drv.ShortName);
+                // Only drivers that can create or copy a data set are listed.
+                if (drv.GetMetadataItem("DCAP_CREATE", null) == "YES" || drv.GetMetadataItem("DCAP_CREATECOPY", null) == "YES")
+                {
+                    ret.Add(drv.ShortName);
+                }
             }
             return ret;
         }

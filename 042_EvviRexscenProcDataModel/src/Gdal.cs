@@ -66,11 +66,14 @@ namespace EvviRex.scenProc.DataModel
         {
             List<string> output = new List<string>();
 
-            // Every registered raster driver is listed, with no check for write capability.
+            // Only drivers that can create or copy a data set are listed.
             for (int i = 0; i < OSGeo.GDAL.Gdal.GetDriverCount(); i++)
             {
                 OSGeo.GDAL.Driver driver = OSGeo.GDAL.Gdal.GetDriver(i);
-                output.Add(driver.ShortName);
+                if (driver.GetMetadataItem("DCAP_CREATE", null) == "YES" || driver.GetMetadataItem("DCAP_CREATECOPY", null) == "YES")
+                {
+                    output.Add(driver.ShortName);
+                }
             }
 
             return output;

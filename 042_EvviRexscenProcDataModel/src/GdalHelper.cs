@@ -27,8 +27,8 @@ namespace EvviRex.scenProc.DataModel
         }
 
         /// <summary>
-        /// Returns the short name of every registered raster driver. Unlike the OGR list, no
-        /// capability test is applied.
+        /// Returns the short name of every registered raster driver that can create or copy a
+        /// data set.
         /// </summary>
         public static List<string> GetGDALWriteDrivers()
         {
@@ -36,7 +36,10 @@ namespace EvviRex.scenProc.DataModel
             for (int i = 0; i < OSGeo.GDAL.Gdal.GetDriverCount(); i++)
             {
                 OSGeo.GDAL.Driver drv = OSGeo.GDAL.Gdal.GetDriver(i);
-                gdalDrivers.Add(drv.ShortName);
+                if (drv.GetMetadataItem("DCAP_CREATE", null) == "YES" || drv.GetMetadataItem("DCAP_CREATECOPY", null) == "YES")
+                {
+                    gdalDrivers.Add(drv.ShortName);
+                }
             }
 
             return gdalDrivers;
