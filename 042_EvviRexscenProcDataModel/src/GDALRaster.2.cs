@@ -261,7 +261,9 @@ namespace EvviRex.scenProc.DataModel
 
         public System.Drawing.Image GetImage(LatLonPosition ll, LatLonPosition ur)
         {
-            return GetImage(GetPixel(ll), GetPixel(ur));
+            Point llP = GetPixel(ll);
+            Point urP = GetPixel(ur);
+            return GetImage(new Point(llP.X, urP.Y), new Point(urP.X, llP.Y));
         }
 
         public System.Drawing.Image GetImage()
