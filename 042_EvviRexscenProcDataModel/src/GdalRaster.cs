@@ -311,7 +311,9 @@ namespace EvviRex.scenProc.DataModel
 
         public System.Drawing.Image GetImage(LatLonPosition ll, LatLonPosition ur)
         {
-            return GetImage(GetPixel(ll), GetPixel(ur));
+            Point pll = GetPixel(ll);
+            Point pur = GetPixel(ur);
+            return GetImage(new Point(pll.X, pur.Y), new Point(pur.X, pll.Y));
         }
 
         public System.Drawing.Image GetImage()
