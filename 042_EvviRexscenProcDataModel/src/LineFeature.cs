@@ -121,6 +121,7 @@ public class LineFeature: BaseFeature
             coordinate.X = coord[0];
             coordinate.Y = coord[1];
         }
+        line.GeometryChanged();
     }
 
     public void Reverse()
