@@ -30,7 +30,7 @@ namespace EvviRex.scenProc.DataModel
                 }
                 else if (dataType == typeof(Int16))
                 {
-                    output[i] = Convert.ToInt16(array[i]) + Convert.ToInt16(offset);
+                    output[i] = (short)(Convert.ToInt16(array[i]) + Convert.ToInt16(offset));
                 }
                 else if (dataType == typeof(int))
                 {

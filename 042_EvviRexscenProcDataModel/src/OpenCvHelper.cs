@@ -28,7 +28,7 @@ public static class OpenCvHelper
             {
                 // Convert rounds halves to even here and for Int32: 2.5 becomes 2 and 3.5 becomes
                 // 4.
-                outData[i] = Convert.ToInt16(scalarData[i]) + Convert.ToInt16(offset);
+                outData[i] = (short)(Convert.ToInt16(scalarData[i]) + Convert.ToInt16(offset));
             }
             else if (dataType == typeof(Int32))
             {
