@@ -32,7 +32,7 @@ public class PointFeature: BaseFeature
 
     public override BaseFeature Copy(bool copyAttributes = true)
     {
-        var copy = new PointFeature(point.X, point.Y);
+        var copy = new PointFeature(point.X, point.Y, point.Z);
         if (copyAttributes)
         {
             CopyAttributesTo(copy);
