@@ -288,6 +288,8 @@ namespace EvviRex.scenProc.DataModel
             }
 
             ((NetTopologySuite.Geometries.Geometry)Polygon).GeometryChanged(); 
+            UpdateBoundingBox = true;
+            _locator = null;
         }
 
   
@@ -554,6 +556,8 @@ namespace EvviRex.scenProc.DataModel
             }
 
             Polygon = new Polygon(shell, holes);
+            UpdateBoundingBox = true;
+            _locator = null;
         }
 
         /// <summary>

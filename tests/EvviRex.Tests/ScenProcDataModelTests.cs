@@ -127,6 +127,17 @@ public class ScenProcDataModelTests
     }
 
     [Fact]
+    public void ScaledPolygonGivesNewBoundingBoxAndInsideTest()
+    {
+        var feature = Square(10, "house", 4);
+        Assert.Equal(11, feature.GetBoundingBox().Max.X, 6);
+        Assert.False(feature.IsInside(new Vector3D(11.2, 0.5, 0)));
+        feature.Scale(2);
+        Assert.Equal(11.5, feature.GetBoundingBox().Max.X, 6);
+        Assert.True(feature.IsInside(new Vector3D(11.2, 0.5, 0)));
+    }
+
+    [Fact]
     public void GeoTiffIsReadAndWarpedToWgs84()
     {
         Gdal.Initialize();
