@@ -63,6 +63,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             // One band per input channel, so each channel gets its own color component from
             // GetColor.
             Image<Gray, byte>[] bands = new Image<Gray, byte>[image.NumberOfChannels];
+            Image<Gray, byte> borderMask = new Image<Gray, byte>(width, height, new Gray(0));
             for (int i = 0; i < image.NumberOfChannels; i++)
             {
                 // Bands start at 0, so only the drawn shapes change the input once the bands are
@@ -86,9 +87,10 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                                 bands[i].Draw(circle, new Gray(color), -1);
                                 if (DrawBorder)
                                 {
-                                    // The border is drawn with 0 over the filled rim, so after the
-                                    // add those pixels keep the plain input value.
+                                    // The border is drawn with 0 over the filled rim and marked in
+                                    // the border mask, so those pixels are set to black after the add.
                                     bands[i].Draw(circle, new Gray(0), BorderThickness, LineType.AntiAlias);
+                                    borderMask.Draw(circle, new Gray(255), BorderThickness, LineType.AntiAlias);
                                 }
                                 break;
                             case ShapeType.Cross:
@@ -137,6 +139,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             // Add on 8-bit data saturates at 255, so burning can only brighten the input, never
             // darken it.
             CvInvoke.Add(result, image, result);
+            result.SetTo(new MCvScalar(0), borderMask);
             return result;
         }
 
