@@ -25,9 +25,10 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             Mat[] inputChannels = inputImageA.Split();
             Mat minmatrix = new Mat(inputImageA.Size, DepthType.Cv8U, 1); Mat maxmatrix = new Mat(inputImageA.Size, DepthType.Cv8U, 1);
 
-            // Seeding from bands 0 and 1 requires at least two bands. The loop below folds in any
-            // further bands.
-            CvInvoke.Min(inputChannels[0], inputChannels[1], minmatrix); CvInvoke.Max(inputChannels[0], inputChannels[1], maxmatrix);
+            // Seeding from bands 0 and 1, or from band 0 alone for a single-band image. The loop
+            // below folds in any further bands.
+            int secondBand = Math.Min(1, inputChannels.Length - 1);
+            CvInvoke.Min(inputChannels[0], inputChannels[secondBand], minmatrix); CvInvoke.Max(inputChannels[0], inputChannels[secondBand], maxmatrix);
 
             for (int B = 2; B < inputImageA.NumberOfChannels; B++)
             {
