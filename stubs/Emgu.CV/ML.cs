@@ -87,6 +87,7 @@ namespace Emgu.CV.ML
         public double AnnealCoolingRatio { get; set; } = 0.95;
         public int AnnealItePerStep { get; set; } = 10;
         public double RpropDW0 { get; set; } = 0.1;
+        public double RpropDWMax { get => _rpropDWMax; set => _rpropDWMax = value; }
         public double RpropDWMinus { get; set; } = 0.5;
         public double RpropDWPlus { get; set; } = 1.2;
         public MCvTermCriteria TermCriteria { get; set; } = new MCvTermCriteria(1000, 0.01);

@@ -240,7 +240,8 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             }
             else if (TrainMethod == ANN_MLP.AnnMlpTrainMethod.Rprop)
             {
-                mlp.SetTrainMethod(TrainMethod, RpropDWMax, RpropDWMin);
+                mlp.SetTrainMethod(TrainMethod, RpropDW0, RpropDWMin);
+                mlp.RpropDWMax = RpropDWMax;
             }
             else if (TrainMethod == ANN_MLP.AnnMlpTrainMethod.Anneal)
             {
