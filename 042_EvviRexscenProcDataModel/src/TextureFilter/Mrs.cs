@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Emgu.CV;
@@ -465,16 +466,22 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             // Flood fill over the pixels of from. It continues straight on and to both sides,
             // never back the way it came, and the scratch mark keeps any pixel from being visited
             // twice in one fill.
-            var neighborIndex = _neighbors[index, direction];
-            if (neighborIndex != -1 && _scratchMap[neighborIndex] != _scratchSeed)
+            var pending = new Stack<KeyValuePair<int, int>>();
+            pending.Push(new KeyValuePair<int, int>(index, direction));
+            while (pending.Count > 0)
             {
-                _scratchMap[neighborIndex] = _scratchSeed;
-                if (from == _segments[neighborIndex])
+                var current = pending.Pop();
+                var neighborIndex = _neighbors[current.Key, current.Value];
+                if (neighborIndex != -1 && _scratchMap[neighborIndex] != _scratchSeed)
                 {
-                    _segments[neighborIndex] = to;
-                    MergeSegments(neighborIndex, from, to, direction);
-                    MergeSegments(neighborIndex, from, to, (direction + 1) % 4);
-                    MergeSegments(neighborIndex, from, to, (direction + 3) % 4);
+                    _scratchMap[neighborIndex] = _scratchSeed;
+                    if (from == _segments[neighborIndex])
+                    {
+                        _segments[neighborIndex] = to;
+                        pending.Push(new KeyValuePair<int, int>(neighborIndex, (current.Value + 3) % 4));
+                        pending.Push(new KeyValuePair<int, int>(neighborIndex, (current.Value + 1) % 4));
+                        pending.Push(new KeyValuePair<int, int>(neighborIndex, current.Value));
+                    }
                 }
             }
         }
@@ -492,6 +499,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             // MaxValue marks a direction that cannot be merged (image border or same segment), so
             // SelectBestIndex never picks it.
             _factorCache[direction + cacheOffset] = double.MaxValue;
+            _segmentCache[direction + cacheOffset] = null;
             var neighborIndex = _neighbors[segmentsIndex, direction];
             if (neighborIndex != -1)
             {
