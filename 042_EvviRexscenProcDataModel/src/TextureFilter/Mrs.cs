@@ -664,10 +664,10 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
 
             // For two adjacent single pixels this is sqrt(2) * 6 - 4 - 4, about 0.49.
             var compactnessFactor = Math.Sqrt(numPixels) * perimeter - Math.Sqrt(segment1.NumberOfPixels) * segment1.Perimeter - Math.Sqrt(segment2.NumberOfPixels) * segment2.Perimeter;
-            // All operands are int, so each term is truncated: the same two pixels give 2 * 6 / 6
-            // - 1 * 4 / 4 - 1 * 4 / 4 = 0. Bounding perimeters are at least 4, so no term divides
-            // by zero.
-            var smoothnessFactor = (numPixels * perimeter / boundingPerimeter) - (segment1.NumberOfPixels * segment1.Perimeter / segment1.BoundingPerimeter) - (segment2.NumberOfPixels * segment2.Perimeter / segment2.BoundingPerimeter);
+            // All operands are integers (the products in long, so they do not wrap), so each term
+            // is truncated: the same two pixels give 2 * 6 / 6 - 1 * 4 / 4 - 1 * 4 / 4 = 0.
+            // Bounding perimeters are at least 4, so no term divides by zero.
+            var smoothnessFactor = ((long)numPixels * perimeter / boundingPerimeter) - ((long)segment1.NumberOfPixels * segment1.Perimeter / segment1.BoundingPerimeter) - ((long)segment2.NumberOfPixels * segment2.Perimeter / segment2.BoundingPerimeter);
 
             return CompactnessWeight * compactnessFactor + (1 - CompactnessWeight) * smoothnessFactor;
         }

@@ -176,7 +176,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                 mean[i] = (n1 * mean1 + n2 * mean2) / n;
                 // Pooled standard deviation of the union. Single pixels with values 10 and 20 give
                 // mean 15 and sigma sqrt(0 + 1 * 1 * 100 / 4) = 5.
-                sigma[i] = Math.Sqrt((n1 * sigma1 * sigma1 + n2 * sigma2 * sigma2) / n + (n1 * n2 * deltaMean * deltaMean) / (n * n));
+                sigma[i] = Math.Sqrt((n1 * sigma1 * sigma1 + n2 * sigma2 * sigma2) / n + ((double)n1 * n2 * deltaMean * deltaMean) / ((double)n * n));
             }
         }
 
