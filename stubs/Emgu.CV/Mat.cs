@@ -11,7 +11,7 @@ namespace Emgu.CV
     /// primitive array that views (ROI, rows, reshapes) share; Offset and Step, in elements, place
     /// this view in it.
     /// </summary>
-    public class Mat : IInputOutputArray
+    public class Mat : IInputOutputArray, IDisposable
     {
         internal Array Storage;
         internal int Offset;
@@ -51,6 +51,9 @@ namespace Emgu.CV
             Storage = storage; Rows = rows; Cols = cols; Depth = depth; NumberOfChannels = channels;
             Offset = offset; Step = step;
         }
+
+        /// <summary>Drops this view's hold on the elements; a disposed Mat must not be used again.</summary>
+        public void Dispose() => Storage = null;
 
         public int Rows { get; private set; }
         public int Cols { get; private set; }

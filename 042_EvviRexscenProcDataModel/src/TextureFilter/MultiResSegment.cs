@@ -323,6 +323,9 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                     var unique = new Mat(result.Size, DepthType.Cv32S, 1);
                     CvInvoke.Add(result, adder, unique);
                     unique.CopyTo(tileOutputs[i]);
+                    unique.Dispose();
+                    adder.Dispose();
+                    result.Dispose();
                     numSegments += mrs.NumberOfSegments;
                     // Reports the largest iteration count of any tile.
                     iterations = Math.Max(iterations, mrs.PerformedIterations);
