@@ -480,6 +480,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             }
 
             Emgu.CV.Mat hist = new Emgu.CV.Mat();
+            bool accumulate = false;
 
             foreach (string spath in this.GetSampleImages())
             {
@@ -503,10 +504,12 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
 
                 
 
-                // The last argument is accumulate=true, so each sample image adds its counts to
-                // the same histogram instead of replacing it. The order of the samples does not
-                // change the result.
-                Emgu.CV.CvInvoke.CalcHist(spatharr, channels, null, hist, histSize, range, true);
+                // The last argument is accumulate, false for the first sample so the histogram is
+                // cleared, then true so each later sample image adds its counts to the same
+                // histogram instead of replacing it. The order of the samples does not change the
+                // result.
+                Emgu.CV.CvInvoke.CalcHist(spatharr, channels, null, hist, histSize, range, accumulate);
+                accumulate = true;
             }
 
 
