@@ -29,9 +29,9 @@ public class Tgdi : Step
 		Mat brightnessImage = this.InputConnectors[1].ConnectedOutputConnector.GetImage(cell, bbox, overwriteInput, mask);
 		// transform values to [0, 1]
 
-		Mat adaptedMagnitudeImage = new(magnitudeImage.Size, DepthType.Cv32F, 1);
-		Mat adaptedBrightnessImage = new(magnitudeImage.Size, DepthType.Cv32F, 1);
-		Mat log2Mag = new(magnitudeImage.Size, DepthType.Cv32F, 1);
+		using Mat adaptedMagnitudeImage = new(magnitudeImage.Size, DepthType.Cv32F, 1);
+		using Mat adaptedBrightnessImage = new(magnitudeImage.Size, DepthType.Cv32F, 1);
+		using Mat log2Mag = new(magnitudeImage.Size, DepthType.Cv32F, 1);
 
 		Mat result = new(magnitudeImage.Size, DepthType.Cv8U, 1);
 
