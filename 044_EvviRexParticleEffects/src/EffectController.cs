@@ -110,7 +110,10 @@ namespace EvviRex.ParticleEffects {
             // Type 1 restarts one sub-effect picked at random; any other value restarts all of
             // them.
             if (Type == 1) {
-                int randomIndex = RandomHelper.Instance.Next(0, this.effects.Count - 1);
+                if (this.effects.Count == 0) {
+                    return;
+                }
+                int randomIndex = RandomHelper.Instance.Next(0, this.effects.Count);
                 this.RestartEffect(effects[randomIndex]);
                 return;
             }
