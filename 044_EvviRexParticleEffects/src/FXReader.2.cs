@@ -21,11 +21,11 @@ namespace EvviRex.ParticleEffects {
 
         /// <summary>
         /// Tries currentFolder first, then the preferred simulator's effects folder. If neither
-        /// holds the file, the result has no sections parsed: an empty ParticleEffect, or a
-        /// controller left in currentController.
+        /// holds the file, the result has no sections parsed: an empty ParticleEffect.
         /// </summary>
         public EffectComponent Read(string filename, string currentFolder = "") {
             currentEffect = new ParticleEffect();
+            currentController = null;
             // Test in the current folder
             bool fileExists = false;
             filename = EnsureExtension(filename);

@@ -10,8 +10,7 @@ using Color = EvviRex.Object.DataModel.Color;
 namespace EvviRex.ParticleEffects {
     /// <summary>
     /// Reads one effect file into emitters and templates, or into a controller when the file has a
-    /// controller section. Keep one instance per file, because state from the last Read stays in
-    /// the fields.
+    /// controller section.
     /// </summary>
     public class FxReader {
 
@@ -37,6 +36,7 @@ namespace EvviRex.ParticleEffects {
         public EffectComponent Read(String filename, string currentFolder = "") {
             _currentFolder = currentFolder;
             _currentEffect = new ParticleEffect();
+            _currentController = null;
             Boolean success = false;
             filename = EnsureExtension(filename);
             if (File.Exists(Path.Combine(_currentFolder, filename))) {
