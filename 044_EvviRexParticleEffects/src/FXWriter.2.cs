@@ -2,6 +2,7 @@ namespace EvviRex.ParticleEffects {
 
     using System;
     using System.IO;
+    using System.Globalization;
     using EvviRex.Object.DataModel;
     using EvviRex.Utils;
 
@@ -42,9 +43,8 @@ namespace EvviRex.ParticleEffects {
             fxFile.WriteLine("Bounce=0.00");
             if(blinkDuration > 0){
                 // The emission rate is one particle per blink period, so blinkDuration 2 gives
-                // Rate=0.5, 0.5. This value uses the current culture's number format, unlike the
-                // Converter and "0.00" calls used elsewhere.
-                fxFile.WriteLine("Rate=" + (1 / blinkDuration) + ", " + (1 / blinkDuration));
+                // Rate=0.5, 0.5. This value uses the invariant culture's number format.
+                fxFile.WriteLine("Rate=" + (1 / blinkDuration).ToString(CultureInfo.InvariantCulture) + ", " + (1 / blinkDuration).ToString(CultureInfo.InvariantCulture));
             } else {
                 fxFile.WriteLine("Rate=1.00, 1.00");
             }
@@ -75,8 +75,8 @@ namespace EvviRex.ParticleEffects {
             // The type value chooses the branches below: 19 for the billboard light and 28 for the
             // spot light.
             fxFile.WriteLine("Type=" + type);
-            fxFile.WriteLine("X Scale=" + scalex.ToString("0.00") + ", " + scalex.ToString("0.00"));
-            fxFile.WriteLine("Y Scale=" + scaley.ToString("0.00") + ", " + scaley.ToString("0.00"));
+            fxFile.WriteLine("X Scale=" + scalex.ToString("0.00", CultureInfo.InvariantCulture) + ", " + scalex.ToString("0.00", CultureInfo.InvariantCulture));
+            fxFile.WriteLine("Y Scale=" + scaley.ToString("0.00", CultureInfo.InvariantCulture) + ", " + scaley.ToString("0.00", CultureInfo.InvariantCulture));
             // Z scale is always zero, and for type 28 the X scale carries the range.
             fxFile.WriteLine("Z Scale=0.00" + ", " + "0.00");
             fxFile.WriteLine("X Scale Rate=0.00, 0.00");
@@ -125,9 +125,9 @@ namespace EvviRex.ParticleEffects {
                 fxFile.WriteLine("Extrude Pitch Max=0.00");
                 fxFile.WriteLine("Extrude Heading Max=0.00");
             } else if(type == 28){
-                fxFile.WriteLine("Falloff Exponent=" + falloffExponent.ToString("0.00"));
-                fxFile.WriteLine("Inner Cone Angle=" + innerConeAngle.ToString("0.00"));
-                fxFile.WriteLine("Outer Cone Angle=" + outerConeAngle.ToString("0.00"));
+                fxFile.WriteLine("Falloff Exponent=" + falloffExponent.ToString("0.00", CultureInfo.InvariantCulture));
+                fxFile.WriteLine("Inner Cone Angle=" + innerConeAngle.ToString("0.00", CultureInfo.InvariantCulture));
+                fxFile.WriteLine("Outer Cone Angle=" + outerConeAngle.ToString("0.00", CultureInfo.InvariantCulture));
             }
         }
         public static void WriteBillboardLightFX(string fileName, Color color, double blinkDuration) {
