@@ -130,7 +130,7 @@ namespace EvviRex.ParticleEffects {
             for (int i = 1; i < section.Count; i++) {
                 string[] split = SplitLine(section[i]);
                 switch (split[0].ToLower()) {
-                    case "looping": currentEffect.SoundLooping = Convert.ToBoolean(split[1]); break;
+                    case "looping": currentEffect.SoundLooping = Int32.TryParse(split[1], out int loopValue) ? loopValue != 0 : Convert.ToBoolean(split[1]); break;
                     // The file name is joined to the simulator Sound folder, and any extension is
                     // replaced with .wav. For example, "engine" becomes "...\Sound\engine.wav".
                     case "filename": currentEffect.SoundFile = Path.ChangeExtension(GetBaseSoundFolder()+split[1], ".wav"); break;

@@ -155,7 +155,7 @@ namespace EvviRex.ParticleEffects {
                 String[] splitted = SplitLine(section[i]);
                 switch (splitted[0].ToLower()) {
                     case "looping":
-                        _currentEffect.SoundLooping = Convert.ToBoolean(splitted[1]);
+                        _currentEffect.SoundLooping = Int32.TryParse(splitted[1], out int loopValue) ? loopValue != 0 : Convert.ToBoolean(splitted[1]);
                         break;
                     case "filename":
                         // The sound path is built from the preferred simulator's folder plus the

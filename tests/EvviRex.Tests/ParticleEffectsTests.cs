@@ -52,6 +52,15 @@ public class ParticleEffectsTests
     }
 
     [Fact]
+    public void NumericSoundLoopingFlagIsRead()
+    {
+        string dir = TempDir();
+        File.WriteAllLines(Path.Combine(dir, "fx_sound.fx"), new[] { "[Sound]", "Looping=1" });
+        var effect = Assert.IsType<ParticleEffect>(new FxReader().Read("fx_sound", dir));
+        Assert.True(effect.SoundLooping);
+    }
+
+    [Fact]
     public void MissingEffectGivesEmptyEffect()
     {
         var effect = Assert.IsType<ParticleEffect>(new FxReader().Read("no_such_effect", TempDir()));
