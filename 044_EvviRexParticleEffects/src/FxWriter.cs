@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using EvviRex.Object.DataModel;
 using EvviRex.Utils;
@@ -41,10 +42,10 @@ public static class FxWriter
         fxFile.WriteLine("Delay=0.00, 0.00");
         fxFile.WriteLine("Bounce=0.00");
 
-        // The rate is blinks per second, so a blink duration of 0.5 gives Rate=2, 2; this branch
+        // The rate is blinks per second, so a blink duration of 0.5 gives Rate=2.00, 2.00; this branch
         // only runs for a positive duration, so there is no division by zero.
         if (blinkDuration > 0)
-            fxFile.WriteLine("Rate={0}, {0}", 1 / blinkDuration);
+            fxFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "Rate={0:0.00}, {0:0.00}", 1 / blinkDuration));
         else
             fxFile.WriteLine("Rate=1.00, 1.00");
 
@@ -74,8 +75,8 @@ public static class FxWriter
         // cycle; a duration of 1.0 gives 0.5, and a duration of zero gives a zero lifetime.
         fxFile.WriteLine("Lifetime={0}, {0}", Converter.ToString(blinkDuration / 2, false));
         fxFile.WriteLine("Type={0}", type);
-        fxFile.WriteLine("X Scale={0:0.00}, {0:0.00}", scaleX);
-        fxFile.WriteLine("Y Scale={0:0.00}, {0:0.00}", scaleY);
+        fxFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "X Scale={0:0.00}, {0:0.00}", scaleX));
+        fxFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "Y Scale={0:0.00}, {0:0.00}", scaleY));
         fxFile.WriteLine("Z Scale=0.00, 0.00");
         fxFile.WriteLine("X Scale Rate=0.00, 0.00");
         fxFile.WriteLine("Y Scale Rate=0.00, 0.00");
@@ -127,12 +128,12 @@ public static class FxWriter
             case 27:
                 // The point light writes only a falloff; cone angles are taken in but ignored for
                 // type 27.
-                fxFile.WriteLine("Falloff Exponent={0:0.00}", falloffExponent);
+                fxFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "Falloff Exponent={0:0.00}", falloffExponent));
                 break;
             case 28:
-                fxFile.WriteLine("Falloff Exponent={0:0.00}", falloffExponent);
-                fxFile.WriteLine("Inner Cone Angle={0:0.00}", innerConeAngle);
-                fxFile.WriteLine("Outer Cone Angle={0:0.00}", outerConeAngle);
+                fxFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "Falloff Exponent={0:0.00}", falloffExponent));
+                fxFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "Inner Cone Angle={0:0.00}", innerConeAngle));
+                fxFile.WriteLine(string.Format(CultureInfo.InvariantCulture, "Outer Cone Angle={0:0.00}", outerConeAngle));
                 break;
         }
     }

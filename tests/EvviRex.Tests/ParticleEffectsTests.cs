@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Threading;
 using EvviRex.Object.DataModel;
 using EvviRex.ParticleEffects;
@@ -28,6 +29,26 @@ public class ParticleEffectsTests
         FxWriter.WriteSpotLightFx(outFile, light.Color, Convert.ToInt32(light.Strength), true, 0,
             light.InnerConeAngle, light.OuterConeAngle, light.FalloffExponent, light.Range);
         Assert.Equal(File.ReadAllText(Data("fx_spotlight.fx")), File.ReadAllText(outFile));
+    }
+
+    [Fact]
+    public void BlinkingSpotLightWrittenUnderACommaCultureReadsBack()
+    {
+        string file = Path.Combine(TempDir(), "fx_blink.fx");
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            FxWriter.WriteSpotLightFx(file, new Color(1, 1, 1), 200, true, 0.5, 30.5, 60, 1.5, 25);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+
+        Assert.Contains("Rate=2.00, 2.00", File.ReadAllLines(file));
+        AttachedLight light = new FxReader().Read(file).GetSpotLight();
+        Assert.Equal((25, 1.5, 30.5, 60.0), (light.Range, light.FalloffExponent, light.InnerConeAngle, light.OuterConeAngle));
     }
 
     [Fact]
