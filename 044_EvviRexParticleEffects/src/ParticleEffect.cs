@@ -32,6 +32,7 @@ public class ParticleEffect : EffectComponent
     private DateTime _creationTime;
     private bool _isActive;
     private double _currentDelay;
+    private bool _deactivated;
 
     public ParticleEffect()
     {
@@ -57,6 +58,7 @@ public class ParticleEffect : EffectComponent
 
     public void Deactivate()
     {
+        _deactivated = true;
         foreach (var emit in _emitters) emit.Deactivate();
     }
 
@@ -83,7 +85,7 @@ public class ParticleEffect : EffectComponent
 
         // Only inactive emitters are activated, because activating an emitter clears its
         // particles.
-        if (timeSpan.TotalSeconds > _currentDelay)
+        if (!_deactivated && timeSpan.TotalSeconds > _currentDelay)
             foreach (var emit in from emit in _emitters
                                  where !emit.IsActive()
                                  select emit)
@@ -100,6 +102,7 @@ public class ParticleEffect : EffectComponent
         // A new delay is drawn from the range on each restart.
         _currentDelay = Delay.GetNewValue();
         SoundStarted = false;
+        _deactivated = false;
 
         foreach (var emit in _emitters) emit.Deactivate();
     }
