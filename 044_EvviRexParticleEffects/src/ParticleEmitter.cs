@@ -70,7 +70,7 @@ public class ParticleEmitter
     /// </remarks>
     public ParticleEmitter()
     {
-        // The default step is 10 ms; note that SetRate uses a different scale.
+        // The default step is 10 ms; SetRate uses the same scale (1000 ms / rate).
         _emissionStep = new TimeSpan(0, 0, 0, 0, 10); // 100 particles/sec default
         _particles = [];
         _timeStart = DateTime.Now;
@@ -237,7 +237,7 @@ public class ParticleEmitter
     public void SetRate(double rate)
     {
         if (rate != 0)
-            _emissionStep = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(3000.0 / rate));
+            _emissionStep = new TimeSpan(0, 0, 0, 0, Convert.ToInt32(1000.0 / rate));
     }
 
     public void SetDelay(double delay)

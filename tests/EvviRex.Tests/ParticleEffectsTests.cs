@@ -82,6 +82,22 @@ public class ParticleEffectsTests
     }
 
     [Fact]
+    public void EmitterSpawnsItsRateOfParticlesPerSecond()
+    {
+        var emitter = new ParticleEmitter();
+        emitter.SetTemplate(new ParticleTemplate());
+        emitter.SetRate(20);
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        emitter.Activate();
+        Thread.Sleep(600);
+        emitter.Update();
+
+        // one particle every 50 ms
+        long steps = watch.ElapsedMilliseconds / 50;
+        Assert.InRange(emitter.Particles.Count, steps - 1, steps + 1);
+    }
+
+    [Fact]
     public void MissingEffectGivesEmptyEffect()
     {
         var effect = Assert.IsType<ParticleEffect>(new FxReader().Read("no_such_effect", TempDir()));
