@@ -598,7 +598,14 @@ namespace EvviRex.scenProc.BatchRunner
             // The timer is only enabled when e-mail notifications are switched on.
             if(CheckSendEmail())
             {
-                SendEmail(ConstructEmailMessage());
+                try
+                {
+                    SendEmail(ConstructEmailMessage());
+                }
+                catch (SmtpException)
+                {
+                    // This notification is skipped; the timer keeps running.
+                }
             }
         }
 
