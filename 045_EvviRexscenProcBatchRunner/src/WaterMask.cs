@@ -21,9 +21,9 @@ namespace EvviRex.scenProc.BatchRunner
         {
             // Longitude -180..180 spans the full bitmap width; with width 2048, X 0 gives pixel
             // 1024.
-            var x = Convert.ToInt32(Math.Floor((pos.X + 180.0) * waterMask.Width / 360.0));
+            var x = Math.Min(Convert.ToInt32(Math.Floor((pos.X + 180.0) * waterMask.Width / 360.0)), waterMask.Width - 1);
             // Latitude is flipped so that 90 lands on row 0; with height 1024, Y 0 gives row 512.
-            var y = Convert.ToInt32(Math.Floor((90.0 - pos.Y) * waterMask.Height / 180.0));
+            var y = Math.Min(Convert.ToInt32(Math.Floor((90.0 - pos.Y) * waterMask.Height / 180.0)), waterMask.Height - 1);
             var value = waterMask.GetPixel(x, y);
 
             // A pixel counts as water only when all three channels are below 128.
