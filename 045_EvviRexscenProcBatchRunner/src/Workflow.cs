@@ -117,8 +117,8 @@ namespace EvviRex.scenProc.BatchRunner
         public void RemoveGroup(int selectedGroup)
         {
             _groups.RemoveAt(selectedGroup);
-            // Removing group 0 throws after the removal, because there is no group at index -1.
-            _activeGroup = _groups[selectedGroup - 1];
+            // The group before the removed one becomes active, or the new first group when group 0 is removed.
+            _activeGroup = _groups[Math.Max(0, selectedGroup - 1)];
         }
 
         public void RemoveTile(string tileName)
@@ -324,8 +324,7 @@ namespace EvviRex.scenProc.BatchRunner
             ActiveTiles = GetNextTile();
             if (ActiveTiles.Count > 0)
             {
-                ActiveScript = ActiveTiles[0].GetNextScript(this);
-                newJobs = ActiveScript.GenerateJobs(ActiveTiles[0].GetExtends(), ActiveGroup);
+                newJobs = GetNextScript();
             }
         }
 

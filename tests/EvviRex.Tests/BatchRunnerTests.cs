@@ -104,6 +104,28 @@ namespace EvviRex.Tests
         }
 
         [Fact]
+        public void ProcessOnceScriptRunsOnceInTheNextGroup()
+        {
+            var workflow = new Workflow();
+            workflow.AddScript(new WorkflowScript("once.spc") { ProcessOnlyOnce = true });
+            workflow.AddTile("0120");
+            workflow.AddGroup(new WorkflowGroup(workflow.GetScripts()));
+            workflow.AddTile("0121");
+            workflow.AddTile("0122");
+            workflow.ActivateGroup(0);
+
+            var batches = new List<bool>();
+            for (int i = 0; i < 4; i++)
+            {
+                workflow.ProcessFinishedTiles(false, true, out List<Job> jobs, out bool _);
+                batches.Add(jobs.Count > 0);
+            }
+
+            // one batch in each group, then nothing is left
+            Assert.Equal(new[] { true, true, false, false }, batches);
+        }
+
+        [Fact]
         public void RandomOrderCanPickTheLastQueuedJob()
         {
             var ps = new FakePubSub();
