@@ -146,4 +146,19 @@ public class BuildingTests : IDisposable
         }
         Assert.Equal(2, output.ToString().Split('\n').Count(l => l.StartsWith("Usage: btc_to_bt2 <in.btc> <out.bt2>")));
     }
+
+    [Fact]
+    public void BtcInTheProcessorContractNamespaceLoads()
+    {
+        var configuration = new EvviRex.Object.Processor.Building.TextureConfiguration();
+        configuration.AddTexture(new EvviRex.Object.Processor.Building.BuildingTexture { File = "wall.png" }, "walls");
+        string btc = Path.Combine(_dir, "old.btc");
+        configuration.Save(btc);
+        File.WriteAllText(btc, File.ReadAllText(btc).Replace("<TextureConfiguration ",
+            "<TextureConfiguration xmlns=\"http://schemas.datacontract.org/2004/07/EvviRex.Object.Processor.Building\" "));
+
+        var loaded = EvviRex.Object.Processor.Building.TextureConfiguration.Load(btc);
+
+        Assert.Equal("wall.png", Assert.Single(loaded.Textures["walls"]).File);
+    }
 }

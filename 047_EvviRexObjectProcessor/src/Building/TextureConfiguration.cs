@@ -59,7 +59,7 @@ namespace EvviRex.Object.Processor.Building
 			string oldNamespaceInclude = "xmlns=\"http://schemas.datacontract.org/2004/07/EvviRex.ObjectEditor.Building\"";
 			content = content.Replace(oldNamespaceInclude, "");
 
-			string newNamespaceInclude = "xmlns=\"http://schemas.datacontract.org/2004/07/EvviRex.ObjectEditor.Building\"";
+			string newNamespaceInclude = "xmlns=\"http://schemas.datacontract.org/2004/07/EvviRex.Object.Processor.Building\"";
 			content = content.Replace(newNamespaceInclude, "");
 
 			// Both older dictionary item names map onto the single name the current contract
