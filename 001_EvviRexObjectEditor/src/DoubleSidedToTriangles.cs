@@ -44,9 +44,11 @@ namespace EvviRex.ObjectEditor
                         newTris.Add(tri);
                     }
                     mp.AddTriangles(newTris);
-                    mp.Material.DoubleSided = false;
                 }
             }
+            // Cleared only after all parts, so parts sharing a material are all flipped.
+            foreach (ModelPart mp in obj.ModelPartList)
+                mp.Material.DoubleSided = false;
         }
     }
 }

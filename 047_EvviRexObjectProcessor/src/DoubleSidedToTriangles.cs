@@ -22,6 +22,12 @@ namespace EvviRex.Object.Processor
                 if (part.Material.DoubleSided)
                 {
                     ((MeshPart)part).CopyAndFlipFaces();
+                }
+            }
+            foreach (var part in objectModel.ModelPartList)
+            {
+                if (part.Material.DoubleSided)
+                {
                     part.Material.DoubleSided = false;
                 }
             }

@@ -183,6 +183,20 @@ public class ProcessorTests : IDisposable
         }
     }
 
+    [Fact]
+    public void DoubleSidedToTrianglesFlipsEveryPartOfASharedMaterial()
+    {
+        var model = Model();
+        var part = model.ModelPartList[0];
+        part.Material.DoubleSided = true;
+        var lower = ObjectModel.GetPart(model.RootNode, part.Material, 50);
+        lower.AddTriangles([new Triangle(V(0, 0, 0, 0, 0), V(10, 0, 0, 1, 0), V(10, 10, 0, 1, 1))]);
+
+        new DoubleSidedToTriangles().Perform(model, null);
+
+        Assert.Equal((6, 2), (Triangles(model, 100), Triangles(model, 50)));
+    }
+
     private static ModelPart CopyPart(ModelPart part, int lod)
     {
         var copy = (ModelPart)part.Clone();
