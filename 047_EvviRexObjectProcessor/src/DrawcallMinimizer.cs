@@ -190,6 +190,9 @@ public class DrawcallMinimizer : ITransmitProgressMessage
                          { TextureType.Specular,  ObjectProcessorSettings.Default.SpecularTextureSuffix },
                          { TextureType.MetallicSmoothAo, ObjectProcessorSettings.Default.MetallicTextureSuffix  }
                      };
+        // Companion types without a setting are named after their type.
+        foreach (TextureType type in Enum.GetValues<TextureType>())
+            _texSuffix.TryAdd(type, type.ToString().ToLower());
     }
     
     private void InitObjects(TextureSize textureSize)

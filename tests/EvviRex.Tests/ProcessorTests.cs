@@ -242,6 +242,21 @@ public class ProcessorTests : IDisposable
     }
 
     [Fact]
+    public void DrawcallMinimizerPacksAClearCoatMapWithItsDiffuseTexture()
+    {
+        var model = TwoTextureModel();
+        Png("coat.png", 6, Color.FromArgb(255, 90, 90, 90));
+        var wall = model.MaterialList.First(m => m.DiffuseTexture == "wall.png");
+        wall.SetTexture(TextureType.ClearCoat, "coat.png");
+
+        new DrawcallMinimizer(model, _cache, null).MinimizeDrawcalls(_dir, "cube", false, TextureFormatWrite.PNG, new TextureSize(128, 128), true, 0, false, null, false);
+
+        var coat = model.MaterialList.Single(m => m.HasTexture(TextureType.ClearCoat)).GetTexture(TextureType.ClearCoat);
+        Assert.Equal("cube_0_clearcoat.png", coat);
+        Assert.NotNull(_cache.GetTextureImage(coat, model.FilePath, ""));
+    }
+
+    [Fact]
     public void KaiserResizeKeepsFlatColourAndEdges()
     {
         var image = new TextureImage(8, 8, Color.FromArgb(255, 200, 100, 50));
