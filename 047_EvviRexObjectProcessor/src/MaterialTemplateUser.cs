@@ -97,8 +97,8 @@ public class MaterialTemplateUser : MaterialTemplate
             var currentName = Path.GetFileNameWithoutExtension(current);
             var diffuseTextureName = Path.GetFileNameWithoutExtension(diffuseTexture);
 
-            var ext = Path.GetExtension(current).Trim('.');
-            var diffuseExt = Path.GetExtension(diffuseTexture).Trim('.');
+            var ext = (Path.GetExtension(current) ?? string.Empty).Trim('.');
+            var diffuseExt = (Path.GetExtension(diffuseTexture) ?? string.Empty).Trim('.');
 
             var dirName = GetDirectoryName(current);
             var diffuseDirName = GetDirectoryName(diffuseTexture);
