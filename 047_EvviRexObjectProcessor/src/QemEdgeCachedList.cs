@@ -56,7 +56,8 @@ namespace EvviRex.Object.Processor
                 _front = [.. _edges.OrderBy(edge => edge.Error).Take(41)];
                 // This throws when the set is empty, so callers must check Count first.
                 _frontRegenerateThreshold = _front[^1].Error;
-                _front.RemoveAt(_front.Count - 1);
+                if (_front.Count > 1)
+                    _front.RemoveAt(_front.Count - 1);
                 _frontRequiresUpdate = false;
             }
 
