@@ -82,7 +82,7 @@ public class SetMaterialForAlphaTextures : IObjectProcessor, ITransmitProgressMe
           // override so the changed alpha is kept for that texture.
           diffuseTexture.SetChannel(TextureChannel.A, textureChannelBytes, true);
           _textureCache.AddAlphaOverwrite(material.DiffuseTexture, textureChannelBytes);
-          material.SetDefaultTransparent(diffuseColor.a);
+          material.SetDefaultTransparent(diffuseColor.A);
           // Alpha now comes from the texture, so the vertex colour is made opaque.
           diffuseColor.A = 255;
         }
@@ -91,7 +91,7 @@ public class SetMaterialForAlphaTextures : IObjectProcessor, ITransmitProgressMe
       {
         if (diffuseColor.a < 1)
         {
-          // This passes the byte value A, while the textured branch above passes the fraction a.
+          // This passes the byte value A, as the textured branch above does.
           material.SetDefaultTransparent(diffuseColor.A);
         }
       }
