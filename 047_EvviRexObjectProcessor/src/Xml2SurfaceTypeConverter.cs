@@ -2,6 +2,7 @@ namespace EvviRex.Object.Processor
 {
   using System;
   using System.Collections.Generic;
+  using System.Globalization;
   using System.IO;
   using System.Linq;
   using System.Xml;
@@ -56,10 +57,10 @@ namespace EvviRex.Object.Processor
         {
           // lon goes to X and lat to Y, which is why the header and the Area lines write Y before
           // X.
-          Vector3D vc = new Vector3D(Convert.ToDouble(v.Attributes.GetNamedItem("lon").Value), Convert.ToDouble(v.Attributes.GetNamedItem("lat").Value), 0);
+          Vector3D vc = new Vector3D(Convert.ToDouble(v.Attributes.GetNamedItem("lon").Value, CultureInfo.InvariantCulture), Convert.ToDouble(v.Attributes.GetNamedItem("lat").Value, CultureInfo.InvariantCulture), 0);
           center += vc;
           count++;
-          p.AddVertex(new Vertex(Convert.ToDouble(v.Attributes.GetNamedItem("lon").Value), Convert.ToDouble(v.Attributes.GetNamedItem("lat").Value), 0));
+          p.AddVertex(new Vertex(Convert.ToDouble(v.Attributes.GetNamedItem("lon").Value, CultureInfo.InvariantCulture), Convert.ToDouble(v.Attributes.GetNamedItem("lat").Value, CultureInfo.InvariantCulture), 0));
         }
 
         // Count is zero for an apron without child nodes, so the division yields non-finite values
@@ -82,8 +83,8 @@ namespace EvviRex.Object.Processor
       }
 
       // Header
-      sw.WriteLine("Header( 1 {0} {1} {2} {3} )", bb.Max.Y, bb.Min.Y, bb.Min.X, bb.Max.X);
-      sw.WriteLine("LatRange( {0} {1} )", bb.Min.Y, bb.Max.Y);
+      sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "Header( 1 {0} {1} {2} {3} )", bb.Max.Y, bb.Min.Y, bb.Min.X, bb.Max.X));
+      sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "LatRange( {0} {1} )", bb.Min.Y, bb.Max.Y));
 
       // Body
       for (int n = 0; n < allTrianglesList.Count; n++)
@@ -93,8 +94,8 @@ namespace EvviRex.Object.Processor
 
         CoordinateConverter cc = new CoordinateConverter();
 
-        sw.WriteLine("Area( 5 {0} {1} 22 )", position.Y, position.X);
-        sw.WriteLine("RefPoint( 7 : 0.1 {0} {1} v1= 2000 v2= 2000 )", position.Y, position.X);
+        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "Area( 5 {0} {1} 22 )", position.Y, position.X));
+        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "RefPoint( 7 : 0.1 {0} {1} v1= 2000 v2= 2000 )", position.Y, position.X));
         for (int u = 0; u < allTriangles.Count; u++)
         {
           Triangle t = allTriangles[u];
@@ -107,7 +108,7 @@ namespace EvviRex.Object.Processor
             Vector3D coorXY = cc.LatLongWGS84toFlatEarthXYZ(coorWgs, position);
 
             // Convert from meters to decimeters
-            sw.WriteLine("{0} {1}", Math.Round(coorXY.X * 10), Math.Round(coorXY.Y * 10));
+            sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1}", Math.Round(coorXY.X * 10), Math.Round(coorXY.Y * 10)));
           }
 
           sw.WriteLine(")");

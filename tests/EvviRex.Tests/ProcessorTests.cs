@@ -399,6 +399,27 @@ public class ProcessorTests : IDisposable
     }
 
     [Fact]
+    public void Xml2SurfaceTypeReadsAndWritesDotDecimalsUnderACommaCulture()
+    {
+        string xml = Path.Combine(_dir, "apron.xml"), sca = Path.Combine(_dir, "apron.sca");
+        File.WriteAllText(xml, "<FSData><Airport><Aprons><Apron>" +
+            "<Vertex lon=\"4.0\" lat=\"52.0\"/><Vertex lon=\"4.001\" lat=\"52.0\"/><Vertex lon=\"4.001\" lat=\"52.001\"/>" +
+            "</Apron></Aprons></Airport></FSData>");
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Xml2SurfaceTypeConverter.ConvertXml2Sca(xml, sca);
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+
+        Assert.StartsWith("Header( 1 52.001 52 4 4.001 )", File.ReadAllLines(sca)[0]);
+    }
+
+    [Fact]
     public void ObjectProcessorFactoryBuildsEveryProcessorType()
     {
         var factory = new ObjectProcessorFactory(_cache);
