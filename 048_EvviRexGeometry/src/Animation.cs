@@ -251,6 +251,7 @@ namespace EvviRex.Geometry
             _keys.Add(new AnimationKeyRotation(2 * step, axis, startAngle - offsetAngle + (2 * deltaAngle)));
             _keys.Add(new AnimationKeyRotation(3 * step, axis, startAngle - offsetAngle + (2 * deltaAngle) + (1 * deltaAngleAfter)));
             _keys.Add(new AnimationKeyRotation(4 * step, axis, startAngle - offsetAngle + (2 * deltaAngle) + (2 * deltaAngleAfter)));
+            Type = AnimationType.Rotation;
             Length = duration;
         }
 
