@@ -16,6 +16,8 @@ namespace EvviRex.Geometry
         public List<Triangle> ExtrudeAlongLine(List<Line> lineList, double radius, int numVertices)
         {
             _numVertices = numVertices;
+            _gridList.Clear();
+            _normalList.Clear();
             _circleList = GetExtrudeShape(radius);
             foreach (var line in lineList) ExtrudeVertex(line);
             WeldMatchingVertices();
