@@ -186,11 +186,10 @@ public class Matrix
     /// <returns>Matrix or Null is matrices are incompatible</returns>
     public Matrix Multiply( Matrix matIn )
     {
-        // A multiply is accepted only when matIn has as many rows as this matrix has columns and
-        // as many columns as this matrix has rows. Any other shape returns null instead of
+        // A multiply is accepted only when matIn has as many rows as this matrix has columns.
+        // Any other shape returns null instead of
         // throwing.
-        if ( matIn.Data.GetLength( 0 ) != Data.GetLength( 1 ) ||
-            matIn.Data.GetLength( 1 ) != Data.GetLength( 0 ) )
+        if ( matIn.Data.GetLength( 0 ) != Data.GetLength( 1 ) )
         {
             return null;
         }
