@@ -37,7 +37,7 @@ namespace EvviRex.Geometry
         }
 
         /// <summary>
-        /// The box is computed lazily and cached until AddVertex marks it stale; it needs at least
+        /// The box is computed lazily and cached until AddVertex, RemoveEdge or CleanPolygon marks it stale; it needs at least
         /// one vertex.
         /// </summary>
         public BoundingBox GetBoundingBox()
@@ -313,6 +313,7 @@ namespace EvviRex.Geometry
             RemoveEdgesOnTopOfEachOther();
             CheckMoreThan3Vertices();
             CombineEdgesWithSameDirection();
+            _updateBoundingBox = true;
         }
 
         private void FixBrokenEdges()
@@ -754,6 +755,7 @@ namespace EvviRex.Geometry
                 Edges[index - 1].EndVertex = Edges[index].EndVertex;
                 Edges.RemoveAt(index);
             }
+            _updateBoundingBox = true;
         }
 
         public void RemoveEdge(Edge edge)

@@ -62,6 +62,16 @@ public class GeometryTests
     }
 
     [Fact]
+    public void CleanPolygonDropsARemovedSpikeFromTheBoundingBox()
+    {
+        var poly = MakePolygon(0, 0, 10, 0, 10, 10, 10, 30, 10, 10, 0, 10);
+        Assert.Equal(30, poly.GetBoundingBox().Max.Y);
+        poly.CleanPolygon();
+        Assert.Equal(4, poly.NumberOfVertices);
+        Assert.Equal(10, poly.GetBoundingBox().Max.Y);
+    }
+
+    [Fact]
     public void BooleanUnionAndIntersectionOfOverlappingSquares()
     {
         var a = MakePolygon(0, 0, 2, 0, 2, 2, 0, 2);
