@@ -39,9 +39,18 @@ public sealed class Transformation : ITransformItem, IEquatable<Transformation>
 
 	public Vertex Apply(Vertex v)
 	{
-		// The normal goes through the full matrix, so scaling or shearing tilts it and translation
-		// applies if Multiply treats it as a point; it is renormalized afterwards.
-		return new Vertex(Apply(v.Coor), Apply(v.Normal).Normalize(), v.TexCoor.Clone());
+		// The normal goes through the 3x3 block only, so scaling or shearing tilts it and translation
+		// is not applied; it is renormalized afterwards.
+		return new Vertex(Apply(v.Coor), ApplyToDirection(v.Normal).Normalize(), v.TexCoor.Clone());
+	}
+
+	private Vector3D ApplyToDirection(Vector3D d)
+	{
+		return new Vector3D(
+			Matrix.Data[0, 0] * d.X + Matrix.Data[0, 1] * d.Y + Matrix.Data[0, 2] * d.Z,
+			Matrix.Data[1, 0] * d.X + Matrix.Data[1, 1] * d.Y + Matrix.Data[1, 2] * d.Z,
+			Matrix.Data[2, 0] * d.X + Matrix.Data[2, 1] * d.Y + Matrix.Data[2, 2] * d.Z,
+			d.Type);
 	}
 
 	/// <summary>

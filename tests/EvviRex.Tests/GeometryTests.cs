@@ -47,6 +47,18 @@ public class GeometryTests
     }
 
     [Fact]
+    public void TranslationMovesTheVertexButNotItsNormal()
+    {
+        var trans = new Transformation();
+        trans.SetTranslation(10, 0, 0);
+        var moved = trans.Apply(new Vertex(new Vector3D(1, 2, 3), new Vector3D(0, 0, 1), new Vector2D()));
+        AssertNear(new Vector3D(11, 2, 3), moved.Coor);
+        AssertNear(new Vector3D(0, 0, 1), moved.Normal);
+        var normal = new Vector3D(0, 0, 1, Vector3D.VectorType.Normal);
+        Assert.Equal(normal, trans.Apply(new Vertex(new Vector3D(), normal, new Vector2D())).Normal);
+    }
+
+    [Fact]
     public void ConcavePolygonInsideTestAndTriangulation()
     {
         // L shape, area 3, notch at (1..2, 1..2)
