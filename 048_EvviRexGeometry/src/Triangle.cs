@@ -138,7 +138,7 @@ public sealed class Triangle : IEquatable<Triangle>
 	{
 		if (ReferenceEquals(lhs, null) || ReferenceEquals(rhs, null))
 		{
-			return true;
+			return !ReferenceEquals(lhs, rhs);
 		}
 
 		return !(lhs == rhs);
