@@ -203,9 +203,9 @@ namespace EvviRex.Geometry
         {
             Vector3d v2 = this.Normalize();
             Vector3d key = v.Normalize();
-            // Acos returns NaN when the dot product falls outside [-1, 1], which rounding of
-            // normalised inputs can cause. Such a result is returned as 0.
-            double num = Math.Acos(v2.Dot(key)) * 180.0 / 3.1415926535897931;
+            // Rounding of normalised inputs can push the dot product outside [-1, 1], so it is
+            // clamped to that range before Acos. A NaN result is returned as 0.
+            double num = Math.Acos(Math.Max(-1.0, Math.Min(1.0, v2.Dot(key)))) * 180.0 / 3.1415926535897931;
             if (double.IsNaN(num))
             {
                 return 0.0;
