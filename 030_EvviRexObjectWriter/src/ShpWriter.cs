@@ -44,7 +44,9 @@ namespace EvviRex.Object.Writer
                     alt[i] = placement.Altitude;
                 }
 
-                ShapeLib.SHPWriteObject(shp, -1, ShapeLib.SHPCreateSimpleObject(ShapeLib.ShapeType.PolygonZShape, 5, lon, lat, alt));
+                IntPtr polygon = ShapeLib.SHPCreateSimpleObject(ShapeLib.ShapeType.PolygonZShape, 5, lon, lat, alt);
+                ShapeLib.SHPWriteObject(shp, -1, polygon);
+                ShapeLib.SHPDestroyObject(polygon);
                 ShapeLib.DBFWriteStringAttribute(dbf, shape, uuidField, Guid.NewGuid().ToString("B").ToUpper());
                 ShapeLib.DBFWriteStringAttribute(dbf, shape, guidField, Guid.Empty.ToString("B"));
                 shape++;

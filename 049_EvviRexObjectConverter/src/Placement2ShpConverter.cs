@@ -124,6 +124,7 @@ namespace EvviRex.ObjectConverter
                         // Index -1 appends a new shape; the returned index is reused as the DBF
                         // record number so the geometry and attributes stay paired.
                         int idx = ShapeLib.SHPWriteObject(hSHP, -1, psShape);                                       // Write it to the shp file
+                        ShapeLib.SHPDestroyObject(psShape);
 
                         Guid guid = placement.GUID;
                         string modelName = null;

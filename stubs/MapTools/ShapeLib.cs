@@ -25,6 +25,7 @@ namespace MapTools
         [DllImport(Lib)] public static extern void SHPClose(IntPtr hSHP);
         [DllImport(Lib)] public static extern IntPtr SHPCreateSimpleObject(ShapeType shapeType, int vertices, double[] x, double[] y, double[] z);
         [DllImport(Lib)] public static extern int SHPWriteObject(IntPtr hSHP, int shape, IntPtr psObject);
+        [DllImport(Lib)] public static extern void SHPDestroyObject(IntPtr psObject);
 
         [DllImport(Lib)] public static extern IntPtr DBFOpen([MarshalAs(UnmanagedType.LPUTF8Str)] string dbfFile, string access);
         [DllImport(Lib)] public static extern IntPtr DBFCreate([MarshalAs(UnmanagedType.LPUTF8Str)] string dbfFile);
