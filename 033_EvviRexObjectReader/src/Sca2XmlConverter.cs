@@ -33,8 +33,8 @@ namespace EvviRex.Object.Reader
             foreach (string mdlFile in mdlFiles)
             {
                 Scenery mdlScenery = mdlReader.Read(mdlFile, null);
-                // Keys are lower-cased model names; two models with the same name make Add throw.
-                guidDict.Add(mdlScenery.ObjectModelList[0].Name.ToLower(), mdlScenery.ObjectModelList[0].Guid.ToString());
+                // Keys are lower-cased model names; a later model of the same name wins.
+                guidDict[mdlScenery.ObjectModelList[0].Name.ToLower()] = mdlScenery.ObjectModelList[0].Guid.ToString();
             }
             //Read sca
             ScasmReader scaReader = objectReaderFactory.CreateReader(ObjectReaderType.Scasm) as ScasmReader;

@@ -39,11 +39,11 @@ namespace EvviRex.ObjectConverter
             ObjectReader mdlReader = objectReaderFactory.CreateReader(ObjectReaderType.MDL);
             Dictionary<string, string> mdlFiles = new Dictionary<string, string>();
             // Each mdl is expected to hold one model; its lower-case name keys its guid, and a
-            // duplicate name makes Add throw.
+            // duplicate name replaces the earlier entry.
             foreach (string singleMdl in Directory.GetFiles(mdlfolder, "*.mdl"))
             {
                 Scenery sceneryFile = mdlReader.Read(singleMdl, null);
-                mdlFiles.Add(sceneryFile.ObjectModelList[0].Name.ToLower(), sceneryFile.ObjectModelList[0].GUID.ToString());
+                mdlFiles[sceneryFile.ObjectModelList[0].Name.ToLower()] = sceneryFile.ObjectModelList[0].GUID.ToString();
             }
 
             // The cast yields null if the factory does not return a ScasmReader, which then throws

@@ -532,6 +532,18 @@ public class ProcessorTests : IDisposable
     }
 
     [Fact]
+    public void Sca2XmlTakesTwoModelFilesOfTheSameModelName()
+    {
+        string mdl = Directory.CreateDirectory(Path.Combine(_dir, "mdl")).FullName, xml = Path.Combine(_dir, "places.xml");
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "033", "quadx.mdl"), Path.Combine(mdl, "quadx.mdl"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "033", "quadx.mdl"), Path.Combine(mdl, "quadx_copy.mdl"));
+
+        Sca2XmlConverter.ConvertSCA2XML(Path.Combine(AppContext.BaseDirectory, "data", "028", "sca", "places.sca"), xml, mdl, _dir, new ObjectReaderFactory(null, null));
+
+        Assert.Equal(2, System.Xml.Linq.XDocument.Load(xml).Descendants("LibraryObject").Count());
+    }
+
+    [Fact]
     public void SceneBuilderReadsPlacementsAndModelsThroughTheReaders()
     {
         var builder = new SceneBuilder(new ObjectReaderFactory(null, null).CreateAllReader());
