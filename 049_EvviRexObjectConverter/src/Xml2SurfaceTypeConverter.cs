@@ -2,6 +2,7 @@ using EvviRex.Coordinates;
 using EvviRex.Geometry;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -32,10 +33,10 @@ namespace EvviRex.ObjectConverter
                 {
                     // x holds longitude and y latitude; every child node must have both attributes
                     // or this throws.
-                    Vector3D pos = new Vector3D(Convert.ToDouble(node2.Attributes.GetNamedItem("lon").Value), Convert.ToDouble(node2.Attributes.GetNamedItem("lat").Value), 0);
+                    Vector3D pos = new Vector3D(Convert.ToDouble(node2.Attributes.GetNamedItem("lon").Value, CultureInfo.InvariantCulture), Convert.ToDouble(node2.Attributes.GetNamedItem("lat").Value, CultureInfo.InvariantCulture), 0);
                     posCenter += pos;
                     points++;
-                    p.AddVertex(new Vertex(Convert.ToDouble(node2.Attributes.GetNamedItem("lon").Value), Convert.ToDouble(node2.Attributes.GetNamedItem("lat").Value), 0));
+                    p.AddVertex(new Vertex(Convert.ToDouble(node2.Attributes.GetNamedItem("lon").Value, CultureInfo.InvariantCulture), Convert.ToDouble(node2.Attributes.GetNamedItem("lat").Value, CultureInfo.InvariantCulture), 0));
                 }
                 // An apron without vertices divides by zero points.
                 posCenter /= points;
@@ -51,17 +52,17 @@ namespace EvviRex.ObjectConverter
                     bound += t.GetBoundingBox();
             }
             // The fields are written in this exact order of bounding values.
-            sw.WriteLine("Header( 1 {0} {1} {2} {3} )", bound.max.y, bound.min.y, bound.min.x, bound.min.y);
-            sw.WriteLine("LatRange( {0} {1} )", bound.min.y, bound.max.y);
+            sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "Header( 1 {0} {1} {2} {3} )", bound.max.y, bound.min.y, bound.min.x, bound.max.x));
+            sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "LatRange( {0} {1} )", bound.min.y, bound.max.y));
             for (int i = 0; i < buffer.Count; i++)
             {
                 List<Triangle> tl = buffer[i];
                 Vector3D rp = refPos[i];
                 CoordinateConverter cc = new CoordinateConverter();
-                sw.WriteLine("Area( 5 {0} {1} 22 )", rp.y, rp.x);
+                sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "Area( 5 {0} {1} 22 )", rp.y, rp.x));
                 // Area and RefPoint use the apron's vertex average as reference, so the triangle
                 // vertices are written relative to it.
-                sw.WriteLine("RefPoint( 7 : 0.1 {0} {1} v1= 2000 v2= 2000 )", rp.y, rp.x);
+                sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "RefPoint( 7 : 0.1 {0} {1} v1= 2000 v2= 2000 )", rp.y, rp.x));
                 for (int j = 0; j < tl.Count; j++)
                 {
                     Triangle t = tl[j];
@@ -71,7 +72,7 @@ namespace EvviRex.ObjectConverter
                         Vector3D p3 = v.Coor;
                         Vector3D p4 = cc.LatLongWGS84toFlatEarthXYZ(p3, rp);
                         // Offsets are scaled by 10 and rounded, for example 12.34 becomes 123.
-                        sw.WriteLine("{0} {1}", Math.Round(p4.x * 10), Math.Round(p4.y * 10));
+                        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1}", Math.Round(p4.x * 10), Math.Round(p4.y * 10)));
                     }
                     sw.WriteLine(")");
                     // The label after each border is the jump target named in its SenseBorder
