@@ -176,6 +176,7 @@ public sealed class AttachedPlatform : AttachedObject, IEquatable<AttachedPlatfo
         }
 
         _triangles = triangles;
+        _modelPart = null;
     }
 
     /// <summary>
@@ -253,8 +254,8 @@ public sealed class AttachedPlatform : AttachedObject, IEquatable<AttachedPlatfo
     public ModelPart AsModelPart(float r = 0.0f, float g = 0.0f, float b = 0.0f,
         MaterialType materialType = MaterialType.Invisible)
     {
-        // The model part is built lazily and cached; resizing clears the cache, but applying a
-        // transformation does not.
+        // The model part is built lazily and cached; resizing and applying a transformation both
+        // clear the cache.
         if (_modelPart == null)
         {
             UpdateModelPart();
