@@ -93,6 +93,10 @@ namespace EvviRex.Object.DataModel {
                 return (object)lhs == null;
             }
 
+            if ((object)lhs == null) {
+                return false;
+            }
+
             return lhs.R == rhs.R && lhs.G == rhs.G && lhs.B == rhs.B && lhs.A == rhs.A;
         }
 
