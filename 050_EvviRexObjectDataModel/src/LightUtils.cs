@@ -1,3 +1,4 @@
+using System.Globalization;
 using EvviRex.Utils;
 using EvviRex.Utils.FS;
 
@@ -18,9 +19,9 @@ public static class LightUtils
         if (dic.ContainsKey(version.ToString()))
         {
             if (forward)
-                intensity *= Convert.ToDouble(dic[version.ToString()]);
+                intensity *= Convert.ToDouble(dic[version.ToString()], CultureInfo.InvariantCulture);
             else
-                intensity /= Convert.ToDouble(dic[version.ToString()]);
+                intensity /= Convert.ToDouble(dic[version.ToString()], CultureInfo.InvariantCulture);
         }
         return intensity;
     }
@@ -34,6 +35,7 @@ public static class LightUtils
     public static void AssignLightCategories(ObjectModel obj, bool removeVisCond)
     {
         Dictionary<string, string> dic = IniReader.ReadSectionDictionary(LightMappingFile, "VISCOND_CAT", false);
+        List<Action> ancestorClears = new List<Action>();
         foreach (AttachedLight light in obj.AttachedObjectList.OfType<AttachedLight>())
         {
             if (light.VisibilityCondition != null && dic.TryGetValue(light.VisibilityCondition, out string cat))
@@ -45,17 +47,19 @@ public static class LightUtils
             {
                 light.Category = Enum.Parse<LightCategory>(cat2);
                 if (removeVisCond)
-                    light.Parent.VisibilityCondition = string.Empty;
+                    ancestorClears.Add(() => light.Parent.VisibilityCondition = string.Empty);
             }
             else if (light.Parent?.Parent?.VisibilityCondition != null && dic.TryGetValue(light.Parent.Parent.VisibilityCondition, out string cat3))
             {
                 light.Category = Enum.Parse<LightCategory>(cat3);
                 if (removeVisCond)
-                    light.Parent.Parent.VisibilityCondition = string.Empty;
+                    ancestorClears.Add(() => light.Parent.Parent.VisibilityCondition = string.Empty);
             }
 
             if ((int)light.Category != 0 && removeVisCond)
                 light.VisibilityCondition = string.Empty;
         }
+        foreach (Action clear in ancestorClears)
+            clear();
     }
 }

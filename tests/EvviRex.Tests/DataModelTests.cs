@@ -136,6 +136,20 @@ public class DataModelTests
     }
 
     [Fact]
+    public void TwoLightsUnderOneConditionNodeBothTakeItsCategory()
+    {
+        var model = Model("beacons");
+        var node = new SceneGraphNode { VisibilityCondition = "light_beacon" };
+        AttachedLight top = new(), bottom = new();
+        model.RootNode.AddChild(node);
+        node.AddChild(top);
+        node.AddChild(bottom);
+        LightUtils.AssignLightCategories(model, true);
+        Assert.Equal(LightCategory.Beacon, top.Category);
+        Assert.Equal(LightCategory.Beacon, bottom.Category);
+    }
+
+    [Fact]
     public void GenericSupportedAttributeIsReadByReflection()
     {
         var attributes = typeof(Material).GetProperty(nameof(Material.EmissiveTexture))!
