@@ -2127,11 +2127,13 @@ namespace EvviRex.ObjectModel3D
 
 		public static bool operator ==(Material lhs, Material rhs)
 		{
-			// The rhs null check comes first. If lhs is null and rhs is not, the dereference of
-			// lhs in the long comparison below throws NullReferenceException.
 			if ((object)rhs == null)
 			{
 				return (object)lhs == null;
+			}
+			if ((object)lhs == null)
+			{
+				return false;
 			}
 			// Doubles are compared exactly here, unlike DetailedCompare, which tolerates a
 			// difference of 0.001. Any new field must be added both here and in Clone, or copies

@@ -177,6 +177,9 @@ namespace EvviRex.Object.DataModel
 			if (rhs is null)
 				return lhs is null;
 
+			if (lhs is null)
+				return false;
+
 			return lhs.Name == rhs.Name &&
 				lhs.AllowBloom == rhs.AllowBloom &&
 				lhs.NoSpecularBloom == rhs.NoSpecularBloom &&
