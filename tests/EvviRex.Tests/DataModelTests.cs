@@ -123,6 +123,29 @@ public class DataModelTests
     }
 
     [Fact]
+    public void BoundingBoxEnclosesABoxTurnedByFortyFiveDegreesOnItsPartOrOnItsParentNode()
+    {
+        var turn = new Transformation();
+        turn.SetRotation(new Vector3D(0, 0, 1), 45);
+        var onPart = Model("turned part");
+        var part = onPart.GetPart(onPart.RootNode, new Material(1, 0, 0))!;
+        part.AddTriangles(ObjectCreator.Box(2, 4, 3));
+        part.TransformItems.Add(turn);
+        var onNode = Model("turned node");
+        var node = new SceneGraphNode();
+        node.TransformItems.Add(turn.Clone());
+        onNode.RootNode.AddChild(node);
+        onNode.GetPart(node, new Material(1, 0, 0))!.AddTriangles(ObjectCreator.Box(2, 4, 3));
+
+        // The corners (1, -2) and (1, 2) of the 2 by 4 box turn to x = 3/sqrt(2) and y = 3/sqrt(2).
+        foreach (var box in new[] { onPart.GetBoundingBox(), onNode.GetBoundingBox() })
+        {
+            Assert.Equal(3 / Math.Sqrt(2), box.Max.X, 9);
+            Assert.Equal(-3 / Math.Sqrt(2), box.Min.Y, 9);
+        }
+    }
+
+    [Fact]
     public void LightTakesItsCategoryFromTheParentConditionInTheShippedLightMapping()
     {
         var model = Model("lights");
