@@ -1777,7 +1777,7 @@ namespace EvviRex.Object.DataModel
 		public void RemoveAllVisibilityConditions()
 		{
 			foreach (var node in NodeList)
-				node.VisibilityCondition = string.Empty;
+				node.VisibilityCondition = null;
 		}
 
 		public void RemoveAllMouseRectangles()
