@@ -641,9 +641,9 @@ public class SceneGraphNode
             TransformItems.Insert(rotationAnimationIndex, animationToMove);
         }
             
-        // Assumes item 0 is a Transformation and, when this branch runs, that item 1 exists;
-        // otherwise the cast or index throws.
-        if (!((Transformation)TransformItems[0]).Matrix.SubMatrix(3, 3).IsIdentityMatrix() && rotationAnimationIndex != -1)
+        // Runs only when a rotation animation exists and item 0 is a Transformation, so item 1
+        // exists as well.
+        if (rotationAnimationIndex != -1 && TransformItems[0] is Transformation firstTransformation && !firstTransformation.Matrix.SubMatrix(3, 3).IsIdentityMatrix())
         {
             // Returns a new node holding the translation of item 0 plus item 1; the caller must
             // insert it into the tree. Item 0 keeps only its rotation and scale part.

@@ -146,6 +146,17 @@ public class DataModelTests
     }
 
     [Fact]
+    public void NodeWithOnlyARotationAnimationKeepsItsTransformStackWhenOrdered()
+    {
+        var node = new SceneGraphNode();
+        var spin = new Animation();
+        spin.SetAnimationAroundAxes(new Vector3D(0, 0, 1), 0, 90, 10);
+        node.TransformItems.Add(spin);
+        Assert.Null(node.OrderTransformationsAndAnimations());
+        Assert.Same(spin, Assert.Single(node.TransformItems));
+    }
+
+    [Fact]
     public void LightTakesItsCategoryFromTheParentConditionInTheShippedLightMapping()
     {
         var model = Model("lights");
