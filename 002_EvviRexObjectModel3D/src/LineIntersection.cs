@@ -314,10 +314,8 @@ namespace EvviRex.ObjectModel3D
 
 			areCoaligned = false;
 
-			// Exact equality on doubles, so only directions whose normalized dot product comes out
-			// as exactly 1 or -1 count as parallel. A nearly parallel pair falls through to the
-			// closest-point path.
-			if(Math.Abs(Pa.Dot(Pb)) == 1)
+			// Parallel when the cross product of the unit directions is within the tolerance.
+			if(Pa.Cross(Pb).Length() < intersectionThresholdDistance)
 			{
 				// When the start points coincide, this difference has zero length before it is
 				// normalized.

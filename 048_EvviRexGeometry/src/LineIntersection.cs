@@ -232,9 +232,8 @@ namespace EvviRex.Geometry
             Vector3D dir2 = _lineB.Direction.Normalize();
             _areCoaligned = false;
 
-            // Exact equality on floating-point dot products, so nearly parallel lines are usually
-            // not treated as co-aligned.
-            if (Math.Abs(dir1.Dot(dir2)) == 1)
+            // Parallel when the cross product of the unit directions is within the tolerance.
+            if (dir1.Cross(dir2).Length() < _intersectionThresholdDistance)
             {
                 // Identical start points give a zero vector here, and such lines are co-aligned.
                 Vector3D pointDir = _lineA.StartPoint - _lineB.StartPoint;

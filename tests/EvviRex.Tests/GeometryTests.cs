@@ -84,6 +84,15 @@ public class GeometryTests
     }
 
     [Fact]
+    public void CollinearSegmentsFromTheSameStartIntersect()
+    {
+        var start = new Vector3D(0, 0, 0);
+        var intersection = new LineIntersection(new Line(start, new Vector3D(1, 2, 0)), new Line(start, new Vector3D(2, 4, 0)));
+        Assert.True(intersection.DoIntersect);
+        Assert.True(intersection.IntersectsOnA && intersection.IntersectsOnB);
+    }
+
+    [Fact]
     public void BooleanUnionAndIntersectionOfOverlappingSquares()
     {
         var a = MakePolygon(0, 0, 2, 0, 2, 2, 0, 2);
