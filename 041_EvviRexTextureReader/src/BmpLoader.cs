@@ -286,7 +286,9 @@ public class BmpLoader : ITextureFormatReader
     private static bool ReadBmpData1Bit(BinaryReader bmpReader, int width, int height, int mipLevel, TextureImage tex, byte[,]? colors)
     {
         //bitpix 1
-        if (RemainingBytes(bmpReader) < (width + 7L) / 8 * height) throw new EndOfStreamException();
+        // Rows of the top level are padded to four bytes, as in ReadBmpData24Bit.
+        var rowSize = mipLevel == 0 ? (4 - (width + 7) / 8 % 4) % 4 : 0;
+        if (RemainingBytes(bmpReader) < ((width + 7L) / 8 + rowSize) * height - rowSize) throw new EndOfStreamException();
 
         var data = new byte[4 * width * height];
         for (var y = 0; y < height; y++)
@@ -294,14 +296,16 @@ public class BmpLoader : ITextureFormatReader
         {
             var intData = bmpReader.ReadByte();
             var bits = new BitArray(new[] { intData });
-            for (var z = 0; z < 8; z++)
+            // The leftmost pixel is the most significant bit; the last byte of a row may hold fewer than eight.
+            for (var z = 0; z < 8 && x + z < width; z++)
             {
-                var number = bits[z] ? 1 : 0;
+                var number = bits[7 - z] ? 1 : 0;
                 data[4 * (y * width + x + z)] = colors![number, 0];
                 data[4 * (y * width + x + z) + 1] = colors[number, 1];
                 data[4 * (y * width + x + z) + 2] = colors[number, 2];
                 data[4 * (y * width + x + z) + 3] = colors[number, 3];
             }
+            if (x + 8 >= width) bmpReader.ReadBytes(rowSize);
         }
 
         tex.SetMipData(mipLevel, data);
