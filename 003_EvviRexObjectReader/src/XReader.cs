@@ -700,6 +700,8 @@ namespace EvviRex.ObjectReader
                 {
                     BuildPart();
                 }
+
+                materialList = null;
             }
         }
 
@@ -1198,13 +1200,13 @@ namespace EvviRex.ObjectReader
         private void ProcessDetailTextureScale(XCommand command)
         {
             currentMaterial.DetailScaleX = Converter.ToDouble(command.Arguments[0], 0);
-            currentMaterial.DetailScaleX = Converter.ToDouble(command.Arguments[1], 0);
+            currentMaterial.DetailScaleY = Converter.ToDouble(command.Arguments[1], 0);
         }
 
         private void ProcessNormalTextureScale(XCommand command)
         {
             currentMaterial.NormalScaleX = Converter.ToDouble(command.Arguments[0], 0);
-            currentMaterial.NormalScaleX = Converter.ToDouble(command.Arguments[1], 0);
+            currentMaterial.NormalScaleY = Converter.ToDouble(command.Arguments[1], 0);
         }
 
         private void ProcessFS10Material(XCommand command)

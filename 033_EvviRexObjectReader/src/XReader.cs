@@ -754,6 +754,8 @@ namespace EvviRex.Object.Reader
                 {
                     BuildPart();
                 }
+
+                _materialList = null;
             }
         }
 
@@ -1324,13 +1326,13 @@ namespace EvviRex.Object.Reader
         private void ProcessDetailTextureScale(XCommand command)
         {
             _currentMaterial.DetailScaleX = Converter.ToDouble(command.Arguments[0]);
-            _currentMaterial.DetailScaleX = Converter.ToDouble(command.Arguments[1]);
+            _currentMaterial.DetailScaleY = Converter.ToDouble(command.Arguments[1]);
         }
 
         private void ProcessNormalTextureScale(XCommand command)
         {
             _currentMaterial.NormalScaleX = Converter.ToDouble(command.Arguments[0]);
-            _currentMaterial.NormalScaleX = Converter.ToDouble(command.Arguments[1]);
+            _currentMaterial.NormalScaleY = Converter.ToDouble(command.Arguments[1]);
         }
 
         private Color ReadColor(XCommand command, int offset = 0, bool readAlpha = true)

@@ -141,6 +141,15 @@ public class ReaderTests
     }
 
     [Fact]
+    public void XStandardVertexColorsColourTheirVertices()
+    {
+        var scenery = Read(ObjectReaderType.X, "quad_colors.x");
+        Assert.Equal((1, 4, 2), Counts(scenery));
+        var colors = scenery.ObjectModelList[0].ModelPartList[0].ColorArray;
+        Assert.Contains(Enumerable.Range(0, colors.Length / 4), v => colors[4 * v] == 1 && colors[4 * v + 1] == 0 && colors[4 * v + 2] == 0);
+    }
+
+    [Fact]
     public void Fs2004ConditionBecomesTheVisibilityOfThePartItGuards()
     {
         var model = Assert.Single(Read(ObjectReaderType.Mdl, "quad9_condition.mdl").ObjectModelList);

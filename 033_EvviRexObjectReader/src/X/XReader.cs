@@ -731,6 +731,8 @@ namespace EvviRex.Object.Reader.X
                     // this is the correct place to build the object, not when processing <MeshMaterialList>
                     BuildPart();
                 }
+
+                _materialList = null;
             }
         }
 
@@ -968,27 +970,28 @@ namespace EvviRex.Object.Reader.X
 
         /// <summary>
         /// In this layout each entry is a vertex index plus four colour values, 5 arguments in all.
-        /// No colour index faces are filled here.
+        /// Colours are stored by vertex index, so the colour index faces repeat the mesh faces.
         /// </summary>
         private void ProcessMeshVertexColorsStandard(XCommand command)
         {
             var index = 0;
             var numVertices = ReadCount(command, index, 5);
             _meshColorIndexList = new List<uint[]>();
-            _meshColorArray = new float[4 * numVertices];
+            _meshColorArray = new float[4 * (_meshPositionArray.Length / 3)];
             index++;
             for (var vertex = 0; vertex < numVertices; vertex++)
             {
                 var vertexIndex = Converter.ToUInt(command.Arguments[index]);
-                _meshIndexList.Add(new[] { vertexIndex });
 
-                _meshColorArray[4 * vertex] = Converter.ToFloat(command.Arguments[index + 1]);
-                _meshColorArray[4 * vertex] = Converter.ToFloat(command.Arguments[index + 2]);
-                _meshColorArray[4 * vertex] = Converter.ToFloat(command.Arguments[index + 3]);
-                _meshColorArray[4 * vertex] = Converter.ToFloat(command.Arguments[index + 4]);
+                _meshColorArray[4 * vertexIndex] = Converter.ToFloat(command.Arguments[index + 1]);
+                _meshColorArray[4 * vertexIndex + 1] = Converter.ToFloat(command.Arguments[index + 2]);
+                _meshColorArray[4 * vertexIndex + 2] = Converter.ToFloat(command.Arguments[index + 3]);
+                _meshColorArray[4 * vertexIndex + 3] = Converter.ToFloat(command.Arguments[index + 4]);
 
                 index += 5;
             }
+
+            _meshColorIndexList.AddRange(_meshIndexList);
         }
 
         private void ProcessMesh(XCommand command)
@@ -1310,13 +1313,13 @@ namespace EvviRex.Object.Reader.X
         private void ProcessDetailTextureScale(XCommand command)
         {
             _currentMaterial.DetailScaleX = Converter.ToDouble(command.Arguments[0]);
-            _currentMaterial.DetailScaleX = Converter.ToDouble(command.Arguments[1]);
+            _currentMaterial.DetailScaleY = Converter.ToDouble(command.Arguments[1]);
         }
 
         private void ProcessNormalTextureScale(XCommand command)
         {
             _currentMaterial.NormalScaleX = Converter.ToDouble(command.Arguments[0]);
-            _currentMaterial.NormalScaleX = Converter.ToDouble(command.Arguments[1]);
+            _currentMaterial.NormalScaleY = Converter.ToDouble(command.Arguments[1]);
         }
 
         private static Color ReadColor(XCommand command, int offset = 0, bool readAlpha = true)
