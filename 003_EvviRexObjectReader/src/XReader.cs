@@ -1241,15 +1241,21 @@ namespace EvviRex.ObjectReader
         }
 
         /// <summary>
-        /// PBR materials always go into the current mesh's list, never the global table. This
-        /// throws if no MeshMaterialList has run yet. Unknown enum names also throw here, since
-        /// there is no try block.
+        /// PBR materials go into the current mesh's list, or into the global table when no
+        /// MeshMaterialList is open. Unknown enum names throw here, since there is no try block.
         /// </summary>
         private void ProcessPbrMaterial(XCommand command)
         {
             currentMaterial = new Material();
             currentMaterial.Name = command.Name;
-            materialList.Add(currentMaterial);
+            if (materialList != null)
+            {
+                materialList.Add(currentMaterial);
+            }
+            else
+            {
+                globalMaterialList[command.Name] = currentMaterial;
+            }
             currentMaterial.IsPBRMaterial = true;
             currentMaterial.DiffuseColor = new Color(Converter.ToDouble(command.Arguments[0], 0), Converter.ToDouble(command.Arguments[1], 0), Converter.ToDouble(command.Arguments[2], 0), Converter.ToDouble(command.Arguments[3], 0));
             currentMaterial.Metallic = Converter.ToDouble(command.Arguments[4], 0);

@@ -1380,7 +1380,8 @@ namespace EvviRex.Object.Reader
         }
 
         /// <summary>
-        /// A PbrMaterial is added to the current mesh's list and becomes the target for the
+        /// A PbrMaterial is added to the current mesh's list, or to the global table when no list
+        /// has started, and becomes the target for the
         /// following property commands. Unknown enum text in arguments 6, 10 or 11 throws, because
         /// these parses are not caught.
         /// </summary>
@@ -1388,7 +1389,14 @@ namespace EvviRex.Object.Reader
         {
             _currentMaterial = new Material();
             _currentMaterial.Name = command.Name;
-            _materialList.Add(_currentMaterial);
+            if (_materialList != null)
+            {
+                _materialList.Add(_currentMaterial);
+            }
+            else
+            {
+                _globalMaterialList[command.Name] = _currentMaterial;
+            }
             _currentMaterial.IsPBRMaterial = true;
             _currentMaterial.DiffuseColor = new Color(Converter.ToDouble(command.Arguments[0]), Converter.ToDouble(command.Arguments[1]), Converter.ToDouble(command.Arguments[2]), Converter.ToDouble(command.Arguments[3]));
             //Skipping un-needed ambient

@@ -150,6 +150,14 @@ public class ReaderTests
     }
 
     [Fact]
+    public void XTopLevelPbrMaterialIsFoundByName()
+    {
+        var scenery = Read(ObjectReaderType.X, "quad_pbr.x");
+        Assert.Equal((1, 4, 2), Counts(scenery));
+        Assert.True(scenery.ObjectModelList[0].ModelPartList[0].Material.IsPbrMaterial);
+    }
+
+    [Fact]
     public void Fs2004ConditionBecomesTheVisibilityOfThePartItGuards()
     {
         var model = Assert.Single(Read(ObjectReaderType.Mdl, "quad9_condition.mdl").ObjectModelList);

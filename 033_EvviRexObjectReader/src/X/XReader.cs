@@ -1372,7 +1372,7 @@ namespace EvviRex.Object.Reader.X
         }
 
         /// <summary>
-        /// This is added to _materialList, so a material list must already exist when it is read.
+        /// This is added to _materialList, or to the global table when no material list is open.
         /// </summary>
         private void ProcessPbrMaterial(XCommand command)
         {
@@ -1380,7 +1380,14 @@ namespace EvviRex.Object.Reader.X
             {
                 Name = command.Name
             };
-            _materialList.Add(_currentMaterial);
+            if (_materialList != null)
+            {
+                _materialList.Add(_currentMaterial);
+            }
+            else
+            {
+                _globalMaterialList[command.Name] = _currentMaterial;
+            }
             _currentMaterial.IsPbrMaterial = true;
             _currentMaterial.DiffuseColor = new Color(Converter.ToDouble(command.Arguments[0]),
                 Converter.ToDouble(command.Arguments[1]), Converter.ToDouble(command.Arguments[2]),
