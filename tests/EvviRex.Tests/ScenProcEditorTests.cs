@@ -133,11 +133,11 @@ public class ScenProcEditorTests : IDisposable
         int progress = 0;
         Get<System.ComponentModel.BackgroundWorker>(window, "bwRun").ProgressChanged += (_, e) => progress = Math.Max(progress, e.ProgressPercentage);
         Call(window, "cmdRun_Click", window, EventArgs.Empty);
-        Wait(() => run.Enabled);
+        // progress events are posted, so the last may arrive after the run button is enabled again
+        Wait(() => run.Enabled && progress > 0);
         Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(spc), "b.gpkg")));
         Assert.Contains("Read 7 features from file", Log(window));
         Assert.Contains("scenProc finished processing", Log(window));
-        Assert.True(progress > 0);
 
         AttributeSummaryDictionary.Instance.Clear();
         Call(window, "cmdScanAttributes_Click", window, EventArgs.Empty);
