@@ -122,6 +122,22 @@ namespace EvviRex.Geometry
             };
         }
 
+        /// <summary>
+        /// The box around all eight corners after the transformation, so it still encloses the
+        /// contents under any rotation.
+        /// </summary>
+        public BoundingBox Transform(Transformation transformation){
+            BoundingBox result = null;
+            for (int corner = 0; corner < 8; corner++){
+                Vector3D p = transformation.Apply(new Vector3D((corner & 1) == 0 ? Min.X : Max.X,
+                                                               (corner & 2) == 0 ? Min.Y : Max.Y,
+                                                               (corner & 4) == 0 ? Min.Z : Max.Z));
+                var cornerBox = new BoundingBox { Min = p, Max = p.Clone() };
+                result = result == null ? cornerBox : result.Union(cornerBox);
+            }
+            return result;
+        }
+
         public BoundingBox Buffer(double xOffset, double yOffset, double zOffset)
         {
             return new BoundingBox

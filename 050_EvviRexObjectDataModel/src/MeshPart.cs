@@ -226,29 +226,10 @@ namespace EvviRex.Object.DataModel
                 boundingBox.Max.Z = Math.Max(boundingBox.Max.Z, _positions[3 * vertexIndex + 2]);
             }
 
-            // All eight corners are transformed and the box is rebuilt around them, so it still
-            // encloses the geometry under any rotation.
+            // All eight corners are transformed, so the box still encloses the rotated geometry.
             if (applyTransformation)
             {
-                var transformation = GetTransformation(time);
-                Vector3D min = boundingBox.Min;
-                Vector3D max = boundingBox.Max;
-                boundingBox.Min = new Vector3D(double.MaxValue, double.MaxValue, double.MaxValue);
-                boundingBox.Max = new Vector3D(double.MinValue, double.MinValue, double.MinValue);
-                for (int corner = 0; corner < 8; corner++)
-                {
-                    Vector3D p = transformation.Apply(new Vector3D((corner & 1) == 0 ? min.X : max.X,
-                                                                   (corner & 2) == 0 ? min.Y : max.Y,
-                                                                   (corner & 4) == 0 ? min.Z : max.Z));
-                    boundingBox.Min.X = Math.Min(boundingBox.Min.X, p.X);
-                    boundingBox.Min.Y = Math.Min(boundingBox.Min.Y, p.Y);
-                    boundingBox.Min.Z = Math.Min(boundingBox.Min.Z, p.Z);
-                    boundingBox.Max.X = Math.Max(boundingBox.Max.X, p.X);
-                    boundingBox.Max.Y = Math.Max(boundingBox.Max.Y, p.Y);
-                    boundingBox.Max.Z = Math.Max(boundingBox.Max.Z, p.Z);
-                }
-
-                boundingBox.CheckMinMaxOrder();
+                boundingBox = boundingBox.Transform(GetTransformation(time));
             }
 
             // Merges in the bounding box computed by the base class.

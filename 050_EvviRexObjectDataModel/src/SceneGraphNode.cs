@@ -163,18 +163,8 @@ public class SceneGraphNode
         // Min equal to Max means no child added any extent, so there is nothing to transform.
         if (applyTransformation && totalBoundingBox.Min != totalBoundingBox.Max)
         {
-            // All eight corners are transformed and the box is rebuilt around them, so it still
-            // encloses the contents under any rotation.
-            var transformation = GetTransformation(time);
-            var box = totalBoundingBox;
-            for (var corner = 0; corner < 8; corner++)
-            {
-                var p = transformation.Apply(new Vector3D((corner & 1) == 0 ? box.Min.X : box.Max.X,
-                                                          (corner & 2) == 0 ? box.Min.Y : box.Max.Y,
-                                                          (corner & 4) == 0 ? box.Min.Z : box.Max.Z));
-                var cornerBox = new BoundingBox { Min = p, Max = p.Clone() };
-                totalBoundingBox = corner == 0 ? cornerBox : totalBoundingBox.Union(cornerBox);
-            }
+            // All eight corners are transformed, so the box still encloses the rotated contents.
+            totalBoundingBox = totalBoundingBox.Transform(GetTransformation(time));
         }
 
         return totalBoundingBox;

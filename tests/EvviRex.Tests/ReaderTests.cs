@@ -73,53 +73,50 @@ public class ReaderTests
         Assert.Equal((1, vertices, triangles), Counts(Read(type, file)));
     }
 
-    [Fact]
-    public void BglModelsSavedAsMdlFilesAreImportedToo()
+    // reads quadx.bgl from a folder of its own with SaveMDLFiles on, then puts the settings back
+    private static void ReadBglSavingMdlFiles(bool import, Action<string> test)
     {
         string folder = Path.Combine(Path.GetTempPath(), "bglx-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         File.Copy(Path.Combine(Data, "quadx.bgl"), Path.Combine(folder, "quadx.bgl"));
-        bool save = ObjectReaderSettingsWrapper.SaveMDLFiles, import = ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles;
-        ObjectReaderSettingsWrapper.SaveMDLFiles = ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = true;
+        bool save = ObjectReaderSettingsWrapper.SaveMDLFiles, wasImport = ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles;
+        ObjectReaderSettingsWrapper.SaveMDLFiles = true;
+        ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = import;
         try
         {
-            var scenery = new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Bgl).Read(Path.Combine(folder, "quadx.bgl"));
-            Assert.Single(Directory.GetFiles(folder, "*.mdl"));
-            Assert.Equal((1, 4, 2), Counts(scenery));
+            test(Path.Combine(folder, "quadx.bgl"));
         }
         finally
         {
             ObjectReaderSettingsWrapper.SaveMDLFiles = save;
-            ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = import;
+            ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = wasImport;
             Directory.Delete(folder, true);
         }
     }
 
     [Fact]
+    public void BglModelsSavedAsMdlFilesAreImportedToo()
+    {
+        ReadBglSavingMdlFiles(true, bgl =>
+        {
+            var scenery = new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Bgl).Read(bgl);
+            Assert.Single(Directory.GetFiles(Path.GetDirectoryName(bgl), "*.mdl"));
+            Assert.Equal((1, 4, 2), Counts(scenery));
+        });
+    }
+
+    [Fact]
     public void SavedMdlFileReplacesALongerOldOne()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "bglx-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        string bgl = Path.Combine(folder, "quadx.bgl");
-        File.Copy(Path.Combine(Data, "quadx.bgl"), bgl);
-        bool save = ObjectReaderSettingsWrapper.SaveMDLFiles, import = ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles;
-        ObjectReaderSettingsWrapper.SaveMDLFiles = true;
-        ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = false;
-        try
+        ReadBglSavingMdlFiles(false, bgl =>
         {
             new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Bgl).Read(bgl);
-            string mdl = Assert.Single(Directory.GetFiles(folder, "*.mdl"));
+            string mdl = Assert.Single(Directory.GetFiles(Path.GetDirectoryName(bgl), "*.mdl"));
             byte[] saved = File.ReadAllBytes(mdl);
             File.WriteAllBytes(mdl, saved.Concat(new byte[64]).ToArray());
             new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Bgl).Read(bgl);
             Assert.Equal(saved, File.ReadAllBytes(mdl));
-        }
-        finally
-        {
-            ObjectReaderSettingsWrapper.SaveMDLFiles = save;
-            ObjectReaderSettingsWrapper.ImportWhileSaveMDLFiles = import;
-            Directory.Delete(folder, true);
-        }
+        });
     }
 
     [Fact]

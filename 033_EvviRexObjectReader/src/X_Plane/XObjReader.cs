@@ -1294,11 +1294,8 @@ namespace EvviRex.Object.Reader.X_Plane
             _vertexTableIndex = 0;
             _animationCountSinceBegin = null;
             _prevWasNone = false;
-            // The mapping is reloaded after clearing, so the same instance keeps mapping
-            // animation names.
-            _animationMapping.Clear();
-            foreach (var entry in IniReader.ReadSectionDictionary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "animation_mapping.ini"), "XPLANE_FSX"))
-                _animationMapping[entry.Key] = entry.Value;
+            // The mapping is read once in the constructor and kept, so the same instance keeps
+            // mapping animation names.
         }
     }
 }

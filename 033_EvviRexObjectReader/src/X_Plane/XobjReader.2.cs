@@ -898,9 +898,6 @@ namespace EvviRex.Object.Reader.X_Plane
 
             _animationCountSinceBegin = null;
             _prevWasNone = false;
-            _animationMapping.Clear();
-            foreach (var entry in IniReader.ReadSectionDictionary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "animation_mapping.ini"), "XPLANE_FSX"))
-                _animationMapping[entry.Key] = entry.Value;
         }
         //--------------------------------------------------------------------
         #region Attribute Fields
