@@ -9,8 +9,8 @@ using Xunit;
 namespace EvviRex.Tests;
 
 /// <summary>
-/// Library creator (051) jobs through MainForm, SaveForm, OptionsForm and the listings. Models are
-/// data/051: house.mdl (FSX, GUID and two textures), shed.mdl (FS2004), notamodel.mdl (text).
+/// Library creator (EvviRex.LibraryCreatorXML) jobs through MainForm, SaveForm, OptionsForm and the listings. Models are
+/// data/EvviRex.LibraryCreatorXML: house.mdl (FSX, GUID and two textures), shed.mdl (FS2004), notamodel.mdl (text).
 /// </summary>
 public class LibraryCreatorTests : IDisposable
 {
@@ -21,7 +21,7 @@ public class LibraryCreatorTests : IDisposable
         _folders.ForEach(f => Directory.Delete(f, true));
     }
 
-    private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "051");
+    private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "EvviRex.LibraryCreatorXML");
     private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
     private static object Call(object o, string name, params object[] args) =>

@@ -34,7 +34,7 @@ namespace EvviRex.Tests
             Assert.True(validator.IsTrial());
             Assert.False(validator.HasValidationErrors());
 
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "024", "UnitTest.lic"), licFile);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "EvviRex.LicenseHelper", "UnitTest.lic"), licFile);
             try { validator = Start(); }
             finally { File.Delete(licFile); }
             Assert.Equal("Jane Doe", validator.GetCustomerName());

@@ -54,7 +54,7 @@ namespace EvviRex.Tests
         {
             // xunit waits for every BackgroundWorker started under its context; the broker's never ends.
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
-            // The runner (045) and worker (012) set up the broker and both ends on this address.
+            // The runner (EvviRex.scenProc.BatchRunner) and worker (EvviRex.scenProcWorker) set up the broker and both ends on this address.
             Environment.SetEnvironmentVariable("EVVIREX_HOST_ADDRESS", "127.0.0.1");
             string ip = IpAddress.GetLocalIpAddress();
             int pubPort = FreePort(), subPort = FreePort();

@@ -61,7 +61,7 @@ public class ModelConverterTests : IDisposable
         return target;
     }
 
-    private ObjectModel Open(string file = "033/quad.obj")
+    private ObjectModel Open(string file = "EvviRex.Object.Reader/quad.obj")
     {
         _main.OnImportObjects([Copy(file)]);
         return _main.ActiveModel;
@@ -70,8 +70,8 @@ public class ModelConverterTests : IDisposable
     /// <summary>Two 10 m ground quads, one with a red and one with a blue texture.</summary>
     private string TwoQuads()
     {
-        foreach (var file in Directory.GetFiles(Path.Combine(Data, "028"), "*.*"))
-            Copy("028/" + Path.GetFileName(file));
+        foreach (var file in Directory.GetFiles(Path.Combine(Data, "EvviRex.ModelConverterX.UI"), "*.*"))
+            Copy("EvviRex.ModelConverterX.UI/" + Path.GetFileName(file));
         return Path.Combine(_dir, "two.obj");
     }
 
@@ -300,7 +300,7 @@ public class ModelConverterTests : IDisposable
         Modal<BatchConvertForm>("Batch convert...", form =>
         {
             Assert.Equal(["Please enter a valid output folder first"], Answer(() => Click(form, "cmdProcess_Click")));
-            string[] files = [Copy("033/quad.obj"), TwoQuads()];
+            string[] files = [Copy("EvviRex.Object.Reader/quad.obj"), TwoQuads()];
             Call(form, "lstFiles_DragDrop", null, new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
             var menu = Get<Button>(form, "cmdAddOperator").ContextMenuStrip.Items.Cast<ToolStripItem>();
             menu.Single(i => i.Text == "Scale object").PerformClick();
@@ -349,15 +349,15 @@ public class ModelConverterTests : IDisposable
     [Fact]
     public void SceneBuilderWizardMergesPlacedModelsIntoOneObject()
     {
-        int placedOnce = Triangles(Open("047/quad9.mdl"));
+        int placedOnce = Triangles(Open("EvviRex.Object.Processor/quad9.mdl"));
         var wizard = Tool<SceneBuilderWizard>("Scene builder wizard...");
         var files = Get<ListBox>(wizard, "lstBGLFiles");
-        files.Items.Add(Copy("049/scenery/places.bgl"));
+        files.Items.Add(Copy("EvviRex.ObjectConverter/scenery/places.bgl"));
         Click(wizard, "CmdGenerateSceneClick");
         Assert.Equal("Missing objects: 2", Get<Label>(wizard, "lblMissing").Text);
         Assert.Contains("11111111-2222-3333-4444-555555555555", Answer(() => Click(wizard, "CmdShowMissingGUIDsClick")).Single());
 
-        files.Items.Add(Copy("047/scene.xml"));
+        files.Items.Add(Copy("EvviRex.Object.Processor/scene.xml"));
         Click(wizard, "CmdGenerateSceneClick");
         Assert.Equal("Placed objects: 4", Get<Label>(wizard, "lblPlaced").Text);
         Assert.Equal(4 * placedOnce, Triangles(_main.ActiveModel));
@@ -367,12 +367,12 @@ public class ModelConverterTests : IDisposable
     [Fact]
     public void ScaMacrosBecomeBglCompXmlPlacements()
     {
-        Copy("033/quadx.mdl");
+        Copy("EvviRex.Object.Reader/quadx.mdl");
         string mdl = Directory.CreateDirectory(Path.Combine(_dir, "mdl")).FullName;
         File.Move(Path.Combine(_dir, "quadx.mdl"), Path.Combine(mdl, "quadx.mdl"));
         var form = Tool<SCAtoXMLConverterForm>("SCA to XML...");
         Assert.Equal(["Please enter valid input in all fields"], Answer(() => Click(form, "cmdConvert_Click")));
-        Get<TextBox>(form, "txtScaFile").Text = Copy("028/sca/places.sca");
+        Get<TextBox>(form, "txtScaFile").Text = Copy("EvviRex.ModelConverterX.UI/sca/places.sca");
         Get<TextBox>(form, "txtXmlFile").Text = Path.Combine(_dir, "places.xml");
         Get<TextBox>(form, "txtMDLFolder").Text = mdl;
         Get<TextBox>(form, "txtAPIFolder").Text = _dir;
@@ -388,7 +388,7 @@ public class ModelConverterTests : IDisposable
     {
         var form = Tool<Xml2SurfaceTypeForm>("XML to surface type...");
         Assert.Equal(["Please enter a valid XML and SCA file"], Answer(() => Click(form, "cmdConvert_Click")));
-        Get<TextBox>(form, "txtXmlFile").Text = Copy("028/sca/apron.xml");
+        Get<TextBox>(form, "txtXmlFile").Text = Copy("EvviRex.ModelConverterX.UI/sca/apron.xml");
         Get<TextBox>(form, "txtScaFile").Text = Path.Combine(_dir, "apron_surfacetype.sca");
         Click(form, "cmdConvert_Click");
         Assert.Single(File.ReadAllLines(Path.Combine(_dir, "apron_surfacetype.sca")), l => l.StartsWith("Area("));
@@ -553,7 +553,7 @@ public class ModelConverterTests : IDisposable
         foreach (var file in new[] { "aircraft.cfg", "model/model.cfg", "model/quad9.mdl" })
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(_dir, file)));
-            File.Copy(Path.Combine(Data, "033/aircraft", file), Path.Combine(_dir, file));
+            File.Copy(Path.Combine(Data, "EvviRex.Object.Reader/aircraft", file), Path.Combine(_dir, file));
         }
         _main.OnImportObjects([Path.Combine(_dir, "aircraft.cfg")]);
         Assert.True(text.Enabled);
@@ -568,7 +568,7 @@ public class ModelConverterTests : IDisposable
     [Fact]
     public void ModelDefEditorShowsTheUsedDefinitionsAndMarksBrokenXml()
     {
-        FsUtilsSettingsWrapper.ModelDefPath = Copy("028/sca/modeldef.xml");
+        FsUtilsSettingsWrapper.ModelDefPath = Copy("EvviRex.ModelConverterX.UI/sca/modeldef.xml");
         FsUtilsSettingsWrapper.Save();
         ModelDef.Instance = null;
         AnimatedQuad();
@@ -655,7 +655,7 @@ public class ModelConverterTests : IDisposable
         list.Items[Get<Scenery>(editor, "_currentScenery").SortedObjectModelList.IndexOf(quad) ^ 1].Selected = true;
         Assert.NotSame(quad, _main.ActiveModel);   // the selected model is the window's now
         var guid = _main.ActiveModel.Guid;
-        ChooseFile(() => Click(editor, "cmdReplace_Click"), Copy("047/quad9.mdl"));
+        ChooseFile(() => Click(editor, "cmdReplace_Click"), Copy("EvviRex.Object.Processor/quad9.mdl"));
         Assert.Equal(guid, _main.Scenery.ObjectModelList.Last().Guid);
         Assert.Equal(2, Triangles(_main.Scenery.ObjectModelList.Last()));
 
@@ -677,7 +677,7 @@ public class ModelConverterTests : IDisposable
     {
         var tweaker = Tool<MdlTweakerForm>("MDL tweaker...");
         Click(tweaker, "cmdSaveMDL_Click");   // nothing opened yet: no dialog, nothing written
-        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("028/mdl/quadx.mdl"));
+        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("EvviRex.ModelConverterX.UI/mdl/quadx.mdl"));
         Get<NumericUpDown>(tweaker, "txtRadius").Value = 50;
         string saved = Path.Combine(_dir, "tweaked.mdl");
         ChooseFile(() => Click(tweaker, "cmdSaveMDL_Click"), saved);
@@ -690,7 +690,7 @@ public class ModelConverterTests : IDisposable
     public void MdlTweakerOpensAnMdlWithoutBoundingBox()
     {
         var tweaker = Tool<MdlTweakerForm>("MDL tweaker...");
-        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("047/quad9.mdl"));   // FS2004: no BBOX section
+        ChooseFile(() => Click(tweaker, "cmdMDLFile_Click"), Copy("EvviRex.Object.Processor/quad9.mdl"));   // FS2004: no BBOX section
         Get<NumericUpDown>(tweaker, "txtBBoxXmax").Value = 5;
         Assert.Equal(Path.Combine(_dir, "quad9.mdl"), Get<TextBox>(tweaker, "txtMDLFile").Text);
     }
@@ -730,7 +730,7 @@ public class ModelConverterTests : IDisposable
     [Fact]
     public void OptionsStoreTheSettingsOnOk()
     {
-        string modelDef = Copy("028/sca/modeldef.xml");
+        string modelDef = Copy("EvviRex.ModelConverterX.UI/sca/modeldef.xml");
         Modal<Options>("&Options...", options =>
         {
             Get<NumericUpDown>(options, "numUndoMemory").Value = 100;

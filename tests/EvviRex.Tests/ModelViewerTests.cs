@@ -9,12 +9,12 @@ using Xunit;
 namespace EvviRex.Tests;
 
 /// <summary>
-/// The model viewer (034) as its start runs it: Form1 with the command-line arguments, read on the
+/// The model viewer (AIAEModelViewer) as its start runs it: Form1 with the command-line arguments, read on the
 /// reader's worker, shown in the renderer under Xvfb.
 /// </summary>
 public class ModelViewerTests
 {
-    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "033");
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.Object.Reader");
 
     private class LogCollector : IReceiveEventLogMessages
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace EvviRex.Tests;
 
-/// <summary>Old 001/002 operator that no newer part holds: AddNightTexture through 002's MaterialTemplateNightTexture.</summary>
+/// <summary>Old EvviRex.ObjectEditor/EvviRex.ObjectModel3D operator that no newer part holds: AddNightTexture through EvviRex.ObjectModel3D's MaterialTemplateNightTexture.</summary>
 public class ObjectEditorTests
 {
     [Fact]

@@ -8,7 +8,7 @@ namespace EvviRex.Tests;
 
 public class ParticleEffectsTests
 {
-    private static string Data(string name) => Path.Combine(AppContext.BaseDirectory, "data", "044", name);
+    private static string Data(string name) => Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.ParticleEffects", name);
 
     private static string TempDir()
     {

@@ -434,7 +434,7 @@ public class ProcessorTests : IDisposable
             try { Assert.NotNull(readers.CreateReader(type)); }
             catch (NotSupportedException e) { Assert.StartsWith("Reader type", e.Message); }
         }
-        var scenery = (Scenery)readers.CreateAllReader().ReadObject(Path.Combine(AppContext.BaseDirectory, "data", "047", "scene.xml"));
+        var scenery = (Scenery)readers.CreateAllReader().ReadObject(Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.Object.Processor", "scene.xml"));
         Assert.Equal(2, Triangles(Assert.Single(scenery.ObjectModelList)));
     }
 
@@ -460,7 +460,7 @@ public class ProcessorTests : IDisposable
         // The readers' All reader answers the imports, as in the program; a file it cannot read is skipped.
         EventDistributor.ResetInstance();
         foreach (string file in new[] { "scene.xml", "quad9.mdl" })
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "047", file), Path.Combine(_dir, file));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.Object.Processor", file), Path.Combine(_dir, file));
         File.Copy(Path.Combine(_dir, "scene.xml"), Path.Combine(_dir, "b.xml"));
         var reader = new ObjectReaderFactory(null, _cache).CreateAllReader();
         var exporter = new Exporter();
@@ -520,7 +520,7 @@ public class ProcessorTests : IDisposable
     {
         string shp = Path.Combine(_dir, "places.shp");
         new EvviRex.ObjectConverter.Placement2ShpConverter(new ObjectReaderFactory(null, null))
-            .ConvertPlacement2SHP(Path.Combine(AppContext.BaseDirectory, "data", "049", "scenery"), shp, Path.Combine(_dir, "lib1"), Path.Combine(_dir, "lib2"));
+            .ConvertPlacement2SHP(Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.ObjectConverter", "scenery"), shp, Path.Combine(_dir, "lib1"), Path.Combine(_dir, "lib2"));
 
         var shape = File.ReadAllBytes(shp);
         Assert.Equal(100 + 2 * 28, shape.Length);   // header and two point records
@@ -535,10 +535,10 @@ public class ProcessorTests : IDisposable
     public void Sca2XmlTakesTwoModelFilesOfTheSameModelName()
     {
         string mdl = Directory.CreateDirectory(Path.Combine(_dir, "mdl")).FullName, xml = Path.Combine(_dir, "places.xml");
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "033", "quadx.mdl"), Path.Combine(mdl, "quadx.mdl"));
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "033", "quadx.mdl"), Path.Combine(mdl, "quadx_copy.mdl"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.Object.Reader", "quadx.mdl"), Path.Combine(mdl, "quadx.mdl"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.Object.Reader", "quadx.mdl"), Path.Combine(mdl, "quadx_copy.mdl"));
 
-        Sca2XmlConverter.ConvertSCA2XML(Path.Combine(AppContext.BaseDirectory, "data", "028", "sca", "places.sca"), xml, mdl, _dir, new ObjectReaderFactory(null, null));
+        Sca2XmlConverter.ConvertSCA2XML(Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.ModelConverterX.UI", "sca", "places.sca"), xml, mdl, _dir, new ObjectReaderFactory(null, null));
 
         Assert.Equal(2, System.Xml.Linq.XDocument.Load(xml).Descendants("LibraryObject").Count());
     }
@@ -547,7 +547,7 @@ public class ProcessorTests : IDisposable
     public void SceneBuilderReadsPlacementsAndModelsThroughTheReaders()
     {
         var builder = new SceneBuilder(new ObjectReaderFactory(null, null).CreateAllReader());
-        builder.AddBglFile(Path.Combine(AppContext.BaseDirectory, "data", "047", "scene.xml"));
+        builder.AddBglFile(Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.Object.Processor", "scene.xml"));
 
         var combined = builder.GenerateScene(onlyHighestLod: true);
 

@@ -7,7 +7,7 @@ namespace EvviRex.Tests;
 
 public class ReaderTests
 {
-    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "033");
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.Object.Reader");
 
     private static Scenery Read(ObjectReaderType type, string file) =>
         new ObjectReaderFactory(null, null).CreateReader(type).Read(Path.Combine(Data, file));

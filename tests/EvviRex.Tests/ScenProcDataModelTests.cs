@@ -12,7 +12,7 @@ namespace EvviRex.Tests;
 
 public class ScenProcDataModelTests
 {
-    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "042");
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.scenProc.DataModel");
 
     private static void Connect(Step from, Step to, int input = 0) =>
         to.InputConnectors[input].ConnectedOutputConnector = from.OutputConnectors[0];

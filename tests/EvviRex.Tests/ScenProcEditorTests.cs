@@ -17,7 +17,7 @@ using Xunit;
 
 namespace EvviRex.Tests;
 
-/// <summary>The scenery processor editor (025): its window on scripts, the texture filter editor, options and tools.</summary>
+/// <summary>The scenery processor editor (EvviRex.scenProc.Editor): its window on scripts, the texture filter editor, options and tools.</summary>
 public class ScenProcEditorTests : IDisposable
 {
     private readonly string _cwd = Directory.GetCurrentDirectory(); // the processor works in the script's folder
@@ -52,7 +52,7 @@ public class ScenProcEditorTests : IDisposable
     {
         string dir = Path.Combine(Path.GetTempPath(), "scenproc025", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        File.Copy(Path.Combine(Data, "040", "features.geojson"), Path.Combine(dir, "features.geojson"));
+        File.Copy(Path.Combine(Data, "EvviRex.scenProc.Steps", "features.geojson"), Path.Combine(dir, "features.geojson"));
         File.WriteAllText(Path.Combine(dir, "test.spc"), text);
         return Path.Combine(dir, "test.spc");
     }
@@ -188,7 +188,7 @@ public class ScenProcEditorTests : IDisposable
         {
             editor.Show();
             var chain = Get<TextureFilterChain>(editor, "_textureFilter");
-            Call(editor, "AddImageToList", chain.AddTestImage(Path.Combine(Data, "042", "ml.tif"), true));
+            Call(editor, "AddImageToList", chain.AddTestImage(Path.Combine(Data, "EvviRex.scenProc.DataModel", "ml.tif"), true));
             Call(editor, "MnuStepsItemClicked", editor, new ToolStripItemClickedEventArgs(new ToolStripMenuItem(new Svm().StepName())));
             var svm = chain.GetDetectionSteps().OfType<Svm>().Single();
             svm.InputConnectors[0].ConnectedOutputConnector = chain.InputImage.OutputConnectors[0];
@@ -228,7 +228,7 @@ public class ScenProcEditorTests : IDisposable
         using var editor = new TextureFilterEditor();
         editor.Show();
         var chain = Get<TextureFilterChain>(editor, "_textureFilter");
-        Call(editor, "AddImageToList", chain.AddTestImage(Path.Combine(Data, "042", "ml.tif"), true));
+        Call(editor, "AddImageToList", chain.AddTestImage(Path.Combine(Data, "EvviRex.scenProc.DataModel", "ml.tif"), true));
         for (int i = 0; i < 2; i++)
             Call(editor, "MnuStepsItemClicked", editor, new ToolStripItemClickedEventArgs(new ToolStripMenuItem(new Svm().StepName())));
         Get<ListView>(editor, "lstImages").Items[0].Selected = true;

@@ -7,10 +7,10 @@ using Xunit;
 
 namespace EvviRex.Tests;
 
-/// <summary>Scenery processor (029) running .spc scripts with the steps of 040 on the small files in data/040.</summary>
+/// <summary>Scenery processor (EvviRex.scenProc.Processor) running .spc scripts with the steps of EvviRex.scenProc.Steps on the small files in data/EvviRex.scenProc.Steps.</summary>
 public class ScenProcTests : IReceiveEventLogMessages
 {
-    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "040");
+    private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "data", "EvviRex.scenProc.Steps");
     private const string Guid1 = "{12345678-1234-1234-1234-123456789abc}";
     private readonly List<EventLogMessage> _log = new();
 

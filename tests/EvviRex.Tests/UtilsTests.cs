@@ -61,7 +61,7 @@ namespace EvviRex.Tests
         [Fact]
         public void ModelDefFindsAnimationsOfAModelDefFile()
         {
-            ModelDef.Instance.FromString(File.ReadAllText(Path.Combine("data", "015", "modeldef.xml")));
+            ModelDef.Instance.FromString(File.ReadAllText(Path.Combine("data", "EvviRex.Utils", "modeldef.xml")));
             ModelDef modelDef = ModelDef.Instance;
 
             Assert.True(modelDef.HasAnimationName("sample_gear"));
@@ -75,7 +75,7 @@ namespace EvviRex.Tests
         [Fact]
         public void ModelDefFindsAnAnimationCodeAddedWithLag()
         {
-            ModelDef.Instance.FromString(File.ReadAllText(Path.Combine("data", "015", "modeldef.xml")));
+            ModelDef.Instance.FromString(File.ReadAllText(Path.Combine("data", "EvviRex.Utils", "modeldef.xml")));
             ModelDef modelDef = ModelDef.Instance;
             string condition = "door#0.5#(L:DoorOpen, number) 100 *";
 

@@ -1,5 +1,5 @@
 // Stand-in for DigitalRune.Windows.TextEditor: the completion names of the library's older layout (namespace .Completion),
-// which the older scenery editor's providers (006) use; thin subclasses of the GUI.Completion and Snippets types.
+// which the older scenery editor's providers (EvviRex.scenProc) use; thin subclasses of the GUI.Completion and Snippets types.
 namespace DigitalRune.Windows.TextEditor.Completion
 {
     public abstract class AbstractCompletionDataProvider : GUI.Completion.AbstractCompletionDataProvider
