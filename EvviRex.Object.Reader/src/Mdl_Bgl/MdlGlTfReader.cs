@@ -196,7 +196,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                                 var objectSize = _binReader.ReadInt32();
                                 if (objectKey == "GLB" +'\u0000')
                                 {
-                                    var binReader = new BinaryReader(new MemoryStream(_binReader.ReadBytes(Convert.ToInt32(objectSize))));
+                                    var binReader = new BinaryReader(new MemoryStream(_binReader.ReadBytes(objectSize)));
                                     AddBinaryGlTfToScenery(binReader, filename, liveries);
                                     binReader.Close();
                                 }
@@ -213,8 +213,8 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                                         throw new InvalidDataException($"Invalid size for compressed object {_objectCount}");
                                     }
                                     var uncompressedData = new byte[uncompressedSize];
-                                    var comparessedData = _binReader.ReadBytes(objectSize - 4);
-                                    var dataToDecompress = comparessedData.Length;
+                                    var compressedData = _binReader.ReadBytes(objectSize - 4);
+                                    var dataToDecompress = compressedData.Length;
                                     var success = false;
                                     var actualSize = 0;
                                     var dec = new ZstdSharp.Decompressor();
@@ -225,7 +225,7 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
                                     {
                                         try
                                         {
-                                            actualSize = dec.Unwrap(comparessedData, 0, dataToDecompress - i,
+                                            actualSize = dec.Unwrap(compressedData, 0, dataToDecompress - i,
                                                 uncompressedData, 0, uncompressedSize);
                                             success = true;
                                         }
@@ -282,12 +282,12 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
 
         private void AddBinaryGlTfToScenery(BinaryReader reader, string filename, List<string> liveries)
         {
-            var obj = _gltfReader.ReadStream(reader, filename, liveries);
+            var objectModel = _gltfReader.ReadStream(reader, filename, liveries);
             // The shared glTF reader is cleared after each object so state from one object does
             // not carry into the next.
             _gltfReader.CleanUp();
-            obj.Name = $"{_activeName}{_objectCount}";
-            _scenery.AddItem(obj);
+            objectModel.Name = $"{_activeName}{_objectCount}";
+            _scenery.AddItem(objectModel);
             _objectCount += 1;
         }
 
