@@ -36,72 +36,72 @@ public class ScasmCommand
 	            {
 	                if (s.Contains("("))
 	                {
-	                    int num = s.IndexOf('(');
-	                    Command = s.Substring(0, num).Trim();
+	                    int parenIndex = s.IndexOf('(');
+	                    Command = s.Substring(0, parenIndex).Trim();
 	                    // Drops the closing parenthesis and the surrounding spaces. For example,
-	                    // "Jump( :L1 )" gives Command "Jump" and text ":L1".
-	                    string text = s.Substring(num + 1).Trim(')', ' ');
-	                    int num2 = 0;
-	                    bool flag = false;
-	                    string text2 = "";
+	                    // "Jump( :L1 )" gives Command "Jump" and argumentText ":L1".
+	                    string argumentText = s.Substring(parenIndex + 1).Trim(')', ' ');
+	                    int bracketDepth = 0;
+	                    bool inQuotes = false;
+	                    string argument = "";
 	                    // The character scan runs only when brackets or quotes are present. For
 	                    // example, Text( "a b" [1 2] ) yields two arguments, "a b" and [1 2], with
 	                    // their quotes and brackets kept.
-	                    if (text.Contains("[") || text.Contains("]") || text.Contains("\""))
+	                    if (argumentText.Contains("[") || argumentText.Contains("]") || argumentText.Contains("\""))
 	                    {
-	                        for (int i = 0; i < text.Length; i++)
+	                        for (int i = 0; i < argumentText.Length; i++)
 	                        {
-	                            char c = text[i];
-	                            text2 += c;
+	                            char c = argumentText[i];
+	                            argument += c;
 	                            switch (c)
 	                            {
 	                                case '[':
-	                                    num2++;
+	                                    bracketDepth++;
 	                                    break;
 	                                case ']':
 	                                    // An unmatched ']' must not drive the depth below zero, or
 	                                    // later whitespace would never split.
-	                                    if (num2 > 0)
+	                                    if (bracketDepth > 0)
 	                                    {
-	                                        num2--;
+	                                        bracketDepth--;
 	                                    }
 
 	                                    break;
 	                                case '"':
-	                                    flag = !flag;
+	                                    inQuotes = !inQuotes;
 	                                    break;
 	                                case ' ':
 	                                case '\t':
 	                                    {
-	                                        if (flag || num2 != 0)
+	                                        if (inQuotes || bracketDepth != 0)
 	                                        {
 	                                            break;
 	                                        }
 
 	                                        // The separator was already appended, and trimming
 	                                        // removes it.
-	                                        text2 = text2.Trim();
-	                                        if (text2.Length > 0)
+	                                        argument = argument.Trim();
+	                                        if (argument.Length > 0)
 	                                        {
-	                                            Arguments.Add(text2);
+	                                            Arguments.Add(argument);
 	                                        }
 
-	                                        text2 = "";
+	                                        argument = "";
 	                                        break;
 	                                    }
 	                            }
 	                        }
 
-	                        text2 = text2.Trim();
-	                        if (text2.Length > 0)
+	                        argument = argument.Trim();
+	                        if (argument.Length > 0)
 	                        {
-	                            Arguments.Add(text2);
+	                            Arguments.Add(argument);
 	                        }
 	                    }
 	                    else
 	                    {
-	                        string[] array = text.Split(new string[2] { " ", "\t" }, StringSplitOptions.RemoveEmptyEntries);
-	                        Arguments.AddRange(array);
+	                        string[] words = argumentText.Split(new string[2] { " ", "\t" }, StringSplitOptions.RemoveEmptyEntries);
+	                        Arguments.AddRange(words);
 	                    }
 	                }
 	                else
@@ -130,13 +130,13 @@ public class ScasmCommand
 	        s = s.Trim(' ', '\t');
 	        if (s.Contains(";"))
 	        {
-	            int num = s.IndexOf(";");
-	            int num2 = s.IndexOf("\"");
-	            int num3 = s.IndexOf("\"", num + 1);
+	            int semicolonIndex = s.IndexOf(";");
+	            int quoteIndex = s.IndexOf("\"");
+	            int nextQuoteIndex = s.IndexOf("\"", semicolonIndex + 1);
 	            // A semicolon between the first quote and the next quote after it belongs to a
 	            // string, so the line is returned whole. Without any quote, both indexes are -1
 	            // and the comment is cut.
-	            if (num > num2 && num < num3)
+	            if (semicolonIndex > quoteIndex && semicolonIndex < nextQuoteIndex)
 	            {
 	                return s;
 	            }
@@ -185,18 +185,18 @@ public class ScasmCommand
 	    {
 	        if (Arguments.Count > 0)
 	        {
-	            string text = Command + "( ";
+	            string result = Command + "( ";
 	            for (int i = 0; i < Math.Min(maxAttributes, Arguments.Count); i++)
 	            {
-	                text = text + Arguments[i] + " ";
+	                result = result + Arguments[i] + " ";
 	            }
 
 	            if (Arguments.Count > maxAttributes)
 	            {
-	                text += "... ";
+	                result += "... ";
 	            }
 
-	            return text + ")";
+	            return result + ")";
 	        }
 
 	        return Command;
