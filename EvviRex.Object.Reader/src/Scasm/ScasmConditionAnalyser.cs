@@ -21,22 +21,22 @@ public class ScasmConditionAnalyser
 	        Paths = new List<ScasmConditionPath>();
 	        FillLabelIndexDict();
 	        // The root path has no parent and no pending return (-1).
-	        ScasmConditionPath scasmConditionPath = new ScasmConditionPath(null, -1);
-	        scasmConditionPath.AddCommand(0);
-	        Paths.Add(scasmConditionPath);
-	        ProcessPath(scasmConditionPath);
+	        ScasmConditionPath rootPath = new ScasmConditionPath(null, -1);
+	        rootPath.AddCommand(0);
+	        Paths.Add(rootPath);
+	        ProcessPath(rootPath);
 	        // ProcessPath can add to Paths, so the enumeration is abandoned and restarted after
 	        // each addition, because continuing it would throw. The loop ends on a pass with no
 	        // incomplete path, since every call marks its path completed.
-	        bool flag = true;
-	        while (flag)
+	        bool anyProcessed = true;
+	        while (anyProcessed)
 	        {
-	            flag = false;
-	            foreach (ScasmConditionPath item in Paths.Where((ScasmConditionPath path) => !path.Completed))
+	            anyProcessed = false;
+	            foreach (ScasmConditionPath incompletePath in Paths.Where((ScasmConditionPath path) => !path.Completed))
 	            {
-	                bool num = ProcessPath(item);
-	                flag = true;
-	                if (num)
+	                bool pathAdded = ProcessPath(incompletePath);
+	                anyProcessed = true;
+	                if (pathAdded)
 	                {
 	                    break;
 	                }
@@ -96,18 +96,18 @@ public class ScasmConditionAnalyser
 
 	    private List<List<int>> GetSubPathsContaining(int element, int parent)
 	    {
-	        List<List<int>> list = new List<List<int>>();
+	        List<List<int>> subPaths = new List<List<int>>();
 	        foreach (ScasmConditionPath path in Paths)
 	        {
 	            if (path.ContainsCommand(element))
 	            {
-	                List<int> list2 = new List<int>();
-	                list.Add(list2);
-	                CreateSubPath(list, list2, path, element, -1, parent);
+	                List<int> subPath = new List<int>();
+	                subPaths.Add(subPath);
+	                CreateSubPath(subPaths, subPath, path, element, -1, parent);
 	            }
 	        }
 
-	        return list;
+	        return subPaths;
 	    }
 
 	    /// <summary>
@@ -118,13 +118,13 @@ public class ScasmConditionAnalyser
 	    /// </summary>
 	    private void CreateSubPath(List<List<int>> subPaths, List<int> subPath, ScasmConditionPath path, int start, int previous, int parent)
 	    {
-	        bool flag = true;
-	        int previous2 = previous;
-	        int num = path.GetIndexOfCommand(start);
+	        bool backwardStepAllowed = true;
+	        int previousCommand = previous;
+	        int position = path.GetIndexOfCommand(start);
 	        while (true)
 	        {
-	            num++;
-	            if (num >= path.Length)
+	            position++;
+	            if (position >= path.Length)
 	            {
 	                if (path.Parent == null)
 	                {
@@ -133,28 +133,28 @@ public class ScasmConditionAnalyser
 
 	                int lastCommand = path.LastCommand;
 	                path = path.Parent;
-	                num = path.GetIndexOfCommand(lastCommand);
-	                if (num == -1)
+	                position = path.GetIndexOfCommand(lastCommand);
+	                if (position == -1)
 	                {
 	                    break;
 	                }
 
-	                num++;
-	                if (num >= path.Length)
+	                position++;
+	                if (position >= path.Length)
 	                {
 	                    break;
 	                }
 	            }
 
-	            int command = path.GetCommand(num);
-	            if (command < previous2)
+	            int command = path.GetCommand(position);
+	            if (command < previousCommand)
 	            {
-	                if (!flag || command <= parent + 1)
+	                if (!backwardStepAllowed || command <= parent + 1)
 	                {
 	                    break;
 	                }
 
-	                flag = false;
+	                backwardStepAllowed = false;
 	            }
 
 	            subPath.Add(command);
@@ -165,18 +165,18 @@ public class ScasmConditionAnalyser
 
 	            // Every path beginning at this command forks a copy of the sub-path so far, and
 	            // recursion traces that copy further.
-	            foreach (ScasmConditionPath path2 in Paths)
+	            foreach (ScasmConditionPath startingPath in Paths)
 	            {
-	                if (path2.FirstCommand == command)
+	                if (startingPath.FirstCommand == command)
 	                {
-	                    List<int> list = new List<int>();
-	                    subPaths.Add(list);
-	                    list.AddRange(subPath);
-	                    CreateSubPath(subPaths, list, path2, path2.FirstCommand, previous2, parent);
+	                    List<int> forkedSubPath = new List<int>();
+	                    subPaths.Add(forkedSubPath);
+	                    forkedSubPath.AddRange(subPath);
+	                    CreateSubPath(subPaths, forkedSubPath, startingPath, startingPath.FirstCommand, previousCommand, parent);
 	                }
 	            }
 
-	            previous2 = command;
+	            previousCommand = command;
 	        }
 	    }
 
@@ -187,33 +187,33 @@ public class ScasmConditionAnalyser
 	    /// </summary>
 	    private bool ProcessPath(ScasmConditionPath path)
 	    {
-	        Stack<int> stack = new Stack<int>();
+	        Stack<int> returnStack = new Stack<int>();
 	        if (path.ParentReturn != -1)
 	        {
-	            stack.Push(path.ParentReturn);
+	            returnStack.Push(path.ParentReturn);
 	        }
 
 	        bool result = false;
-	        int num = path.LastCommand;
-	        bool flag;
+	        int index = path.LastCommand;
+	        bool stop;
 	        // The walk stops at ':' (int.MaxValue), at an unknown label (-1), past the last
 	        // command, or on an index already in the parent path, where a branch rejoins. A branch
 	        // whose target is already in its parent stops before any step.
-	        for (flag = ((num == int.MaxValue) || path.ParentContainsCommand(num) || num == -1); !flag; flag = ((flag || num >= _commands.Count || path.ParentContainsCommand(num)) || num == -1))
+	        for (stop = ((index == int.MaxValue) || path.ParentContainsCommand(index) || index == -1); !stop; stop = ((stop || index >= _commands.Count || path.ParentContainsCommand(index)) || index == -1))
 	        {
-	            switch (_commands[num].Command.ToLower())
+	            switch (_commands[index].Command.ToLower())
 	            {
 	                case "enda":
-	                    flag = true;
+	                    stop = true;
 	                    break;
 	                case "return":
-	                    if (stack.Count > 0)
+	                    if (returnStack.Count > 0)
 	                    {
-	                        num = stack.Pop();
+	                        index = returnStack.Pop();
 	                        break;
 	                    }
 
-	                    flag = true;
+	                    stop = true;
 	                    break;
 	                case "call":
 	                case "call32":
@@ -226,12 +226,12 @@ public class ScasmConditionAnalyser
 	                case "transformcall":
 	                case "shadowvicall":
 	                    // The command after the call is where a later return resumes.
-	                    stack.Push(num + 1);
-	                    num = LabelToIndex(_commands[num].Arguments[0]);
+	                    returnStack.Push(index + 1);
+	                    index = LabelToIndex(_commands[index].Arguments[0]);
 	                    break;
 	                case "jump":
 	                case "jump32":
-	                    num = LabelToIndex(_commands[num].Arguments[0]);
+	                    index = LabelToIndex(_commands[index].Arguments[0]);
 	                    break;
 	                case "ifvres":
 	                case "ifhres":
@@ -245,32 +245,32 @@ public class ScasmConditionAnalyser
 	                case "ifvis":
 	                case "ifinf":
 	                    {
-	                        int num3 = LabelToIndex(_commands[num].Arguments[0]);
+	                        int target = LabelToIndex(_commands[index].Arguments[0]);
 	                        // The branch inherits the current return address so its own walk can
 	                        // return correctly. A condition that already starts a path is not
 	                        // added again, and the current path continues with the next command.
-	                        ScasmConditionPath scasmConditionPath = new ScasmConditionPath(path, (stack.Count > 0) ? stack.Peek() : (-1));
-	                        scasmConditionPath.AddCommand(num);
-	                        scasmConditionPath.AddCommand(num3);
-	                        if (!ContainsPathWithStart(num))
+	                        ScasmConditionPath conditionPath = new ScasmConditionPath(path, (returnStack.Count > 0) ? returnStack.Peek() : (-1));
+	                        conditionPath.AddCommand(index);
+	                        conditionPath.AddCommand(target);
+	                        if (!ContainsPathWithStart(index))
 	                        {
-	                            Paths.Add(scasmConditionPath);
+	                            Paths.Add(conditionPath);
 	                            result = true;
 	                        }
 
-	                        num++;
+	                        index++;
 	                        break;
 	                    }
 	                default:
-	                    num++;
+	                    index++;
 	                    break;
 	            }
 
 	            // Only enda and a return with an empty stack stay off the path. A stopping index
 	            // such as -1 or int.MaxValue is still added as the last entry.
-	            if (!flag)
+	            if (!stop)
 	            {
-	                path.AddCommand(num);
+	                path.AddCommand(index);
 	            }
 	        }
 
