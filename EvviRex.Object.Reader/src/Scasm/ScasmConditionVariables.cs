@@ -56,19 +56,19 @@ public class ScasmConditionVariables : FormMemory
 	        // Both lists are indexed by grid row, so rows must be added only through AddRow.
 	        _minValue = new List<long>();
 	        _maxValue = new List<long>();
-	        foreach (KeyValuePair<string, int> valueDict in _valueDict)
+	        foreach (KeyValuePair<string, int> entry in _valueDict)
 	        {
 	            // Keys are hex offsets, and a variable may be registered two below its key: "0A2C"
 	            // gives "A2A". ToString("X") drops leading zeros, so only keys written without
 	            // them match.
-	            string text = (int.Parse(valueDict.Key, NumberStyles.HexNumber) - 2).ToString("X");
-	            if (_offsetGuidDict.ContainsKey(valueDict.Key) || _offsetGuidDict.ContainsKey(text))
+	            string offsetTwoBelow = (int.Parse(entry.Key, NumberStyles.HexNumber) - 2).ToString("X");
+	            if (_offsetGuidDict.ContainsKey(entry.Key) || _offsetGuidDict.ContainsKey(offsetTwoBelow))
 	            {
-	                FillVariableFromGuid(valueDict.Key, valueDict.Value, text);
+	                FillVariableFromGuid(entry.Key, entry.Value, offsetTwoBelow);
 	            }
 	            else
 	            {
-	                FillVariableFromOffset(valueDict.Key, valueDict.Value);
+	                FillVariableFromOffset(entry.Key, entry.Value);
 	            }
 	        }
 	    }
@@ -81,8 +81,7 @@ public class ScasmConditionVariables : FormMemory
 	        _minValue.Add(minValue);
 	        _maxValue.Add(maxValue);
 	        string tooltipText = GetTooltipText(variable, description);
-	        DataGridViewRowCollection rows2 = valueGrid.Rows;
-	        rows2[rows2.Count - 1].Cells[0].ToolTipText = tooltipText;
+	        rows[rows.Count - 1].Cells[0].ToolTipText = tooltipText;
 	    }
 
 	    private void FillVariableFromOffset(string variable, int value)
@@ -99,7 +98,7 @@ public class ScasmConditionVariables : FormMemory
 	        {
 	            // An unknown offset shows the raw key and its value, limited to the signed 16-bit
 	            // range.
-	            AddRow(variable, variable, value, -32768L, 32767L, string.Empty);
+	            AddRow(variable, variable, value, short.MinValue, short.MaxValue, string.Empty);
 	        }
 	    }
 
@@ -107,17 +106,17 @@ public class ScasmConditionVariables : FormMemory
 	    {
 	        // The key itself takes precedence over the offset two below it. FillGrid calls this
 	        // only when one of them exists. A null name falls back to a raw row.
-	        string text = _offsetGuidDict.TryGetValue(variable, out var value2) ? value2 : _offsetGuidDict[fallbackVariable];
-	        string text2 = string.Empty;
-	        if (text != null)
+	        string name = _offsetGuidDict.TryGetValue(variable, out var keyName) ? keyName : _offsetGuidDict[fallbackVariable];
+	        string description = string.Empty;
+	        if (name != null)
 	        {
-	            text2 = _fsVariables.GetDescriptionFromName(text);
-	            int defaultValueFromName = _fsVariables.GetDefaultValueFromName(text);
-	            AddRow(variable, text, defaultValueFromName, _fsVariables.GetMinValueFromName(text), _fsVariables.GetMaxValueFromName(text), text2);
+	            description = _fsVariables.GetDescriptionFromName(name);
+	            int defaultValueFromName = _fsVariables.GetDefaultValueFromName(name);
+	            AddRow(variable, name, defaultValueFromName, _fsVariables.GetMinValueFromName(name), _fsVariables.GetMaxValueFromName(name), description);
 	        }
 	        else
 	        {
-	            AddRow(variable, variable, value, -32768L, 32767L, text2);
+	            AddRow(variable, variable, value, short.MinValue, short.MaxValue, description);
 	        }
 	    }
 
