@@ -33,10 +33,10 @@ namespace EvviRex.Object.Reader
 				SceneryChanged(SceneryChangeLevel.NewScenery, scen);
 		}
 
-		private void RaiseObjectChanged(ObjectModel obj)
+		private void RaiseObjectChanged(ObjectModel objectModel)
 		{
 			if (ObjectChanged != null)
-				ObjectChanged(ObjectChangeLevel.NewObject, obj, this, "New object");
+				ObjectChanged(ObjectChangeLevel.NewObject, objectModel, this, "New object");
 		}
 		#endregion
 
@@ -69,8 +69,7 @@ namespace EvviRex.Object.Reader
 			// Runs on the worker thread, so the reader's log and progress events are raised off
 			// the UI thread.
 			string filename = Convert.ToString(e.Argument);
-			Scenery obj = ReadScenery(filename);
-			e.Result = obj;
+			e.Result = ReadScenery(filename);
 		}
 
 		/// <summary>
@@ -84,8 +83,8 @@ namespace EvviRex.Object.Reader
 			// logged and the empty-scenery path is taken.
 			if (e.Error != null)
 				RaiseLogEvent(e.Error.Message, EventLogLevel.Error);
-			Scenery o = e.Error == null ? e.Result as Scenery : null;
-			if (o == null)
+			Scenery scenery = e.Error == null ? e.Result as Scenery : null;
+			if (scenery == null)
 			{
 				// An empty scenery is still broadcast, so listeners always get a change after an
 				// import.
@@ -94,17 +93,17 @@ namespace EvviRex.Object.Reader
 			}
 			if (ObjectReaderSettings.Default.LoadUntextured)
 			{
-				foreach (ObjectModel obj in o.ObjectModelList)
+				foreach (ObjectModel objectModel in scenery.ObjectModelList)
 				{
-					foreach (Material m in obj.MaterialList)
+					foreach (Material m in objectModel.MaterialList)
 					{
 						m.RemoveAllTextures();
 					}
 				}
 			}
-			o.ActivateFirstModel();
-			RaiseSceneryChanged(o);
-			RaiseObjectChanged(o.ActiveObjectModel);
+			scenery.ActivateFirstModel();
+			RaiseSceneryChanged(scenery);
+			RaiseObjectChanged(scenery.ActiveObjectModel);
 		}
 
 
@@ -134,8 +133,7 @@ namespace EvviRex.Object.Reader
 					if (r.CanRead(filename))
 					{
 						// ObjectReader.Read cleans the objects, drops empty ones and runs CleanUp.
-						Scenery s = r.Read(filename);
-						return s ?? new Scenery();
+						return r.Read(filename) ?? new Scenery();
 					}
 				RaiseLogEvent("No reader supports reading object: " + filename, EventLogLevel.Error);
 				return new Scenery();
@@ -151,8 +149,8 @@ namespace EvviRex.Object.Reader
 				RaiseLogEvent("An error occured during importing " + filename + ": " + e.Message, EventLogLevel.Error);
 				if (_errorReporter != null)
 				{
-					FileProcessException m = new FileProcessException("An error occured during importing " + filename, e, filename);
-					_errorReporter.ReportError(m);
+					FileProcessException error = new FileProcessException("An error occured during importing " + filename, e, filename);
+					_errorReporter.ReportError(error);
 				}
 			}
 			finally
@@ -167,18 +165,18 @@ namespace EvviRex.Object.Reader
 		private static List<ObjectReader> GetReaderList(ObjectReaderFactory factory)
 		{
 			// One reader of each type the factory builds
-			List<ObjectReader> lst = new List<ObjectReader>();
+			List<ObjectReader> readers = new List<ObjectReader>();
 			foreach (ObjectReaderType type in Enum.GetValues(typeof(ObjectReaderType)))
 			{
 				if (type == ObjectReaderType.All)
 					continue;
-				ObjectReader obj1 = factory.CreateReader(type);
+				ObjectReader reader = factory.CreateReader(type);
 				// Readers that report a parent are left out of the list and are not tried on
 				// their own.
-				if (!obj1.HasParentReader)
-					lst.Add(obj1);
+				if (!reader.HasParentReader)
+					readers.Add(reader);
 			}
-			return lst;
+			return readers;
 		}
 
 		/// <summary>
@@ -206,20 +204,20 @@ namespace EvviRex.Object.Reader
 		/// <returns></returns>
 		public string GetFilterString()
 		{
-			StringBuilder s = new StringBuilder();
-			foreach (ObjectReader e in readerList)
+			StringBuilder filter = new StringBuilder();
+			foreach (ObjectReader reader in readerList)
 			{
-				string[] e1 = e.Extensions;
-				string[] e2 = e.Descriptions;
-				for (int i = 0; i < e1.Length; i++)
+				string[] extensions = reader.Extensions;
+				string[] descriptions = reader.Descriptions;
+				for (int i = 0; i < extensions.Length; i++)
 				{
 					// Assumes each extension has a description at the same index, and builds pairs
 					// like "AC3D object (*.ac)|*.ac|".
-					s.Append(String.Format("{0} (*.{1})|*.{1}|", e2[i], e1[i]));
+					filter.Append(String.Format("{0} (*.{1})|*.{1}|", descriptions[i], extensions[i]));
 				}
 			}
-			s.Append("All files (*.*)|*.*");
-			return s.ToString();
+			filter.Append("All files (*.*)|*.*");
+			return filter.ToString();
 		}
 
 		/// <summary>
@@ -227,9 +225,9 @@ namespace EvviRex.Object.Reader
 		/// </summary>
 		public void CleanReaders()
 		{
-			foreach (ObjectReader iSceneryReader in readerList)
+			foreach (ObjectReader reader in readerList)
 			{
-				iSceneryReader.CleanUp();
+				reader.CleanUp();
 			}
 		}
 
