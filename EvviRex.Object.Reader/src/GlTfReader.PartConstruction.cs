@@ -214,10 +214,10 @@ namespace EvviRex.Object.Reader
             {
                 for (var i = 0; i < numPosition; i++)
                 {
-                    var positionArray = (object[])normal[i];
-                    normalForPart[3 * i] = Convert.ToSingle(positionArray[0]);
-                    normalForPart[3 * i + 1] = Convert.ToSingle(positionArray[1]);
-                    normalForPart[3 * i + 2] = Convert.ToSingle(positionArray[2]);
+                    var normalArray = (object[])normal[i];
+                    normalForPart[3 * i] = Convert.ToSingle(normalArray[0]);
+                    normalForPart[3 * i + 1] = Convert.ToSingle(normalArray[1]);
+                    normalForPart[3 * i + 2] = Convert.ToSingle(normalArray[2]);
                 }
             }
             return normalForPart;
