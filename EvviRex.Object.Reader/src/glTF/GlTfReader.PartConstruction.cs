@@ -102,13 +102,13 @@ namespace EvviRex.Object.Reader.glTF
                 colorData = new float[4 * numPosition];
                 for (int i = 0; i < numPosition; i++)
                 {
-                    object[] array2 = (object[])color[i];
-                    colorData[4 * i] = Convert.ToSingle(array2[0], null);
-                    colorData[4 * i + 1] = Convert.ToSingle(array2[1], null);
-                    colorData[4 * i + 2] = Convert.ToSingle(array2[2], null);
-                    if (array2.Length > 3)
+                    object[] colorArray = (object[])color[i];
+                    colorData[4 * i] = Convert.ToSingle(colorArray[0], null);
+                    colorData[4 * i + 1] = Convert.ToSingle(colorArray[1], null);
+                    colorData[4 * i + 2] = Convert.ToSingle(colorArray[2], null);
+                    if (colorArray.Length > 3)
                     {
-                        colorData[4 * i + 3] = Convert.ToSingle(array2[3], null);
+                        colorData[4 * i + 3] = Convert.ToSingle(colorArray[3], null);
                     }
                     else
                     {
@@ -130,9 +130,9 @@ namespace EvviRex.Object.Reader.glTF
             {
                 for (int i = 0; i < numPosition; i++)
                 {
-                    object[] array = (object[])texCoor[i];
-                    texCoorData[2 * i] = Convert.ToSingle(array[0]);
-                    texCoorData[2 * i + 1] = 1f - Convert.ToSingle(array[1]);
+                    object[] texCoorArray = (object[])texCoor[i];
+                    texCoorData[2 * i] = Convert.ToSingle(texCoorArray[0]);
+                    texCoorData[2 * i + 1] = 1f - Convert.ToSingle(texCoorArray[1]);
                 }
             }
 
@@ -149,10 +149,10 @@ namespace EvviRex.Object.Reader.glTF
             {
                 for (int i = 0; i < numPosition; i++)
                 {
-                    object[] array = (object[])normal[i];
-                    normalData[3 * i] = Convert.ToSingle(array[0]);
-                    normalData[3 * i + 1] = Convert.ToSingle(array[1]);
-                    normalData[3 * i + 2] = Convert.ToSingle(array[2]);
+                    object[] normalArray = (object[])normal[i];
+                    normalData[3 * i] = Convert.ToSingle(normalArray[0]);
+                    normalData[3 * i + 1] = Convert.ToSingle(normalArray[1]);
+                    normalData[3 * i + 2] = Convert.ToSingle(normalArray[2]);
                 }
             }
 
@@ -164,10 +164,10 @@ namespace EvviRex.Object.Reader.glTF
             float[] positionData = new float[3 * numPosition];
             for (int i = 0; i < numPosition; i++)
             {
-                object[] array = (object[])position[i];
-                positionData[3 * i] = Convert.ToSingle(array[0]);
-                positionData[3 * i + 1] = Convert.ToSingle(array[1]);
-                positionData[3 * i + 2] = Convert.ToSingle(array[2]);
+                object[] positionArray = (object[])position[i];
+                positionData[3 * i] = Convert.ToSingle(positionArray[0]);
+                positionData[3 * i + 1] = Convert.ToSingle(positionArray[1]);
+                positionData[3 * i + 2] = Convert.ToSingle(positionArray[2]);
             }
 
             return positionData;
