@@ -150,9 +150,9 @@ namespace EvviRex.Object.Reader.Mdl_Bgl
         {
             var fileInfo = new FileInfo(filename);
             _binReader = new BinaryReader(fileInfo.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite), System.Text.Encoding.ASCII);
-            var list = DecodeToSca(_binReader.BaseStream.Length);
+            var commands = DecodeToSca(_binReader.BaseStream.Length);
             _binReader.Close();
-            return list;
+            return commands;
         }
 
         public List<ScasmCommand> DecodeToSca(BinaryReader reader, long len)

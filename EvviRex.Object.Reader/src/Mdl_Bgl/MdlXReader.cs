@@ -554,10 +554,10 @@ public class MdlXReader : ObjectReader
             y = _binReader.ReadSingle();
             z = _binReader.ReadSingle();
             _crashTree.Size = new Vector3D(x, y, z);
-            var num = _binReader.ReadInt32();
-            if (num * 8 * 4 < _binReader.BaseStream.Length - _binReader.BaseStream.Position)
+            var nodeCount = _binReader.ReadInt32();
+            if (nodeCount * 8 * 4 < _binReader.BaseStream.Length - _binReader.BaseStream.Position)
             {
-                for (var i = 0; i < num; i++)
+                for (var i = 0; i < nodeCount; i++)
                 {
                     _crashTree.AddNode(new[]
                     {
