@@ -130,14 +130,14 @@ public abstract class ObjectReader : ITransmitEventLogMessages, ITransmitProgres
         }
         
         scenery.Path = filename;
-        var list = scenery.ObjectModelList;
-        var num = list.Count;
+        var objectModels = scenery.ObjectModelList;
+        var objectCount = objectModels.Count;
 
         // Walks from the end so that removing an object through RemoveItem cannot shift the
         // objects still to be visited.
-        for (var i = num - 1; i >= 0; i--)
+        for (var i = objectCount - 1; i >= 0; i--)
         {
-            var obj = list[i];
+            var obj = objectModels[i];
             
             if (string.IsNullOrEmpty(obj.FilePath))
             {
@@ -145,7 +145,7 @@ public abstract class ObjectReader : ITransmitEventLogMessages, ITransmitProgres
             }
             // Uses the count and index from before any removal, so numbering follows the original
             // order even when empty objects are dropped.
-            SetObjectName(obj, filename, num, i);
+            SetObjectName(obj, filename, objectCount, i);
             obj.ActiveLod = obj.GetHighestLod();
             obj.MakeAttachpointNamesUnique();
             
