@@ -15,7 +15,7 @@ namespace EvviRex.ObjectReader
         /// Copies the optional parallax window extension of one glTF material onto mat, reading the
         /// parsed JSON node through dynamic binding.
         /// </summary>
-        private void ProcessMaterialParallaxWinow(dynamic material, Material mat)
+        private void ProcessMaterialParallaxWindow(dynamic material, Material mat)
         {
             if(material.extensions.ASOBO_material_parallax_window != null)
             {

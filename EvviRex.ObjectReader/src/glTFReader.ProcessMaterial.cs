@@ -34,7 +34,7 @@ namespace EvviRex.ObjectReader
         ProcessMaterialFresnelFade(material, myMaterial);
         ProcessMaterialGlass(material, myMaterial);
         ProcessMaterialSSS(material, myMaterial);
-        ProcessMaterialParallaxWinow(material, myMaterial);
+        ProcessMaterialParallaxWindow(material, myMaterial);
         ProcessMaterialBlendGBuffer(material, myMaterial);
         ProcessMaterialAnisotropic(material, myMaterial);
         ProcessMaterialClearCoat(material, myMaterial);
