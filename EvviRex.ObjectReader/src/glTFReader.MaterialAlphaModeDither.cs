@@ -10,14 +10,11 @@ namespace EvviRex.ObjectReader
         /// </summary>
         private void ProcessMaterialAlphaModeDither(dynamic material, Material mat)
         {
-            bool flag = material.extensions.ASOBO_material_alphamode_dither != null;
-            if (flag)
+            if (material.extensions.ASOBO_material_alphamode_dither != null)
             {
-                bool flag2 = material.extensions.ASOBO_material_alphamode_dither.enabled != null;
-                if (flag2)
+                if (material.extensions.ASOBO_material_alphamode_dither.enabled != null)
                 {
-                    bool flag3 = material.extensions.ASOBO_material_alphamode_dither.enabled == true;
-                    if (flag3)
+                    if (material.extensions.ASOBO_material_alphamode_dither.enabled == true)
                     {
                         mat.AlphaMode = Material.EAlphaMode.Dither;
                     }

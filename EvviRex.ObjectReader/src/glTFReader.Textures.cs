@@ -18,85 +18,78 @@ namespace EvviRex.ObjectReader
 		/// </summary>
 		private string GetTexture(int index)
 		{
-			JArray jarray = glTF.textures;
-			// A negative index passes this check and fails on the lookup below.
-			bool flag = jarray == null || index >= jarray.Count;
+			JArray textures = glTF.textures;
 			string result;
-			if (flag)
+			// A negative index passes this check and fails on the lookup below.
+			if (textures == null || index >= textures.Count)
 			{
 				this.RaiseLogEvent(string.Format(string.Format("No texture with index {0} defined", index), new object[0]), EventLogLevel.Warning);
 				result = string.Empty;
 			}
 			else
 			{
-				int num;
+				int imageIndex;
 				// When the MSFT_texture_dds extension is present its source wins over the
 				// texture's own source.
-				bool flag2 = glTF.textures[index].extensions != null && glTF.textures[index].extensions.MSFT_texture_dds != null;
-				if (flag2)
+				if (glTF.textures[index].extensions != null && glTF.textures[index].extensions.MSFT_texture_dds != null)
 				{
-					bool flag3 = glTF.textures[index].extensions.MSFT_texture_dds.source != null;
-					if (!flag3)
+					if (glTF.textures[index].extensions.MSFT_texture_dds.source == null)
 					{
 						this.RaiseLogEvent(string.Format("Texture with index {0} does not have a source specified, skipping this texture.", index), EventLogLevel.Warning);
 						return string.Empty;
 					}
-					num = glTF.textures[index].extensions.MSFT_texture_dds.source;
+					imageIndex = glTF.textures[index].extensions.MSFT_texture_dds.source;
 				}
 				else
 				{
-					bool flag4 = glTF.textures[index].source != null;
-					if (!flag4)
+					if (glTF.textures[index].source == null)
 					{
 						this.RaiseLogEvent(string.Format("Texture with index {0} does not have a source specified, skipping this texture.", index), EventLogLevel.Warning);
 						return string.Empty;
 					}
-					num = glTF.textures[index].source;
+					imageIndex = glTF.textures[index].source;
 				}
-				dynamic obj4 = glTF.images[num];
-				bool flag5 = obj4.bufferView != null;
-				string text;
-				if (flag5)
+				dynamic image = glTF.images[imageIndex];
+				string fileName;
+				if (image.bufferView != null)
 				{
 					// Binary-stored images default to "tmp" plus the image index, replaced by the
 					// image name only when it can be used as a single file name.
-					text = string.Format("tmp{0}", num);
-					bool flag6 = obj4.name != null;
-					if (flag6)
+					fileName = string.Format("tmp{0}", imageIndex);
+					if (image.name != null)
 					{
-						string imageName = (string)obj4.name;
+						string imageName = (string)image.name;
 						if (IsPlainFileName(imageName))
 						{
-							text = imageName;
+							fileName = imageName;
 						}
 					}
-					this.SaveBufferViewImage((int)obj4.bufferView, text);
+					this.SaveBufferViewImage((int)image.bufferView, fileName);
 				}
 				else
 				{
-					string text2 = (string)obj4.uri;
-					bool flag7 = text2.StartsWith("data:image/png;base64,");
-					if (flag7)
+					string uri = (string)image.uri;
+					if (uri.StartsWith("data:image/png;base64,"))
 					{
 						// 22 is the length of the "data:image/png;base64," prefix.
-						byte[] array = Convert.FromBase64String(text2.Substring(22));
+						byte[] imageBytes = Convert.FromBase64String(uri.Substring(22));
 						MemoryStream memoryStream = new MemoryStream();
-						memoryStream.Write(array, 0, array.Length);
+						memoryStream.Write(imageBytes, 0, imageBytes.Length);
 						memoryStream.Position = 0L;
 						string tempFolderPath = TempFolder.TempFolderPath("");
 						TempFolder.EnsureExists("", false);
 						// The counter numbers files as temp000.png, temp001.png and so on; a name
 						// is returned without its folder.
-						string text3 = string.Format("temp{0}.png", embeddedImageCount.ToString("000"));
-						string path = Path.Combine(tempFolderPath, text3);
+						string tempFileName = string.Format("temp{0}.png", embeddedImageCount.ToString("000"));
+						string path = Path.Combine(tempFolderPath, tempFileName);
 						Image.FromStream(memoryStream).Save(path);
 						embeddedImageCount++;
-						return text3;
+						return tempFileName;
 					}
 					// Any other uri is returned unchanged as an external reference.
-					text = text2;
+					fileName = uri;
 				}
-				result = text;
+				result = fileName;
 			}
 			return result;
 		}
