@@ -850,7 +850,7 @@ namespace EvviRex.ObjectEditor
 				Edge edge = footprint.GetEdge(edgeIndex);
 				// The comparison is by reference, because it must find the exact Edge object that
 				// footprint modification stored.
-				if ((object)edge == (object)modifiedEdge)
+				if (edge == modifiedEdge)
 				{
 					return true;
 				}

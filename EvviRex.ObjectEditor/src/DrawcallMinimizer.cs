@@ -363,7 +363,7 @@ namespace EvviRex.ObjectEditor
         private void CombineTextures(TextureFormatWrite texFormat, TextureSize texSize, Boolean repeatingTextures,int border)
         {
             Dictionary<string, Dictionary<TextureType, string>> combinedTextureList = GetCombinedTextureList();
-            Dictionary<string, Point> repeatingTexture = GetTextureRepitition();
+            Dictionary<string, Point> repeatingTexture = GetTextureRepetition();
 
             subTextures = GetSubTextureTypes(combinedTextureList);
             List<TextureImage> imageList;
@@ -482,7 +482,7 @@ namespace EvviRex.ObjectEditor
 
 
         // get the amount of texture repitition of textures
-        private Dictionary<string, Point> GetTextureRepitition()
+        private Dictionary<string, Point> GetTextureRepetition()
         {
             Dictionary<string, Point> repeatingTexture = new Dictionary<string, Point>();
 
@@ -490,19 +490,19 @@ namespace EvviRex.ObjectEditor
             {
                 if (part.Material.HasTextures())
                 {
-                    string text = part.Material.DiffuseTexture;
-                    if (!repeatingTexture.ContainsKey(text))
-                        repeatingTexture.Add(text, part.GetTextureRepetition());
+                    string diffuseTexture = part.Material.DiffuseTexture;
+                    if (!repeatingTexture.ContainsKey(diffuseTexture))
+                        repeatingTexture.Add(diffuseTexture, part.GetTextureRepetition());
                     else
                     {
                         // a material may be used by several parts that need different repetitions
-                        Point p = repeatingTexture[text];
+                        Point p = repeatingTexture[diffuseTexture];
                         Point n = part.GetTextureRepetition();
                         // Takes the largest repeat on each axis so the packed copy covers every
                         // part that uses it.
                         p.X = Math.Max(p.X, n.X);
                         p.Y = Math.Max(p.Y, n.Y);
-                        repeatingTexture[text] = p;
+                        repeatingTexture[diffuseTexture] = p;
                     }
                 }
             }
