@@ -394,8 +394,8 @@ namespace EvviRex.FSUtils
                 _mdlReader.Read(childValue, 0, section.DataLength);
                 return true;
             }
-            var value1 = new byte[length];
-            _mdlReader.Read(value1, 0, length);
+            var unknownValue = new byte[length];
+            _mdlReader.Read(unknownValue, 0, length);
             return true;
         }
     }

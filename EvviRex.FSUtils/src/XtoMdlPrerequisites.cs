@@ -22,9 +22,9 @@ namespace EvviRex.FSUtils
             {
                 // Both checks run before combining the results, so Errors lists every missing
                 // library, not just the first one.
-                var v1 = CheckRedistributable(version);
-                var v2 = CheckDirectX();
-                return v1 && v2;
+                var redistributableFound = CheckRedistributable(version);
+                var directXFound = CheckDirectX();
+                return redistributableFound && directXFound;
             }
             return true;
         }
@@ -70,9 +70,9 @@ namespace EvviRex.FSUtils
                 case FsVersion.Prepar3Dv6:
                     // Both packages are required. Each is checked separately, so both can report
                     // an error.
-                    bool v1 = CheckRedistributable(RedistributablePackageVersion.vs2015);
-                    bool v2 = CheckRedistributable(RedistributablePackageVersion.vs2017, RedistributablePackageVersion.vs2022);
-                    return v1 && v2;
+                    bool vs2015Found = CheckRedistributable(RedistributablePackageVersion.vs2015);
+                    bool vs2017Or2022Found = CheckRedistributable(RedistributablePackageVersion.vs2017, RedistributablePackageVersion.vs2022);
+                    return vs2015Found && vs2017Or2022Found;
             }
             return true;
         }
