@@ -127,7 +127,7 @@ namespace EvviRex.ObjectReader
                     if (normalizeNonFloat)
                     {
                         // Signed bytes divide by 127, so 127 becomes 1.0 and -127 becomes -1.0.
-                        return Convert.ToDouble(sb) / Convert.ToDouble((sbyte)127);
+                        return Convert.ToDouble(sb) / Convert.ToDouble(SByte.MaxValue);
                     }
                     else
                     {
@@ -139,7 +139,7 @@ namespace EvviRex.ObjectReader
                     {
                         // Unsigned bytes divide by 255, so 255 becomes 1.0 and 128 becomes about
                         // 0.502.
-                        return Convert.ToDouble(ub) / Convert.ToDouble((byte)255);
+                        return Convert.ToDouble(ub) / Convert.ToDouble(Byte.MaxValue);
                     }
                     else
                     {
@@ -159,7 +159,7 @@ namespace EvviRex.ObjectReader
                         if (normalizeNonFloat)
                         {
                             // 32767 becomes 1.0, and -16384 becomes about -0.5.
-                            return Convert.ToDouble(s) / Convert.ToDouble((short)32767);
+                            return Convert.ToDouble(s) / Convert.ToDouble(Int16.MaxValue);
                         }
                         else
                         {
@@ -171,7 +171,7 @@ namespace EvviRex.ObjectReader
                     if (normalizeNonFloat)
                     {
                         // 65535 becomes 1.0.
-                        return Convert.ToDouble(us) / Convert.ToDouble((ushort)65535);
+                        return Convert.ToDouble(us) / Convert.ToDouble(UInt16.MaxValue);
                     }
                     else
                     {
