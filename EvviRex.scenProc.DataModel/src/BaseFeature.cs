@@ -68,22 +68,22 @@ public abstract class BaseFeature : Attributes
         List<double> list = new List<double>();
         for (int i = 0; i < NumberOfVertices(); i++)
         {
-            Vector3D vector3D = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i), GetVertex(0));
-            Vector3D vector3D2 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 1), GetVertex(0));
-            Vector3D vector3D3 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 2), GetVertex(0));
-            Vector3D vector3D4 = vector3D2 - vector3D;
-            Vector3D vector3D5 = vector3D3 - vector3D2;
-            double num = vector3D4.AngleWith(vector3D5);
+            Vector3D current = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i), GetVertex(0));
+            Vector3D next = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 1), GetVertex(0));
+            Vector3D afterNext = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 2), GetVertex(0));
+            Vector3D edge = next - current;
+            Vector3D nextEdge = afterNext - next;
+            double angle = edge.AngleWith(nextEdge);
             // Wraps into [-180, 180] so the sign gives the turn direction, e.g. 270 becomes -90.
-            if (num > 180.0)
+            if (angle > 180.0)
             {
-                num -= 360.0;
+                angle -= 360.0;
             }
-            if (num < -180.0)
+            if (angle < -180.0)
             {
-                num += 360.0;
+                angle += 360.0;
             }
-            list.Add(num);
+            list.Add(angle);
         }
         return list;
     }
@@ -103,34 +103,34 @@ public abstract class BaseFeature : Attributes
     private AttributeDouble GetMinimumSideAttribute()
     {
         // Stays double.MaxValue when the feature has no vertices.
-        double num = double.MaxValue;
+        double minimumSide = double.MaxValue;
         for (int i = 0; i < NumberOfVertices(); i++)
         {
             Vector3D vertex = GetVertex(i);
-            Vector3D vertex2 = GetVertex(i + 1);
-            double num2 = CalculateLength(new Edge(vertex, vertex2));
-            if (num2 < num)
+            Vector3D nextVertex = GetVertex(i + 1);
+            double sideLength = CalculateLength(new Edge(vertex, nextVertex));
+            if (sideLength < minimumSide)
             {
-                num = num2;
+                minimumSide = sideLength;
             }
         }
-        return new AttributeDouble(num);
+        return new AttributeDouble(minimumSide);
     }
 
     private AttributeDouble GetMaximumSideAttribute()
     {
-        double num = 0.0;
+        double maximumSide = 0.0;
         for (int i = 0; i < NumberOfVertices(); i++)
         {
             Vector3D vertex = GetVertex(i);
-            Vector3D vertex2 = GetVertex(i + 1);
-            double num2 = CalculateLength(new Edge(vertex, vertex2));
-            if (num2 > num)
+            Vector3D nextVertex = GetVertex(i + 1);
+            double sideLength = CalculateLength(new Edge(vertex, nextVertex));
+            if (sideLength > maximumSide)
             {
-                num = num2;
+                maximumSide = sideLength;
             }
         }
-        return new AttributeDouble(num);
+        return new AttributeDouble(maximumSide);
     }
 
     /// <summary>
@@ -140,9 +140,9 @@ public abstract class BaseFeature : Attributes
     private AttributeDouble GetAreaAttribute()
     {
         Polygon minimumAreaPolygon = GetMinimumAreaPolygon();
-        double num = CalculateLength(minimumAreaPolygon.GetEdge(0));
-        double num2 = CalculateLength(minimumAreaPolygon.GetEdge(1));
-        return new AttributeDouble(num * num2);
+        double firstSide = CalculateLength(minimumAreaPolygon.GetEdge(0));
+        double secondSide = CalculateLength(minimumAreaPolygon.GetEdge(1));
+        return new AttributeDouble(firstSide * secondSide);
     }
 
     /// <summary>
@@ -157,17 +157,17 @@ public abstract class BaseFeature : Attributes
     private AttributeDouble GetLengthAttribute()
     {
         Polygon minimumAreaPolygon = GetMinimumAreaPolygon();
-        double num = CalculateLength(minimumAreaPolygon.GetEdge(0));
-        double num2 = CalculateLength(minimumAreaPolygon.GetEdge(1));
-        return new AttributeDouble(Math.Max(num, num2));
+        double firstSide = CalculateLength(minimumAreaPolygon.GetEdge(0));
+        double secondSide = CalculateLength(minimumAreaPolygon.GetEdge(1));
+        return new AttributeDouble(Math.Max(firstSide, secondSide));
     }
 
     private AttributeDouble GetWidthAttribute()
     {
         Polygon minimumAreaPolygon = GetMinimumAreaPolygon();
-        double num = CalculateLength(minimumAreaPolygon.GetEdge(0));
-        double num2 = CalculateLength(minimumAreaPolygon.GetEdge(1));
-        return new AttributeDouble(Math.Min(num, num2));
+        double firstSide = CalculateLength(minimumAreaPolygon.GetEdge(0));
+        double secondSide = CalculateLength(minimumAreaPolygon.GetEdge(1));
+        return new AttributeDouble(Math.Min(firstSide, secondSide));
     }
 
     private AttributeDouble GetHeadingAttribute()
@@ -185,40 +185,40 @@ public abstract class BaseFeature : Attributes
     /// </summary>
     private AttributeDouble GetRatioAttribute()
     {
-        double num = GetWidthAttribute().DoubleValue();
-        double num2 = GetLengthAttribute().DoubleValue();
-        return new AttributeDouble(num / num2);
+        double width = GetWidthAttribute().DoubleValue();
+        double length = GetLengthAttribute().DoubleValue();
+        return new AttributeDouble(width / length);
     }
 
     private AttributeInteger GetNumberOfPerpendicularAnglesAttribute()
     {
         List<double> anglesList = GetAnglesList();
-        int num = 0;
+        int perpendicularCount = 0;
         foreach (double item in anglesList)
         {
             // An angle counts as perpendicular within 3 degrees of ±90, the same tolerance as
             // PERPENDICULAR_EPS.
-            if (Math.Abs(Math.Abs(item) - 90.0) < 3.0)
+            if (Math.Abs(Math.Abs(item) - 90.0) < PERPENDICULAR_EPS)
             {
-                num++;
+                perpendicularCount++;
             }
         }
-        return new AttributeInteger(num);
+        return new AttributeInteger(perpendicularCount);
     }
 
     private AttributeInteger GetNumberOfNotParallelEdgesAttribute()
     {
         Dictionary<Vector3D, List<Line>> parallelDict = GetParallelDict();
-        int num = 0;
+        int notParallelCount = 0;
         foreach (var item in parallelDict)
         {
             // A direction group with a single edge has no parallel partner.
             if (item.Value.Count < 2)
             {
-                num++;
+                notParallelCount++;
             }
         }
-        return new AttributeInteger(num);
+        return new AttributeInteger(notParallelCount);
     }
 
     private AttributeInteger GetConvexAttribute()
@@ -268,13 +268,13 @@ public abstract class BaseFeature : Attributes
     {
         // Order matters: rectangle and square are tested first, then L-shape, then circle. An area
         // ratio above 0.98 qualifies whatever the vertex count.
-        if ((NumberOfVertices() == 4 && GetNumberOfPerpendicularAnglesAttribute().IntegerValue() == 4) || GetAreaRatioAttribute().DoubleValue() > 0.98)
+        if ((NumberOfVertices() == 4 && GetNumberOfPerpendicularAnglesAttribute().IntegerValue() == 4) || GetAreaRatioAttribute().DoubleValue() > RECTANGLE_AREA_RATIO_THRESHOLD)
         {
-            double num = GetMinimumSideAttribute().DoubleValue();
-            double num2 = GetMaximumSideAttribute().DoubleValue();
+            double minimumSide = GetMinimumSideAttribute().DoubleValue();
+            double maximumSide = GetMaximumSideAttribute().DoubleValue();
             // Square when the shortest side is within 2% of the longest, e.g. 10 and 10.1 gives
             // 0.99.
-            if (!(num / num2 > 0.98))
+            if (!(minimumSide / maximumSide > SQUARE_RATIO_THRESHOLD))
             {
                 return new AttributeString("RECTANGLE");
             }
@@ -289,9 +289,9 @@ public abstract class BaseFeature : Attributes
         // radius of 10 gives 314.16, so an area of 300 gives a ratio of 0.955, which passes.
         List<double> centerRadiusList = GetCenterRadiusList();
         double area = GetArea();
-        double num3 = Math.PI * Math.Pow(centerRadiusList.Average(), 2.0);
-        double num4 = area / num3;
-        if (centerRadiusList.First() / centerRadiusList.Last() > 0.95 && num4 > 0.95 && num4 < 1.05)
+        double circleArea = Math.PI * Math.Pow(centerRadiusList.Average(), 2.0);
+        double areaRatio = area / circleArea;
+        if (centerRadiusList.First() / centerRadiusList.Last() > CIRCLE_RADIUS_RATIO_THRESHOLD && areaRatio > 0.95 && areaRatio < 1.05)
         {
             return new AttributeString("CIRCLE");
         }
@@ -366,15 +366,15 @@ public abstract class BaseFeature : Attributes
     /// </summary>
     protected virtual double GetCircumference()
     {
-        double num = 0.0;
+        double circumference = 0.0;
         for (int i = 0; i < NumberOfVertices(); i++)
         {
             Vector3D vertex = GetVertex(i);
-            Vector3D vertex2 = GetVertex(i + 1);
-            Edge e = new Edge(vertex, vertex2);
-            num += CalculateLength(e);
+            Vector3D nextVertex = GetVertex(i + 1);
+            Edge e = new Edge(vertex, nextVertex);
+            circumference += CalculateLength(e);
         }
-        return num;
+        return circumference;
     }
 
     /// <summary>
@@ -387,30 +387,30 @@ public abstract class BaseFeature : Attributes
         CoordinateConverter coordinateConverter = new CoordinateConverter();
         Vector3D b = new Vector3D(1.0, 1.0, 0.0).Normalize();
         Dictionary<Vector3D, List<Line>> dictionary = new Dictionary<Vector3D, List<Line>>();
-        Vector3D vector3D = GetVertex(0);
+        Vector3D origin = GetVertex(0);
         for (int i = 0; i < NumberOfVertices(); i++)
         {
-            Vector3D vector3D2 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i), vector3D);
-            Vector3D vector3D3 = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 1), vector3D);
-            Line line = new Line(vector3D2, vector3D3);
-            Vector3D vector3D4 = line.Direction.Normalize();
+            Vector3D start = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i), origin);
+            Vector3D end = coordinateConverter.LatLongWGS84toFlatEarthXYZ(GetVertex(i + 1), origin);
+            Line line = new Line(start, end);
+            Vector3D direction = line.Direction.Normalize();
             // The negated test also skips a NaN length, not just zero.
-            if (!(vector3D4.Length() > 0.0))
+            if (!(direction.Length() > 0.0))
             {
                 continue;
             }
-            if (vector3D4.Dot(b) < 0.0)
+            if (direction.Dot(b) < 0.0)
             {
-                vector3D4.Flip();
+                direction.Flip();
                 // Line endpoints are swapped along with the flip, so every line in a group points
                 // the same way as its key.
-                line = new Line(vector3D3, vector3D2);
+                line = new Line(end, start);
             }
-            bool flag = false;
+            bool added = false;
             foreach (KeyValuePair<Vector3D, List<Line>> item in dictionary)
             {
-                double dot = item.Key.Dot(vector3D4);
-                if (Math.Abs(dot) > 0.98)
+                double dot = item.Key.Dot(direction);
+                if (Math.Abs(dot) > PARALLEL_DOT_THRESHOLD)
                 {
                     // Near the flip boundary an opposite edge can land on the other side, so it
                     // is reversed to face the same way as the group key.
@@ -419,14 +419,14 @@ public abstract class BaseFeature : Attributes
                         line = new Line(line.EndPoint, line.StartPoint);
                     }
                     dictionary[item.Key].Add(line);
-                    flag = true;
+                    added = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!added)
             {
-                dictionary.Add(vector3D4, new List<Line>());
-                dictionary[vector3D4].Add(line);
+                dictionary.Add(direction, new List<Line>());
+                dictionary[direction].Add(line);
             }
         }
         return dictionary;

@@ -20,7 +20,7 @@ public static class FeatureMasker
         return new Point
         {
             X = Convert.ToInt32(((v.X - bbox.Min.X) * width) / bbox.Size.X),
-            Y = Convert.ToInt32(((v.Y - bbox.Max.Y) * height) / (0.0 - bbox.Size.Y))
+            Y = Convert.ToInt32(((v.Y - bbox.Max.Y) * height) / -bbox.Size.Y)
         };
     }
 
@@ -42,19 +42,19 @@ public static class FeatureMasker
             // they cut out of it.
             for (int i = -1; i < maskFeature.NumberOfHoles(); i++)
             {
-                Point[] array = new Point[maskFeature.NumberOfVertices(i)];
+                Point[] ring = new Point[maskFeature.NumberOfVertices(i)];
                 for (int j = 0; j < maskFeature.NumberOfVertices(i); j++)
                 {
-                    array[j] = VertexToPoint(maskFeature.GetVertex(j, i), width, height, bbox);
+                    ring[j] = VertexToPoint(maskFeature.GetVertex(j, i), width, height, bbox);
                 }
                 if (i == -1)
                 {
                     // Thickness -1 makes Draw fill the polygon.
-                    image.Draw(array, new Gray(intensity), -1);
+                    image.Draw(ring, new Gray(intensity), -1);
                 }
                 else
                 {
-                    image.Draw(array, new Gray(0.0), -1);
+                    image.Draw(ring, new Gray(0.0), -1);
                 }
             }
         }
@@ -68,18 +68,18 @@ public static class FeatureMasker
                 }
                 for (int k = -1; k < secondaryFeature.NumberOfHoles(); k++)
                 {
-                    Point[] array2 = new Point[secondaryFeature.NumberOfVertices(k)];
+                    Point[] ring = new Point[secondaryFeature.NumberOfVertices(k)];
                     for (int l = 0; l < secondaryFeature.NumberOfVertices(k); l++)
                     {
-                        array2[l] = VertexToPoint(secondaryFeature.GetVertex(l, k), width, height, bbox);
+                        ring[l] = VertexToPoint(secondaryFeature.GetVertex(l, k), width, height, bbox);
                     }
                     if (k == -1)
                     {
-                        image.Draw(array2, new Gray(secondaryIntensity), -1);
+                        image.Draw(ring, new Gray(secondaryIntensity), -1);
                     }
                     else
                     {
-                        image.Draw(array2, new Gray(0.0), -1);
+                        image.Draw(ring, new Gray(0.0), -1);
                     }
                 }
             }
@@ -105,12 +105,12 @@ public static class FeatureMasker
                 }
                 else if (maskFeature is LineFeature)
                 {
-                    Point[] array = new Point[maskFeature.NumberOfVertices()];
+                    Point[] polyline = new Point[maskFeature.NumberOfVertices()];
                     for (int i = 0; i < maskFeature.NumberOfVertices(); i++)
                     {
-                        array[i] = VertexToPoint(maskFeature.GetVertex(i), width, height, bbox);
+                        polyline[i] = VertexToPoint(maskFeature.GetVertex(i), width, height, bbox);
                     }
-                    image.DrawPolyline(array, isClosed: false, new Rgb(60.0, 60.0, 60.0), 5);
+                    image.DrawPolyline(polyline, isClosed: false, new Rgb(60.0, 60.0, 60.0), 5);
                 }
             }
         }

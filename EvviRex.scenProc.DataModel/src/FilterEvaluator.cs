@@ -92,49 +92,48 @@ public class FilterEvaluator : ITransmitEventLogMessages
     public static string LimitFilterToFeatureType(string filter, string featType, string cond1 = "", string cond2 = "")
     {
         FilterTranslator filterTranslator = new FilterTranslator();
-        bool flag = filterTranslator.IsOldSyntax(filter);
-        string text;
-        string text2;
-        string text3;
-        string text4;
-        if (flag)
+        string joiner;
+        string openParen;
+        string closeParen;
+        string typeValue;
+        if (filterTranslator.IsOldSyntax(filter))
         {
-            text = ";";
-            text2 = "";
-            text3 = "";
-            text4 = featType;
+            joiner = ";";
+            openParen = "";
+            closeParen = "";
+            typeValue = featType;
         }
         else
         {
-            text = " AND ";
-            text2 = "(";
-            text3 = ")";
-            text4 = "\"" + featType + "\"";
+            joiner = " AND ";
+            openParen = "(";
+            closeParen = ")";
+            typeValue = "\"" + featType + "\"";
         }
-        string text5 = "FTYPE=" + text4;
-        string text6;
+        string typeCondition = "FTYPE=" + typeValue;
+        string limitedFilter;
         if (filter == "*" || string.IsNullOrEmpty(filter))
         {
-            text6 = text5;
+            limitedFilter = typeCondition;
         }
-        else if (filter.Contains(text5) && !filter.Contains(" or ", StringComparison.OrdinalIgnoreCase))
+        else if (filter.Contains(typeCondition) && !filter.Contains(" or ", StringComparison.OrdinalIgnoreCase))
         {
-            text6 = filter;
+            limitedFilter = filter;
         }
         else
         {
-            text6 = text5 + text + text2 + filter + text3;
+            limitedFilter = typeCondition + joiner + openParen + filter + closeParen;
         }
         // Extra conditions are appended without parentheses, using the same joiner.
         if (cond1 != string.Empty)
         {
-            text6 = text6 + text + cond1;
+            limitedFilter = limitedFilter + joiner + cond1;
         }
         if (cond2 != string.Empty)
         {
-            text6 = text6 + text + cond2;
+            limitedFilter = limitedFilter + joiner + cond2;
         }
-        return text6;
+        return limitedFilter;
     }
 
     [DebuggerStepThrough]
@@ -162,8 +161,8 @@ public class FilterEvaluator : ITransmitEventLogMessages
 
     private static void validate_ResolveVariableType(object sender, ResolveVariableTypeEventArgs e)
     {
-        Dictionary<string, AttributeSummary> dictionary = AttributeSummaryDictionary.Instance.Dictionary;
-        if (dictionary.TryGetValue(e.VariableName, out var value))
+        Dictionary<string, AttributeSummary> summaries = AttributeSummaryDictionary.Instance.Dictionary;
+        if (summaries.TryGetValue(e.VariableName, out var value))
         {
             e.VariableType = value.Type;
         }
@@ -224,7 +223,7 @@ public class FilterEvaluator : ITransmitEventLogMessages
             }
             else
             {
-                if (!(e.VariableType == typeof(AttributeMissing)))
+                if (e.VariableType != typeof(AttributeMissing))
                 {
                     throw new NotSupportedException("unsupported variable type");
                 }

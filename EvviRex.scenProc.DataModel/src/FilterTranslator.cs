@@ -20,15 +20,14 @@ public class FilterTranslator
         {
             return false;
         }
-        string[] array = filter.Split(';');
-        foreach (string val in array)
+        foreach (string val in filter.Split(';'))
         {
             if (val.Contains("="))
             {
-                string[] array2 = val.Split('=');
-                if (!IsNumeric(array2[1]))
+                string[] parts = val.Split('=');
+                if (!IsNumeric(parts[1]))
                 {
-                    return !array2[1].Contains("\"");
+                    return !parts[1].Contains("\"");
                 }
             }
         }
@@ -41,8 +40,7 @@ public class FilterTranslator
     /// </summary>
     private static bool IsNumeric(string val)
     {
-        string text = val;
-        foreach (char c in text)
+        foreach (char c in val)
         {
             if (!char.IsNumber(c) && c != '.')
             {
@@ -59,43 +57,42 @@ public class FilterTranslator
     /// </summary>
     public string UpdateSyntax(string filter)
     {
-        string text = string.Empty;
-        string[] array = filter.Split(';');
-        foreach (string text2 in array)
+        string updated = string.Empty;
+        foreach (string term in filter.Split(';'))
         {
-            if (text.Length > 0)
+            if (updated.Length > 0)
             {
-                text += " AND ";
+                updated += " AND ";
             }
-            string[] array2 = text2.Split(new string[] { "!=", "=", "!", "<", ">" }, StringSplitOptions.None);
+            string[] parts = term.Split(new string[] { "!=", "=", "!", "<", ">" }, StringSplitOptions.None);
             // "!" is tested before "=", so a term written with "!=" is handled as not-equal.
-            if (text2.Contains("=") && !text2.Contains("!"))
+            if (term.Contains("=") && !term.Contains("!"))
             {
-                if (IsNumeric(array2[1]))
+                if (IsNumeric(parts[1]))
                 {
-                    text += string.Format("{0}={1}", array2[0], array2[1]);
+                    updated += string.Format("{0}={1}", parts[0], parts[1]);
                 }
                 else
                 {
-                    text += string.Format("{0}=\"{1}\"", array2[0], array2[1]);
+                    updated += string.Format("{0}=\"{1}\"", parts[0], parts[1]);
                 }
             }
-            else if (text2.Contains("!"))
+            else if (term.Contains("!"))
             {
-                if (IsNumeric(array2[1]))
+                if (IsNumeric(parts[1]))
                 {
-                    text += string.Format("{0}<>{1}", array2[0], array2[1]);
+                    updated += string.Format("{0}<>{1}", parts[0], parts[1]);
                 }
                 else
                 {
-                    text += string.Format("{0}<>\"{1}\"", array2[0], array2[1]);
+                    updated += string.Format("{0}<>\"{1}\"", parts[0], parts[1]);
                 }
             }
             else
             {
-                text += text2;
+                updated += term;
             }
         }
-        return text;
+        return updated;
     }
 }
