@@ -112,55 +112,55 @@ public sealed class Transformation : ITransformItem, IEquatable<Transformation>
 	}
 
 	/// <summary>
-	/// Picks the branch whose 4|q_i|^2 term (num4) is largest, so the divisor sqrt(num4) stays away
+	/// Picks the branch whose 4|q_i|^2 term (t) is largest, so the divisor sqrt(t) stays away
 	/// from zero. Assumes the 3x3 block is a pure rotation; any scale leaks into the result. Output
 	/// order is x, y, z, w.
 	/// </summary>
 	public Quaternion GetRotationAsQuaternion()
 	{
 		Vector vector = new(4);
-		double num = Matrix.Data[0, 0];
-		double num2 = Matrix.Data[1, 1];
-		double num3 = Matrix.Data[2, 2];
-		double num4;
-		if (num3 < 0.0)
+		double m00 = Matrix.Data[0, 0];
+		double m11 = Matrix.Data[1, 1];
+		double m22 = Matrix.Data[2, 2];
+		double t;
+		if (m22 < 0.0)
 		{
-			if (num > num2)
+			if (m00 > m11)
 			{
-				num4 = 1.0 + num - num2 - num3;
-				vector.Data[0] = num4;
+				t = 1.0 + m00 - m11 - m22;
+				vector.Data[0] = t;
 				vector.Data[1] = Matrix.Data[1, 0] + Matrix.Data[0, 1];
 				vector.Data[2] = Matrix.Data[0, 2] + Matrix.Data[2, 0];
 				vector.Data[3] = Matrix.Data[2, 1] - Matrix.Data[1, 2];
 			}
 			else
 			{
-				num4 = 1.0 - num + num2 - num3;
+				t = 1.0 - m00 + m11 - m22;
 				vector.Data[0] = Matrix.Data[1, 0] + Matrix.Data[0, 1];
-				vector.Data[1] = num4;
+				vector.Data[1] = t;
 				vector.Data[2] = Matrix.Data[2, 1] + Matrix.Data[1, 2];
 				vector.Data[3] = Matrix.Data[0, 2] - Matrix.Data[2, 0];
 			}
 		}
-		else if (num < 0.0 - num2)
+		else if (m00 < -m11)
 		{
-			num4 = 1.0 - num - num2 + num3;
+			t = 1.0 - m00 - m11 + m22;
 			vector.Data[0] = Matrix.Data[0, 2] + Matrix.Data[2, 0];
 			vector.Data[1] = Matrix.Data[2, 1] + Matrix.Data[1, 2];
-			vector.Data[2] = num4;
+			vector.Data[2] = t;
 			vector.Data[3] = Matrix.Data[1, 0] - Matrix.Data[0, 1];
 		}
 		else
 		{
-			num4 = 1.0 + num + num2 + num3;
+			t = 1.0 + m00 + m11 + m22;
 			vector.Data[0] = Matrix.Data[2, 1] - Matrix.Data[1, 2];
 			vector.Data[1] = Matrix.Data[0, 2] - Matrix.Data[2, 0];
 			vector.Data[2] = Matrix.Data[1, 0] - Matrix.Data[0, 1];
-			vector.Data[3] = num4;
+			vector.Data[3] = t;
 		}
 
-		// For identity, num4 = 4, so w = 4 * 0.5 / 2 = 1 and x, y, z = 0.
-		vector = vector * 0.5 / Math.Sqrt(num4);
+		// For identity, t = 4, so w = 4 * 0.5 / 2 = 1 and x, y, z = 0.
+		vector = vector * 0.5 / Math.Sqrt(t);
 		return new Quaternion(vector.Data[0], vector.Data[1], vector.Data[2], vector.Data[3]);
 	}
 
@@ -329,19 +329,19 @@ public sealed class Transformation : ITransformItem, IEquatable<Transformation>
 
 	public void SetRotation(Quaternion quaternion)
 	{
-		// num is 2 divided by the quaternion's length, not by its squared length, so only a unit
+		// scale is 2 divided by the quaternion's length, not by its squared length, so only a unit
 		// quaternion gives an exact rotation. An all-zero quaternion divides by zero.
-		double num = 2.0 / Math.Sqrt(quaternion.X * quaternion.X + quaternion.Y * quaternion.Y + quaternion.Z * quaternion.Z + quaternion.W * quaternion.W);
-		double m = 1.0 - num * (quaternion.Y * quaternion.Y + quaternion.Z * quaternion.Z);
-		double m2 = num * (quaternion.X * quaternion.Y - quaternion.W * quaternion.Z);
-		double m3 = num * (quaternion.X * quaternion.Z + quaternion.W * quaternion.Y);
-		double m4 = num * (quaternion.X * quaternion.Y + quaternion.W * quaternion.Z);
-		double m5 = 1.0 - num * (quaternion.X * quaternion.X + quaternion.Z * quaternion.Z);
-		double m6 = num * (quaternion.Y * quaternion.Z - quaternion.W * quaternion.X);
-		double m7 = num * (quaternion.X * quaternion.Z - quaternion.W * quaternion.Y);
-		double m8 = num * (quaternion.Y * quaternion.Z + quaternion.W * quaternion.X);
-		double m9 = 1.0 - num * (quaternion.X * quaternion.X + quaternion.Y * quaternion.Y);
-		SetRotation(m, m2, m3, m4, m5, m6, m7, m8, m9);
+		double scale = 2.0 / Math.Sqrt(quaternion.X * quaternion.X + quaternion.Y * quaternion.Y + quaternion.Z * quaternion.Z + quaternion.W * quaternion.W);
+		double m00 = 1.0 - scale * (quaternion.Y * quaternion.Y + quaternion.Z * quaternion.Z);
+		double m01 = scale * (quaternion.X * quaternion.Y - quaternion.W * quaternion.Z);
+		double m02 = scale * (quaternion.X * quaternion.Z + quaternion.W * quaternion.Y);
+		double m10 = scale * (quaternion.X * quaternion.Y + quaternion.W * quaternion.Z);
+		double m11 = 1.0 - scale * (quaternion.X * quaternion.X + quaternion.Z * quaternion.Z);
+		double m12 = scale * (quaternion.Y * quaternion.Z - quaternion.W * quaternion.X);
+		double m20 = scale * (quaternion.X * quaternion.Z - quaternion.W * quaternion.Y);
+		double m21 = scale * (quaternion.Y * quaternion.Z + quaternion.W * quaternion.X);
+		double m22 = 1.0 - scale * (quaternion.X * quaternion.X + quaternion.Y * quaternion.Y);
+		SetRotation(m00, m01, m02, m10, m11, m12, m20, m21, m22);
 	}
 
 	/// <summary>
@@ -359,14 +359,14 @@ public sealed class Transformation : ITransformItem, IEquatable<Transformation>
 
 	public void SetRotation(Vector3D from, Vector3D to)
 	{
-		Vector3D vector3D = from.Cross(to);
-		double num = from.Dot(to);
+		Vector3D cross = from.Cross(to);
+		double dot = from.Dot(to);
 		// Rodrigues form R = I + K + K^2/(1+cos), valid for unit vectors. At dot = -1 the divisor
 		// is zero, so a 180 degree turn about any perpendicular axis is used instead.
-		if (num > -1.0)
+		if (dot > -1.0)
 		{
-			Matrix matrix = new(new[] { 0.0, 0.0 - vector3D.Z, vector3D.Y, vector3D.Z, 0.0, 0.0 - vector3D.X, 0.0 - vector3D.Y, vector3D.X, 0.0 }, 3, 3);
-			Matrix mat = Matrix.IdentityMatrix(3) + matrix + 1.0 / (1.0 + num) * matrix.Multiply(matrix);
+			Matrix matrix = new(new[] { 0.0, 0.0 - cross.Z, cross.Y, cross.Z, 0.0, 0.0 - cross.X, 0.0 - cross.Y, cross.X, 0.0 }, 3, 3);
+			Matrix mat = Matrix.IdentityMatrix(3) + matrix + 1.0 / (1.0 + dot) * matrix.Multiply(matrix);
 			SetRotation(mat);
 		}
 		else
@@ -432,18 +432,18 @@ public sealed class Transformation : ITransformItem, IEquatable<Transformation>
 	/// </summary>
 	public void SetRotation(Vector3D direction, Axis upAxis)
 	{
-		Vector3D vector3D = direction.Cross(Vector3D.Up);
-		Vector3D vector3D2 = direction.Cross(vector3D);
+		Vector3D sideAxis = direction.Cross(Vector3D.Up);
+		Vector3D thirdAxis = direction.Cross(sideAxis);
 		switch (upAxis)
 		{
 			case Axis.X:
-				SetRotation(direction.X, vector3D.X, vector3D2.X, direction.Y, vector3D.Y, vector3D2.Y, direction.Z, vector3D.Z, vector3D2.Z);
+				SetRotation(direction.X, sideAxis.X, thirdAxis.X, direction.Y, sideAxis.Y, thirdAxis.Y, direction.Z, sideAxis.Z, thirdAxis.Z);
 				break;
 			case Axis.Y:
-				SetRotation(vector3D.X, direction.X, vector3D2.X, vector3D.Y, direction.Y, vector3D2.Y, vector3D.Z, direction.Z, vector3D2.Z);
+				SetRotation(sideAxis.X, direction.X, thirdAxis.X, sideAxis.Y, direction.Y, thirdAxis.Y, sideAxis.Z, direction.Z, thirdAxis.Z);
 				break;
 			case Axis.Z:
-				SetRotation(vector3D.X, vector3D2.X, direction.X, vector3D.Y, vector3D2.Y, direction.Y, vector3D.Z, vector3D2.Z, direction.Z);
+				SetRotation(sideAxis.X, thirdAxis.X, direction.X, sideAxis.Y, thirdAxis.Y, direction.Y, sideAxis.Z, thirdAxis.Z, direction.Z);
 				break;
 		}
 	}
@@ -454,15 +454,15 @@ public sealed class Transformation : ITransformItem, IEquatable<Transformation>
 	/// </summary>
 	public float[] GetOpenGlMatrix()
 	{
-		var array = new float[16];
+		var glMatrix = new float[16];
 		for (int i = 0; i < 4; i++)
 		{
 			for (int j = 0; j < 4; j++)
 			{
-				array[i * 4 + j] = Convert.ToSingle(Matrix.Data[j, i]);
+				glMatrix[i * 4 + j] = Convert.ToSingle(Matrix.Data[j, i]);
 			}
 		}
-		return array;
+		return glMatrix;
 	}
 
 	public Transformation GetTransformation(double time = 0.0)

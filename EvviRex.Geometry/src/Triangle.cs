@@ -59,13 +59,13 @@ public sealed class Triangle : IEquatable<Triangle>
 
 	public Vector3D GetNormal()
 	{
-		Vector3D obj = _points[1].Coor - _points[0].Coor;
-		Vector3D vector3D = _points[2].Coor - _points[0].Coor;
+		Vector3D edge1 = _points[1].Coor - _points[0].Coor;
+		Vector3D edge2 = _points[2].Coor - _points[0].Coor;
 		// A degenerate triangle (collinear points) has a zero cross product, so normalizing it
 		// gives an undefined result.
-		Vector3D vector3D2 = obj.Cross(vector3D).Normalize();
-		vector3D2.Type = Vector3D.VectorType.Normal;
-		return vector3D2;
+		Vector3D normal = edge1.Cross(edge2).Normalize();
+		normal.Type = Vector3D.VectorType.Normal;
+		return normal;
 	}
 
 	public void SetVertexNormal()
@@ -85,33 +85,30 @@ public sealed class Triangle : IEquatable<Triangle>
 	/// </summary>
 	public void Flip()
 	{
-		ref Vertex reference = ref _points[0];
-		ref Vertex reference2 = ref _points[2];
 		Vertex vertex = _points[2];
-		Vertex vertex2 = _points[0];
-		reference = vertex;
-		reference2 = vertex2;
+		_points[2] = _points[0];
+		_points[0] = vertex;
 	}
 
 	public double GetArea()
 	{
-		Vector3D obj = _points[1].Coor - _points[0].Coor;
-		Vector3D vector3D = _points[2].Coor - _points[0].Coor;
-		return 0.5 * obj.Cross(vector3D).Length();
+		Vector3D edge1 = _points[1].Coor - _points[0].Coor;
+		Vector3D edge2 = _points[2].Coor - _points[0].Coor;
+		return 0.5 * edge1.Cross(edge2).Length();
 	}
 
 	public double[] GetPlaneEquationCoefficient()
 	{
-		var array = new double[4];
+		var coefficients = new double[4];
 		Vector3D normal = GetNormal();
 
-		array[0] = normal.X;
-		array[1] = normal.Y;
-		array[2] = normal.Z;
+		coefficients[0] = normal.X;
+		coefficients[1] = normal.Y;
+		coefficients[2] = normal.Z;
 		// Gives d for ax+by+cz+d=0, using the unit normal, so the plane value at a point is its
 		// signed distance.
-		array[3] = -_points[0].Coor.Dot(normal);
-		return array;
+		coefficients[3] = -_points[0].Coor.Dot(normal);
+		return coefficients;
 	}
 
 	public static bool operator ==(Triangle? lhs, Triangle? rhs)
@@ -180,25 +177,25 @@ public sealed class Triangle : IEquatable<Triangle>
 	}
 
 	/// <summary>
-	/// Moller-Trumbore style test: num3 and num4 are barycentric coordinates and num5 is the
+	/// Moller-Trumbore style test: u and v are barycentric coordinates and t is the
 	/// distance along the line in units of Direction. The intersection point is set even on a miss.
-	/// Only front faces with num &gt;= 1e-6 count, so hits from behind and parallel lines are
+	/// Only front faces with det &gt;= 1e-6 count, so hits from behind and parallel lines are
 	/// rejected, with no division guard.
 	/// </summary>
 	public bool GetIntersection(Line line, out Vector3D intersection)
 	{
-		Vector3D obj = Vertices[1].Coor - Vertices[0].Coor;
-		Vector3D vector3D = Vertices[2].Coor - Vertices[0].Coor;
-		Vector3D vector3D2 = obj.Cross(vector3D);
-		double num = -line.Direction.Dot(vector3D2);
-		double num2 = 1.0 / num;
-		Vector3D vector3D3 = line.StartPoint - Vertices[0].Coor;
-		Vector3D vector3D4 = vector3D3.Cross(line.Direction);
-		double num3 = vector3D.Dot(vector3D4) * num2;
-		double num4 = (0.0 - obj.Dot(vector3D4)) * num2;
-		double num5 = vector3D3.Dot(vector3D2) * num2;
-		intersection = line.StartPoint + num5 * line.Direction;
-		if (!(num >= 1E-06) || !(num5 >= 0.0) || !(num3 >= 0.0) || !(num4 >= 0.0) || !(num3 + num4 <= 1.0))
+		Vector3D edge1 = Vertices[1].Coor - Vertices[0].Coor;
+		Vector3D edge2 = Vertices[2].Coor - Vertices[0].Coor;
+		Vector3D normal = edge1.Cross(edge2);
+		double det = -line.Direction.Dot(normal);
+		double invDet = 1.0 / det;
+		Vector3D startOffset = line.StartPoint - Vertices[0].Coor;
+		Vector3D crossStart = startOffset.Cross(line.Direction);
+		double u = edge2.Dot(crossStart) * invDet;
+		double v = -edge1.Dot(crossStart) * invDet;
+		double t = startOffset.Dot(normal) * invDet;
+		intersection = line.StartPoint + t * line.Direction;
+		if (!(det >= 1E-06) || !(t >= 0.0) || !(u >= 0.0) || !(v >= 0.0) || !(u + v <= 1.0))
 		{
 			return false;
 		}

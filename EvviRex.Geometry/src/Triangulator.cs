@@ -18,25 +18,25 @@ public static class Triangulator
 		Polygon polygon = inPoly.Clone();
 		polygon.CleanPolygon(eps);
 		List<Triangle> list = new();
-		int num = 0;
-		bool flag = true;
+		int passes = 0;
+		result = true;
 		if (polygon.NumberOfVertices < 3)
 		{
-			flag = false;
+			result = false;
 		}
 		else
 		{
 			// The hit tests run on a 2D projection kept in step with polygon by index; each edit
 			// must be made to both.
-			Polygon polygon2 = polygon.ProjectPolygon();
+			Polygon projected = polygon.ProjectPolygon();
 			while (polygon.NumberOfVertices > 4)
 			{
-				num++;
+				passes++;
 				// Gives up after 250 outer passes without stopping, for example on
 				// self-intersecting input, and returns the triangles so far with result false.
-				if (num > 250)
+				if (passes > 250)
 				{
-					flag = false;
+					result = false;
 					break;
 				}
 
@@ -45,45 +45,45 @@ public static class Triangulator
 					// A diagonal from i to i+2 is an ear candidate if it crosses no edge away from
 					// its own end corners and its midpoint lies inside; the meaning of IsInside 0
 					// is taken from these checks.
-					Line line = new(polygon2.GetVertex(i).Coor.Clone(), polygon2.GetVertex(i + 2).Coor.Clone());
-					bool flag2 = false;
-					foreach (Edge edge in polygon2.Edges)
+					Line line = new(projected.GetVertex(i).Coor.Clone(), projected.GetVertex(i + 2).Coor.Clone());
+					bool crosses = false;
+					foreach (Edge edge in projected.Edges)
 					{
 						LineIntersection lineIntersection = new(line, edge.Line);
 						if (lineIntersection.IntersectsOnA && lineIntersection.IntersectsOnB && !lineIntersection.IntersectsOnCornerA)
 						{
-							flag2 = true;
+							crosses = true;
 						}
 					}
 
-					if (flag2)
+					if (crosses)
 					{
 						continue;
 					}
-					Vector3D point = (polygon2.GetVertex(i).Coor + polygon2.GetVertex(i + 2).Coor) / 2.0;
-					if (polygon2.IsInside(point) != 0)
+					Vector3D point = (projected.GetVertex(i).Coor + projected.GetVertex(i + 2).Coor) / 2.0;
+					if (projected.IsInside(point) != 0)
 					{
 						continue;
 					}
-					Triangle item = new();
-					item.Vertices[0] = polygon.GetVertex(i).Clone();
-					item.Vertices[1] = polygon.GetVertex(i + 1).Clone();
-					item.Vertices[2] = polygon.GetVertex(i + 2).Clone();
-					list.Add(item);
+					Triangle triangle = new();
+					triangle.Vertices[0] = polygon.GetVertex(i).Clone();
+					triangle.Vertices[1] = polygon.GetVertex(i + 1).Clone();
+					triangle.Vertices[2] = polygon.GetVertex(i + 2).Clone();
+					list.Add(triangle);
 					// Dropping vertex i+1 wraps around at the last index, where i+1 is vertex 0.
 					if (i == polygon.NumberOfVertices - 1)
 					{
 						polygon.Edges[i].EndVertex = polygon.Edges[0].EndVertex;
-						polygon2.Edges[i].EndVertex = polygon2.Edges[0].EndVertex;
+						projected.Edges[i].EndVertex = projected.Edges[0].EndVertex;
 						polygon.Edges.RemoveAt(0);
-						polygon2.Edges.RemoveAt(0);
+						projected.Edges.RemoveAt(0);
 					}
 					else
 					{
 						polygon.Edges[i].EndVertex = polygon.Edges[i + 1].EndVertex;
-						polygon2.Edges[i].EndVertex = polygon2.Edges[i + 1].EndVertex;
+						projected.Edges[i].EndVertex = projected.Edges[i + 1].EndVertex;
 						polygon.Edges.RemoveAt(i + 1);
-						polygon2.Edges.RemoveAt(i + 1);
+						projected.Edges.RemoveAt(i + 1);
 					}
 
 					break;
@@ -92,52 +92,46 @@ public static class Triangulator
 
 			if (polygon.NumberOfVertices == 4)
 			{
-				Triangle item2;
-				Triangle item3;
+				Triangle first;
+				Triangle second;
 				// A quad is split along diagonal 1-3 when its midpoint is inside; otherwise it is
 				// split along 0-2, which handles one concave corner.
 				if (polygon.IsInside(0.5 * (polygon.GetVertex(1).Coor + polygon.GetVertex(3).Coor)) == 0)
 				{
-					Triangle item = new();
-					item.Vertices[0] = polygon.GetVertex(0).Clone();
-					item.Vertices[1] = polygon.GetVertex(1).Clone();
-					item.Vertices[2] = polygon.GetVertex(3).Clone();
-					item2 = item;
-					Triangle item2_ = new();
-					item2_.Vertices[0] = polygon.GetVertex(1).Clone();
-					item2_.Vertices[1] = polygon.GetVertex(2).Clone();
-					item2_.Vertices[2] = polygon.GetVertex(3).Clone();
-					item3 = item2_;
+					first = new();
+					first.Vertices[0] = polygon.GetVertex(0).Clone();
+					first.Vertices[1] = polygon.GetVertex(1).Clone();
+					first.Vertices[2] = polygon.GetVertex(3).Clone();
+					second = new();
+					second.Vertices[0] = polygon.GetVertex(1).Clone();
+					second.Vertices[1] = polygon.GetVertex(2).Clone();
+					second.Vertices[2] = polygon.GetVertex(3).Clone();
 				}
 				else
 				{
-					Triangle item = new();
-					item.Vertices[0] = polygon.GetVertex(0).Clone();
-					item.Vertices[1] = polygon.GetVertex(1).Clone();
-					item.Vertices[2] = polygon.GetVertex(2).Clone();
-					item2 = item;
-					Triangle item2_ = new();
-					item2_.Vertices[0] = polygon.GetVertex(0).Clone();
-					item2_.Vertices[1] = polygon.GetVertex(2).Clone();
-					item2_.Vertices[2] = polygon.GetVertex(3).Clone();
-					item3 = item2_;
+					first = new();
+					first.Vertices[0] = polygon.GetVertex(0).Clone();
+					first.Vertices[1] = polygon.GetVertex(1).Clone();
+					first.Vertices[2] = polygon.GetVertex(2).Clone();
+					second = new();
+					second.Vertices[0] = polygon.GetVertex(0).Clone();
+					second.Vertices[1] = polygon.GetVertex(2).Clone();
+					second.Vertices[2] = polygon.GetVertex(3).Clone();
 				}
 
-				list.Add(item2);
-				list.Add(item3);
+				list.Add(first);
+				list.Add(second);
 			}
 			else if (polygon.NumberOfVertices == 3)
 			{
-				Triangle item = new();
-				item.Vertices[0] = polygon.GetVertex(0).Clone();
-				item.Vertices[1] = polygon.GetVertex(1).Clone();
-				item.Vertices[2] = polygon.GetVertex(2).Clone();
-				Triangle item2_ = item;
-				list.Add(item2_);
+				Triangle triangle = new();
+				triangle.Vertices[0] = polygon.GetVertex(0).Clone();
+				triangle.Vertices[1] = polygon.GetVertex(1).Clone();
+				triangle.Vertices[2] = polygon.GetVertex(2).Clone();
+				list.Add(triangle);
 			}
 		}
 
-		result = flag;
 		return list;
 	}
 }

@@ -64,15 +64,15 @@ public class Vector
 	/// </summary>
 	public override int GetHashCode()
 	{
-		double num = 1024.0;
-		double num2 = 0.0;
+		double weight = 1024.0;
+		double hash = 0.0;
 		for (int i = 0; i < Dimension; i++)
 		{
-			num2 += Data[i] * num;
-			num *= 1024.0;
+			hash += Data[i] * weight;
+			weight *= 1024.0;
 		}
 
-		return (int)num2;
+		return (int)hash;
 	}
 
 	public double Length()

@@ -182,11 +182,11 @@ namespace EvviRex.Geometry
         /// <returns></returns>
         public double AngleWith(Vector3d v)
         {
-            Vector3d key = v.Normalize();
+            Vector3d unitV = v.Normalize();
             // The sign of (this × Up)·v tells which side of this the vector v lies on, seen around
             // the z axis. On the negative side the short angle becomes its complement, so 90
             // becomes 270.
-            if (Cross(new Vector3d(0.0, 0.0, 1.0)).Dot(key) < 0.0)
+            if (Cross(new Vector3d(0.0, 0.0, 1.0)).Dot(unitV) < 0.0)
             {
                 return 360.0 - this.ShortestAngleWith(v);
             }
@@ -201,16 +201,16 @@ namespace EvviRex.Geometry
         /// <returns></returns>
         public double ShortestAngleWith(Vector3d v)
         {
-            Vector3d v2 = this.Normalize();
-            Vector3d key = v.Normalize();
+            Vector3d unitThis = this.Normalize();
+            Vector3d unitV = v.Normalize();
             // Rounding of normalised inputs can push the dot product outside [-1, 1], so it is
             // clamped to that range before Acos. A NaN result is returned as 0.
-            double num = Math.Acos(Math.Max(-1.0, Math.Min(1.0, v2.Dot(key)))) * 180.0 / 3.1415926535897931;
-            if (double.IsNaN(num))
+            double angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, unitThis.Dot(unitV)))) * 180.0 / Math.PI;
+            if (double.IsNaN(angle))
             {
                 return 0.0;
             }
-            return num;
+            return angle;
         }
 
         /// <summary>
@@ -275,18 +275,18 @@ namespace EvviRex.Geometry
         public Vector3d Normalize()
         {
             // The copy keeps this vector's type.
-            Vector3d vector3d = new Vector3d(this.Type);
-            double num = this.Length();
+            Vector3d normalized = new Vector3d(this.Type);
+            double length = this.Length();
             // A zero-length vector is divided by 1 instead, so the result is the zero vector
             // rather than NaN.
-            if (num == 0.0)
+            if (length == 0.0)
             {
-                num = 1.0;
+                length = 1.0;
             }
-            vector3d.x = this.x / num;
-            vector3d.y = this.y / num;
-            vector3d.z = this.z / num;
-            return vector3d;
+            normalized.x = this.x / length;
+            normalized.y = this.y / length;
+            normalized.z = this.z / length;
+            return normalized;
         }
 
         public override string ToString()
@@ -377,14 +377,14 @@ namespace EvviRex.Geometry
         {
             // Weights x, y and z by 64, 4096 and 262144 and ignores w. For example, (1,1,1) gives
             // 266304.
-            double num = 0.0;
-            double num2 = 64.0;
+            double hash = 0.0;
+            double weight = 64.0;
             for (int i = 0; i < 3; i++)
             {
-                num += num2 * this.GetElement(i);
-                num2 *= 64.0;
+                hash += weight * this.GetElement(i);
+                weight *= 64.0;
             }
-            return (int)num;
+            return (int)hash;
         }
         #endregion
 
@@ -393,11 +393,11 @@ namespace EvviRex.Geometry
         private static int Seed2(int _s)
         {
             // Math.Abs throws OverflowException for int.MinValue.
-            int num = 192837463 ^ Math.Abs(_s);
-            int num2 = 1664525;
-            int num3 = 1013904223;
-            long num4 = 4294967296L;
-            return (int)((num * num2 + num3) % num4);
+            int mixed = 192837463 ^ Math.Abs(_s);
+            int multiplier = 1664525;
+            int increment = 1013904223;
+            long modulus = 4294967296L;
+            return (int)((mixed * multiplier + increment) % modulus);
         }
 
         public int GetSeed()
@@ -406,9 +406,9 @@ namespace EvviRex.Geometry
             // not used. For example, x = 0 gives 180 × 1000 × 1947 = 350460000. Convert.ToInt32
             // rounds to nearest even and throws OverflowException once the product passes
             // int.MaxValue, which happens when x + 180 exceeds about 1102.9.
-            int num = Vector3d.Seed2(Convert.ToInt32((this.x + 180.0) * 1000.0 * 1947.0));
-            int num2 = Vector3d.Seed2(Convert.ToInt32((this.y + 90.0) * 1000.0 * 2904.0));
-            return Vector3d.Seed2(num ^ num2);
+            int xSeed = Vector3d.Seed2(Convert.ToInt32((this.x + 180.0) * 1000.0 * 1947.0));
+            int ySeed = Vector3d.Seed2(Convert.ToInt32((this.y + 90.0) * 1000.0 * 2904.0));
+            return Vector3d.Seed2(xSeed ^ ySeed);
         }
 
         #endregion
