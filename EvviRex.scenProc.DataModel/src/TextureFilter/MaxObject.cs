@@ -41,7 +41,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             
             // Entries start at 0, the smallest byte, so the first pixel of a label sets them.
             // Labels without pixels keep 0.
-            byte[,] maxN3 = new byte[maxN, numChannels];
+            byte[,] labelMaxima = new byte[maxN, numChannels];
             Matrix<int> matLabels = new Matrix<int>(inputLabels.Size); inputLabels.CopyTo(matLabels);
             Array inputArray = inputImage.GetData(true);
 
@@ -53,7 +53,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                     int label = (int)matLabels.Data.GetValue(i, j) - 1;
                     // First pass builds the per-label maximum. The second pass writes it back to
                     // every pixel of that label.
-                    for (int m = 0; m < pixelData.Length; m++) { maxN3[label, m] = Math.Max(maxN3[label, m], pixelData[m]); }
+                    for (int m = 0; m < pixelData.Length; m++) { labelMaxima[label, m] = Math.Max(labelMaxima[label, m], pixelData[m]); }
                 }
             }
 
@@ -66,7 +66,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                     int label = (int)matLabels.Data.GetValue(i, j) - 1;
                     // The output is interleaved row by row: index (i * cols + j) * channels + m.
                     // Example: with 4 columns and 3 bands, pixel (1, 2) band 0 is at index 18.
-                    for (int m = 0; m < numChannels; m++) { maxData[(i * numCol + j) * numChannels + m] = maxN3[label, m]; }
+                    for (int m = 0; m < numChannels; m++) { maxData[(i * numCol + j) * numChannels + m] = labelMaxima[label, m]; }
                 }
             }
 

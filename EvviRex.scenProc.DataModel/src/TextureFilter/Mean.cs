@@ -33,7 +33,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             inputLabels.MinMax(out min, out max, out x, out y);
 
             int maxN = Convert.ToInt32(max[0]);
-            byte[,] maxN3;
+            byte[,] labelMeans;
 
             int numChannels = inputImage.NumberOfChannels;
             int numRow = inputImage.Rows;
@@ -65,14 +65,14 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             });
 
             // calc the means.
-            maxN3 = new byte[maxN, numChannels];
+            labelMeans = new byte[maxN, numChannels];
             for (int i = 0; i < maxN; i++)
             {
                 for (int k = 0; k < numChannels; k++)
                 {
                     // Every label from 1 to maxN must occur, because count is the divisor. Integer
                     // division truncates: values 10 and 11 give 10.
-                    maxN3[i, k] = Convert.ToByte(Math.Max(0, Math.Min(255, total[i, k] / count[i])));
+                    labelMeans[i, k] = Convert.ToByte(Math.Max(0, Math.Min(255, total[i, k] / count[i])));
                 }
             }
             
@@ -85,7 +85,7 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                 for (int j = 0; j < numCol; j++)
                 {
                     int label = (int)matLabels.Data.GetValue(r, j) - 1;
-                    for (int m = 0; m < numChannels; m++) { meanData[(r * numCol + j) * numChannels + m] = maxN3[label, m]; }
+                    for (int m = 0; m < numChannels; m++) { meanData[(r * numCol + j) * numChannels + m] = labelMeans[label, m]; }
                 }
             });
 

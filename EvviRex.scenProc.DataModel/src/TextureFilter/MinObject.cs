@@ -39,10 +39,10 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
             int numRow = inputImage.Rows;
             int numCol = inputImage.Cols;
             
-            byte[,] maxN3 = new byte[maxN, numChannels];
+            byte[,] labelMinima = new byte[maxN, numChannels];
             // Entries start at 255, the largest byte, so any pixel of the label can lower them.
             // Labels without pixels keep 255.
-            for (int I = 0; I < maxN; I++) { for (int C = 0; C < numChannels; C++) { maxN3[I, C] = 255; } }
+            for (int I = 0; I < maxN; I++) { for (int C = 0; C < numChannels; C++) { labelMinima[I, C] = 255; } }
             Matrix<int> matLabels = new Matrix<int>(inputLabels.Size);
             inputLabels.CopyTo(matLabels);
             Array inputArray = inputImage.GetData(true);
@@ -55,11 +55,11 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                     int label = (int)matLabels.Data.GetValue(i, j) - 1;
                     // First pass builds the per-label minimum. The second pass writes it back to
                     // every pixel of that label.
-                    for (int m = 0; m < pixelData.Length; m++) { maxN3[label, m] = Math.Min(maxN3[label, m], pixelData[m]); }
+                    for (int m = 0; m < pixelData.Length; m++) { labelMinima[label, m] = Math.Min(labelMinima[label, m], pixelData[m]); }
                 }
             }
 
-            byte[] maxData = new byte[numRow * numCol * numChannels];
+            byte[] minData = new byte[numRow * numCol * numChannels];
             
             for (int i = 0; i < numRow; i++)
             {
@@ -68,12 +68,12 @@ namespace EvviRex.scenProc.DataModel.TextureFilter
                     int label = (int)matLabels.Data.GetValue(i, j) - 1;
                     // The output is interleaved row by row: index (i * cols + j) * channels + m.
                     // Example: with 4 columns and 3 bands, pixel (1, 2) band 0 is at index 18.
-                    for (int m = 0; m < numChannels; m++) { maxData[(i * numCol + j) * numChannels + m] = maxN3[label, m]; }
+                    for (int m = 0; m < numChannels; m++) { minData[(i * numCol + j) * numChannels + m] = labelMinima[label, m]; }
                 }
             }
 
             Mat outputImage = new Mat(inputImage.Size, DepthType.Cv8U, inputImage.NumberOfChannels);
-            outputImage.SetTo<byte>(maxData);
+            outputImage.SetTo<byte>(minData);
 
             return outputImage;
         }
