@@ -512,15 +512,15 @@ public sealed class Transformation : ITransformItem, IEquatable<Transformation>
 			return transformation;
 		}
 
-		for (int num = 2; num >= 0; num--)
+		for (int axis = 2; axis >= 0; axis--)
 		{
-			Transformation transformation2 = new();
-			transformation2.Matrix.Data[num, num] = -1.0;
-			Transformation transformation3 = Multiply(transformation2);
-			if (transformation3.IsRightHanded)
+			Transformation mirror = new();
+			mirror.Matrix.Data[axis, axis] = -1.0;
+			Transformation remainder = Multiply(mirror);
+			if (remainder.IsRightHanded)
 			{
-				Matrix = transformation3.Matrix;
-				return transformation2;
+				Matrix = remainder.Matrix;
+				return mirror;
 			}
 		}
 
