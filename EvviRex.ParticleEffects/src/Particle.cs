@@ -360,8 +360,8 @@ public class Particle
 
             var currentFrame = GetCurrentFrame();
             var gridSize = (int)(_textureSize / _cellSize);
-            // The int division has already floored, so this is the same row as in Uv1.
-            var frameRow = (int)Math.Floor((decimal)(currentFrame / gridSize));
+            // The same integer division as in Uv1.
+            var frameRow = currentFrame / gridSize;
             var frameCol = currentFrame % gridSize;
 
             return new Vector3D

@@ -309,8 +309,7 @@ namespace EvviRex.Utils
         /// </summary>
         private string ReadStringBlock()
         {
-            string text = new string(rectReader.ReadChars(36));
-            return text.Trim(new char[1] { '\0' });
+            return new string(rectReader.ReadChars(36)).Trim('\0');
         }
 
 
