@@ -45,7 +45,7 @@ internal class CreateAgnPolyBuild : ProcStep
             buildGuids.Add(GuidConverter.ParseGuid(buildingGuidStr));
         }
 
-        var width = Converter.ToDouble((string)arguments[2]);
+        var width = Converter.ToDouble(arguments[2]);
         bool useAttr = false;
         string buildAttr = string.Empty;
         // The fourth argument is optional. When it is present, the GUID is read from that

@@ -23,7 +23,7 @@ public class CreateDirectory : ProcStep
     public override void Process(List<GridCell> cells, string[] arguments)
     {
         // Parse arguments
-        string folder = (string)arguments[0];
+        string folder = arguments[0];
 
         // Create folder if not already available
         Directory.CreateDirectory(folder);

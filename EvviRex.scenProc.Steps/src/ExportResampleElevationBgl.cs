@@ -121,7 +121,7 @@ namespace EvviRex.scenProc.Steps
                     {
                         // Progress restarts at 0 for each cell and runs from 0 up to
                         // (count-1)/count.
-                        RaiseProgressMessage((double)index / (double)count, "Saving images for resample");
+                        RaiseProgressMessage((double)index / count, "Saving images for resample");
                         RasterFeature raster = (RasterFeature)bf;
 
                         string tmpFile = Path.Combine(tmpFolder, $"elev_{index}.tif");
