@@ -49,11 +49,11 @@ namespace EvviRex.scenProc.Steps
             string density = arguments[(int)Args.Density];
             // A height argument without ';' gives a one-element array, and reading index 1 then
             // throws inside the parallel loop.
-            string[] class1Heights = arguments[(int)Args.Class1].Split(';');
-            string[] class2Heights = arguments[(int)Args.Class2].Split(';');
+            string[] class1Heights = arguments[(int)Args.Class1Heights].Split(';');
+            string[] class2Heights = arguments[(int)Args.Class2Heights].Split(';');
             int numVeg = 0;
 
-            RaiseEventLogMessage(String.Format("Setting autogen vegetation settings..."), EventLogLevel.Information);
+            RaiseEventLogMessage("Setting autogen vegetation settings...", EventLogLevel.Information);
             
             Parallel.ForEach(cells, cell =>
                 {

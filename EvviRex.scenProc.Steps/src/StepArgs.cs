@@ -19,7 +19,7 @@ namespace EvviRex.scenProc.Steps
 
     partial class SetAgnVegetationSettings
     {
-        private enum Args { Filter, VegClass1, VegClass2, PercentVeg1, Density, Class1, Class2 }
+        private enum Args { Filter, VegClass1, VegClass2, PercentVeg1, Density, Class1Heights, Class2Heights }
     }
 
     partial class SetAgnRowHouseTexture
