@@ -106,8 +106,8 @@ namespace EvviRex.scenProc.Steps
 
             // The count is the growth of the cell, because the cell may already hold features from
             // earlier steps.
-            var n2 = outputCell.Features.Count;
-            RaiseEventLogMessage(String.Format("Read {0} features from file", n2 - ninit), EventLogLevel.Information);
+            var nfinal = outputCell.Features.Count;
+            RaiseEventLogMessage(String.Format("Read {0} features from file", nfinal - ninit), EventLogLevel.Information);
             RaiseProgressMessage(1.0, "Reading BLN");
 
             CheckValidProjection(outputCell);

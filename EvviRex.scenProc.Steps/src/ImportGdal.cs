@@ -39,7 +39,7 @@ namespace EvviRex.scenProc.Steps
         {
             // The file list may be empty, since the argument allows a pattern that matches
             // nothing; the loop then adds no features.
-            var filename = GenerateFilesList(arguments[0]);
+            var files = GenerateFilesList(arguments[0]);
             ParseBoundingBox(arguments[1]);
             var projection = arguments[2];
 
@@ -67,19 +67,19 @@ namespace EvviRex.scenProc.Steps
             RaiseProgressMessage(0.0, "Importing GDAL");
 
             var k = 0;
-            foreach (var filename1 in filename)
+            foreach (var file in files)
             {
                 // k counts only files that loaded, so progress lags when files fail. For example,
                 // after 1 success and 1 failure out of 4, progress shows 0.25 while the third file
                 // is read.
-                RaiseProgressMessage(Convert.ToDouble(k) / Convert.ToDouble(filename.Count), "Reading GeoTiff");
+                RaiseProgressMessage(Convert.ToDouble(k) / Convert.ToDouble(files.Count), "Reading GeoTiff");
 
                 var feature = new RasterFeature();
                 // Bounding box and projection are handed to the raster loader, which does its own
                 // clipping. A false return is logged as an error, and the loop continues.
-                if (feature.SetRasterFile(filename1, applyBoundingBox, boundingBox, projection))
+                if (feature.SetRasterFile(file, applyBoundingBox, boundingBox, projection))
                 {
-                    feature.SetFileAttribute(Path.GetFileName(filename1));
+                    feature.SetFileAttribute(Path.GetFileName(file));
                     if (setAttribute)
                         feature.AddAttribute(attrName, attrValue, attrType, false);
 
@@ -93,7 +93,7 @@ namespace EvviRex.scenProc.Steps
                 }
                 else
                 {
-                    RaiseEventLogMessage(String.Format("{0} is not a valid raster image: {1}", filename1, feature.GdalLoadErrorMessage()), EventLogLevel.Error);
+                    RaiseEventLogMessage(String.Format("{0} is not a valid raster image: {1}", file, feature.GdalLoadErrorMessage()), EventLogLevel.Error);
                 }
             }
 

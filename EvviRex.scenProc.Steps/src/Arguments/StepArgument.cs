@@ -360,19 +360,19 @@ public abstract class StepArgument : AbstractCompletionDataProvider,
     /// <param name="level">Log level</param>
     internal void RaiseEventLogMessage(string message, EventLogLevel level)
     {
-        List<EventLogMessage> message2;
+        List<EventLogMessage> messages;
         // The delegate is copied so that a handler removed between the null check and the call
         // cannot cause a null invocation.
         EventLogMessages? handler = EventLogMessages;
 
         if (handler != null)
         {
-            message2 = new List<EventLogMessage>{
+            messages = new List<EventLogMessage>{
                 new EventLogMessage(message,
                                     _procStep.Name,
                                     DateTime.Now, level, string.Empty)
             };
-            handler(message2);
+            handler(messages);
         }
     }
 
