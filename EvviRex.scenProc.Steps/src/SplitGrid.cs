@@ -100,13 +100,13 @@ namespace EvviRex.scenProc.Steps
             string excludeFilter = String.Empty;
             // The filter and buffer arguments are optional. They are read only when the argument
             // array is long enough.
-            if (arguments.Length > 2 && arguments[(int)Args.ExcludeFilter] != "NONE")
+            if (arguments.Length > (int)Args.ExcludeFilter && arguments[(int)Args.ExcludeFilter] != "NONE")
             {
                 excludeFilter = arguments[(int)Args.ExcludeFilter];
             }
 
             double buffer = 0;
-            if (arguments.Length > 3)
+            if (arguments.Length > (int)Args.Buffer)
             {
                 buffer = Converter.ToDouble(arguments[(int)Args.Buffer], 0.0, true);
             }
