@@ -2079,10 +2079,9 @@ namespace EvviRex.ObjectModel3D
 		/// </summary>
 		public bool HasTextures()
 		{
-			string[] array = textures;
-			foreach (string text in array)
+			foreach (string texture in textures)
 			{
-				if (text != string.Empty)
+				if (texture != string.Empty)
 				{
 					return true;
 				}
@@ -2311,15 +2310,15 @@ namespace EvviRex.ObjectModel3D
 					}
 					else if (!varience.valA.Equals(varience.valB))
 					{
-						bool flag = true;
+						bool isDifferent = true;
 						// Doubles within 0.001 of each other are treated as equal, so values that
 						// drift through text or float round-trips are not reported. For example,
 						// 0.5 and 0.5004 match; 0.5 and 0.502 do not.
 						if (varience.valA is double && varience.valB is double && Math.Abs(Convert.ToDouble(varience.valA) - Convert.ToDouble(varience.valB)) < 0.001)
 						{
-							flag = false;
+							isDifferent = false;
 						}
-						if (flag)
+						if (isDifferent)
 						{
 							list.Add(varience);
 						}
@@ -2460,15 +2459,15 @@ namespace EvviRex.ObjectModel3D
 			}
 			if (Name != null)
 			{
-				string text = Path.GetFileNameWithoutExtension(fromTex).ToUpper();
-				string text2 = Path.GetFileNameWithoutExtension(toTex).ToUpper();
-				string text3 = Name.ToUpper();
+				string fromStem = Path.GetFileNameWithoutExtension(fromTex).ToUpper();
+				string toStem = Path.GetFileNameWithoutExtension(toTex).ToUpper();
+				string upperName = Name.ToUpper();
 				// StartsWith with an empty stem is always true, and Replace with an empty old
 				// value throws ArgumentException. An empty fromTex therefore needs a null Name to
 				// be safe.
-				if (text3.StartsWith(text))
+				if (upperName.StartsWith(fromStem))
 				{
-					Name = text3.Replace(text, text2);
+					Name = upperName.Replace(fromStem, toStem);
 				}
 			}
 		}
