@@ -57,11 +57,10 @@ namespace EvviRex.TextureObject
         /// </summary>
         public TextureImage GetTextureSegment(int offsetX, int offsetY, int width, int height)
         {
-            int num3 = mWidth;
             TextureImage segment = new TextureImage(width, height);
             for (int i = 0; i < height; i++)
             {
-                int sourceOffset = ((i + offsetY) * num3 * 4) + (offsetX * 4);
+                int sourceOffset = ((i + offsetY) * mWidth * 4) + (offsetX * 4);
                 int destinationOffset = i * width * 4;
                 Buffer.BlockCopy(mData, sourceOffset, segment.Data, destinationOffset, 4 * width);
             }
@@ -81,12 +80,12 @@ namespace EvviRex.TextureObject
             byte[] buffer = new byte[length];
             Marshal.Copy(bitmapData.Scan0, buffer, 0, length);
             bitmap.UnlockBits(bitmapData);
-            TextureImage image2 = new TextureImage(img.Width, img.Height)
+            TextureImage image = new TextureImage(img.Width, img.Height)
             {
                 mData = buffer
             };
             // Rows are kept in reverse order. The Image getter flips them back.
-            return image2.VerticalFlip();
+            return image.VerticalFlip();
         }
  
         /// <summary>
@@ -102,11 +101,11 @@ namespace EvviRex.TextureObject
             {
                 return;
             }
-            int num = (row * mWidth * 4) + (col * 4);
-            mData[num] = blue;
-            mData[num + 1] = green;
-            mData[num + 2] = red;
-            mData[num + 3] = alpha;
+            int offset = (row * mWidth * 4) + (col * 4);
+            mData[offset] = blue;
+            mData[offset + 1] = green;
+            mData[offset + 2] = red;
+            mData[offset + 3] = alpha;
         }
 
         /// <summary>
@@ -122,8 +121,8 @@ namespace EvviRex.TextureObject
             {
                 return;
             }
-            int num = (row * mWidth * 4) + (col * 4);
-            mData[num + (int)channel] = value;
+            int offset = (row * mWidth * 4) + (col * 4);
+            mData[offset + (int)channel] = value;
         }
 
         /// <summary>
@@ -131,11 +130,11 @@ namespace EvviRex.TextureObject
         /// </summary>
         private void GetPixel(int row, int col, out byte red, out byte green, out byte blue, out byte alpha)
         {
-            int num = (row * mWidth * 4) + (col * 4);
-            red = mData[num + 2];
-            green = mData[num + 1];
-            blue = mData[num];
-            alpha = mData[num + 3];
+            int offset = (row * mWidth * 4) + (col * 4);
+            red = mData[offset + 2];
+            green = mData[offset + 1];
+            blue = mData[offset];
+            alpha = mData[offset + 3];
         }
 
         /// <summary>
@@ -461,7 +460,7 @@ namespace EvviRex.TextureObject
                 }
             }
             int pixels = mWidth * mHeight;
-            return (double)count / (double)pixels;
+            return (double)count / pixels;
         }		
 
         public static readonly Comparison<TextureImage> SizeComparison = delegate (TextureImage t1, TextureImage t2)
