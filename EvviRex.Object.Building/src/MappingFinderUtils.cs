@@ -38,13 +38,13 @@ namespace EvviRex.Object.Building
             {
                 return false;
             }
-            RectangleF rectangle2 = new RectangleF(rectangle.X - sideBuffer, rectangle.Y, sideBuffer, rectangle.Height);
-            RectangleF rectangle3 = new RectangleF(rectangle.Right, rectangle.Y, sideBuffer, rectangle.Height);
-            RectangleF rectangle4 = new RectangleF(rectangle.X, rectangle.Bottom, rectangle.Width, topBuffer);
-            bool flag = RectangleIsEmpty(rectangle2);
-            bool flag2 = RectangleIsEmpty(rectangle3);
-            bool flag3 = RectangleIsEmpty(rectangle4);
-            return flag && flag2 && flag3;
+            RectangleF leftStrip = new RectangleF(rectangle.X - sideBuffer, rectangle.Y, sideBuffer, rectangle.Height);
+            RectangleF rightStrip = new RectangleF(rectangle.Right, rectangle.Y, sideBuffer, rectangle.Height);
+            RectangleF bottomStrip = new RectangleF(rectangle.X, rectangle.Bottom, rectangle.Width, topBuffer);
+            bool leftEmpty = RectangleIsEmpty(leftStrip);
+            bool rightEmpty = RectangleIsEmpty(rightStrip);
+            bool bottomEmpty = RectangleIsEmpty(bottomStrip);
+            return leftEmpty && rightEmpty && bottomEmpty;
         }
         /// <summary>
         /// Returns 2 * numScales - 1 factors alternating around 1 in steps of 0.02. With the
@@ -52,14 +52,14 @@ namespace EvviRex.Object.Building
         /// </summary>
         protected static List<float> GetPossibleScalingValues(int numScales = 6)
         {
-            List<float> list = [1f];
+            List<float> scales = [1f];
             for (int i = 1; i < numScales; i++)
             {
-                float num = 0.02f * (float)i;
-                list.Add(1f + num);
-                list.Add(1f - num);
+                float step = 0.02f * i;
+                scales.Add(1f + step);
+                scales.Add(1f - step);
             }
-            return list;
+            return scales;
         }
         protected MappingZone GetMappingZoneX(RectangleF zoneRect, bool applySemanticOffset = true)
         {

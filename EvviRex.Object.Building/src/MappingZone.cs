@@ -27,15 +27,15 @@ namespace EvviRex.Object.Building
         /// </summary>
         public void AllowZone(float start, float end)
         {
-            MappingZoneSegment MappingZoneSegment = new MappingZoneSegment(Math.Max(0f, start), Math.Min(1f, end));
-            if (_segments.Count == 0 || !OverlapsWithAnySegment(MappingZoneSegment))
+            MappingZoneSegment allowed = new MappingZoneSegment(Math.Max(0f, start), Math.Min(1f, end));
+            if (_segments.Count == 0 || !OverlapsWithAnySegment(allowed))
             {
-                _segments.Add(MappingZoneSegment);
+                _segments.Add(allowed);
                 return;
             }
-            if (!IsInsideAnySegment(MappingZoneSegment))
+            if (!IsInsideAnySegment(allowed))
             {
-                AdjustSegmentsForAllow(MappingZoneSegment);
+                AdjustSegmentsForAllow(allowed);
                 RemoveDuplicateSegments();
                 RemoveSegmentsInsideSegments();
                 RemoveEmptySegments();
@@ -45,16 +45,16 @@ namespace EvviRex.Object.Building
         {
             for (int i = 0; i < _segments.Count; i++)
             {
-                MappingZoneSegment mappingZoneSegment = _segments[i];
-                if (allow.Start < mappingZoneSegment.Start && allow.End < mappingZoneSegment.End && allow.End >= mappingZoneSegment.Start)
+                MappingZoneSegment segment = _segments[i];
+                if (allow.Start < segment.Start && allow.End < segment.End && allow.End >= segment.Start)
                 {
-                    mappingZoneSegment.Start = allow.Start;
+                    segment.Start = allow.Start;
                 }
-                if (allow.Start > mappingZoneSegment.Start && allow.Start < mappingZoneSegment.End)
+                if (allow.Start > segment.Start && allow.Start < segment.End)
                 {
-                    mappingZoneSegment.End = allow.End;
+                    segment.End = allow.End;
                 }
-                if (allow.Start < mappingZoneSegment.Start && allow.End > mappingZoneSegment.End)
+                if (allow.Start < segment.Start && allow.End > segment.End)
                 {
                     _segments[i] = allow;
                 }
@@ -81,47 +81,47 @@ namespace EvviRex.Object.Building
         /// </summary>
         public void DisallowZone(float start, float end)
         {
-            MappingZoneSegment MappingZoneSegment = new MappingZoneSegment(Math.Max(0f, start), Math.Min(1f, end));
+            MappingZoneSegment disallowed = new MappingZoneSegment(Math.Max(0f, start), Math.Min(1f, end));
             for (int i = 0; i < _segments.Count; i++)
             {
-                MappingZoneSegment mappingZoneSegment = _segments[i];
-                if (!mappingZoneSegment.Overlaps(MappingZoneSegment))
+                MappingZoneSegment segment = _segments[i];
+                if (!segment.Overlaps(disallowed))
                 {
                     continue;
                 }
-                if (MappingZoneSegment.IsInside(mappingZoneSegment))
+                if (disallowed.IsInside(segment))
                 {
-                    MappingZoneSegment item = new MappingZoneSegment(MappingZoneSegment.End, mappingZoneSegment.End);
-                    mappingZoneSegment.End = MappingZoneSegment.Start;
+                    MappingZoneSegment upperPart = new MappingZoneSegment(disallowed.End, segment.End);
+                    segment.End = disallowed.Start;
                     // The inserted piece lies beyond the cut, so its overlap test on the next pass
                     // fails and it is skipped.
-                    _segments.Insert(i + 1, item);
+                    _segments.Insert(i + 1, upperPart);
                 }
-                else if (mappingZoneSegment.IsInsideOrEdge(MappingZoneSegment))
+                else if (segment.IsInsideOrEdge(disallowed))
                 {
                     _segments.RemoveAt(i);
                     i--;
                 }
-                else if (MappingZoneSegment.End >= mappingZoneSegment.End)
+                else if (disallowed.End >= segment.End)
                 {
-                    mappingZoneSegment.End = MappingZoneSegment.Start;
+                    segment.End = disallowed.Start;
                 }
                 else
                 {
-                    mappingZoneSegment.Start = MappingZoneSegment.End;
+                    segment.Start = disallowed.End;
                 }
             }
             RemoveEmptySegments();
         }
         private void RemoveDuplicateSegments()
         {
-            for (int num = _segments.Count - 1; num >= 0; num--)
+            for (int index = _segments.Count - 1; index >= 0; index--)
             {
                 for (int i = 0; i < _segments.Count - 1; i++)
                 {
-                    if (num != i && _segments[num].Start == _segments[i].Start && _segments[num].End == _segments[i].End)
+                    if (index != i && _segments[index].Start == _segments[i].Start && _segments[index].End == _segments[i].End)
                     {
-                        _segments.RemoveAt(num);
+                        _segments.RemoveAt(index);
                         break;
                     }
                 }
@@ -129,21 +129,21 @@ namespace EvviRex.Object.Building
         }
         private void RemoveSegmentsInsideSegments()
         {
-            for (int num = _segments.Count - 1; num >= 0; num--)
+            for (int index = _segments.Count - 1; index >= 0; index--)
             {
-                if (IsInsideAnySegment(_segments[num]))
+                if (IsInsideAnySegment(_segments[index]))
                 {
-                    _segments.RemoveAt(num);
+                    _segments.RemoveAt(index);
                 }
             }
         }
         private void RemoveEmptySegments()
         {
-            for (int num = _segments.Count - 1; num >= 0; num--)
+            for (int index = _segments.Count - 1; index >= 0; index--)
             {
-                if (_segments[num].IsEmpty())
+                if (_segments[index].IsEmpty())
                 {
-                    _segments.RemoveAt(num);
+                    _segments.RemoveAt(index);
                 }
             }
         }
@@ -162,7 +162,7 @@ namespace EvviRex.Object.Building
                 List<MappingZoneSegment> disallowedSegments = GetDisallowedSegments();
                 // Moves every segment left by the texture size. Then the previously forbidden
                 // spans are cut out again, so a start can't be inside a forbidden span either.
-                Shift(0f - size);
+                Shift(-size);
                 foreach (MappingZoneSegment item in disallowedSegments)
                 {
                     DisallowZone(item.Start - size, item.End);
@@ -191,7 +191,7 @@ namespace EvviRex.Object.Building
                 start = _segments[^1].End;
                 return true;
             }
-            float num = 0f;
+            float previousEnd = 0f;
             foreach (MappingZoneSegment segment in _segments)
             {
                 if (requested >= segment.Start && requested <= segment.End)
@@ -203,15 +203,15 @@ namespace EvviRex.Object.Building
                 {
                     // The measure is from the previous segment's end. The first gap uses 0 even
                     // though the earlier check already handled requests before the first segment.
-                    if ((requested - num) / (segment.Start - num) < 0.5)
+                    if ((requested - previousEnd) / (segment.Start - previousEnd) < 0.5)
                     {
-                        start = num;
+                        start = previousEnd;
                         return true;
                     }
                     start = segment.Start;
                     return true;
                 }
-                num = segment.End;
+                previousEnd = segment.End;
             }
             start = requested;
             return false;
@@ -226,30 +226,30 @@ namespace EvviRex.Object.Building
         /// </summary>
         public List<MappingZoneSegment> GetDisallowedSegments()
         {
-            List<MappingZoneSegment> list = [];
+            List<MappingZoneSegment> disallowed = [];
             if (_segments.Count == 0)
             {
-                list.Add(new MappingZoneSegment(0f, 1f));
+                disallowed.Add(new MappingZoneSegment(0f, 1f));
             }
             else
             {
                 if (_segments[0].Start > 0f)
                 {
-                    list.Add(new MappingZoneSegment(0f, _segments[0].Start));
+                    disallowed.Add(new MappingZoneSegment(0f, _segments[0].Start));
                 }
                 if (_segments[^1].End < 1f)
                 {
-                    list.Add(new MappingZoneSegment(_segments[^1].End, 1f));
+                    disallowed.Add(new MappingZoneSegment(_segments[^1].End, 1f));
                 }
                 if (_segments.Count > 1)
                 {
                     for (int i = 0; i < _segments.Count - 1; i++)
                     {
-                        list.Add(new MappingZoneSegment(_segments[i].End, _segments[i + 1].Start));
+                        disallowed.Add(new MappingZoneSegment(_segments[i].End, _segments[i + 1].Start));
                     }
                 }
             }
-            return list;
+            return disallowed;
         }
         public RectangleF ApplyScaling(RectangleF area)
         {
@@ -262,18 +262,18 @@ namespace EvviRex.Object.Building
         /// </summary>
         private float GetScaledHeight(float y, float height)
         {
-            float num = 0f;
+            float previousEnd = 0f;
             foreach (MappingZoneSegment segment in _segments)
             {
                 if (y + height >= segment.Start && y + height <= segment.End)
                 {
                     return height;
                 }
-                if (y + height > num && y + height < segment.Start)
+                if (y + height > previousEnd && y + height < segment.Start)
                 {
-                    return ((y + height - num) / (segment.Start - num) >= 0.5) ? (segment.Start - y) : (num - y);
+                    return ((y + height - previousEnd) / (segment.Start - previousEnd) >= 0.5) ? (segment.Start - y) : (previousEnd - y);
                 }
-                num = segment.End;
+                previousEnd = segment.End;
             }
             return height;
         }
@@ -283,16 +283,16 @@ namespace EvviRex.Object.Building
         /// </summary>
         public float GetAllowedLength(float minLen = 0f)
         {
-            float num = 0f;
+            float total = 0f;
             foreach (MappingZoneSegment segment in _segments)
             {
-                float num2 = segment.End - segment.Start;
-                if (num2 > minLen)
+                float length = segment.End - segment.Start;
+                if (length > minLen)
                 {
-                    num += num2 - minLen;
+                    total += length - minLen;
                 }
             }
-            return num;
+            return total;
         }
         public bool IsAllowed(float start, float end)
         {
