@@ -169,17 +169,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		set
 		{
 			// The handler is built once so the same delegate instance is removed and added.
-			EventHandler value2 = ToolStripStatusLabel1_SetColor_Click;
-			ToolStripStatusLabel val = _ToolStripStatusLabel1_SetColor;
-			if (val != null)
+			EventHandler handler = ToolStripStatusLabel1_SetColor_Click;
+			ToolStripStatusLabel item = _ToolStripStatusLabel1_SetColor;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_ToolStripStatusLabel1_SetColor = value;
-			val = _ToolStripStatusLabel1_SetColor;
-			if (val != null)
+			item = _ToolStripStatusLabel1_SetColor;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -200,17 +200,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = ToolStripStatusLabel3_LodInfo_Click;
-			ToolStripStatusLabel val = _ToolStripStatusLabel3_LodInfo;
-			if (val != null)
+			EventHandler handler = ToolStripStatusLabel3_LodInfo_Click;
+			ToolStripStatusLabel item = _ToolStripStatusLabel3_LodInfo;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_ToolStripStatusLabel3_LodInfo = value;
-			val = _ToolStripStatusLabel3_LodInfo;
-			if (val != null)
+			item = _ToolStripStatusLabel3_LodInfo;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -231,17 +231,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = ToolStripStatusLabel5_TextureInfo_Click;
-			ToolStripStatusLabel val = _ToolStripStatusLabel5_TextureInfo;
-			if (val != null)
+			EventHandler handler = ToolStripStatusLabel5_TextureInfo_Click;
+			ToolStripStatusLabel item = _ToolStripStatusLabel5_TextureInfo;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_ToolStripStatusLabel5_TextureInfo = value;
-			val = _ToolStripStatusLabel5_TextureInfo;
-			if (val != null)
+			item = _ToolStripStatusLabel5_TextureInfo;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -266,17 +266,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = ToolStripStatusLabel7_AboutViewer_Click;
-			ToolStripStatusLabel val = _ToolStripStatusLabel7_AboutViewer;
-			if (val != null)
+			EventHandler handler = ToolStripStatusLabel7_AboutViewer_Click;
+			ToolStripStatusLabel item = _ToolStripStatusLabel7_AboutViewer;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_ToolStripStatusLabel7_AboutViewer = value;
-			val = _ToolStripStatusLabel7_AboutViewer;
-			if (val != null)
+			item = _ToolStripStatusLabel7_AboutViewer;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -297,17 +297,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = BackViewToolStripMenuItem_Click;
-			ToolStripMenuItem val = _BackViewToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = BackViewToolStripMenuItem_Click;
+			ToolStripMenuItem item = _BackViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_BackViewToolStripMenuItem = value;
-			val = _BackViewToolStripMenuItem;
-			if (val != null)
+			item = _BackViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -324,17 +324,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = FrontViewToolStripMenuItem_Click;
-			ToolStripMenuItem val = _FrontViewToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = FrontViewToolStripMenuItem_Click;
+			ToolStripMenuItem item = _FrontViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_FrontViewToolStripMenuItem = value;
-			val = _FrontViewToolStripMenuItem;
-			if (val != null)
+			item = _FrontViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -351,17 +351,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = RightViewToolStripMenuItem_Click;
-			ToolStripMenuItem val = _RightViewToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = RightViewToolStripMenuItem_Click;
+			ToolStripMenuItem item = _RightViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_RightViewToolStripMenuItem = value;
-			val = _RightViewToolStripMenuItem;
-			if (val != null)
+			item = _RightViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -378,17 +378,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = LeftViewToolStripMenuItem_Click;
-			ToolStripMenuItem val = _LeftViewToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = LeftViewToolStripMenuItem_Click;
+			ToolStripMenuItem item = _LeftViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_LeftViewToolStripMenuItem = value;
-			val = _LeftViewToolStripMenuItem;
-			if (val != null)
+			item = _LeftViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -405,17 +405,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = BottomViewToolStripMenuItem_Click;
-			ToolStripMenuItem val = _BottomViewToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = BottomViewToolStripMenuItem_Click;
+			ToolStripMenuItem item = _BottomViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_BottomViewToolStripMenuItem = value;
-			val = _BottomViewToolStripMenuItem;
-			if (val != null)
+			item = _BottomViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -432,17 +432,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = TopViewToolStripMenuItem_Click;
-			ToolStripMenuItem val = _TopViewToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = TopViewToolStripMenuItem_Click;
+			ToolStripMenuItem item = _TopViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_TopViewToolStripMenuItem = value;
-			val = _TopViewToolStripMenuItem;
-			if (val != null)
+			item = _TopViewToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -459,17 +459,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = FreeRotateToolStripMenuItem_Click;
-			ToolStripMenuItem val = _FreeRotateToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = FreeRotateToolStripMenuItem_Click;
+			ToolStripMenuItem item = _FreeRotateToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_FreeRotateToolStripMenuItem = value;
-			val = _FreeRotateToolStripMenuItem;
-			if (val != null)
+			item = _FreeRotateToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -486,17 +486,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = TestTextureToolStripMenuItem_Click;
-			ToolStripMenuItem val = _TestTextureToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = TestTextureToolStripMenuItem_Click;
+			ToolStripMenuItem item = _TestTextureToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_TestTextureToolStripMenuItem = value;
-			val = _TestTextureToolStripMenuItem;
-			if (val != null)
+			item = _TestTextureToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -513,17 +513,17 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		set
 		{
-			EventHandler value2 = LoadMDLToolStripMenuItem_Click;
-			ToolStripMenuItem val = _LoadMDLToolStripMenuItem;
-			if (val != null)
+			EventHandler handler = LoadMDLToolStripMenuItem_Click;
+			ToolStripMenuItem item = _LoadMDLToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click -= value2;
+				item.Click -= handler;
 			}
 			_LoadMDLToolStripMenuItem = value;
-			val = _LoadMDLToolStripMenuItem;
-			if (val != null)
+			item = _LoadMDLToolStripMenuItem;
+			if (item != null)
 			{
-				val.Click += value2;
+				item.Click += handler;
 			}
 		}
 	}
@@ -623,7 +623,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		Renderer3DControl1.ShowToolbar = true;
 		((Control)Renderer3DControl1).Size = new Size(846, 529);
 		((Control)Renderer3DControl1).TabIndex = 0;
-		((StatusStrip)StatusStrip1).Items.AddRange((ToolStripItem[])(object)new ToolStripItem[9]
+		StatusStrip1.Items.AddRange(new ToolStripItem[9]
 		{
 			(ToolStripItem)ToolStripStatusLabel1_SetColor,
 			(ToolStripItem)ToolStripStatusLabel2_LodCounter,
@@ -676,7 +676,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Size = new Size(122, 20);
 		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Text = "Show Texture Info";
 		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).ToolTipText = "Show all textures used by this model";
-		ToolStripSplitButton1_SetViewMode.DropDownItems.AddRange((ToolStripItem[])(object)new ToolStripItem[7]
+		ToolStripSplitButton1_SetViewMode.DropDownItems.AddRange(new ToolStripItem[7]
 		{
 			(ToolStripItem)FreeRotateToolStripMenuItem,
 			(ToolStripItem)FrontViewToolStripMenuItem,
@@ -687,7 +687,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 			(ToolStripItem)RightViewToolStripMenuItem
 		});
 		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Image = Resources.btn_ico_view;
-		((ToolStripSplitButton)ToolStripSplitButton1_SetViewMode).ImageAlign = ContentAlignment.MiddleLeft;
+		ToolStripSplitButton1_SetViewMode.ImageAlign = ContentAlignment.MiddleLeft;
 		((ToolStripItem)ToolStripSplitButton1_SetViewMode).ImageTransparentColor = Color.Magenta;
 		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Name = "ToolStripSplitButton1_SetViewMode";
 		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Size = new Size(117, 23);
@@ -742,8 +742,8 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Size = new Size(60, 20);
 		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Text = "About";
 		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).ToolTipText = "About the model viewer";
-		((ToolStripSplitButton)ToolStripSplitButton2_Debug).DisplayStyle = ToolStripItemDisplayStyle.Text;
-		((ToolStripSplitButton)ToolStripSplitButton2_Debug).DropDownItems.AddRange((ToolStripItem[])(object)new ToolStripItem[2]
+		ToolStripSplitButton2_Debug.DisplayStyle = ToolStripItemDisplayStyle.Text;
+		ToolStripSplitButton2_Debug.DropDownItems.AddRange(new ToolStripItem[2]
 		{
 			(ToolStripItem)TestTextureToolStripMenuItem,
 			(ToolStripItem)LoadMDLToolStripMenuItem
@@ -802,14 +802,14 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		((ContainerControl)this).AutoScaleDimensions = new SizeF(6f, 13f);
 		((ContainerControl)this).AutoScaleMode = AutoScaleMode.Font;
 		((Form)this).ClientSize = new Size(846, 529);
-		((Control)this).Controls.Add((Control)(object)StatusStrip1);
-		((Control)this).Controls.Add((Control)(object)loadingCircle);
-		((Control)this).Controls.Add((Control)(object)Renderer3DControl1);
+		((Control)this).Controls.Add(StatusStrip1);
+		((Control)this).Controls.Add(loadingCircle);
+		((Control)this).Controls.Add(Renderer3DControl1);
 		((Form)this).Icon = (Icon)resources.GetObject("$this.Icon");
 		((Control)this).Name = "Form1";
 		((Control)this).Text = "AI-Aircraft Editor Model Viewer";
-		((Control)(object)StatusStrip1).ResumeLayout(false);
-		((Control)(object)StatusStrip1).PerformLayout();
+		StatusStrip1.ResumeLayout(false);
+		StatusStrip1.PerformLayout();
 		((Control)this).ResumeLayout(false);
 		((Control)this).PerformLayout();
 	}
@@ -866,16 +866,15 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		{
 			ObjectStatistics statistics = currentObject.GetStatistics();
 			((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = currentObject.Name + ".mdl";
-			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = Conversions.ToString(Operators.ConcatenateObject((object)Strings.Trim(Conversions.ToString(currentObject.GetNumberOfLods())), (object)" LODs"));
-			((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = Conversions.ToString(Operators.ConcatenateObject((object)Strings.Trim(Conversions.ToString(currentObject.TextureList.Count)), (object)" Textures"));
+			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = currentObject.GetNumberOfLods() + " LODs";
+			((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = currentObject.TextureList.Count + " Textures";
 			// A non-null model ends the load that LoadMDLToolStripMenuItem_Click started, so both
 			// spinners stop here.
 			loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = false;
 			loadingCircle.Active = false;
 			((Control)loadingCircle).Visible = false;
-			// Operators.CompareString treats null and an empty string as equal, so both mean no
-			// pending livery.
-			if (Operators.CompareString(LoadTexture, (string)null, false) != 0)
+			// A null and an empty string both mean no pending livery.
+			if (!string.IsNullOrEmpty(LoadTexture))
 			{
 				currentObject.SetLivery(LoadTexture);
 				// The pending livery is cleared before the notification goes out. If that
@@ -886,7 +885,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 				ObjectChanged objectChangedEvent = ObjectChangedEvent;
 				if (objectChangedEvent != null)
 				{
-					objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, (object)this, "Changed livery");
+					objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, this, "Changed livery");
 				}
 			}
 		}
@@ -901,7 +900,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		ObjectChanged objectChangedEvent = ObjectChangedEvent;
 		if (objectChangedEvent != null)
 		{
-			objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, (object)this, "New livery");
+			objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, this, "New livery");
 		}
 	}
 
@@ -920,62 +919,50 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 
 	private void ToolStripStatusLabel3_LodInfo_Click(object sender, EventArgs e)
 	{
-		Dialog1 obj = new Dialog1();
+		Dialog1 dialog = new Dialog1();
 		// Without a model the dialog is created but never shown.
 		if (currentObject != null)
 		{
 			ObjectStatistics statistics = currentObject.GetStatistics();
-			obj.TextBox1.AppendText("*****************************************************");
-			obj.TextBox1.AppendText(Environment.NewLine + "LOD information for model: " + currentObject.Name + ".mdl");
-			obj.TextBox1.AppendText(Environment.NewLine + "*****************************************************");
-			int num = 0;
-			// Checked arithmetic throws on overflow instead of wrapping; Count - 1 cannot overflow
-			// for a count of zero or more.
-			checked
+			dialog.TextBox1.AppendText("*****************************************************");
+			dialog.TextBox1.AppendText(Environment.NewLine + "LOD information for model: " + currentObject.Name + ".mdl");
+			dialog.TextBox1.AppendText(Environment.NewLine + "*****************************************************");
+			// With 3 LODs the loop runs i = 0..2; with none it is skipped and only the header is
+			// shown.
+			for (int i = 0; i < statistics.StatisticsLodList.Count; i++)
 			{
-				// The loop upper bound is Count - 1. With 3 LODs it runs i = 0..2; with none, num2
-				// is -1, the loop is skipped and only the header is shown.
-				int num2 = statistics.StatisticsLodList.Count - 1;
-				for (int i = num; i <= num2; i++)
-				{
-					StatisticsLod statisticsLOD = statistics.StatisticsLodList[i];
-					obj.TextBox1.AppendText(Environment.NewLine + "LOD:         " + Conversions.ToString(statisticsLOD.Lod));
-					obj.TextBox1.AppendText(Environment.NewLine + "Drawcalls:   " + Conversions.ToString(statisticsLOD.DrawCalls));
-					obj.TextBox1.AppendText(Environment.NewLine + "Triangles:   " + Conversions.ToString(statisticsLOD.Triangles));
-					obj.TextBox1.AppendText(Environment.NewLine + "Vertices:    " + Conversions.ToString(statisticsLOD.Vertices));
-					obj.TextBox1.AppendText(Environment.NewLine + "------------------");
-				}
+				StatisticsLod statisticsLOD = statistics.StatisticsLodList[i];
+				dialog.TextBox1.AppendText(Environment.NewLine + "LOD:         " + statisticsLOD.Lod);
+				dialog.TextBox1.AppendText(Environment.NewLine + "Drawcalls:   " + statisticsLOD.DrawCalls);
+				dialog.TextBox1.AppendText(Environment.NewLine + "Triangles:   " + statisticsLOD.Triangles);
+				dialog.TextBox1.AppendText(Environment.NewLine + "Vertices:    " + statisticsLOD.Vertices);
+				dialog.TextBox1.AppendText(Environment.NewLine + "------------------");
 			}
-			((Control)obj).Text = "Model LOD Information";
-			((Form)obj).ShowDialog();
+			dialog.Text = "Model LOD Information";
+			dialog.ShowDialog();
 		}
 		// Only the local reference is dropped here; the dialog is not disposed in this method.
-		obj = null;
+		dialog = null;
 	}
 
 	private void ToolStripStatusLabel5_TextureInfo_Click(object sender, EventArgs e)
 	{
-		Dialog1 obj = new Dialog1();
+		Dialog1 dialog = new Dialog1();
 		// Without a model nothing is shown.
 		if (currentObject != null)
 		{
 			ObjectStatistics statistics = currentObject.GetStatistics();
-			obj.TextBox1.AppendText("*****************************************************");
-			obj.TextBox1.AppendText(Environment.NewLine + "Texture list for model: " + currentObject.Name + ".mdl");
-			obj.TextBox1.AppendText(Environment.NewLine + "*****************************************************");
-			int num = 0;
-			checked
+			dialog.TextBox1.AppendText("*****************************************************");
+			dialog.TextBox1.AppendText(Environment.NewLine + "Texture list for model: " + currentObject.Name + ".mdl");
+			dialog.TextBox1.AppendText(Environment.NewLine + "*****************************************************");
+			for (int i = 0; i < currentObject.TextureList.Count; i++)
 			{
-				int num2 = currentObject.TextureList.Count - 1;
-				for (int i = num; i <= num2; i++)
-				{
-					obj.TextBox1.AppendText(Environment.NewLine + Conversions.ToString(Operators.ConcatenateObject((object)(Strings.Trim(Conversions.ToString(i + 1)) + ": "), (object)currentObject.TextureList[i])));
-				}
+				dialog.TextBox1.AppendText(Environment.NewLine + (i + 1) + ": " + currentObject.TextureList[i]);
 			}
-			((Control)obj).Text = "Model Texture List";
-			((Form)obj).ShowDialog();
+			dialog.Text = "Model Texture List";
+			dialog.ShowDialog();
 		}
-		obj = null;
+		dialog = null;
 	}
 
 	private void ToolStripStatusLabel7_AboutViewer_Click(object sender, EventArgs e)
@@ -993,43 +980,43 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 	/// </summary>
 	private void FreeRotateToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		Renderer3DControl1.SetViewMode((ViewMode)0);
+		Renderer3DControl1.SetViewMode(ViewMode.FreeRotate);
 		((Control)Renderer3DControl1).Refresh();
 	}
 
 	private void FrontViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		Renderer3DControl1.SetViewMode((ViewMode)3);
+		Renderer3DControl1.SetViewMode(ViewMode.Front);
 		((Control)Renderer3DControl1).Refresh();
 	}
 
 	private void BackViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		Renderer3DControl1.SetViewMode((ViewMode)4);
+		Renderer3DControl1.SetViewMode(ViewMode.Back);
 		((Control)Renderer3DControl1).Refresh();
 	}
 
 	private void TopViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		Renderer3DControl1.SetViewMode((ViewMode)5);
+		Renderer3DControl1.SetViewMode(ViewMode.Top);
 		((Control)Renderer3DControl1).Refresh();
 	}
 
 	private void BottomViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		Renderer3DControl1.SetViewMode((ViewMode)6);
+		Renderer3DControl1.SetViewMode(ViewMode.Bottom);
 		((Control)Renderer3DControl1).Refresh();
 	}
 
 	private void LeftViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		Renderer3DControl1.SetViewMode((ViewMode)1);
+		Renderer3DControl1.SetViewMode(ViewMode.Left);
 		((Control)Renderer3DControl1).Refresh();
 	}
 
 	private void RightViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		Renderer3DControl1.SetViewMode((ViewMode)2);
+		Renderer3DControl1.SetViewMode(ViewMode.Right);
 		((Control)Renderer3DControl1).Refresh();
 	}
 
@@ -1047,8 +1034,8 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 			ObjectChanged objectChangedEvent = ObjectChangedEvent;
 			if (objectChangedEvent != null)
 			{
-				// Level 0 carries the previous model, which is null if none was loaded yet.
-				objectChangedEvent((ObjectChangeLevel)0, currentObject, (object)this, "Clear");
+				// Clear carries the previous model, which is null if none was loaded yet.
+				objectChangedEvent(ObjectChangeLevel.Clear, currentObject, this, "Clear");
 			}
 			// No result is taken from Read. currentObject changes only in OnObjectChanged.
 			ThisObjectReader_AllObjectReader.Read(OpenFileDialog1.FileName);
@@ -1065,15 +1052,15 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 	/// </summary>
 	private void TestTextureToolStripMenuItem_Click(object sender, EventArgs e)
 	{
-		if (!Information.IsNothing((object)currentObject) && currentObject.Liveries.Count > 0)
+		if (currentObject != null && currentObject.Liveries.Count > 0)
 		{
-			new Random().Next(0, checked(currentObject.Liveries.Count - 1));
+			new Random().Next(0, currentObject.Liveries.Count - 1);
 			currentObject.SetLivery("HIGH_VIZ_XM650");
 			ObjectChanged objectChangedEvent = ObjectChangedEvent;
 			if (objectChangedEvent != null)
 			{
 				// The same level OnObjectChanged uses after applying a pending livery.
-				objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, (object)this, "Changed livery");
+				objectChangedEvent(ObjectChangeLevel.MaterialChangedTextureReload, currentObject, this, "Changed livery");
 			}
 		}
 	}
@@ -1087,21 +1074,20 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 	{
 		if (MySettingsProperty.Settings.WindowLocation.X != -1 || MySettingsProperty.Settings.WindowLocation.Y != -1)
 		{
-			bool flag = false;
-			Screen[] allScreens = Screen.AllScreens;
-			foreach (Screen val in allScreens)
+			bool onScreen = false;
+			foreach (Screen screen in Screen.AllScreens)
 			{
 				// Only the top-left corner is tested. A window whose corner lies on a screen is
 				// restored even if most of it hangs off that screen.
-				if (val.Bounds.Contains(MySettingsProperty.Settings.WindowLocation))
+				if (screen.Bounds.Contains(MySettingsProperty.Settings.WindowLocation))
 				{
-					flag = true;
+					onScreen = true;
 					break;
 				}
 			}
 			// Size is restored only together with location. If no screen holds the saved point,
 			// both are ignored and the form keeps its default start position.
-			if (flag)
+			if (onScreen)
 			{
 				((Form)this).StartPosition = FormStartPosition.Manual;
 				((Control)this).Location = MySettingsProperty.Settings.WindowLocation;
