@@ -263,24 +263,23 @@ namespace EvviRex.scenProc.BatchRunner
 		/// </summary>
 		private void AddFilesJob()
 		{
-			string[] selectedFiles = _selectedFiles;
-			foreach (string text in selectedFiles)
+			foreach (string file in _selectedFiles)
 			{
-				string text2 = text;
+				string variable = file;
 				if (optFilename.Checked)
 				{
-					text2 = Path.GetFileName(text);
+					variable = Path.GetFileName(file);
 				}
 				else if (optFilenameWithoutExtension.Checked)
 				{
-					text2 = Path.GetFileNameWithoutExtension(text);
+					variable = Path.GetFileNameWithoutExtension(file);
 				}
-				Job item = new Job
+				Job job = new Job
 				{
 					Script = txtSPCFile.Text
 				};
-				item.UserVariables.Add(text2);
-				Jobs.Add(item);
+				job.UserVariables.Add(variable);
+				Jobs.Add(job);
 			}
 		}
 
@@ -291,8 +290,8 @@ namespace EvviRex.scenProc.BatchRunner
 			double lon_begin = Convert.ToDouble(txtMinLon.Value);
 			double lon_end = Convert.ToDouble(txtMaxLon.Value);
 			// The item is the boxed int that FillLodCombo added, so it converts back directly.
-			int num = Convert.ToInt32(cmbTerrainLOD.SelectedItem);
-			JobGenerator jobGenerator = new JobGenerator(txtSPCFile.Text, num, UserVariableType.LODBoundingBox, CheckTileNameVar(num));
+			int lod = Convert.ToInt32(cmbTerrainLOD.SelectedItem);
+			JobGenerator jobGenerator = new JobGenerator(txtSPCFile.Text, lod, UserVariableType.LODBoundingBox, CheckTileNameVar(lod));
 			List<Job> range = jobGenerator.GenerateAreaJobs(lat_begin, lon_begin, lat_end, lon_end, chkExcludeWater.Checked);
 			Jobs.AddRange(range);
 		}
@@ -317,17 +316,17 @@ namespace EvviRex.scenProc.BatchRunner
 		/// </summary>
 		private void AddNumberJob()
 		{
-			int num = Convert.ToInt32(txtMinNum.Value);
-			int num2 = Convert.ToInt32(txtMaxNum.Value);
-			for (int i = num; i <= num2; i++)
+			int min = Convert.ToInt32(txtMinNum.Value);
+			int max = Convert.ToInt32(txtMaxNum.Value);
+			for (int i = min; i <= max; i++)
 			{
-				string item = $"{txtPrefix.Text}{i}{txtSuffix.Text}";
-				Job item2 = new Job
+				string variable = $"{txtPrefix.Text}{i}{txtSuffix.Text}";
+				Job job = new Job
 				{
 					Script = txtSPCFile.Text
 				};
-				item2.UserVariables.Add(item);
-				Jobs.Add(item2);
+				job.UserVariables.Add(variable);
+				Jobs.Add(job);
 			}
 		}
 
