@@ -1686,20 +1686,20 @@ namespace EvviRex.Object.DataModel
 
 		public void CorrectAttachPointOrientationFs(bool flip)
 		{
-			foreach (var obj in AttachedObjectList)
-				if (obj is not AttachedPlatform)
+			foreach (var attachedObject in AttachedObjectList)
+				if (attachedObject is not AttachedPlatform)
 				{
 					var newNode = new SceneGraphNode();
-					newNode.TransformItems.AddRange(obj.TransformItems);
-					obj.Parent!.AddChild(newNode);
-					obj.Parent.RemoveChild(obj);
-					newNode.AddChild(obj);
-					obj.TransformItems.Clear();
+					newNode.TransformItems.AddRange(attachedObject.TransformItems);
+					attachedObject.Parent!.AddChild(newNode);
+					attachedObject.Parent.RemoveChild(attachedObject);
+					newNode.AddChild(attachedObject);
+					attachedObject.TransformItems.Clear();
 					var trans = new Transformation();
 					// This is a fixed 90 degree rotation about X; flip chooses the direction, and
 					// the object's original transforms move to the new parent node.
 					trans.SetRotation(1, 0, 0, 0, 0, (flip ? 1 : -1), 0, (flip ? -1 : 1), 0);
-					obj.TransformItems.Add(trans);
+					attachedObject.TransformItems.Add(trans);
 				}
 		}
 

@@ -235,15 +235,15 @@ public class SceneGraphNode
     }
 
     /// <summary>
-    /// A cast of -1 means any animation type.
+    /// AnimationType.Any (-1) means any animation type.
     /// </summary>
-    public bool HasAnimation(AnimationType animationType = (AnimationType)(-1))
+    public bool HasAnimation(AnimationType animationType = AnimationType.Any)
     {
         foreach (var transform in TransformItems)
         {
             if (transform is Animation animation)
             {
-                if (animationType == (AnimationType)(-1) || animation.Type == animationType)
+                if (animationType == AnimationType.Any || animation.Type == animationType)
                 {
                     return true;
                 }
