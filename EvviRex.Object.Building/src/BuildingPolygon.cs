@@ -293,11 +293,11 @@ namespace EvviRex.Object.Building
                 {
                     Edge edge = GetEdge(i);
                     Vector3D direction = GetEdge(i).Line.Direction.Normalize();
-                    Vector3D vector =
+                    Vector3D gableStart =
                         edge.StartVertex.Coor + r2 * direction * edge.Line.Length;
-                    Vector3D vector2 = vector + r1 * direction * edge.Line.Length;
-                    SplitEdge(i, vector);
-                    SplitEdge(i + 1, vector2);
+                    Vector3D gableEnd = gableStart + r1 * direction * edge.Line.Length;
+                    SplitEdge(i, gableStart);
+                    SplitEdge(i + 1, gableEnd);
                     // The middle segment of the three pieces receives the gable.
                     GetEdgeProperties(i + 1)!.Gable = gableMode;
                 }

@@ -29,14 +29,14 @@ namespace EvviRex.Object.Building
             mappingZoneX.RestrictTextureSize(width);
             // Allowed length counts valid left edges, which span at most 1 - width. Example: width
             // 0.25 and allowed 0.6 gives 0.8.
-            double num = mappingZoneX.GetAllowedLength();
-            double val = 1.0 - width;
+            double allowedLength = mappingZoneX.GetAllowedLength();
+            double startRange = 1.0 - width;
             // A width of 1 or more leaves only the start 0 (the zone is then not restricted).
-            if (val <= 0.0)
+            if (startRange <= 0.0)
             {
                 return mappingZoneX.IsAllowed(0f, width) ? 1.0 : 0.0;
             }
-            return Math.Min(1.0, num / val);
+            return Math.Min(1.0, allowedLength / startRange);
         }
         private double GetMappingPercentageGableNoSemantics(float width, float height)
         {

@@ -20,49 +20,49 @@ namespace EvviRex.Object.Building
         /// </summary>
         private void CreateParapetsRoof(Polygon polygon, double baseHeight, double wallHeight, double wallDepth, double wallWidth, BuildingTextureType wallTextureType)
         {
-            Polygon polygon2 = polygon.Clone();
+            Polygon innerPolygon = polygon.Clone();
             if (wallWidth > 0.0)
             {
                 // The buffer is inward by wallWidth. With a width of zero or less, the inner walls
                 // and roof reuse a clone of the outline.
-                polygon2 = new BufferPolygon().AddBuffer(polygon, 0.0 - wallWidth);
-                BooleanOperator booleanOperator = new BooleanOperator(polygon, polygon2);
-                foreach (Polygon polygon3 in booleanOperator.AminusB)
+                innerPolygon = new BufferPolygon().AddBuffer(polygon, -wallWidth);
+                BooleanOperator booleanOperator = new BooleanOperator(polygon, innerPolygon);
+                foreach (Polygon ringPolygon in booleanOperator.AminusB)
                 {
-                    AddRoof(polygon3, baseHeight + wallHeight, wallTextureType);
+                    AddRoof(ringPolygon, baseHeight + wallHeight, wallTextureType);
                 }
             }
             AddWalls(polygon, baseHeight, baseHeight + wallHeight, wallTextureType, flip: false);
-            AddWalls(polygon2, baseHeight + wallHeight - wallDepth, baseHeight + wallHeight, wallTextureType, flip: true);
-            AddRoof(polygon2, baseHeight + wallHeight - wallDepth, BuildingTextureType.Roof);
+            AddWalls(innerPolygon, baseHeight + wallHeight - wallDepth, baseHeight + wallHeight, wallTextureType, flip: true);
+            AddRoof(innerPolygon, baseHeight + wallHeight - wallDepth, BuildingTextureType.Roof);
         }
         private void AddWalls(Polygon polygon, double heightBottom, double heightTop,
                 BuildingTextureType textureType, bool flip)
         {
             // Any type other than Wall uses the roof texture.
             BuildingTexture texture = (textureType == BuildingTextureType.Wall) ? WallTexture : RoofTexture;
-            Polygon polygon2 = WallGeometryUtils.SplitFootprintByMaximumLength(polygon, texture);
-            for (int i = 0; i < polygon2.NumberOfVertices; i++)
+            Polygon splitFootprint = WallGeometryUtils.SplitFootprintByMaximumLength(polygon, texture);
+            for (int i = 0; i < splitFootprint.NumberOfVertices; i++)
             {
-                Polygon polygon3 = WallGeometryUtils.ConstructWallPolygon(polygon2.GetEdge(i), heightBottom, heightTop);
+                Polygon wallPolygon = WallGeometryUtils.ConstructWallPolygon(splitFootprint.GetEdge(i), heightBottom, heightTop);
                 if (flip)
                 {
-                    polygon3.FlipPolygon();
+                    wallPolygon.FlipPolygon();
                 }
                 if (texture != null)
                 {
-                    TextureMapperWall textureMapperWall = new TextureMapperWall([polygon3], texture);
+                    TextureMapperWall textureMapperWall = new TextureMapperWall([wallPolygon], texture);
                     // Parapet walls always map with no semantics, so no windows or doors land on
                     // them.
                     textureMapperWall.GenerateTextureMapping(WallGeometryUtils.ToTextureMappingMode(MappingPreference.NoSemantics));
                 }
                 if (textureType == BuildingTextureType.Wall)
                 {
-                    AddWallPolygon(polygon3);
+                    AddWallPolygon(wallPolygon);
                 }
                 else
                 {
-                    AddRoofPolygon(polygon3);
+                    AddRoofPolygon(wallPolygon);
                 }
             }
         }
