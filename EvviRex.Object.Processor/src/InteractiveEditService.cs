@@ -159,9 +159,9 @@ namespace EvviRex.Object.Processor
                 Transformation totalTransToNode1 = _objectModel.RootNode.GetTotalTransformation(selectedNode1.Parent, _currentTime, ignoreAnimations: true);
                 Transformation transformation = totalTransToParent.Multiply(totalTransToNode1);
                 transformation.SetTranslation(0.0, 0.0, 0.0);
-                Vector3D vector3D1 = transformation.Apply(offset);
-                if (selectedNode1.TransformItems[0] is Transformation transformation1)
-                    transformation1.SetTranslation(vector3D1);
+                Vector3D localOffset = transformation.Apply(offset);
+                if (selectedNode1.TransformItems[0] is Transformation nodeTransformation)
+                    nodeTransformation.SetTranslation(localOffset);
             }
             RaiseObjectChanged("Node moved", ObjectChangeLevel.MinorChangeNoUndo);
         }
@@ -249,7 +249,7 @@ namespace EvviRex.Object.Processor
         /// </summary>
         private void AddNewLight(double x, double y, double z)
         {
-            AttachedLight nal = new AttachedLight(default(LightType))
+            AttachedLight nal = new AttachedLight(LightType.Point)
             {
                 Position = new Vector3D(x, y, z),
                 Type = LightType.Spot,

@@ -112,29 +112,29 @@ namespace EvviRex.Object.Processor
 
         private TextureImage? GetTextureImage(TextureType textureType, Material material)
         {
-            MaterialConverterTexture textureInfo0 = this._toProfile.GetTexture(textureType);
-            Dictionary<TextureChannel, MaterialConverterContentInfo> dictionary1 = this._fromProfile.GetContentInformation(textureInfo0, material);
-            Dictionary<TextureChannel, ITextureImage> dictionary2 = new Dictionary<TextureChannel, ITextureImage>();
-            Dictionary<TextureChannel, TextureSize> dictionary3 = new Dictionary<TextureChannel, TextureSize>();
-            foreach (TextureChannel key1 in Enum.GetValues<TextureChannel>())
+            MaterialConverterTexture targetTexture = this._toProfile.GetTexture(textureType);
+            Dictionary<TextureChannel, MaterialConverterContentInfo> contentInfo = this._fromProfile.GetContentInformation(targetTexture, material);
+            Dictionary<TextureChannel, ITextureImage> sourceImages = new Dictionary<TextureChannel, ITextureImage>();
+            Dictionary<TextureChannel, TextureSize> sourceSizes = new Dictionary<TextureChannel, TextureSize>();
+            foreach (TextureChannel targetChannel in Enum.GetValues<TextureChannel>())
             {
-                TextureType? type = dictionary1[key1].Type;
+                TextureType? type = contentInfo[targetChannel].Type;
                 if (type.HasValue && material.HasTexture(type.Value))
                 {
                     string texture = material.GetTexture(type.Value);
                     ITextureImage textureImage = this._textureCache.GetTextureImage(texture, this._objectModel!.FilePath, this._objectModel.ActiveLivery);
                     if (textureImage != null)
                     {
-                        byte[] channelBytes = textureImage.GetChannelBytes(dictionary1[key1].Channel.Value);
+                        byte[] channelBytes = textureImage.GetChannelBytes(contentInfo[targetChannel].Channel.Value);
                         byte min = channelBytes.Min<byte>();
                         byte max = channelBytes.Max<byte>();
                         // A source channel that is one flat value equal to the target's fallback
                         // adds nothing and is dropped. If every channel is dropped, no texture is
                         // produced.
-                        if ((int)min != (int)max || min != textureInfo0.GetChannel(key1).FallbackValue)
+                        if (min != max || min != targetTexture.GetChannel(targetChannel).FallbackValue)
                         {
-                            dictionary3.Add(key1, new TextureSize(textureImage.Width, textureImage.Height));
-                            dictionary2.Add(key1, textureImage);
+                            sourceSizes.Add(targetChannel, new TextureSize(textureImage.Width, textureImage.Height));
+                            sourceImages.Add(targetChannel, textureImage);
                         }
                     }
                 }
@@ -143,31 +143,31 @@ namespace EvviRex.Object.Processor
             // are resized to match. For example, 512x1024 and 1024x256 give 1024x1024.
             int width = 0;
             int height = 0;
-            foreach (TextureSize textureSize in dictionary3.Values)
+            foreach (TextureSize textureSize in sourceSizes.Values)
             {
                 width = Math.Max(width, textureSize.Width);
                 height = Math.Max(height, textureSize.Height);
             }
             if (width == 0 || height == 0)
-                return (TextureImage)null;
-            TextureImage textureImage1 = new TextureImage(width, height);
-            foreach (TextureChannel key2 in Enum.GetValues<TextureChannel>())
+                return null;
+            TextureImage combined = new TextureImage(width, height);
+            foreach (TextureChannel targetChannel in Enum.GetValues<TextureChannel>())
             {
-                TextureChannel? channel = dictionary1[key2].Channel;
-                if (dictionary3.ContainsKey(key2))
+                TextureChannel? channel = contentInfo[targetChannel].Channel;
+                if (sourceSizes.ContainsKey(targetChannel))
                 {
-                    ITextureImage textureImage = dictionary2[key2];
+                    ITextureImage textureImage = sourceImages[targetChannel];
                     if (textureImage.Width != width || textureImage.Height != height)
                         textureImage = textureImage.Resize(width, height, 0);
-                    if (dictionary1[key2].Invert != textureInfo0.GetChannel(key2).Invert)
+                    if (contentInfo[targetChannel].Invert != targetTexture.GetChannel(targetChannel).Invert)
                         textureImage.InvertChannel(channel.Value);
                     byte[] channelBytes = textureImage.GetChannelBytes(channel.Value);
-                    textureImage1.SetChannel(key2, channelBytes, false);
+                    combined.SetChannel(targetChannel, channelBytes, false);
                 }
                 else
-                    textureImage1.SetChannel(key2, dictionary1[key2].FixedValue);
+                    combined.SetChannel(targetChannel, contentInfo[targetChannel].FixedValue);
             }
-            return textureImage1;
+            return combined;
         }
 
         /// <summary>
