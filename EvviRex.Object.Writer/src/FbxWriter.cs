@@ -596,8 +596,7 @@ namespace EvviRex.Object.Writer
         /// </summary>
         private static bool NeedToExport(int lod, int highestLod)
         {
-            bool result = !ObjectWriterSettings.Default.ExportHighestLOD || (lod == -1 || lod == highestLod);
-            return result;
+            return !ObjectWriterSettings.Default.ExportHighestLOD || (lod == -1 || lod == highestLod);
         }
 
         private void WriteConnections(ObjectModel obj)

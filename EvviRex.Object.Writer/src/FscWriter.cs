@@ -317,11 +317,11 @@ public class FscWriter : ObjectWriter
     /// <returns>The number of parts with the given LOD.</returns>
     private int CountNumberOfParts(int lod)
     {
-        var num = 0;
+        var count = 0;
         foreach (var part in _objectModel.ModelPartList)
             if (part.Lod == lod && part.NumberOfTriangles > 0)
-                num++;
-        return num;
+                count++;
+        return count;
     }
 
     /// <summary>
