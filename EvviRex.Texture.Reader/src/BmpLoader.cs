@@ -236,14 +236,14 @@ public class BmpLoader : ITextureFormatReader
         for (var y = 0; y < height; y++)
         for (var x = 0; x < width; x++)
         {
-            var num = bmpReader.ReadUInt16();
-            var b = (byte)((num & bmpHeader.MaskB) << Math.Abs(bshift));
-            var g = (byte)((num & bmpHeader.MaskG) >> gshift);
-            var r = (byte)((num & bmpHeader.MaskR) >> rShift);
+            var pixel = bmpReader.ReadUInt16();
+            var b = (byte)((pixel & bmpHeader.MaskB) << Math.Abs(bshift));
+            var g = (byte)((pixel & bmpHeader.MaskG) >> gshift);
+            var r = (byte)((pixel & bmpHeader.MaskR) >> rShift);
             byte a = 255;
             if (extra > 0)
             {
-                a = (byte)((num & extra) >> eShift);
+                a = (byte)((pixel & extra) >> eShift);
                 a += (byte)((ushort)((ushort)~extra >> eShift) * a / (ushort)(extra >> eShift));
             }
 
