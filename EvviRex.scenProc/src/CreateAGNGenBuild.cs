@@ -208,11 +208,11 @@ namespace EvviRex.scenProc
                     if (len2wid > maxRatio)
                     {
                         // Split along X-axis
-                        int num = Convert.ToInt32(Math.Ceiling(len / (maxRatio * wid)));
-                        Vector3d stepX = (rotX - rotZero) / (double)num;
+                        int pieceCount = Convert.ToInt32(Math.Ceiling(len / (maxRatio * wid)));
+                        Vector3d stepX = (rotX - rotZero) / (double)pieceCount;
                         Vector3d stepY = (rotXY - rotZero);
 
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < pieceCount; i++)
                         {
                             Vector3d v0 = rotZero + (double)(i) * stepX;
                             Vector3d v1 = rotZero + (double)(i + 1) * stepX;
@@ -230,11 +230,11 @@ namespace EvviRex.scenProc
                     else if (len2wid < (1 / maxRatio))
                     {
                         // Split along Y-axis
-                        int num = Convert.ToInt32(Math.Ceiling(wid / (maxRatio * len)));
+                        int pieceCount = Convert.ToInt32(Math.Ceiling(wid / (maxRatio * len)));
                         Vector3d stepX = (rotX - rotZero);
-                        Vector3d stepY = (rotXY - rotZero) / (double)num;
+                        Vector3d stepY = (rotXY - rotZero) / (double)pieceCount;
 
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < pieceCount; i++)
                         {
                             Vector3d v0 = rotZero + (double)i * stepY;
                             Vector3d v1 = rotZero + (double)i * stepY + stepX;

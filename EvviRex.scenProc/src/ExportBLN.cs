@@ -97,25 +97,25 @@ a BLN file with the given base filename."; }
             }
             else if (feat is LineFeature)
             {
-                int num = feat.NumberOfVertices();
-                blnWriter.WriteLine(num + ",0");
+                int vertexCount = feat.NumberOfVertices();
+                blnWriter.WriteLine(vertexCount + ",0");
 
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < vertexCount; i++)
                 {
                     WriteVertex(feat.GetVertex(i));
                 }
             }
             else
             {
-                int num = feat.NumberOfVertices();
+                int vertexCount = feat.NumberOfVertices();
                 // The header gives the polygon's vertex count plus one, as the loop writes count+1
                 // vertices and repeats the first one at the end to close the ring; ImportBLN sees
                 // a closed ring as a polygon.
-                blnWriter.WriteLine((num + 1) + ",0");
+                blnWriter.WriteLine((vertexCount + 1) + ",0");
 
-                for (int i = 0; i < num + 1; i++)
+                for (int i = 0; i < vertexCount + 1; i++)
                 {
-                    WriteVertex(feat.GetVertex(i < num ? i : 0));
+                    WriteVertex(feat.GetVertex(i < vertexCount ? i : 0));
                 }
             }
         }

@@ -37,13 +37,13 @@ namespace EvviRex.scenProc
         /// </summary>
         public int GetNumSources()
         {
-            int num = 0;
+            int count = 0;
             foreach (ResampleSection sec in sections)
             {
                 if (sec is ResampleSource)
-                    num++;
+                    count++;
             }
-            return (num);
+            return (count);
         }
         #region Parsers
 
