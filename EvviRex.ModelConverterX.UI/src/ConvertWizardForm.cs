@@ -291,8 +291,7 @@ namespace EvviRex.ModelConverterX.UI {
 
         private string GetTextureFolder() {
             // This must match the "texture" folder that EnsureFoldersExist creates.
-            var s = txtOutputFolder.Text + "\\texture";
-            return s;
+            return txtOutputFolder.Text + "\\texture";
         }
 
         private void MinimizeTextureAmount() {
