@@ -554,7 +554,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 	/// </summary>
 	public Form1()
 	{
-		((Form)this).FormClosing += new FormClosingEventHandler(Form1_FormClosing);
+		this.FormClosing += new FormClosingEventHandler(Form1_FormClosing);
 		Load += Form1_Load;
 		TextureCache textureCache = new TextureCache(new AllTextureReader(), new DdsLoader(), new TextureSearcher());
 		reader = (AllObjectReader)new ObjectReaderFactory(new ObjectProcessorFactory(textureCache), textureCache).CreateAllReader();
@@ -616,202 +616,202 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		OpenFileDialog1 = new OpenFileDialog();
 		loadingCircle = new LoadingCircle();
 		StatusStrip1.SuspendLayout();
-		((Control)this).SuspendLayout();
-		((Control)Renderer3DControl1).Dock = DockStyle.Fill;
-		((Control)Renderer3DControl1).Location = new Point(0, 0);
-		((Control)Renderer3DControl1).Name = "Renderer3DControl1";
+		this.SuspendLayout();
+		Renderer3DControl1.Dock = DockStyle.Fill;
+		Renderer3DControl1.Location = new Point(0, 0);
+		Renderer3DControl1.Name = "Renderer3DControl1";
 		Renderer3DControl1.ShowToolbar = true;
-		((Control)Renderer3DControl1).Size = new Size(846, 529);
-		((Control)Renderer3DControl1).TabIndex = 0;
+		Renderer3DControl1.Size = new Size(846, 529);
+		Renderer3DControl1.TabIndex = 0;
 		StatusStrip1.Items.AddRange(new ToolStripItem[9]
 		{
-			(ToolStripItem)ToolStripStatusLabel1_SetColor,
-			(ToolStripItem)ToolStripStatusLabel2_LodCounter,
-			(ToolStripItem)ToolStripStatusLabel3_LodInfo,
-			(ToolStripItem)ToolStripStatusLabel4_TextureCounter,
-			(ToolStripItem)ToolStripStatusLabel5_TextureInfo,
-			(ToolStripItem)ToolStripSplitButton1_SetViewMode,
-			(ToolStripItem)ToolStripStatusLabel6_ModelInfo,
-			(ToolStripItem)ToolStripStatusLabel7_AboutViewer,
-			(ToolStripItem)ToolStripSplitButton2_Debug
+			ToolStripStatusLabel1_SetColor,
+			ToolStripStatusLabel2_LodCounter,
+			ToolStripStatusLabel3_LodInfo,
+			ToolStripStatusLabel4_TextureCounter,
+			ToolStripStatusLabel5_TextureInfo,
+			ToolStripSplitButton1_SetViewMode,
+			ToolStripStatusLabel6_ModelInfo,
+			ToolStripStatusLabel7_AboutViewer,
+			ToolStripSplitButton2_Debug
 		});
-		((Control)StatusStrip1).Location = new Point(0, 504);
-		((Control)StatusStrip1).Name = "StatusStrip1";
+		StatusStrip1.Location = new Point(0, 504);
+		StatusStrip1.Name = "StatusStrip1";
 		StatusStrip1.RenderMode = ToolStripRenderMode.ManagerRenderMode;
 		StatusStrip1.RightToLeft = RightToLeft.No;
 		StatusStrip1.ShowItemToolTips = true;
-		((Control)StatusStrip1).Size = new Size(846, 25);
-		((Control)StatusStrip1).TabIndex = 1;
-		((Control)StatusStrip1).Text = "StatusStrip1";
+		StatusStrip1.Size = new Size(846, 25);
+		StatusStrip1.TabIndex = 1;
+		StatusStrip1.Text = "StatusStrip1";
 		ToolStripStatusLabel1_SetColor.BorderSides = ToolStripStatusLabelBorderSides.All;
 		ToolStripStatusLabel1_SetColor.BorderStyle = Border3DStyle.Raised;
-		((ToolStripItem)ToolStripStatusLabel1_SetColor).Image = Resources.btn_ico_colorpicker;
-		((ToolStripItem)ToolStripStatusLabel1_SetColor).Name = "ToolStripStatusLabel1_SetColor";
-		((ToolStripItem)ToolStripStatusLabel1_SetColor).Size = new Size(75, 20);
-		((ToolStripItem)ToolStripStatusLabel1_SetColor).Text = "Set Color";
-		((ToolStripItem)ToolStripStatusLabel1_SetColor).ToolTipText = "Set the background color of the viewing area";
+		ToolStripStatusLabel1_SetColor.Image = Resources.btn_ico_colorpicker;
+		ToolStripStatusLabel1_SetColor.Name = "ToolStripStatusLabel1_SetColor";
+		ToolStripStatusLabel1_SetColor.Size = new Size(75, 20);
+		ToolStripStatusLabel1_SetColor.Text = "Set Color";
+		ToolStripStatusLabel1_SetColor.ToolTipText = "Set the background color of the viewing area";
 		ToolStripStatusLabel2_LodCounter.BorderSides = ToolStripStatusLabelBorderSides.All;
 		ToolStripStatusLabel2_LodCounter.BorderStyle = Border3DStyle.Sunken;
-		((ToolStripItem)ToolStripStatusLabel2_LodCounter).Name = "ToolStripStatusLabel2_LodCounter";
-		((ToolStripItem)ToolStripStatusLabel2_LodCounter).Size = new Size(48, 20);
-		((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = "0 LODs";
-		((ToolStripItem)ToolStripStatusLabel2_LodCounter).ToolTipText = "Total of LODs in this model";
+		ToolStripStatusLabel2_LodCounter.Name = "ToolStripStatusLabel2_LodCounter";
+		ToolStripStatusLabel2_LodCounter.Size = new Size(48, 20);
+		ToolStripStatusLabel2_LodCounter.Text = "0 LODs";
+		ToolStripStatusLabel2_LodCounter.ToolTipText = "Total of LODs in this model";
 		ToolStripStatusLabel3_LodInfo.BorderSides = ToolStripStatusLabelBorderSides.All;
 		ToolStripStatusLabel3_LodInfo.BorderStyle = Border3DStyle.Raised;
-		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Image = Resources.btn_ico_lodtxt;
-		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Name = "ToolStripStatusLabel3_LodInfo";
-		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Size = new Size(106, 20);
-		((ToolStripItem)ToolStripStatusLabel3_LodInfo).Text = "Show LOD Info";
-		((ToolStripItem)ToolStripStatusLabel3_LodInfo).ToolTipText = "Show details for all LODs in model";
+		ToolStripStatusLabel3_LodInfo.Image = Resources.btn_ico_lodtxt;
+		ToolStripStatusLabel3_LodInfo.Name = "ToolStripStatusLabel3_LodInfo";
+		ToolStripStatusLabel3_LodInfo.Size = new Size(106, 20);
+		ToolStripStatusLabel3_LodInfo.Text = "Show LOD Info";
+		ToolStripStatusLabel3_LodInfo.ToolTipText = "Show details for all LODs in model";
 		ToolStripStatusLabel4_TextureCounter.BorderSides = ToolStripStatusLabelBorderSides.All;
 		ToolStripStatusLabel4_TextureCounter.BorderStyle = Border3DStyle.Sunken;
-		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Name = "ToolStripStatusLabel4_TextureCounter";
-		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Size = new Size(64, 20);
-		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = "0 Textures";
-		((ToolStripItem)ToolStripStatusLabel4_TextureCounter).ToolTipText = "Total of textures used by this model";
+		ToolStripStatusLabel4_TextureCounter.Name = "ToolStripStatusLabel4_TextureCounter";
+		ToolStripStatusLabel4_TextureCounter.Size = new Size(64, 20);
+		ToolStripStatusLabel4_TextureCounter.Text = "0 Textures";
+		ToolStripStatusLabel4_TextureCounter.ToolTipText = "Total of textures used by this model";
 		ToolStripStatusLabel5_TextureInfo.BorderSides = ToolStripStatusLabelBorderSides.All;
 		ToolStripStatusLabel5_TextureInfo.BorderStyle = Border3DStyle.Raised;
-		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Image = Resources.btn_ico_texture2;
-		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Name = "ToolStripStatusLabel5_TextureInfo";
-		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Size = new Size(122, 20);
-		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).Text = "Show Texture Info";
-		((ToolStripItem)ToolStripStatusLabel5_TextureInfo).ToolTipText = "Show all textures used by this model";
+		ToolStripStatusLabel5_TextureInfo.Image = Resources.btn_ico_texture2;
+		ToolStripStatusLabel5_TextureInfo.Name = "ToolStripStatusLabel5_TextureInfo";
+		ToolStripStatusLabel5_TextureInfo.Size = new Size(122, 20);
+		ToolStripStatusLabel5_TextureInfo.Text = "Show Texture Info";
+		ToolStripStatusLabel5_TextureInfo.ToolTipText = "Show all textures used by this model";
 		ToolStripSplitButton1_SetViewMode.DropDownItems.AddRange(new ToolStripItem[7]
 		{
-			(ToolStripItem)FreeRotateToolStripMenuItem,
-			(ToolStripItem)FrontViewToolStripMenuItem,
-			(ToolStripItem)BackViewToolStripMenuItem,
-			(ToolStripItem)TopViewToolStripMenuItem,
-			(ToolStripItem)BottomViewToolStripMenuItem,
-			(ToolStripItem)LeftViewToolStripMenuItem,
-			(ToolStripItem)RightViewToolStripMenuItem
+			FreeRotateToolStripMenuItem,
+			FrontViewToolStripMenuItem,
+			BackViewToolStripMenuItem,
+			TopViewToolStripMenuItem,
+			BottomViewToolStripMenuItem,
+			LeftViewToolStripMenuItem,
+			RightViewToolStripMenuItem
 		});
-		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Image = Resources.btn_ico_view;
+		ToolStripSplitButton1_SetViewMode.Image = Resources.btn_ico_view;
 		ToolStripSplitButton1_SetViewMode.ImageAlign = ContentAlignment.MiddleLeft;
-		((ToolStripItem)ToolStripSplitButton1_SetViewMode).ImageTransparentColor = Color.Magenta;
-		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Name = "ToolStripSplitButton1_SetViewMode";
-		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Size = new Size(117, 23);
-		((ToolStripItem)ToolStripSplitButton1_SetViewMode).Text = "Set View Mode";
-		((ToolStripItem)ToolStripSplitButton1_SetViewMode).ToolTipText = "Set the view direction on the model";
-		((ToolStripItem)FreeRotateToolStripMenuItem).Image = Resources.btn_ico_freerotate;
-		((ToolStripItem)FreeRotateToolStripMenuItem).Name = "FreeRotateToolStripMenuItem";
-		((ToolStripItem)FreeRotateToolStripMenuItem).Size = new Size(142, 22);
-		((ToolStripItem)FreeRotateToolStripMenuItem).Text = "Free Rotate";
-		((ToolStripItem)FreeRotateToolStripMenuItem).ToolTipText = "Freely rotate the model";
-		((ToolStripItem)FrontViewToolStripMenuItem).Image = Resources.btn_ico_front;
-		((ToolStripItem)FrontViewToolStripMenuItem).Name = "FrontViewToolStripMenuItem";
-		((ToolStripItem)FrontViewToolStripMenuItem).Size = new Size(142, 22);
-		((ToolStripItem)FrontViewToolStripMenuItem).Text = "Front View";
-		((ToolStripItem)FrontViewToolStripMenuItem).ToolTipText = "View from front";
-		((ToolStripItem)BackViewToolStripMenuItem).Image = Resources.btn_ico_back;
-		((ToolStripItem)BackViewToolStripMenuItem).Name = "BackViewToolStripMenuItem";
-		((ToolStripItem)BackViewToolStripMenuItem).Size = new Size(142, 22);
-		((ToolStripItem)BackViewToolStripMenuItem).Text = "Back View";
-		((ToolStripItem)BackViewToolStripMenuItem).ToolTipText = "View from back";
-		((ToolStripItem)TopViewToolStripMenuItem).Image = Resources.btn_ico_top;
-		((ToolStripItem)TopViewToolStripMenuItem).Name = "TopViewToolStripMenuItem";
-		((ToolStripItem)TopViewToolStripMenuItem).Size = new Size(142, 22);
-		((ToolStripItem)TopViewToolStripMenuItem).Text = "Top View";
-		((ToolStripItem)TopViewToolStripMenuItem).ToolTipText = "View from top";
-		((ToolStripItem)BottomViewToolStripMenuItem).Image = Resources.btn_ico_bottom;
-		((ToolStripItem)BottomViewToolStripMenuItem).Name = "BottomViewToolStripMenuItem";
-		((ToolStripItem)BottomViewToolStripMenuItem).Size = new Size(142, 22);
-		((ToolStripItem)BottomViewToolStripMenuItem).Text = "Bottom View";
-		((ToolStripItem)BottomViewToolStripMenuItem).ToolTipText = "View from bottom";
-		((ToolStripItem)LeftViewToolStripMenuItem).Image = Resources.btn_ico_left;
-		((ToolStripItem)LeftViewToolStripMenuItem).Name = "LeftViewToolStripMenuItem";
-		((ToolStripItem)LeftViewToolStripMenuItem).Size = new Size(142, 22);
-		((ToolStripItem)LeftViewToolStripMenuItem).Text = "Left View";
-		((ToolStripItem)LeftViewToolStripMenuItem).ToolTipText = "View from left";
-		((ToolStripItem)RightViewToolStripMenuItem).Image = Resources.btn_ico_right;
-		((ToolStripItem)RightViewToolStripMenuItem).Name = "RightViewToolStripMenuItem";
-		((ToolStripItem)RightViewToolStripMenuItem).Size = new Size(142, 22);
-		((ToolStripItem)RightViewToolStripMenuItem).Text = "Right View";
-		((ToolStripItem)RightViewToolStripMenuItem).ToolTipText = "View from right";
+		ToolStripSplitButton1_SetViewMode.ImageTransparentColor = Color.Magenta;
+		ToolStripSplitButton1_SetViewMode.Name = "ToolStripSplitButton1_SetViewMode";
+		ToolStripSplitButton1_SetViewMode.Size = new Size(117, 23);
+		ToolStripSplitButton1_SetViewMode.Text = "Set View Mode";
+		ToolStripSplitButton1_SetViewMode.ToolTipText = "Set the view direction on the model";
+		FreeRotateToolStripMenuItem.Image = Resources.btn_ico_freerotate;
+		FreeRotateToolStripMenuItem.Name = "FreeRotateToolStripMenuItem";
+		FreeRotateToolStripMenuItem.Size = new Size(142, 22);
+		FreeRotateToolStripMenuItem.Text = "Free Rotate";
+		FreeRotateToolStripMenuItem.ToolTipText = "Freely rotate the model";
+		FrontViewToolStripMenuItem.Image = Resources.btn_ico_front;
+		FrontViewToolStripMenuItem.Name = "FrontViewToolStripMenuItem";
+		FrontViewToolStripMenuItem.Size = new Size(142, 22);
+		FrontViewToolStripMenuItem.Text = "Front View";
+		FrontViewToolStripMenuItem.ToolTipText = "View from front";
+		BackViewToolStripMenuItem.Image = Resources.btn_ico_back;
+		BackViewToolStripMenuItem.Name = "BackViewToolStripMenuItem";
+		BackViewToolStripMenuItem.Size = new Size(142, 22);
+		BackViewToolStripMenuItem.Text = "Back View";
+		BackViewToolStripMenuItem.ToolTipText = "View from back";
+		TopViewToolStripMenuItem.Image = Resources.btn_ico_top;
+		TopViewToolStripMenuItem.Name = "TopViewToolStripMenuItem";
+		TopViewToolStripMenuItem.Size = new Size(142, 22);
+		TopViewToolStripMenuItem.Text = "Top View";
+		TopViewToolStripMenuItem.ToolTipText = "View from top";
+		BottomViewToolStripMenuItem.Image = Resources.btn_ico_bottom;
+		BottomViewToolStripMenuItem.Name = "BottomViewToolStripMenuItem";
+		BottomViewToolStripMenuItem.Size = new Size(142, 22);
+		BottomViewToolStripMenuItem.Text = "Bottom View";
+		BottomViewToolStripMenuItem.ToolTipText = "View from bottom";
+		LeftViewToolStripMenuItem.Image = Resources.btn_ico_left;
+		LeftViewToolStripMenuItem.Name = "LeftViewToolStripMenuItem";
+		LeftViewToolStripMenuItem.Size = new Size(142, 22);
+		LeftViewToolStripMenuItem.Text = "Left View";
+		LeftViewToolStripMenuItem.ToolTipText = "View from left";
+		RightViewToolStripMenuItem.Image = Resources.btn_ico_right;
+		RightViewToolStripMenuItem.Name = "RightViewToolStripMenuItem";
+		RightViewToolStripMenuItem.Size = new Size(142, 22);
+		RightViewToolStripMenuItem.Text = "Right View";
+		RightViewToolStripMenuItem.ToolTipText = "View from right";
 		ToolStripStatusLabel6_ModelInfo.BorderSides = ToolStripStatusLabelBorderSides.All;
 		ToolStripStatusLabel6_ModelInfo.BorderStyle = Border3DStyle.Sunken;
-		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Name = "ToolStripStatusLabel6_ModelInfo";
-		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Size = new Size(163, 20);
+		ToolStripStatusLabel6_ModelInfo.Name = "ToolStripStatusLabel6_ModelInfo";
+		ToolStripStatusLabel6_ModelInfo.Size = new Size(163, 20);
 		ToolStripStatusLabel6_ModelInfo.Spring = true;
-		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = "no model";
-		((ToolStripItem)ToolStripStatusLabel6_ModelInfo).ToolTipText = "Currently loaded model name";
+		ToolStripStatusLabel6_ModelInfo.Text = "no model";
+		ToolStripStatusLabel6_ModelInfo.ToolTipText = "Currently loaded model name";
 		ToolStripStatusLabel7_AboutViewer.BorderSides = ToolStripStatusLabelBorderSides.All;
 		ToolStripStatusLabel7_AboutViewer.BorderStyle = Border3DStyle.Raised;
-		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Image = Resources.btn_ico_about;
-		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Name = "ToolStripStatusLabel7_AboutViewer";
-		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Size = new Size(60, 20);
-		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).Text = "About";
-		((ToolStripItem)ToolStripStatusLabel7_AboutViewer).ToolTipText = "About the model viewer";
+		ToolStripStatusLabel7_AboutViewer.Image = Resources.btn_ico_about;
+		ToolStripStatusLabel7_AboutViewer.Name = "ToolStripStatusLabel7_AboutViewer";
+		ToolStripStatusLabel7_AboutViewer.Size = new Size(60, 20);
+		ToolStripStatusLabel7_AboutViewer.Text = "About";
+		ToolStripStatusLabel7_AboutViewer.ToolTipText = "About the model viewer";
 		ToolStripSplitButton2_Debug.DisplayStyle = ToolStripItemDisplayStyle.Text;
 		ToolStripSplitButton2_Debug.DropDownItems.AddRange(new ToolStripItem[2]
 		{
-			(ToolStripItem)TestTextureToolStripMenuItem,
-			(ToolStripItem)LoadMDLToolStripMenuItem
+			TestTextureToolStripMenuItem,
+			LoadMDLToolStripMenuItem
 		});
-		((ToolStripItem)ToolStripSplitButton2_Debug).Image = (Image)resources.GetObject("ToolStripSplitButton2_Debug.Image");
-		((ToolStripItem)ToolStripSplitButton2_Debug).ImageTransparentColor = Color.Magenta;
-		((ToolStripItem)ToolStripSplitButton2_Debug).Name = "ToolStripSplitButton2_Debug";
-		((ToolStripItem)ToolStripSplitButton2_Debug).Size = new Size(45, 23);
-		((ToolStripItem)ToolStripSplitButton2_Debug).Text = "Test";
-		((ToolStripItem)ToolStripSplitButton2_Debug).Visible = false;
-		((ToolStripItem)TestTextureToolStripMenuItem).Name = "TestTextureToolStripMenuItem";
-		((ToolStripItem)TestTextureToolStripMenuItem).Size = new Size(152, 22);
-		((ToolStripItem)TestTextureToolStripMenuItem).Text = "Test Texture";
-		((ToolStripItem)LoadMDLToolStripMenuItem).Name = "LoadMDLToolStripMenuItem";
-		((ToolStripItem)LoadMDLToolStripMenuItem).Size = new Size(152, 22);
-		((ToolStripItem)LoadMDLToolStripMenuItem).Text = "Load MDL";
-		((ToolStripControlHost)loadingCircleToolStripMenuItem1).BackColor = Color.Transparent;
-		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).AccessibleName = "loadingCircleToolStripMenuItem1";
+		ToolStripSplitButton2_Debug.Image = (Image)resources.GetObject("ToolStripSplitButton2_Debug.Image");
+		ToolStripSplitButton2_Debug.ImageTransparentColor = Color.Magenta;
+		ToolStripSplitButton2_Debug.Name = "ToolStripSplitButton2_Debug";
+		ToolStripSplitButton2_Debug.Size = new Size(45, 23);
+		ToolStripSplitButton2_Debug.Text = "Test";
+		ToolStripSplitButton2_Debug.Visible = false;
+		TestTextureToolStripMenuItem.Name = "TestTextureToolStripMenuItem";
+		TestTextureToolStripMenuItem.Size = new Size(152, 22);
+		TestTextureToolStripMenuItem.Text = "Test Texture";
+		LoadMDLToolStripMenuItem.Name = "LoadMDLToolStripMenuItem";
+		LoadMDLToolStripMenuItem.Size = new Size(152, 22);
+		LoadMDLToolStripMenuItem.Text = "Load MDL";
+		loadingCircleToolStripMenuItem1.BackColor = Color.Transparent;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.AccessibleName = "loadingCircleToolStripMenuItem1";
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = false;
-		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).BackColor = Color.Transparent;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.BackColor = Color.Transparent;
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.Color = Color.DarkGray;
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.InnerCircleRadius = 5;
-		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Location = new Point(0, 0);
-		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Name = "loadingCircleToolStripMenuItem1";
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.Location = new Point(0, 0);
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.Name = "loadingCircleToolStripMenuItem1";
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.NumberSpoke = 12;
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.OuterCircleRadius = 11;
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.RotationSpeed = 100;
-		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Size = new Size(26, 23);
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.Size = new Size(26, 23);
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.SpokeThickness = 2;
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.StylePreset = LoadingCircle.StylePresets.MacOSX;
-		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).TabIndex = 1;
-		((Control)loadingCircleToolStripMenuItem1.LoadingCircleControl).Visible = false;
-		((ToolStripItem)loadingCircleToolStripMenuItem1).Name = "loadingCircleToolStripMenuItem1";
-		((ToolStripControlHost)loadingCircleToolStripMenuItem1).Size = new Size(26, 23);
-		((ToolStripItem)loadingCircleToolStripMenuItem1).ToolTipText = "Loader Progress Animation";
-		((ToolStripItem)loadingCircleToolStripMenuItem1).Visible = false;
-		((ToolStripItem)OpenMDLToolStripMenuItem).Name = "OpenMDLToolStripMenuItem";
-		((ToolStripItem)OpenMDLToolStripMenuItem).Size = new Size(131, 22);
-		((ToolStripItem)OpenMDLToolStripMenuItem).Text = "Open MDL";
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.TabIndex = 1;
+		loadingCircleToolStripMenuItem1.LoadingCircleControl.Visible = false;
+		loadingCircleToolStripMenuItem1.Name = "loadingCircleToolStripMenuItem1";
+		loadingCircleToolStripMenuItem1.Size = new Size(26, 23);
+		loadingCircleToolStripMenuItem1.ToolTipText = "Loader Progress Animation";
+		loadingCircleToolStripMenuItem1.Visible = false;
+		OpenMDLToolStripMenuItem.Name = "OpenMDLToolStripMenuItem";
+		OpenMDLToolStripMenuItem.Size = new Size(131, 22);
+		OpenMDLToolStripMenuItem.Text = "Open MDL";
 		OpenFileDialog1.FileName = "OpenFileDialog1";
 		loadingCircle.Active = false;
-		((Control)loadingCircle).BackColor = Color.Transparent;
+		loadingCircle.BackColor = Color.Transparent;
 		loadingCircle.Color = Color.DarkGray;
-		((Control)loadingCircle).ForeColor = SystemColors.HotTrack;
+		loadingCircle.ForeColor = SystemColors.HotTrack;
 		loadingCircle.InnerCircleRadius = 5;
-		((Control)loadingCircle).Location = new Point(683, 75);
-		((Control)loadingCircle).Name = "loadingCircle";
+		loadingCircle.Location = new Point(683, 75);
+		loadingCircle.Name = "loadingCircle";
 		loadingCircle.NumberSpoke = 12;
 		loadingCircle.OuterCircleRadius = 11;
 		loadingCircle.RotationSpeed = 80;
-		((Control)loadingCircle).Size = new Size(151, 135);
+		loadingCircle.Size = new Size(151, 135);
 		loadingCircle.SpokeThickness = 2;
 		loadingCircle.StylePreset = LoadingCircle.StylePresets.MacOSX;
-		((Control)loadingCircle).TabIndex = 15;
-		((Control)loadingCircle).Text = "loadingCircle";
-		((ContainerControl)this).AutoScaleDimensions = new SizeF(6f, 13f);
-		((ContainerControl)this).AutoScaleMode = AutoScaleMode.Font;
-		((Form)this).ClientSize = new Size(846, 529);
-		((Control)this).Controls.Add(StatusStrip1);
-		((Control)this).Controls.Add(loadingCircle);
-		((Control)this).Controls.Add(Renderer3DControl1);
-		((Form)this).Icon = (Icon)resources.GetObject("$this.Icon");
-		((Control)this).Name = "Form1";
-		((Control)this).Text = "AI-Aircraft Editor Model Viewer";
+		loadingCircle.TabIndex = 15;
+		loadingCircle.Text = "loadingCircle";
+		this.AutoScaleDimensions = new SizeF(6f, 13f);
+		this.AutoScaleMode = AutoScaleMode.Font;
+		this.ClientSize = new Size(846, 529);
+		this.Controls.Add(StatusStrip1);
+		this.Controls.Add(loadingCircle);
+		this.Controls.Add(Renderer3DControl1);
+		this.Icon = (Icon)resources.GetObject("$this.Icon");
+		this.Name = "Form1";
+		this.Text = "AI-Aircraft Editor Model Viewer";
 		StatusStrip1.ResumeLayout(false);
 		StatusStrip1.PerformLayout();
-		((Control)this).ResumeLayout(false);
-		((Control)this).PerformLayout();
+		this.ResumeLayout(false);
+		this.PerformLayout();
 	}
 
 	/// <summary>
@@ -819,8 +819,8 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 	/// </summary>
 	private void Form1_FormClosing(object sender, FormClosingEventArgs e)
 	{
-		MySettingsProperty.Settings.WindowLocation = ((Control)this).Location;
-		MySettingsProperty.Settings.WindowSize = ((Control)this).Size;
+		MySettingsProperty.Settings.WindowLocation = this.Location;
+		MySettingsProperty.Settings.WindowSize = this.Size;
 	}
 
 	/// <summary>
@@ -833,8 +833,8 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		LoadWindowPosition();
 		if (CommandLineArgs.Count == 0)
 		{
-			((ToolStripItem)ToolStripSplitButton2_Debug).Visible = true;
-			((Control)loadingCircle).Visible = false;
+			ToolStripSplitButton2_Debug.Visible = true;
+			loadingCircle.Visible = false;
 			return;
 		}
 		if (CommandLineArgs.Count > 1)
@@ -844,7 +844,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		ThisObjectReader_AllObjectReader.Read(CommandLineArgs[0]);
 		loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = true;
 		loadingCircle.Active = true;
-		((Control)loadingCircle).Visible = true;
+		loadingCircle.Visible = true;
 	}
 
 	/// <summary>
@@ -865,14 +865,14 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		if (currentObject != null)
 		{
 			ObjectStatistics statistics = currentObject.GetStatistics();
-			((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = currentObject.Name + ".mdl";
-			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = currentObject.GetNumberOfLods() + " LODs";
-			((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = currentObject.TextureList.Count + " Textures";
+			ToolStripStatusLabel6_ModelInfo.Text = currentObject.Name + ".mdl";
+			ToolStripStatusLabel2_LodCounter.Text = currentObject.GetNumberOfLods() + " LODs";
+			ToolStripStatusLabel4_TextureCounter.Text = currentObject.TextureList.Count + " Textures";
 			// A non-null model ends the load that LoadMDLToolStripMenuItem_Click started, so both
 			// spinners stop here.
 			loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = false;
 			loadingCircle.Active = false;
-			((Control)loadingCircle).Visible = false;
+			loadingCircle.Visible = false;
 			// A null and an empty string both mean no pending livery.
 			if (!string.IsNullOrEmpty(LoadTexture))
 			{
@@ -889,7 +889,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 				}
 			}
 		}
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	/// <summary>
@@ -912,8 +912,8 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 		if (ColorDialog1.ShowDialog() == DialogResult.OK)
 		{
 			Renderer3DSettingsWrapper.BackgroundColor = ColorDialog1.Color;
-			((Control)loadingCircle).BackColor = Renderer3DSettingsWrapper.BackgroundColor;
-			((Control)Renderer3DControl1).Refresh();
+			loadingCircle.BackColor = Renderer3DSettingsWrapper.BackgroundColor;
+			Renderer3DControl1.Refresh();
 		}
 	}
 
@@ -981,43 +981,43 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 	private void FreeRotateToolStripMenuItem_Click(object sender, EventArgs e)
 	{
 		Renderer3DControl1.SetViewMode(ViewMode.FreeRotate);
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	private void FrontViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
 		Renderer3DControl1.SetViewMode(ViewMode.Front);
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	private void BackViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
 		Renderer3DControl1.SetViewMode(ViewMode.Back);
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	private void TopViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
 		Renderer3DControl1.SetViewMode(ViewMode.Top);
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	private void BottomViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
 		Renderer3DControl1.SetViewMode(ViewMode.Bottom);
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	private void LeftViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
 		Renderer3DControl1.SetViewMode(ViewMode.Left);
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	private void RightViewToolStripMenuItem_Click(object sender, EventArgs e)
 	{
 		Renderer3DControl1.SetViewMode(ViewMode.Right);
-		((Control)Renderer3DControl1).Refresh();
+		Renderer3DControl1.Refresh();
 	}
 
 	/// <summary>
@@ -1028,9 +1028,9 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 	{
 		if (OpenFileDialog1.ShowDialog() == DialogResult.OK)
 		{
-			((ToolStripItem)ToolStripStatusLabel2_LodCounter).Text = "0 LODs";
-			((ToolStripItem)ToolStripStatusLabel4_TextureCounter).Text = "0 Textures";
-			((ToolStripItem)ToolStripStatusLabel6_ModelInfo).Text = "no model";
+			ToolStripStatusLabel2_LodCounter.Text = "0 LODs";
+			ToolStripStatusLabel4_TextureCounter.Text = "0 Textures";
+			ToolStripStatusLabel6_ModelInfo.Text = "no model";
 			ObjectChanged objectChangedEvent = ObjectChangedEvent;
 			if (objectChangedEvent != null)
 			{
@@ -1043,7 +1043,7 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 			// non-null model arrives.
 			loadingCircleToolStripMenuItem1.LoadingCircleControl.Active = true;
 			loadingCircle.Active = true;
-			((Control)loadingCircle).Visible = true;
+			loadingCircle.Visible = true;
 		}
 	}
 
@@ -1089,9 +1089,9 @@ public partial class Form1 : Form, ITransmitObjectChanged, IReceiveObjectChanged
 			// both are ignored and the form keeps its default start position.
 			if (onScreen)
 			{
-				((Form)this).StartPosition = FormStartPosition.Manual;
-				((Control)this).Location = MySettingsProperty.Settings.WindowLocation;
-				((Control)this).Size = MySettingsProperty.Settings.WindowSize;
+				this.StartPosition = FormStartPosition.Manual;
+				this.Location = MySettingsProperty.Settings.WindowLocation;
+				this.Size = MySettingsProperty.Settings.WindowSize;
 			}
 		}
 	}
