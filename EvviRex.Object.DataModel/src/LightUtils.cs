@@ -56,7 +56,7 @@ public static class LightUtils
                     ancestorClears.Add(() => light.Parent.Parent.VisibilityCondition = string.Empty);
             }
 
-            if ((int)light.Category != 0 && removeVisCond)
+            if (light.Category != LightCategory.None && removeVisCond)
                 light.VisibilityCondition = string.Empty;
         }
         foreach (Action clear in ancestorClears)
