@@ -43,7 +43,7 @@ namespace EvviRex.Autogen
 
 			try
 			{
-				GetLODAndVariantFromFilename(tile, filename);
+				SetLODAndVariantFromFilename(tile, filename);
 
 				// The reader is ASCII, so ReadChars(n) consumes exactly n bytes. That is why the
 				// chunk sizes and texture lengths can be read as char counts.
@@ -86,7 +86,7 @@ namespace EvviRex.Autogen
 		/// "12an3.agn" gives LOD "12" and Variant 3. When the last character is not hex, Variant
 		/// keeps whatever AgnTile gives it by default.
 		/// </summary>
-		private static void GetLODAndVariantFromFilename(AgnTile tile, string filename)
+		private static void SetLODAndVariantFromFilename(AgnTile tile, string filename)
 		{
 			// Setting the LOD and Variant
 			string justfilename = Path.GetFileNameWithoutExtension(filename)

@@ -34,7 +34,7 @@ public class TerrainLod(double lon, double lat, double lonsize, double latsize)
     /// Quadrant digits: 0 top-left, 1 top-right, 2 bottom-left, 3 bottom-right. The cell halves
     /// first, then TopLeft shifts by the new half size.
     /// </summary>
-    private void GetLowerLOD(int lodNum)
+    private void DescendToQuadrant(int lodNum)
     {
         Size /= 2;
         if (lodNum > 1) TopLeft.Y -= Size.Y;
@@ -67,7 +67,7 @@ public class TerrainLod(double lon, double lat, double lonsize, double latsize)
 
         for (var i = 0; i < lodString.Length; i++)
             if (char.IsDigit(lodString, i))
-                lod.GetLowerLOD(Convert.ToInt32(lodString.Substring(i, 1)));
+                lod.DescendToQuadrant(Convert.ToInt32(lodString.Substring(i, 1)));
 
         return lod;
     }
@@ -80,7 +80,7 @@ public class TerrainLod(double lon, double lat, double lonsize, double latsize)
         {
             var quad = lod.GetQuadrant(pos);
             lod.Name += quad.ToString();
-            lod.GetLowerLOD(quad);
+            lod.DescendToQuadrant(quad);
         }
 
         return lod;
@@ -103,7 +103,7 @@ public class TerrainLod(double lon, double lat, double lonsize, double latsize)
         {
             var quad = reflod.GetQuadrant(center);
             reflod.Name += quad.ToString();
-            reflod.GetLowerLOD(quad);
+            reflod.DescendToQuadrant(quad);
             lod.Name = reflod.Name;
         }
 
