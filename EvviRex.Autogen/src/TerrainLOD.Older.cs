@@ -60,7 +60,7 @@ namespace EvviRex.Autogen
         /// Calculates the next lower LOD from the current one
         /// </summary>
         /// <param name="lodNum">The quadrant of the next LOD level that should be calculated</param>
-        private void GetLowerLOD(int lodNum)
+        private void DescendToQuadrant(int lodNum)
         {
             // Quadrants are numbered 0 top-left, 1 top-right, 2 bottom-left and 3 bottom-right. A
             // value above 1 moves to the lower half and an odd value to the right half. For
@@ -108,7 +108,7 @@ namespace EvviRex.Autogen
                 // Characters that are not digits are skipped. Only whether a digit is above 1 and
                 // whether it is odd matters, so '5' acts like '3'.
                 if (Char.IsDigit(lodString, index))
-                    lOD.GetLowerLOD(Convert.ToInt32(lodString.Substring(index, 1)));
+                    lOD.DescendToQuadrant(Convert.ToInt32(lodString.Substring(index, 1)));
             }
             return lOD;
         }
@@ -126,7 +126,7 @@ namespace EvviRex.Autogen
             {
                 int quadrant = lOD.GetQuadrant(pos);
                 lOD.Name += quadrant.ToString();
-                lOD.GetLowerLOD(quadrant);
+                lOD.DescendToQuadrant(quadrant);
             }
             return lOD;
         }
@@ -148,7 +148,7 @@ namespace EvviRex.Autogen
             {
                 int quadrant = lOD2.GetQuadrant(vector3d);
                 lOD2.Name += quadrant.ToString();
-                lOD2.GetLowerLOD(quadrant);
+                lOD2.DescendToQuadrant(quadrant);
                 lOD1.Name = lOD2.Name;
             }
             return lOD1;
