@@ -59,18 +59,18 @@ namespace EvviRex.Autogen
         /// <summary>
         /// Calculates the next lower LOD from the current one
         /// </summary>
-        /// <param name="lodNum">The quadrant of the next LOD level that should be calculated</param>
-        private void DescendToQuadrant(int lodNum)
+        /// <param name="quadrant">The quadrant of the next LOD level that should be calculated</param>
+        private void DescendToQuadrant(int quadrant)
         {
             // Quadrants are numbered 0 top-left, 1 top-right, 2 bottom-left and 3 bottom-right. A
             // value above 1 moves to the lower half and an odd value to the right half. For
             // example, quadrant 3 of the root gives a size of 240x180 and a top-left of (60,-90).
             Size /= 2;
-            if (lodNum > 1)
+            if (quadrant > 1)
             {
                 TopLeft.y -= Size.y;
             }
-            if (lodNum % 2 == 1)
+            if (quadrant % 2 == 1)
             {
                 TopLeft.x += Size.x;
             }

@@ -34,12 +34,12 @@ public class TerrainLod(double lon, double lat, double lonsize, double latsize)
     /// Quadrant digits: 0 top-left, 1 top-right, 2 bottom-left, 3 bottom-right. The cell halves
     /// first, then TopLeft shifts by the new half size.
     /// </summary>
-    private void DescendToQuadrant(int lodNum)
+    private void DescendToQuadrant(int quadrant)
     {
         Size /= 2;
-        if (lodNum > 1) TopLeft.Y -= Size.Y;
+        if (quadrant > 1) TopLeft.Y -= Size.Y;
 
-        if (lodNum % 2 == 1) TopLeft.X += Size.X;
+        if (quadrant % 2 == 1) TopLeft.X += Size.X;
     }
 
     private int GetQuadrant(Vector3D pos)

@@ -1812,16 +1812,14 @@ namespace EvviRex.Object.Reader
             //Normals might be ordered in a different way
             for (int normalFaceIndex = 0; normalFaceIndex < (_meshNormalIndexList != null ? _meshNormalIndexList.Count : 0); normalFaceIndex++)
             {
-                // Despite its name, this holds the untriangulated face, which is used only to find
-                // a vertex's slot within the face.
-                List<uint> triangulatedIndices = _meshIndexList[normalFaceIndex].ToList();
+                List<uint> faceIndices = _meshIndexList[normalFaceIndex].ToList();
                 uint[] faceNormalIndices = _meshNormalIndexList[normalFaceIndex];
                 int triangulatedIndexCount = 3 * (faceNormalIndices.Length - 2);
 
                 for (int j = 0; j < triangulatedIndexCount; j++)
                 {
                     uint vertexIndex = _meshTriangulatedIndexList[faceIndexCount + j];
-                    int index = triangulatedIndices.IndexOf(vertexIndex);
+                    int index = faceIndices.IndexOf(vertexIndex);
                     if (index != -1)
                     {
                         //This is the corresponding normal index
@@ -1915,14 +1913,14 @@ namespace EvviRex.Object.Reader
                 //Colors might be ordered in a different way
                 for (int colorFaceIndex = 0; colorFaceIndex < _meshColorIndexList.Count; colorFaceIndex++)
                 {
-                    List<uint> triangulatedIndices = _meshIndexList[colorFaceIndex].ToList();
+                    List<uint> faceIndices = _meshIndexList[colorFaceIndex].ToList();
                     uint[] faceColorIndices = _meshColorIndexList[colorFaceIndex];
                     int triangulatedIndexCount = 3 * (faceColorIndices.Length - 2);
 
                     for (int j = 0; j < triangulatedIndexCount; j++)
                     {
                         uint vertexIndex = _meshTriangulatedIndexList[faceIndexCount + j];
-                        int index = triangulatedIndices.IndexOf(vertexIndex);
+                        int index = faceIndices.IndexOf(vertexIndex);
                         if (index != -1)
                         {
                             //Original
