@@ -28,11 +28,15 @@ public class EmissivityMultiplication : BatchOperator
         {
             light.Strength *= LightStrengthFactor;
         }
+        var scaled = new List<Material>();
         foreach (ModelPart p in objectModel.ModelPartList)
         {
-            // Parts sharing a material scale that material once for each part.
-            if(string.IsNullOrEmpty(p.Material.EmissiveTexture) == false)
+            // A material shared by several parts is scaled once.
+            if(string.IsNullOrEmpty(p.Material.EmissiveTexture) == false && !scaled.Any(m => ReferenceEquals(m, p.Material)))
+            {
                 p.Material.EmissiveFactor *= EmissiveIntensityFactor;
+                scaled.Add(p.Material);
+            }
         }
     }
 }

@@ -129,7 +129,7 @@ public class ProcessorTests : IDisposable
             case QuadraticLodBatch: d.TriangleTarget = 70; break;
             case VertexClusterLodBatch: d.GridSize = 20.0; break;
             case FlatShade: part.SmoothShade(); break;
-            case EmissivityMultiplication: part.Material.EmissiveTexture = "wall.png"; part.Material.EmissiveFactor = 1.5; d.EmissiveIntensityFactor = 2.0; break;
+            case EmissivityMultiplication: part.Material.EmissiveTexture = "wall.png"; part.Material.EmissiveFactor = 1.5; d.EmissiveIntensityFactor = 2.0; ObjectModel.GetPart(model.RootNode, part.Material, 50); break;
             case AnimationFixer:
                 var animation = new Animation { Type = AnimationType.Rotation };
                 animation.AddKey(new AnimationKeyRotation(0, 0, 0, 0, 1));
