@@ -176,9 +176,9 @@ namespace EvviRex.ObjectEditor
                 case Season.AUTUMN:
                     return settings.AutumnTextureSuffix;
                 case Season.WINTER:
-                case Season.HARD_WINTER:
-                    return settings.WinterTextureSuffix;
                 case Season.WINTER_NO_SNOW:
+                    return settings.WinterTextureSuffix;
+                case Season.HARD_WINTER:
                     return settings.HardWinterTextureSuffix;
                 default:
                     // Any season not listed here throws, so a new Season value needs its own case.
