@@ -224,7 +224,7 @@ namespace EvviRex.ObjectEditor
                 // textures and attachments; fewer Show flags leave the image cell spanning rows
                 // that do not exist.
                 htmlFile.WriteLine("<td width=\"40%\" rowspan=\"6\" valign=\"top\"><img src=\"{0}\"></td>", 
-                    string.Format("{0}\\{1}_{2}.jpg", this.imageFolderRelative, obj.Name, obj.GUID));
+                    string.Format("{0}\\{1}_{2}.{3}", this.imageFolderRelative, obj.Name, obj.GUID, this.ImageFormat));
             }
             htmlFile.WriteLine("</tr>");
 
