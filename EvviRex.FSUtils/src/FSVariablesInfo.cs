@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace EvviRex.FSUtils {
@@ -63,12 +64,11 @@ namespace EvviRex.FSUtils {
 
                     nameList.Add(split[2]);
                     typeList.Add(split[3]);
-                    // These conversions use the current culture, so the decimal separator in the
-                    // table must suit it.
+                    // Decimals are read with a point, whatever the current culture.
                     defaultValueList.Add(Convert.ToInt32(split[4]));
-                    timeList.Add(Convert.ToDouble(split[5]));
-                    startAngleList.Add(Convert.ToDouble(split[6]));
-                    endAngleList.Add(Convert.ToDouble(split[7]));
+                    timeList.Add(Convert.ToDouble(split[5], CultureInfo.InvariantCulture));
+                    startAngleList.Add(Convert.ToDouble(split[6], CultureInfo.InvariantCulture));
+                    endAngleList.Add(Convert.ToDouble(split[7], CultureInfo.InvariantCulture));
                     if (split.Length > 8) {
                         descriptionList.Add(split[8]);
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace EvviRex.FSUtils
@@ -65,14 +66,12 @@ namespace EvviRex.FSUtils
                     _guidList.Add(elements[1] != "0" ? new Guid(elements[1]) : Guid.Empty);
                     _nameList.Add(elements[2]);
                     _typeList.Add(elements[3]);
-                    // Convert uses the current culture, so decimal numbers in the resource can
-                    // parse differently or fail on systems whose culture writes decimals another
-                    // way.
+                    // Decimals are read with a point, whatever the current culture.
                     _defaultValueList.Add(Convert.ToInt32(elements[4]));
-                    _timeList.Add(Convert.ToDouble(elements[5]));
-                    _startAngleList.Add(Convert.ToDouble(elements[6]));
-                    _endAngleList.Add(Convert.ToDouble(elements[7]));
-                    _scaleList.Add(Convert.ToDouble(elements[8]));
+                    _timeList.Add(Convert.ToDouble(elements[5], CultureInfo.InvariantCulture));
+                    _startAngleList.Add(Convert.ToDouble(elements[6], CultureInfo.InvariantCulture));
+                    _endAngleList.Add(Convert.ToDouble(elements[7], CultureInfo.InvariantCulture));
+                    _scaleList.Add(Convert.ToDouble(elements[8], CultureInfo.InvariantCulture));
                     _descriptionList.Add(elements.Length > 10 ? elements[10] : "");
                 }
             }
