@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Drawing;
 
@@ -131,6 +132,7 @@ namespace EvviRex.ObjectModel3D
             try
             {
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new MaterialTemplateBinder();
                 MaterialTemplateUser tmpl = (MaterialTemplateUser)formatter.Deserialize(stream);
                 stream.Close();
                 tmpl.UpdateOldNames();
@@ -196,6 +198,24 @@ namespace EvviRex.ObjectModel3D
                     info.SetValue(mat, o, null);
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// Lets a template file build only the types that templates hold: the template, its property
+    /// dictionary and the material property values.
+    /// </summary>
+    sealed class MaterialTemplateBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName, true);
+            if (type == typeof(MaterialTemplateUser) || type == typeof(Dictionary<string, object>) ||
+                type == typeof(KeyValuePair<string, object>) || type == EqualityComparer<string>.Default.GetType() ||
+                type == typeof(System.Drawing.Color) || type.IsPrimitive || type == typeof(string) ||
+                (type.IsEnum && type.Assembly == typeof(MaterialTemplateUser).Assembly))
+                return type;
+            throw new SerializationException("Type " + typeName + " is not allowed in a material template");
         }
     }
 }
