@@ -575,9 +575,9 @@ public class MobReader : ObjectReader
     {
         if (Path.GetExtension(filename.ToLower()) != ".mob") return false;
         BinaryReader streamReader = new(File.Open(filename, FileMode.Open));
-        char[] chars = streamReader.ReadChars(3);
+        string header = streamReader.ReadString();
         streamReader.Close();
-        return chars.SequenceEqual("MCX".ToCharArray());
+        return header == "MCX";
     }
 
     internal override void CleanUp()
