@@ -214,7 +214,7 @@ public class MobReader : ObjectReader
         int[]? p_joints = weightsFlag ? joints : null;
         float[]? p_tangents = weightsFlag ? tangents : null;
         float[]? p_weights = uvFlag ? weights : null;
-        ((MeshPart)(ModelPart)node).SetGeometry(faces, positions, normals, uv, p_uv2, p_joints, p_tangents, p_weights);
+        ((MeshPart)(ModelPart)node).SetGeometry(faces, positions, normals, uv, p_tangents, p_joints, p_uv2, p_weights);
     }
 
     /// <summary>

@@ -91,6 +91,21 @@ public class WriterTests : IDisposable
         Assert.Equal(24, Triangles(Read(reader, file)));
     }
 
+    /// <summary>A second UV set written to the program's own format reads back as that UV set.</summary>
+    [Fact]
+    public void MobKeepsTheSecondUvSet()
+    {
+        var model = new ObjectModel(UpAxis.RightHandedZUp, 100) { Name = "tri", FilePath = Path.Combine(_folder, "tri.mcx") };
+        float[] uv2 = [0.25f, 0.5f, 0.75f, 0.5f, 0.5f, 1];
+        model.GetPart(model.RootNode, new Material(1, 0, 0))!.SetGeometry([0, 1, 2], [0, 0, 0, 1, 0, 0, 0, 1, 0],
+            [0, 0, 1, 0, 0, 1, 0, 0, 1], [0, 0, 1, 0, 0, 1], newTexCoords2: uv2);
+        var file = Path.Combine(_folder, "tri.mob");
+        new AllObjectWriter(Factory, new Rethrow()).Write(model, file, ShortFormat.MOB, false);
+        var part = Read(ObjectReaderType.Mob, file).ObjectModelList.Single().ModelPartList.Single();
+        Assert.Equal(uv2, part.TextureCoordinate2Array);
+        Assert.Null(part.WeightArray);
+    }
+
     /// <summary>With the default settings the program's own reader gets the box back where it stood.</summary>
     [Theory]
     [InlineData(ShortFormat.AC3D, "box.ac", ObjectReaderType.Ac3d)]
