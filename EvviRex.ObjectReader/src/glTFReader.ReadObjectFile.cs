@@ -80,11 +80,11 @@ namespace EvviRex.ObjectReader
       var fullForeground = new ASTFO3.FullForeground();
       
       var objectName = Path.GetFileNameWithoutExtension(filename);
-      string sFile = File.ReadAllText(Path.Combine(Path.GetDirectoryName(filename), "..", "..", "..", "04_Projects/Opf/" + objectName + ".opf"));
 
       //Check existence of the file
       if (File.Exists( filename ))
       {
+        string sFile = File.ReadAllText(filename);
         #region parse gltf
 
         dynamic modelOne = JObject.Parse(sFile);
