@@ -217,6 +217,7 @@ namespace EvviRex.ObjectWriter {
     }
 
     private void writeVertex(ModelPart p, Transformation t) {
+      p.ApplyTransformationToModelPart(t);
       var arr = p.PositionArray;
       // Object Chunk: VERTEXARRAY
       m3dsFile.Write((short)0x4110);
