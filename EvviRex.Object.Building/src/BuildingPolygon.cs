@@ -325,7 +325,7 @@ namespace EvviRex.Object.Building
                 SplitEdge(edgeBefore, splitPosition);
                 // The split moves indices, so the wrap cases at the first and last edge are
                 // handled separately.
-                GetEdgeProperties(isFirst ? NumberOfVertices - 1 : longestIndex)!.Gable = GableMode.FullGable;
+                GetEdgeProperties(isFirst ? NumberOfVertices - 1 : longestIndex)!.Gable = gableMode;
             }
             else
             {

@@ -64,6 +64,21 @@ public class BuildingTests : IDisposable
         Assert.True(model.ModelPartList.Sum(p => p.NumberOfTriangles) > plain.ModelPartList.Sum(p => p.NumberOfTriangles));
     }
 
+    [Theory]
+    [InlineData(new double[] { 0, 0, 20, 0, 20, 5, 8, 5, 8, 12, 0, 12 })]   // edge before the longest is longer
+    [InlineData(new double[] { 0, 0, 20, 0, 20, 12, 12, 12, 12, 5, 0, 5 })] // edge after the longest is longer
+    public void ExtraLShapeGableGetsTheRequestedMode(double[] xy)
+    {
+        var polygon = new Polygon();
+        for (int i = 0; i < xy.Length; i += 2)
+            polygon.AddVertex(new Vertex(xy[i], xy[i + 1], 0));
+        var building = new BuildingPolygon(polygon) { RoofType = RoofType.Mansard };
+
+        building.ModifyFootprint(FootprintModification.ExtraGableLShape, GableMode.HalfGable);
+
+        Assert.Contains(building.GetEdgeProperties(), p => p.Gable == GableMode.HalfGable);
+    }
+
     [Fact]
     public void ChimneyOnANarrowFlatRoofIsLeftOut()
     {
