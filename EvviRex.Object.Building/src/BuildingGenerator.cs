@@ -106,12 +106,11 @@ namespace EvviRex.Object.Building
                         AddGeometryToObjectModel(roofSkeletonGenerator);
                         break;
                 }
-
-                // Features are added after each polygon's roof so that the roof height provider
-                // can see roofs already in the model; every feature is added again for each
-                // polygon.
-                AddFeatures();
             }
+
+            // Features are added once, after every polygon's roof, so that the roof height
+            // provider can see all roofs in the model.
+            AddFeatures();
 
             return FinishObjectModel();
         }

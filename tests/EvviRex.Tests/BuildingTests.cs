@@ -16,14 +16,14 @@ public class BuildingTests : IDisposable
 
     public void Dispose() => Directory.Delete(_dir, true);
 
-    /// <summary>A 10 x 20 m footprint, 5 m high.</summary>
-    private static BuildingPolygon Footprint(RoofType roof)
+    /// <summary>A 10 x 20 m footprint, 5 m high, starting x m along the X axis.</summary>
+    private static BuildingPolygon Footprint(RoofType roof, double x = 0)
     {
         var polygon = new Polygon();
-        polygon.AddVertex(new Vertex(0, 0, 0));
-        polygon.AddVertex(new Vertex(10, 0, 0));
-        polygon.AddVertex(new Vertex(10, 20, 0));
-        polygon.AddVertex(new Vertex(0, 20, 0));
+        polygon.AddVertex(new Vertex(x, 0, 0));
+        polygon.AddVertex(new Vertex(x + 10, 0, 0));
+        polygon.AddVertex(new Vertex(x + 10, 20, 0));
+        polygon.AddVertex(new Vertex(x, 20, 0));
         return new BuildingPolygon(polygon) { Height = 5, RoofType = roof };
     }
 
@@ -62,6 +62,23 @@ public class BuildingTests : IDisposable
         var model = new BuildingGenerator().CreateBuilding(definition);
 
         Assert.True(model.ModelPartList.Sum(p => p.NumberOfTriangles) > plain.ModelPartList.Sum(p => p.NumberOfTriangles));
+    }
+
+    [Fact]
+    public void AChimneyIsBuiltOnceOnABuildingOfTwoPolygons()
+    {
+        var chimney = new ChimneyPlacer().PlaceChimney(Footprint(RoofType.Flat));
+        int Triangles(bool twoPolygons, bool withChimney)
+        {
+            var definition = new BuildingDefinition(Footprint(RoofType.Flat));
+            if (twoPolygons)
+                definition.AddPolygon(Footprint(RoofType.Flat, 30));
+            if (withChimney)
+                definition.AddFeature(chimney);
+            return new BuildingGenerator().CreateBuilding(definition).ModelPartList.Sum(p => p.NumberOfTriangles);
+        }
+
+        Assert.Equal(Triangles(false, true) - Triangles(false, false), Triangles(true, true) - Triangles(true, false));
     }
 
     [Theory]
