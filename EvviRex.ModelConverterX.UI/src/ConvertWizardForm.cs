@@ -80,47 +80,47 @@ namespace EvviRex.ModelConverterX.UI {
         private void SetupOptions() {
             if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FSX &&
                 Directory.Exists(FsUtilsSettingsWrapper.FsxPath)) {
-                optFSX.Enabled = true;
+                optFSX.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.FsxPath + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3D &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3DPath)) {
-                optP3Dv1.Enabled = true;
+                optP3Dv1.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3DPath + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv2 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv2Path)) {
-                optP3Dv2.Enabled = true;
+                optP3Dv2.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv2Path + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv3 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv3Path)) {
-                optP3Dv3.Enabled = true;
+                optP3Dv3.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv3Path + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv4 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv4Path)) {
-                optP3Dv4.Enabled = true;
+                optP3Dv4.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv4Path + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv44 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv4Path)) {
-                optP3Dv44.Enabled = true;
+                optP3Dv44.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv4Path + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv5 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv5Path)) {
-                optP3Dv44.Enabled = true;
+                optP3Dv44.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv5Path + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.Prepar3Dv6 &&
                      Directory.Exists(FsUtilsSettingsWrapper.P3Dv6Path)) {
-                optP3Dv44.Enabled = true;
+                optP3Dv44.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.P3Dv6Path + "\\Addon scenery";
             }
             else if (FsUtilsSettingsWrapper.PreferredFsVersion == FsVersion.FS2004 &&
                      Directory.Exists(FsUtilsSettingsWrapper.Fs2004Path)) {
-                optFS2004.Enabled = true;
+                optFS2004.Checked = true;
                 txtOutputFolder.Text = FsUtilsSettingsWrapper.Fs2004Path + "\\Addon scenery";
             }
             // A last-used folder that still exists replaces the simulator default. Trim is applied

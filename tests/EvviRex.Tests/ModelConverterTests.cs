@@ -294,6 +294,24 @@ public class ModelConverterTests : IDisposable
     }
 
     [Fact]
+    public void ConvertWizardChoosesThePreferredSimulator()
+    {
+        var (version, folder) = (FsUtilsSettingsWrapper.PreferredFsVersion, FsUtilsSettingsWrapper.P3Dv4Path);
+        FsUtilsSettingsWrapper.PreferredFsVersion = FsVersion.Prepar3Dv4;
+        FsUtilsSettingsWrapper.P3Dv4Path = _dir;
+        try
+        {
+            var wizard = Tool<ConvertWizardForm>("Convert wizard...");
+            Assert.True(Get<RadioButton>(wizard, "optP3Dv4").Checked);
+            Assert.False(Get<RadioButton>(wizard, "optFSX").Checked);
+        }
+        finally
+        {
+            (FsUtilsSettingsWrapper.PreferredFsVersion, FsUtilsSettingsWrapper.P3Dv4Path) = (version, folder);
+        }
+    }
+
+    [Fact]
     public void BatchConverterRunsTwoOperatorsOnTwoFilesWithSettingsFromAnMbcFile()
     {
         string output = Directory.CreateDirectory(Path.Combine(_dir, "out")).FullName;
