@@ -1427,7 +1427,7 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
     {
         if (txtOutput.Text != string.Empty)
         {
-            string path = Path.GetDirectoryName(txtOutput.Text);
+            string path = Path.GetDirectoryName(txtOutput.Text) ?? txtOutput.Text;
             if (path.EndsWith("scenery", StringComparison.OrdinalIgnoreCase))
             {
                 string parent = Path.GetDirectoryName(path);

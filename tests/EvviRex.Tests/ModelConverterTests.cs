@@ -365,6 +365,15 @@ public class ModelConverterTests : IDisposable
     }
 
     [Fact]
+    public void GroundPolygonWizardTakesAnOutputTypedFromTheRootOn()
+    {
+        var wizard = Tool<GroundPolyWizard>("Ground polygon wizard...");
+        string root = Path.GetPathRoot(_dir);
+        Get<TextBox>(wizard, "txtOutput").Text = root;
+        Assert.Equal(root, Get<TextBox>(wizard, "txtTextureFolder").Text);
+    }
+
+    [Fact]
     public void SceneBuilderWizardMergesPlacedModelsIntoOneObject()
     {
         int placedOnce = Triangles(Open("EvviRex.Object.Processor/quad9.mdl"));
