@@ -63,6 +63,7 @@ public class CreateAF2Object : ProcStep
         Parallel.ForEach(cells, cell =>
         {
             List<BaseFeature> objs = cell.FilteredFeatures(filterEval);
+            Guid cellGuid = objGuid;
             // The object is registered in a cell's scenery only when that cell has at least one
             // matching point.
             if (objs.Count > 0)
@@ -73,9 +74,9 @@ public class CreateAF2Object : ProcStep
                 }
                 else
                 {
-                    // objGuid is captured and shared by all parallel iterations, so overwriting it
-                    // here changes the GUID used by other cells too.
-                    objGuid = existingGuid;
+                    // A cell that already knows the object keeps its own GUID; the shared objGuid
+                    // stays as it is for the other cells.
+                    cellGuid = existingGuid;
                 }
             }
 
@@ -84,7 +85,7 @@ public class CreateAF2Object : ProcStep
                 double hdg = o.GetAttributeOrParseAsDouble(hdgAttr);
 
                 // Latitude (Y) is passed before longitude (X).
-                ObjectPlacement obj = new ObjectPlacement(o.GetVertex(0).Y, o.GetVertex(0).X, objGuid);
+                ObjectPlacement obj = new ObjectPlacement(o.GetVertex(0).Y, o.GetVertex(0).X, cellGuid);
 
                 obj.Heading = hdg;
 

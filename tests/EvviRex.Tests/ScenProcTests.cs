@@ -241,6 +241,24 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void CreateAF2ObjectPlacesEachCellsObjectsUnderTheGuidItsCellKnows()
+    {
+        // cells that know the object under one of two GUIDs from earlier runs, and cells that don't
+        Guid[] earlier = { Guid.NewGuid(), Guid.NewGuid() };
+        var cells = new List<GridCell>();
+        for (int i = 0; i < 300; i++)
+        {
+            var cell = new GridCell();
+            if (i % 3 < 2) cell.Scenery.CustomObjects.Add(earlier[i % 3], "tree01");
+            for (int j = 0; j < 20; j++) cell.Features.Add(new PointFeature(5, 52));
+            cells.Add(cell);
+        }
+        new EvviRex.scenProc.Steps.CreateAF2Object().Process(cells, new[] { "*", "tree01", "0" });
+        Assert.All(cells, c => Assert.All(c.Scenery.PlacementList, p => Assert.True(c.Scenery.CustomObjects.ContainsKey(p.GUID))));
+        Assert.All(cells, c => Assert.Equal(20, c.Scenery.PlacementList.Count));
+    }
+
+    [Fact]
     public void ImportsBglPlacementsAsPointsOrFootprints()
     {
         string dir = Run("""
