@@ -20,7 +20,7 @@ internal class AddCellAttributeSampleRaster : ProcStep
     {
         AddArgumentDefinition(StepArgumentType.Filter, "filter", "Filter to select cells to add the attribute to.");
         AddArgumentDefinition(StepArgumentType.Filter, "filterRaster", "Filter to select the raster images to sample.");
-        AddArgumentDefinition(StepArgumentType.SampleMode, "mode", "The sample mode to use. CENTER will sample the raster at the center of the feature, AVERAGE will sample the average value over the entire raster, MODE will sample the most common value over the entire raster.");
+        AddArgumentDefinition(StepArgumentType.SampleMode, "mode", "The sample mode to use. CENTER will sample the raster at the center of the feature, AVERAGE will sample the average value over the entire raster.");
         AddArgumentDefinition(StepArgumentType.String, "category", "The name of the attribute that will be added. The attribute will be appended with the band number, so if you specify name the attributes are name_0, name_1, etc.");
     }
 

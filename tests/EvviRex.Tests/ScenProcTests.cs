@@ -381,6 +381,8 @@ public class ScenProcTests : IReceiveEventLogMessages
         Assert.Equal("", processor.GetTooltipText("ImportFoo"));
         var modes = processor.GetAttribute("PolygonToPoint", 1).GenerateCompletionData("test.spc", null, ' ').Select(c => c.Text);
         Assert.Equal(new[] { "VERTEX", "CENTER", "INSIDE" }, modes);
+        // the help names only the sample modes the argument takes (CENTER, AVERAGE, RADIUS)
+        Assert.DoesNotContain("MODE", processor.GetTooltipText("AddCellAttributeSampleRaster"));
     }
 
     [Fact]
