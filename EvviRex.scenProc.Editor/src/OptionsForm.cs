@@ -136,6 +136,9 @@ namespace EvviRex.scenProc.Editor {
             if (Directory.Exists(FsUtilsSettingsWrapper.P3Dv5Path))
                 txtP3Dv5.Text = FsUtilsSettingsWrapper.P3Dv5Path;
 
+            if (Directory.Exists(FsUtilsSettingsWrapper.P3Dv6Path))
+                txtP3Dv6.Text = FsUtilsSettingsWrapper.P3Dv6Path;
+
             if (Directory.Exists(AF2SettingsWrapper.AF2Path))
                 txtAF2Path.Text = AF2SettingsWrapper.AF2Path;
         }
@@ -201,6 +204,7 @@ namespace EvviRex.scenProc.Editor {
             chkP3Dv3.Checked = global::EvviRex.scenProc.Editor.scenProcSettings.Default.P3Dv3_AutoComplete;
             chkP3Dv4.Checked = global::EvviRex.scenProc.Editor.scenProcSettings.Default.P3Dv4_AutoComplete;
             chkP3Dv5.Checked = global::EvviRex.scenProc.Editor.scenProcSettings.Default.P3Dv5_AutoComplete;
+            chkP3Dv6.Checked = global::EvviRex.scenProc.Editor.scenProcSettings.Default.P3Dv6_AutoComplete;
 
             chkCheckOptions.Checked = global::EvviRex.scenProc.Editor.scenProcSettings.Default.CheckPathAtStartup;
             chkCheckUpdate.Checked = global::EvviRex.scenProc.Editor.scenProcSettings.Default.CheckForUpdateAtStartUp;
@@ -264,6 +268,7 @@ namespace EvviRex.scenProc.Editor {
             scenProcSettings.Default.P3Dv3_AutoComplete = chkP3Dv3.Checked;
             scenProcSettings.Default.P3Dv4_AutoComplete = chkP3Dv4.Checked;
             scenProcSettings.Default.P3Dv5_AutoComplete = chkP3Dv5.Checked;
+            scenProcSettings.Default.P3Dv6_AutoComplete = chkP3Dv6.Checked;
 
             scenProcSettings.Default.CheckPathAtStartup = chkCheckOptions.Checked;
             scenProcSettings.Default.CheckForUpdateAtStartUp = chkCheckUpdate.Checked;
@@ -294,6 +299,7 @@ namespace EvviRex.scenProc.Editor {
             FsUtilsSettingsWrapper.P3Dv3Path = txtP3Dv3.Text;
             FsUtilsSettingsWrapper.P3Dv4Path = txtP3Dv4.Text;
             FsUtilsSettingsWrapper.P3Dv5Path = txtP3Dv5.Text;
+            FsUtilsSettingsWrapper.P3Dv6Path = txtP3Dv6.Text;
 
             // Same order as above for the tool paths: detect first, then write each box over the
             // result.

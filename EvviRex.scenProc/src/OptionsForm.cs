@@ -218,6 +218,10 @@ namespace EvviRex.scenProc
 			{
 				txtP3Dv5.Text = fsUtilsSettingsWrapper.P3Dv5Path;
 			}
+			if (Directory.Exists(fsUtilsSettingsWrapper.P3Dv6Path))
+			{
+				txtP3Dv6.Text = fsUtilsSettingsWrapper.P3Dv6Path;
+			}
 			if (Directory.Exists(AF2SettingsWrapper.AF2Path))
 			{
 				txtAF2Path.Text = AF2SettingsWrapper.AF2Path;
@@ -288,6 +292,7 @@ namespace EvviRex.scenProc
 			chkP3Dv3.Checked = scenProcSettings.Default.P3Dv3_AutoComplete;
 			chkP3Dv4.Checked = scenProcSettings.Default.P3Dv4_AutoComplete;
 			chkP3Dv5.Checked = scenProcSettings.Default.P3Dv5_AutoComplete;
+			chkP3Dv6.Checked = scenProcSettings.Default.P3Dv6_AutoComplete;
 			chkCheckOptions.Checked = scenProcSettings.Default.CheckPathAtStartup;
 			chkCheckUpdate.Checked = scenProcSettings.Default.CheckForUpdateAtStartUp;
 			chkUpdateUnstable.Checked = scenProcSettings.Default.CheckForUpdateUnstable;
@@ -343,6 +348,7 @@ namespace EvviRex.scenProc
 			scenProcSettings.Default.P3Dv3_AutoComplete = chkP3Dv3.Checked;
 			scenProcSettings.Default.P3Dv4_AutoComplete = chkP3Dv4.Checked;
 			scenProcSettings.Default.P3Dv5_AutoComplete = chkP3Dv5.Checked;
+			scenProcSettings.Default.P3Dv6_AutoComplete = chkP3Dv6.Checked;
 			scenProcSettings.Default.CheckPathAtStartup = chkCheckOptions.Checked;
 			scenProcSettings.Default.CheckForUpdateAtStartUp = chkCheckUpdate.Checked;
 			scenProcSettings.Default.CheckForUpdateUnstable = chkUpdateUnstable.Checked;
@@ -392,6 +398,7 @@ namespace EvviRex.scenProc
 			fsUtilsSettingsWrapper.P3Dv3Path = txtP3Dv3.Text;
 			fsUtilsSettingsWrapper.P3Dv4Path = txtP3Dv4.Text;
 			fsUtilsSettingsWrapper.P3Dv5Path = txtP3Dv5.Text;
+			fsUtilsSettingsWrapper.P3Dv6Path = txtP3Dv6.Text;
 			ObjectWriterSettingsWrapper objectWriterSettingsWrapper = new ObjectWriterSettingsWrapper();
 			objectWriterSettingsWrapper.AutoDetectSettings();
 			objectWriterSettingsWrapper.FS2004_BGLCompPath = txtFS2004BGLComp.Text;

@@ -245,7 +245,7 @@ public class ScenProcEditorTests : IDisposable
     {
         string sim = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scenproc025", "fsx")).FullName;
         string bglComp = Path.Combine(AppContext.BaseDirectory, "Tools", "BGLComp.exe");
-        string oldFsx = FsUtilsSettingsWrapper.FsxPath;
+        string oldFsx = FsUtilsSettingsWrapper.FsxPath, oldP3Dv6 = FsUtilsSettingsWrapper.P3Dv6Path;
         try
         {
             using var form = new OptionsForm();
@@ -262,6 +262,8 @@ public class ScenProcEditorTests : IDisposable
             Get<TextBox>(form, "txtFSX").Text = sim;
             Get<RadioButton>(form, "optFSX").Checked = true;
             Get<CheckBox>(form, "chkExperimentalSteps").Checked = true;
+            Get<CheckBox>(form, "chkP3Dv6").Checked = true;
+            Get<TextBox>(form, "txtP3Dv6").Text = sim;
             Call(form, "cmdSave_Click", form, EventArgs.Empty);
             Assert.Equal(DialogResult.OK, form.DialogResult);
             Assert.Equal(sim, FsUtilsSettingsWrapper.FsxPath);
@@ -269,10 +271,17 @@ public class ScenProcEditorTests : IDisposable
             Assert.Equal(FsVersion.FSX, scenProcSettings.Default.PreferredVersion);
             Assert.True(scenProcSettings.Default.FSX_AutoComplete && !scenProcSettings.Default.P3Dv4_AutoComplete);
             Assert.True(scenProcDataModelSettings.Default.UseExperimentalSteps);
+            Assert.True(scenProcSettings.Default.P3Dv6_AutoComplete);
+            Assert.Equal(sim, FsUtilsSettingsWrapper.P3Dv6Path);
+            using var reopened = new OptionsForm(); // shows the saved P3D v6 choice again
+            Assert.True(Get<CheckBox>(reopened, "chkP3Dv6").Checked);
+            Assert.Equal(sim, Get<TextBox>(reopened, "txtP3Dv6").Text);
         }
         finally
         {
             FsUtilsSettingsWrapper.FsxPath = oldFsx;
+            FsUtilsSettingsWrapper.P3Dv6Path = oldP3Dv6;
+            scenProcSettings.Default.P3Dv6_AutoComplete = false;
             scenProcDataModelSettings.Default.UseExperimentalSteps = false;
         }
     }
