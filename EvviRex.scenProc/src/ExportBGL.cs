@@ -71,7 +71,7 @@ KEEPXML: Keep the XML files"; }
                 }
             }
 
-            ObjectWriter.ObjectWriterSettings settings = new ObjectWriter.ObjectWriterSettings();
+            ObjectWriter.ObjectWriterSettingsWrapper settings = new ObjectWriter.ObjectWriterSettingsWrapper();
             settings.KeepXML = keepXML;
 
             RaiseEventLogMessage(string.Format("Exporting with basename {0} to folder {1}", basename, folder), EventLogLevel.Info);
