@@ -210,11 +210,13 @@ public class MobReader : ObjectReader
             faces[3 * i + 2] = Convert.ToUInt32(v[2]);
         }
 
+        // As MobWriter writes them, normalsFlag marks the second UV set, uvFlag the colours held in
+        // weights, and tangents holds the bone weights.
         float[]? p_uv2 = normalsFlag ? uv2 : null;
         int[]? p_joints = weightsFlag ? joints : null;
-        float[]? p_tangents = weightsFlag ? tangents : null;
-        float[]? p_weights = uvFlag ? weights : null;
-        ((MeshPart)(ModelPart)node).SetGeometry(faces, positions, normals, uv, p_tangents, p_joints, p_uv2, p_weights);
+        float[]? p_boneWeights = weightsFlag ? tangents : null;
+        float[]? p_colors = uvFlag ? weights : null;
+        ((MeshPart)(ModelPart)node).SetGeometry(faces, positions, normals, uv, p_boneWeights, p_joints, p_uv2, p_colors);
     }
 
     /// <summary>
