@@ -293,6 +293,8 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
         materialCol.HeaderText = "Material";
         materialCol.Width = 180;
         materialCol.ReadOnly = true;
+        // A text column sorts on a header click by default, which would break row i = material i.
+        materialCol.SortMode = DataGridViewColumnSortMode.NotSortable;
 
         DataGridViewNumericUpDownColumn layerCol = new DataGridViewNumericUpDownColumn();
         layerCol.HeaderText = "Layer";

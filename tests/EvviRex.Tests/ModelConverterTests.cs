@@ -359,6 +359,11 @@ public class ModelConverterTests : IDisposable
         Call(wizard, "RaiseImportObject", TwoQuads());
         WaitFor(() => _main.ActiveModel != null);
         Assert.Equal(Path.Combine(_dir, "two.bgl"), Get<TextBox>(wizard, "txtOutput").Text);
+        // two clicks on the Material header leave row i on material i
+        var grid = Get<DataGridView>(wizard, "layerGridView");
+        for (int i = 0; i < 2; i++)
+            Call(grid, "OnColumnHeaderMouseClick", new DataGridViewCellMouseEventArgs(0, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
+        Assert.Equal(Get<ObjectModel>(wizard, "_objectModel").MaterialList.Select(m => m.DisplayName), grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
         Get<RadioButton>(wizard, "optFSX").Checked = true;
         Answer(() => Click(wizard, "cmdConvert_Click"), DialogResult.Yes);
         WaitFor(() => File.Exists(Path.Combine(_dir, "two.bgl")));
