@@ -417,25 +417,36 @@ public class GroundPolyWizard : FormMemory, ITransmitImportObjects, ITransmitObj
         };
         tempSplit.Perform(newObject , newScenery);
 
-        if (optFS2004.Checked || optFSX.Checked)
+        try
         {
-            bglGpWriter.Write(txtOutput.Text, newScenery, ShortFormat.BGL_GP);
-        }
-        else
-        {
-            // Draw-call batching is switched off only for this write and then put back, so the
-            // global setting is unchanged afterwards. If the write throws, the restore and
-            // UpdateActiveControls do not run.
-            bool original = ObjectWriterSettingsWrapper.DrawcallBatching;
-            ObjectWriterSettingsWrapper.DrawcallBatching = false;
-            bglXWriter.Write(txtOutput.Text, newScenery, shortFormat);
-            ObjectWriterSettingsWrapper.DrawcallBatching = original;
-        }
+            if (optFS2004.Checked || optFSX.Checked)
+            {
+                bglGpWriter.Write(txtOutput.Text, newScenery, ShortFormat.BGL_GP);
+            }
+            else
+            {
+                // Draw-call batching is switched off only for this write and then put back, so the
+                // global setting is unchanged afterwards, also when the write throws.
+                bool original = ObjectWriterSettingsWrapper.DrawcallBatching;
+                ObjectWriterSettingsWrapper.DrawcallBatching = false;
+                try
+                {
+                    bglXWriter.Write(txtOutput.Text, newScenery, shortFormat);
+                }
+                finally
+                {
+                    ObjectWriterSettingsWrapper.DrawcallBatching = original;
+                }
+            }
 
-        // After a successful write the active scenery is cleared, which also clears this form
-        // through OnSceneryChanged.
-        RaiseSceneryChanged(SceneryChangeLevel.Clear, new Scenery());
-        UpdateActiveControls();
+            // After a successful write the active scenery is cleared, which also clears this form
+            // through OnSceneryChanged.
+            RaiseSceneryChanged(SceneryChangeLevel.Clear, new Scenery());
+        }
+        finally
+        {
+            UpdateActiveControls();
+        }
     }
 
     /// <summary>

@@ -364,6 +364,14 @@ public class ModelConverterTests : IDisposable
         for (int i = 0; i < 2; i++)
             Call(grid, "OnColumnHeaderMouseClick", new DataGridViewCellMouseEventArgs(0, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
         Assert.Equal(Get<ObjectModel>(wizard, "_objectModel").MaterialList.Select(m => m.DisplayName), grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+        // a P3D write that throws (its folder is missing) puts draw-call batching back and unlocks the form
+        ObjectWriterSettingsWrapper.P3Dv4_BGLCompPath = ObjectWriterSettingsWrapper.FSX_BGLCompPath;
+        ObjectWriterSettingsWrapper.P3Dv4_XtoMDLPath = ObjectWriterSettingsWrapper.FSX_XtoMDLPath;
+        Get<RadioButton>(wizard, "optP3Dv4").Checked = true;
+        Get<TextBox>(wizard, "txtOutput").Text = Path.Combine(_dir, "missing", "two.bgl");
+        Assert.ThrowsAny<Exception>(() => Answer(() => Click(wizard, "cmdConvert_Click"), DialogResult.Yes));
+        Assert.True(ObjectWriterSettingsWrapper.DrawcallBatching && Get<Button>(wizard, "cmdConvert").Enabled);
+        Get<TextBox>(wizard, "txtOutput").Text = Path.Combine(_dir, "two.bgl");
         Get<RadioButton>(wizard, "optFSX").Checked = true;
         Answer(() => Click(wizard, "cmdConvert_Click"), DialogResult.Yes);
         WaitFor(() => File.Exists(Path.Combine(_dir, "two.bgl")));
