@@ -459,7 +459,7 @@ public class MobReader : ObjectReader
     private static bool IsPropertyEnum(System.Reflection.PropertyInfo? propertyInfo)
     {
         Type? propertyType = propertyInfo?.PropertyType;
-        if (propertyType!.IsGenericType && propertyType.GetGenericTypeDefinition() == typeof(Nullable<>))
+        if (propertyType?.IsGenericType == true && propertyType.GetGenericTypeDefinition() == typeof(Nullable<>))
         {
              propertyType = Nullable.GetUnderlyingType(propertyType);
         }

@@ -59,6 +59,7 @@ public class ReaderTests
     [InlineData(ObjectReaderType.ProjectXml, "project.xml", 4, 2)]
     [InlineData(ObjectReaderType.ProjectXml, "project_packages.xml", 4, 2)]
     [InlineData(ObjectReaderType.Mob, "quad.mob", 4, 2)]
+    [InlineData(ObjectReaderType.Mob, "quad_unknownproperty.mob", 4, 2)]
     [InlineData(ObjectReaderType.All, "quad.mob", 4, 2)]
     [InlineData(ObjectReaderType.Fsc, "quad.fsp", 4, 2)]
     [InlineData(ObjectReaderType.Flt, "quad.flt", 4, 2)]
