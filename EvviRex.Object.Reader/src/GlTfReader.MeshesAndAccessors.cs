@@ -35,7 +35,7 @@ namespace EvviRex.Object.Reader
             } 
             dynamic accessor = _glTf!.accessors[index];
             int bufferViewIndex = 0;
-            // A missing bufferView falls back to view 0 rather than zero-filled data.
+            // A missing bufferView means zero-filled data, decoded below from zero bytes.
             if (accessor.bufferView != null)
             {
                 bufferViewIndex = (int)(accessor.bufferView);
@@ -50,7 +50,21 @@ namespace EvviRex.Object.Reader
             string type = (string)accessor.type;
             int componentType = (int)accessor.componentType;
             
-            result = ReadBuffer(bufferViewIndex, componentType, type, byteOffset, count, normalizeNonFloat, shortAsFloat16);
+            if (accessor.bufferView == null)
+            {
+                var zeros = new BinaryReader(new MemoryStream(new byte[64]));
+                result = new object[count];
+                for (int i = 0; i < count; i++)
+                {
+                    zeros.BaseStream.Position = 0;
+                    result[i] = type == "SCALAR" ? ReadScalar(zeros, componentType, normalizeNonFloat, shortAsFloat16)
+                        : ReadVector(zeros, componentType, type switch { "VEC2" => 2, "VEC3" => 3, "VEC4" => 4, _ => 16 }, normalizeNonFloat, shortAsFloat16);
+                }
+            }
+            else
+            {
+                result = ReadBuffer(bufferViewIndex, componentType, type, byteOffset, count, normalizeNonFloat, shortAsFloat16);
+            }
             _accessorCache.Add(index, result);
             return result;
         }

@@ -32,7 +32,7 @@ namespace EvviRex.ObjectReader {
 			dynamic accessor = glTF.accessors[index];
 
 			int bvIndex = 0;
-			// An accessor without bufferView falls back to view 0 here.
+			// An accessor without bufferView holds zeros, decoded below from zero bytes.
 			if (accessor.bufferView != null) bvIndex = (int)accessor.bufferView;
 			int offsetInBuffer = 0;
 			// A missing byteOffset counts as 0.
@@ -41,7 +41,18 @@ namespace EvviRex.ObjectReader {
 			string type = (string)accessor.type;
 			int componentType = (int)accessor.componentType;
 
-			object[] values = ReadBuffer(bvIndex, componentType, type, offsetInBuffer, count, normalizeNonFloat, flipY, shortAsFloat16);
+			object[] values;
+			if (accessor.bufferView == null) {
+				buffers.Add(new System.IO.BinaryReader(new System.IO.MemoryStream(new byte[64])));
+				values = new object[count];
+				for (int i = 0; i < count; i++) {
+					buffers[buffers.Count - 1].BaseStream.Position = 0;
+					values[i] = type == "SCALAR" ? ReadScalar(buffers.Count - 1, componentType, normalizeNonFloat, shortAsFloat16)
+						: ReadVector(buffers.Count - 1, componentType, type == "VEC2" ? 2 : type == "VEC3" ? 3 : 4, normalizeNonFloat, flipY, shortAsFloat16);
+				}
+				buffers.RemoveAt(buffers.Count - 1);
+			}
+			else values = ReadBuffer(bvIndex, componentType, type, offsetInBuffer, count, normalizeNonFloat, flipY, shortAsFloat16);
 
 			accessorCache.Add(index, values);
 

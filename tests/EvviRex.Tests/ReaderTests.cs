@@ -33,6 +33,14 @@ public class ReaderTests
         Assert.Equal((1, 4, 2), Counts(Read(ObjectReaderType.glTf, file)));
     }
 
+    /// <summary>An accessor without a buffer view holds zeros: the UVs are 0, 0 (V flipped to 1).</summary>
+    [Fact]
+    public void GlTfAccessorWithoutBufferViewReadsZeros()
+    {
+        var part = Assert.Single(Assert.Single(Read(ObjectReaderType.glTf, "quad_zerouv.gltf").ObjectModelList).ModelPartList);
+        Assert.Equal([0f, 1, 0, 1, 0, 1, 0, 1], part.TextureCoordinateArray);
+    }
+
     [Theory]
     [InlineData(ObjectReaderType.Obj, "quad.obj", 6, 2)]
     [InlineData(ObjectReaderType.Obj, "quad_colors.obj", 6, 2)]
