@@ -70,9 +70,9 @@ namespace EvviRex.Texture.Object
         /// </summary>
         public void RestoreState()
         {
-			// The saved list is used directly, not copied; further changes alter the saved state
-			// too unless SaveState is called again.
-			_cacheData = _previousState;
+			// The saved entries are copied, so further changes leave the saved state as it is and a
+			// later restore brings it back again.
+			_cacheData = _previousState.ConvertAll(d => new TextureCacheData { Name = d.Name, Image = d.Image, Count = d.Count });
         }
 
 		/// <summary>
