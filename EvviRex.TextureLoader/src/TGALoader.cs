@@ -157,8 +157,8 @@ namespace EvviRex.TextureLoader
             {
                 pixel_data = new byte[3];
 
-                // Rows are filled in the order they appear in the file. SetPixel takes the row
-                // first and the column second.
+                // The first file row is the bottom row (row 0), or the top row when descriptor
+                // bit 5 (top origin) is set. SetPixel takes the row first and the column second.
                 for (int y = 0; y < mTGAHeader.height; y++)
                 {
                     for (int x = 0; x < mTGAHeader.width; x++)
@@ -167,7 +167,7 @@ namespace EvviRex.TextureLoader
                         // TGA stores each 24-bit pixel as blue, green, red, so bytes 2,1,0 are
                         // passed to SetPixel as red, green, blue. Alpha is set to 0xFF so the
                         // pixel is fully opaque.
-                        mTex.SetPixel(y, x, pixel_data[2], pixel_data[1], pixel_data[0], 0xFF);
+                        mTex.SetPixel((mTGAHeader.descriptor & 0x20) != 0 ? mTGAHeader.height - 1 - y : y, x, pixel_data[2], pixel_data[1], pixel_data[0], 0xFF);
                     }
                 }
 
@@ -184,7 +184,7 @@ namespace EvviRex.TextureLoader
                         pixel_data = mTGAReader.ReadBytes(4);
                         // A 32-bit pixel is stored as blue, green, red, alpha. The colour bytes
                         // are swapped as for 24-bit, and byte 3 is kept as alpha.
-                        mTex.SetPixel(y, x, pixel_data[2], pixel_data[1], pixel_data[0], pixel_data[3]);
+                        mTex.SetPixel((mTGAHeader.descriptor & 0x20) != 0 ? mTGAHeader.height - 1 - y : y, x, pixel_data[2], pixel_data[1], pixel_data[0], pixel_data[3]);
                     }
                 }
 
