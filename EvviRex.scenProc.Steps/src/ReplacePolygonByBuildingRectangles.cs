@@ -123,9 +123,10 @@ namespace EvviRex.scenProc.Steps
                         double subFeatAreaRat = subFeat.GetAttribute("FAREARAT").DoubleValue();
                         if (checkArea == true || subFeatAreaRat > minAreaRat)
                         {
-                            // Pieces kept without a real split get no attribute; only pieces
-                            // produced by an actual split are tagged with the given attribute.
-                            if (checkArea == false)
+                            // Pieces that reach the area ratio are tagged with the given
+                            // attribute, also when no real split was needed; pieces kept only
+                            // because no split was possible get no attribute.
+                            if (subFeatAreaRat > minAreaRat)
                             {
                                 subFeat.AddAttribute(name, value, attrType, false);
                             }

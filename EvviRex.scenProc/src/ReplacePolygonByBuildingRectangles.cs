@@ -206,10 +206,10 @@ namespace EvviRex.scenProc
                     double areaRat = Convert.ToDouble(feature.GetAttribute("FAREARAT"));
                     if (finalize || areaRat > minAreaRat)
                     {
-                        // Pieces kept only because the slice failed are returned without the
-                        // category attribute, so only pieces that reached the area ratio are
-                        // tagged.
-                        if (!finalize)
+                        // Only pieces that reached the area ratio are tagged, also when the
+                        // slice failed; pieces kept only because the slice failed are returned
+                        // without the category attribute.
+                        if (areaRat > minAreaRat)
                         {
                             feature.AddAttribute(category, value, true);
                         }

@@ -519,6 +519,17 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void ReplacePolygonByBuildingRectanglesTagsARectangleThatNeedsNoSplit()
+    {
+        Run("""
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            ReplacePolygonByBuildingRectangles|building="house"|0.8;1;1|1;1;1|String;RECT|yes
+            AddAttribute|RECT="yes"|String;SEEN|1
+            """);
+        Assert.True(Logged("Created 1 building rectangles") && Logged("Added attribute to 1 features"));
+    }
+
+    [Fact]
     public void AutogenVegetationFallsBackOnlyForAnAttributeThatIsNoGuid()
     {
         Run($"""
