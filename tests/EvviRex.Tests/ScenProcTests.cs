@@ -2,6 +2,7 @@ using EvviRex.Interfaces.Events;
 using EvviRex.Object.Writer;
 using EvviRex.scenProc.DataModel;
 using EvviRex.scenProc.Processor;
+using EvviRex.Utils.FS;
 using OSGeo.OGR;
 using Xunit;
 
@@ -383,6 +384,39 @@ public class ScenProcTests : IReceiveEventLogMessages
         Assert.Equal(new[] { "VERTEX", "CENTER", "INSIDE" }, modes);
         // the help names only the sample modes the argument takes (CENTER, AVERAGE, RADIUS)
         Assert.DoesNotContain("MODE", processor.GetTooltipText("AddCellAttributeSampleRaster"));
+    }
+
+    [Fact]
+    public void BridgeMaterialsFollowTheSimulatorVersion()
+    {
+        string Sim(string name)
+        {
+            string fs = Path.Combine(Path.GetTempPath(), "scenproc040", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(fs, "PropDefs"));
+            Directory.CreateDirectory(Path.Combine(fs, "Autogen"));
+            File.WriteAllText(Path.Combine(fs, "Autogen", "Materials.xml"), $"""
+                <SimBase.Document Type="AutogenData" version="1,0"><Materials.Materials><Materials.MaterialSets>
+                <Materials.MaterialSet id="{Guid1}" FriendlyName="{name}" /></Materials.MaterialSets></Materials.Materials></SimBase.Document>
+                """);
+            return fs;
+        }
+        var (version, fsx, p3d) = (FsUtilsSettingsWrapper.PreferredFsVersion, FsUtilsSettingsWrapper.FsxPath, FsUtilsSettingsWrapper.P3Dv4Path);
+        (FsUtilsSettingsWrapper.PreferredFsVersion, FsUtilsSettingsWrapper.FsxPath, FsUtilsSettingsWrapper.P3Dv4Path) = (FsVersion.FSX, Sim("Stone"), Sim("Concrete"));
+        try
+        {
+            SceneryProcessor processor = null;
+            Run("", run: (p, f) => processor = p);
+            var material = processor.GetAttribute("CreateXMLBridge", 7);
+            Assert.Equal("Stone", material.GetTooltipText(Guid1));
+            // switching the simulator in the editor refills the materials of the existing argument
+            FsUtilsSettingsWrapper.PreferredFsVersion = FsVersion.Prepar3Dv4;
+            EventDistributor.Instance.OnTriggerConfigurationReload(ConfigurationChange.FSVersionChanged);
+            Assert.Equal("Concrete", material.GetTooltipText(Guid1));
+        }
+        finally
+        {
+            (FsUtilsSettingsWrapper.PreferredFsVersion, FsUtilsSettingsWrapper.FsxPath, FsUtilsSettingsWrapper.P3Dv4Path) = (version, fsx, p3d);
+        }
     }
 
     [Fact]

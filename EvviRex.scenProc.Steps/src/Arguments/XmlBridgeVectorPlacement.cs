@@ -42,9 +42,9 @@ namespace EvviRex.scenProc.Steps.Arguments
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
 
-            // Only object configuration changes reload the list; other change kinds keep the
-            // current dictionary.
-            if (change == ConfigurationChange.ReloadSteps)
+            // Object configuration and simulator version changes reload the list; other change
+            // kinds keep the current dictionary.
+            if (change == ConfigurationChange.ReloadSteps || change == ConfigurationChange.FSVersionChanged)
             {
                 FillDictionary();
             }
