@@ -53,7 +53,7 @@ public abstract class BaseFeature : Attributes
 
     public abstract List<BaseFeature> Intersection(PolygonFeature poly);
 
-    public abstract BaseFeature Buffer(double size);
+    public abstract List<BaseFeature> Buffer(double size);
 
     protected abstract AttributeString GetFeatureTypeAttribute();
 

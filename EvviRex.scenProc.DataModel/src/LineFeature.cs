@@ -153,11 +153,11 @@ public class LineFeature: BaseFeature
         return features;
     }
 
-    public override BaseFeature Buffer(double size)
+    public override List<BaseFeature> Buffer(double size)
     {
         var r = new PolygonFeature(line.Buffer(size) as Polygon);
         CopyAttributesTo(r);
-        return r;
+        return [r];
     }
 
     public override List<BaseFeature> Intersection(PolygonFeature poly)

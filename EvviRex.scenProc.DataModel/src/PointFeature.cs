@@ -110,12 +110,12 @@ public class PointFeature: BaseFeature
     /// <summary>
     /// Polygonal approximation of a circle with radius size.
     /// </summary>
-    public override BaseFeature Buffer(double size)
+    public override List<BaseFeature> Buffer(double size)
     {
         var pt = new Point(point.X, point.Y, point.Z);
         var r = new PolygonFeature(pt.Buffer(size) as NetTopologySuite.Geometries.Polygon);
         CopyAttributesTo(r);
-        return r;
+        return [r];
     }
 
     private List<BaseFeature> CopyPointAsList()

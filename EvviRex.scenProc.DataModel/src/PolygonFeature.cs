@@ -616,11 +616,13 @@ namespace EvviRex.scenProc.DataModel
 
 
 
-        public override BaseFeature Buffer(double size)
+        /// <summary>
+        /// A negative size can leave the result empty or split it into several features.
+        /// </summary>
+        public override List<BaseFeature> Buffer(double size)
         {
-            var poly = new PolygonFeature(Polygon.Buffer(size) as Polygon);
-            CopyAttributesTo(poly);
-            return poly;
+            var geom = Polygon.Buffer(size);
+            return GeometryToFeatureList(geom);
         }
 
 

@@ -57,11 +57,13 @@ public class BufferFeatures : ProcStep
                 List<BaseFeature> newFeatures = [];
                 foreach(BaseFeature feature in features)
                 {
-                    // Buffer yields a new feature; the original stays in the cell and only the new
-                    // one gets the attribute.
-                    BaseFeature newFeature = feature.Buffer(size);
-                    newFeature.AddAttribute(name, value, attrType);
-                    newFeatures.Add(newFeature);
+                    // Buffer yields new features (a negative size can split a polygon); the original
+                    // stays in the cell and only the new ones get the attribute.
+                    foreach (BaseFeature newFeature in feature.Buffer(size))
+                    {
+                        newFeature.AddAttribute(name, value, attrType);
+                        newFeatures.Add(newFeature);
+                    }
                 }
                 // New features are added after the loop so the filtered list is not changed while
                 // iterating.

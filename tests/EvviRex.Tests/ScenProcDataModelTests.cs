@@ -138,6 +138,15 @@ public class ScenProcDataModelTests
     }
 
     [Fact]
+    public void NegativeBufferSplitsANarrowWaistedPolygonIntoItsParts()
+    {
+        var feature = new PolygonFeature(new List<Vector3D> { new(0, 0, 0), new(1, 0, 0), new(1, 0.45, 0), new(2, 0.45, 0), new(2, 0, 0), new(3, 0, 0),
+            new(3, 1, 0), new(2, 1, 0), new(2, 0.55, 0), new(1, 0.55, 0), new(1, 1, 0), new(0, 1, 0), new(0, 0, 0) });
+        feature.AddAttribute("btype", "hall");
+        Assert.Equal(new[] { "hall", "hall" }, feature.Buffer(-0.1).Select(f => f.GetAttribute("btype").StringValue()));
+    }
+
+    [Fact]
     public void GeoTiffIsReadAndWarpedToWgs84()
     {
         Gdal.Initialize();
