@@ -35,9 +35,9 @@ namespace EvviRex.scenProc.Steps.Arguments
         /// <param name="change">Specifies what part of the configuration was changed.</param> 
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
-            // Only a full configuration reload rescans the folder. Other kinds of change leave the
-            // list as it is.
-            if (change == ConfigurationChange.ReloadSteps) FillEffectList();
+            // A full configuration reload or a simulator version change rescans the folder. Other
+            // kinds of change leave the list as it is.
+            if (change == ConfigurationChange.ReloadSteps || change == ConfigurationChange.FSVersionChanged) FillEffectList();
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace EvviRex.scenProc.Steps.Arguments
         {
             _effectList = new List<string>();
             // The folder is taken from the preferred simulator version at the time of the scan, so
-            // changing that version needs an Entire reload before the list reflects it.
+            // the list is rescanned when that version changes.
             string fsFolder = FsUtilsSettingsWrapper.GetFsFolder(FsUtilsSettingsWrapper.PreferredFsVersion);
             string effectsFolder = fsFolder + "\\Effects";
             // If the Effects folder is missing, the list is left empty and completion offers

@@ -27,11 +27,12 @@ namespace EvviRex.scenProc.Steps.Arguments
         }
 
         /// <summary>
-        /// Only a full Reload rebuilds the dictionary; other change kinds leave it unchanged.
+        /// A full Reload or a simulator version change rebuilds the dictionary; other change kinds
+        /// leave it unchanged.
         /// </summary>
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
-            if (change == ConfigurationChange.ReloadSteps)
+            if (change == ConfigurationChange.ReloadSteps || change == ConfigurationChange.FSVersionChanged)
                 FillDictionary();
         }
 

@@ -25,7 +25,7 @@ namespace EvviRex.scenProc.Steps.Arguments
 
         public void OnTriggerConfigurationReload(ConfigurationChange change)
         {
-            if (change == ConfigurationChange.ReloadSteps)
+            if (change == ConfigurationChange.ReloadSteps || change == ConfigurationChange.FSVersionChanged)
                 FillDictionary();
         }
 
