@@ -4,7 +4,7 @@ namespace EvviRex.Geometry
 {
     /// <summary>
     /// Computes both constructs' results once; all properties just read cached values from the
-    /// constructor.
+    /// constructor, except that the segment tests of co-aligned lines check the overlap when read.
     /// </summary>
     public class LineIntersection
     {
@@ -75,7 +75,7 @@ namespace EvviRex.Geometry
                 {
                     if (_areCoaligned)
                     {
-                        return true;
+                        return SegmentsOverlap();
                     }
 
                     // Factor 0 is line A's start and 1 its end; the band is widened by the
@@ -98,7 +98,7 @@ namespace EvviRex.Geometry
                 {
                     if (_areCoaligned)
                     {
-                        return true;
+                        return SegmentsOverlap();
                     }
 
                     if (Math.Abs(_closestsPointFactorOnA) < _intersectionThresholdDistance || Math.Abs(_closestsPointFactorOnA - 1) < _intersectionThresholdDistance)
@@ -119,7 +119,7 @@ namespace EvviRex.Geometry
                 {
                     if (_areCoaligned)
                     {
-                        return true;
+                        return SegmentsOverlap();
                     }
 
                     if (_closestsPointFactorOnB >= -1 * _intersectionThresholdDistance && _closestsPointFactorOnB <= 1 + _intersectionThresholdDistance)
@@ -140,7 +140,7 @@ namespace EvviRex.Geometry
                 {
                     if (_areCoaligned)
                     {
-                        return true;
+                        return SegmentsOverlap();
                     }
 
                     if (Math.Abs(_closestsPointFactorOnB) < _intersectionThresholdDistance || Math.Abs(_closestsPointFactorOnB - 1) < _intersectionThresholdDistance)
@@ -185,6 +185,18 @@ namespace EvviRex.Geometry
             {
                 return _closestsPointFactorOnB;
             }
+        }
+
+        /// <summary>
+        /// Co-aligned segments meet only where the factors of B's end points along A overlap
+        /// A's range from 0 to 1, widened by the threshold like the factor tests above.
+        /// </summary>
+        private bool SegmentsOverlap()
+        {
+            double lengthSquared = _lineA.Direction.Dot(_lineA.Direction);
+            double startB = (_lineB.StartPoint - _lineA.StartPoint).Dot(_lineA.Direction) / lengthSquared;
+            double endB = (_lineB.EndPoint - _lineA.StartPoint).Dot(_lineA.Direction) / lengthSquared;
+            return Math.Max(startB, endB) >= -1 * _intersectionThresholdDistance && Math.Min(startB, endB) <= 1 + _intersectionThresholdDistance;
         }
 
         private void CalculateClosestsPoints()

@@ -114,10 +114,10 @@ namespace EvviRex.ObjectModel3D
 			{
 				if(doIntersect)
 				{
-					// Co-aligned lines report a hit on any segment test without checking the
-					// factors.
+					// Co-aligned lines report a hit on any segment test where the segments
+					// overlap, without checking the factors.
 					if(areCoaligned)
-						return true;
+						return SegmentsOverlap();
 					else
 					{
 						// The same threshold widens the factor range [0,1] at both ends, so a
@@ -141,7 +141,7 @@ namespace EvviRex.ObjectModel3D
 				if(doIntersect)
 				{
 					if(areCoaligned)
-						return true;
+						return SegmentsOverlap();
 					else
 					{
 						// The factor lies within the threshold of 0 or 1, that is at the start or
@@ -164,7 +164,7 @@ namespace EvviRex.ObjectModel3D
 				if(doIntersect)
 				{
 					if(areCoaligned)
-						return true;
+						return SegmentsOverlap();
 					else
 					{
 						if(closestsPointFactorOnB>=-intersectionThresholdDistance && closestsPointFactorOnB<=1+intersectionThresholdDistance)
@@ -185,7 +185,7 @@ namespace EvviRex.ObjectModel3D
 				if(doIntersect)
 				{
 					if(areCoaligned)
-						return true;
+						return SegmentsOverlap();
 					else
 					{
 						if(Math.Abs(closestsPointFactorOnB)<intersectionThresholdDistance || Math.Abs(closestsPointFactorOnB-1)<intersectionThresholdDistance)
@@ -236,6 +236,18 @@ namespace EvviRex.ObjectModel3D
 
 		#endregion
 		#region Calculate Intersection
+
+		/// <summary>
+		/// Co-aligned segments meet only where the factors of b's end points along a overlap a's
+		/// range from 0 to 1, widened by the threshold like the factor tests above.
+		/// </summary>
+		private bool SegmentsOverlap()
+		{
+			double lengthSquared = a.Direction.Dot(a.Direction);
+			double startB = (b.StartPoint - a.StartPoint).Dot(a.Direction) / lengthSquared;
+			double endB = startB + b.Direction.Dot(a.Direction) / lengthSquared;
+			return Math.Max(startB, endB) >= -intersectionThresholdDistance && Math.Min(startB, endB) <= 1 + intersectionThresholdDistance;
+		}
 
 		/// <summary>
 		/// Calculates the closest points on both lines.

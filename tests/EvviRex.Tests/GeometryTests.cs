@@ -84,12 +84,16 @@ public class GeometryTests
     }
 
     [Fact]
-    public void CollinearSegmentsFromTheSameStartIntersect()
+    public void CollinearSegmentsIntersectOnlyWhereTheyMeet()
     {
         var start = new Vector3D(0, 0, 0);
         var intersection = new LineIntersection(new Line(start, new Vector3D(1, 2, 0)), new Line(start, new Vector3D(2, 4, 0)));
         Assert.True(intersection.DoIntersect);
         Assert.True(intersection.IntersectsOnA && intersection.IntersectsOnB);
+
+        // On the same line but apart, neither segment is hit.
+        var apart = new LineIntersection(new Line(start, new Vector3D(1, 0, 0)), new Line(new Vector3D(2, 0, 0), new Vector3D(3, 0, 0)));
+        Assert.False(apart.IntersectsOnA || apart.IntersectsOnB || apart.IntersectsOnCornerA || apart.IntersectsOnCornerB);
     }
 
     [Fact]
