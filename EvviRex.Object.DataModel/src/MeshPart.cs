@@ -244,8 +244,9 @@ namespace EvviRex.Object.DataModel
         /// Appends triangles and welds each incoming vertex to any existing vertex that matches
         /// within Eps on position, normal and texture coordinate. The search also covers vertices
         /// added earlier in this call, because currentVertices grows as vertices are written. Only
-        /// positions, normals and the first texture coordinates are written; the other streams are
-        /// not resized.
+        /// positions, normals and the first texture coordinates are written; second texture
+        /// coordinates, weights, bone indices and colours that are present grow with the vertices,
+        /// padded as in AppendGeometry. Tangents and bitangents are not resized.
         /// </summary>
         public void AddTriangles(List<Triangle> tl)
         {
@@ -312,6 +313,22 @@ namespace EvviRex.Object.DataModel
                 Array.Resize(ref _positions, currentVertices);
                 Array.Resize(ref _normals, currentVertices);
                 Array.Resize(ref _texCoords, currentTexCoords);
+            }
+
+            if (_texCoords2 != null)
+            {
+                Array.Resize(ref _texCoords2, currentTexCoords);
+            }
+
+            if (_weights != null)
+            {
+                Array.Resize(ref _weights, currentVertices / 3 * NumberOfWeightsPerVertex);
+                Array.Resize(ref _boneIndices, currentVertices / 3 * NumberOfWeightsPerVertex);
+            }
+
+            if (_colors != null)
+            {
+                _colors = _colors.Concat(Enumerable.Repeat(1F, currentVertices / 3 * 4 - _colors.Length)).ToArray();
             }
         }
 

@@ -123,6 +123,20 @@ public class DataModelTests
     }
 
     [Fact]
+    public void TrianglesAddedToAPartWithVertexColorsGetColorsToo()
+    {
+        var model = Model("colored");
+        var part = model.GetPart(model.RootNode, new Material(1, 0, 0))!;
+        part.AddTriangles(ObjectCreator.Box(2, 4, 3));
+        part.AddVertexColors();
+
+        part.AddTriangles(ObjectCreator.Box(1, 1, 6));
+        part.OptimizeVertices();
+
+        Assert.Equal(4 * part.NumberOfVertices, part.ColorArray.Length);
+    }
+
+    [Fact]
     public void BoundingBoxEnclosesABoxTurnedByFortyFiveDegreesOnItsPartOrOnItsParentNode()
     {
         var turn = new Transformation();
