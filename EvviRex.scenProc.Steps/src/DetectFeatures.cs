@@ -17,8 +17,8 @@ namespace EvviRex.scenProc.Steps
     public class DetectFeatures : GenericImporter
     {
         /// <summary>
-        /// Shared across calls; the no-mask path reads it before it is set for the current feature,
-        /// so it holds the previous raster feature's box (or none on the first one).
+        /// Shared across calls; set to the current raster feature's box before the no-mask path and
+        /// the vectorization read it.
         /// </summary>
         BoundingBox bbox;
 
@@ -140,6 +140,9 @@ namespace EvviRex.scenProc.Steps
                             continue;
                         }
                         tfc.InputImage.SetInputImage(castInputImage.Mat);
+                        // The no-mask filter chain and the vectorization use the raster's bounds to
+                        // map pixel coordinates to and from world coordinates.
+                        bbox = rasterFeature.GetBoundingBox();
 
                         Image<Gray, Byte> castOutput;
                         if (useMask == false) 
@@ -155,9 +158,6 @@ namespace EvviRex.scenProc.Steps
                             Image<Gray, Byte> maskImage = FeatureMasker.GetMaskImage(maskFeatures, castInputImage.Size.Width, castInputImage.Size.Height, featureBbox, 1, 0, null, 255);
                             castOutput = tfc.OutputImage.GetImage(0, cell, featureBbox, null, maskImage.Mat).Split()[0].ToImage<Gray, Byte>(false);
                         }
-                        // Vectorization uses the raster's bounds to map pixel coordinates back to
-                        // world coordinates.
-                        bbox = rasterFeature.GetBoundingBox();
                         var polygonFeatures = RasterToPolygon.VectorizePolygons(castOutput, bbox, processHoles);
                         foreach (PolygonFeature newPoly in polygonFeatures)
                         {

@@ -184,6 +184,18 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void DetectFeaturesWithoutAMaskHandsTheFilterChainTheRastersBounds()
+    {
+        // burn.tf2 burns the forest into the photo and keeps only the burnt pixels
+        Run("""
+            ImportGDAL|photo.tif|*|NOREPROJ|String;RTYPE|photo
+            ImportOGR|features.geojson|*|*|NOREPROJ
+            DetectFeatures|RTYPE="photo"|burn.tf2|String;BURNT|yes|NONE
+            """);
+        Assert.True(Logged("Added 1 features"));
+    }
+
+    [Fact]
     public void MergeRasterFeaturesSkipsRastersWithoutAPartner()
     {
         Run("""
