@@ -76,12 +76,12 @@ namespace EvviRex.scenProc.Steps
             {
                 RaiseEventLogMessage("The machine learning step is not trained, please train the step in the texture editor first", EventLogLevel.Error);
             }
-            else if (tfc.GetMlStepsTrainingStatus() == MlStepTrainingStatus.OutdatedTraining)
-            {
-                RaiseEventLogMessage("The machine learning step training is outdated, you probably want to retrain it in the texture editor first", EventLogLevel.Warning);
-            }
             else
             {
+                if (tfc.GetMlStepsTrainingStatus() == MlStepTrainingStatus.OutdatedTraining)
+                {
+                    RaiseEventLogMessage("The machine learning step training is outdated, you probably want to retrain it in the texture editor first", EventLogLevel.Warning);
+                }
                 FilterEvaluator featureFilter = new FilterEvaluator(filter);
                 FilterEvaluator maskFilter = null;
                 if (useMask)

@@ -196,6 +196,17 @@ public class ScenProcTests : IReceiveEventLogMessages
     }
 
     [Fact]
+    public void DetectFeaturesOnlyWarnsOfAnOutdatedTraining()
+    {
+        // outdated.tf2 holds an SVM, trained on the two halves of the photo, whose C was changed after training
+        Run("""
+            ImportGDAL|photo.tif|*|NOREPROJ|String;RTYPE|photo
+            DetectFeatures|RTYPE="photo"|outdated.tf2|String;ML|yes|NONE
+            """);
+        Assert.True(Logged("training is outdated", EventLogLevel.Warning) && Logged("Added 1 features"));
+    }
+
+    [Fact]
     public void MergeRasterFeaturesSkipsRastersWithoutAPartner()
     {
         Run("""
