@@ -576,7 +576,7 @@ public class MobReader : ObjectReader
     public override bool CanRead(string filename)
     {
         if (Path.GetExtension(filename.ToLower()) != ".mob") return false;
-        BinaryReader streamReader = new(File.Open(filename, FileMode.Open));
+        BinaryReader streamReader = new(File.OpenRead(filename));
         string header = streamReader.ReadString();
         streamReader.Close();
         return header == "MCX";

@@ -153,7 +153,7 @@ public class Ktx2Loader : ITextureFormatReader
             _textureImage.SetMipData(i, mipDataRgba);
         }
 
-        _textureImage.ColorDepthBit = 0x10000;
+        _textureImage.ColorDepthBit = 64;
     }
 
     private void ReadDxtCompressedData()

@@ -83,6 +83,15 @@ public class ReaderTests
         Assert.Equal((1, vertices, triangles), Counts(Read(type, file)));
     }
 
+    /// <summary>A mob file that another stream holds open for reading can still be checked.</summary>
+    [Fact]
+    public void MobCheckReadsAFileThatIsOpenElsewhere()
+    {
+        string file = Path.Combine(Data, "quad.mob");
+        using var held = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read);
+        Assert.True(new ObjectReaderFactory(null, null).CreateReader(ObjectReaderType.Mob).CanRead(file));
+    }
+
     // reads quadx.bgl from a folder of its own with SaveMDLFiles on, then puts the settings back
     private static void ReadBglSavingMdlFiles(bool import, Action<string> test)
     {
